@@ -1,0 +1,5 @@
+namespace Aid.AgriBusConnect {
+    public class ConnectConstants {
+        public const string Anonymous = "anonymous";
+    }
+}

@@ -1,0 +1,8 @@
+namespace Aid.AgriBusConnect {
+    public interface IConnectSession {
+        NetworkStatusEnum NetworkStatus { get; }
+
+        string CurrentRegion { get; }
+    }
+
+}

@@ -1,0 +1,8 @@
+namespace Aid.AgriBusConnect {
+    public enum NetworkStatusEnum {
+        NotInitialized,
+        NoNetwork,
+        Offline,
+        Online
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using FirestoreService;
+
+namespace Aid.AgriBusNavi
+{
+    /// <summary>
+    /// Receives taps on one task record or on a group of records.
+    /// </summary>
+    public interface IWorkReportActionListener
+    {
+        void OnTapTaskRecordItem(TaskRecordItemDocuments taskRecordItem);
+        void OnTapTaskRecordItems(List<TaskRecordItemDocuments> taskRecordItems);
+    }
+}

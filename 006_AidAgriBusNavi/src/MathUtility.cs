@@ -1,0 +1,13 @@
+using System;
+
+namespace Aid.AgriBusNavi
+{
+	public static class MathUtility
+	{		
+		public static double ToRound(double value, int digits)
+		{
+			// Halves round away from zero: 2.5 gives 3 and -2.5 gives -3.
+			return Math.Round(value, digits, MidpointRounding.AwayFromZero);
+		}
+	}
+}

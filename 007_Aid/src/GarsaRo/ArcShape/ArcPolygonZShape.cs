@@ -1,0 +1,17 @@
+using System;
+
+namespace Aid.GarsaRo.ArcShape
+{
+	[Serializable]
+	public class ArcPolygonZShape : ArcPolyLineZShape
+	{
+		public ArcPolygonZShape() : base()
+		{
+		}
+
+		public ArcPolygonZShape(byte[] buffer, int bufferCursor, int contentsLength)
+			: base(buffer, bufferCursor, contentsLength)
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Aid.GarsaRo.ArcShape
+{
+	/// <summary>
+	/// Marker attribute with no members, declared in this namespace so [Serializable] here binds to
+	/// it.
+	/// </summary>
+	public class SerializableAttribute : Attribute
+	{
+		public SerializableAttribute()
+		{
+		}
+	}
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+
+namespace Aid.IsoNetwork.TC
+{
+  /// <summary>
+  /// DeviceElement DET Object．
+  /// </summary>
+  public class DeviceElement : TCObject
+  {
+    /// <summary>
+    /// この DeviceElement の種別．
+    /// </summary>
+    public DeviceElementTypes DeviceElementType { get; set; }
+
+    /// <summary>
+    /// この DeviceElement の番号．
+    /// </summary>
+    public ushort DeviceElementNumber { get; set; }
+
+    /// <summary>
+    /// この DeviceElement の親オブジェクトの ObjectID．
+    /// UI で表示するときに親を表示するために使用する．
+    /// </summary>
+    public ushort ParentObjectID { get; set; }
+
+    /// <summary>
+    /// この DeviceElement が参照するオブジェクトの ObjectID のリスト．
+    /// </summary>
+    public List<ushort> DOR { get; } = new List<ushort>();
+
+    public DeviceElement(int key)
+        : base(key, "DET")
+    {
+    }
+
+    public DeviceElement(int key, XElement elem)
+        : base(key, "DET")
+    {
+      XAttribute xattribute1 = elem.Attribute((XName)"A");
+      XAttribute xattribute2 = elem.Attribute((XName)"B");
+      XAttribute xattribute3 = elem.Attribute((XName)"C");
+      XAttribute xattribute4 = elem.Attribute((XName)"D");
+      XAttribute xattribute5 = elem.Attribute((XName)"E");
+      XAttribute xattribute6 = elem.Attribute((XName)"F");
+      if (xattribute1 != null)
+        this.DeviceID = xattribute1.Value;
+      if (xattribute2 != null)
+      {
+        try
+        {
+          // Text that is not a number leaves the value at its default, and a value above 65535
+          // throws OverflowException, which this does not catch.
+          this.ObjectID = Convert.ToUInt16(xattribute2.Value, 10);
+        }
+        catch (FormatException ex)
+        {
+        }
+      }
+      if (xattribute3 != null)
+      {
+        try
+        {
+          // Any number from 0 to 65535 is cast to the enum without checking that it is a defined
+          // value.
+          this.DeviceElementType = (DeviceElementTypes)Convert.ToUInt16(xattribute3.Value, 10);
+        }
+        catch (FormatException ex)
+        {
+        }
+      }
+      if (xattribute4 != null)
+        this.Designator = xattribute4.Value;
+      if (xattribute5 != null)
+      {
+        try
+        {
+          this.DeviceElementNumber = Convert.ToUInt16(xattribute5.Value, 10);
+        }
+        catch (FormatException ex)
+        {
+        }
+      }
+      if (xattribute6 != null)
+      {
+        try
+        {
+          this.ParentObjectID = Convert.ToUInt16(xattribute6.Value, 10);
+        }
+        catch (FormatException ex)
+        {
+        }
+      }
+      // Descendants never returns null, so this early return never happens.
+      if (elem.Descendants() == null)
+        return;
+      // Because Descendants searches every nested level, DOR elements of child DETs are collected
+      // into this element too.
+      foreach (XElement xelement in elem.Descendants())
+      {
+        if (xelement.Name == (XName)"DOR")
+        {
+          XAttribute xattribute7 = xelement.Attribute((XName)"A");
+          if (xattribute7 != null)
+          {
+            try
+            {
+              ushort num = Convert.ToUInt16(xattribute7.Value, 10);
+              this.DOR.Add(num);
+            }
+            catch (FormatException ex)
+            {
+            }
+          }
+        }
+      }
+    }
+
+    public override void AppendBinaryData(List<byte> binaryData, ref int objectId)
+    {
+      base.AppendBinaryData(binaryData, ref objectId);
+      // The type is cast to one byte, so values above 255 lose their high bits.
+      binaryData.Add((byte)this.DeviceElementType);
+      binaryData.Add(this.NumberOfDesignatorBytes);
+      binaryData.AddRange((IEnumerable<byte>)Encoding.UTF8.GetBytes(this.Designator));
+      binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(this.DeviceElementNumber));
+      binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(this.ParentObjectID));
+      // The count is written as 2 bytes and each reference after it as 2 bytes, in host byte
+      // order.
+      binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes((ushort)this.DOR.Count));
+      foreach (ushort dor in this.DOR)
+        binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(dor));
+    }
+  }
+}

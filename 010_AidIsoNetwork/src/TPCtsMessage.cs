@@ -1,0 +1,7 @@
+namespace Aid.IsoNetwork {
+	/// <summary>
+	/// TPCM CTS Msg
+	/// </summary>
+	public class TPCtsMessage : IsoMessage {
+	}
+}

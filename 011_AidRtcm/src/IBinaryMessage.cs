@@ -1,0 +1,8 @@
+namespace Aid.Rtcm
+{
+    public interface IBinaryMessage
+    {
+        ushort RawDataLength { get; }
+        byte[] BinaryData { get; }
+    }
+}
