@@ -84,9 +84,7 @@ namespace Aid.Utility
             {
                 for (int i = 0; i < this.NumOfParticles; i++)
                 {
-                    // 1/NumOfParticles is integer division, so the result is 0 whenever there is
-                    // more than one particle.
-                    this.Particles[i].Weight = 1/NumOfParticles;
+                    this.Particles[i].Weight = 1.0 / NumOfParticles;
                 }
             }
             else

@@ -134,7 +134,7 @@ namespace Aid.Utility
             {
                 for (int i = 0; i < this.NumOfParticles; i++)
                 {
-                    this.Particles[i].Weight = 1 / NumOfParticles;
+                    this.Particles[i].Weight = 1.0 / NumOfParticles;
                 }
             }
             else
