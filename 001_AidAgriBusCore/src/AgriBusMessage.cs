@@ -14,6 +14,9 @@ namespace Aid.AgriBusCore
 
         public const int MessageHeaderSize = 12;//プリアンブル1 + ペイロード長2 + メッセージ種別2 + メッセージ機能1 + 受信アドレス1 + 送信アドレス1 + デバイスタイムスタンプ4
         public const int CrcSize = 3;
+        public const int HeaderLength = MessageHeaderSize;
+        public const int CrcLength = CrcSize;
+        public const int PayloadStartIndex = MessageHeaderSize;
         public const int MaxMessageSize = (1024 * 64);
         public const int MinBinaryDataSize = MessageHeaderSize + CrcSize;
         /// <summary>
@@ -80,6 +83,8 @@ namespace Aid.AgriBusCore
 
         public virtual void UpdateBinaryData()
         {
+            // The frame to send is the header, the payload and the CRC.
+            RawDataLength = (ushort)(MessageHeaderSize + PayloadLength + CrcSize);
             BinaryData[0] = Preamble;
             BinaryData[1] = (byte)(PayloadLength & 0xff);
             BinaryData[2] = (byte)((PayloadLength >> 8) & 0xff);

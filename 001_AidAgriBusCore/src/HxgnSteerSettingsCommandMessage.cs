@@ -1,8 +1,6 @@
 using System;
 using System.Text;
-using Aid.UdpCommunication;
 using Aid.Geometry;
-using Aid.Logging;
 
 
 namespace Aid.AgriBusCore

@@ -1,7 +1,5 @@
 using System;
-using Aid.UdpCommunication;
 using Aid.Geometry;
-using Aid.Logging;
 
 
 namespace Aid.AgriBusCore

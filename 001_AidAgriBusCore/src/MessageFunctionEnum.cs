@@ -1,5 +1,4 @@
 using System;
-using Aid.Time;
 
 namespace Aid.AgriBusCore
 {
@@ -161,7 +160,8 @@ namespace Aid.AgriBusCore
         None = 0,
         Diff = 1,
         Float = 2,
-        Fixed = 3
+        Fixed = 3,
+        Ubx = 4             // Fix without differential or carrier solution.
     }
 
     /// <summary>
@@ -170,6 +170,7 @@ namespace Aid.AgriBusCore
     [Flags]
     public enum AutoDriveSystemCommandBitEnum
     {
+        None = 0x00,
         ResetDriveError = 0x01      // Reset all error in autonomous control.
     }
 

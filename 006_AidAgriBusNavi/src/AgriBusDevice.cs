@@ -3,9 +3,8 @@ using System.Threading.Tasks;
 using System.Threading;
 
 using Aid;
-using Aid.Messages;
-using Aid.Messages.AgriBus;
-using Aid.Messages.Ubx;
+using Aid.Rtcm;
+using MessageTypeEnum = Aid.AgriBusCore.MessageTypeEnum;
 using Aid.AgriBusConnect;
 using Aid.AgriBusCore;
 using Aid.Geometry;

@@ -1,6 +1,6 @@
 using Aid.Geometry;
 using Aid.GeoInfo;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using Aid.Utility;
 using Android.Content;
 using Android.OS;

@@ -5,7 +5,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.AppCompat.App;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 
 namespace Aid.AgriBusNavi
 {

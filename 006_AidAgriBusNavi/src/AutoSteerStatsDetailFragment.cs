@@ -9,7 +9,7 @@ using Android.Widget;
 using AndroidX.AppCompat.App;
 using AndroidX.Fragment.App;
 using AndroidX.Core.Content;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 
 namespace Aid.AgriBusNavi
 {

@@ -7,7 +7,7 @@ namespace Aid.AgriBusNavi
     using Android.Util;
     using Android.Widget;
 
-    using Aid.Messages.AgriBus;
+    using Aid.AgriBusCore;
     using Aid.Navigation.GnssProperties;
 
     /// <summary>

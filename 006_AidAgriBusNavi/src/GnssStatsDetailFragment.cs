@@ -11,7 +11,7 @@ using Android.Views;
 using Android.Widget;
 
 using Aid.Navigation;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using Aid.AgriBusConnect;
 using Android.Content.PM;
 using GnssCorrection.Client;

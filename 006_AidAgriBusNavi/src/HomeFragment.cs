@@ -18,7 +18,7 @@ using Android.Bluetooth;
 using Android.Content;
 using Com.Tomergoldst.Tooltips;
 using Aid.AgriBusConnect;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using Aid.Navigation;
 using Aid.GeoInfo;
 using Android.Gms.Maps.Model;

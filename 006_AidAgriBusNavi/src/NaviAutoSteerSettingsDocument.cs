@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Aid.AgriBusConnect;
 using Aid.AgriBusCore;
-using Aid.Messages.AgriBus;
 using Android.Content;
 using Firebase.Firestore;
 using Java.Util;

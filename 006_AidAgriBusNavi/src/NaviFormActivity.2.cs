@@ -38,7 +38,6 @@ using Aid.Calculate;
 using Aid.Commons.Observable;
 using Aid.Navigation;
 using Android.Animation;
-using Aid.Messages.AgriBus;
 using Android.Locations;
 using Aid.Utility;
 using Plugin.InAppBilling;

@@ -59,7 +59,7 @@ using Aid.Configuration;
 using Aid.GnssCorrection.LibInfo;
 using Aid.GnssCorrection.Messages.NTRIP;
 using Aid.Messages;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using Aid.Messages.Agric;
 using Aid.Messages.NMEA;
 using Aid.Unit;

@@ -5,7 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Aid.AgriBusCore;
 using Aid.Gnss;
-using Aid.Messages.AgriBus;
 using Google.Android.Material.Snackbar;
 using static Aid.AgriBusNavi.Setting;
 

@@ -6,7 +6,7 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using Aid.Navigation.GnssProperties;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.Content;

@@ -2,7 +2,6 @@ using Aid.AgriBusCore;
 using Aid.AgriBusNavi;
 using Aid.Geometry;
 using Aid.GeoInfo;
-using Aid.Messages.AgriBus;
 using Aid.Navigation;
 using Aid.Utility;
 using System;

@@ -5,7 +5,6 @@ using System.Linq;
 using Aid.AgriBusCore;
 using Aid.GeoInfo;
 using Aid.Geometry;
-using Aid.Messages.AgriBus;
 using Aid.Utility;
 
 using Range = Aid.Utility.Range;

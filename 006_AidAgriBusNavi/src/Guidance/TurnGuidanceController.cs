@@ -3,7 +3,6 @@ using System;
 using Aid.AgriBusCore;
 using Aid.GeoInfo;
 using Aid.Geometry;
-using Aid.Messages.AgriBus;
 
 namespace Aid.AgriBusNavi.Guidance
 {

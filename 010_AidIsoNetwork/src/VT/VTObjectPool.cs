@@ -689,82 +689,82 @@ namespace Aid.IsoNetwork.VT
 				switch (objectType)
 				{
 					// オブジェクトタイプ別にデシリアライズする
-					case WorkingSet.ObjectTypeID:
+					case (int)VTObjectType.WorkingSet:
 						vtObject = WorkingSet.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case DataMask.ObjectTypeID:
+					case (int)VTObjectType.DataMask:
 						vtObject = DataMask.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case AlarmMask.ObjectTypeID:
+					case (int)VTObjectType.AlarmMask:
 						vtObject = AlarmMask.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case Container.ObjectTypeID:
+					case (int)VTObjectType.Container:
 						vtObject = Container.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case SoftKeyMask.ObjectTypeID:
+					case (int)VTObjectType.SoftKeyMask:
 						vtObject = SoftKeyMask.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case Key.ObjectTypeID:
+					case (int)VTObjectType.Key:
 						vtObject = Key.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case Button.ObjectTypeID:
+					case (int)VTObjectType.Button:
 						vtObject = Button.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case InputBoolean.ObjectTypeID:
+					case (int)VTObjectType.InputBoolean:
 						vtObject = InputBoolean.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case InputString.ObjectTypeID:
+					case (int)VTObjectType.InputString:
 						vtObject = InputString.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case InputNumber.ObjectTypeID:
+					case (int)VTObjectType.InputNumber:
 						vtObject = InputNumber.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case InputList.ObjectTypeID:
+					case (int)VTObjectType.InputList:
 						vtObject = InputList.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case OutputString.ObjectTypeID:
+					case (int)VTObjectType.OutputString:
 						vtObject = OutputString.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case OutputNumber.ObjectTypeID:
+					case (int)VTObjectType.OutputNumber:
 						vtObject = OutputNumber.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case OutputList.ObjectTypeID:
+					case (int)VTObjectType.OutputList:
 						vtObject = OutputList.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case OutputLine.ObjectTypeID:
+					case (int)VTObjectType.OutputLine:
 						vtObject = OutputLine.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case OutputRectangle.ObjectTypeID:
+					case (int)VTObjectType.OutputRectangle:
 						vtObject = OutputRectangle.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case OutputEllipse.ObjectTypeID:
+					case (int)VTObjectType.OutputEllipse:
 						vtObject = OutputEllipse.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case OutputPolygon.ObjectTypeID:
+					case (int)VTObjectType.OutputPolygon:
 						vtObject = OutputPolygon.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case OutputMeter.ObjectTypeID:
+					case (int)VTObjectType.OutputMeter:
 						vtObject = OutputMeter.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case OutputLinearBarGraph.ObjectTypeID:
+					case (int)VTObjectType.OutputLinearBarGraph:
 						vtObject = OutputLinearBarGraph.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case PictureGraphic.ObjectTypeID:
+					case (int)VTObjectType.PictureGraphic:
 						vtObject = PictureGraphic.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case NumberVariable.ObjectTypeID:
+					case (int)VTObjectType.NumberVariable:
 						vtObject = NumberVariable.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case StringVariable.ObjectTypeID:
+					case (int)VTObjectType.StringVariable:
 						vtObject = StringVariable.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case FontAttributes.ObjectTypeID:
+					case (int)VTObjectType.FontAttributes:
 						vtObject = FontAttributes.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case LineAttributes.ObjectTypeID:
+					case (int)VTObjectType.LineAttributes:
 						vtObject = LineAttributes.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
-					case FillAttributes.ObjectTypeID:
+					case (int)VTObjectType.FillAttributes:
 						vtObject = FillAttributes.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
 					default:

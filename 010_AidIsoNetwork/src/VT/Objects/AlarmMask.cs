@@ -171,7 +171,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			int objectCount = binaryData[startIndex + DataPositionOfNumberOfObjectsToFollow];
 			int macroCount = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
 			return BinarySizeOfFixedArea +
-				(objectCount * ObjectReference.BinarySize) +
+				(objectCount * PlacedObjectLink.BinarySize) +
 				(macroCount * MacroReference.BinarySize);
 		}
 
@@ -220,7 +220,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				AlarmMask.OverwriteWith(
 					binaryData, startIndex,
 					objectCount, 10,
-					macroCount, 10 + (objectCount * ObjectReference.BinarySize),
+					macroCount, 10 + (objectCount * PlacedObjectLink.BinarySize),
 					validationResultList);
 
 				return AlarmMask;

@@ -168,7 +168,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			int objectCount = binaryData[startIndex + DataPositionOfNumberOfObjectsToFollow];
 			int macroCount = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
 
-			return BinarySizeOfFixedArea + (objectCount * ObjectReference.BinarySize) + (macroCount * MacroReference.BinarySize);
+			return BinarySizeOfFixedArea + (objectCount * PlacedObjectLink.BinarySize) + (macroCount * MacroReference.BinarySize);
 		}
 
 		/// <summary>
@@ -219,7 +219,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				softKeyMask.OverwriteWith(
 					binaryData, startIndex,
 					objectCount, BinarySizeOfFixedArea,
-					macroCount, BinarySizeOfFixedArea + (objectCount * ObjectReference.BinarySize),
+					macroCount, BinarySizeOfFixedArea + (objectCount * PlacedObjectLink.BinarySize),
 					validationResultList);
 
 				return softKeyMask;

@@ -355,7 +355,7 @@ namespace Aid.IsoNetwork.VT.Objects
         {
             var str = "{0";
             // With two decimals this builds "{0:0.00}"; with zero decimals it builds "{0:0}".
-            if (Format == InputNumberFormat.UseDefinedNumOfDecimal)
+            if (Format == InputNumberFormat.UseFixedFormatDecimalDisplay)
             {
                 str += ":0";
                 // make decimal format

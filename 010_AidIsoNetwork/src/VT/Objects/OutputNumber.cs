@@ -238,7 +238,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			// "{0:0.00}", and exponential with 3 gives "{0:G3}".
 			string formatString = "{0";
 
-			if (OutputNumberFormat.UseFixedPointNotation == Format)
+			if (OutputNumberFormat.UseFixedFormatDecimalDisplay == Format)
 			{
 				formatString += ":0";
 

@@ -10,6 +10,11 @@ namespace Aid.IsoNetwork.VT.Objects
 	public abstract class VTObject
 	{
         public const string ObjectTypeName = "Object";
+
+        /// <summary>
+        /// オブジェクトタイプ ID の位置（2 バイトのオブジェクト ID の次）．
+        /// </summary>
+        public const int DataPositionOfObjectTypeID = 2;
         
         /// <summary>
         /// オブジェクト自身の ID．最大 65534．デフォルトは 65534．
