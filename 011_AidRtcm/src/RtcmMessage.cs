@@ -92,6 +92,17 @@ namespace Aid.Rtcm
         }
 
         /// <summary>
+        /// Sequential read of the next numOfBits as a two's complement signed integer (intN in
+        /// RTCM 3).
+        /// </summary>
+        protected long GetSignedValue(int numOfBits)
+        {
+            var v = GetValue(numOfBits);
+            var shift = 64 - numOfBits;
+            return (long)(v << shift) >> shift;
+        }
+
+        /// <summary>
         /// Bits count MSB-first from the start of the payload, after the 3 header bytes. Bytes are
         /// accumulated and then shifted right past the unwanted tail bits. Example: startBit 12, 12
         /// bits covers payload bytes 1 and 2. Masking gives 0x0F and 0xFF, for 0x0FFF, and the
@@ -184,10 +195,18 @@ namespace Aid.Rtcm
                 }
                 else
                 {
-                    // Unknown types get a generic message sized for the largest frame, then cached
-                    // so later frames of that type reuse it.
-                    message = new RtcmMessage(MaxRawDataSize, rawData, startIndex, rawDataLength, messageLength, versionInfo,
-                        messageType);
+                    // 1005 gets its own decoded class; other types get a generic message sized for
+                    // the largest frame. Either is cached so later frames of that type reuse it.
+                    if (messageType == (ushort)MessageTypeEnum.StationaryAntennaRefPointNoHeightInfo)
+                    {
+                        message = new StationaryAntennaRefPointNoHeightInfoMessage(rawData, startIndex, rawDataLength,
+                            messageLength, versionInfo, messageType);
+                    }
+                    else
+                    {
+                        message = new RtcmMessage(MaxRawDataSize, rawData, startIndex, rawDataLength, messageLength, versionInfo,
+                            messageType);
+                    }
                         messageDictionary.Add(messageType, message);
                 }
             }

@@ -21,11 +21,11 @@ namespace Aid.Rtcm
         public byte GlonassIndicator { get; set; }
         public byte ReservedForGalileoIndicator { get; set; }
         public byte ReferenceStationIndicator { get; set; }
-        public ulong AntennaReferencePointEcefX { get; set; }
+        public long AntennaReferencePointEcefX { get; set; }
         public byte ReceiverOscillatorIndicator { get; set; }
-        public ulong AntennaReferencePointEcefY { get; set; }
+        public long AntennaReferencePointEcefY { get; set; }
         public byte QuarterCycleIndicator { get; set; }
-        public ulong AntennaReferencePointEcefZ { get; set; }
+        public long AntennaReferencePointEcefZ { get; set; }
 
         public StationaryAntennaRefPointNoHeightInfoMessage() : base(RawDataLength)
         {
@@ -72,18 +72,18 @@ namespace Aid.Rtcm
             ReservedForGalileoIndicator = (byte)GetValue(1);
             // 1 bit Reference Station Indicator
             ReferenceStationIndicator = (byte)GetValue(1);
-            // 38 bits ECEF X (0.0001m) - Physical reference point for reference stations: bottom side (see Figure 8)
-            AntennaReferencePointEcefX = GetValue(38);
+            // 38 bits signed ECEF X (0.0001m) - Physical reference point for reference stations: bottom side (see Figure 8)
+            AntennaReferencePointEcefX = GetSignedValue(38);
             // 1 bit Single Receiver Oscillator Indicator
             ReceiverOscillatorIndicator = (byte)GetValue(1);
             // 1 bit Reserved
             var Reserved = GetValue(1);
-            // 38 bits ECEF Y (0.0001m)
-            AntennaReferencePointEcefY = GetValue(38);
+            // 38 bits signed ECEF Y (0.0001m)
+            AntennaReferencePointEcefY = GetSignedValue(38);
             // 2 bits Quarter Cycle Indicator
             QuarterCycleIndicator = (byte)GetValue(2);
-            // 38 bits ECEF Z (0.0001m) - Physical reference point for reference stations: bottom side (see Figure 8)
-            AntennaReferencePointEcefZ = GetValue(38);
+            // 38 bits signed ECEF Z (0.0001m) - Physical reference point for reference stations: bottom side (see Figure 8)
+            AntennaReferencePointEcefZ = GetSignedValue(38);
         }
     }
 }

@@ -22,6 +22,7 @@ namespace Aid.Utility
                 throw new ArgumentNullException(nameof(text));
 
             int pLineTop = -1;
+            bool pLineIsKey = false;
 
             string[] lines = text.Split(new char[] { _LFChar });
             Dictionary<string, object> topDic = new Dictionary<string, object>();
@@ -71,11 +72,11 @@ namespace Aid.Utility
                             if (pos - pLineTop > 1 && pLineTop >= 0)
                                 break;   // 最後のカラム位置となるのはありえない
 
-                            // A shallower key pops one level per column of outdent before it is
-                            // added to the parent.
+                            // A shallower key pops one level per column of outdent, and one more
+                            // when the line above was itself a key, before it is added to the parent.
                             if (pos < pLineTop)
                             {
-                                for (int index = 0; index < pLineTop - pos; ++index)
+                                for (int index = 0; index < pLineTop - pos + (pLineIsKey ? 1 : 0); ++index)
                                 {
                                     dicStack.Pop();
                                     keyStack.Pop();
@@ -104,6 +105,7 @@ namespace Aid.Utility
                         }
 
                         pLineTop = pos;
+                        pLineIsKey = pos == columns.Length - 1;
                     }
                     else
                     {   // カラム位置が同じである
