@@ -1,0 +1,250 @@
+using System;
+using Aid.Rtcm;
+
+namespace Aid.AgriBusCore
+{
+    /// <summary>
+    /// The device as the app sees it: the bytes it sends are decoded by MessageDecoder, and
+    /// HandleMessage copies each message into the typed instance that the app reads. Acks go to
+    /// AckMessageQueue, where a command waits for them. The connection itself belongs to the
+    /// derived class.
+    /// </summary>
+    public class AgriBusCore
+    {
+        #region Decoding
+        public MessageDecoder MessageDecoder { get; } = new MessageDecoder();
+
+        public AckMessageQueue AckMessageQueue { get; } = new AckMessageQueue();
+        #endregion
+
+        #region Received status
+        public AutoDriveSteerStatusMessage AutoDriveSteerStatus { get; } = new AutoDriveSteerStatusMessage();
+
+        public AutoSteerMotorStatusMessage AutoSteerMotorStatus { get; } = new AutoSteerMotorStatusMessage();
+
+        public HxgnSteerStatusMessage HxgnSteerStatus { get; } = new HxgnSteerStatusMessage();
+
+        public KeyaSteerStatusMessage KeyaSteerStatus { get; } = new KeyaSteerStatusMessage();
+
+        public MamSteerStatusMessage MamSteerStatus { get; } = new MamSteerStatusMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Mam);
+
+        public HxgnSafetyFeedbackMessage HxgnSafetyFeedbackMessage { get; } = new HxgnSafetyFeedbackMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Can1);
+
+        public NtripClientStatusMessage NtripClientStatus { get; } = new NtripClientStatusMessage();
+
+        public RtkModeMessage RtkModeMessage { get; } = new RtkModeMessage();
+
+        public DigitalInDataMessage DigitalInDataMessage { get; } = new DigitalInDataMessage();
+
+        /// <summary>
+        /// The switch state of each digital input; a press that has been released reads
+        /// PressCompleted until the reader resets it.
+        /// </summary>
+        public DigitalInSWStateTypeEnum[] DigitalInSWState { get; } = new DigitalInSWStateTypeEnum[DigitalInDataMessage.MaxDigitalInChannels];
+
+        public FWUpdateStatusMessage FWUpdateStatus { get; } = new FWUpdateStatusMessage();
+
+        /// <summary>
+        /// Null until the device has answered a device info request.
+        /// </summary>
+        public GPlusDeviceInfoValueMessage GPlusDeviceInfoValueMessage { get; set; }
+
+        public UbxNavSatMessage Gnss1UbxNavSatMessage { get; } = new UbxNavSatMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss1);
+
+        public UbxNavSatMessage Gnss2UbxNavSatMessage { get; } = new UbxNavSatMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss2);
+        #endregion
+
+        #region Commands
+        public AutoDriveSteerCommandMessage AutoDriveSteerCommmnd { get; } = new AutoDriveSteerCommandMessage();
+
+        public AutoDriveSpeedAndDirectionCommandMessage AutoDriveSpeedAndDirectionCommand { get; } = new AutoDriveSpeedAndDirectionCommandMessage();
+
+        public AutoDriveHitchAndPtoCommandMessage AutoDriveHitchAndPtoCommand { get; } = new AutoDriveHitchAndPtoCommandMessage();
+
+        public AutoSteerMotorCommandMessage AutoSteerMotorCommand { get; } = new AutoSteerMotorCommandMessage();
+
+        public MamSteerCommandMessage MamSteerCommmnd { get; } = new MamSteerCommandMessage(MessageFunctionEnum.Command, AddressEnum.Mam, AddressEnum.Navi);
+
+        public MamRobotCommandMessage MamRobotCommmnd { get; } = new MamRobotCommandMessage(MessageFunctionEnum.Command, AddressEnum.Mam, AddressEnum.Navi);
+
+        public DeviceAuthenticationMessage DeviceAuthentication { get; } = new DeviceAuthenticationMessage();
+        #endregion
+
+        #region Device state
+        public DeviceTypeEnum DeviceType { get; protected set; } = DeviceTypeEnum.Invalid;
+
+        public bool Activated { get; set; }
+
+        /// <summary>
+        /// The last activation state of the MAM steer that the app has acted on.
+        /// </summary>
+        public bool MamSteerActivated { get; set; }
+
+        public bool IsInBootloaderMode => GPlusDeviceInfoValueMessage?.IsInBootloaderMode == true;
+
+        /// <summary>
+        /// True while the device reports a firmware update that has neither completed nor stopped.
+        /// </summary>
+        public bool IsFlashUpdating
+        {
+            get
+            {
+                if (!FWUpdateStatus.Available)
+                {
+                    return false;
+                }
+                switch (FWUpdateStatus.Status)
+                {
+                    case FWUpdateStatusMessage.StatusEnum.Complete:
+                    case FWUpdateStatusMessage.StatusEnum.Abort:
+                    case FWUpdateStatusMessage.StatusEnum.ModeError:
+                        return false;
+                    default:
+                        return true;
+                }
+            }
+        }
+        #endregion
+
+        #region Message handling
+        /// <summary>
+        /// Copies a decoded message into the instance that holds its kind. Messages of a kind
+        /// the app does not read, or of a wrong length, are ignored.
+        /// </summary>
+        public void HandleMessage(IBinaryMessage msg)
+        {
+            try
+            {
+                if (msg is AgriBusMessage agriBusMessage)
+                {
+                    HandleAgriBusMessage(agriBusMessage);
+                }
+            }
+            catch (ArgumentException)
+            {
+                // 長さ不一致のメッセージは読み捨てる
+            }
+        }
+
+        private void HandleAgriBusMessage(AgriBusMessage msg)
+        {
+            if (msg.MessageFunction == MessageFunctionEnum.Ack)
+            {
+                AckMessageQueue.Enqueue(msg);
+                return;
+            }
+
+            switch (msg.MessageType)
+            {
+                case MessageTypeEnum.AutoDriveSteerStatus:
+                    AutoDriveSteerStatus.OverWriteWith(msg);
+                    break;
+                case MessageTypeEnum.AutoSteerMotorStatus:
+                    AutoSteerMotorStatus.OverWriteWith(msg);
+                    break;
+                case MessageTypeEnum.HxgnSteerStatus:
+                    HxgnSteerStatus.OverWriteWith(msg);
+                    break;
+                case MessageTypeEnum.KeyaSteerStatus:
+                    KeyaSteerStatus.OverWriteWith(msg);
+                    break;
+                case MessageTypeEnum.CanData:
+                    HandleCanDataMessage(msg);
+                    break;
+                case MessageTypeEnum.NtripClientStatus:
+                    NtripClientStatus.OverWriteWith(msg);
+                    break;
+                case MessageTypeEnum.DeviceRtkMode:
+                    RtkModeMessage.OverWriteWith(msg);
+                    break;
+                case MessageTypeEnum.DigitalInData:
+                    DigitalInDataMessage.OverWriteWith(msg);
+                    UpdateDigitalInSWState();
+                    break;
+                case MessageTypeEnum.FWUpdateStatus:
+                    FWUpdateStatus.OverWriteWith(msg);
+                    break;
+                case MessageTypeEnum.GPlusDeviceInfo:
+                    var deviceInfo = new GPlusDeviceInfoValueMessage();
+                    deviceInfo.OverWriteWith(msg);
+                    GPlusDeviceInfoValueMessage = deviceInfo;
+                    break;
+                case MessageTypeEnum.SerialData:
+                    HandleSerialDataMessage(msg);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// CAN frames are told apart by their CAN id.
+        /// </summary>
+        private void HandleCanDataMessage(AgriBusMessage msg)
+        {
+            int index = AgriBusMessage.PayloadStartIndex + 2;
+            uint canId = (uint)(msg.BinaryData[index] | (msg.BinaryData[index + 1] << 8) | (msg.BinaryData[index + 2] << 16) | (msg.BinaryData[index + 3] << 24));
+            if (canId == MamSteerStatus.CanId)
+            {
+                MamSteerStatus.OverWriteWith(msg);
+            }
+            else if (canId == HxgnSafetyFeedbackMessage.CanId)
+            {
+                HxgnSafetyFeedbackMessage.OverWriteWith(msg);
+            }
+        }
+
+        /// <summary>
+        /// A receiver's UBX report comes wrapped as serial data from that receiver's address.
+        /// </summary>
+        private void HandleSerialDataMessage(AgriBusMessage msg)
+        {
+            int index = AgriBusMessage.PayloadStartIndex;
+            if (msg.PayloadLength < UbloxMessage.MinRawDataLength || msg.BinaryData[index] != MessageDecoder.UbxSync1 || msg.BinaryData[index + 1] != MessageDecoder.UbxSync2)
+            {
+                return;
+            }
+
+            byte ubxClass = msg.BinaryData[index + 2];
+            byte ubxId = msg.BinaryData[index + 3];
+            bool gnss2 = msg.SourceAddress == AddressEnum.Gnss2;
+            if (ubxClass == 0x01 && ubxId == 0x35)
+            {
+                // The report copies a whole bus buffer, so a short frame is padded first.
+                (gnss2 ? Gnss2UbxNavSatMessage : Gnss1UbxNavSatMessage).OverWriteWith(Padded(msg, UbxNavSatMessage.BinarySize));
+            }
+        }
+
+        private static AgriBusMessage Padded(AgriBusMessage msg, int binarySize)
+        {
+            if (binarySize <= msg.BinaryData.Length)
+            {
+                return msg;
+            }
+            var binaryData = new byte[binarySize];
+            Array.Copy(msg.BinaryData, binaryData, msg.RawDataLength);
+            return AgriBusMessage.CreateFrom(binaryData, msg.RawDataLength);
+        }
+
+        private void UpdateDigitalInSWState()
+        {
+            for (int i = 0; i < DigitalInDataMessage.NumOfChannels; i++)
+            {
+                if (DigitalInDataMessage.Data[i].State != 0)
+                {
+                    DigitalInSWState[i] = DigitalInSWStateTypeEnum.Pressed;
+                }
+                else if (DigitalInSWState[i] == DigitalInSWStateTypeEnum.Pressed)
+                {
+                    DigitalInSWState[i] = DigitalInSWStateTypeEnum.PressCompleted;
+                }
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// 1エポック毎に行う処理
+        /// </summary>
+        public virtual void Update(ulong elapsedTime)
+        {
+        }
+    }
+}

@@ -1,0 +1,198 @@
+using System.Net.Sockets;
+using System.Text;
+using Aid.AgriBusCore;
+using Aid.Rtcm;
+using MessageTypeEnum = Aid.AgriBusCore.MessageTypeEnum;
+using Stubs.Servers;
+using Xunit;
+
+namespace AgriBusNavi.Tests
+{
+    /// <summary>
+    /// The app's side of a device link over TCP, as the service joins it: every read goes into the
+    /// device's decoder, each decoded message into HandleMessage, and a command is written and then
+    /// waited for in the ack queue.
+    /// </summary>
+    internal sealed class DeviceLink : IDisposable
+    {
+        private readonly TcpClient _client = new TcpClient();
+        private readonly NetworkStream _stream;
+        private readonly CancellationTokenSource _stop = new CancellationTokenSource();
+        public AgriBusCore Device { get; } = new AgriBusCore();
+        public List<string> Nmea { get; } = new List<string>();
+
+        public DeviceLink(int port)
+        {
+            _client.Connect("127.0.0.1", port);
+            _stream = _client.GetStream();
+            Task.Run(ReadAsync);
+        }
+
+        private async Task ReadAsync()
+        {
+            var buffer = new Memory<byte>(new byte[256]);
+            try
+            {
+                while (!_stop.IsCancellationRequested)
+                {
+                    var length = await _stream.ReadAsync(buffer, _stop.Token);
+                    if (length == 0)
+                    {
+                        break;
+                    }
+                    Device.MessageDecoder.AppendByteArray(buffer.Span.Slice(0, length));
+                    while (Device.MessageDecoder.GetNextMessage(out IBinaryMessage msg))
+                    {
+                        Device.HandleMessage(msg);
+                        if (msg is Nmea0183Message nmea)
+                        {
+                            lock (Nmea)
+                            {
+                                Nmea.Add(nmea.Message);
+                            }
+                        }
+                    }
+                }
+            }
+            catch (OperationCanceledException)
+            {
+            }
+        }
+
+        public async Task<bool> TrySendAsync(AgriBusMessage message, int millisecondsTimeout)
+        {
+            await _stream.WriteAsync(message.BinaryData, 0, message.RawDataLength);
+            var ack = await Device.AckMessageQueue.WaitMatchedAsync(message, millisecondsTimeout);
+            return ack?.Result == AckMessage.ResultEnum.NoError;
+        }
+
+        public void Dispose()
+        {
+            _stop.Cancel();
+            _client.Dispose();
+        }
+    }
+
+    public class DeviceTests
+    {
+        internal static async Task WaitUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+            {
+                await Task.Delay(25);
+            }
+            Assert.True(condition());
+        }
+
+        private static byte[] SteerStatusFrame()
+        {
+            var payload = new byte[14];
+            payload[0] = (byte)AutoDriveSteerTypeEnum.None;
+            payload[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
+            payload[6] = 0xE2; // 12.50 degrees in hundredths, little-endian
+            payload[7] = 0x04;
+            return GnssDeviceServer.Frame((ushort)MessageTypeEnum.AutoDriveSteerStatus, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, payload);
+        }
+
+        private static byte[] Ubx(byte ubxClass, byte ubxId, byte[] payload)
+        {
+            var frame = new byte[8 + payload.Length];
+            frame[0] = 0xB5;
+            frame[1] = 0x62;
+            frame[2] = ubxClass;
+            frame[3] = ubxId;
+            frame[4] = (byte)payload.Length;
+            frame[5] = (byte)(payload.Length >> 8);
+            Array.Copy(payload, 0, frame, 6, payload.Length);
+            byte a = 0, b = 0;
+            for (int i = 2; i < frame.Length - 2; i++)
+            {
+                a += frame[i];
+                b += a;
+            }
+            frame[frame.Length - 2] = a;
+            frame[frame.Length - 1] = b;
+            return frame;
+        }
+
+        /// <summary>
+        /// A NAV-SAT report with two satellites, of which the first is used in the solution.
+        /// </summary>
+        private static byte[] NavSatFrame()
+        {
+            var navSat = new byte[8 + 2 * 12];
+            navSat[5] = 2;
+            navSat[8 + 1] = 5;
+            navSat[8 + 2] = 40;
+            navSat[8 + 8] = 0x08;
+            navSat[20 + 1] = 7;
+            navSat[20 + 2] = 30;
+            return GnssDeviceServer.Frame((ushort)MessageTypeEnum.SerialData, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.Gnss1, Ubx(0x01, 0x35, navSat));
+        }
+
+        private const string Gga = "$GPGGA,092750.000,5321.6802,N,00630.3372,W,1,8,1.03,61.7,M,55.2,M,,*76";
+
+        [Fact]
+        public async Task FramesUbxAndNmeaFedOverTcpReachTheTypedMessages()
+        {
+            using var server = new GnssDeviceServer();
+            using var link = new DeviceLink(server.Port);
+            await server.WaitConnectedAsync();
+
+            var steer = SteerStatusFrame();
+            var rest = steer.Skip(10).Concat(Encoding.ASCII.GetBytes(Gga + "\r\n")).Concat(NavSatFrame()).ToArray();
+            server.Send(steer.Take(10).ToArray());
+            await Task.Delay(100);
+            Assert.False(link.Device.AutoDriveSteerStatus.Available);
+            server.Send(rest.Take(40).ToArray());
+            await Task.Delay(50);
+            server.Send(rest.Skip(40).ToArray());
+
+            await WaitUntil(() => link.Device.Gnss1UbxNavSatMessage.Available);
+            Assert.True(link.Device.AutoDriveSteerStatus.Available);
+            Assert.Equal(AutoDriveConnectionStatusEnum.Connected, link.Device.AutoDriveSteerStatus.SteerConnectionStatus);
+            Assert.Equal(12.5f, link.Device.AutoDriveSteerStatus.SteerAngle, 3);
+            Assert.Equal(1, link.Device.Gnss1UbxNavSatMessage.AvailableSats);
+            Assert.Equal((byte)40, link.Device.Gnss1UbxNavSatMessage.AverageCarrerToNoiseRatio);
+            Assert.False(link.Device.Gnss2UbxNavSatMessage.Available);
+        }
+
+        [Fact]
+        public async Task CommandWaitsForItsAckAndOneWithoutAckTimesOut()
+        {
+            using var server = new GnssDeviceServer();
+            server.UnansweredMessageTypes.Add((ushort)MessageTypeEnum.GPlusReset);
+            using var link = new DeviceLink(server.Port);
+            await server.WaitConnectedAsync();
+
+            Assert.True(await link.TrySendAsync(new CommandMessage(MessageTypeEnum.GPlusStartup), 1000));
+
+            var started = DateTime.UtcNow;
+            Assert.False(await link.TrySendAsync(new CommandMessage(MessageTypeEnum.GPlusReset), 300));
+            Assert.True(DateTime.UtcNow - started >= TimeSpan.FromMilliseconds(280));
+            Assert.Equal(new[] { (ushort)MessageTypeEnum.GPlusStartup, (ushort)MessageTypeEnum.GPlusReset }, server.ReceivedMessageTypes);
+        }
+
+        [Fact]
+        public void BrokenFrameIsDroppedAndTheFrameInsideItIsStillRead()
+        {
+            var decoder = new MessageDecoder();
+            var steer = SteerStatusFrame();
+            var broken = SteerStatusFrame();
+            broken[broken.Length - 1] ^= 0xff;
+            // Noise, a frame cut short by the start of a sentence, then a frame with a bad CRC that
+            // holds a whole valid frame after its first bytes.
+            var stream = new byte[] { 0x00, 0x13 }
+                .Concat(steer.Take(5)).Concat(Encoding.ASCII.GetBytes(Gga + "\r\n"))
+                .Concat(broken.Take(3)).Concat(steer).Concat(broken.Skip(3)).ToArray();
+            decoder.AppendByteArray(stream, 0, stream.Length);
+
+            var kinds = new List<Type>();
+            while (decoder.GetNextMessage(out IBinaryMessage msg))
+            {
+                kinds.Add(msg.GetType());
+            }
+            Assert.Equal(1, kinds.Count(k => k == typeof(AgriBusMessage)));
+        }
+    }
+}
