@@ -1,3 +1,4 @@
+using System;
 using Connect.Datastore.Client.Client;
 
 namespace Aid.AgriBusConnect.Datastore

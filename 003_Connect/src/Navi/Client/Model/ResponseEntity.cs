@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Connect.Navi.Client.Model
+{
+    /// <summary>
+    /// ResponseEntity
+    /// </summary>
+    [DataContract]
+    public partial class ResponseEntity
+    {
+    }
+}
