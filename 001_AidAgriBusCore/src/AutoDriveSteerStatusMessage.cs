@@ -65,9 +65,8 @@ namespace Aid.AgriBusCore
             UInt16 curvature = BitConverter.ToUInt16(BinaryData, 16);
             // Reverses the command encoding; for example, raw 32128 gives 0.
             Curvature = curvature * CurvatureRatio - CurvatureOffset;
-            UInt16 angle = BitConverter.ToUInt16(BinaryData, 18);
-            // The angle is read as unsigned, so negative hundredths come back as large positive
-            // values.
+            // The angle is signed hundredths of a degree.
+            Int16 angle = BitConverter.ToInt16(BinaryData, 18);
             SteerAngle = angle / 100.0f;
 
             KSteerError = BinaryData[21];

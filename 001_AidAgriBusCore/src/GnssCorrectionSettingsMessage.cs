@@ -101,6 +101,8 @@ namespace Aid.AgriBusCore
             try
             {
                 DataSource = (GnssCorrectionDataSourceEnum)BinaryData[PayloadStartIndex + 0];
+                SendGga = (BinaryData[PayloadStartIndex + 1] & 0x01) != 0;
+                EGCast = (BinaryData[PayloadStartIndex + 1] & 0x80) != 0;
                 Port = (UInt16)(BinaryData[PortStartIndex] | (BinaryData[PortStartIndex + 1] << 8));
                 Host = System.Text.Encoding.ASCII.GetString(BinaryData, HostStartIndex, HostLength).TrimEnd(TrimChars);
                 Path = System.Text.Encoding.ASCII.GetString(BinaryData, PathStartIndex, PathLength).TrimEnd(TrimChars);

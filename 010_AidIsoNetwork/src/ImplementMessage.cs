@@ -10,9 +10,9 @@ namespace Aid.IsoNetwork {
 				uint calculatedId = ( ( uint )Priority & 0x07 ) << 26; // Priority
 				calculatedId |= Pgn << 8; // PDU-F, PDU-S, DP, EDP
 				calculatedId |= ( uint )SourceAddress;
-				// Below 0xF000 the group number leaves its low byte free, so that byte carries the
-				// destination address.
-				if( Pgn < 0xF000 )  // Check PDU-F(byte2) zone
+				// A PDU format below 0xF0 leaves the group number's low byte free, so that byte
+				// carries the destination address.
+				if( ( ( Pgn >> 8 ) & 0xFF ) < 0xF0 )  // Check PDU-F(byte2) zone
 					calculatedId |= ( ( uint )DestinationAddress ) << 8;
 				return calculatedId;
 			}
@@ -21,7 +21,7 @@ namespace Aid.IsoNetwork {
 				// Eighteen bits above the source address hold the group number and, for low
 				// groups, the destination.
 				uint pdu = ( value >> 8 ) & 0x3FFFF;
-				if( pdu < 0xF000 ) { // Check PDU-F(byte2) zone
+				if( ( ( pdu >> 8 ) & 0xFF ) < 0xF0 ) { // Check PDU-F(byte2) zone
 					DestinationAddress = ( byte )( pdu & 0xFF );
 					// Low byte is cleared so the group number matches the form with no destination
 					// in it.

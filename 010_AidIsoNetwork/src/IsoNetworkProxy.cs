@@ -83,9 +83,9 @@ namespace Aid.IsoNetwork {
 						spnProperty.name = elements[ spnAndPgnColumnID_Name ];
 						spnProperty.slotIdentifier = elements[ spnAndPgnColumnID_SlotIdentifier ];
 						spnProperty.length = Convert.ToInt32(elements[spnAndPgnColumnID_SpnLength]);
-						// Mask of length low bits, e.g. length 12 gives 0xFFF. The shift is done
-						// in int, so lengths of 32 or more do not give a wider mask.
-						spnProperty.mask = ( 1 << spnProperty.length ) - 1;
+						// Mask of length low bits, e.g. length 12 gives 0xFFF; the shift is done
+						// in long so that a 32-bit signal gets 0xFFFFFFFF.
+						spnProperty.mask = ( 1L << spnProperty.length ) - 1;
 					} catch( System.FormatException ) {
 						continue;
 					}
@@ -153,7 +153,7 @@ namespace Aid.IsoNetwork {
 							spnProperty.document = elements[ 5 ];
 							spnProperty.pgn = Convert.ToInt32(elements[6]);
 							spnProperty.length = Convert.ToInt32(elements[8]);
-							spnProperty.mask = ( 1 << spnProperty.length ) - 1;
+							spnProperty.mask = ( 1L << spnProperty.length ) - 1;
 						} catch( System.FormatException ) {
 							continue;
 						}

@@ -11,18 +11,15 @@ namespace Aid.IsoNetwork {
 			IsoMessage retMsg = null;
 
 			if( binaryData[ 0 ] == ( byte )VTMessage.VTCommandEnum.OP_TRANSFER ) {
-				retMsg = DecodeObjectPool( binaryData, true );
+				// Only the dataSize bytes received belong to the pool.
+				retMsg = DecodeObjectPool( binaryData[ ..dataSize ], true );
 			}
 			return retMsg;
 		}
 
-		/// <summary>
-		/// The pool is always decoded with its first byte treated as a command, whatever the flag
-		/// says.
-		/// </summary>
 		public IsoMessage DecodeObjectPool( byte[] binaryData, bool ignoreFirstByteAsCommand ) {
 			IsoMessage retMsg = null;
-			ObjectPool.DeserializeFrom( binaryData, true );
+			ObjectPool.DeserializeFrom( binaryData, ignoreFirstByteAsCommand );
 
 			// Each object is written back to bytes; the text built from them is not used
 			// afterwards.

@@ -39,9 +39,9 @@ namespace Aid.IsoNetwork {
 				FragmentData.Add( wsdMsg.BinaryData[ i ] );
 			}
 
-			// Decodes once fewer than 100 bytes remain, so a transfer may be decoded before all
-			// its bytes arrive. Until then the clear-to-send message is returned to ask for more.
-			if( wsdMsg.RemainingDataSize == 0 || wsdMsg.RemainingDataSize < 100 ) {
+			// Decodes once all bytes have arrived; until then the clear-to-send message is
+			// returned to ask for more.
+			if( wsdMsg.RemainingDataSize == 0 ) {
 				retMsg = DecodeFragmentMessage();
 			}
 			else {

@@ -140,16 +140,16 @@ namespace Aid.IsoNetwork.TC
             binaryData.AddRange((IEnumerable<byte>)Encoding.UTF8.GetBytes(this.DeviceSerialNumber ?? string.Empty));
 
             byte[] bytes1 = new byte[7];
-            // The structure label always takes exactly 7 bytes; a longer one is cut off and a
-            // shorter one is padded with 0xFF.
-            byte[] numArray = !string.IsNullOrEmpty(this.DeviceStrucureLabel) ? Encoding.UTF8.GetBytes(this.DeviceStrucureLabel) : new byte[7] { (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255 };
+            // The structure label is hex text in ISO-XML and always takes exactly 7 bytes; a
+            // longer one is cut off and a shorter one is padded with 0xFF.
+            byte[] numArray = !string.IsNullOrEmpty(this.DeviceStrucureLabel) ? Convert.FromHexString(this.DeviceStrucureLabel) : new byte[7] { (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255 };
             for (int index = 0; index < bytes1.Length; ++index)
                 bytes1[index] = index >= numArray.Length ? (byte)255 : numArray[index];
             binaryData.AddRange((IEnumerable<byte>)bytes1);
             byte[] bytes2 = new byte[6];
-            // The localization label always takes exactly 6 bytes, padded with 0x00 where the
-            // structure label uses 0xFF.
-            byte[] numArray1 = !string.IsNullOrEmpty(this.DeviceLocalizationLabel) ? Encoding.UTF8.GetBytes(this.DeviceLocalizationLabel) : new byte[6];
+            // The localization label is hex text too and always takes exactly 6 bytes, padded
+            // with 0x00 where the structure label uses 0xFF.
+            byte[] numArray1 = !string.IsNullOrEmpty(this.DeviceLocalizationLabel) ? Convert.FromHexString(this.DeviceLocalizationLabel) : new byte[6];
             for (int index = 0; index < bytes2.Length; ++index)
                 bytes2[index] = index >= numArray1.Length ? (byte)0 : numArray1[index];
             binaryData.AddRange((IEnumerable<byte>)bytes2);

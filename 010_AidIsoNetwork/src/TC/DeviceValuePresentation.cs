@@ -76,9 +76,8 @@ namespace Aid.IsoNetwork.TC
 			{
 				try
 				{
-					// Parsed with the current culture, so the decimal separator depends on the
-					// host settings: "1.5" may fail to parse and leave Scale at 0.
-					Scale = Convert.ToSingle(scaleAttr.Value);
+					// ISO-XML writes the scale with a '.' decimal point whatever the host culture.
+					Scale = Convert.ToSingle(scaleAttr.Value, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch (FormatException)
 				{

@@ -166,9 +166,10 @@ namespace Aid.IsoNetwork.TC
         /// <param name="document">Device Element ノードのルート．</param>
         public void LoadFromXDocument(XDocument document)
         {
-            // The root must be a DVC element; otherwise the pool keeps what it had, the nodes are
-            // not cleared, and nothing is reported.
-            XElement element = document.Element((XName)"DVC");
+            // The DVC element is the root, or the first one under an ISO11783_TaskData root;
+            // without one the pool keeps what it had, the nodes are not cleared, and nothing is
+            // reported.
+            XElement element = document.Element((XName)"DVC") ?? document.Root?.Element((XName)"DVC");
             if (element == null)
                 return;
             this.ClearDescriptions();

@@ -767,6 +767,27 @@ namespace Aid.IsoNetwork.VT
 					case (int)VTObjectType.FillAttributes:
 						vtObject = FillAttributes.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
 						break;
+					case (int)VTObjectType.OutputArchedBarGraph:
+						vtObject = OutputArchedBarGraph.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
+						break;
+					case (int)VTObjectType.InputAttributes:
+						vtObject = InputAttributes.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
+						break;
+					case (int)VTObjectType.ExtendedInputAttributes:
+						vtObject = ExtendedInputAttributes.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
+						break;
+					case (int)VTObjectType.ColourMap:
+						vtObject = ColourMap.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
+						break;
+					case (int)VTObjectType.GraphicsContext:
+						vtObject = GraphicsContext.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
+						break;
+					case (int)VTObjectType.ObjectPointer:
+						vtObject = ObjectPointer.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
+						break;
+					case (int)VTObjectType.Macro:
+						vtObject = Macro.DeserializeFrom(binaryData, dataPosition, deseralizationResult);
+						break;
 					default:
 						// オブジェクトタイプIDが対応表にない場合はVTErrorObjectを返し、ステータスに例外を記録する。
 						string description = string.Format(

@@ -130,10 +130,8 @@ namespace Aid.Rtcm
                 }
             }
 
-            // This final test indexes from the start of the array rather than from startIndex, and
-            // it compares against a raw character, not a decoded value.
-            if (checkSum == rawData[rawDataLength - 2]) return true;
-            else return false;
+            // A sentence whose last two characters are not hex digits has no checksum to match.
+            return 0 <= checkSumL && 0 <= checkSumR;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Aid.IsoNetwork.VT.Objects {
         /// <summary>
         /// The size of the binary serialization without children, macros and list.
         /// </summary>
-        public const int BinarySizeOfFixedArea = 8;
+        public const int BinarySizeOfFixedArea = 6;
 
         /// <summary>
         /// The size of the core binary serialization without children, macros, list and optional string value.
@@ -176,7 +176,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 throw new ArgumentOutOfRangeException();
             }
             int numberOfMacros = binaryData[startIndex + DataPositionOfLengthOfValue + validationStringLength];
-            // For example, a 10-byte string and 1 macro give 8 + 10 + MacroReference.BinarySize.
+            // For example, a 10-byte string and 1 macro give 6 + 10 + MacroReference.BinarySize.
             return BinarySizeOfFixedArea + validationStringLength + (numberOfMacros * MacroReference.BinarySize);
         }
 
@@ -226,9 +226,9 @@ namespace Aid.IsoNetwork.VT.Objects {
                 int numberOfMacros = binaryData[startIndex + 5 + validationStringLength];
 
 
-                // The macro list offset is passed as 8 plus the string length.
+                // The macro list starts after the fixed area and the string.
                 obj.OverwriteWith(binaryData, startIndex, numberOfMacros,
-                                  8 + validationStringLength, validationResultList);
+                                  BinarySizeOfFixedArea + validationStringLength, validationResultList);
                 return obj;
             }
 

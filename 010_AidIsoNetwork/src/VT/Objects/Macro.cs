@@ -52,8 +52,8 @@ namespace Aid.IsoNetwork.VT.Objects
         public override void AppendBinaryData(List<byte> binaryData)
         {
             base.AppendBinaryData(binaryData);
-            // The count written by the base header must equal the number of bytes that follow;
-            // this relies on base.AppendBinaryData emitting NumOfBytes.
+            // The 2-byte count at offset 3 is followed by the command bytes.
+            VTObjectPool.AppendBinaryData(binaryData, NumOfBytes, 2);
             VTObjectPool.AppendBinaryData(binaryData, Command.ToArray(), 0, NumOfBytes);
         }
 
