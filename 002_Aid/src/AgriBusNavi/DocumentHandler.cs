@@ -164,7 +164,7 @@ namespace Aid.AgriBusNavi
                     if (isRemoteDeleted == false)
                     {
                         // E1>> 該当する情報項目がLOCALに存在しない、かつremoteに削除要求が無い。
-                        TryDownloadAndAdd(documentKey, remoteModifiedDateTime, BehaviorOnSyncEnum.DownloadAndAdd);
+                        TryDownloadAndAdd(documentKey, remoteModifiedDateTime, BehaviorOnSyncEnum.Insert);
                     }
                     // 権限上物理削除NG
                     else
@@ -234,7 +234,7 @@ namespace Aid.AgriBusNavi
                                 else
                                 {
                                     // E5>>             WEBの方が新らしかったらローカルへ
-                                    TryDownloadAndAdd(documentKey, remoteModifiedDateTime, BehaviorOnSyncEnum.OverWrite);
+                                    TryDownloadAndAdd(documentKey, remoteModifiedDateTime, BehaviorOnSyncEnum.Update);
                                     // Only after an overwrite download is the item taken out of
                                     // localItemList, so it is not uploaded back in the same run.
                                     localItemList.Remove(localItem);
@@ -293,36 +293,36 @@ namespace Aid.AgriBusNavi
                 {
                     switch (localDocumentItem.BehaviorOnSyncConnect)
                     {
-                        case BehaviorOnSyncEnum.NotOnSync:
+                        case BehaviorOnSyncEnum.None:
                             continue;
 
-                        case BehaviorOnSyncEnum.DownloadAndAdd:
+                        case BehaviorOnSyncEnum.Insert:
                             ResetElapsedTime("SaveToRemote");
                             // 更新処理が成功終了した場合
                             if (SaveToRemote(localDocumentItem) == null )
                             {
-                                localDocumentItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.NotOnSync;
+                                localDocumentItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.None;
                                 Handler.Update(localDocumentItem);
                             }
                             OutputElapesdTime("SaveToRemote");
                             continue;
 
-                        case BehaviorOnSyncEnum.OverWrite:
+                        case BehaviorOnSyncEnum.Update:
                             ResetElapsedTime("SaveToRemote");
                             // 更新処理が成功終了した場合
                             if (SaveToRemote(localDocumentItem) == null)
                             {
-                                localDocumentItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.NotOnSync;
+                                localDocumentItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.None;
                                 Handler.Update(localDocumentItem);
                             }
                             OutputElapesdTime("SaveToRemote");
                             continue;
 
-                        case BehaviorOnSyncEnum.DeleteLocal:
+                        case BehaviorOnSyncEnum.Delete:
                             ResetElapsedTime("DeleteRemote");
                             if (DeleteRemote(localDocumentItem) == null)
                             {
-                                localDocumentItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.NotOnSync;
+                                localDocumentItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.None;
                                 Handler.Update(localDocumentItem);
                             }
                             OutputElapesdTime("DeleteRemote");
@@ -490,10 +490,10 @@ namespace Aid.AgriBusNavi
             }
 
             // 端末上のデータは保存処理の対象外とする
-            existingItem.BehaviorOnSaveToStorage = BehaviorOnSyncEnum.NotOnSync;
+            existingItem.BehaviorOnSaveToStorage = BehaviorOnSyncEnum.None;
 
             // Sync処理で、端末上のデータとWebデータの整合を取るためにDeleteLocalを設定
-            existingItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.DeleteLocal;
+            existingItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.Delete;
 
             this.List.Remove(existingItem, false); // 一覧から非表示にする
             this.Repository.Update(existingItem);
@@ -514,9 +514,9 @@ namespace Aid.AgriBusNavi
             }
 
             // 上書きモードにして書き換え
-            newItem.BehaviorOnSaveToStorage = BehaviorOnSyncEnum.OverWrite;
+            newItem.BehaviorOnSaveToStorage = BehaviorOnSyncEnum.Update;
             // Connectサーバーへの同期は行わない
-            newItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.NotOnSync;
+            newItem.BehaviorOnSyncConnect = BehaviorOnSyncEnum.None;
             
             // AgriBusNaviではここでノート内容更新時刻の再取得をしていない
             oldItem.OverWriteExceptIdWith(newItem);
@@ -546,7 +546,7 @@ namespace Aid.AgriBusNavi
 
                         // NotUsedOrInvalid documents stay in storage but are never listed, so sync
                         // never sees them.
-                        if (document.ItemStatus != ItemStatusEnum.NotUsedOrInvalid)
+                        if (document.ItemStatus != ItemStatusEnum.Unregistered)
                         // 積項目状態が「NotUsedOrInvalid」以外なら
                         {
                             document.Validate();
@@ -571,7 +571,7 @@ namespace Aid.AgriBusNavi
                 // Update runs on every item, including those skipped below.
                 item.Update();
 
-                if (item.BehaviorOnSaveToStorage == BehaviorOnSyncEnum.NotOnSync)
+                if (item.BehaviorOnSaveToStorage == BehaviorOnSyncEnum.None)
                 {
                     continue;
                 }
@@ -583,20 +583,20 @@ namespace Aid.AgriBusNavi
 
                 switch (item.BehaviorOnSaveToStorage)
                 {
-                    case BehaviorOnSyncEnum.NotOnSync: //何も措置の意志が登場していない物の場合
+                    case BehaviorOnSyncEnum.None: //何も措置の意志が登場していない物の場合
                         continue;
                     
-                    case BehaviorOnSyncEnum.DeleteLocal:
+                    case BehaviorOnSyncEnum.Delete:
                         continue;
 
-                    case BehaviorOnSyncEnum.DownloadAndAdd:
+                    case BehaviorOnSyncEnum.Insert:
                         // DownloadAndAdd inserts and OverWrite updates. Since
                         // BehaviorOnSaveToStorage is not reset here, each SaveAll call repeats the
                         // same action for that item.
                         this.Repository.Insert(item); // 初めてのドキュメントをInsert
                         continue;
 
-                    case BehaviorOnSyncEnum.OverWrite:
+                    case BehaviorOnSyncEnum.Update:
                         this.Repository.Update(item);   // Document同士の上書き
                         continue;
 

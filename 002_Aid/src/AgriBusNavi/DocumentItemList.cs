@@ -208,13 +208,13 @@ namespace Aid.AgriBusNavi
             if (item == null) throw new ArgumentNullException();
             // Removal can start only once for an item; a second call throws until the item leaves
             // the Removing state.
-            if (item.ItemStatus == ItemStatusEnum.Removing) throw new InvalidOperationException(); //削除中なら削除操作は行えない
+            if (item.ItemStatus == ItemStatusEnum.ItemRemoved) throw new InvalidOperationException(); //削除中なら削除操作は行えない
 
             int index = ItemList.IndexOf(item);
 
             // Without forceRemovingItem, the item stays in the list marked Removing; filtered
             // lists hide it, but its key blocks re-adding until it is actually taken out.
-            item.ItemStatus = ItemStatusEnum.Removing;
+            item.ItemStatus = ItemStatusEnum.ItemRemoved;
             if (forceRemovingItem)
                 RemoveItem(item);
 
@@ -260,7 +260,7 @@ namespace Aid.AgriBusNavi
             {
                 // Works on a copied array because the forced Remove changes the list during the
                 // loop.
-                if (item.ForDemo && item.ItemStatus != ItemStatusEnum.Removing)
+                if (item.ForDemo && item.ItemStatus != ItemStatusEnum.ItemRemoved)
                     Remove(item, true);
             }
         }
@@ -347,7 +347,7 @@ namespace Aid.AgriBusNavi
             public virtual void Refresh()
             {
                 //フィルタリング
-                List = ListSource.ItemList.FindAll(t => { return t.ItemStatus != ItemStatusEnum.New && t.ItemStatus != ItemStatusEnum.Removing; });
+                List = ListSource.ItemList.FindAll(t => { return t.ItemStatus != ItemStatusEnum.New && t.ItemStatus != ItemStatusEnum.ItemRemoved; });
 
                 //ソート
                 List.Sort((t1, t2) =>
@@ -397,7 +397,7 @@ namespace Aid.AgriBusNavi
                 }
 
                 //読み込み済みのカタログのリスト作成
-                ListLoaded = List.FindAll(t => { return t.ItemStatus == ItemStatusEnum.FullyRead; });
+                ListLoaded = List.FindAll(t => { return t.ItemStatus == ItemStatusEnum.Load; });
             }
             /// <summary>
             /// リストのソート方法

@@ -67,7 +67,7 @@ namespace Aid.AgriBusNavi
                     DB?.Insert(t);
                     // After a local insert, update or delete, the saved item is marked so the next
                     // save does not start a sync for it.
-                    t.BehaviorOnSaveToStorage = Sync.BehaviorOnSyncEnum.Nothing; //作成時は同期を動かさない
+                    t.BehaviorOnSaveToStorage = Sync.BehaviorOnSyncEnum.None; //作成時は同期を動かさない
                     if (OnDocumentItemInserted != null)
                     {
                         var args = new DocumentItemInsertedEventArgs<T>(t);
@@ -95,7 +95,7 @@ namespace Aid.AgriBusNavi
                 try
                 {
                     DB?.Delete(t);
-                    t.BehaviorOnSaveToStorage = Sync.BehaviorOnSyncEnum.Nothing; //削除時は同期を動かさない
+                    t.BehaviorOnSaveToStorage = Sync.BehaviorOnSyncEnum.None; //削除時は同期を動かさない
                 }
                 catch (Exception e)
                 {
@@ -114,7 +114,7 @@ namespace Aid.AgriBusNavi
                 try
                 {
                     DB?.Update(t);
-                    t.BehaviorOnSaveToStorage = Sync.BehaviorOnSyncEnum.Nothing; //更新時は同期を動かさない
+                    t.BehaviorOnSaveToStorage = Sync.BehaviorOnSyncEnum.None; //更新時は同期を動かさない
                 }
                 catch (Exception e)
                 {

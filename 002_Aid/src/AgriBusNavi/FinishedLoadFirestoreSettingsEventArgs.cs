@@ -1,4 +1,3 @@
-using Aid.AgriBusNavi.GeoInfoItemHandlers;
 using System;
 
 namespace Aid.AgriBusNavi

@@ -1,5 +1,4 @@
 using System;
-using Aid.Geo.Task;
 
 namespace Aid.AgriBusNavi
 {

@@ -644,7 +644,7 @@ namespace Aid.AgriBusNavi
 
                 // ListLoaded keeps the sorted order of List but holds only Available items.
                 ListLoaded = List.FindAll(t => {
-                    if (t.ItemStatus == ItemStatusEnum.Available)
+                    if (t.ItemStatus == ItemStatusEnum.Load)
                     {
                         return true;
                     }

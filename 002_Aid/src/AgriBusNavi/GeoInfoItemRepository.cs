@@ -5,7 +5,6 @@ using SQLite;
 using Microsoft.AppCenter.Crashes;
 
 using Aid.AgriBusNavi.Sync;
-using Aid.Geo.Task;
 
 namespace Aid.AgriBusNavi
 {

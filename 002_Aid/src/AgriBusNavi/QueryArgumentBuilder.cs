@@ -50,7 +50,7 @@ namespace Aid.AgriBusNavi
                 kvList.Add(new KeyValuePair<string, object>("ConnectUsername == ?", session.CurrentUsername));
             }
 
-            if (fetchMode == FetchMode.ExceptDeleted)
+            if (fetchMode == FetchMode.ExcludeDeleteFlaged)
             {
                 kvList.Add(new KeyValuePair<string, object>("SyncStatus <> ?", Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.Delete));
             }
