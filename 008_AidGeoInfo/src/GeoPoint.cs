@@ -324,7 +324,7 @@ namespace Aid.GeoInfo
             if (inMoveFlg)
             {
                 // Moveを反映
-                var mV = Matrix3.RotateAroundAxisZ(moveRotZ * Geo.Deg2Rad) * new Vector3(moveX, moveY, moveZ);
+                var mV = Matrix3.RotateAroundAxisZ(moveRotZ * Calc.DegreeToRadian) * new Vector3(moveX, moveY, moveZ);
                 this.UtmPoint += mV;
             }
 

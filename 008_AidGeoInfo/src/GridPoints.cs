@@ -476,7 +476,7 @@ namespace Aid.GeoInfo {
             Vector3 moveVector = new Vector3(_GridSize.X * column, _GridSize.Y * row, 0.0);          // NEULRD
             // The offset is in grid cells and is scaled by the cell size, then rotated by the grid
             // azimuth into coordinate axes before it is added to the reference point.
-            moveVector = Matrix3.RotateAroundAxisZ(_GridDirection * MathUtility.Deg2Rad) * moveVector;    // NEUR
+            moveVector = Matrix3.RotateAroundAxisZ(_GridDirection * Calc.DegreeToRadian) * moveVector;    // NEUR
 
             // 新しい参照点（基準点）の座標
             RefPoint.UtmPoint += moveVector;
@@ -490,7 +490,7 @@ namespace Aid.GeoInfo {
         /// <returns>移動・回転変換行列</returns>
         private Matrix4 GetMoveAndRotateMatrix4(Vector3 moveVector, double rotation) {
             Matrix4 moveMatrix = new Matrix4(Matrix3.Identity, moveVector);
-            Matrix4 rotateMatrix = new Matrix4(Matrix3.RotateAroundAxisZ(rotation * MathUtility.Deg2Rad), Vector3.Zero);
+            Matrix4 rotateMatrix = new Matrix4(Matrix3.RotateAroundAxisZ(rotation * Calc.DegreeToRadian), Vector3.Zero);
             // The translation is applied first and the rotation second: the point is moved
             // relative to the boundary reference and then rotated into grid axes.
             return rotateMatrix * moveMatrix;
@@ -503,7 +503,7 @@ namespace Aid.GeoInfo {
         /// <param name="moveVector">移動量ベクトル</param>
         /// <returns>回転・移動変換行列</returns>
         private Matrix4 GetRotateAndMoveMatrix4(double rotation, Vector3 moveVector) {
-            Matrix4 rotateMatrix = new Matrix4(Matrix3.RotateAroundAxisZ(rotation * MathUtility.Deg2Rad), Vector3.Zero);
+            Matrix4 rotateMatrix = new Matrix4(Matrix3.RotateAroundAxisZ(rotation * Calc.DegreeToRadian), Vector3.Zero);
             Matrix4 moveMatrix = new Matrix4(Matrix3.Identity, moveVector);
             // This is the inverse order: rotate back, then translate back. CalcMinMax relies on
             // this to return grid-frame positions to UTM.
@@ -521,15 +521,15 @@ namespace Aid.GeoInfo {
         /// <param name="yMax">Y最大値</param>
         private void CalcMinMax(Polygon boundary, out Matrix4 invMatrix, out double xMin, out double xMax, out double yMin, out double yMax) {
             // 回転・移動行列
-            Matrix4 mat = GetMoveAndRotateMatrix4(-1 * boundary.RefPoint.UtmPoint, -1 * _GridDirection);
+            Matrix4 mat = GetMoveAndRotateMatrix4(-1 * (Vector3)boundary.RefPoint.UtmPoint, -1 * _GridDirection);
             // 移動・回転逆行列
-            invMatrix = GetRotateAndMoveMatrix4(_GridDirection, boundary.RefPoint.UtmPoint);
+            invMatrix = GetRotateAndMoveMatrix4(_GridDirection, (Vector3)boundary.RefPoint.UtmPoint);
 
             // 最初の座標値で初期化
             UtmZone zone = boundary.RefPoint.UtmPoint.Zone;
             // The extents start from vertex 0, so a boundary with no points cannot be handled
             // here. All vertices are first converted into the reference point's zone.
-            var v0 = mat * boundary[0].UtmPoint.ChangeZone(zone);
+            var v0 = mat * (Vector3)boundary[0].UtmPoint.ChangeZone(zone);
             xMin = xMax = v0.X;
             yMin = yMax = v0.Y;
 
@@ -537,7 +537,7 @@ namespace Aid.GeoInfo {
             lock (boundary) {
                 for (int i = 0; i < boundary.Count; i++) {
                     GeoPoint gp = boundary[i];
-                    var v = mat * gp.UtmPoint.ChangeZone(zone);
+                    var v = mat * (Vector3)gp.UtmPoint.ChangeZone(zone);
 
                     xMin = Math.Min(xMin, v.X);
                     xMax = Math.Max(xMax, v.X);
@@ -558,7 +558,7 @@ namespace Aid.GeoInfo {
                 0.0, 0.0, 1.0);                                                             // アップ方向単位ベクトルのE, N, アップ成分
 
             // グリッド系 => 座標系変換行列
-            _GridToPointMatrix = Matrix3.RotateAroundAxisZ(_GridDirection * MathUtility.Deg2Rad) * gridScaleMat;
+            _GridToPointMatrix = Matrix3.RotateAroundAxisZ(_GridDirection * Calc.DegreeToRadian) * gridScaleMat;
 
             // 座標系 => PO系（回転なし）
             gridScaleMat = new Matrix3(
@@ -567,7 +567,7 @@ namespace Aid.GeoInfo {
                 0.0, 0.0, 1.0);                                                             // アップ方向単位ベクトルのE, N, アップ成分
 
             // 座標系 => グリッド系変換行列
-            _PointToGridMatrix = gridScaleMat * Matrix3.RotateAroundAxisZ(-1.0 * _GridDirection * MathUtility.Deg2Rad);
+            _PointToGridMatrix = gridScaleMat * Matrix3.RotateAroundAxisZ(-1.0 * _GridDirection * Calc.DegreeToRadian);
         }
 
         /// <summary>

@@ -177,11 +177,11 @@ namespace Aid.GeoInfo
             // e2 is the second eccentricity squared, e/(1-e), used in the c and easting terms.
             var e2 = e / (1.0 - e);
 
-            var phi = Lat * Geo.Deg2Rad;
+            var phi = Lat * Calc.DegreeToRadian;
             // Wraps longitude with integer truncation: 190 becomes (370 - 360) - 180 = -170
             // degrees.
-            var lambda = (Lon + 180.0 - ((Int32)((Lon + 180.0) / 360.0)) * 360 - 180.0) * Geo.Deg2Rad; // [-180, 180]に正規化後、ラジアンに変換
-            var lambdaD = zone.RefLon * Geo.Deg2Rad;
+            var lambda = (Lon + 180.0 - ((Int32)((Lon + 180.0) / 360.0)) * 360 - 180.0) * Calc.DegreeToRadian; // [-180, 180]に正規化後、ラジアンに変換
+            var lambdaD = zone.RefLon * Calc.DegreeToRadian;
 
             var w = 1.0 - e * Math.Pow(Math.Sin(phi), 2.0);
             var n = a * Math.Sqrt(1.0 / w);

@@ -128,7 +128,7 @@ namespace Aid.GeoInfo {
             // A polygon whose points all coincide has no longest edge, and RefDirection is then
             // left unchanged.
             if (maxLengthVector.L > 0.0) {
-                var refDir = Math.Atan2(maxLengthVector.Y, maxLengthVector.X) * MathUtility.Rad2Deg;     // 標準座標系方位角
+                var refDir = Math.Atan2(maxLengthVector.Y, maxLengthVector.X) * Calc.RadianToDegree;     // 標準座標系方位角
                 // Atan2 measures from the X axis counter-clockwise. Subtracting 90 and wrapping
                 // into [0, 360) turns it into the direction convention used for RefDirection. For
                 // example, a vector along +Y gives 90 from Atan2 and 0 after the conversion.

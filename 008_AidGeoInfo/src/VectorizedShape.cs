@@ -1,5 +1,4 @@
 using Aid.Geometry;
-using Aid.Geometry.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using System;
 
-namespace Aid.GarsaRo.ArcShape
+namespace Aid.GeoInfo.ArcShape
 {
 	[Serializable]
 	public class ArcPointZShape : ArcPointShape

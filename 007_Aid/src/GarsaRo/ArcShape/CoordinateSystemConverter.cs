@@ -1,6 +1,6 @@
 using System;
 
-namespace Aid.GarsaRo.ArcShape
+namespace Aid.GeoInfo.ArcShape
 {
 	/// <summary>
 	/// Converts points between Earth-centred, geographic and Transverse Mercator systems;

@@ -1,6 +1,6 @@
 using System;
 
-namespace Aid.GarsaRo.ArcShape
+namespace Aid.GeoInfo.ArcShape
 {
 	/// <summary>
 	/// Name and numeric value pair written as PARAMETER["name",value].

@@ -1,5 +1,5 @@
 using System;
-namespace Aid.GarsaRo.ArcShape
+namespace Aid.GeoInfo.ArcShape
 {
 	public class PrimeMeridian
 	{

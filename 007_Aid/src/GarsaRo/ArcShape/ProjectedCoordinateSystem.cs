@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Aid.GarsaRo.ArcShape
+namespace Aid.GeoInfo.ArcShape
 {
 	/// <summary>
 	/// Defines a coordinate system in which the earth's surface is modelled on a plane.

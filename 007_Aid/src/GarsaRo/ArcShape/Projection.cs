@@ -1,5 +1,5 @@
 using System;
-namespace Aid.GarsaRo.ArcShape
+namespace Aid.GeoInfo.ArcShape
 {
 	/// <summary>
 	/// Holds only the projection name; its numeric settings live on ProjectedCoordinateSystem.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Aid.GarsaRo.ArcShape
+namespace Aid.GeoInfo.ArcShape
 {
 	/// <summary>
 	/// Marker attribute with no members, declared in this namespace so [Serializable] here binds to

@@ -1,7 +1,7 @@
 using System.IO;
 using System;
 
-namespace Aid.GarsaRo.ArcShape
+namespace Aid.GeoInfo.ArcShape
 {
 	/// <summary>
 	/// Little-endian readers and writers plus big-endian Int32. Shared static buffers make these
