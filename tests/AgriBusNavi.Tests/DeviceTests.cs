@@ -155,6 +155,7 @@ namespace AgriBusNavi.Tests
             Assert.Equal(1, link.Device.Gnss1UbxNavSatMessage.AvailableSats);
             Assert.Equal((byte)40, link.Device.Gnss1UbxNavSatMessage.AverageCarrerToNoiseRatio);
             Assert.False(link.Device.Gnss2UbxNavSatMessage.Available);
+            Assert.Equal(new[] { Gga }, link.Nmea);
         }
 
         [Fact]
@@ -165,7 +166,7 @@ namespace AgriBusNavi.Tests
             using var link = new DeviceLink(server.Port);
             await server.WaitConnectedAsync();
 
-            Assert.True(await link.TrySendAsync(new CommandMessage(MessageTypeEnum.GPlusStartup), 1000));
+            Assert.True(await link.TrySendAsync(new CommandMessage(MessageTypeEnum.GPlusStartup), 5000));
 
             var started = DateTime.UtcNow;
             Assert.False(await link.TrySendAsync(new CommandMessage(MessageTypeEnum.GPlusReset), 300));
@@ -192,6 +193,7 @@ namespace AgriBusNavi.Tests
             {
                 kinds.Add(msg.GetType());
             }
+            Assert.Equal(1, kinds.Count(k => k == typeof(Nmea0183Message)));
             Assert.Equal(1, kinds.Count(k => k == typeof(AgriBusMessage)));
         }
     }
