@@ -1,5 +1,4 @@
 using Aid.Utility;
-using com.aid.commons;
 
 namespace Aid.AgriBusConnect
 {

@@ -1,13 +1,8 @@
 using Aid.AgriBusConnect;
-using Aid.AgriBusConnect.Messages;
-using Aid.AgriBusNavi.API;
 using Aid.AgriBusNavi.Sync;
 using Aid.GeoInfo;
 using Aid.ModularComponent;
-using Aid.Numerics.Geodesy;
-using Aid.SQLite;
 using Aid.Utility.Common;
-using AidUtilityLib;
 using Android.Util;
 using Java.IO;
 using Microsoft.AppCenter.Crashes;

@@ -744,7 +744,7 @@ namespace Aid.AgriBusNavi
         #endregion
 
 
-		public StorageManager(Context context, string storagePrivateRootDirPath, string storagePrivateCacheDirPath)
+		public StorageManager(Context context, string storagePrivateRootDirPath)
 		{
 			StoragePrivateRootDirPath = storagePrivateRootDirPath;
 			string external = Android.OS.Environment.ExternalStorageState;
