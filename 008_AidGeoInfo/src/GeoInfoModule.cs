@@ -30,6 +30,19 @@ namespace Aid.GeoInfo {
         public DateTime CreatedDateTime { get; set; } = DateTimeProxy.Now;
 
         public DateTime LastModifiedDateTime { get; set; } = DateTimeProxy.Now;
+
+        /// <summary>
+        /// モジュールか形状に保存されていない変更があるか
+        /// </summary>
+        public override bool IsModified {
+            get { return base.IsModified || (Shape != null && Shape.IsModified); }
+            set {
+                base.IsModified = value;
+                if (Shape != null) {
+                    Shape.IsModified = value;
+                }
+            }
+        }
         #endregion
 
         #region コンストラクタ
