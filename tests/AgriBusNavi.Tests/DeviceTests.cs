@@ -59,9 +59,14 @@ namespace AgriBusNavi.Tests
             }
         }
 
-        public async Task<bool> TrySendAsync(AgriBusMessage message, int millisecondsTimeout)
+        public async Task WriteAsync(IBinaryMessage message)
         {
             await _stream.WriteAsync(message.BinaryData, 0, message.RawDataLength);
+        }
+
+        public async Task<bool> TrySendAsync(AgriBusMessage message, int millisecondsTimeout)
+        {
+            await WriteAsync(message);
             var ack = await Device.AckMessageQueue.WaitMatchedAsync(message, millisecondsTimeout);
             return ack?.Result == AckMessage.ResultEnum.NoError;
         }

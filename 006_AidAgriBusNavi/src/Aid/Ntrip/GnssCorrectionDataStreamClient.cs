@@ -91,7 +91,10 @@ namespace Aid.Ntrip {
             get;
             private set;
         } = DefaultConnectionTimeoutSecond;
-        private AgriBusNaviService NaviService {
+        /// <summary>
+        /// The receiver's last GGA sentence, which is sent back to the caster.
+        /// </summary>
+        public string LastGxggaMessage {
             get;
             set;
         }
@@ -149,9 +152,8 @@ namespace Aid.Ntrip {
             PackageInfo = context.PackageManager.GetPackageInfo(context.PackageName, 0);
         }
 
-        public GnssCorrectionDataStreamClient(SmartThreadPool threadPool, IRtcmMessageHandler rtcmHandler, AgriBusNaviService naviService) : this(rtcmHandler) {
+        public GnssCorrectionDataStreamClient(SmartThreadPool threadPool, IRtcmMessageHandler rtcmHandler) : this(rtcmHandler) {
             this.ThreadPool = threadPool;
-            this.NaviService = naviService;
         }
 
         public void Start() {
@@ -275,24 +277,19 @@ namespace Aid.Ntrip {
             }
             this.ConnectionLoopCounter = 0;
             while(this.IsWorking) {
-                // This loop has no sleep while the session is not logged in, so it spins until the
-                // login state changes or IsWorking is cleared. It reads NaviService, so this path
-                // needs the constructor that takes the service.
-                if(this.NaviService.ConnectSession.NetworkStatus == NetworkStatusEnum.LoggedIn) {
-                    switch(ConnectionProtocol) {
-                        case ConnectionProtocolEnum.TcpRaw:
-                            this.TcpRawDataConection();
-                            break;
-                        case ConnectionProtocolEnum.NtripV1:
-                            this.NtripV1Loop();
-                            break;
-                        case ConnectionProtocolEnum.Hokuren:
-                            this.HokurenLoop();
-                            break;
-                    }
-                    Thread.Sleep(ConnectSessionInterval);
-                    this.ConnectionLoopCounter++;
+                switch(ConnectionProtocol) {
+                    case ConnectionProtocolEnum.TcpRaw:
+                        this.TcpRawDataConection();
+                        break;
+                    case ConnectionProtocolEnum.NtripV1:
+                        this.NtripV1Loop();
+                        break;
+                    case ConnectionProtocolEnum.Hokuren:
+                        this.HokurenLoop();
+                        break;
                 }
+                Thread.Sleep(ConnectSessionInterval);
+                this.ConnectionLoopCounter++;
             }
             if(this.ConnectionProtocol == ConnectionProtocolEnum.Hokuren) {
                 this.HokurenLogout();
@@ -337,10 +334,10 @@ namespace Aid.Ntrip {
             }
             if(this.SendGgaMessage) {
                 if(!this.UseManualGgaMessage) {
-                    // The request is not sent until the receiver has an active GGA sentence,
+                    // The request is not sent until the receiver has given a GGA sentence,
                     // because the stream loop sends that sentence back every second. Clearing
                     // IsWorking is the only way out of this wait.
-                    while(string.IsNullOrEmpty(this.NaviService.CurrentGnssStatus.LastGxggaMessage) || !this.NaviService.CurrentGnssStatus.GxggaMessageRxStatus.IsActive) {
+                    while(string.IsNullOrEmpty(this.LastGxggaMessage)) {
                         if(!this.IsWorking) {
                             return;
                         }
@@ -380,8 +377,22 @@ namespace Aid.Ntrip {
                                     if(line.StartsWith("ICY 200 OK")) {
                                         line = "ICY 200 OK";
                                     }
+                                    // An NTRIP v1 caster refuses a login with "HTTP/1.0 401
+                                    // Unauthorized".
+                                    if(line.EndsWith("401 Unauthorized")) {
+                                        line = "401 Unauthorized";
+                                    }
                                     switch(line) {
                                         case "ICY 200 OK":
+                                            // Bytes after the reply line in the same read are
+                                            // already correction data.
+                                            for(int j = i + 1; j < receivedBytes; j++) {
+                                                this.RtcmDecoder.AppendBinaryData(buffer[j]);
+                                            }
+                                            i = receivedBytes;
+                                            while(this.RtcmDecoder.GetNextMessage() is RtcmMessage rtcmMessage) {
+                                                this.RtcmMessageHandler?.OnRtcmMessageReceived(rtcmMessage);
+                                            }
                                             // ReceiveCorrectionData blocks until a timeout or
                                             // until IsWorking is cleared. The retry count is reset
                                             // only after it returns, so a stream that once
@@ -552,7 +563,7 @@ namespace Aid.Ntrip {
                     if(this.SendGgaMessage) {
                         // In manual mode only CRLF is sent, so the stream is kept alive without a
                         // position.
-                        var bin = Encoding.ASCII.GetBytes((!this.UseManualGgaMessage ? this.NaviService.CurrentGnssStatus.LastGxggaMessage : string.Empty) + "\r\n");
+                        var bin = Encoding.ASCII.GetBytes((!this.UseManualGgaMessage ? this.LastGxggaMessage : string.Empty) + "\r\n");
                         try {
                             socket.Send(bin);
                         } catch(Exception) { }
