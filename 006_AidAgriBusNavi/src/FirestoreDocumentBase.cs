@@ -13,5 +13,8 @@ namespace Aid.AgriBusNavi
 
         [JsonIgnore]
         public string DocumentPath { get; set; }
+
+        [JsonProperty("session_id")]
+        public string SessionId { get; set; }
     }
 }
