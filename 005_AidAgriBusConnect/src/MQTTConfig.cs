@@ -147,7 +147,7 @@ namespace Aid.AgriBusConnect
         /// </summary>
         public bool IsOk()
         {
-            if(AwsIotEndpoint != null && connectSession.NetworkStatus == NetworkStatusEnum.Available)
+            if(AwsIotEndpoint != null && connectSession.NetworkStatus == NetworkStatusEnum.Online)
                 return true;
 
             return false;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Connect.Manager.Client.Model;
 
 namespace Aid.AgriBusConnect

@@ -10,7 +10,6 @@ using Android.OS;
 using Android.Util;
 using Aid.AgriBusConnect.Navi;
 using Aid.Utility;
-using AgriBusAppModel;
 using Connect.Manager.Client.Client;
 using Connect.Manager.Client.Model;
 using Microsoft.AppCenter.Crashes;
@@ -40,7 +39,7 @@ namespace Aid.AgriBusConnect
         private Java.IO.File UserInfoFile { get; set; }
         private Context Context { get; set; }
         private UserAndTokenInfo UserAndTokenInfoCache { get; set; }
-        private ManagerClient ManagerClient { get; set; }
+        public ManagerClient ManagerClient { get; private set; }
         public Navi.NaviClient NaviClient { get; set; }
 
         private PlanEnum Plan { get; set; }
@@ -85,7 +84,13 @@ namespace Aid.AgriBusConnect
 
                 if (ConnectivityManager == null)
                 {
-                    return NetworkStatusEnum.Undefined;
+                    return NetworkStatusEnum.NotInitialized;
+                }
+
+                //  メンテナンス中はサーバに接続しない
+                if (IsConnectServerMaintenance)
+                {
+                    return NetworkStatusEnum.Offline;
                 }
 
                 if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.Q)
@@ -104,7 +109,7 @@ namespace Aid.AgriBusConnect
                     }
                     else
                     {
-                        return NetworkStatusEnum.Unknown;
+                        return NetworkStatusEnum.NoNetwork;
                     }
                 }
                 else
@@ -123,7 +128,7 @@ namespace Aid.AgriBusConnect
                     }
                     else
                     {
-                        return NetworkStatusEnum.Unknown;
+                        return NetworkStatusEnum.NoNetwork;
                     }
                 }
             }
@@ -131,11 +136,19 @@ namespace Aid.AgriBusConnect
 
         private bool IsFirstNetworkConnection { get; set; } = true;
 
-        public void UpdateNetworkState()
+        private bool IsConnectServerMaintenance { get; set; }
+
+        public void SetConnectServerMaintenance(bool isUnderMaintenance)
+        {
+            IsConnectServerMaintenance = isUnderMaintenance;
+            UpdateNetworkState();
+        }
+
+        public void UpdateNetworkState(Android.Net.Network network = null)
         {
             var nowNetwork = NetworkStatus;
 
-            if (LastNetworkStatus == NetworkStatusEnum.Undefined)
+            if (LastNetworkStatus == NetworkStatusEnum.NotInitialized)
             {
                 LastNetworkStatus = nowNetwork;
             }
@@ -264,7 +277,7 @@ namespace Aid.AgriBusConnect
             }
         }
 
-        public async Task<UserAndTokenInfo> OAuthLoginAsync(bool signUpFlg)
+        public async Task<UserAndTokenInfo> OAuthLoginAsync(bool forAuthentication)
         {
             string auth_uri = "https://login.service.example/oauth2/authorize?identity_provider=Google&response_type=token&client_id=YOUR_NAVI_OAUTH_CLIENT_ID&redirect_uri=oauth://";
             string callback_uri = "oauth://";
@@ -313,7 +326,7 @@ namespace Aid.AgriBusConnect
                 IsSignedInViaOAuth = true;
 
                 //サインアップ時だけメールにも通知するを使用してからサインイン
-                if (signUpFlg)
+                if (forAuthentication)
                 {
                     ConnectSignUpEventArgs e = new ConnectSignUpEventArgs();
                     e.Email = responseStr["email"];
@@ -331,7 +344,7 @@ namespace Aid.AgriBusConnect
             {
                 Crashes.TrackError(ex);
 
-                if (signUpFlg)
+                if (forAuthentication)
                 {
                     OnSignUpFailed?.Invoke(this, ApiErrorEventArgs.Create(ex));
                 }
@@ -345,7 +358,7 @@ namespace Aid.AgriBusConnect
             }
         }
 
-        public UserAndTokenInfo SignIn(string email, string password)
+        public UserAndTokenInfo SignIn(string email, string password, bool forAuthentication = false)
         {
             try
             {
@@ -371,6 +384,13 @@ namespace Aid.AgriBusConnect
                     }
                 }
                 IsSignedInViaOAuth = false;
+
+                //サインアップ時だけサインアップとして通知する
+                if (forAuthentication)
+                {
+                    OnSignUpSuccess?.Invoke(this, new ConnectSignUpEventArgs() { Email = email });
+                    return info;
+                }
 
                 RefreshError = null;
                 OnSignInSuccess?.Invoke(this, EventArgs.Empty);
@@ -740,6 +760,47 @@ namespace Aid.AgriBusConnect
             return success;
         }
 
+        /// <summary>
+        /// Server側のPlan情報が更新される場合はtrue、でなければfalse
+        /// </summary>
+        public bool CheckAndroidPurchases(PurchaseInfo standardPlanPurchase)
+        {
+            var token = AccessToken;
+            if (!string.IsNullOrEmpty(token))
+            {
+                try
+                {
+                    return ManagerClient.CheckAndroidPurchases(token, standardPlanPurchase);
+                }
+                catch (Exception e)
+                {
+                    Log.Error(GetType().Name, e.Message);
+                    Crashes.TrackError(e);
+                }
+            }
+
+            return false;
+        }
+
+        public UserInfo ReplaceAndroidPurchases(PurchaseInfo standardPlanPurchase)
+        {
+            var token = AccessToken;
+            if (!string.IsNullOrEmpty(token))
+            {
+                try
+                {
+                    return ManagerClient.ReplaceAndroidPurchases(token, standardPlanPurchase);
+                }
+                catch (Exception e)
+                {
+                    Log.Error(GetType().Name, e.Message);
+                    Crashes.TrackError(e);
+                }
+            }
+
+            return null;
+        }
+
         public StripeInfo GetStripeInfo()
         {
             var token = AccessToken;
@@ -789,7 +850,7 @@ namespace Aid.AgriBusConnect
             }
 
             var info = new UserInfo();
-            info.Functionality = UserInfo.FunctionalityEnum.Standard;
+            info.Functionality = UserInfo.FunctionalityEnum.Basic;
             return info;
         }
 

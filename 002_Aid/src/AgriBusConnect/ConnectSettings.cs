@@ -1,5 +1,3 @@
-using Connect.Navi.Config;
-
 namespace Aid.AgriBusConnect
 {
     public class ConnectSettings
@@ -100,9 +98,9 @@ namespace Aid.AgriBusConnect
         /// 動作確認用のMQTT環境設定(Mainnet=0, Testnet=1, Canonical=2, Dump=3)
         /// </summary>
 #if DEBUG
-        public const MQTTConfig.Environment MQTTEnvironment = MQTTConfig.Environment.Testnet;
+        public const MQTTConfig.Environment MQTTEnvironment = MQTTConfig.Environment.Development;
 #else
-        public const MQTTConfig.Environment MQTTEnvironment = MQTTConfig.Environment.Testnet;
+        public const MQTTConfig.Environment MQTTEnvironment = MQTTConfig.Environment.Development;
 #endif
 
         /// <summary>

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Aid.GeoInfo;
 using Firebase.Firestore;
 using Newtonsoft.Json;

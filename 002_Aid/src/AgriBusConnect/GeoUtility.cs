@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Aid.GeoInfo;
 
 namespace Aid.AgriBusConnect

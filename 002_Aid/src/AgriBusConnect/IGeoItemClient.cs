@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using Connect.Manager.Client.Model;
+
 namespace Aid.AgriBusConnect
 {
     /// <summary>

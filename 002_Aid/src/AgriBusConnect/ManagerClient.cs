@@ -1,6 +1,4 @@
 using Aid.AgriBusConnect.Manager;
-using AgriBusConnectAPI;
-using AgriBusConnectAPI.Config;
 using Connect.Manager.Client.Api;
 using Connect.Manager.Client.Model;
 using System;
@@ -11,8 +9,6 @@ using System.Net;
 using System.IO;
 using Android.OS;
 using System.Globalization;
-using Aid.AgriBusConnect.Commons;
-using com.aid.commons;
 
 namespace Aid.AgriBusConnect
 {
@@ -42,6 +38,7 @@ namespace Aid.AgriBusConnect
         }
 
         public string BaseUrl { get; set; } = "https://manager.example/";
+        public static string RegionUrl { get; set; } = "http://your-region.example";
         public string DeviceId { get; private set; } = "device-id-0000";
         public string DeviceVersion { get; set; }
         public string DeviceModel { get; set; }
@@ -118,7 +115,7 @@ namespace Aid.AgriBusConnect
         /// <returns>The my region.</returns>
         public string GetMyRegion()
         {
-            var req = WebRequest.Create("http://your-region.example");
+            var req = WebRequest.Create(RegionUrl);
             // Ten-second cap in milliseconds; without it a stalled lookup would hold up every
             // signup and login that calls this.
             req.Timeout = 10000;
@@ -272,6 +269,23 @@ namespace Aid.AgriBusConnect
             AndroidPurchases purchases = ToAndroidPurchases(standardPlanPurchase);
             var api = CreateNaviApi(accessToken);
             api.SaveAndroidPurchasesUsingPUT(DeviceId, purchases);
+        }
+
+        /// <summary>
+        /// True when the server's plan would change hands for this purchase.
+        /// </summary>
+        public bool CheckAndroidPurchases(string accessToken, PurchaseInfo standardPlanPurchase)
+        {
+            AndroidPurchases purchases = ToAndroidPurchases(standardPlanPurchase);
+            var api = CreateNaviApi(accessToken);
+            return api.CheckAndroidPurchasesUsingPOST(purchases).PlanWillBeUpdated ?? false;
+        }
+
+        public UserInfo ReplaceAndroidPurchases(string accessToken, PurchaseInfo standardPlanPurchase)
+        {
+            AndroidPurchases purchases = ToAndroidPurchases(standardPlanPurchase);
+            var api = CreateNaviApi(accessToken);
+            return api.ReplaceAndroidPurchasesUsingPUT(DeviceId, purchases);
         }
 
         public SetUpYouCorsResponse SetUpYouCORS(string acccessToken)

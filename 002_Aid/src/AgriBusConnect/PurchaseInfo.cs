@@ -1,5 +1,4 @@
 using System;
-using com.aid.commons;
 
 namespace Aid.AgriBusConnect
 {

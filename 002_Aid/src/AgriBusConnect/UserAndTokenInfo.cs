@@ -1,4 +1,3 @@
-using Aid.AgriBusConnect.Commons.Localization;
 using Aid.Utility;
 using Android.App;
 using Android.Content;

@@ -16,8 +16,9 @@ namespace Connect.Navi.Client.Client
             int status = (int)response.StatusCode;
             if (status >= 400)
             {
+                // The status name ends the message, where the app's sign-in screens read it.
                 return new ApiException(status,
-                    String.Format("Error calling {0}: {1}", methodName, response.Content),
+                    String.Format("Error calling {0}: {1}, status code: {2}", methodName, response.Content, response.StatusCode),
                     response.Content);
             }
             return null;
