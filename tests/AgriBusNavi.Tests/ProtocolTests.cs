@@ -9,6 +9,8 @@ using Xunit;
 
 namespace AgriBusNavi.Tests
 {
+    // AgriBusMessage.CreateFrom hands out one shared message, so the frame tests run one at a time.
+    [Collection("AgriBusMessage")]
     public class ProtocolTests
     {
         /// <summary>
@@ -32,11 +34,40 @@ namespace AgriBusNavi.Tests
             return frame;
         }
 
+        /// <summary>
+        /// The frame handed on from a receive buffer of the largest frame size, as a device reader holds it.
+        /// </summary>
         static T Parse<T>(T message, MessageTypeEnum type, byte[] payload) where T : AgriBusMessage
         {
             var frame = Frame(type, payload);
-            message.OverWriteWith(AgriBusMessage.CreateFrom(frame, frame.Length));
+            var buffer = new byte[AgriBusMessage.MaxBinaryDataSize];
+            frame.CopyTo(buffer, 0);
+            message.OverWriteWith(AgriBusMessage.CreateFrom(buffer, frame.Length));
             return message;
+        }
+
+        /// <summary>
+        /// A u-blox frame: sync bytes, class, id, length, payload and the 8-bit Fletcher checksum from class on.
+        /// </summary>
+        static byte[] Ubx(byte messageClass, byte id, byte[] payload)
+        {
+            var frame = new byte[6 + payload.Length + 2];
+            frame[0] = 0xB5;
+            frame[1] = 0x62;
+            frame[2] = messageClass;
+            frame[3] = id;
+            frame[4] = (byte)payload.Length;
+            frame[5] = (byte)(payload.Length >> 8);
+            payload.CopyTo(frame, 6);
+            byte a = 0, b = 0;
+            for (var i = 2; i < frame.Length - 2; i++)
+            {
+                a += frame[i];
+                b += a;
+            }
+            frame[^2] = a;
+            frame[^1] = b;
+            return frame;
         }
 
         static byte[] Payload(int length, params (int Index, byte[] Data)[] fields)
@@ -175,6 +206,44 @@ namespace AgriBusNavi.Tests
             var ack = new AckMessage();
             ack.OverWriteWith(Send(new AckMessage { Result = AckMessage.ResultEnum.DataError }));
             Assert.Equal(AckMessage.ResultEnum.DataError, ack.Result);
+        }
+   
+        [Fact]
+        public void UbloxReportsInSerialDataFramesAreDecoded()
+        {
+            var sat = Parse(new UbxNavSatMessage(), MessageTypeEnum.SerialData, Ubx(0x01, 0x35, Payload(8 + 3 * 12,
+                (5, new byte[] { 3 }),
+                (8, new byte[] { 0, 5, 40, 0xF6, 90, 0, 0, 0, 0x08, 0, 0, 0 }),
+                (20, new byte[] { 2, 7, 41, 30, 0, 1, 0, 0, 0x08, 0, 0, 0 }),
+                (32, new byte[] { 0, 9, 20, 10, 0, 0, 0, 0, 0x00, 0, 0, 0 }))));
+            Assert.Equal((2, (byte?)40), (sat.AvailableSats, sat.AverageCarrerToNoiseRatio));
+            Assert.Equal((5, -10, 90), (sat.SatInfo[0].SatelliteId, sat.SatInfo[0].Elevation, sat.SatInfo[0].Azimuth));
+            Assert.False(sat.SatInfo[3].IsValid);
+
+            var velNed = Parse(new UbxNavVelNedMessage(), MessageTypeEnum.SerialData, Ubx(0x01, 0x12, Payload(36,
+                (4, BitConverter.GetBytes(150)), (8, BitConverter.GetBytes(-20)), (12, BitConverter.GetBytes(5)),
+                (20, BitConverter.GetBytes(151u)), (24, BitConverter.GetBytes(9000000)))));
+            Assert.Equal((-0.2, 1.5, -0.05), (Math.Round(velNed.Velocity.X, 6), Math.Round(velNed.Velocity.Y, 6), Math.Round(velNed.Velocity.Z, 6)));
+            Assert.Equal((1.51f, 90f), (velNed.ScalarVeocity2D, velNed.Heading));
+        }
+
+        [Fact]
+        public void RawUbloxAndNmeaFramesAreChecked()
+        {
+            var ubx = new byte[] { 0x00, 0x00 }.Concat(Ubx(0x01, 0x12, new byte[36])).ToArray();
+            Assert.True(UbloxMessage.Validate(ubx, 2, ubx.Length - 2));
+            Assert.False(UbloxMessage.Validate(ubx, 2, ubx.Length - 3));
+            ubx[10] ^= 0x01;
+            Assert.False(UbloxMessage.Validate(ubx, 2, ubx.Length - 2));
+
+            const string sentence = "GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,";
+            var checksum = sentence.Aggregate(0, (x, c) => x ^ c);
+            var nmea = Encoding.ASCII.GetBytes($"xx${sentence}*{checksum:X2}");
+            Assert.Equal($"${sentence}*{checksum:X2}", Nmea0183Message.CreateFrom(nmea, 2, nmea.Length - 2, true)?.Message);
+            nmea[^1] = (byte)(nmea[^1] == '0' ? '1' : '0');
+            Assert.Null(Nmea0183Message.CreateFrom(nmea, 2, nmea.Length - 2, true));
+            nmea[^1] = (byte)'*';
+            Assert.False(Nmea0183Message.Validate(nmea, 2, nmea.Length - 2));
         }
     }
 }
