@@ -132,6 +132,13 @@ namespace AgriBusNavi.Tests
             Assert.Equal(FWUpdateStatusMessage.StatusEnum.Complete,
                 Parse(new FWUpdateStatusMessage(), MessageTypeEnum.FWUpdateStatus, new byte[] { 6 }).Status);
 
+            var modem = Parse(new ModemStatusMessage(), MessageTypeEnum.ModemStatus, Payload(32, (0, new byte[] { 1, 7, unchecked((byte)-80), 1 })));
+            Assert.Equal((ModemStatusMessage.NetworkStatus.Online, ModemStatusMessage.SignalStrength.Good), (modem.Network, modem.Signal));
+
+            var imu = Parse(new ImuDataMessage(), MessageTypeEnum.ImuData,
+                Payload(52, (0, BitConverter.GetBytes(1.5f)), (4, BitConverter.GetBytes(2.5f)), (20, BitConverter.GetBytes(9.75f))));
+            Assert.Equal((1.5, -2.5, 9.75), (imu.Gyro.X, imu.Gyro.Y, imu.Accel.Z));
+
             var can = Parse(new CanDataMessage(), MessageTypeEnum.CanData, Payload(14, (0, new byte[] { 8, 1 }), (2, BitConverter.GetBytes(0x18FEF100u))));
             Assert.Equal((0x18FEF100u, true, 8), (can.CanId, can.IsExtendedId, can.CanDataLength));
         }
@@ -183,6 +190,14 @@ namespace AgriBusNavi.Tests
             Send(new MamSteerCommandMessage(MessageFunctionEnum.Command, AddressEnum.Mam, AddressEnum.Navi) { SteeringAngle = -100 });
             Assert.Equal((byte)GPlusGnssModeCommandMessage.GnssModeEnum.GPlusMBL,
                 Send(new GPlusGnssModeCommandMessage { GnssMode = GPlusGnssModeCommandMessage.GnssModeEnum.GPlusMBL }).BinaryData[13]);
+            var mounting = Send(new GPlusMountingInfoMessage
+            {
+                MountingFace = ImuMountingFaceEnum.Front, DeviceFace = ImuDeviceFaceEnum.DfNz,
+                MountingAttitude = new Aid.Geometry.Attitude(1, 2, 3), GnssAntennaPosFromRefPoint = new Aid.Geometry.Vector3(0.5, 0, 2.5),
+            });
+            Assert.Equal((3, 3, 3.0, 2.5), (mounting.BinaryData[12], mounting.BinaryData[13], BitConverter.ToDouble(mounting.BinaryData, 30), BitConverter.ToDouble(mounting.BinaryData, 54)));
+            var matrix = Send(new GPlusImuConversionMatrixMessage { Matrix = new Aid.Geometry.Matrix3(1, 2, 3, 4, 5, 6, 7, 8, 9), GyroDrift = new Aid.Geometry.Attitude(0.25, 0, 0) });
+            Assert.Equal((2f, 9f, 0.25f), (BitConverter.ToSingle(matrix.BinaryData, 18), BitConverter.ToSingle(matrix.BinaryData, 46), BitConverter.ToSingle(matrix.BinaryData, 62)));
             Send(new DeviceAuthenticationMessage());
             Send(new RequestMessage(MessageTypeEnum.DeviceFwVersion));
             Send(new CommandMessage(MessageTypeEnum.DeviceRtkMode));
@@ -219,6 +234,20 @@ namespace AgriBusNavi.Tests
             Assert.Equal((2, (byte?)40), (sat.AvailableSats, sat.AverageCarrerToNoiseRatio));
             Assert.Equal((5, -10, 90), (sat.SatInfo[0].SatelliteId, sat.SatInfo[0].Elevation, sat.SatInfo[0].Azimuth));
             Assert.False(sat.SatInfo[3].IsValid);
+
+            var pvt = Parse(new UbxNavPvtMessage(), MessageTypeEnum.SerialData, Ubx(0x01, 0x07, Payload(92,
+                (21, new byte[] { 0x83, 0, 14 }), (48, BitConverter.GetBytes(1500)), (56, BitConverter.GetBytes(200)),
+                (60, BitConverter.GetBytes(1510)), (64, BitConverter.GetBytes(9000000)), (76, BitConverter.GetBytes((ushort)125)))));
+            Assert.Equal(((int)GnssMblStatusEnum.Fixed, 14, -90f, 1.51f, 1.25f), (pvt.GnssStatus, (int)pvt.NumOfSats, pvt.Heading, pvt.Velocity, pvt.Hdop));
+            Assert.Equal((1.5, -0.2), (pvt.VelocityVector.Y, pvt.VelocityVector.Z));
+
+            var hppos = Parse(new UbxNavHpposLlhMessage(), MessageTypeEnum.SerialData, Ubx(0x01, 0x14, Payload(36,
+                (8, BitConverter.GetBytes(1395000000)), (12, BitConverter.GetBytes(355000000)), (20, BitConverter.GetBytes(12345)), (24, new byte[] { 5, 0, 0, 3 }))));
+            Assert.Equal((35.5, 139.500000005, 12.3453), (hppos.LatLonPoint.Lat, Math.Round(hppos.LatLonPoint.Lon, 9), Math.Round(hppos.LatLonPoint.Z, 6)));
+
+            var relPos = Parse(new UbxNavRelposNedMessage(), MessageTypeEnum.SerialData, Ubx(0x01, 0x3C, Payload(64,
+                (0, new byte[] { 1 }), (12, BitConverter.GetBytes(150)), (60, BitConverter.GetBytes(0x15u)))));
+            Assert.Equal((GnssMblStatusEnum.Fixed, -90f), (relPos.HeadingStatus, relPos.MultiAntennaHeading));
 
             var velNed = Parse(new UbxNavVelNedMessage(), MessageTypeEnum.SerialData, Ubx(0x01, 0x12, Payload(36,
                 (4, BitConverter.GetBytes(150)), (8, BitConverter.GetBytes(-20)), (12, BitConverter.GetBytes(5)),
