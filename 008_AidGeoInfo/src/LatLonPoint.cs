@@ -68,7 +68,7 @@ namespace Aid.GeoInfo
                 String.Format
                 (
                     CultureInfo.InvariantCulture,
-                    "$GPGGA,{0:hhmmss.ss},{1:0000.000000},{2},{3:00000.000000},{4},{5},{6:00},{7:0.0},{8:0.00},M,{9:0.00},M,{10:0.0},{11:0000}",
+                    "$GPGGA,{0:HHmmss.ff},{1:0000.000000},{2},{3:00000.000000},{4},{5},{6:00},{7:0.0},{8:0.00},M,{9:0.00},M,{10:0.0},{11:0000}",
                     DateTimeProxy.Now.ToUniversalTime(),
                     Calc.ToDegreeMinutes(Math.Abs(this.Lat)), Math.Sign(Lat) >= 0 ? "N" : "S",      // 緯度, 南北
                     Calc.ToDegreeMinutes(Math.Abs(this.Lon)), Math.Sign(Lon) >= 0 ? "E" : "W",      // 経度, 東西

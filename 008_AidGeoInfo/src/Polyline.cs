@@ -108,6 +108,7 @@ namespace Aid.GeoInfo
             // The first point is the starting candidate, so a single-point polyline returns that
             // point and the loop does not run.
             var distance = (vpolyline[nearestSegIdx] - modUtmPoint).L;
+            var nearestRatio = 0.0;
 
             for (var segIdx = 0; segIdx < Count - 1; ++segIdx)
             {
@@ -138,6 +139,7 @@ namespace Aid.GeoInfo
                     {
                         distance = dist;
                         nearestSegIdx = segIdx;
+                        nearestRatio = ratio;
                     }
                 }
                 else if (pqip < 0) // If the originl point is closest segment point
@@ -149,6 +151,7 @@ namespace Aid.GeoInfo
                     {
                         distance = dist;
                         nearestSegIdx = segIdx;
+                        nearestRatio = ratio;
                     }
                 }
                 else // If the destination point is closest segment point
@@ -160,14 +163,17 @@ namespace Aid.GeoInfo
                     {
                         distance = dist;
                         // When the end point is nearest, the index moves to that point, and the
-                        // ratio of 1.0 is then measured from a segment that starts there.
+                        // ratio is 0 from there.
                         nearestSegIdx = segNetxIdx;
+                        nearestRatio = 0.0;
                     }
                 }
+            }
 
-                // The outputs are rebuilt on every pass from the current ratio, so they take the
-                // last segment's ratio even when an earlier segment stays nearest.
-                pointIndex = ratio;
+            // The outputs are built once, from the nearest segment and its own ratio.
+            if (Count > 1)
+            {
+                pointIndex = nearestRatio;
                 // The modulo wraps past the last point to index 0; Math.Min cannot change the
                 // result because the modulo is already below Count.
                 var offsetIdx = Math.Min((nearestSegIdx + 1) % Count, Count); // if (nearestSegIdx + 1 > Count - 1) then 0 else nearestSegIdx + 1;

@@ -51,9 +51,11 @@ namespace Aid.GeoInfo
         // 地点を加える
         public override void Add(GeoPoint point)
         {
-            // Points are passed straight to the base collection, and Size does not limit them
-            // here.
+            // Once Size points are held, the oldest is dropped for each new one.
+            if (base.Count >= Size)
+                base.RemoveAt(0);
             base.Add(point);
+            _Count = base.Count;
         }
     }
 }

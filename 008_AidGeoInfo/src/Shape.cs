@@ -177,7 +177,7 @@ namespace Aid.GeoInfo
         /// </summary>
         public virtual void Add(GeoPoint point)
         {
-            InsertCore(Count, point);
+            InsertCore(_GeoPoints.Count, point);
         }
 
         /// <summary>

@@ -255,10 +255,10 @@ namespace Aid.GeoInfo
 			List<int> indexes = new List<int>();
 			for (int i = 0; i < Points.Count; i++)
 			{
-				// Subtracting dtRef moves the point into the polygon's own reference frame before
-				// the test.
-				Vector3 converted = TransformingMatrix * Points[i];
-				if (polygon.Contains(converted - dtRef))
+				// The points are already transformed; adding dtRef moves a point into the polygon's
+				// own reference frame before the test.
+				Vector3 converted = Points[i];
+				if (polygon.Contains(converted + dtRef))
 				{
 					indexes.Add(i);
 				}
@@ -288,8 +288,8 @@ namespace Aid.GeoInfo
 				Vector3 dtRef = TransformingMatrix * (RefUtmPoint - polygon.RefUtmPoint);
 
 				// 多角形の外部にあるかを調べます。
-				if ((Min - polygon.Max - dtRef).X > 0 || (Max - polygon.Min - dtRef).X < 0 ||
-					(Min - polygon.Max - dtRef).Y > 0 || (Max - polygon.Min - dtRef).Y < 0)
+				if ((Min - polygon.Max + dtRef).X > 0 || (Max - polygon.Min + dtRef).X < 0 ||
+					(Min - polygon.Max + dtRef).Y > 0 || (Max - polygon.Min + dtRef).Y < 0)
 				{
 					// Reached when the bounding boxes do not overlap in X or Y. Z is not compared.
 					return false;
@@ -302,7 +302,7 @@ namespace Aid.GeoInfo
 					{
 						Vector3 converted = Points[i];
 						// 多角形の内部にあるか。
-						if (polygon.Contains(converted - dtRef))
+						if (polygon.Contains(converted + dtRef))
 						{
 							include = true;
 							// A single point inside the polygon is enough, so the scan stops at
@@ -337,8 +337,8 @@ namespace Aid.GeoInfo
 				Vector3 dtRef = TransformingMatrix * (RefUtmPoint - polygon.RefUtmPoint);
 
 				// 多角形の外部にあるかを調べます。
-				if ((Min - polygon.Max - dtRef).X > 0 || (Max - polygon.Min - dtRef).X < 0 ||
-					(Min - polygon.Max - dtRef).Y > 0 || (Max - polygon.Min - dtRef).Y < 0)
+				if ((Min - polygon.Max + dtRef).X > 0 || (Max - polygon.Min + dtRef).X < 0 ||
+					(Min - polygon.Max + dtRef).Y > 0 || (Max - polygon.Min + dtRef).Y < 0)
 				{
 					return false;
 				}
@@ -350,7 +350,7 @@ namespace Aid.GeoInfo
 					{
 						Vector3 converted = this[i];
 						// 多角形の外部にあるか。
-						if (!polygon.Contains(converted - dtRef))
+						if (!polygon.Contains(converted + dtRef))
 						{
 							include = false;
 							// One point outside the polygon decides the result, so the scan stops

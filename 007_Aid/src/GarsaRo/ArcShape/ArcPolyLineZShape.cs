@@ -26,9 +26,8 @@ namespace Aid.GeoInfo.ArcShape
 		protected override ArcPoint CreateArcPointFromBuffer(byte[] buffer, int bufferCursor)
 		{
 			ArcPointZ item = new ArcPointZ();
+			// The points hold X and Y only; Z and the optional M come from their own blocks.
 			item.LoadXYFromBuffer(buffer, bufferCursor);
-			item.LoadZFromBuffer(buffer, bufferCursor + ArcShapeElement.DoubleSize * 2);
-			item.LoadMFromBuffer(buffer, bufferCursor + ArcShapeElement.DoubleSize * 3);
 			return item;
 		}
 

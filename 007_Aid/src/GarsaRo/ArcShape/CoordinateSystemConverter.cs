@@ -235,14 +235,16 @@ namespace Aid.GeoInfo.ArcShape
 			// X here is northing: series terms plus arc length from the latitude of origin.
 			X = X + ME0 - BL;
 			X = X * sourceScaleFactor;
+			X = X + destinationCoordinateSystem.LinearUnit.ConvertTo(LinearUnit.Meter, destinationCoordinateSystem.FalseNorthing ?? 0.0);
 
 			double Y = -(-61 + 479 * t2 - 179 * t4 + t6) * L6 * cosB2 * cosB2 * cosB2 / 5040;
 			Y = Y - (-5 + 18 * t2 - t4 - 14 * h2 + 58 * t2 * h2) * L4 * cosB2 * cosB2 / 120;
 			Y = Y - (-1 + t2 - h2) * L2 * cosB2 / 6;
 			Y = Y + 1;
-			// Y here is easting before scaling; no false easting or northing is added.
+			// Y here is easting before scaling; the false easting is added after it.
 			Y = Y * V * cosB * L;
 			Y = Y * sourceScaleFactor;
+			Y = Y + destinationCoordinateSystem.LinearUnit.ConvertTo(LinearUnit.Meter, destinationCoordinateSystem.FalseEasting ?? 0.0);
 
 			gamma = cosB2 * cosB2 * (2 - t2) * L * L * L * L / 15;
 			gamma = gamma + cosB2 * (1 + 3 * h2 + 2 * h2 * h2) * L * L / 3;
@@ -275,8 +277,9 @@ namespace Aid.GeoInfo.ArcShape
 				throw new ArgumentException();
 			}
 
-			double x = sourceCoordinateSystem.LinearUnit.ConvertTo(LinearUnit.Meter, sourcePoint.X);
-			double y = sourceCoordinateSystem.LinearUnit.ConvertTo(LinearUnit.Meter, sourcePoint.Y);
+			// The false easting and northing are taken off before the series.
+			double x = sourceCoordinateSystem.LinearUnit.ConvertTo(LinearUnit.Meter, sourcePoint.X - (sourceCoordinateSystem.FalseEasting ?? 0.0));
+			double y = sourceCoordinateSystem.LinearUnit.ConvertTo(LinearUnit.Meter, sourcePoint.Y - (sourceCoordinateSystem.FalseNorthing ?? 0.0));
 
 			//≥ 以下3个参数为我们指定 
 			double? latitudeOfOrigin = sourceCoordinateSystem.LatitudeOfOrigin;

@@ -45,6 +45,14 @@ namespace Aid.GeoInfo.ArcShape
     public System.Text.Encoding Encoding { get; set; } = System.Text.Encoding.UTF8;
 
     /// <summary>
+    /// Shift_JIS などのコードページを .NET で使えるようにします。
+    /// </summary>
+    static dBase()
+    {
+      System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+    }
+
+    /// <summary>
     /// 初期化します。
     /// </summary>
     public dBase()
