@@ -1043,7 +1043,8 @@ namespace Aid.AgriBusNavi
 			{
 				lock (LogOutputSyncObject)
 				{
-					var writer = LogOutputStreamWriter;
+					if (LogOutputStreamWriter == null)
+						LogOutputStreamWriter = new FileOutputStream(new Java.IO.File(LogFilePath));
 				}
 			}
 			catch (Exception ex)
