@@ -27,6 +27,7 @@ namespace Aid.AgriBusNavi
         public string GoogleUid { get; set; }
         public string GroupId { get; set; }
         public string Status { get; set; }
+        public GnssSourceEnum? GnssSource { get; set; }
 
         public DateTime StartTime { get; set; }
         public DateTime EndTime { get; set; }
