@@ -36,7 +36,7 @@ namespace Aid.GeoInfo
 
         public static LatLonPoint Zero { get { return _Zero; } }
 
-        public LatLonPoint(Double lat, Double lon, Double z)
+        public LatLonPoint(Double lat, Double lon, Double z = 0.0)
         {
             _Lat = lat;
             _Lon = lon;

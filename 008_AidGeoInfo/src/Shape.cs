@@ -125,7 +125,7 @@ namespace Aid.GeoInfo
         public virtual GeoPoint this[int index] { get { return _GeoPoints[index]; } }
 
         /// <summary>
-        /// 参照点のゾーンでの最小座標（点がなければ参照点）
+        /// 最初の点のゾーンでの最小座標（点がなければ参照点）
         /// </summary>
         public UtmPoint MinUtmPoint
         {
@@ -137,7 +137,7 @@ namespace Aid.GeoInfo
         }
 
         /// <summary>
-        /// 参照点のゾーンでの最大座標（点がなければ参照点）
+        /// 最初の点のゾーンでの最大座標（点がなければ参照点）
         /// </summary>
         public UtmPoint MaxUtmPoint
         {
@@ -145,6 +145,18 @@ namespace Aid.GeoInfo
             {
                 GetMinMax(out UtmPoint min, out UtmPoint max);
                 return max;
+            }
+        }
+
+        /// <summary>
+        /// 最小座標から最大座標までの大きさ
+        /// </summary>
+        public Vector3 Size
+        {
+            get
+            {
+                GetMinMax(out UtmPoint min, out UtmPoint max);
+                return max - min;
             }
         }
 
@@ -288,10 +300,10 @@ namespace Aid.GeoInfo
 
         private void GetMinMax(out UtmPoint min, out UtmPoint max)
         {
-            UtmZone zone = RefPoint.UtmPoint.Zone;
             min = max = RefPoint.UtmPoint;
             lock (GeoPointRemovingSyncRoot)
             {
+                UtmZone zone = (_GeoPoints.Count > 0) ? _GeoPoints[0].UtmPoint.Zone : min.Zone;
                 for (int i = 0; i < _GeoPoints.Count; i++)
                 {
                     UtmPoint p = _GeoPoints[i].UtmPoint.ChangeZone(zone);
@@ -404,6 +416,14 @@ namespace Aid.GeoInfo
         public void SetNumericAttributeValue(GeoPoint point, string name, float value)
         {
             SetNumericAttributeValue(point, NumericAttributeInfo[name], value);
+        }
+
+        /// <summary>
+        /// 点を動かした後に統計情報を計算し直す
+        /// </summary>
+        public void Update()
+        {
+            UpdateStatInfo();
         }
 
         /// <summary>

@@ -49,6 +49,14 @@ namespace Aid.Geometry
         }
 
         /// <summary>
+        /// Operator : 足し算演算子
+        /// </summary>
+        public static Attitude operator +(Attitude a1, Attitude a2)
+        {
+            return new Attitude(a1.X + a2.X, a1.Y + a2.Y, a1.Z + a2.Z);
+        }
+
+        /// <summary>
         /// Operator : 引き算演算子
         /// </summary>
         public static Attitude operator -(Attitude a1, Attitude a2)
@@ -62,6 +70,14 @@ namespace Aid.Geometry
         public static Attitude operator *(double a, Attitude v)
         {
             return new Attitude(a * v.X, a * v.Y, a * v.Z);
+        }
+
+        /// <summary>
+        /// Operator : 割り算演算子
+        /// </summary>
+        public static Attitude operator /(Attitude v, double a)
+        {
+            return new Attitude(v.X / a, v.Y / a, v.Z / a);
         }
     }
 }

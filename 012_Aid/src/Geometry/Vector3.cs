@@ -34,7 +34,7 @@ namespace Aid.Geometry
         /// <param name="x">X部</param>
         /// <param name="y">Y部</param>
         /// <param name="z">Z部</param>
-        public Vector3(double x, double y, double z)
+        public Vector3(double x, double y, double z = 0.0)
         {
             this._X = x;
             this._Y = y;
