@@ -278,8 +278,11 @@ namespace Aid.GeoInfo
             {
                 RefPoint.UtmPoint = point.UtmPoint;
             }
-            RegisterElement(point);
-            _GeoPoints.Insert(index, point);
+            lock (GeoPointRemovingSyncRoot)
+            {
+                RegisterElement(point);
+                _GeoPoints.Insert(index, point);
+            }
             point.PointChanged += OnPointChanged;
             UpdateStatInfo();
             SetIsModified();
