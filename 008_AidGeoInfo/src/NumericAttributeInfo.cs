@@ -92,7 +92,15 @@ namespace Aid.GeoInfo
         [DataMember]
         public Int32 SortIndex { get { return _SortIndex; } set { _SortIndex = value; this.IsModified = true; } }
         [DataMember]
-        public NumericAttributeStatInfo StatInfo { get; internal set; }
+        public NumericAttributeStatInfo StatInfo { get { StatInfoReading?.Invoke(this); return _StatInfo; } internal set { _StatInfo = value; } }
+
+        private NumericAttributeStatInfo _StatInfo;
+
+        /// <summary>
+        /// Set by the shape that holds this attribute, so that statistics changed since the last
+        /// read are worked out before StatInfo is returned.
+        /// </summary>
+        internal Action<NumericAttributeInfo> StatInfoReading { get; set; }
 
         /// <summary>
         /// Copies the labels and indexes only; StatInfo is left unchanged.

@@ -28,6 +28,11 @@ namespace Aid.GeoInfo
         [DataMember]
         private Dictionary<GeoPoint, NumericAttributeElement> _NumericAttributeElements = new Dictionary<GeoPoint, NumericAttributeElement>();
 
+        /// <summary>
+        /// 点列と同じ順の属性値の要素（統計の計算用）
+        /// </summary>
+        private List<NumericAttributeElement> _Elements = new List<NumericAttributeElement>();
+
         [DataMember]
         private GeoPoint _RefPoint;
 
@@ -41,6 +46,11 @@ namespace Aid.GeoInfo
         /// 統計情報の更新停止の入れ子の深さ
         /// </summary>
         private int _SuspendCount;
+
+        /// <summary>
+        /// 統計情報が古くなった数値属性値情報（読まれるときに計算し直す）
+        /// </summary>
+        private readonly HashSet<NumericAttributeInfo> _OutdatedStatInfo = new HashSet<NumericAttributeInfo>();
         #endregion
 
         #region コンストラクタ
@@ -243,10 +253,11 @@ namespace Aid.GeoInfo
             {
                 var point = _GeoPoints[index];
                 _GeoPoints.RemoveAt(index);
+                _Elements.RemoveAt(index);
                 point.PointChanged -= OnPointChanged;
                 _NumericAttributeElements.Remove(point);
             }
-            UpdateStatInfo();
+            SetStatInfoOutdated(null);
             SetIsModified();
         }
 
@@ -262,9 +273,10 @@ namespace Aid.GeoInfo
                     point.PointChanged -= OnPointChanged;
                 }
                 _GeoPoints.Clear();
+                _Elements.Clear();
                 _NumericAttributeElements.Clear();
             }
-            UpdateStatInfo();
+            SetStatInfoOutdated(null);
             SetIsModified();
         }
 
@@ -282,9 +294,10 @@ namespace Aid.GeoInfo
             {
                 RegisterElement(point);
                 _GeoPoints.Insert(index, point);
+                _Elements.Insert(index, _NumericAttributeElements[point]);
             }
             point.PointChanged += OnPointChanged;
-            UpdateStatInfo();
+            SetStatInfoOutdated(null);
             SetIsModified();
         }
 
@@ -368,11 +381,13 @@ namespace Aid.GeoInfo
         {
             // 値の格納位置は追加順
             info.AttributeIndex = NumericAttributeInfo.Count;
+            info.StatInfoReading = RefreshStatInfo;
             NumericAttributeInfo[info.Name] = info;
             foreach (var element in _NumericAttributeElements.Values)
             {
                 element.AddNumericAttribute(0f);
             }
+            SetStatInfoOutdated(info);
         }
 
         /// <summary>
@@ -410,10 +425,7 @@ namespace Aid.GeoInfo
         public void SetNumericAttributeValue(GeoPoint point, NumericAttributeInfo info, float value)
         {
             _NumericAttributeElements[point].SetNumericAttribute(info.AttributeIndex, value);
-            if (_SuspendCount == 0 && _GeoPoints.Contains(point))
-            {
-                UpdateStatInfo(info);
-            }
+            SetStatInfoOutdated(info);
         }
 
         public void SetNumericAttributeValue(GeoPoint point, string name, float value)
@@ -426,11 +438,11 @@ namespace Aid.GeoInfo
         /// </summary>
         public void Update()
         {
-            UpdateStatInfo();
+            SetStatInfoOutdated(null);
         }
 
         /// <summary>
-        /// 統計情報の更新を止める（ResumeUpdatingと対で使う）
+        /// 統計情報の更新を止める（ResumeUpdatingと対で使う）、止めている間は統計情報は前の値のまま
         /// </summary>
         public void SuspendUpdating()
         {
@@ -446,18 +458,42 @@ namespace Aid.GeoInfo
             {
                 _SuspendCount--;
             }
-            UpdateStatInfo();
+            SetStatInfoOutdated(null);
         }
 
-        private void UpdateStatInfo()
+        /// <summary>
+        /// 統計情報を古いとする、infoがnullなら全ての属性
+        /// </summary>
+        private void SetStatInfoOutdated(NumericAttributeInfo info)
+        {
+            lock (GeoPointRemovingSyncRoot)
+            {
+                if (info != null)
+                {
+                    _OutdatedStatInfo.Add(info);
+                }
+                else
+                {
+                    _OutdatedStatInfo.UnionWith(NumericAttributeInfo.Values);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 統計情報が読まれるとき、古ければ計算し直す
+        /// </summary>
+        private void RefreshStatInfo(NumericAttributeInfo info)
         {
             if (_SuspendCount > 0)
             {
                 return;
             }
-            foreach (var info in NumericAttributeInfo.Values)
+            lock (GeoPointRemovingSyncRoot)
             {
-                UpdateStatInfo(info);
+                if (_OutdatedStatInfo.Remove(info))
+                {
+                    UpdateStatInfo(info);
+                }
             }
         }
 
@@ -467,9 +503,9 @@ namespace Aid.GeoInfo
             double sum = 0.0, sqSum = 0.0;
             lock (GeoPointRemovingSyncRoot)
             {
-                foreach (var point in _GeoPoints)
+                foreach (var element in _Elements)
                 {
-                    float v = _NumericAttributeElements[point][info.AttributeIndex];
+                    float v = element[info.AttributeIndex];
                     stat.MinValue = (stat.Count == 0) ? v : Math.Min(stat.MinValue, v);
                     stat.MaxValue = (stat.Count == 0) ? v : Math.Max(stat.MaxValue, v);
                     stat.Count++;

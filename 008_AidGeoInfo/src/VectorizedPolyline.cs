@@ -14,14 +14,11 @@ namespace Aid.GeoInfo
         public List<VectorizedPolylinePointInfo> PointInfo { get; private set; } = new List<VectorizedPolylinePointInfo>();
 
         /// <summary>
-        /// 2点（始点と終点）の線分、SetUtmPointAt で位置を与える
+        /// 点のない折れ線、参照点は UtmPoint.Zero
         /// </summary>
         public VectorizedPolyline()
             : this(UtmPoint.Zero)
         {
-            Add(Vector3.Zero);
-            Add(Vector3.Zero);
-            RefreshPointInfoList();
         }
 
         /// <summary>
