@@ -485,6 +485,11 @@ namespace Aid.AgriBusNavi
             mobileStatus.Direction = Direction;
         }
 
+        void IPositionAndAttitudeHandler.EstimatePositionAndAttitude ( double forecastTime, out float heading, out float roll, out float pitch, out Vector3 positionOffset )
+        {
+            this.EstimatePositionAndAttitude ( forecastTime, out heading, out roll, out pitch, out Matrix3 _, out positionOffset );
+        }
+
         public Vector3 CalcPositionOffset ( Vector3 basePositionOffset )
         {
             return ImuIntegratedAttitudeMatrix * basePositionOffset;

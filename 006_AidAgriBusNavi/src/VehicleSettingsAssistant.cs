@@ -209,7 +209,7 @@ namespace Aid.AgriBusNavi
 		/// <summary>
 		/// ガイダンスコントローラー
 		/// </summary>
-		private Guidance.GuidanceController GuidanceController { get; set; }
+		private Guidance.GuidanceController GuidanceController { get { return this.NaviService.GuidanceController; } }
 
 		/// <summary>
 		/// 建機設定リスト要素
@@ -345,7 +345,6 @@ namespace Aid.AgriBusNavi
 				throw new ArgumentNullException();
 			}
 			this.NaviService = naviService;
-			this.GuidanceController = naviService.GuidanceController;
 		}
 
 		#endregion

@@ -362,7 +362,7 @@ namespace Aid.AgriBusNavi.Guidance
 
             // These values go only to whichever module AutoDriveModule returns at this moment. The
             // other variant receives its values at the next Update.
-            AutoDriveModule.RefLineType = Settings.BasicSettings?.DefaultRefLineType ?? RefLineItem.RefLineTypeEnum.AB;
+            AutoDriveModule.RefLineType = Settings.BasicSettings?.DefaultRefLineType ?? RefLineItem.RefLineTypeEnum.Straight;
             // The guidance interval falls back to 10 when there is no implement setting, the same
             // fallback used for work width.
             AutoDriveModule.GuidanceInterval = (float)(Settings?.CurrentImplementSetting != null ? Settings.CurrentImplementSetting.GuidanceInterval : 10);

@@ -11,6 +11,11 @@ namespace Aid.AgriBusNavi.Guidance
     public class ImplementModule : MobileModule
     {
         /// <summary>
+        /// 区画数の最大値
+        /// </summary>
+        public const int MaxSections = 64;
+
+        /// <summary>
         /// 区画の設定
         /// </summary>
         public class SectionSettingsData
@@ -20,7 +25,7 @@ namespace Aid.AgriBusNavi.Guidance
             /// <summary>
             /// 作業幅の左端を 0、右端を 1 とした区画の境界位置。区画 k は PositionRatio[k] から PositionRatio[k + 1] まで。
             /// </summary>
-            public double[] PositionRatio { get; } = new double[SectionGuidanceManager.MaxSections + 1];
+            public double[] PositionRatio { get; } = new double[MaxSections + 1];
         }
 
         public float WorkWidth { get; set; }
@@ -64,9 +69,9 @@ namespace Aid.AgriBusNavi.Guidance
 
         public SectionSettingsData SectionSettings { get; } = new SectionSettingsData();
 
-        private NumericAttributeInfo HeadingInfo { get; } = new NumericAttributeInfo(GuidanceController.HeadingInfoName, "°", "0.0", "作業方向を示します。", 0, 1000);
+        private NumericAttributeInfo HeadingInfo { get; } = new NumericAttributeInfo("Heading", "°", "0.0", "作業方向を示します。", 0, 1000);
 
-        private NumericAttributeInfo WorkWidthInfo { get; } = new NumericAttributeInfo(GuidanceController.WorkWidthInfoName, "m", "0.0", "作業幅を示します。", 1, 1001);
+        private NumericAttributeInfo WorkWidthInfo { get; } = new NumericAttributeInfo("WorkWidth", "m", "0.0", "作業幅を示します。", 1, 1001);
 
         public ImplementModule()
         {
@@ -81,7 +86,7 @@ namespace Aid.AgriBusNavi.Guidance
         public void UpdateSectionSettings(bool useSectionControl, int numOfSections, double[] sectionWidthList, double workWidth)
         {
             useSectionControl = useSectionControl && 0 < sectionWidthList.Length;
-            var num = useSectionControl ? Math.Max(1, Math.Min(numOfSections, Math.Min(sectionWidthList.Length, SectionGuidanceManager.MaxSections))) : 1;
+            var num = useSectionControl ? Math.Max(1, Math.Min(numOfSections, Math.Min(sectionWidthList.Length, MaxSections))) : 1;
             double total = 0;
             for (int i = 0; i < num; i++)
             {

@@ -94,12 +94,7 @@ namespace Aid.AgriBusNavi.Guidance
         /// </summary>
         public GeoInfoModule CreateAndSetNewTrack()
         {
-            var shape = new Points();
-            foreach (var info in this.TrackPointAttribute.Keys)
-            {
-                shape.AddNumericAttributeInfo(info);
-            }
-            this.TrackModule = new GeoInfoModule(shape);
+            this.TrackModule = new GeoInfoModule(new Points(this.TrackPointAttributeInfo));
             this.LastTrackPointPosition = null;
             return this.TrackModule;
         }
@@ -164,10 +159,10 @@ namespace Aid.AgriBusNavi.Guidance
                 }
             }
             this.LastTrackPointPosition = position;
-            var point = shape.AddNew(position.ToLatLonPoint());
+            var point = shape.AddNew(position);
             foreach (var pair in this.TrackPointAttribute)
             {
-                shape.SetNumericAttributeValue(point, pair.Key, pair.Value);
+                shape.SetNumericAttributeValue(point, pair.Key.Name, pair.Value);
             }
             return point;
         }

@@ -285,7 +285,7 @@ namespace Aid.AgriBusNavi.Guidance
 
             // This is the unit vector along the heading rotated about Z, used as the across-track
             // direction; a heading of 0 gives (1, 0, 0).
-            Aid.Geometry.Vector3 left = Matrix3.RotateAroundAxisZ(trackShape.GetNumericAttributeValue(geoPoint, this.GuidanceController.HeadingInfo) * Angle.ToRadian) * new Aid.Geometry.Vector3(1.0, 0.0, 0.0);
+            Aid.Geometry.Vector3 left = Matrix3.RotateAroundAxisZ(trackShape.GetNumericAttributeValue(geoPoint, this.GuidanceController.HeadingInfo) * Calc.DegreeToRadian) * new Aid.Geometry.Vector3(1.0, 0.0, 0.0);
 
             // 作業機幅（＝車幅）の半分
             Aid.Geometry.Vector3 v1= System.Math.Abs(rightWidth) * left;
@@ -352,7 +352,7 @@ namespace Aid.AgriBusNavi.Guidance
             // 軌跡点から左端までの左方向距離 [m] を取得
             float leftWidth = 5;
             // パスの進行方向
-            Vector3 right = Matrix3.RotateAroundAxisZ(0 * Angle.ToRadian) * new Vector3(1, 0, 0);
+            Vector3 right = Matrix3.RotateAroundAxisZ(0 * Calc.DegreeToRadian) * new Vector3(1, 0, 0);
             Vector3 right2 = System.Math.Abs(leftWidth) * right;
             Vector3 v2 = (-1.0) * System.Math.Abs(workWidth) * right;
 
@@ -478,7 +478,7 @@ namespace Aid.AgriBusNavi.Guidance
             UtmPoint mysPoint = this.ImplementModule.MobileStatus.Position;
 
             // Object space to World space.
-            Vector3 right = Matrix3.RotateAroundAxisZ(heading * Angle.ToRadian) * new Vector3(1, 0, 0);
+            Vector3 right = Matrix3.RotateAroundAxisZ(heading * Calc.DegreeToRadian) * new Vector3(1, 0, 0);
             Vector3 v1 = System.Math.Abs(rightWidth) * right;
             Vector3 v2 = (-1.0) * System.Math.Abs(leftWidth) * right;
 

@@ -89,7 +89,7 @@ namespace Aid.AgriBusNavi.Guidance
             // Centre 1 is offset sideways by the radius; the sign of TurnDirection sets the side,
             // and the extra -1 flips it.
             Vector3 c1 = new Vector3(Radius * (int)this.TurnDirection * -1.0, distancePerSec, 0);
-            this.C1 = utmPoint + Matrix3.RotateAroundAxisZ(RefLineHeading * Aid.Geometry.Angle.ToRadian) * c1;
+            this.C1 = utmPoint + Matrix3.RotateAroundAxisZ(RefLineHeading * Aid.Utility.Calc.DegreeToRadian) * c1;
 
             // Centre 2 lies on the target line, (SkipPath + 1) guidance intervals away, pulled
             // back by the radius; skipping 1 line at a 3 m interval with a 2 m radius gives 6 - 2
@@ -97,10 +97,10 @@ namespace Aid.AgriBusNavi.Guidance
             Vector3 c2 = new Vector3(((SkipPath + 1) * NaviService.NaviSettings.CurrentImplementSetting.GuidanceInterval - Radius) * (int)this.TurnDirection * -1.0, distancePerSec, 0);
             // crossTrackErrorV is subtracted so the target line is measured from the guidance
             // line, not from the offset position of the machine.
-            this.C2 = utmPoint - crossTrackErrorV + Matrix3.RotateAroundAxisZ(RefLineHeading * Aid.Geometry.Angle.ToRadian) * c2;
+            this.C2 = utmPoint - crossTrackErrorV + Matrix3.RotateAroundAxisZ(RefLineHeading * Aid.Utility.Calc.DegreeToRadian) * c2;
 
             Vector3 tr = new Vector3((SkipPath + 1) * NaviService.NaviSettings.CurrentImplementSetting.GuidanceInterval * (int)this.TurnDirection * -1.0, 0, 0);
-            this.TargetRefLine = utmPoint - crossTrackErrorV + Matrix3.RotateAroundAxisZ(RefLineHeading * Aid.Geometry.Angle.ToRadian) * tr;
+            this.TargetRefLine = utmPoint - crossTrackErrorV + Matrix3.RotateAroundAxisZ(RefLineHeading * Aid.Utility.Calc.DegreeToRadian) * tr;
 
         }
         /// <summary>
@@ -112,11 +112,11 @@ namespace Aid.AgriBusNavi.Guidance
         private void DetermineTurnPhase(UtmPoint utmPoint)
         {
             // 始端左回りの円中心
-            Vector3 refP1 = Matrix3.RotateAroundAxisZ(-RefLineHeading * Aid.Geometry.Angle.ToRadian) * (utmPoint - this.C1);
-            float angle1 = (float)(System.Math.Atan2(refP1.Y, refP1.X) * Angle.ToDegree);
+            Vector3 refP1 = Matrix3.RotateAroundAxisZ(-RefLineHeading * Aid.Utility.Calc.DegreeToRadian) * (utmPoint - this.C1);
+            float angle1 = (float)(System.Math.Atan2(refP1.Y, refP1.X) * Aid.Utility.Calc.RadianToDegree);
             // 終端名回りの円中心
-            Vector3 refP2 = Matrix3.RotateAroundAxisZ(-RefLineHeading * Aid.Geometry.Angle.ToRadian) * (utmPoint - this.C2);
-            float angle2 = (float)(System.Math.Atan2(refP2.Y, refP2.X) * Angle.ToDegree);
+            Vector3 refP2 = Matrix3.RotateAroundAxisZ(-RefLineHeading * Aid.Utility.Calc.DegreeToRadian) * (utmPoint - this.C2);
+            float angle2 = (float)(System.Math.Atan2(refP2.Y, refP2.X) * Aid.Utility.Calc.RadianToDegree);
 
             // Any phase change needs steering on; when it is off, turn guidance ends.
             if(this.NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.SteeringOn) {
@@ -199,13 +199,13 @@ namespace Aid.AgriBusNavi.Guidance
 
                 // 旋回制御パラメータの計算
                 // P1：旋回ステア角の初期値計算
-                steerPhase1 = (Math.Atan(this.WheelBase / this.Radius)) * Aid.Geometry.Angle.ToDegree * (double)this.TurnDirection;
+                steerPhase1 = (Math.Atan(this.WheelBase / this.Radius)) * Aid.Utility.Calc.RadianToDegree * (double)this.TurnDirection;
 
                 // DHを計算
                 var subABC = refPoint - C;
                 // This is the tangent heading around the centre minus the machine heading, with a
                 // quarter turn added on the side given by the turn direction.
-                steerHeading = ((float)(-90 + System.Math.Atan2(subABC.Y, subABC.X) * Angle.ToDegree)) + 90 * (double)this.TurnDirection - heading;
+                steerHeading = ((float)(-90 + System.Math.Atan2(subABC.Y, subABC.X) * Aid.Utility.Calc.RadianToDegree)) + 90 * (double)this.TurnDirection - heading;
                 // These two lines wrap the heading error into (-180, 180]; for example 350 becomes
                 // -10.
                 steerHeading = (steerHeading + 360) % 360;
@@ -225,7 +225,7 @@ namespace Aid.AgriBusNavi.Guidance
                 // 回転中心間のベクトル
                 var subCC = this.C2 - this.C1;
                 // 回転中心間の方位からDHを計算
-                steerHeading = ((float)(-90 + System.Math.Atan2(subCC.Y, subCC.X) * Angle.ToDegree)) - heading;
+                steerHeading = ((float)(-90 + System.Math.Atan2(subCC.Y, subCC.X) * Aid.Utility.Calc.RadianToDegree)) - heading;
                 steerHeading = (steerHeading + 360) % 360;
                 steerHeading = (180 < steerHeading) ? steerHeading - 360 : steerHeading;
                 break;
