@@ -221,7 +221,7 @@ namespace Aid.AgriBusCore
             }
             var binaryData = new byte[binarySize];
             Array.Copy(msg.BinaryData, binaryData, msg.RawDataLength);
-            return AgriBusMessage.CreateFrom(binaryData, msg.RawDataLength);
+            return new MessageDecoder.ReceivedMessage(binaryData, msg.RawDataLength);
         }
 
         private void UpdateDigitalInSWState()

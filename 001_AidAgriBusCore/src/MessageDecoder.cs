@@ -96,7 +96,7 @@ namespace Aid.AgriBusCore
                     if (3 <= StoredRawBytes.Count && StoredRawBytes.Count == FrameLength)
                     {
                         var rawData = StoredRawBytes.ToArray();
-                        CompleteFrame(AgriBusMessage.CreateFrom(rawData, rawData.Length) != null, rawData);
+                        CompleteFrame(IsValidFrame(rawData), rawData);
                     }
                     break;
 
@@ -179,8 +179,45 @@ namespace Aid.AgriBusCore
         }
 
         /// <summary>
-        /// Sets message to the next decoded message, or to null when none is left. The message is
-        /// the shared instance of its class, so it is valid until the next call.
+        /// The header's payload length and the CRC must match the frame, as CreateFrom checks them.
+        /// </summary>
+        private static bool IsValidFrame(byte[] rawData)
+        {
+            int payloadLength = rawData[1] | (rawData[2] << 8);
+            uint receivedCrc24 = (uint)((rawData[rawData.Length - 3] << 16) | (rawData[rawData.Length - 2] << 8) | rawData[rawData.Length - 1]);
+            return AgriBusMessage.MessageHeaderSize + payloadLength + AgriBusMessage.CrcSize == rawData.Length &&
+                Crc24.CalcFrom(rawData, AgriBusMessage.MessageHeaderSize + payloadLength) == receivedCrc24;
+        }
+
+        /// <summary>
+        /// A received frame of its own, unlike the shared instance that CreateFrom returns, so that
+        /// decoders on other threads do not overwrite it.
+        /// </summary>
+        internal sealed class ReceivedMessage : AgriBusMessage
+        {
+            public ReceivedMessage(byte[] rawData) : this(rawData, rawData.Length) { }
+
+            public ReceivedMessage(byte[] binaryData, int rawDataLength)
+            {
+                BinaryData = binaryData;
+                RawDataLength = (ushort)rawDataLength;
+                UpdateFromBinaryData();
+            }
+        }
+
+        private sealed class ReceivedUbloxMessage : UbloxMessage
+        {
+            public ReceivedUbloxMessage(byte[] rawData) : base(rawData, 0, rawData.Length) { }
+        }
+
+        private sealed class ReceivedNmea0183Message : Nmea0183Message
+        {
+            public ReceivedNmea0183Message(byte[] rawData) : base(rawData, 0, rawData.Length) { }
+        }
+
+        /// <summary>
+        /// Sets message to the next decoded message, or to null when none is left. Each message is
+        /// an instance of its own.
         /// </summary>
         public bool GetNextMessage(out IBinaryMessage message)
         {
@@ -194,13 +231,13 @@ namespace Aid.AgriBusCore
                     switch (frame.Key)
                     {
                         case FrameKind.AgriBus:
-                            message = AgriBusMessage.CreateFrom(rawData, rawData.Length);
+                            message = new ReceivedMessage(rawData);
                             break;
                         case FrameKind.Ubx:
-                            message = UbloxMessage.CreateFrom(rawData, 0, rawData.Length, false);
+                            message = new ReceivedUbloxMessage(rawData);
                             break;
                         case FrameKind.Nmea:
-                            message = Nmea0183Message.CreateFrom(rawData, 0, rawData.Length, false);
+                            message = new ReceivedNmea0183Message(rawData);
                             break;
                     }
                 }

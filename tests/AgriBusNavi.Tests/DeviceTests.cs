@@ -198,8 +198,8 @@ namespace AgriBusNavi.Tests
             {
                 kinds.Add(msg.GetType());
             }
-            Assert.Equal(1, kinds.Count(k => k == typeof(Nmea0183Message)));
-            Assert.Equal(1, kinds.Count(k => k == typeof(AgriBusMessage)));
+            Assert.Equal(1, kinds.Count(k => typeof(Nmea0183Message).IsAssignableFrom(k)));
+            Assert.Equal(1, kinds.Count(k => typeof(AgriBusMessage).IsAssignableFrom(k)));
         }
     }
 }
