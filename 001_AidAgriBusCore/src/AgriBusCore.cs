@@ -1,4 +1,6 @@
 using System;
+using Aid.AgriBusNavi;
+using Aid.Geometry;
 using Aid.Rtcm;
 
 namespace Aid.AgriBusCore
@@ -32,6 +34,8 @@ namespace Aid.AgriBusCore
 
         public NtripClientStatusMessage NtripClientStatus { get; } = new NtripClientStatusMessage();
 
+        public ModemStatusMessage ModemStatus { get; } = new ModemStatusMessage();
+
         public RtkModeMessage RtkModeMessage { get; } = new RtkModeMessage();
 
         public DigitalInDataMessage DigitalInDataMessage { get; } = new DigitalInDataMessage();
@@ -52,6 +56,82 @@ namespace Aid.AgriBusCore
         public UbxNavSatMessage Gnss1UbxNavSatMessage { get; } = new UbxNavSatMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss1);
 
         public UbxNavSatMessage Gnss2UbxNavSatMessage { get; } = new UbxNavSatMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss2);
+
+        public UbxNavPvtMessage Gnss1UbxNavPvtMessage { get; } = new UbxNavPvtMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss1);
+
+        public UbxNavPvtMessage Gnss2UbxNavPvtMessage { get; } = new UbxNavPvtMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss2);
+
+        /// <summary>
+        /// The moving-baseline report of the second receiver, which gives the heading between the
+        /// two antennas.
+        /// </summary>
+        public UbxNavRelposNedMessage UbxNavRelposNedMessage { get; } = new UbxNavRelposNedMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss2);
+
+        public GnssMblStatusEnum HeadingStatus => UbxNavRelposNedMessage.Available ? UbxNavRelposNedMessage.HeadingStatus : GnssMblStatusEnum.None;
+
+        public float? MultiAntennaHeading => UbxNavRelposNedMessage.Available ? UbxNavRelposNedMessage.MultiAntennaHeading : null;
+        #endregion
+
+        #region IMU
+        private const double AccelLowPassFilterBaseTime = 1000d;
+        private const double GyroLowPassFilterBaseTime = 1000d;
+
+        public ImuMountingFaceEnum MountingFace { get; set; } = ImuMountingFaceEnum.Floor;
+
+        public ImuDeviceFaceEnum DeviceFace { get; set; } = ImuDeviceFaceEnum.Top;
+
+        public Attitude MountingAttitude { get; set; } = Attitude.Zero;
+
+        public Vector3 GnssAntennaPosFromRefPoint { get; set; } = Vector3.Zero;
+
+        public Attitude GnssAntennaAttitudeOffset { get; set; } = Attitude.Zero;
+
+        public ImuDimensionConverter ImuDimensionConv { get; } = new ImuDimensionConverter();
+
+        public double SingleAntennaHeadingLowPassFilterRatio { get; set; } = 0.5d;
+
+        public double ImuAccelLowPassFilterRatio { get; set; } = 0.25d;
+
+        public double ImuGyroLowPassFilterRatio { get; set; } = 0.25d;
+
+        /// <summary>
+        /// The last values from the device's IMU, in its own axes.
+        /// </summary>
+        public Vector3 ImuAccelRaw { get; private set; } = Vector3.Zero;
+
+        public Attitude ImuGyroRaw { get; private set; } = Attitude.Zero;
+
+        /// <summary>
+        /// The raw values turned to the vehicle's axes by the mounting and device faces.
+        /// </summary>
+        public Vector3 ImuAccelRawConverted => ImuDimensionConv.Convert(ImuAccelRaw);
+
+        public Attitude ImuGyro
+        {
+            get
+            {
+                var gyro = ImuDimensionConv.Convert(new Vector3(ImuGyroRaw.X, ImuGyroRaw.Y, ImuGyroRaw.Z));
+                return new Attitude(gyro.X, gyro.Y, gyro.Z);
+            }
+        }
+
+        public Attitude ImuGyroDrift { get; set; } = Attitude.Zero;
+
+        public Attitude ImuGyroCalibrated => ImuGyro - ImuGyroDrift;
+
+        /// <summary>
+        /// Low-pass filtered by Update: the acceleration in the vehicle's axes and the gyro.
+        /// </summary>
+        public Vector3 ImuAccel { get; private set; } = Vector3.Zero;
+
+        public Attitude ImuGyroLowPass { get; private set; } = Attitude.Zero;
+
+        /// <summary>
+        /// Degrees, from the filtered gravity, less the mounting attitude.
+        /// </summary>
+        public float ImuRoll { get; private set; }
+
+        public float ImuPitch { get; private set; }
         #endregion
 
         #region Commands
@@ -154,6 +234,13 @@ namespace Aid.AgriBusCore
                 case MessageTypeEnum.NtripClientStatus:
                     NtripClientStatus.OverWriteWith(msg);
                     break;
+                case MessageTypeEnum.ModemStatus:
+                    ModemStatus.OverWriteWith(msg);
+                    break;
+                case MessageTypeEnum.ImuData:
+                case MessageTypeEnum.ImuDataNew:
+                    HandleImuDataMessage(msg);
+                    break;
                 case MessageTypeEnum.DeviceRtkMode:
                     RtkModeMessage.OverWriteWith(msg);
                     break;
@@ -206,7 +293,15 @@ namespace Aid.AgriBusCore
             byte ubxClass = msg.BinaryData[index + 2];
             byte ubxId = msg.BinaryData[index + 3];
             bool gnss2 = msg.SourceAddress == AddressEnum.Gnss2;
-            if (ubxClass == 0x01 && ubxId == 0x35)
+            if (ubxClass == 0x01 && ubxId == 0x07)
+            {
+                (gnss2 ? Gnss2UbxNavPvtMessage : Gnss1UbxNavPvtMessage).OverWriteWith(Padded(msg, UbxNavPvtMessage.BinarySize));
+            }
+            else if (ubxClass == 0x01 && ubxId == 0x3C)
+            {
+                UbxNavRelposNedMessage.OverWriteWith(Padded(msg, UbxNavRelposNedMessage.BinarySize));
+            }
+            else if (ubxClass == 0x01 && ubxId == 0x35)
             {
                 // The report copies a whole bus buffer, so a short frame is padded first.
                 (gnss2 ? Gnss2UbxNavSatMessage : Gnss1UbxNavSatMessage).OverWriteWith(Padded(msg, UbxNavSatMessage.BinarySize));
@@ -222,6 +317,27 @@ namespace Aid.AgriBusCore
             var binaryData = new byte[binarySize];
             Array.Copy(msg.BinaryData, binaryData, msg.RawDataLength);
             return new MessageDecoder.ReceivedMessage(binaryData, msg.RawDataLength);
+        }
+
+        /// <summary>
+        /// The IMU sends one of two layouts, each with its own message type.
+        /// </summary>
+        private void HandleImuDataMessage(AgriBusMessage msg)
+        {
+            if (msg.MessageType == MessageTypeEnum.ImuDataNew)
+            {
+                var imu = new ImuDataNewMessage();
+                imu.OverWriteWith(msg);
+                ImuAccelRaw = imu.Accel;
+                ImuGyroRaw = imu.Gyro;
+            }
+            else
+            {
+                var imu = new ImuDataMessage();
+                imu.OverWriteWith(msg);
+                ImuAccelRaw = imu.Accel;
+                ImuGyroRaw = imu.Gyro;
+            }
         }
 
         private void UpdateDigitalInSWState()
@@ -245,6 +361,17 @@ namespace Aid.AgriBusCore
         /// </summary>
         public virtual void Update(ulong elapsedTime)
         {
+            ImuDimensionConv.MountingFace = MountingFace;
+            ImuDimensionConv.DeviceFace = DeviceFace;
+
+            // The blend weight is elapsedTime divided by the time constant, capped at 1.
+            var accelRatio = (double)elapsedTime / Math.Max(ImuAccelLowPassFilterRatio * AccelLowPassFilterBaseTime, elapsedTime);
+            ImuAccel += (ImuAccelRawConverted - ImuAccel) * accelRatio;
+            var gyroRatio = (double)elapsedTime / Math.Max(ImuGyroLowPassFilterRatio * GyroLowPassFilterBaseTime, elapsedTime);
+            ImuGyroLowPass += gyroRatio * (ImuGyro - ImuGyroLowPass);
+
+            ImuRoll = (float)(Math.Atan2(-ImuAccel.X, ImuAccel.Z) * (180d / Math.PI) - MountingAttitude.Y);
+            ImuPitch = (float)(Math.Atan2(ImuAccel.Y, ImuAccel.Z) * (180d / Math.PI) - MountingAttitude.X);
         }
     }
 }

@@ -180,6 +180,33 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public void ImuValuesAreLowPassFilteredInTheVehicleAxesByUpdate()
+        {
+            var device = new AgriBusCore();
+            var payload = new byte[ImuDataNewMessage.ImuMessagePayloadLength];
+            BitConverter.GetBytes(2f).CopyTo(payload, 8);     // yaw rate
+            BitConverter.GetBytes(0.5f).CopyTo(payload, 12);  // accel X
+            BitConverter.GetBytes(0.866f).CopyTo(payload, 20); // accel Z
+            var frame = GnssDeviceServer.Frame((ushort)MessageTypeEnum.ImuDataNew, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.Imu, payload);
+            device.MessageDecoder.AppendByteArray(frame, 0, frame.Length);
+            Assert.True(device.MessageDecoder.GetNextMessage(out IBinaryMessage msg));
+            device.HandleMessage(msg);
+
+            // 100 ms against a 250 ms time constant moves the filter 0.4 of the way.
+            device.Update(100);
+            Assert.Equal(0.2, device.ImuAccel.X, 6);
+            Assert.Equal(0.8, device.ImuGyroLowPass.Z, 6);
+            device.Update(1000);
+            Assert.Equal(-30.0, device.ImuRoll, 1);
+            Assert.Equal(2.0, device.ImuGyroLowPass.Z, 6);
+
+            // Mounted on the ceiling, the X axis turns round.
+            device.MountingFace = Aid.AgriBusNavi.ImuMountingFaceEnum.Ceiling;
+            device.Update(1000);
+            Assert.Equal(-0.5, device.ImuAccel.X, 3);
+        }
+
+        [Fact]
         public void BrokenFrameIsDroppedAndTheFrameInsideItIsStillRead()
         {
             var decoder = new MessageDecoder();
