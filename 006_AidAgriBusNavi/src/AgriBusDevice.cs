@@ -56,10 +56,10 @@ namespace Aid.AgriBusNavi
             }
 
             // ガイダンス表示条件判定
-            if (IsConnected && NaviService.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.AutoSteerConnected)
+            if (IsConnected && NaviService.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected)
             {
                 // エンコーダステア
-                if (NaviService.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.EncoderX2)
+                if (NaviService.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.Hexagon)
                 {
                     // HX-GN Override Gain設定
                     ushort deg = 65535;
@@ -425,15 +425,15 @@ namespace Aid.AgriBusNavi
                     // MamSteerStatus is available.
                     if (AutoSteerMotorStatus.SteerType != AutoDriveSteerTypeEnum.None)
                     {
-                        return AutoDriveConnectionStatusEnum.AutoSteerConnected;
+                        return AutoDriveConnectionStatusEnum.Connected;
                     }
                 }
                 else if (MamSteerStatus.Available)
                 {
-                    return AutoDriveConnectionStatusEnum.AutoSteerConnected;
+                    return AutoDriveConnectionStatusEnum.Connected;
                 }
 
-                return AutoDriveConnectionStatusEnum.None;
+                return AutoDriveConnectionStatusEnum.NoConnection;
             }
         }
 
@@ -800,7 +800,7 @@ namespace Aid.AgriBusNavi
             if (IsConnected && FwVersionNxp.Available)
             {
                 // メッセージ設定
-                var message = new NmeaOutputSettingsMessage(MessageFunctionEnum.Setting);
+                var message = new NmeaOutputSettingsMessage(MessageFunctionEnum.Command);
 
                 // ワイヤード期間契約済みの場合
                 var plan = NaviService.AccountManager.MyPlan;
@@ -894,7 +894,7 @@ namespace Aid.AgriBusNavi
             // ファームウェアのバージョン取得
             if (!FwVersionEsp.Available)
             {
-                await SendFwVersionRequest(AddressEnum.Esp, cancellationToken);
+                await SendFwVersionRequest(AddressEnum.MCU1, cancellationToken);
             }
         }
 
@@ -905,7 +905,7 @@ namespace Aid.AgriBusNavi
             // ファームウェアのバージョン取得
             if (!FwVersionNxp.Available)
             {
-                await SendFwVersionRequest(AddressEnum.Nxp, cancellationToken);
+                await SendFwVersionRequest(AddressEnum.MCU2, cancellationToken);
             }
         }
 
@@ -1066,8 +1066,8 @@ namespace Aid.AgriBusNavi
                     if (satelliteInfoUpdate == true
                         && FwVersionNxp.CheckVersionGreaterOrEqual(2, 3, 0, 0))
                     {
-                        await PollingNavSatMessage(AddressEnum.GnssL1, cancellationToken);
-                        await PollingNavSatMessage(AddressEnum.GnssL5, cancellationToken);
+                        await PollingNavSatMessage(AddressEnum.Gnss1, cancellationToken);
+                        await PollingNavSatMessage(AddressEnum.Gnss2, cancellationToken);
                     }
                     break;
                 case DeviceTypeEnum.GMiniRGrade1:
@@ -1082,7 +1082,7 @@ namespace Aid.AgriBusNavi
                     if (satelliteInfoUpdate == true
                         && FwVersionEsp.CheckVersionGreaterOrEqual(2, 1, 0, 0))
                     {
-                        await PollingNavSatMessage(AddressEnum.GnssL1, cancellationToken);
+                        await PollingNavSatMessage(AddressEnum.Gnss1, cancellationToken);
                     }
                     break;
             }
@@ -1251,7 +1251,7 @@ namespace Aid.AgriBusNavi
                 await SendMessageAsync(message, cancellationToken);
 
                 var ack = await AckMessageQueue.WaitMatchedAsync(message, millisecondsTimeout, cancellationToken);
-                if (ack?.Result == AckMessage.ResultEnum.Success)
+                if (ack?.Result == AckMessage.ResultEnum.NoError)
                 {
                     return true;
                 }
@@ -1266,7 +1266,7 @@ namespace Aid.AgriBusNavi
             {
                 // The unit's authentication request is answered by resending DeviceAuthentication
                 // with fresh binary data.
-                if (msg.MessageType == MessageTypeEnum.OfficialDeviceAuthenticationRequest)
+                if (msg.MessageType == MessageTypeEnum.DeviceAuthentication)
                 {
                     DeviceAuthentication.UpdateBinaryData();
                     await SendMessageAsync(DeviceAuthentication);
@@ -1305,7 +1305,7 @@ namespace Aid.AgriBusNavi
         public override void Update(ulong elapsedTime)
         {
             // 自動操舵接続中かつ停止時 → ジャイロドリフト補正⑨
-            if (NaviService.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.AutoSteerConnected && NaviService.CurrentGnssStatus.SingleAntennaVelocity < 0.0277f)
+            if (NaviService.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected && NaviService.CurrentGnssStatus.SingleAntennaVelocity < 0.0277f)
             {
                 // G+ジャイロドリフト更新 ⑨
                 Attitude newDrift = new Attitude(ImuGyroLowPass.X, ImuGyroLowPass.Y, ImuGyroLowPass.Z);
@@ -1326,13 +1326,13 @@ namespace Aid.AgriBusNavi
         #region AidMessage送信関連
         private async Task SendFwVersionRequest(AddressEnum address, CancellationToken cancellationToken = default)
         {
-            await SendMessageAsync(new RequestMessage(MessageTypeEnum.RequestFirmwareVersion, address, AddressEnum.Robot), cancellationToken);
+            await SendMessageAsync(new RequestMessage(MessageTypeEnum.DeviceFwVersion, address, AddressEnum.Navi), cancellationToken);
         }
 
         /// <summary> リモートコントロールコマンド/RTKモード取得指令 送信指令 </summary>
         private async Task SendRtkModeRequest(CancellationToken cancellationToken = default)
         {
-            await SendMessageAsync(new RequestMessage(MessageTypeEnum.RequestRtkMode), cancellationToken);
+            await SendMessageAsync(new RequestMessage(MessageTypeEnum.DeviceRtkMode), cancellationToken);
         }
 
         /// <summary> G+S1.3.B プロトコル/GNSS補正 条件データ送出指令 送信指令 </summary>
@@ -1355,7 +1355,7 @@ namespace Aid.AgriBusNavi
             if (IsConnected)
             {
                 // メッセージ設定
-                var message = new GnssCorrectionSettingsMessage(MessageFunctionEnum.Setting);
+                var message = new GnssCorrectionSettingsMessage(MessageFunctionEnum.Command);
 
                 // データソース送出
                 bool agricaster = false;

@@ -28,7 +28,7 @@ namespace Aid.AgriBusNavi
         {
             switch ((MessageTypeEnum)msg.MessageType)
             {
-                case MessageTypeEnum.DeviceAuthenticationRequest:
+                case MessageTypeEnum.DeviceAuthentication:
                     DeviceAuthentication.UpdateBinaryData();
                     // The authentication reply is written without taking
                     // BluetoothSppWriteSyncRoot, and it is sent even if the connection state is
@@ -103,7 +103,7 @@ namespace Aid.AgriBusNavi
             // gets no signal that nothing was sent.
             if (BluetoothSppService != null && BluetoothSppService.ConnectionState == BluetoothSppService.ConnectionStateEnum.Connected)
             {
-                var msg = new RequestMessage(MessageTypeEnum.FwVersionRequest, address: address);
+                var msg = new RequestMessage(MessageTypeEnum.DeviceFwVersion, address: address);
                 msg.UpdateBinaryData();
                 // The CRC is computed after the binary data is built, so this order must hold or
                 // the checksum covers stale bytes.
@@ -122,7 +122,7 @@ namespace Aid.AgriBusNavi
         {
             if (BluetoothSppService != null && BluetoothSppService.ConnectionState == BluetoothSppService.ConnectionStateEnum.Connected)
             {
-                var msg = new RequestMessage(MessageTypeEnum.RtkModeRequest);
+                var msg = new RequestMessage(MessageTypeEnum.DeviceRtkMode);
                 msg.UpdateBinaryData();
                 msg.UpdateCrc24();
 

@@ -155,7 +155,7 @@ namespace Aid.AgriBusNavi
         /// </summary>
         public void SendRequestDeviceInfoMessage()
         {
-            var message = new RequestMessage(MessageTypeEnum.GPlusDeviceInfoRequest);
+            var message = new RequestMessage(MessageTypeEnum.GPlusDeviceInfo);
             lock (this.BluetoothSppWriteSyncRoot)
             {
                 this.BluetoothSppService.Write(message.BinaryData);
@@ -202,7 +202,7 @@ namespace Aid.AgriBusNavi
                 // Waits for an acknowledgement matched to this message; a missing ack or a
                 // non-Success result both lead to a resend, until retryCount runs out.
                 AckMessage ackMessage = this.AckMessageQueue.WaitMatched(message, timeout);
-                if ((ackMessage != null) && (ackMessage.Result == AckMessage.ResultEnum.Success))
+                if ((ackMessage != null) && (ackMessage.Result == AckMessage.ResultEnum.NoError))
                 {
                     return true;
                 }
@@ -267,8 +267,8 @@ namespace Aid.AgriBusNavi
         {
             if ((this.BluetoothSppService != null) && (this.BluetoothSppService.ConnectionState == BluetoothSppService.ConnectionStateEnum.Connected))
             {
-                var variableMessage = new RequestMessage(MessageTypeEnum.FwVersionRequest, address,
-                    AddressEnum.Application);
+                var variableMessage = new RequestMessage(MessageTypeEnum.DeviceFwVersion, address,
+                    AddressEnum.Navi);
                 variableMessage.UpdateBinaryData();
                 variableMessage.UpdateCrc24();
 
@@ -283,7 +283,7 @@ namespace Aid.AgriBusNavi
         {
             if ((this.BluetoothSppService != null) && (this.BluetoothSppService.ConnectionState == BluetoothSppService.ConnectionStateEnum.Connected))
             {
-                var message = new RequestMessage(MessageTypeEnum.RtkModeRequest);
+                var message = new RequestMessage(MessageTypeEnum.DeviceRtkMode);
                 message.UpdateBinaryData();
                 message.UpdateCrc24();
 
@@ -315,7 +315,7 @@ namespace Aid.AgriBusNavi
 
             if ((this.BluetoothSppService != null) && (this.BluetoothSppService.ConnectionState == BluetoothSppService.ConnectionStateEnum.Connected))
             {
-                var message = new GnssCorrectionSettingsMessage(MessageFunctionEnum.Set);
+                var message = new GnssCorrectionSettingsMessage(MessageFunctionEnum.Command);
 
                 // 非共有用補正設定
                 bool isOwnSession = false;
@@ -444,7 +444,7 @@ namespace Aid.AgriBusNavi
 
             if ((this.BluetoothSppService != null) && (this.BluetoothSppService.ConnectionState == BluetoothSppService.ConnectionStateEnum.Connected) &&
                 (this.NaviService.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected) &&
-                (this.NaviService.Settings.AutoSteerSettings.AutoDriveType == AutoDriveSteerTypeEnum.HxgnSteer))
+                (this.NaviService.Settings.AutoSteerSettings.AutoDriveType == AutoDriveSteerTypeEnum.Hexagon))
             {
                 // The gain message is sent at most once; the flag has to be reset from outside
                 // before it can be sent again.
@@ -557,7 +557,7 @@ namespace Aid.AgriBusNavi
                     {
                         // Resetting a drive error sets the system command bit to Drive before
                         // encoding; the change stays in the shared command object for later sends.
-                        this.AutoDriveSteerCommmnd.AutoDriveSystemCommandBit = AutoDriveSystemCommandBitEnum.Drive;
+                        this.AutoDriveSteerCommmnd.AutoDriveSystemCommandBit = AutoDriveSystemCommandBitEnum.ResetDriveError;
                     }
                     this.AutoDriveSteerCommmnd.UpdateBinaryData();
 
@@ -766,7 +766,7 @@ namespace Aid.AgriBusNavi
                     break;
             }
 
-            this.UpdateFirm(assetPath, FWUpdateCommandMessage.UpdateTypeEnum.Bootloader);
+            this.UpdateFirm(assetPath, FWUpdateCommandMessage.UpdateTypeEnum.BootLoader);
         }
 
         private void UpdateFirm(string assetPath, FWUpdateCommandMessage.UpdateTypeEnum updateType)
@@ -787,7 +787,7 @@ namespace Aid.AgriBusNavi
 
             // A boot loader image cannot be written while the device runs that boot loader, so
             // this case is rejected as a connection error.
-            if (this.GPlusDeviceInfoValueMessage.IsInBootloaderMode && updateType == FWUpdateCommandMessage.UpdateTypeEnum.Bootloader)
+            if (this.GPlusDeviceInfoValueMessage.IsInBootloaderMode && updateType == FWUpdateCommandMessage.UpdateTypeEnum.BootLoader)
             {
                 this.FlashUpdateError?.Invoke(this, new MessagingEventArgs(FlashUpdateConnectionErrorMessage));
                 return;
@@ -820,14 +820,14 @@ namespace Aid.AgriBusNavi
 
                 #region Order Flash Update Process Start
 
-                fwUpdateCommandMessage.ComandType = FWUpdateCommandMessage.CommandTypeEnum.Start;
+                fwUpdateCommandMessage.ComandType = FWUpdateCommandMessage.CommandTypeEnum.Request;
                 // The size is truncated to uint, so the start command assumes the asset is smaller
                 // than 4 GiB.
                 fwUpdateCommandMessage.FileSize = (uint)remainFileSize;
-                if (updateType == FWUpdateCommandMessage.UpdateTypeEnum.Bootloader)
+                if (updateType == FWUpdateCommandMessage.UpdateTypeEnum.BootLoader)
                 {
                     // Update Bootloader
-                    fwUpdateCommandMessage.UpdateType = FWUpdateCommandMessage.UpdateTypeEnum.Bootloader;
+                    fwUpdateCommandMessage.UpdateType = FWUpdateCommandMessage.UpdateTypeEnum.BootLoader;
                     fwUpdateCommandMessage.StartAddress = 0u;
                 }
                 else
@@ -950,7 +950,7 @@ namespace Aid.AgriBusNavi
                         System.Threading.Thread.Sleep(200);  //Wait for trimming files
 
                         // Order Flash Update Process Compole
-                        fwUpdateCommandMessage.ComandType = FWUpdateCommandMessage.CommandTypeEnum.Complete;
+                        fwUpdateCommandMessage.ComandType = FWUpdateCommandMessage.CommandTypeEnum.Completed;
                         fwUpdateCommandMessage.UpdateBinaryData();
 
                         if (this.TrySendMessage(fwUpdateCommandMessage))
@@ -969,7 +969,7 @@ namespace Aid.AgriBusNavi
                 catch
                 {
                     // Order Flash Update Process Canceled
-                    fwUpdateCommandMessage.ComandType = FWUpdateCommandMessage.CommandTypeEnum.Cancel;
+                    fwUpdateCommandMessage.ComandType = FWUpdateCommandMessage.CommandTypeEnum.Abort;
                     fwUpdateCommandMessage.UpdateBinaryData();
                     // The result of the cancel is ignored; the Canceled event fires whether or not
                     // the device acknowledged it.

@@ -320,7 +320,7 @@ namespace Aid.AgriBusNavi
 			get
 			{
 				// 自動ガイダンス中は自動でAB２点の参照線をセットすることはできない
-				if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+				if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 					return false;
 
 				// プランによっては自動でAB２点の参照線をセットできない
@@ -880,7 +880,7 @@ namespace Aid.AgriBusNavi
 			}
 
 			// 参照を解除するのでAutoDriveModeはDisableに
-			SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Disable);
+			SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
 		}
 
 		public void OnRefLineUpdated(RefLineItem refLine)
@@ -1458,31 +1458,31 @@ namespace Aid.AgriBusNavi
 			switch (this.AgriBusDevice.AutoDriveSteerType)
 			{
 				case AutoDriveSteerTypeEnum.None:       // 自動操舵は機能しない（自動操舵の操作スイッチで状態を変更は可能だが、無効にしておく）
-					this.AutoDriveSteerControl = AutoDriveControlCommandEnum.Disable;
+					this.AutoDriveSteerControl = AutoDriveControlCommandEnum.Off;
 					return;
 
-				case AutoDriveSteerTypeEnum.MamNative:
-				case AutoDriveSteerTypeEnum.SmartAG1:
-				case AutoDriveSteerTypeEnum.HxgnNH:
-				case AutoDriveSteerTypeEnum.KeyaNH:
+				case AutoDriveSteerTypeEnum.Mam:
+				case AutoDriveSteerTypeEnum.IsoDanfoss:
+				case AutoDriveSteerTypeEnum.KubotaRobot:
+				case AutoDriveSteerTypeEnum.YamahaRobot:
 					break;
 
-				case AutoDriveSteerTypeEnum.Hxgn:
-				case AutoDriveSteerTypeEnum.Keya:
-				case AutoDriveSteerTypeEnum.Papenmeier:
+				case AutoDriveSteerTypeEnum.Hexagon:
+				case AutoDriveSteerTypeEnum.KeyaRevA:
+				case AutoDriveSteerTypeEnum.KeyaRevB:
 					if (!this.CheckAutoSteerCenterStatus())
 					{
 						// オートセンタリングの設定がまだ
-						this.AutoDriveSteerControl = AutoDriveControlCommandEnum.Disable;
+						this.AutoDriveSteerControl = AutoDriveControlCommandEnum.Off;
 						// Enableを要求された場合のみ、Toast表示する。
-						if (control == AutoDriveControlCommandEnum.Enable)
+						if (control == AutoDriveControlCommandEnum.On)
 						{
 							ShowToastMsg(GetResourceString(Resource.String.toast_msg_auto_steer_center_not_set));
 						}
 						return;
 					}
 
-					if (control == AutoDriveControlCommandEnum.Enable)
+					if (control == AutoDriveControlCommandEnum.On)
 					{
 						var refLine = this.GuidanceController.AutoDriveModule.RefLine;
 						if (refLine == null || !refLine.RefLineExists)
@@ -1499,13 +1499,13 @@ namespace Aid.AgriBusNavi
 									// 低速時は自動操舵を有効にしない
 									if (0.25 < GuidanceController.AutoDriveModule.MobileStatus.Velocity.L)
 									{
-										this.AutoDriveSteerControl = AutoDriveControlCommandEnum.Enable;
+										this.AutoDriveSteerControl = AutoDriveControlCommandEnum.On;
 										return;
 									}
 									ShowToastMsg(GetResourceString(Resource.String.toast_msg_auto_steer_low_speed));
 									return;
 								}
-								this.AutoDriveSteerControl = AutoDriveControlCommandEnum.Enable;
+								this.AutoDriveSteerControl = AutoDriveControlCommandEnum.On;
 								return;
 							}
 							else
@@ -1517,7 +1517,7 @@ namespace Aid.AgriBusNavi
 					}
 					else
 					{
-						this.AutoDriveSteerControl = AutoDriveControlCommandEnum.Disable;
+						this.AutoDriveSteerControl = AutoDriveControlCommandEnum.Off;
 					}
 					return;
 
@@ -1536,13 +1536,13 @@ namespace Aid.AgriBusNavi
 		{
 			if (this.AutoDriveSteerControl != this.CheckedAutoDriveSteerControl)
 			{
-				if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+				if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 				{
 					ShowToastMsg(GetResourceString(Resource.String.toast_msg_auto_steer_control_changed_to_enable));
 					this.SoundPoolPlay(this.SoundConfirmUp);
 				}
 
-				if (this.CheckedAutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+				if (this.CheckedAutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 				{
 					ShowToastMsg(GetResourceString(Resource.String.toast_msg_auto_steer_control_changed_to_disable));
 					this.SoundPoolPlay(this.SoundConfirmDown);
@@ -1555,12 +1555,12 @@ namespace Aid.AgriBusNavi
 		{
 			switch (this.AgriBusDevice.AutoDriveSteerType)
 			{
-				case AutoDriveSteerTypeEnum.Hxgn:
+				case AutoDriveSteerTypeEnum.Hexagon:
 					await this.CheckHxgnAlarmStatus(cancellationToken);
 					break;
 
-				case AutoDriveSteerTypeEnum.Keya:
-				case AutoDriveSteerTypeEnum.Papenmeier:
+				case AutoDriveSteerTypeEnum.KeyaRevA:
+				case AutoDriveSteerTypeEnum.KeyaRevB:
 					await this.CheckKeyaAlarmStatus(cancellationToken);
 					break;
 			}
@@ -1573,7 +1573,7 @@ namespace Aid.AgriBusNavi
 				if ((this.AgriBusDevice.HxgnSafetyFeedbackMessage.AlarmCode & 0x0004) > 0 &&
 					NaviSettings.CurrentAutoSteerSetting.HxgnOverrideThreshold < MinDistanceThresholdOfOnetask)
 				{
-					this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Disable);
+					this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
 					await AgriBusDevice.SendHxgnClearAlarmsMessage(cancellationToken);
 					ShowToastMsg(GetResourceString(Resource.String.toast_msg_lost_manual_steering_wheel_operation));
 				}
@@ -1593,7 +1593,7 @@ namespace Aid.AgriBusNavi
 		{
 			if (this.AgriBusDevice.AutoDriveSteerOverrideDetected)
 			{
-				this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Disable);
+				this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
 				// ユーザーが手動ハンドル操作したことを伝える
 				await AgriBusDevice.SendAutoDriveSteerCommands(cancellationToken, true);
 				ShowToastMsg(GetResourceString(Resource.String.toast_msg_lost_manual_steering_wheel_operation));
@@ -1604,7 +1604,7 @@ namespace Aid.AgriBusNavi
 		{
 			switch (this.AgriBusDevice.AutoDriveSteerType)
 			{
-				case AutoDriveSteerTypeEnum.Keya:
+				case AutoDriveSteerTypeEnum.KeyaRevA:
 					this.CheckKeyaEncoderStatus();
 					break;
 
@@ -1617,7 +1617,7 @@ namespace Aid.AgriBusNavi
 
 		private void CheckKeyaEncoderStatus()
 		{
-			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 			{
 				var limit = 1700;
 				float rawCountMin = this.AgriBusDevice.KeyaSteerStatus.EncoderRawCountMin * 36f / 1000f;
@@ -1648,7 +1648,7 @@ namespace Aid.AgriBusNavi
 
 		private void CheckAutoSteerGnssStatus()
 		{
-			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 			{
 				if (this.CurrentGnssStatus.GnssStatus != Aid.Navigation.GnssProperties.GnssStatusEnum.RtkInt)
 				{
@@ -1772,7 +1772,7 @@ namespace Aid.AgriBusNavi
 				{
 					switch (this.AgriBusDevice.NtripClientStatus.ConnectionStatus)
 					{
-						case NtripClientStatusMessage.ConnectionStatusEnum.Receiving:
+						case NtripClientStatusMessage.ConnectionStatusEnum.ReceivingData:
 						case NtripClientStatusMessage.ConnectionStatusEnum.Waiting:
 							break;
 						case NtripClientStatusMessage.ConnectionStatusEnum.Connecting:
@@ -1781,7 +1781,7 @@ namespace Aid.AgriBusNavi
 						case NtripClientStatusMessage.ConnectionStatusEnum.Disconnected:
 							ShowToastMsg(GetResourceString(Resource.String.toast_msg_gnss_connection_disconnected));
 							break;
-						case NtripClientStatusMessage.ConnectionStatusEnum.ConnectionLocked:
+						case NtripClientStatusMessage.ConnectionStatusEnum.Unauthorized:
 							ShowToastMsg(GetResourceString(Resource.String.toast_msg_gnss_connection_not_authorized));
 							break;
 						case NtripClientStatusMessage.ConnectionStatusEnum.LostModuleResource:
@@ -1814,7 +1814,7 @@ namespace Aid.AgriBusNavi
 			{
 				var sigStr = this.AgriBusDevice.CellularSignalStrength;
 				if (sigStr.HasValue &&
-					(sigStr.Value < ModemStatusMessage.SignalStrength.Fair ||
+					(sigStr.Value < ModemStatusMessage.SignalStrength.Ok ||
 						ModemStatusMessage.SignalStrength.Excellent < sigStr.Value))
 				{
 					this.CheckModemStatusErrorCounter++;
@@ -1981,7 +1981,7 @@ namespace Aid.AgriBusNavi
 		private uint CheckVehicleSpeedCounter { get; set; }
 		private void CheckVehicleSpeed()
 		{
-			if (this.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Mobet && this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+			if (this.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Mobet && this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 			{
 				if (GuidanceController.AutoDriveModule.MobileStatus.Velocity.L < 0.25)
 				{
@@ -2003,7 +2003,7 @@ namespace Aid.AgriBusNavi
 
 		private void CheckTurnGuidance()
 		{
-			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable && this.TurnGuidanceController.IsTurning)
+			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On && this.TurnGuidanceController.IsTurning)
 			{
 				this.CheckTurnGuidanceCounter++;
 				switch (this.TurnGuidanceController.TurnDirection)
@@ -2078,7 +2078,7 @@ namespace Aid.AgriBusNavi
 
 					var gnssSource = this.NaviSettings.CurrentGnssSetting.GnssSource;
 
-					if (gnssSource == GnssSourceEnum.Mfarm && this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+					if (gnssSource == GnssSourceEnum.Mfarm && this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 					{
 						var simulatedTractorModule = GuidanceController.SimulatedTractorModule;
 
@@ -2113,43 +2113,43 @@ namespace Aid.AgriBusNavi
 						switch (this.AgriBusDevice.AutoDriveSteerType)
 						{
 							case AutoDriveSteerTypeEnum.None:       // 自動操舵は機能しない（自動操舵の操作スイッチで状態を変更は可能だが、無効にしておく）
-								this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Disable);
+								this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
 								this.AgriBusDevice.IsSendedHxgnOverrideGainMessage = false;
 								break;
 
-							case AutoDriveSteerTypeEnum.MamNative:
+							case AutoDriveSteerTypeEnum.Mam:
 								await this.AutoDriveTaskMAM(refLine, cancellationToken);
 								break;
 
-							case AutoDriveSteerTypeEnum.Hxgn:
-								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.Hxgn, refLine, cancellationToken);
+							case AutoDriveSteerTypeEnum.Hexagon:
+								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.Hexagon, refLine, cancellationToken);
 								await AgriBusDevice.SendAutoDriveSteerCommands(cancellationToken, false);
 								await AgriBusDevice.SendHxgnOverrideGainMessage(cancellationToken);
 								break;
 
-							case AutoDriveSteerTypeEnum.SmartAG1:
-								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.SmartAG1, refLine, cancellationToken);
+							case AutoDriveSteerTypeEnum.IsoDanfoss:
+								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.IsoDanfoss, refLine, cancellationToken);
 								await AgriBusDevice.SendAutoDriveSteerCommands(cancellationToken, false);
 								break;
 
-							case AutoDriveSteerTypeEnum.Keya:
-								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.Keya, refLine, cancellationToken);
+							case AutoDriveSteerTypeEnum.KeyaRevA:
+								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.KeyaRevA, refLine, cancellationToken);
 								await AgriBusDevice.SendAutoDriveSteerCommands(cancellationToken, false);
 								break;
 
-							case AutoDriveSteerTypeEnum.Papenmeier:
-								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.Papenmeier, refLine, cancellationToken);
+							case AutoDriveSteerTypeEnum.KeyaRevB:
+								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.KeyaRevB, refLine, cancellationToken);
 								await AgriBusDevice.SendAutoDriveSteerCommands(cancellationToken, false);
 								break;
 
-							case AutoDriveSteerTypeEnum.HxgnNH:
-								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.HxgnNH, refLine, cancellationToken);
+							case AutoDriveSteerTypeEnum.KubotaRobot:
+								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.KubotaRobot, refLine, cancellationToken);
 								this.AutoDriveTask(refLine);
 								await AgriBusDevice.SendAutoDriveCommands(cancellationToken);
 								break;
 
-							case AutoDriveSteerTypeEnum.KeyaNH:
-								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.KeyaNH, refLine, cancellationToken);
+							case AutoDriveSteerTypeEnum.YamahaRobot:
+								await this.AutoDriveSteerTask(elapsedTime, AutoDriveSteerTypeEnum.YamahaRobot, refLine, cancellationToken);
 								this.AutoDriveTask(refLine);
 								await AgriBusDevice.SendAutoDriveCommands(cancellationToken);
 								break;
@@ -2160,7 +2160,7 @@ namespace Aid.AgriBusNavi
 					}
 					else
 					{
-						this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Disable);
+						this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
 
 						try
 						{
@@ -2198,7 +2198,7 @@ namespace Aid.AgriBusNavi
 			this.GuidanceController.AutoDriveModule.SteeringAnglePGainAdjustment = 1;
 
 			// 操舵角フィルタ用
-			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 			{
 				if (this.LastUtmPointAutoSteerIsOn.HasValue)
 				{
@@ -2225,7 +2225,7 @@ namespace Aid.AgriBusNavi
 			}
 
 			// 直進区間の操舵角フィルタ用
-			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Disable)
+			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Off)
 			{
 				if (this.LastUtmPointAutoSteerIsOff.HasValue)
 				{
@@ -2274,7 +2274,7 @@ namespace Aid.AgriBusNavi
 					if (CheckAutoSteerCenterStatus() == false)
 					{
 						var adjustableEstimatedSteerAngleLowPassDistanceRatio = EstimatedSteerAngleFromGyroLowPassRatio;
-						if ((this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Disable) &&
+						if ((this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Off) &&
 							(adjustableEstimatedSteerAngleLowPassDistanceRatio < this.DistanceAutoSteerIsOff))
 						{
 							if (this.CenterAutoAdjustmentAngle.HasValue)
@@ -2317,12 +2317,12 @@ namespace Aid.AgriBusNavi
 				{
 					switch (this.AutoDriveSteerControl)
 					{
-						case AutoDriveControlCommandEnum.Disable:
-							this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Enable);
+						case AutoDriveControlCommandEnum.Off:
+							this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
 							break;
 
-						case AutoDriveControlCommandEnum.Enable:
-							this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Disable);
+						case AutoDriveControlCommandEnum.On:
+							this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
 							break;
 					}
 				}
@@ -2354,7 +2354,7 @@ namespace Aid.AgriBusNavi
 								targetAngle = this.GuidanceController.AutoDriveModule.GetSteeringAngleTargetValue(false, autodriveHelpSteer, false).Value;
 
 								// PD制御
-								if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+								if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 								{
 									if (this.EstimatedSteerAngleFromGyro != null &&
 										0.0277f < velocity)
@@ -2395,17 +2395,17 @@ namespace Aid.AgriBusNavi
 						(byte)(this.NaviSettings.CurrentAutoSteerSetting.ParamDGain * 250), 0, 250);
 					keyaOverrideTh_ = (byte)this.NaviSettings.CurrentAutoSteerSetting.KeyaOverrideThreshold;
 
-					control_ = this.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable;
+					control_ = this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On;
 					motorSteerAngle_ = targetAngle;
 					motorSteerAngleCenterDrift_ = (float)this.GuidanceController.AutoDriveModule.GainedOffsetIntegral;
 				}
 				else
 				{
-					this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Disable);
+					this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
 
 					// Default値設定
 					steerType_ = steerType;
-					steerControlCmd_ = AutoDriveControlCommandEnum.Disable;
+					steerControlCmd_ = AutoDriveControlCommandEnum.Off;
 					steerAngle_ = 0.0f;
 					centerDrift_ = 0.0f;
 					curvature_ = 0.0f;
@@ -2464,20 +2464,20 @@ namespace Aid.AgriBusNavi
 				switch (this.GuidanceController.AutoDriveModule.GearPosition.TargetValue.Value)
 				{
 					case -1:    // 後進ギア
-						dir = AutoDriveDirectionEnum.Rev;
+						dir = AutoDriveDirectionEnum.Backward;
 						spd = (float)(this.NaviSettings.CurrentAutoSteerSetting.VehicleSpeedOnMoving *
 							this.NaviSettings.CurrentAutoSteerSetting.VehicleSpeedRatioOnBackward);
 						break;
 
 					case 0:     // ニュートラルギア
-						dir = AutoDriveDirectionEnum.Stop;
+						dir = AutoDriveDirectionEnum.Neutral;
 						// 操舵と車速を停止指令。
 						sa = 0f;
 						cv = 0f;
 						break;
 
 					case 1:     // 前進ギア
-						dir = AutoDriveDirectionEnum.Fwd;
+						dir = AutoDriveDirectionEnum.Forward;
 						switch (this.GuidanceController.AutoDriveModule.ImplementSwitch.TargetValue.Value)
 						{
 							case 0: // 作業OFF中
@@ -2489,7 +2489,7 @@ namespace Aid.AgriBusNavi
 								break;
 
 							default:    // 作業状態不明なら停止指令
-								dir = AutoDriveDirectionEnum.Stop;
+								dir = AutoDriveDirectionEnum.Neutral;
 								sa = 0f;
 								cv = 0f;
 								break;
@@ -2497,7 +2497,7 @@ namespace Aid.AgriBusNavi
 						break;
 
 					default:        // ギア信号不明（非正規の目標値）なら停止指令
-						dir = AutoDriveDirectionEnum.Stop;
+						dir = AutoDriveDirectionEnum.Neutral;
 						sa = 0f;
 						cv = 0f;
 						break;
@@ -2588,11 +2588,11 @@ namespace Aid.AgriBusNavi
 
 			if (this.AgriBusDevice.MamSteerActivated)
 			{
-				this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Enable);
+				this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
 			}
 			else
 			{
-				this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Disable);
+				this.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
 			}
 
 			// 操舵角目標値のPIDのprop値を感度設定に合わせて調整
@@ -2656,8 +2656,8 @@ namespace Aid.AgriBusNavi
 			sa = sta ?? 0;
 			vs = 0;
 
-			sc = MamRobotCommandMessage.SwitchControlStateEnum.ControlEnabled;
-			pb = MamRobotCommandMessage.SwitchControlStateEnum.SignalInvalid;
+			sc = MamRobotCommandMessage.SwitchControlStateEnum.On;
+			pb = MamRobotCommandMessage.SwitchControlStateEnum.NoControl;
 			nv = MamRobotCommandMessage.RobotControlStatusEnum.Ready;
 
 			switch (this.GuidanceController.AutoDriveModule.GearPosition.TargetValue)
@@ -2687,26 +2687,26 @@ namespace Aid.AgriBusNavi
 			{
 				case 0:
 					// 作業OFF
-					im = MamRobotCommandMessage.SwitchControlStateEnum.ControlDisabled;
+					im = MamRobotCommandMessage.SwitchControlStateEnum.Off;
 					break;
 
 				case 1:
 					// 作業ON
-					im = MamRobotCommandMessage.SwitchControlStateEnum.ControlEnabled;
+					im = MamRobotCommandMessage.SwitchControlStateEnum.On;
 					break;
 
 				case null:
 					break;
 
 				default:
-					im = MamRobotCommandMessage.SwitchControlStateEnum.SignalInvalid;
+					im = MamRobotCommandMessage.SwitchControlStateEnum.NoControl;
 					break;
 			}
 
 			// RTK Fixでなければエラー。
 			if (CurrentGnssStatus.GnssStatus != Aid.Navigation.GnssProperties.GnssStatusEnum.RtkInt)
 			{
-				nv = MamRobotCommandMessage.RobotControlStatusEnum.NoRtkFix;
+				nv = MamRobotCommandMessage.RobotControlStatusEnum.AutoModeErrorGnss;
 			}
 
 			// 参照線がない場合はエラー。
@@ -2736,7 +2736,7 @@ namespace Aid.AgriBusNavi
 
 			lock (this.AgriBusDevice.AutoDriveSteerCommmnd.SyncRoot)
 			{
-				this.AgriBusDevice.AutoDriveSteerCommmnd.SteerType = AutoDriveSteerTypeEnum.MamNative;
+				this.AgriBusDevice.AutoDriveSteerCommmnd.SteerType = AutoDriveSteerTypeEnum.Mam;
 				this.AgriBusDevice.AutoDriveSteerCommmnd.SteerControlCommand = AutoDriveSteerControl;
 			}
 
@@ -3965,7 +3965,7 @@ namespace Aid.AgriBusNavi
 			this.GnssCorrectionClient = null;
 		}
 
-		public async Task OnRtcmMessageReceived(Aid.Messages.Rtcm.RtcmMessage rtcmMessage)
+		public async Task OnRtcmMessageReceived(Aid.Rtcm.RtcmMessage rtcmMessage)
 		{
 			switch (this.NaviSettings.CurrentGnssSetting.GnssSource)
 			{

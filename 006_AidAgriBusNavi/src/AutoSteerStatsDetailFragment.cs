@@ -122,25 +122,25 @@ namespace Aid.AgriBusNavi
                     string steerType = "";
                     switch (NaviService.AgriBusDevice.AutoDriveSteerType)
                     {
-                        case AutoDriveSteerTypeEnum.Type_M:
+                        case AutoDriveSteerTypeEnum.Mam:
                             steerType = "AutoSteer/M";
                             break;
-                        case AutoDriveSteerTypeEnum.Type_H:
+                        case AutoDriveSteerTypeEnum.Hexagon:
                             steerType = "AutoSteer/H";
                             break;
-                        case AutoDriveSteerTypeEnum.Type_I:
+                        case AutoDriveSteerTypeEnum.IsoDanfoss:
                             steerType = "AutoSteer/I";
                             break;
-                        case AutoDriveSteerTypeEnum.Type_K_RevA:
+                        case AutoDriveSteerTypeEnum.KeyaRevA:
                             steerType = "AutoSteer/K Rev.A";
                             break;
-						case AutoDriveSteerTypeEnum.Type_K_RevB:
+						case AutoDriveSteerTypeEnum.KeyaRevB:
 							steerType = "AutoSteer/K Rev.B";
 							break;
-						case AutoDriveSteerTypeEnum.Type_K_Robot:
+						case AutoDriveSteerTypeEnum.KubotaRobot:
 							steerType = "AutoSteer/K Robot";
 							break;
-						case AutoDriveSteerTypeEnum.Type_Y_Robot:
+						case AutoDriveSteerTypeEnum.YamahaRobot:
 							steerType = "AutoSteer/Y Robot";
 							break;
 					}
@@ -164,7 +164,7 @@ namespace Aid.AgriBusNavi
             {
 				if (NaviService?.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected)
 				{
-					if (NaviService?.AutoDriveSteerControl == AutoDriveControlCommandEnum.Start)
+					if (NaviService?.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 					{
 						ControlText.Text = NaviApplication.NaviFormActivity?.GetString(Resource.String.label_control);
 						ControlText.SetTextColor(PosiColor);
@@ -193,9 +193,9 @@ namespace Aid.AgriBusNavi
                     // type shows "---".
                     switch (NaviService?.AgriBusDevice.AutoDriveSteerType)
                     {
-                        case AutoDriveSteerTypeEnum.Type_H:
-                        case AutoDriveSteerTypeEnum.Type_K_RevA:
-                        case AutoDriveSteerTypeEnum.Type_K_RevB:
+                        case AutoDriveSteerTypeEnum.Hexagon:
+                        case AutoDriveSteerTypeEnum.KeyaRevA:
+                        case AutoDriveSteerTypeEnum.KeyaRevB:
                             if (NaviService?.CheckAutoSteerCenterStatus() == true)
                             {
                                 SteerCenterText.Text = NaviApplication.NaviFormActivity?.GetString(Resource.String.label_centereda);
@@ -228,7 +228,7 @@ namespace Aid.AgriBusNavi
 				if (NaviService?.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected)
 				{
                     // Alarm details are read only for type H units; other types show "---".
-                    if (NaviService.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.Type_H) 
+                    if (NaviService.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.Hexagon) 
                     {
                         HxgnAlarmStatus();
                     }

@@ -67,7 +67,7 @@ namespace Aid.AgriBusNavi
                 case GnssStatusEnum.CORRECT_SUCCEED:
                     // Only STATUS_HEADING_OK_HIGH picks the high variant; every other heading
                     // status, including its default value, shows the low icon.
-                    if (this.GPlusHeadingStatus == GnssMblStatusEnum.STATUS_HEADING_OK_HIGH)
+                    if (this.GPlusHeadingStatus == GnssMblStatusEnum.Fixed)
                     {
                         this.SetImageResource(Resource.Drawable.gnss_correct_success_high_icon);
                     }
@@ -78,7 +78,7 @@ namespace Aid.AgriBusNavi
                     break;
                 // Simulation reuses the invalid icon family and splits only by heading quality.
                 case GnssStatusEnum.SIMULATION:
-                    if (this.GPlusHeadingStatus == GnssMblStatusEnum.STATUS_HEADING_OK_HIGH)
+                    if (this.GPlusHeadingStatus == GnssMblStatusEnum.Fixed)
                     {
                         this.SetImageResource(Resource.Drawable.gnss_invalid_high_icon);
                     }

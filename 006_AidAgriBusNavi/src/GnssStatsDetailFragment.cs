@@ -827,7 +827,7 @@ namespace Aid.AgriBusNavi
                 resId = Resource.String.ACCURACY;
                 // "#.#" drops a trailing zero and any leading zero, so 2.0 is shown as "2 cm" and
                 // 0.5 as ".5 cm". With a heading fix the text gets " / Heading".
-                text = (accuracyCentimetre != null ? (this.NaviService.AgriBusDevice.HeadingStatus == GnssMblStatusEnum.Yes ? string.Format("{0:#.#} cm / Heading", accuracyCentimetre) : string.Format("{0:#.#} cm", accuracyCentimetre)) : "--- cm");
+                text = (accuracyCentimetre != null ? (this.NaviService.AgriBusDevice.HeadingStatus == GnssMblStatusEnum.Fixed ? string.Format("{0:#.#} cm / Heading", accuracyCentimetre) : string.Format("{0:#.#} cm", accuracyCentimetre)) : "--- cm");
 
                 this.SetAccuracyTextColor(accuracyCentimetre);
             }
@@ -966,7 +966,7 @@ namespace Aid.AgriBusNavi
 
 						if (!isVeldatraServer)
 						{
-							bool mp = (this.NaviService.AgriBusDevice.NtripClientStatus.MountpointStatus == NtripClientStatusMessage.MountpointStatusEnum.Valid);
+							bool mp = (this.NaviService.AgriBusDevice.NtripClientStatus.MountpointStatus == NtripClientStatusMessage.MountpointStatusEnum.Online);
 							this.MountPointText2.Text = string.IsNullOrEmpty(this.NaviService.AgriBusDevice.NtripClientStatus.Mountpoint) == false ? this.NaviService.AgriBusDevice.NtripClientStatus.Mountpoint : "";
 							this.MountPointText2.SetTextColor(mp ? this.PosiColor : this.NegaColor);
 							this.MountPointText3.Text = mp ? "(Online)" : "(Offline)";
@@ -990,7 +990,7 @@ namespace Aid.AgriBusNavi
 								this.CorrectionDataText2.SetTextColor(this.PosiColor);
 								this.CorrectionDataText3.SetTextColor(this.PosiColor);
 								break;
-							case NtripClientStatusMessage.ConnectionStatusEnum.AuthenticationError:
+							case NtripClientStatusMessage.ConnectionStatusEnum.Unauthorized:
 								this.CorrectionDataText2.Text = this.GetText(Resource.String.AUTH_ERROR);
 								this.CorrectionDataText2.SetTextColor(this.NegaColor);
 								this.CorrectionDataText3.SetTextColor(this.NegaColor);
@@ -1002,7 +1002,7 @@ namespace Aid.AgriBusNavi
 								this.CorrectionDataText2.SetTextColor(this.NegaColor);
 								this.CorrectionDataText3.SetTextColor(this.NegaColor);
 								break;
-							case NtripClientStatusMessage.ConnectionStatusEnum.Timeout:
+							case NtripClientStatusMessage.ConnectionStatusEnum.ConnectionTimeout:
 								this.CorrectionDataText2.Text = "Connection timeout";
 								this.CorrectionDataText2.SetTextColor(this.NegaColor);
 								this.CorrectionDataText3.SetTextColor(this.NegaColor);

@@ -1430,11 +1430,11 @@ namespace Aid.AgriBusNavi
                             GnssMblStatusEnum? mblStatus = NaviApplication.NaviService?.AgriBusDevice?.HeadingStatus;
                             // During RTK the icon variant flags a moving-baseline heading error
                             // from the device.
-                            id = mblStatus == GnssMblStatusEnum.Error ? Resource.Drawable.ic_gps_float_nz : Resource.Drawable.ic_gps_float_24;
+                            id = mblStatus == GnssMblStatusEnum.None ? Resource.Drawable.ic_gps_float_nz : Resource.Drawable.ic_gps_float_24;
                             break;
                         case GnssProperties.GnssStatusEnum.RtkFix:
                             GnssMblStatusEnum? mblStatus2 = NaviApplication.NaviService?.AgriBusDevice?.HeadingStatus;
-                            id = mblStatus2 == GnssMblStatusEnum.Error ? Resource.Drawable.ic_round_gps_fixed_green_nz_24 : Resource.Drawable.ic_round_gps_fixed_green_24;
+                            id = mblStatus2 == GnssMblStatusEnum.None ? Resource.Drawable.ic_round_gps_fixed_green_nz_24 : Resource.Drawable.ic_round_gps_fixed_green_24;
                             break;
                     }
                 }

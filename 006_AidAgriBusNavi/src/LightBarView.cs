@@ -62,7 +62,7 @@ namespace Aid.AgriBusNavi
         /// </summary>
         public bool IsValid { get; set; }
 
-        public Messages.AgriBus.GnssMblStatusEnum GPlusHeadingStatus { get; set; }
+        public AgriBusCore.GnssMblStatusEnum GPlusHeadingStatus { get; set; }
         public GnssProperties.GnssStatusEnum GnssStatus { get; set; }
         public int GnssNumOfSats { get; set; }
         public AccuracyTypeEnum GnssAccuracyType { get; set; }
@@ -843,16 +843,16 @@ namespace Aid.AgriBusNavi
 
             switch (GPlusHeadingStatus)
             {
-                case Messages.AgriBus.GnssMblStatusEnum.Error:
+                case AgriBusCore.GnssMblStatusEnum.None:
                     format = string.Format("{0}", "{0}");
                     break;
-                case Messages.AgriBus.GnssMblStatusEnum.Ready:
+                case AgriBusCore.GnssMblStatusEnum.Diff:
                     format = string.Format("{0}", "{0}");
                     break;
-                case Messages.AgriBus.GnssMblStatusEnum.Moving:
+                case AgriBusCore.GnssMblStatusEnum.Float:
                     format = string.Format("{0}", "{0}");
                     break;
-                case Messages.AgriBus.GnssMblStatusEnum.Headed:
+                case AgriBusCore.GnssMblStatusEnum.Fixed:
                     format = string.Format("{0}", "H / {0}");
                     break;
                 default:

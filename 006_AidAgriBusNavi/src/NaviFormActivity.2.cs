@@ -481,7 +481,7 @@ namespace Aid.AgriBusNavi
 			{
 				return;
 			}
-			if (NaviService.AutoDriveSteerConnectionStatus != Aid.Messages.AgriBus.AutoDriveConnectionStatusEnum.Connected)
+			if (NaviService.AutoDriveSteerConnectionStatus != Aid.AgriBusCore.AutoDriveConnectionStatusEnum.Connected)
 			{
 				return;
 			}
@@ -642,7 +642,7 @@ namespace Aid.AgriBusNavi
 					AutoSteerBtnBase.Visibility = ViewStates.Visible;
 				}
 				AutoSteerConnectedView.Visibility =
-					(NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Auto) ?
+					(NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On) ?
 					ViewStates.Visible : ViewStates.Gone;
 				AutoSteerConnectedView.Invalidate();
 

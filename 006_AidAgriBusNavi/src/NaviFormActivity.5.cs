@@ -713,16 +713,16 @@ namespace Aid.AgriBusNavi
                     // guidance is the active command.
                     switch (NaviService.AutoDriveSteerConnectionStatus)
                     {
-                        case AutoDriveConnectionStatusEnum.Disconnected:
+                        case AutoDriveConnectionStatusEnum.NoConnection:
                             GuidanceAutoSteerButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                             GuidanceAutoSteerButtonHandler.ContinuousBlinking = false;
                             break;
-                        case AutoDriveConnectionStatusEnum.Waiting:
+                        case AutoDriveConnectionStatusEnum.NotReady:
                             GuidanceAutoSteerButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                             GuidanceAutoSteerButtonHandler.ContinuousBlinking = false;
                             break;
                         case AutoDriveConnectionStatusEnum.Connected:
-                            if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.RefLineGuidance)
+                            if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                             {
                                 GuidanceAutoSteerButtonHandler.State = ImageButtonHandler.ButtonState.Normal;
                                 GuidanceAutoSteerButtonHandler.ContinuousBlinking = true;
@@ -733,7 +733,7 @@ namespace Aid.AgriBusNavi
                                 GuidanceAutoSteerButtonHandler.ContinuousBlinking = false;
                             }
                             break;
-                        case AutoDriveConnectionStatusEnum.OutOfRange:
+                        case AutoDriveConnectionStatusEnum.Error:
                             GuidanceAutoSteerButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                             GuidanceAutoSteerButtonHandler.ContinuousBlinking = false;
                             break;

@@ -346,7 +346,7 @@ namespace Aid.AgriBusNavi
                 if ( NaviService.CurrentDeviceFwVersionG2Esp < needVersion && NaviService.CurrentDeviceFwVersionG2Esp != 0 )
                 {
                     ShowDeviceFwNeedUpdateDialog ( "AgriBus-G2" );
-                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
                     NaviService.NeedUpdateG2Esp = true;
                 }
                 else
@@ -360,7 +360,7 @@ namespace Aid.AgriBusNavi
                 if ( NaviService.CurrentDeviceFwVersionG2Nxp < needVersion && NaviService.CurrentDeviceFwVersionG2Nxp != 0 )
                 {
                     ShowDeviceFwNeedUpdateDialog ( "AgriBus-G2" );
-                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
                     NaviService.NeedUpdateG2Nxp = true;
                 }
                 else
@@ -377,7 +377,7 @@ namespace Aid.AgriBusNavi
                 if ( NaviService.CurrentDeviceFwVersionGMiniR < needVersion && NaviService.CurrentDeviceFwVersionGMiniR != 0 )
                 {
                     ShowDeviceFwNeedUpdateDialog ( "AgriBus-GMiniR" );
-                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
                     NaviService.NeedUpdateGMiniR = true;
                 }
                 else
@@ -542,7 +542,7 @@ namespace Aid.AgriBusNavi
             // A prompt is raised only while driving with a status other than FIX. In every other
             // state an open prompt is dismissed, so the prompt closes by itself once FIX returns
             // or driving stops.
-            if ( NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Drive )
+            if ( NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On )
             {
                 if ( NaviService.CurrentGnssStatus.GnssStatus != GnssProperties.GnssStatusEnum.FIX )
                 {
@@ -564,7 +564,7 @@ namespace Aid.AgriBusNavi
                     // OK押下時の動作を設定
                     dialogBuilder.SetPositiveButton ( Android.Resource.String.Ok, ( _sender, _e ) =>
                     {
-                        NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                        NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
                     } );
 
                     RunOnUiThread ( ( ) =>
@@ -846,7 +846,7 @@ namespace Aid.AgriBusNavi
             {
 
                 NaviService.GuidanceController.AutoDriveModule.RefLine = BeforeStartNaviFormActivity.RestartingRefLineOldModel;
-                NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
 
                 // 直近参照線として日時を更新
                 var refLineItem = NaviService.FirestoreService.CachedRefLineItemDocuments.Where ( item => item.Props.Id == NaviService.RestartingRefLineDocumentId ).FirstOrDefault ( );

@@ -324,7 +324,7 @@ namespace Aid.AgriBusNavi
                 // The line is handed to the module before steering is started, so the start
                 // command acts on the new line.
                 NaviService.GuidanceController.AutoDriveModule.RefLine = DisplayedRefLine;
-                NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Start);
+                NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
                 UpdateCurrentRefLineStatus();
                 // updated のprops更新
                 var target = NaviService.FirestoreService.CachedRefLineItemDocuments.Where(item => item.Props.Id == DisplayedRefLine.ModuleKey).FirstOrDefault();

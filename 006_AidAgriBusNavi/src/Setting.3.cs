@@ -76,28 +76,28 @@ namespace Aid.AgriBusNavi
             // off, 1 is independent without eco, 2 is independent with eco, 3 is combined without
             // eco and 4 is combined with eco. Any other combination stays at 0. SaveAutoDriveValue
             // must use the same order.
-            if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEngagementCommandOnWorking == AutoDrivePtoEngagementCommandEnum.OFF)
+            if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEngagementCommandOnWorking == AutoDrivePtoEngagementCommandEnum.Disengaged)
             {
                 this.AutoDriveRearPtoCommandOnWorkingSpinnerCheckedItemId = 0;
             }
-            else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoModeCommandOnWorking == AutoDrivePtoModeCommandEnum.Independent)
+            else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoModeCommandOnWorking == AutoDrivePtoModeCommandEnum.Rpm540)
             {
-                if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnWorking == AutoDrivePtoEcoModeCommandEnum.Off)
+                if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnWorking == AutoDrivePtoEcoModeCommandEnum.Disengaged)
                 {
                     this.AutoDriveRearPtoCommandOnWorkingSpinnerCheckedItemId = 1;
                 }
-                else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnWorking == AutoDrivePtoEcoModeCommandEnum.On)
+                else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnWorking == AutoDrivePtoEcoModeCommandEnum.Engaged)
                 {
                     this.AutoDriveRearPtoCommandOnWorkingSpinnerCheckedItemId = 2;
                 }
             }
-            else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoModeCommandOnWorking == AutoDrivePtoModeCommandEnum.Combined)
+            else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoModeCommandOnWorking == AutoDrivePtoModeCommandEnum.Rpm1000)
             {
-                if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnWorking == AutoDrivePtoEcoModeCommandEnum.Off)
+                if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnWorking == AutoDrivePtoEcoModeCommandEnum.Disengaged)
                 {
                     this.AutoDriveRearPtoCommandOnWorkingSpinnerCheckedItemId = 3;
                 }
-                else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnWorking == AutoDrivePtoEcoModeCommandEnum.On)
+                else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnWorking == AutoDrivePtoEcoModeCommandEnum.Engaged)
                 {
                     this.AutoDriveRearPtoCommandOnWorkingSpinnerCheckedItemId = 4;
                 }
@@ -108,28 +108,28 @@ namespace Aid.AgriBusNavi
             // PTO on moving
             this.AutoDriveRearPtoCommandOnMovingSpinnerCheckedItemId = 0;
             // Same mapping to a spinner index as for the working PTO command above.
-            if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEngagementCommandOnMoving == AutoDrivePtoEngagementCommandEnum.OFF)
+            if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEngagementCommandOnMoving == AutoDrivePtoEngagementCommandEnum.Disengaged)
             {
                 this.AutoDriveRearPtoCommandOnMovingSpinnerCheckedItemId = 0;
             }
-            else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoModeCommandOnMoving == AutoDrivePtoModeCommandEnum.Independent)
+            else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoModeCommandOnMoving == AutoDrivePtoModeCommandEnum.Rpm540)
             {
-                if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnMoving == AutoDrivePtoEcoModeCommandEnum.Off)
+                if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnMoving == AutoDrivePtoEcoModeCommandEnum.Disengaged)
                 {
                     this.AutoDriveRearPtoCommandOnMovingSpinnerCheckedItemId = 1;
                 }
-                else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnMoving == AutoDrivePtoEcoModeCommandEnum.On)
+                else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnMoving == AutoDrivePtoEcoModeCommandEnum.Engaged)
                 {
                     this.AutoDriveRearPtoCommandOnMovingSpinnerCheckedItemId = 2;
                 }
             }
-            else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoModeCommandOnMoving == AutoDrivePtoModeCommandEnum.Combined)
+            else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoModeCommandOnMoving == AutoDrivePtoModeCommandEnum.Rpm1000)
             {
-                if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnMoving == AutoDrivePtoEcoModeCommandEnum.Off)
+                if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnMoving == AutoDrivePtoEcoModeCommandEnum.Disengaged)
                 {
                     this.AutoDriveRearPtoCommandOnMovingSpinnerCheckedItemId = 3;
                 }
-                else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnMoving == AutoDrivePtoEcoModeCommandEnum.On)
+                else if (NaviService.NaviSettings.CurrentAutoSteerSetting.RearPtoEcoModeCommandOnMoving == AutoDrivePtoEcoModeCommandEnum.Engaged)
                 {
                     this.AutoDriveRearPtoCommandOnMovingSpinnerCheckedItemId = 4;
                 }
@@ -165,71 +165,71 @@ namespace Aid.AgriBusNavi
 
             // These defaults are the "off" spinner entry. They also apply when the selected id
             // matches no case.
-            AutoDrivePtoEngagementCommandEnum rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.OFF;
-            AutoDrivePtoModeCommandEnum rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.NoAction;
-            AutoDrivePtoEcoModeCommandEnum rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Off;
+            AutoDrivePtoEngagementCommandEnum rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.Disengaged;
+            AutoDrivePtoModeCommandEnum rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.DontCare;
+            AutoDrivePtoEcoModeCommandEnum rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Disengaged;
 
             // The case numbers must match the spinner index mapping in SetAutoDriveValue.
             switch (this.AutoDriveRearPtoCommandOnWorkingSpinner.SelectedItemId)
             {
                 case 0:
-                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.OFF;
-                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.NoAction;
-                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Off;
+                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.Disengaged;
+                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.DontCare;
+                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Disengaged;
                     break;
                 case 1:
-                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.On;
-                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.Independent;
-                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Off;
+                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.Engaged;
+                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.Rpm540;
+                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Disengaged;
                     break;
                 case 2:
-                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.On;
-                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.Independent;
-                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.On;
+                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.Engaged;
+                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.Rpm540;
+                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Engaged;
                     break;
                 case 3:
-                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.On;
-                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.Combined;
-                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Off;
+                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.Engaged;
+                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.Rpm1000;
+                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Disengaged;
                     break;
                 case 4:
-                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.On;
-                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.Combined;
-                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.On;
+                    rearPtoEngagementCommandOnWorking = AutoDrivePtoEngagementCommandEnum.Engaged;
+                    rearPtoModeCommandOnWorking = AutoDrivePtoModeCommandEnum.Rpm1000;
+                    rearPtoEcoModeCommandOnWorking = AutoDrivePtoEcoModeCommandEnum.Engaged;
                     break;
             }
 
             // Same defaults and case mapping as for the working PTO command.
-            AutoDrivePtoEngagementCommandEnum rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.OFF;
-            AutoDrivePtoModeCommandEnum rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.NoAction;
-            AutoDrivePtoEcoModeCommandEnum rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Off;
+            AutoDrivePtoEngagementCommandEnum rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.Disengaged;
+            AutoDrivePtoModeCommandEnum rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.DontCare;
+            AutoDrivePtoEcoModeCommandEnum rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Disengaged;
 
             switch (this.AutoDriveRearPtoCommandOnMovingSpinner.SelectedItemId)
             {
                 case 0:
-                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.OFF;
-                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.NoAction;
-                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Off;
+                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.Disengaged;
+                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.DontCare;
+                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Disengaged;
                     break;
                 case 1:
-                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.On;
-                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.Independent;
-                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Off;
+                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.Engaged;
+                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.Rpm540;
+                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Disengaged;
                     break;
                 case 2:
-                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.On;
-                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.Independent;
-                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.On;
+                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.Engaged;
+                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.Rpm540;
+                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Engaged;
                     break;
                 case 3:
-                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.On;
-                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.Combined;
-                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Off;
+                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.Engaged;
+                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.Rpm1000;
+                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Disengaged;
                     break;
                 case 4:
-                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.On;
-                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.Combined;
-                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.On;
+                    rearPtoEngagementCommandOnMoving = AutoDrivePtoEngagementCommandEnum.Engaged;
+                    rearPtoModeCommandOnMoving = AutoDrivePtoModeCommandEnum.Rpm1000;
+                    rearPtoEcoModeCommandOnMoving = AutoDrivePtoEcoModeCommandEnum.Engaged;
                     break;
             }
 

@@ -25,7 +25,7 @@ namespace Aid.AgriBusNavi
         {
             // Calibration needs a live steering connection. Without one the user gets a toast and
             // nothing else happens.
-            if (NaviService.AutoDriveSteerConnectionStatus != AutoDriveConnectionStatusEnum.OK)
+            if (NaviService.AutoDriveSteerConnectionStatus != AutoDriveConnectionStatusEnum.Connected)
             {
                 NaviService.ShowToastMsg(NaviFormActivity.GetString(Resource.String.navi_errormes32));
                 return;

@@ -57,7 +57,7 @@ namespace Aid.AgriBusNavi
 
             // Both branches show the caution message. When the auto-drive link reports
             // DscConnected, a second caution string is appended after a space.
-            if (NaviService.AgriBusDevice.AutoDriveConnectionStatus == AutoDriveConnectionStatusEnum.DscConnected)
+            if (NaviService.AgriBusDevice.AutoDriveConnectionStatus == AutoDriveConnectionStatusEnum.Connected)
             {
                 var cautionAdv = string.Concat(
                     NaviFormActivity.GetString(Resource.String.Description_Setting_Smoothing_Log_RtkFixed),

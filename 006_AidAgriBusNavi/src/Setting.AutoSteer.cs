@@ -156,32 +156,32 @@ namespace Aid.AgriBusNavi
                         AutoSteerTypeSpinnerCheckedItemId = 0;
                         break;
                     }
-                case AutoDriveSteerTypeEnum.HexagonSteering:
+                case AutoDriveSteerTypeEnum.Hexagon:
                     {
                         AutoSteerTypeSpinnerCheckedItemId = 1;
                         break;
                     }
-                case AutoDriveSteerTypeEnum.KeyaOS:
+                case AutoDriveSteerTypeEnum.KeyaRevA:
                     {
                         AutoSteerTypeSpinnerCheckedItemId = 2;
                         break;
                     }
-                case AutoDriveSteerTypeEnum.KeyaOSrevB:
+                case AutoDriveSteerTypeEnum.KeyaRevB:
                     {
                         AutoSteerTypeSpinnerCheckedItemId = 3;
                         break;
                     }
-                case AutoDriveSteerTypeEnum.ISO:
+                case AutoDriveSteerTypeEnum.IsoDanfoss:
                     {
                         AutoSteerTypeSpinnerCheckedItemId = 4;
                         break;
                     }
-                case AutoDriveSteerTypeEnum.MamoruVirtualSteering:
+                case AutoDriveSteerTypeEnum.Mam:
                     {
                         AutoSteerTypeSpinnerCheckedItemId = 5;
                         break;
                     }
-                case AutoDriveSteerTypeEnum.CommonRobot:
+                case AutoDriveSteerTypeEnum.KubotaRobot:
                     {
                         //Hexagonがオフの場合はdefaultで処理
                         if (NaviService.NaviSettings.BasicSettings.AutoDriveEnabled)
@@ -200,7 +200,7 @@ namespace Aid.AgriBusNavi
                         }
                         break;
                     }
-                case AutoDriveSteerTypeEnum.YRobot:
+                case AutoDriveSteerTypeEnum.YamahaRobot:
                     {
                         //Hexagonがオフの場合はdefaultで処理
                         if (NaviService.NaviSettings.BasicSettings.AutoDriveEnabled)
@@ -388,27 +388,27 @@ namespace Aid.AgriBusNavi
                         }
                     case 1:
                         {
-                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.HexagonSteering;
+                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.Hexagon;
                             break;
                         }
                     case 2:
                         {
-                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.KeyaOS;
+                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.KeyaRevA;
                             break;
                         }
                     case 3:
                         {
-                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.KeyaOSrevB;
+                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.KeyaRevB;
                             break;
                         }
                     case 4:
                         {
-                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.ISO;
+                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.IsoDanfoss;
                             break;
                         }
                     case 5:
                         {
-                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.MamoruVirtualSteering;
+                            currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.Mam;
                             break;
                         }
                     case 6:
@@ -419,7 +419,7 @@ namespace Aid.AgriBusNavi
                                 // Reverse of the mapping in SetAutoSteerValue. With
                                 // AutoDriveEnabled off the adapter has no index 6, so the fallback
                                 // to None keeps both directions consistent.
-                                currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.CommonRobot;
+                                currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.KubotaRobot;
                             }
                             else
                             {
@@ -435,7 +435,7 @@ namespace Aid.AgriBusNavi
                                 // Index 7 is valid only with the longer list. The fallback also
                                 // covers a stale index left over after AutoDriveEnabled was
                                 // switched off.
-                                currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.YRobot;
+                                currentAutoDriveTypeeSpinner = AutoDriveSteerTypeEnum.YamahaRobot;
                             }
                             else
                             {

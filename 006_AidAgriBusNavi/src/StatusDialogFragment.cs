@@ -631,7 +631,7 @@ namespace Aid.AgriBusNavi
                                     if (!isHokurenFromBtDevice)
                                     {
                                         string mpString = "";
-                                        bool isOnline = NaviService.AgriBusDevice.NtripClientStatus.MountpointStatus == NtripClientStatusMessage.MountpointStatusEnum.Available;
+                                        bool isOnline = NaviService.AgriBusDevice.NtripClientStatus.MountpointStatus == NtripClientStatusMessage.MountpointStatusEnum.Online;
                                         mpString += !string.IsNullOrEmpty(NaviService.AgriBusDevice.NtripClientStatus.Mountpoint) ? NaviService.AgriBusDevice.NtripClientStatus.Mountpoint : "---";
                                         mpString += isOnline ? " / Online" : " / Offline";
                                         content += "\nMount Point : " + mpString;
@@ -812,38 +812,38 @@ namespace Aid.AgriBusNavi
                     string steerType = "";
                     switch (NaviService.AgriBusDevice.AutoDriveSteerType)
                     {
-                        case AutoDriveSteerTypeEnum.HexagonG2:
+                        case AutoDriveSteerTypeEnum.Mam:
                             steerType = "AutoSteer/M";
                             break;
-                        case AutoDriveSteerTypeEnum.HexagonK:
+                        case AutoDriveSteerTypeEnum.Hexagon:
                             steerType = "AutoSteer/H";
                             break;
-                        case AutoDriveSteerTypeEnum.HexagonI:
+                        case AutoDriveSteerTypeEnum.IsoDanfoss:
                             steerType = "AutoSteer/I";
                             break;
-                        case AutoDriveSteerTypeEnum.KomatsuRevA:
+                        case AutoDriveSteerTypeEnum.KeyaRevA:
                             steerType = "AutoSteer/K Rev.A";
                             break;
-                        case AutoDriveSteerTypeEnum.KomatsuRevB:
+                        case AutoDriveSteerTypeEnum.KeyaRevB:
                             steerType = "AutoSteer/K Rev.B";
                             break;
-                        case AutoDriveSteerTypeEnum.Komatsu2:
+                        case AutoDriveSteerTypeEnum.KubotaRobot:
                             steerType = "AutoSteer/K Robot";
                             break;
-                        case AutoDriveSteerTypeEnum.HexagonY:
+                        case AutoDriveSteerTypeEnum.YamahaRobot:
                             steerType = "AutoSteer/Y Robot";
                             break;
                     }
                     content += "\nSteer Type : " + steerType;
 
-                    if (NaviService?.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+                    if (NaviService?.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                         content += "\nSteer Control : On";
                     else
                         content += "\nSteer Control : Off";
 
-                    if (NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.HexagonK ||
-                        NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KomatsuRevA ||
-                        NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KomatsuRevB)
+                    if (NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.Hexagon ||
+                        NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KeyaRevA ||
+                        NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KeyaRevB)
                     {
                         if (NaviService?.CheckAutoSteerCenterStatus() == true)
                             content += "\nSteer Center : Set";
@@ -856,7 +856,7 @@ namespace Aid.AgriBusNavi
                     // The alarm is read only for the HexagonK type and only once its safety
                     // feedback message is available. Bit 0x4000 is the only alarm code decoded
                     // here, and every other code stays "---".
-                    if (NaviService.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.HexagonK && NaviService.AgriBusDevice.HxgnSafetyFeedbackMessage.Available)
+                    if (NaviService.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.Hexagon && NaviService.AgriBusDevice.HxgnSafetyFeedbackMessage.Available)
                     {
                         if (NaviService.AgriBusDevice?.HxgnSafetyFeedbackMessage.AlarmCode != 0) // アラームが出ている時
                         {

@@ -29,7 +29,7 @@ namespace Aid.AgriBusNavi
 
 		public bool ShowGuideTriangle { get; set; }
 
-		public Aid.Messages.AgriBus.GnssMblStatusEnum GPlusHeadingStatus { get; set; }
+		public Aid.AgriBusCore.GnssMblStatusEnum GPlusHeadingStatus { get; set; }
 
 		public Aid.Navigation.GnssProperties.GnssStatusEnum GnssStatus { get; set; }
 
@@ -362,19 +362,19 @@ namespace Aid.AgriBusNavi
 			// text unchanged.
 			switch (GPlusHeadingStatus)
 			{
-				case Aid.Messages.AgriBus.GnssMblStatusEnum.GpsNoPosition:
+				case Aid.AgriBusCore.GnssMblStatusEnum.None:
 					format = "{0}";
 					break;
 
-				case Aid.Messages.AgriBus.GnssMblStatusEnum.GpsAutomaticAdjustment:
+				case Aid.AgriBusCore.GnssMblStatusEnum.Diff:
 					format = "{0}";
 					break;
 
-				case Aid.Messages.AgriBus.GnssMblStatusEnum.Gps:
+				case Aid.AgriBusCore.GnssMblStatusEnum.Float:
 					format = "{0}";
 					break;
 
-				case Aid.Messages.AgriBus.GnssMblStatusEnum.HeadingNoPosition:
+				case Aid.AgriBusCore.GnssMblStatusEnum.Fixed:
 					format = "H / {0}";
 					break;
 				default:

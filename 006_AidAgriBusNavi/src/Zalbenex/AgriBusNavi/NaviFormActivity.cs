@@ -276,7 +276,7 @@ namespace Zalbenex.AgriBusNavi
                 NaviService.NaviSettings.SetGuidanceMode(AgriBusNaviFirestoreSettings.GuidanceModeEnum.Normal);
                 // Auto-steer is put back to standby whenever guidance ends, so steering control
                 // never outlives the session.
-                NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.StandBy);
+                NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
 
                 NaviService.ClearTrackModule();
             }
@@ -616,15 +616,15 @@ namespace Zalbenex.AgriBusNavi
                     // it off. The key is consumed even when not connected.
                     if (NaviService.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected)
                     {
-                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Control)
+                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                         {
-                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.StandBy);
+                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
                         }
                         else
                         {
-                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Control);
+                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
                         }
-                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Control)
+                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                         {
                             SetWorkStateOn();
                         }
@@ -639,13 +639,13 @@ namespace Zalbenex.AgriBusNavi
                 case AgriBusNaviFirestoreSettings.HeadsetHookButtonUsageEnum.AutoSteerOnOffNotLinkedWorkState:
                     if (NaviService.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected)
                     {
-                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Control)
+                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                         {
-                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.StandBy);
+                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
                         }
                         else
                         {
-                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Control);
+                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
                         }
                     }
                     eventHandled = true;
@@ -730,15 +730,15 @@ namespace Zalbenex.AgriBusNavi
                 case AgriBusNaviFirestoreSettings.HeadsetHookButtonUsageEnum.AutoSteerOnOffLinkedWorkState:
                     if (NaviService.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected)
                     {
-                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Control)
+                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                         {
-                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.StandBy);
+                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
                         }
                         else
                         {
-                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Control);
+                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
                         }
-                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Control)
+                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                         {
                             SetWorkStateOn();
                         }
@@ -753,13 +753,13 @@ namespace Zalbenex.AgriBusNavi
                 case AgriBusNaviFirestoreSettings.HeadsetHookButtonUsageEnum.AutoSteerOnOffNotLinkedWorkState:
                     if (NaviService.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected)
                     {
-                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Control)
+                        if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                         {
-                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.StandBy);
+                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
                         }
                         else
                         {
-                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Control);
+                            NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
                         }
                     }
                     eventHandled = true;

@@ -199,9 +199,9 @@ namespace Zalbenex.AgriBusNavi
             // type it is removed from the layout.
             switch (CurrentAutoDriveType)
             {
-                case AutoDriveSteerTypeEnum.KeyaControl_WheelAngle:
-                case AutoDriveSteerTypeEnum.KeyaControl:
-                case AutoDriveSteerTypeEnum.HxgnControl_WheelAngle:
+                case AutoDriveSteerTypeEnum.KeyaRevB:
+                case AutoDriveSteerTypeEnum.KeyaRevA:
+                case AutoDriveSteerTypeEnum.Hexagon:
                     autoSteerControlType.Visibility = ViewStates.Visible;
                     break;
                 default:
@@ -501,7 +501,7 @@ namespace Zalbenex.AgriBusNavi
         {
             switch (CurrentAutoDriveType)
             {
-                case AutoDriveSteerTypeEnum.KeyaControl_WheelAngle:
+                case AutoDriveSteerTypeEnum.KeyaRevB:
                     AutoSteerTypeLayout.Visibility = ViewStates.Gone;
                     AutoSteerControlTypeLayout.Visibility = ViewStates.Visible;
                     SettingAutoSteerKeyaOverrideThresholdLayout.Visibility = ViewStates.Visible;
@@ -515,7 +515,7 @@ namespace Zalbenex.AgriBusNavi
                     AutoSteerTurningSkipPathEditText.Visibility = ViewStates.Visible;
                     AutoSteerTurningGainLayout.Visibility = ViewStates.Visible;
                     break;
-                case AutoDriveSteerTypeEnum.KeyaControl:
+                case AutoDriveSteerTypeEnum.KeyaRevA:
                     AutoSteerTypeLayout.Visibility = ViewStates.Gone;
                     AutoSteerControlTypeLayout.Visibility = ViewStates.Visible;
                     SettingAutoSteerKeyaOverrideThresholdLayout.Visibility = ViewStates.Gone;
@@ -529,7 +529,7 @@ namespace Zalbenex.AgriBusNavi
                     AutoSteerTurningSkipPathEditText.Visibility = ViewStates.Visible;
                     AutoSteerTurningGainLayout.Visibility = ViewStates.Visible;
                     break;
-                case AutoDriveSteerTypeEnum.HxgnControl_WheelAngle:
+                case AutoDriveSteerTypeEnum.Hexagon:
                     AutoSteerTypeLayout.Visibility = ViewStates.Gone;
                     AutoSteerControlTypeLayout.Visibility = ViewStates.Visible;
                     SettingAutoSteerKeyaOverrideThresholdLayout.Visibility = ViewStates.Gone;
@@ -546,7 +546,7 @@ namespace Zalbenex.AgriBusNavi
                 default:
                     AutoSteerTypeLayout.Visibility = ViewStates.Gone;
                     // Among the unlisted types, only Disabled hides the control type selector.
-                    AutoSteerControlTypeLayout.Visibility = CurrentAutoDriveType == AutoDriveSteerTypeEnum.Disabled ? ViewStates.Gone : ViewStates.Visible;
+                    AutoSteerControlTypeLayout.Visibility = CurrentAutoDriveType == AutoDriveSteerTypeEnum.None ? ViewStates.Gone : ViewStates.Visible;
                     SettingAutoSteerKeyaOverrideThresholdLayout.Visibility = ViewStates.Gone;
                     SettingAutoSteerHxgnOverrideThresholdLayout.Visibility = ViewStates.Gone;
                     AutoSteerHxgnMotorGainLayout.Visibility = ViewStates.Gone;
