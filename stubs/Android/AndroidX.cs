@@ -1,0 +1,483 @@
+// Stand-in for the AndroidX libraries the app calls: AppCompat activities and alerts, fragments with
+// their managers and transactions (run on the main looper, attached to their container views), dialog
+// fragments, ContextCompat/ActivityCompat, and a RecyclerView that binds a view holder for every item.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Util;
+using Android.Views;
+
+namespace AndroidX.Core.Content
+{
+	public static class ContextCompat
+	{
+		public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => context.CheckSelfPermission(permission);
+		public static Android.Graphics.Color GetColor(Context context, int id) => context.GetColor(id);
+		public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int id) => context.GetColorStateList(id);
+		public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) => context.GetDrawable(id);
+		public static void StartForegroundService(Context context, Intent intent) => context.StartForegroundService(intent);
+	}
+}
+
+namespace AndroidX.Core.App
+{
+	public static class ActivityCompat
+	{
+		public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
+		public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
+	}
+}
+
+namespace AndroidX.AppCompat.App
+{
+	public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
+	{
+		public ActionBar SupportActionBar { get; private set; }
+		public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar) => SupportActionBar = new ActionBar();
+		public static AppCompatDelegate Delegate => null;
+	}
+
+	public class ActionBar : Java.Lang.Object
+	{
+		public void SetDisplayShowHomeEnabled(bool showHome) { }
+		public void SetDisplayShowTitleEnabled(bool showTitle) { }
+		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
+		public void Hide() { }
+		public void Show() { }
+		public string Title { get; set; }
+	}
+
+	public abstract class AppCompatDelegate : Java.Lang.Object
+	{
+		public const int ModeNightNo = 1;
+		public const int ModeNightYes = 2;
+		public static int DefaultNightMode { get; set; } = ModeNightNo;
+	}
+
+	public class AppCompatDialog : Dialog
+	{
+		public AppCompatDialog(Context context) : base(context) { }
+		public AppCompatDialog(Context context, int theme) : base(context, theme) { }
+	}
+
+	public class AlertDialog : AppCompatDialog
+	{
+		protected AlertDialog(Context context) : base(context) { }
+
+		public string Message => Alert.Message;
+		public void SetMessage(string message) => Alert.Message = message;
+		public void SetView(View view) => SetContentView(view);
+		public Android.Widget.Button GetButton(int whichButton) => Alert.GetButton(whichButton);
+		public Android.Widget.ListView ListView => Alert.ListView;
+
+		public class Builder : AlertBuilder<Builder, AlertDialog>
+		{
+			public Builder(Context context) : base(context) { }
+			public Builder(Context context, int themeResId) : base(context) { }
+			protected override AlertDialog NewDialog() => new AlertDialog(Context);
+		}
+	}
+}
+
+namespace AndroidX.Fragment.App
+{
+	public class FragmentActivity : Activity
+	{
+		public FragmentActivity()
+		{
+			SupportFragmentManager = new FragmentManager(this, null);
+			LifecycleChanged += state => SupportFragmentManager.MoveTo(state);
+		}
+
+		public FragmentManager SupportFragmentManager { get; }
+	}
+
+	/// <summary>A fragment follows its manager's host: attached, created with its view in its container, started, resumed, and back down.</summary>
+	public class Fragment : Java.Lang.Object
+	{
+		internal FragmentState State = FragmentState.Initial;
+
+		public Fragment() { }
+		protected Fragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
+
+		public Bundle Arguments { get; set; }
+		public string Tag { get; internal set; }
+		public int Id => ContainerId;
+		internal int ContainerId { get; set; }
+		public View View { get; private set; }
+		public FragmentManager ParentFragmentManager { get; internal set; }
+		public FragmentManager FragmentManager => ParentFragmentManager;
+		public FragmentManager ChildFragmentManager => _ChildFragmentManager ??= new FragmentManager(null, this);
+		private FragmentManager _ChildFragmentManager;
+		public FragmentActivity Activity => ParentFragmentManager?.HostActivity;
+		public Context Context => Activity;
+		public Android.Content.Res.Resources Resources => RequireContext().Resources;
+		public Fragment ParentFragment => ParentFragmentManager?.ParentFragment;
+		public bool IsAdded => State >= FragmentState.Attached;
+		public bool IsResumed => State == FragmentState.Resumed;
+		public bool IsVisible => IsAdded && !IsHidden && View != null;
+		public bool IsHidden { get; internal set; }
+		public bool IsRemoving { get; internal set; }
+		public bool IsDetached => State == FragmentState.Initial;
+		public bool RetainInstance { get; set; }
+		public LayoutInflater LayoutInflater => new LayoutInflater(Context);
+
+		public Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to a context.");
+		public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to an activity.");
+		public View RequireView() => View ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " did not return a View.");
+		public Bundle RequireArguments() => Arguments ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " does not have any arguments.");
+		public string GetString(int resId) => RequireContext().GetString(resId);
+		public string GetString(int resId, params Java.Lang.Object[] formatArgs) => RequireContext().GetString(resId, formatArgs);
+		public void SetHasOptionsMenu(bool hasMenu) { }
+		public void StartActivity(Intent intent) => RequireContext().StartActivity(intent);
+		public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityForResult(intent, requestCode);
+		public void RequestPermissions(string[] permissions, int requestCode) { }
+
+		public virtual void OnAttach(Context context) { }
+		public virtual void OnCreate(Bundle savedInstanceState) { }
+		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+		public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
+		public virtual void OnActivityCreated(Bundle savedInstanceState) { }
+		public virtual void OnStart() { }
+		public virtual void OnResume() { }
+		public virtual void OnPause() { }
+		public virtual void OnStop() { }
+		public virtual void OnDestroyView() { }
+		public virtual void OnDestroy() { }
+		public virtual void OnDetach() { }
+		public virtual void OnSaveInstanceState(Bundle outState) { }
+		public virtual void OnHiddenChanged(bool hidden) { }
+		public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
+		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
+		public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
+		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
+		public virtual void OnLowMemory() { }
+
+		/// <summary>Moves this fragment up or down its lifecycle to the given state.</summary>
+		internal virtual void MoveTo(FragmentState target, ViewGroup container)
+		{
+			while (State < target)
+			{
+				switch (State)
+				{
+					case FragmentState.Initial:
+						State = FragmentState.Attached;
+						OnAttach(Context);
+						break;
+					case FragmentState.Attached:
+						State = FragmentState.Created;
+						OnCreate(null);
+						CreateView(container);
+						OnActivityCreated(null);
+						_ChildFragmentManager?.MoveTo(FragmentState.Created);
+						break;
+					case FragmentState.Created:
+						State = FragmentState.Started;
+						OnStart();
+						_ChildFragmentManager?.MoveTo(FragmentState.Started);
+						break;
+					case FragmentState.Started:
+						State = FragmentState.Resumed;
+						OnResume();
+						_ChildFragmentManager?.MoveTo(FragmentState.Resumed);
+						break;
+				}
+			}
+			while (State > target)
+			{
+				switch (State)
+				{
+					case FragmentState.Resumed:
+						_ChildFragmentManager?.MoveTo(FragmentState.Started);
+						State = FragmentState.Started;
+						OnPause();
+						break;
+					case FragmentState.Started:
+						_ChildFragmentManager?.MoveTo(FragmentState.Created);
+						State = FragmentState.Created;
+						OnStop();
+						break;
+					case FragmentState.Created:
+						_ChildFragmentManager?.MoveTo(FragmentState.Initial);
+						State = FragmentState.Attached;
+						DestroyView();
+						OnDestroy();
+						break;
+					case FragmentState.Attached:
+						State = FragmentState.Initial;
+						OnDetach();
+						break;
+				}
+			}
+		}
+
+		private protected virtual void CreateView(ViewGroup container)
+		{
+			View = OnCreateView(new LayoutInflater(Context), container, null);
+			if (View == null) return;
+			if (View.Parent == null) container?.AddView(View);
+			if (IsHidden) View.Visibility = ViewStates.Gone;
+			OnViewCreated(View, null);
+		}
+
+		private protected virtual void DestroyView()
+		{
+			if (View == null) return;
+			OnDestroyView();
+			(View.Parent as ViewGroup)?.RemoveView(View);
+			View = null;
+		}
+	}
+
+	internal enum FragmentState { Initial = 0, Attached = 1, Created = 2, Started = 3, Resumed = 4 }
+
+	public class FragmentManager : Java.Lang.Object
+	{
+		private readonly List<Fragment> _Fragments = new List<Fragment>();
+		private readonly Stack<List<Action>> _BackStack = new Stack<List<Action>>();
+		private FragmentState _State;
+
+		internal FragmentManager(FragmentActivity activity, Fragment parent)
+		{
+			_Activity = activity;
+			ParentFragment = parent;
+		}
+
+		private readonly FragmentActivity _Activity;
+		internal FragmentActivity HostActivity => _Activity ?? ParentFragment?.Activity;
+		internal Fragment ParentFragment { get; }
+		private FragmentState HostState => ParentFragment != null ? ParentFragment.State : _State;
+
+		public IList<Fragment> Fragments => _Fragments.ToList();
+		public int BackStackEntryCount => _BackStack.Count;
+		public bool IsStateSaved => false;
+		public bool IsDestroyed => _State == FragmentState.Initial && _Activity?.IsDestroyed == true;
+
+		public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+		public Fragment FindFragmentByTag(string tag) => _Fragments.LastOrDefault(f => f.Tag == tag);
+		public Fragment FindFragmentById(int id) => _Fragments.LastOrDefault(f => f.ContainerId == id);
+		public bool ExecutePendingTransactions() { Looper.MainLooper.RunAndWait(() => { }); return true; }
+
+		public void PopBackStack() => Looper.MainLooper.Post(() => PopBackStackImmediate(), 0);
+		public bool PopBackStackImmediate()
+		{
+			if (_BackStack.Count == 0) return false;
+			foreach (var undo in _BackStack.Pop()) undo();
+			return true;
+		}
+
+		internal void MoveTo(FragmentState state)
+		{
+			_State = state;
+			foreach (var fragment in _Fragments.ToList()) fragment.MoveTo(state, Container(fragment));
+		}
+
+		private ViewGroup Container(Fragment fragment)
+		{
+			if (fragment.ContainerId == 0) return null;
+			var root = ParentFragment != null ? ParentFragment.View : HostActivity?.ContentView;
+			return root?.FindViewById(fragment.ContainerId) as ViewGroup
+				?? throw new Java.Lang.IllegalArgumentException("No view found for id 0x" + fragment.ContainerId.ToString("x") + " for fragment " + fragment.GetType().Name);
+		}
+
+		internal void AddFragment(Fragment fragment, int containerId, string tag)
+		{
+			if (_Fragments.Contains(fragment)) return;
+			fragment.ContainerId = containerId;
+			fragment.Tag = tag ?? fragment.Tag;
+			fragment.ParentFragmentManager = this;
+			fragment.IsRemoving = false;
+			_Fragments.Add(fragment);
+			fragment.MoveTo(HostState, Container(fragment));
+		}
+
+		internal void RemoveFragment(Fragment fragment)
+		{
+			if (!_Fragments.Remove(fragment)) return;
+			fragment.IsRemoving = true;
+			fragment.MoveTo(FragmentState.Initial, null);
+		}
+
+		internal void SetHidden(Fragment fragment, bool hidden)
+		{
+			if (fragment.IsHidden == hidden) return;
+			fragment.IsHidden = hidden;
+			if (fragment.View != null) fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
+			fragment.OnHiddenChanged(hidden);
+		}
+
+		internal void Run(List<Action> operations, List<Action> undo, bool addToBackStack)
+		{
+			foreach (var operation in operations) operation();
+			if (addToBackStack) _BackStack.Push(undo);
+		}
+	}
+
+	/// <summary>A set of fragment operations; committing runs them on the main looper.</summary>
+	public class FragmentTransaction : Java.Lang.Object
+	{
+		private readonly FragmentManager _Manager;
+		private readonly List<Action> _Operations = new List<Action>();
+		private readonly List<Action> _Undo = new List<Action>();
+		private bool _AddToBackStack;
+
+		internal FragmentTransaction(FragmentManager manager) { _Manager = manager; }
+
+		private FragmentTransaction Operation(Action run, Action undo)
+		{
+			_Operations.Add(run);
+			_Undo.Insert(0, undo);
+			return this;
+		}
+
+		public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
+		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
+		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) =>
+			Operation(() => _Manager.AddFragment(fragment, containerViewId, tag), () => _Manager.RemoveFragment(fragment));
+		public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
+		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
+		{
+			List<Fragment> replaced = null;
+			return Operation(() =>
+			{
+				replaced = _Manager.Fragments.Where(f => f.ContainerId == containerViewId && f != fragment).ToList();
+				foreach (var old in replaced) _Manager.RemoveFragment(old);
+				_Manager.AddFragment(fragment, containerViewId, tag);
+			}, () =>
+			{
+				_Manager.RemoveFragment(fragment);
+				foreach (var old in replaced) _Manager.AddFragment(old, containerViewId, old.Tag);
+			});
+		}
+		public FragmentTransaction Remove(Fragment fragment)
+		{
+			int container = fragment.ContainerId;
+			return Operation(() => _Manager.RemoveFragment(fragment), () => _Manager.AddFragment(fragment, container, fragment.Tag));
+		}
+		public FragmentTransaction Show(Fragment fragment) => Operation(() => _Manager.SetHidden(fragment, false), () => _Manager.SetHidden(fragment, true));
+		public FragmentTransaction Hide(Fragment fragment) => Operation(() => _Manager.SetHidden(fragment, true), () => _Manager.SetHidden(fragment, false));
+		public FragmentTransaction AddToBackStack(string name) { _AddToBackStack = true; return this; }
+		public FragmentTransaction SetTransition(int transit) => this;
+		public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
+		public FragmentTransaction SetReorderingAllowed(bool reorderingAllowed) => this;
+
+		public int Commit()
+		{
+			Looper.MainLooper.Post(() => _Manager.Run(_Operations, _Undo, _AddToBackStack), 0);
+			return 0;
+		}
+
+		public int CommitAllowingStateLoss() => Commit();
+		public void CommitNow() => Looper.MainLooper.RunAndWait(() => _Manager.Run(_Operations, _Undo, false));
+		public void CommitNowAllowingStateLoss() => CommitNow();
+	}
+
+	/// <summary>A fragment shown as a dialog: its view goes into the dialog, which shows while the fragment is started.</summary>
+	public class DialogFragment : Fragment, IDialogInterfaceOnDismissListener, IDialogInterfaceOnCancelListener
+	{
+		public const int StyleNormal = 0;
+		public const int StyleNoTitle = 1;
+		public const int StyleNoFrame = 2;
+
+		private bool _Cancelable = true;
+
+		public DialogFragment() { }
+		protected DialogFragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		public Dialog Dialog { get; private set; }
+		public bool ShowsDialog { get; set; } = true;
+		public bool Cancelable { get => _Cancelable; set { _Cancelable = value; Dialog?.SetCancelable(value); } }
+		public bool IsShowing => Dialog?.IsShowing == true;
+		public void SetStyle(int style, int theme) { }
+
+		public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(RequireContext());
+		public virtual void OnDismiss(IDialogInterface dialog) => Dismiss();
+		public virtual void OnCancel(IDialogInterface dialog) { }
+
+		public virtual void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
+		public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
+		public void ShowNow(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).CommitNow();
+
+		public virtual void Dismiss()
+		{
+			if (ParentFragmentManager == null || IsRemoving) return;
+			var manager = ParentFragmentManager;
+			IsRemoving = true;
+			Looper.MainLooper.Post(() => manager.RemoveFragment(this), 0);
+		}
+
+		public void DismissAllowingStateLoss() => Dismiss();
+
+		internal override void MoveTo(FragmentState target, ViewGroup container)
+		{
+			base.MoveTo(target, container);
+			if (Dialog == null) return;
+			if (State >= FragmentState.Started && !Dialog.IsShowing) Dialog.Show();
+			if (State < FragmentState.Started && Dialog.IsShowing)
+			{
+				Dialog.SetOnDismissListener(null);
+				Dialog.Dismiss();
+			}
+		}
+
+		private protected override void CreateView(ViewGroup container)
+		{
+			if (!ShowsDialog) { base.CreateView(container); return; }
+			Dialog = OnCreateDialog(null);
+			Dialog.SetCancelable(_Cancelable);
+			Dialog.SetOnDismissListener(this);
+			Dialog.SetOnCancelListener(this);
+			var content = new Android.Widget.FrameLayout(RequireContext());
+			base.CreateView(content);
+			if (View != null) Dialog.SetContentView(View);
+		}
+
+		private protected override void DestroyView()
+		{
+			base.DestroyView();
+			Dialog = null;
+		}
+	}
+}
+
+namespace AndroidX.Lifecycle
+{
+	public abstract class Lifecycle : Java.Lang.Object
+	{
+		public enum State { Destroyed, Initialized, Created, Started, Resumed }
+	}
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+	public class SwitchCompat : Android.Widget.CompoundButton
+	{
+		public SwitchCompat(Context context) : base(context) { }
+		public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public SwitchCompat(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+	}
+
+	public class Toolbar : ViewGroup
+	{
+		public class MenuItemClickEventArgs : EventArgs
+		{
+			public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
+			public bool Handled { get; set; }
+			public IMenuItem Item { get; }
+		}
+
+		public Toolbar(Context context) : base(context) { }
+		public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs) { Title = TextOf(context, attrs, "title"); }
+		public Toolbar(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+		public string Title { get; set; }
+		public IMenu Menu { get; } = new Android.Views.Menu();
+		public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
+		public void SetContentInsetsAbsolute(int contentInsetLeft, int contentInsetRight) { }
+		public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+		internal void ClickMenuItem(int itemId) => MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(true, Menu.FindItem(itemId)));
+	}
+}

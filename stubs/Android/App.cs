@@ -1,0 +1,648 @@
+// Stand-in for Android.App: the application, activities with their lifecycle run by a small activity
+// host on the main looper (StartActivity creates the named activity; Finish returns to the one below),
+// services started in the process, dialogs that keep their views, and the manifest attributes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+
+namespace Android.App
+{
+	public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ActivityAttribute : Attribute
+	{
+		public string Label { get; set; }
+		public string Icon { get; set; }
+		public string Theme { get; set; }
+		public string Name { get; set; }
+		public bool MainLauncher { get; set; }
+		public bool NoHistory { get; set; }
+		public bool Exported { get; set; }
+		public bool HardwareAccelerated { get; set; }
+		public bool ClearTaskOnLaunch { get; set; }
+		public Android.Content.PM.LaunchMode LaunchMode { get; set; }
+		public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
+		public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
+		public SoftInput WindowSoftInputMode { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ApplicationAttribute : Attribute
+	{
+		public string Label { get; set; }
+		public string Icon { get; set; }
+		public string Theme { get; set; }
+		public bool AllowBackup { get; set; }
+		public bool Debuggable { get; set; }
+		public bool LargeHeap { get; set; }
+		public bool UsesCleartextTraffic { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ServiceAttribute : Attribute
+	{
+		public string Name { get; set; }
+		public bool Exported { get; set; }
+		public bool Enabled { get; set; }
+		public Android.Content.PM.ForegroundService ForegroundServiceType { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class IntentFilterAttribute : Attribute
+	{
+		public IntentFilterAttribute(string[] actions) { Actions = actions; }
+		public string[] Actions { get; }
+		public string[] Categories { get; set; }
+		public string DataScheme { get; set; }
+		public string DataHost { get; set; }
+		public string DataPath { get; set; }
+		public string DataPathPrefix { get; set; }
+		public string Label { get; set; }
+		public bool AutoVerify { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class MetaDataAttribute : Attribute
+	{
+		public MetaDataAttribute(string name) { Name = name; }
+		public string Name { get; }
+		public string Resource { get; set; }
+		public string Value { get; set; }
+	}
+
+	public class Application : ContextWrapper
+	{
+		private static Application _Current;
+
+		public Application() { _Current = this; }
+		public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : this() { }
+
+		/// <summary>The running application's context.</summary>
+		public static Context Context => _Current;
+		public override Context ApplicationContext => this;
+		public virtual void OnCreate() { }
+		public virtual void OnTerminate() { }
+		public virtual void OnLowMemory() { }
+		public virtual void OnTrimMemory(TrimMemory level) { }
+	}
+
+	public enum TrimMemory { Complete = 80, Moderate = 60, Background = 40, UiHidden = 20, RunningCritical = 15, RunningLow = 10, RunningModerate = 5 }
+
+	public class Activity : ContextThemeWrapper
+	{
+		private Intent _Intent;
+		private readonly ViewGroup _Content;
+
+		public Activity() : base(Application.Context, 0)
+		{
+			_Content = new Android.Widget.FrameLayout(this) { Id = global::Android.Resource.Id.Content };
+			Window = new Window(this, _Content);
+		}
+
+		public Intent Intent { get => _Intent ?? new Intent(); set => _Intent = value; }
+		public Application Application => (Application)Application.Context;
+		public Window Window { get; }
+		public IWindowManager WindowManager => new WindowManagerImpl();
+		public LayoutInflater LayoutInflater => new LayoutInflater(this);
+		public virtual MenuInflater MenuInflater => new MenuInflater(this);
+		public FragmentManager FragmentManager => _FragmentManager ??= new FragmentManager();
+		private FragmentManager _FragmentManager;
+		public bool IsFinishing { get; internal set; }
+		public bool IsDestroyed { get; internal set; }
+		public virtual string Title { get; set; }
+		public Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; }
+		public View CurrentFocus => null;
+		public ActionBar ActionBar => null;
+		public Activity Parent => null;
+		public bool HasWindowFocus { get; internal set; }
+		internal Result ResultCode { get; private set; } = Result.Canceled;
+		internal Intent ResultData { get; private set; }
+		internal ViewGroup ContentView => _Content;
+
+		protected virtual void OnCreate(Bundle savedInstanceState) { }
+		protected virtual void OnPostCreate(Bundle savedInstanceState) { }
+		protected virtual void OnStart() { }
+		protected virtual void OnRestart() { }
+		protected virtual void OnResume() { }
+		protected virtual void OnPostResume() { }
+		protected virtual void OnPause() { }
+		protected virtual void OnStop() { }
+		protected virtual void OnDestroy() { }
+		protected virtual void OnNewIntent(Intent intent) { }
+		protected virtual void OnSaveInstanceState(Bundle outState) { }
+		protected virtual void OnRestoreInstanceState(Bundle savedInstanceState) { }
+		protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+		protected virtual void OnUserLeaveHint() { }
+		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
+		public virtual void OnBackPressed() => Finish();
+		public virtual void OnWindowFocusChanged(bool hasFocus) { }
+		public virtual void OnLowMemory() { }
+		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
+		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
+		public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
+		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+		public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
+		public virtual bool DispatchTouchEvent(MotionEvent ev) => false;
+
+		internal event Action<AndroidX.Fragment.App.FragmentState> LifecycleChanged;
+		internal void PerformCreate(Bundle state) { OnCreate(state); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Created); OnPostCreate(state); }
+		internal void PerformStart() { OnStart(); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Started); }
+		internal void PerformRestart() => OnRestart();
+		internal void PerformResume() { OnResume(); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Resumed); OnPostResume(); HasWindowFocus = true; OnWindowFocusChanged(true); }
+		internal void PerformPause() { HasWindowFocus = false; LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Started); OnPause(); }
+		internal void PerformStop() { LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Created); OnStop(); }
+		internal void PerformDestroy() { IsDestroyed = true; LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Initial); OnDestroy(); }
+		internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
+		internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+
+		public virtual void SetContentView(int layoutResID)
+		{
+			_Content.RemoveAllViews();
+			LayoutInflater.Inflate(layoutResID, _Content, true);
+		}
+
+		public virtual void SetContentView(View view)
+		{
+			_Content.RemoveAllViews();
+			_Content.AddView(view);
+		}
+
+		public virtual View FindViewById(int id) => _Content.FindViewById(id);
+		public T FindViewById<T>(int id) where T : View => _Content.FindViewById<T>(id);
+
+		/// <summary>Runs the action now on the main thread, or posts it there from another thread.</summary>
+		public void RunOnUiThread(Action action)
+		{
+			if (Looper.MainLooper.IsCurrentThread) action();
+			else Looper.MainLooper.Post(action, 0);
+		}
+
+		public void RunOnUiThread(Java.Lang.IRunnable action) => RunOnUiThread(action.Run);
+
+		public override void StartActivity(Intent intent) => ActivityThread.Start(intent, this, -1);
+		public void StartActivityForResult(Intent intent, int requestCode) => ActivityThread.Start(intent, this, requestCode);
+		public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
+
+		public void SetResult(Result resultCode) { ResultCode = resultCode; ResultData = null; }
+		public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
+		public virtual void Finish() => ActivityThread.Finish(this);
+		public void FinishAffinity() { foreach (var activity in ActivityThread.Activities) activity.Finish(); }
+		public void FinishAndRemoveTask() => Finish();
+		public void FinishActivity(int requestCode) { }
+		public bool MoveTaskToBack(bool nonRoot) => true;
+		public void Recreate() { }
+		public void InvalidateOptionsMenu() { }
+		public void RequestPermissions(string[] permissions, int requestCode) => RunOnUiThread(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Android.Content.PM.Permission.Granted).ToArray()));
+		public bool ShouldShowRequestPermissionRationale(string permission) => false;
+		public void OverridePendingTransition(int enterAnim, int exitAnim) { }
+	}
+
+	/// <summary>The activity host of the stand-in: a back stack of activities whose lifecycle runs on the main looper.</summary>
+	public static class ActivityThread
+	{
+		private static readonly List<(Activity Activity, Activity Caller, int RequestCode)> _Stack = new List<(Activity, Activity, int)>();
+		private static readonly Dictionary<Type, Service> _Services = new Dictionary<Type, Service>();
+
+		/// <summary>The activities from the bottom of the back stack to the top.</summary>
+		public static IReadOnlyList<Activity> Activities { get { lock (_Stack) return _Stack.Select(e => e.Activity).ToList(); } }
+		public static Activity Top { get { lock (_Stack) return _Stack.Count == 0 ? null : _Stack[^1].Activity; } }
+
+		/// <summary>Creates the application's activity named by the intent and runs it to resumed, on the main looper.</summary>
+		public static void Start(Intent intent, Activity caller, int requestCode)
+		{
+			Type type = intent.Component?.Type ?? throw new ActivityNotFoundException("No activity for " + intent.Action);
+			Looper.MainLooper.Post(() => Launch(type, intent, caller, requestCode), 0);
+		}
+
+		private static void Launch(Type type, Intent intent, Activity caller, int requestCode)
+		{
+			var previous = Top;
+			var attribute = (ActivityAttribute)Attribute.GetCustomAttribute(type, typeof(ActivityAttribute));
+			var mode = attribute?.LaunchMode ?? Android.Content.PM.LaunchMode.Multiple;
+			bool clearTask = intent.Flags.HasFlag(ActivityFlags.ClearTask) && intent.Flags.HasFlag(ActivityFlags.NewTask);
+			Activity existing;
+			lock (_Stack) existing = _Stack.Select(e => e.Activity).LastOrDefault(a => a.GetType() == type);
+			if (!clearTask && existing != null && (existing == previous && mode == Android.Content.PM.LaunchMode.SingleTop || mode == Android.Content.PM.LaunchMode.SingleTask || intent.Flags.HasFlag(ActivityFlags.ClearTop)))
+			{
+				List<Activity> above;
+				lock (_Stack) above = _Stack.Select(e => e.Activity).SkipWhile(a => a != existing).Skip(1).ToList();
+				above.Reverse();
+				foreach (var activity in above) Destroy(activity, false);
+				existing.PerformNewIntent(intent);
+				if (existing != previous)
+				{
+					existing.PerformRestart();
+					existing.PerformStart();
+					existing.PerformResume();
+				}
+				return;
+			}
+
+			var created = (Activity)Activator.CreateInstance(type);
+			created.Intent = intent;
+			previous?.PerformPause();
+			lock (_Stack) _Stack.Add((created, caller, requestCode));
+			created.PerformCreate(null);
+			if (created.IsFinishing) { Destroy(created, true); previous?.PerformResume(); return; }
+			created.PerformStart();
+			created.PerformResume();
+			if (clearTask)
+			{
+				foreach (var activity in Activities.Where(a => a != created).Reverse()) Destroy(activity, false);
+			}
+			else if (previous != null)
+			{
+				previous.PerformStop();
+				var previousAttribute = (ActivityAttribute)Attribute.GetCustomAttribute(previous.GetType(), typeof(ActivityAttribute));
+				if (previousAttribute?.NoHistory == true) Destroy(previous, false);
+			}
+		}
+
+		/// <summary>Finishes an activity (on the main looper); the one below it comes back with the result.</summary>
+		internal static void Finish(Activity activity)
+		{
+			if (activity.IsFinishing) return;
+			activity.IsFinishing = true;
+			Looper.MainLooper.Post(() => Destroy(activity, true), 0);
+		}
+
+		private static void Destroy(Activity activity, bool resumeBelow)
+		{
+			(Activity Activity, Activity Caller, int RequestCode) entry;
+			bool wasTop;
+			lock (_Stack)
+			{
+				int index = _Stack.FindIndex(e => e.Activity == activity);
+				if (index < 0) return;
+				entry = _Stack[index];
+				wasTop = index == _Stack.Count - 1;
+				_Stack.RemoveAt(index);
+			}
+			activity.IsFinishing = true;
+			if (wasTop) activity.PerformPause();
+			var below = Top;
+			if (wasTop && resumeBelow && below != null)
+			{
+				if (entry.RequestCode >= 0 && entry.Caller == below) below.PerformActivityResult(entry.RequestCode, activity.ResultCode, activity.ResultData);
+				below.PerformRestart();
+				below.PerformStart();
+				below.PerformResume();
+			}
+			activity.PerformStop();
+			activity.PerformDestroy();
+		}
+
+		internal static ComponentName StartService(Intent intent, Context context)
+		{
+			Type type = intent.Component?.Type;
+			if (type == null) return null;
+			Looper.MainLooper.Post(() =>
+			{
+				Service service;
+				bool created;
+				lock (_Services)
+				{
+					created = !_Services.TryGetValue(type, out service);
+					if (created) _Services[type] = service = (Service)Activator.CreateInstance(type);
+				}
+				if (created) service.OnCreate();
+				service.OnStartCommand(intent, 0, 1);
+			}, 0);
+			return intent.Component;
+		}
+
+		internal static bool StopService(Intent intent)
+		{
+			Type type = intent.Component?.Type;
+			Service service;
+			lock (_Services)
+			{
+				if (type == null || !_Services.Remove(type, out service)) return false;
+			}
+			Looper.MainLooper.Post(service.OnDestroy, 0);
+			return true;
+		}
+	}
+
+	public class ActivityNotFoundException : Java.Lang.RuntimeException
+	{
+		public ActivityNotFoundException(string message) : base(message) { }
+	}
+
+	public enum StartCommandResult { NotSticky = 2, Sticky = 1, RedeliverIntent = 3 }
+
+	[Flags]
+	public enum StartCommandFlags { Redelivery = 1, Retry = 2 }
+
+	public abstract class Service : ContextWrapper
+	{
+		protected Service() : base(Application.Context) { }
+		public Application Application => (Application)Application.Context;
+		public virtual void OnCreate() { }
+		public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+		public virtual void OnDestroy() { }
+		public virtual void OnTaskRemoved(Intent rootIntent) { }
+		public abstract IBinder OnBind(Intent intent);
+		public virtual bool OnUnbind(Intent intent) => false;
+		public void StartForeground(int id, Notification notification) { }
+		public void StartForeground(int id, Notification notification, Android.Content.PM.ForegroundService type) { }
+		public void StopForeground(bool removeNotification) { }
+		public void StopForeground(StopForegroundFlags flags) { }
+		public void StopSelf() => ActivityThread.StopService(new Intent(this, GetType()));
+	}
+
+	public enum StopForegroundFlags { Remove = 1, Detach = 2 }
+
+	public class ActionBar : Java.Lang.Object
+	{
+		public void Hide() { }
+		public void Show() { }
+	}
+
+	/// <summary>The fragment manager of Android.App (deprecated in the platform); AndroidX's is the one that attaches fragments.</summary>
+	public class FragmentManager : Java.Lang.Object
+	{
+	}
+
+	/// <summary>A window that holds a content view; showing draws nothing.</summary>
+	public class Dialog : Java.Lang.Object, IDialogInterface
+	{
+		private readonly Android.Widget.FrameLayout _Content;
+		private bool _Created;
+
+		public Dialog(Context context) : this(context, 0) { }
+		public Dialog(Context context, int themeResId)
+		{
+			Context = context;
+			_Content = new Android.Widget.FrameLayout(context);
+			Window = new Window(context, _Content);
+		}
+
+		public Context Context { get; }
+		public Window Window { get; }
+		public bool IsShowing { get; private set; }
+		public bool Cancelable { get; private set; } = true;
+		public LayoutInflater LayoutInflater => new LayoutInflater(Context);
+		public event EventHandler DismissEvent;
+		public event EventHandler CancelEvent;
+		public event EventHandler ShowEvent;
+		private IDialogInterfaceOnDismissListener _DismissListener;
+		private IDialogInterfaceOnCancelListener _CancelListener;
+
+		protected virtual void OnCreate(Bundle savedInstanceState) { }
+		protected virtual void OnStart() { }
+		protected virtual void OnStop() { }
+		public virtual void OnBackPressed() { if (Cancelable) Cancel(); }
+
+		public void Create()
+		{
+			if (_Created) return;
+			_Created = true;
+			OnCreate(null);
+		}
+
+		public virtual void Show()
+		{
+			Create();
+			if (IsShowing) return;
+			IsShowing = true;
+			OnStart();
+			ShowEvent?.Invoke(this, EventArgs.Empty);
+		}
+
+		public virtual void Dismiss()
+		{
+			if (!IsShowing) return;
+			IsShowing = false;
+			OnStop();
+			DismissEvent?.Invoke(this, EventArgs.Empty);
+			_DismissListener?.OnDismiss(this);
+		}
+
+		public virtual void Cancel()
+		{
+			CancelEvent?.Invoke(this, EventArgs.Empty);
+			_CancelListener?.OnCancel(this);
+			Dismiss();
+		}
+
+		public void Hide() { }
+		public void SetCancelable(bool flag) => Cancelable = flag;
+		public void SetCanceledOnTouchOutside(bool cancel) { }
+		public void SetTitle(string title) => Title = title;
+		public void SetTitle(int titleId) => Title = Context.GetString(titleId);
+		public string Title { get; private set; }
+		public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => _DismissListener = listener;
+		public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => _CancelListener = listener;
+
+		public void SetContentView(int layoutResID)
+		{
+			_Content.RemoveAllViews();
+			LayoutInflater.Inflate(layoutResID, _Content, true);
+		}
+
+		public void SetContentView(View view)
+		{
+			_Content.RemoveAllViews();
+			_Content.AddView(view);
+		}
+
+		public View FindViewById(int id) => _Content.FindViewById(id);
+		public T FindViewById<T>(int id) where T : View => _Content.FindViewById<T>(id);
+		internal AlertParts Alert => _Alert ??= new AlertParts(this);
+		private AlertParts _Alert;
+	}
+
+	/// <summary>An alert with a title, a message or a view, and up to three buttons that run their handlers when clicked.</summary>
+	public class AlertDialog : Dialog
+	{
+		protected AlertDialog(Context context) : base(context) { }
+
+		public string Message => Alert.Message;
+		public void SetMessage(string message) => Alert.Message = message;
+		public void SetView(View view) => SetContentView(view);
+		public Android.Widget.Button GetButton(int whichButton) => Alert.GetButton(whichButton);
+		public Android.Widget.ListView ListView => Alert.ListView;
+
+		public class Builder : AlertBuilder<Builder, AlertDialog>
+		{
+			public Builder(Context context) : base(context) { }
+			public Builder(Context context, int themeResId) : base(context) { }
+			protected override AlertDialog NewDialog() => new AlertDialog(Context);
+		}
+	}
+
+	/// <summary>The parts an alert keeps: message, buttons, items (shared by the platform's and AndroidX's alerts).</summary>
+	public sealed class AlertParts
+	{
+		private readonly Dialog _Dialog;
+		private readonly Dictionary<DialogButtonType, Android.Widget.Button> _Buttons = new Dictionary<DialogButtonType, Android.Widget.Button>();
+
+		internal AlertParts(Dialog dialog) { _Dialog = dialog; }
+		public string Message { get; set; }
+		public Android.Widget.ListView ListView { get; private set; }
+		public Android.Widget.Button GetButton(int whichButton) => _Buttons.TryGetValue((DialogButtonType)whichButton, out var button) ? button : null;
+
+		public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)
+		{
+			var button = new Android.Widget.Button(_Dialog.Context) { Text = text };
+			button.Click += (sender, e) =>
+			{
+				handler?.Invoke(_Dialog, new DialogClickEventArgs(whichButton));
+				_Dialog.Dismiss();
+			};
+			_Buttons[(DialogButtonType)whichButton] = button;
+		}
+
+		public void SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
+		{
+			var list = new Android.Widget.ListView(_Dialog.Context);
+			list.Adapter = new Android.Widget.ArrayAdapter<string>(_Dialog.Context, 0, items);
+			list.ItemClick += (sender, e) =>
+			{
+				handler?.Invoke(_Dialog, new DialogClickEventArgs(e.Position));
+				_Dialog.Dismiss();
+			};
+			ListView = list;
+		}
+	}
+
+	/// <summary>The builder shared by the platform's and AndroidX's alerts.</summary>
+	public abstract class AlertBuilder<TBuilder, TDialog> : Java.Lang.Object where TBuilder : AlertBuilder<TBuilder, TDialog> where TDialog : Dialog
+	{
+		private readonly List<Action<TDialog>> _Steps = new List<Action<TDialog>>();
+
+		protected AlertBuilder(Context context) { Context = context; }
+		public Context Context { get; }
+		protected abstract TDialog NewDialog();
+
+		private TBuilder Step(Action<TDialog> step) { _Steps.Add(step); return (TBuilder)this; }
+		public TBuilder SetTitle(string title) => Step(d => d.SetTitle(title));
+		public TBuilder SetTitle(int titleId) => Step(d => d.SetTitle(titleId));
+		public TBuilder SetMessage(string message) => Step(d => d.Alert.Message = message);
+		public TBuilder SetMessage(int messageId) => Step(d => d.Alert.Message = Context.GetString(messageId));
+		public TBuilder SetView(View view) => Step(d => d.SetContentView(view));
+		public TBuilder SetView(int layoutResId) => Step(d => d.SetContentView(layoutResId));
+		public TBuilder SetIcon(int iconId) => (TBuilder)this;
+		public TBuilder SetIcon(Android.Graphics.Drawables.Drawable icon) => (TBuilder)this;
+		public TBuilder SetCancelable(bool cancelable) => Step(d => d.SetCancelable(cancelable));
+		public TBuilder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetButton((int)DialogButtonType.Positive, text, handler));
+		public TBuilder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Context.GetString(textId), handler);
+		public TBuilder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => SetPositiveButton(text, Listen(listener));
+		public TBuilder SetPositiveButton(int textId, IDialogInterfaceOnClickListener listener) => SetPositiveButton(Context.GetString(textId), Listen(listener));
+		public TBuilder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetButton((int)DialogButtonType.Negative, text, handler));
+		public TBuilder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Context.GetString(textId), handler);
+		public TBuilder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => SetNegativeButton(text, Listen(listener));
+		public TBuilder SetNegativeButton(int textId, IDialogInterfaceOnClickListener listener) => SetNegativeButton(Context.GetString(textId), Listen(listener));
+		public TBuilder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetButton((int)DialogButtonType.Neutral, text, handler));
+		public TBuilder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(Context.GetString(textId), handler);
+		public TBuilder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetItems(items, handler));
+		public TBuilder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => Step(d => d.SetOnDismissListener(listener));
+		public TBuilder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => Step(d => d.SetOnCancelListener(listener));
+
+		private static EventHandler<DialogClickEventArgs> Listen(IDialogInterfaceOnClickListener listener) =>
+			listener == null ? null : (sender, e) => listener.OnClick((IDialogInterface)sender, e.Which);
+
+		public TDialog Create()
+		{
+			var dialog = NewDialog();
+			foreach (var step in _Steps) step(dialog);
+			return dialog;
+		}
+
+		public TDialog Show()
+		{
+			var dialog = Create();
+			dialog.Show();
+			return dialog;
+		}
+	}
+
+	public class Notification : Java.Lang.Object
+	{
+		public class Builder : Java.Lang.Object
+		{
+			public Builder(Context context, string channelId) { }
+			public Builder SetContentTitle(string title) => this;
+			public Builder SetContentText(string text) => this;
+			public Builder SetSmallIcon(int icon) => this;
+			public Builder SetContentIntent(PendingIntent intent) => this;
+			public Builder SetOngoing(bool ongoing) => this;
+			public Notification Build() => new Notification();
+		}
+	}
+
+	public class NotificationChannel : Java.Lang.Object
+	{
+		public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; }
+		public string Id { get; }
+		public string Name { get; }
+		public string Description { get; set; }
+	}
+
+	public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4 }
+
+	/// <summary>Notifications show nothing here.</summary>
+	public class NotificationManager : Java.Lang.Object
+	{
+		public void CreateNotificationChannel(NotificationChannel channel) { }
+		public void Notify(int id, Notification notification) { }
+		public void Cancel(int id) { }
+	}
+
+	[Flags]
+	public enum PendingIntentFlags { UpdateCurrent = 0x08000000, Immutable = 0x04000000, OneShot = 0x40000000, CancelCurrent = 0x10000000, Mutable = 0x02000000 }
+
+	public class PendingIntent : Java.Lang.Object
+	{
+		private PendingIntent(Intent intent) { Intent = intent; }
+		internal Intent Intent { get; }
+		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
+		public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
+		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
+	}
+}
+
+namespace Android
+{
+	/// <summary>The platform's own resource ids that the app names.</summary>
+	public static class Resource
+	{
+		public static class Id
+		{
+			public const int Content = 0x01020002;
+			public const int Home = 0x0102002c;
+		}
+
+		public static class String
+		{
+			public const int Cancel = 0x01040000;
+			public const int Ok = 0x0104000a;
+			public const int Yes = 0x01040013;
+			public const int No = 0x01040009;
+		}
+
+		public static class Attribute
+		{
+			public const int ListDivider = 0x01010214;
+		}
+
+		public static class Layout
+		{
+			public const int SimpleListItem1 = 0x01090003;
+			public const int SimpleSpinnerItem = 0x01090008;
+			public const int SimpleSpinnerDropDownItem = 0x01090009;
+		}
+	}
+}
+
+namespace Android.OS
+{
+	public interface IBinder { }
+
+	public class Binder : Java.Lang.Object, IBinder { }
+}

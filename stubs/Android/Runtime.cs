@@ -1,0 +1,255 @@
+// Stand-in for the Xamarin.Android runtime (Android.Runtime) and the java.lang/java.io types the app calls.
+// There is no Java VM here: a Java object is a plain .NET object.
+using System;
+using System.Collections.Generic;
+
+namespace Android.Runtime
+{
+	public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+
+	public interface IJavaObject : IDisposable
+	{
+		IntPtr Handle { get; }
+	}
+
+	/// <summary>Resource ids are the app's constants as compiled; nothing is renumbered.</summary>
+	public static class ResourceIdManager
+	{
+		public static void UpdateIdValues() { }
+	}
+
+	[AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+	public sealed class RegisterAttribute : Attribute
+	{
+		public RegisterAttribute(string name) { Name = name; }
+		public RegisterAttribute(string name, string signature, string connector) { Name = name; }
+		public string Name { get; }
+		public bool DoNotGenerateAcw { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.All)]
+	public sealed class PreserveAttribute : Attribute
+	{
+		public bool AllMembers { get; set; }
+		public bool Conditional { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+	public sealed class GeneratedEnumAttribute : Attribute { }
+
+	public static class Extensions
+	{
+		public static T JavaCast<T>(this IJavaObject instance) where T : class => instance as T;
+	}
+}
+
+namespace Java.Interop
+{
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class ExportAttribute : Attribute
+	{
+		public ExportAttribute() { }
+		public ExportAttribute(string name) { Name = name; }
+		public string Name { get; set; }
+	}
+}
+
+namespace Java.Lang
+{
+	public class Object : Android.Runtime.IJavaObject
+	{
+		public Object() { }
+		protected Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
+		public IntPtr Handle => IntPtr.Zero;
+		public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
+		protected virtual void Dispose(bool disposing) { }
+		public T JavaCast<T>() where T : class => this as T;
+		public static implicit operator Object(string value) => value == null ? null : new String(value);
+		public static implicit operator Object(bool value) => new Boolean(value);
+		public static implicit operator Object(int value) => new Integer(value);
+		public static implicit operator Object(long value) => new Long(value);
+		public static implicit operator Object(double value) => new Double(value);
+		public static explicit operator string(Object value) => value?.ToString();
+	}
+
+	public interface ICharSequence : IEnumerable<char>
+	{
+		int Length();
+		char CharAt(int index);
+	}
+
+	public sealed class String : Object, ICharSequence
+	{
+		private readonly string _Value;
+		public String(string value) { _Value = value ?? ""; }
+		public int Length() => _Value.Length;
+		public char CharAt(int index) => _Value[index];
+		public IEnumerator<char> GetEnumerator() => _Value.GetEnumerator();
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => _Value.GetEnumerator();
+		public override string ToString() => _Value;
+		public override bool Equals(object obj) => obj is String s && s._Value == _Value;
+		public override int GetHashCode() => _Value.GetHashCode();
+	}
+
+	public sealed class Boolean : Object
+	{
+		private readonly bool _Value;
+		public Boolean(bool value) { _Value = value; }
+		public bool BooleanValue() => _Value;
+		public override string ToString() => _Value ? "true" : "false";
+		public override bool Equals(object obj) => obj is Boolean b && b._Value == _Value;
+		public override int GetHashCode() => _Value.GetHashCode();
+		public static explicit operator bool(Boolean value) => value._Value;
+	}
+
+	public sealed class Integer : Object
+	{
+		private readonly int _Value;
+		public Integer(int value) { _Value = value; }
+		public int IntValue() => _Value;
+		public override string ToString() => _Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		public override bool Equals(object obj) => obj is Integer i && i._Value == _Value;
+		public override int GetHashCode() => _Value;
+		public static explicit operator int(Integer value) => value._Value;
+	}
+
+	public sealed class Long : Object
+	{
+		private readonly long _Value;
+		public Long(long value) { _Value = value; }
+		public long LongValue() => _Value;
+		public override string ToString() => _Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		public override bool Equals(object obj) => obj is Long l && l._Value == _Value;
+		public override int GetHashCode() => _Value.GetHashCode();
+		public static explicit operator long(Long value) => value._Value;
+	}
+
+	public sealed class Double : Object
+	{
+		private readonly double _Value;
+		public Double(double value) { _Value = value; }
+		public double DoubleValue() => _Value;
+		public override string ToString() => _Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		public override bool Equals(object obj) => obj is Double d && d._Value.Equals(_Value);
+		public override int GetHashCode() => _Value.GetHashCode();
+		public static explicit operator double(Double value) => value._Value;
+	}
+
+	public sealed class Void : Object { }
+
+	public class Throwable : System.Exception
+	{
+		public Throwable() { }
+		public Throwable(string message) : base(message) { }
+		public Throwable(string message, System.Exception inner) : base(message, inner) { }
+		public Throwable(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
+		public string LocalizedMessage => Message;
+		public void PrintStackTrace() => Console.Error.WriteLine(this);
+		public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e.Message, e);
+	}
+
+	public class Exception : Throwable
+	{
+		public Exception() { }
+		public Exception(string message) : base(message) { }
+		public Exception(string message, System.Exception inner) : base(message, inner) { }
+	}
+
+	public class RuntimeException : Exception
+	{
+		public RuntimeException() { }
+		public RuntimeException(string message) : base(message) { }
+	}
+
+	public class IllegalStateException : RuntimeException
+	{
+		public IllegalStateException() { }
+		public IllegalStateException(string message) : base(message) { }
+	}
+
+	public class IllegalArgumentException : RuntimeException
+	{
+		public IllegalArgumentException() { }
+		public IllegalArgumentException(string message) : base(message) { }
+	}
+
+	public interface IRunnable
+	{
+		void Run();
+	}
+
+	public class Runnable : Object, IRunnable
+	{
+		private readonly Action _Action;
+		public Runnable(Action action) { _Action = action; }
+		public void Run() => _Action?.Invoke();
+	}
+
+	public class Thread : Object
+	{
+		public interface IUncaughtExceptionHandler
+		{
+			void UncaughtException(Thread t, Throwable e);
+		}
+
+		private readonly System.Threading.Thread _Thread;
+		[ThreadStatic] private static Thread _Current;
+		public Thread(Action action) { _Thread = new System.Threading.Thread(() => { _Current = this; action(); }) { IsBackground = true }; }
+		public Thread(IRunnable runnable) : this(runnable.Run) { }
+		private Thread(System.Threading.Thread thread) { _Thread = thread; }
+		public void Start() => _Thread.Start();
+		public void Interrupt() => _Thread.Interrupt();
+		public void Join() => _Thread.Join();
+		public bool IsAlive => _Thread.IsAlive;
+		public string Name { get => _Thread.Name; set => _Thread.Name = value; }
+		public static Thread CurrentThread() => _Current ??= new Thread(System.Threading.Thread.CurrentThread);
+		public static void Sleep(long millis) => System.Threading.Thread.Sleep((int)millis);
+		public static IUncaughtExceptionHandler DefaultUncaughtExceptionHandler { get; set; }
+	}
+
+	public static class JavaSystem
+	{
+		public static long CurrentTimeMillis() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		public static long NanoTime() => System.Diagnostics.Stopwatch.GetTimestamp() * (1_000_000_000L / System.Diagnostics.Stopwatch.Frequency);
+	}
+}
+
+namespace Java.IO
+{
+	public class IOException : Java.Lang.Exception
+	{
+		public IOException() { }
+		public IOException(string message) : base(message) { }
+	}
+
+	public class FileNotFoundException : IOException
+	{
+		public FileNotFoundException() { }
+		public FileNotFoundException(string message) : base(message) { }
+	}
+
+	public class File : Java.Lang.Object
+	{
+		public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
+		public File(File parent, string child) : this(System.IO.Path.Combine(parent.AbsolutePath, child)) { }
+		public File(string parent, string child) : this(System.IO.Path.Combine(parent, child)) { }
+		public string AbsolutePath { get; }
+		public string Path => AbsolutePath;
+		public string Name => System.IO.Path.GetFileName(AbsolutePath);
+		public string Parent => System.IO.Path.GetDirectoryName(AbsolutePath);
+		public File ParentFile => new File(Parent);
+		public bool Exists() => System.IO.File.Exists(AbsolutePath) || System.IO.Directory.Exists(AbsolutePath);
+		public bool IsDirectory => System.IO.Directory.Exists(AbsolutePath);
+		public bool IsFile => System.IO.File.Exists(AbsolutePath);
+		public long Length() => IsFile ? new System.IO.FileInfo(AbsolutePath).Length : 0;
+		public bool Mkdirs() { System.IO.Directory.CreateDirectory(AbsolutePath); return true; }
+		public bool Delete()
+		{
+			if (IsFile) { System.IO.File.Delete(AbsolutePath); return true; }
+			if (IsDirectory) { System.IO.Directory.Delete(AbsolutePath); return true; }
+			return false;
+		}
+		public File[] ListFiles() => IsDirectory ? System.Array.ConvertAll(System.IO.Directory.GetFileSystemEntries(AbsolutePath), p => new File(p)) : null;
+		public override string ToString() => AbsolutePath;
+	}
+}

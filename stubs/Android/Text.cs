@@ -1,0 +1,112 @@
+// Stand-in for Android.Text, Android.Text.Method and Android.Views.InputMethods: text watchers and
+// editable text, HTML reduced to its plain text, and an input method that shows no keyboard.
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace Android.Text
+{
+	[Flags]
+	public enum InputTypes { Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, NumberFlagSigned = 4096, NumberFlagDecimal = 8192, TextVariationEmailAddress = 32, TextVariationPassword = 128, TextVariationVisiblePassword = 144 }
+
+	public enum FromHtmlOptions { ModeLegacy = 0, ModeCompact = 63 }
+
+	[Flags]
+	public enum SpanTypes { ExclusiveExclusive = 33, InclusiveExclusive = 17, InclusiveInclusive = 18 }
+
+	public interface IEditable : Java.Lang.ICharSequence
+	{
+		void Clear();
+	}
+
+	public interface ISpanned : Java.Lang.ICharSequence { }
+
+	internal sealed class Editable : Java.Lang.Object, IEditable, ISpanned
+	{
+		private string _Text;
+		public Editable(string text) { _Text = text ?? ""; }
+		public int Length() => _Text.Length;
+		public char CharAt(int index) => _Text[index];
+		public void Clear() => _Text = "";
+		public IEnumerator<char> GetEnumerator() => _Text.GetEnumerator();
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => _Text.GetEnumerator();
+		public override string ToString() => _Text;
+	}
+
+	public interface ITextWatcher
+	{
+		void AfterTextChanged(IEditable s);
+		void BeforeTextChanged(Java.Lang.ICharSequence s, int start, int count, int after);
+		void OnTextChanged(Java.Lang.ICharSequence s, int start, int before, int count);
+	}
+
+	public class TextChangedEventArgs : EventArgs
+	{
+		public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount) { Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount; }
+		public IEnumerable<char> Text { get; }
+		public int Start { get; }
+		public int BeforeCount { get; }
+		public int AfterCount { get; }
+	}
+
+	public class AfterTextChangedEventArgs : EventArgs
+	{
+		public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
+		public IEditable Editable { get; }
+	}
+
+	public static class TextUtils
+	{
+		public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
+		public static bool IsEmpty(Java.Lang.ICharSequence str) => str == null || str.Length() == 0;
+	}
+
+	/// <summary>HTML is reduced to its text: line breaks and paragraphs become new lines, tags go, entities are decoded.</summary>
+	public static class Html
+	{
+		public static ISpanned FromHtml(string source, FromHtmlOptions flags)
+		{
+			string text = Regex.Replace(source ?? "", @"<br\s*/?>|</p>", "\n", RegexOptions.IgnoreCase);
+			text = Regex.Replace(text, "<[^>]+>", "");
+			return new Editable(System.Net.WebUtility.HtmlDecode(text));
+		}
+	}
+}
+
+namespace Android.Text.Method
+{
+	public interface IMovementMethod { }
+
+	public interface ITransformationMethod { }
+
+	public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
+	{
+		public static IMovementMethod Instance { get; } = new LinkMovementMethod();
+	}
+
+	public class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod
+	{
+		public static PasswordTransformationMethod Instance { get; } = new PasswordTransformationMethod();
+	}
+
+	public class HideReturnsTransformationMethod : Java.Lang.Object, ITransformationMethod
+	{
+		public static HideReturnsTransformationMethod Instance { get; } = new HideReturnsTransformationMethod();
+	}
+}
+
+namespace Android.Views.InputMethods
+{
+	public enum ImeAction { Unspecified = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6, Previous = 7 }
+
+	public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+
+	public enum ShowFlags { Implicit = 1, Forced = 2 }
+
+	/// <summary>There is no soft keyboard here.</summary>
+	public class InputMethodManager : Java.Lang.Object
+	{
+		public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags) => true;
+		public bool ShowSoftInput(View view, ShowFlags flags) => true;
+	}
+}

@@ -1,0 +1,759 @@
+// Stand-in for Android.Widget: widgets keep their text, checked state, progress and value where they
+// can be read back, clamp as the platform does, and fire their change events and listeners.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Graphics;
+using Android.Text;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+	public enum ToastLength { Short = 0, Long = 1 }
+
+	public enum Orientation { Horizontal = 0, Vertical = 1 }
+
+	/// <summary>A toast only writes its text to the log.</summary>
+	public class Toast : Java.Lang.Object
+	{
+		private readonly string _Text;
+		private Toast(string text) { _Text = text; }
+		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
+		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.GetString(resId));
+		public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => new Toast(text?.ToString());
+		public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
+		public void Show() => Log.Info("Toast", _Text);
+		public void Cancel() { }
+	}
+
+	public class FrameLayout : ViewGroup
+	{
+		public new class LayoutParams : MarginLayoutParams
+		{
+			public LayoutParams(int width, int height) : base(width, height) { }
+			public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
+			public GravityFlags Gravity { get; set; }
+		}
+
+		public FrameLayout(Context context) : base(context) { }
+		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected FrameLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+	}
+
+	public class LinearLayout : ViewGroup
+	{
+		public new class LayoutParams : MarginLayoutParams
+		{
+			public LayoutParams(int width, int height) : base(width, height) { }
+			public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
+			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+			public float Weight { get; set; }
+			public GravityFlags Gravity { get; set; }
+		}
+
+		public LinearLayout(Context context) : base(context) { }
+		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { Orientation = attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "orientation") == "vertical" ? Orientation.Vertical : Orientation.Horizontal; }
+		public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+		protected LinearLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+		public Orientation Orientation { get; set; }
+		public float WeightSum { get; set; }
+		public void SetGravity(GravityFlags gravity) { }
+	}
+
+	public class RelativeLayout : ViewGroup
+	{
+		public new class LayoutParams : MarginLayoutParams
+		{
+			private readonly Dictionary<LayoutRules, int> _Rules = new Dictionary<LayoutRules, int>();
+			public LayoutParams(int width, int height) : base(width, height) { }
+			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+			public void AddRule(LayoutRules verb) => _Rules[verb] = -1;
+			public void AddRule(LayoutRules verb, int subject) => _Rules[verb] = subject;
+			public void RemoveRule(LayoutRules verb) => _Rules.Remove(verb);
+		}
+
+		public RelativeLayout(Context context) : base(context) { }
+		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected RelativeLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+		public void SetGravity(GravityFlags gravity) { }
+	}
+
+	public enum LayoutRules { LeftOf = 0, RightOf = 1, Above = 2, Below = 3, AlignParentLeft = 9, AlignParentTop = 10, AlignParentRight = 11, AlignParentBottom = 12, CenterInParent = 13, CenterHorizontal = 14, CenterVertical = 15, AlignParentStart = 20, AlignParentEnd = 21 }
+
+	public class ScrollView : FrameLayout
+	{
+		public ScrollView(Context context) : base(context) { }
+		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		public int ScrollX { get; private set; }
+		public int ScrollY { get; private set; }
+		public event EventHandler<ScrollChangeEventArgs> ScrollChange;
+		public void ScrollTo(int x, int y)
+		{
+			int oldX = ScrollX, oldY = ScrollY;
+			ScrollX = x; ScrollY = y;
+			if (oldX != x || oldY != y) ScrollChange?.Invoke(this, new ScrollChangeEventArgs(this, x, y, oldX, oldY));
+		}
+		public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
+		public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Up ? 0 : Height); return true; }
+	}
+
+	public class HorizontalScrollView : ScrollView
+	{
+		public HorizontalScrollView(Context context) : base(context) { }
+		public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	public enum FocusSearchDirection { Up = 33, Down = 130, Left = 17, Right = 66 }
+
+	public class ScrollChangeEventArgs : EventArgs
+	{
+		public ScrollChangeEventArgs(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY) { V = v; ScrollX = scrollX; ScrollY = scrollY; OldScrollX = oldScrollX; OldScrollY = oldScrollY; }
+		public View V { get; }
+		public int ScrollX { get; }
+		public int ScrollY { get; }
+		public int OldScrollX { get; }
+		public int OldScrollY { get; }
+	}
+
+	public class TextView : View
+	{
+		public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
+
+		public interface IOnEditorActionListener { bool OnEditorAction(TextView v, Android.Views.InputMethods.ImeAction actionId, KeyEvent e); }
+
+		public class EditorActionEventArgs : EventArgs
+		{
+			public EditorActionEventArgs(bool handled, Android.Views.InputMethods.ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
+			public bool Handled { get; set; }
+			public Android.Views.InputMethods.ImeAction ActionId { get; }
+			public KeyEvent Event { get; }
+		}
+
+		private string _Text = "";
+		private readonly List<ITextWatcher> _Watchers = new List<ITextWatcher>();
+		private IOnEditorActionListener _EditorActionListener;
+
+		public TextView(Context context) : base(context) { }
+		public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			_Text = TextOf(context, attrs, "text") ?? "";
+			Hint = TextOf(context, attrs, "hint");
+		}
+		public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+		public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs) { }
+		protected TextView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		/// <summary>The text; a new text reaches the text watchers and the change events, as on the platform.</summary>
+		public string Text
+		{
+			get => _Text;
+			set
+			{
+				string before = _Text;
+				string after = value ?? "";
+				var beforeArgs = new TextChangedEventArgs(before, 0, before.Length, after.Length);
+				foreach (var watcher in _Watchers.ToList()) watcher.BeforeTextChanged(new Java.Lang.String(before), 0, before.Length, after.Length);
+				BeforeTextChanged?.Invoke(this, beforeArgs);
+				_Text = after;
+				foreach (var watcher in _Watchers.ToList()) watcher.OnTextChanged(new Java.Lang.String(after), 0, before.Length, after.Length);
+				TextChanged?.Invoke(this, new TextChangedEventArgs(after, 0, before.Length, after.Length));
+				var editable = new Editable(after);
+				foreach (var watcher in _Watchers.ToList()) watcher.AfterTextChanged(editable);
+				AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
+			}
+		}
+
+		public Java.Lang.ICharSequence TextFormatted { get => new Java.Lang.String(Text); set => Text = value?.ToString(); }
+		public IEditable EditableText => new Editable(Text);
+		public int Length() => Text.Length;
+		public void SetText(string text, BufferType type) => Text = text;
+		public void SetText(int resid) => Text = Context.GetString(resid);
+		public void SetText(Java.Lang.ICharSequence text, BufferType type) => Text = text?.ToString();
+		public void Append(string text) => Text += text;
+		public string Hint { get; set; }
+		public Java.Lang.ICharSequence HintFormatted { get => Hint == null ? null : new Java.Lang.String(Hint); set => Hint = value?.ToString(); }
+		private Java.Lang.ICharSequence _Error;
+		public Java.Lang.ICharSequence ErrorFormatted { get => _Error; set => SetError(value, null); }
+		public string Error { get => _Error?.ToString(); set => SetError(value == null ? null : new Java.Lang.String(value), null); }
+		public virtual void SetError(Java.Lang.ICharSequence error, Android.Graphics.Drawables.Drawable icon) => _Error = error;
+		public void SetError(string error, Android.Graphics.Drawables.Drawable icon) => SetError(error == null ? null : new Java.Lang.String(error), icon);
+		public float TextSize { get; set; } = 14f;
+		public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
+		public Color CurrentTextColor { get; private set; } = Color.Black;
+		public void SetTextColor(Color color) => CurrentTextColor = color;
+		public void SetTextColor(Android.Content.Res.ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
+		public void SetHintTextColor(Color color) { }
+		public Typeface Typeface { get; set; } = Typeface.Default;
+		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
+		public GravityFlags Gravity { get; set; }
+		public InputTypes InputType { get; set; }
+		public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
+		public PaintFlags PaintFlags { get; set; }
+		public Paint Paint { get; } = new Paint();
+		public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
+		public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
+		public Android.Content.Res.ColorStateList BackgroundTintList { get; set; }
+		public int LineCount => Text.Split('\n').Length;
+		public void SetSingleLine(bool singleLine) { }
+		public void SetMaxLines(int maxLines) { }
+		public void SetLines(int lines) { }
+		public virtual void SetCompoundDrawables(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom) { }
+		public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
+		public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom) { }
+		public void SetTextAppearance(int resId) { }
+		public void SetTextIsSelectable(bool selectable) { }
+
+		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
+		public event EventHandler<TextChangedEventArgs> TextChanged;
+		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
+		public event EventHandler<EditorActionEventArgs> EditorAction;
+		public void AddTextChangedListener(ITextWatcher watcher) => _Watchers.Add(watcher);
+		public void RemoveTextChangedListener(ITextWatcher watcher) => _Watchers.Remove(watcher);
+		public void SetOnEditorActionListener(IOnEditorActionListener l) => _EditorActionListener = l;
+
+		/// <summary>The input method's action key on this text (Done, Next, ...).</summary>
+		public void OnEditorAction(Android.Views.InputMethods.ImeAction actionCode)
+		{
+			if (_EditorActionListener != null && _EditorActionListener.OnEditorAction(this, actionCode, null)) return;
+			EditorAction?.Invoke(this, new EditorActionEventArgs(true, actionCode, null));
+		}
+	}
+
+	public class EditText : TextView
+	{
+		public EditText(Context context) : base(context) { }
+		public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected EditText(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+		public int SelectionStart { get; private set; }
+		public int SelectionEnd { get; private set; }
+		public void SetSelection(int index) { SelectionStart = SelectionEnd = Math.Min(index, Text.Length); }
+		public void SetSelection(int start, int stop) { SelectionStart = start; SelectionEnd = stop; }
+		public void SelectAll() { SelectionStart = 0; SelectionEnd = Text.Length; }
+	}
+
+	public class AutoCompleteTextView : EditText
+	{
+		public AutoCompleteTextView(Context context) : base(context) { }
+		public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public IListAdapter Adapter { get; set; }
+	}
+
+	public class Button : TextView
+	{
+		public Button(Context context) : base(context) { }
+		public Button(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+		protected Button(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+	}
+
+	public class CompoundButton : Button
+	{
+		public interface IOnCheckedChangeListener { void OnCheckedChanged(CompoundButton buttonView, bool isChecked); }
+
+		public class CheckedChangeEventArgs : EventArgs
+		{
+			public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
+			public bool IsChecked { get; }
+		}
+
+		private bool _Checked;
+		private IOnCheckedChangeListener _Listener;
+
+		public CompoundButton(Context context) : base(context) { }
+		public CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { _Checked = attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "checked") == "true"; }
+		public CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+		protected CompoundButton(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		/// <summary>The checked state; a change reaches the listener and the CheckedChange event.</summary>
+		public virtual bool Checked
+		{
+			get => _Checked;
+			set
+			{
+				if (_Checked == value) return;
+				_Checked = value;
+				_Listener?.OnCheckedChanged(this, value);
+				CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+				CheckedStateChanged(value);
+			}
+		}
+
+		private protected virtual void CheckedStateChanged(bool isChecked) { }
+		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+		public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener) => _Listener = listener;
+		public virtual void Toggle() => Checked = !Checked;
+		private protected override void OnClicked() => Toggle();
+		public Android.Content.Res.ColorStateList ButtonTintList { get; set; }
+	}
+
+	public class CheckBox : CompoundButton
+	{
+		public CheckBox(Context context) : base(context) { }
+		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected CheckBox(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+	}
+
+	public class Switch : CompoundButton
+	{
+		public Switch(Context context) : base(context) { }
+		public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	public class ToggleButton : CompoundButton
+	{
+		public ToggleButton(Context context) : base(context) { }
+		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+	}
+
+	/// <summary>A radio button is checked by a click, never unchecked by one; its group unchecks the others.</summary>
+	public class RadioButton : CompoundButton
+	{
+		public RadioButton(Context context) : base(context) { }
+		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected RadioButton(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+		public override void Toggle() { if (!Checked) Checked = true; }
+		private protected override void CheckedStateChanged(bool isChecked) { if (isChecked) (Parent as RadioGroup)?.Checked(this); }
+	}
+
+	public class RadioGroup : LinearLayout
+	{
+		public interface IOnCheckedChangeListener { void OnCheckedChanged(RadioGroup group, int checkedId); }
+
+		public class CheckedChangeEventArgs : EventArgs
+		{
+			public CheckedChangeEventArgs(int checkedId) { CheckedId = checkedId; }
+			public int CheckedId { get; }
+		}
+
+		private IOnCheckedChangeListener _Listener;
+
+		public RadioGroup(Context context) : base(context) { }
+		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+		public int CheckedRadioButtonId { get; private set; } = -1;
+		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+		public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener) => _Listener = listener;
+
+		public override void AddView(View child, int index)
+		{
+			base.AddView(child, index);
+			if (child is RadioButton button && button.Checked) Checked(button);
+		}
+
+		public void Check(int id)
+		{
+			if (id == -1) { ClearCheck(); return; }
+			if (FindViewById(id) is RadioButton button) button.Checked = true;
+		}
+
+		public void ClearCheck()
+		{
+			for (int i = 0; i < ChildCount; i++) if (GetChildAt(i) is RadioButton b) b.Checked = false;
+			SetCheckedId(-1);
+		}
+
+		internal void Checked(RadioButton checkedButton)
+		{
+			for (int i = 0; i < ChildCount; i++)
+			{
+				if (GetChildAt(i) is RadioButton other && other != checkedButton) other.Checked = false;
+			}
+			SetCheckedId(checkedButton.Id);
+		}
+
+		private void SetCheckedId(int id)
+		{
+			if (CheckedRadioButtonId == id) return;
+			CheckedRadioButtonId = id;
+			_Listener?.OnCheckedChanged(this, id);
+			CheckedChange?.Invoke(this, new CheckedChangeEventArgs(id));
+		}
+	}
+
+	public class ImageView : View
+	{
+		public enum ScaleType { Center, CenterCrop, CenterInside, FitCenter, FitEnd, FitStart, FitXy, Matrix }
+
+		public ImageView(Context context) : base(context) { }
+		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		public ImageView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+		protected ImageView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
+		public void SetImageResource(int resId) => Drawable = resId == 0 ? null : Resources.GetDrawable(resId, null);
+		public void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new Android.Graphics.Drawables.BitmapDrawable(Resources, bm);
+		public virtual void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable) => Drawable = drawable;
+		public void SetColorFilter(Color color) { }
+		public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
+		public void SetScaleType(ScaleType scaleType) { }
+		public void SetAdjustViewBounds(bool adjustViewBounds) { }
+		public Android.Content.Res.ColorStateList ImageTintList { get; set; }
+		public int ImageAlpha { get; set; } = 255;
+	}
+
+	public class ImageButton : ImageView
+	{
+		public ImageButton(Context context) : base(context) { }
+		public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+		protected ImageButton(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+	}
+
+	public class ProgressBar : View
+	{
+		private int _Progress;
+		private int _Min;
+		private int _Max = 100;
+
+		public ProgressBar(Context context) : base(context) { }
+		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			if (int.TryParse(attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "max"), out int max)) _Max = max;
+			if (int.TryParse(attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "min"), out int min)) _Min = min;
+			if (int.TryParse(attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "progress"), out int progress)) _Progress = Math.Clamp(progress, _Min, _Max);
+		}
+		public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+		protected ProgressBar(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		/// <summary>The progress, kept within Min and Max.</summary>
+		public virtual int Progress { get => _Progress; set => SetProgress(value, false); }
+		public int Min { get => _Min; set { _Min = value; if (_Max < value) _Max = value; if (_Progress < value) Progress = value; } }
+		public int Max { get => _Max; set { _Max = Math.Max(value, _Min); if (_Progress > _Max) Progress = _Max; } }
+		public int SecondaryProgress { get; set; }
+		public bool Indeterminate { get; set; }
+		public Android.Graphics.Drawables.Drawable ProgressDrawable { get; set; }
+		public Android.Content.Res.ColorStateList ProgressTintList { get; set; }
+		public void SetProgress(int progress, bool animate) => SetProgressInternal(progress, false);
+		public void IncrementProgressBy(int diff) => Progress += diff;
+
+		private protected virtual void SetProgressInternal(int progress, bool fromUser)
+		{
+			int clamped = Math.Clamp(progress, _Min, _Max);
+			if (clamped == _Progress) return;
+			_Progress = clamped;
+			ProgressRefresh(clamped, fromUser);
+		}
+
+		private protected virtual void ProgressRefresh(int progress, bool fromUser) { }
+	}
+
+	public class AbsSeekBar : ProgressBar
+	{
+		public AbsSeekBar(Context context) : base(context) { }
+		public AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		protected AbsSeekBar(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+		public Android.Graphics.Drawables.Drawable Thumb { get; set; }
+	}
+
+	public class SeekBar : AbsSeekBar
+	{
+		public interface IOnSeekBarChangeListener
+		{
+			void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser);
+			void OnStartTrackingTouch(SeekBar seekBar);
+			void OnStopTrackingTouch(SeekBar seekBar);
+		}
+
+		public class ProgressChangedEventArgs : EventArgs
+		{
+			public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
+			public SeekBar SeekBar { get; }
+			public int Progress { get; }
+			public bool FromUser { get; }
+		}
+
+		public class StartTrackingTouchEventArgs : EventArgs
+		{
+			public StartTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
+			public SeekBar SeekBar { get; }
+		}
+
+		public class StopTrackingTouchEventArgs : EventArgs
+		{
+			public StopTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
+			public SeekBar SeekBar { get; }
+		}
+
+		private IOnSeekBarChangeListener _Listener;
+
+		public SeekBar(Context context) : base(context) { }
+		public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public SeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+		protected SeekBar(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+		public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+		public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
+		public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
+		public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => _Listener = l;
+
+		/// <summary>The user drags the thumb to a progress: tracking starts, the progress changes from the user, tracking stops.</summary>
+		public void Drag(int progress)
+		{
+			_Listener?.OnStartTrackingTouch(this);
+			StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
+			SetProgressInternal(progress, true);
+			_Listener?.OnStopTrackingTouch(this);
+			StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
+		}
+
+		private protected override void ProgressRefresh(int progress, bool fromUser)
+		{
+			_Listener?.OnProgressChanged(this, progress, fromUser);
+			ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, fromUser));
+		}
+	}
+
+	public class NumberPicker : LinearLayout
+	{
+		public interface IFormatter { string Format(int value); }
+
+		public class ValueChangeEventArgs : EventArgs
+		{
+			public ValueChangeEventArgs(int oldVal, int newVal) { OldVal = oldVal; NewVal = newVal; }
+			public int OldVal { get; }
+			public int NewVal { get; }
+		}
+
+		private int _Value;
+		private int _MinValue;
+		private int _MaxValue;
+
+		public NumberPicker(Context context) : base(context) { }
+		public NumberPicker(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public NumberPicker(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+
+		/// <summary>The value, kept within MinValue and MaxValue (wrapping when the wheel wraps).</summary>
+		public int Value
+		{
+			get => _Value;
+			set => _Value = WrapSelectorWheel && _MaxValue > _MinValue ? (value < _MinValue ? _MaxValue : value > _MaxValue ? _MinValue : value) : Math.Clamp(value, _MinValue, Math.Max(_MinValue, _MaxValue));
+		}
+		public int MinValue { get => _MinValue; set { _MinValue = value; if (_MaxValue < value) _MaxValue = value; if (_Value < value) _Value = value; } }
+		public int MaxValue { get => _MaxValue; set { _MaxValue = value; if (_MinValue > value) _MinValue = value; if (_Value > value) _Value = value; } }
+		public bool WrapSelectorWheel { get; set; } = true;
+		public DescendantFocusability DescendantFocusability { get; set; }
+		/// <summary>The texts shown for the values; the platform rejects fewer texts than values in the range.</summary>
+		public string[] DisplayedValues
+		{
+			get => _DisplayedValues;
+			set
+			{
+				if (value != null && value.Length < _MaxValue - _MinValue + 1) throw new Java.Lang.IllegalArgumentException("mDisplayedValues length must be >= (MaxValue - MinValue + 1)");
+				_DisplayedValues = value;
+			}
+		}
+		private string[] _DisplayedValues;
+		public void SetDisplayedValues(string[] displayedValues) => DisplayedValues = displayedValues;
+		public void SetFormatter(IFormatter formatter) { }
+		public event EventHandler<ValueChangeEventArgs> ValueChanged;
+
+		/// <summary>The user turns the wheel to a value; the listeners hear the change.</summary>
+		public void Scroll(int value)
+		{
+			int old = _Value;
+			Value = value;
+			if (old != _Value) ValueChanged?.Invoke(this, new ValueChangeEventArgs(old, _Value));
+		}
+	}
+
+	public enum DescendantFocusability { BeforeDescendants = 131072, AfterDescendants = 262144, BlockDescendants = 393216 }
+
+	public interface IAdapter
+	{
+		int Count { get; }
+		Java.Lang.Object GetItem(int position);
+		long GetItemId(int position);
+		View GetView(int position, View convertView, ViewGroup parent);
+	}
+
+	public interface IListAdapter : IAdapter { }
+
+	public interface ISpinnerAdapter : IAdapter { }
+
+	public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+	{
+		public abstract int Count { get; }
+		public abstract Java.Lang.Object GetItem(int position);
+		public abstract long GetItemId(int position);
+		public abstract View GetView(int position, View convertView, ViewGroup parent);
+		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
+		public event EventHandler DataSetChanged;
+		public void NotifyDataSetChanged() => DataSetChanged?.Invoke(this, EventArgs.Empty);
+	}
+
+	public abstract class BaseAdapter<T> : BaseAdapter
+	{
+		public abstract T this[int position] { get; }
+		public override Java.Lang.Object GetItem(int position) => Java.Util.HashMap.ToJava(this[position]);
+	}
+
+	/// <summary>An adapter over a list; its views are text views with the item's text.</summary>
+	public class ArrayAdapter<T> : BaseAdapter<T>
+	{
+		private readonly List<T> _Items;
+		private readonly Context _Context;
+
+		public ArrayAdapter(Context context, int textViewResourceId) : this(context, textViewResourceId, new List<T>()) { }
+		public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, objects.ToList()) { }
+		public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) { _Context = context; _Items = objects as List<T> ?? objects.ToList(); }
+
+		public override int Count => _Items.Count;
+		public override T this[int position] => _Items[position];
+		public override long GetItemId(int position) => position;
+		public int GetPosition(T item) => _Items.IndexOf(item);
+		public void Add(T item) { _Items.Add(item); NotifyDataSetChanged(); }
+		public void AddAll(ICollection<T> items) { _Items.AddRange(items); NotifyDataSetChanged(); }
+		public void Clear() { _Items.Clear(); NotifyDataSetChanged(); }
+		public void SetDropDownViewResource(int resource) { }
+		public override View GetView(int position, View convertView, ViewGroup parent)
+		{
+			var view = convertView as TextView ?? new TextView(_Context);
+			view.Text = Convert.ToString(_Items[position]);
+			return view;
+		}
+	}
+
+	public class ArrayAdapter : ArrayAdapter<Java.Lang.Object>
+	{
+		public ArrayAdapter(Context context, int textViewResourceId) : base(context, textViewResourceId) { }
+		public ArrayAdapter(Context context, int textViewResourceId, IList<Java.Lang.Object> objects) : base(context, textViewResourceId, objects) { }
+		public static ArrayAdapter<Java.Lang.ICharSequence> CreateFromResource(Context context, int textArrayResId, int textViewResId) =>
+			new ArrayAdapter<Java.Lang.ICharSequence>(context, textViewResId, context.Resources.GetStringArray(textArrayResId).Select(s => (Java.Lang.ICharSequence)new Java.Lang.String(s)).ToList());
+	}
+
+	public abstract class AdapterView : ViewGroup
+	{
+		public interface IOnItemSelectedListener
+		{
+			void OnItemSelected(AdapterView parent, View view, int position, long id);
+			void OnNothingSelected(AdapterView parent);
+		}
+
+		public interface IOnItemClickListener { void OnItemClick(AdapterView parent, View view, int position, long id); }
+
+		public class ItemSelectedEventArgs : EventArgs
+		{
+			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
+			public AdapterView Parent { get; }
+			public View View { get; }
+			public int Position { get; }
+			public long Id { get; }
+		}
+
+		public class ItemClickEventArgs : ItemSelectedEventArgs
+		{
+			public ItemClickEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
+		}
+
+		public class NothingSelectedEventArgs : EventArgs { }
+
+		protected AdapterView(Context context) : base(context) { }
+		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
+		public event EventHandler<NothingSelectedEventArgs> NothingSelected;
+		public event EventHandler<ItemClickEventArgs> ItemClick;
+		private IOnItemSelectedListener _SelectedListener;
+		private IOnItemClickListener _ClickListener;
+		public IOnItemSelectedListener OnItemSelectedListener { get => _SelectedListener; set => _SelectedListener = value; }
+		public IOnItemClickListener OnItemClickListener { get => _ClickListener; set => _ClickListener = value; }
+		public void SetOnItemSelectedListener(IOnItemSelectedListener listener) => _SelectedListener = listener;
+		public void SetOnItemClickListener(IOnItemClickListener listener) => _ClickListener = listener;
+		public int SelectedItemPosition { get; private set; } = -1;
+		internal abstract IAdapter RawAdapter { get; }
+		public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 && RawAdapter != null && SelectedItemPosition < RawAdapter.Count ? RawAdapter.GetItem(SelectedItemPosition) : null;
+		public int Count => RawAdapter?.Count ?? 0;
+		public Java.Lang.Object GetItemAtPosition(int position) => RawAdapter?.GetItem(position);
+
+		/// <summary>Selects an item; a new selection reaches the listener and the ItemSelected event.</summary>
+		public void SetSelection(int position)
+		{
+			if (RawAdapter == null || position == SelectedItemPosition || position < 0 || position >= RawAdapter.Count) return;
+			SelectedItemPosition = position;
+			_SelectedListener?.OnItemSelected(this, null, position, position);
+			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, position, position));
+		}
+
+		public void SetSelection(int position, bool animate) => SetSelection(position);
+
+		internal void AdapterChanged()
+		{
+			SelectedItemPosition = -1;
+			if (this is Spinner && RawAdapter?.Count > 0) SetSelection(0);
+		}
+
+		public bool PerformItemClick(View view, int position, long id)
+		{
+			_ClickListener?.OnItemClick(this, view, position, id);
+			ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
+			return true;
+		}
+	}
+
+	public class AbsSpinner : AdapterView
+	{
+		private ISpinnerAdapter _Adapter;
+		public AbsSpinner(Context context) : base(context) { }
+		public AbsSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public ISpinnerAdapter Adapter { get => _Adapter; set { _Adapter = value; AdapterChanged(); } }
+		internal override IAdapter RawAdapter => _Adapter;
+	}
+
+	public class Spinner : AbsSpinner
+	{
+		public Spinner(Context context) : base(context) { }
+		public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+	}
+
+	public class ListView : AdapterView
+	{
+		private IListAdapter _Adapter;
+		public ListView(Context context) : base(context) { }
+		public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public IListAdapter Adapter { get => _Adapter; set { _Adapter = value; AdapterChanged(); } }
+		internal override IAdapter RawAdapter => _Adapter;
+		public ChoiceMode ChoiceMode { get; set; }
+	}
+
+	public enum ChoiceMode { None = 0, Single = 1, Multiple = 2 }
+
+	public class ViewFlipper : FrameLayout
+	{
+		public ViewFlipper(Context context) : base(context) { }
+		public ViewFlipper(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		public int DisplayedChild { get; set; }
+		public void ShowNext() => DisplayedChild = ChildCount == 0 ? 0 : (DisplayedChild + 1) % ChildCount;
+		public void ShowPrevious() => DisplayedChild = ChildCount == 0 ? 0 : (DisplayedChild + ChildCount - 1) % ChildCount;
+	}
+
+	public class PopupMenu : Java.Lang.Object
+	{
+		public class MenuItemClickEventArgs : EventArgs
+		{
+			public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
+			public bool Handled { get; set; }
+			public IMenuItem Item { get; }
+		}
+
+		private readonly Context _Context;
+		public PopupMenu(Context context, View anchor) { _Context = context; }
+		public IMenu Menu { get; } = new Android.Views.Menu();
+		public MenuInflater MenuInflater => new MenuInflater(_Context);
+		public void Inflate(int menuRes) => MenuInflater.Inflate(menuRes, Menu);
+		public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+		public void Show() { }
+		public void Dismiss() { }
+		/// <summary>The user picks an item of the shown menu.</summary>
+		public void Pick(int itemId) => MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(true, Menu.FindItem(itemId)));
+	}
+}
