@@ -36,7 +36,7 @@ namespace Aid.GeoInfo
 
         public static LatLonPoint Zero { get { return _Zero; } }
 
-        public LatLonPoint(Double lat, Double lon, Double z)
+        public LatLonPoint(Double lat, Double lon, Double z = 0.0)
         {
             _Lat = lat;
             _Lon = lon;
@@ -68,7 +68,7 @@ namespace Aid.GeoInfo
                 String.Format
                 (
                     CultureInfo.InvariantCulture,
-                    "$GPGGA,{0:hhmmss.ss},{1:0000.000000},{2},{3:00000.000000},{4},{5},{6:00},{7:0.0},{8:0.00},M,{9:0.00},M,{10:0.0},{11:0000}",
+                    "$GPGGA,{0:HHmmss.ff},{1:0000.000000},{2},{3:00000.000000},{4},{5},{6:00},{7:0.0},{8:0.00},M,{9:0.00},M,{10:0.0},{11:0000}",
                     DateTimeProxy.Now.ToUniversalTime(),
                     Calc.ToDegreeMinutes(Math.Abs(this.Lat)), Math.Sign(Lat) >= 0 ? "N" : "S",      // 緯度, 南北
                     Calc.ToDegreeMinutes(Math.Abs(this.Lon)), Math.Sign(Lon) >= 0 ? "E" : "W",      // 経度, 東西
@@ -177,11 +177,11 @@ namespace Aid.GeoInfo
             // e2 is the second eccentricity squared, e/(1-e), used in the c and easting terms.
             var e2 = e / (1.0 - e);
 
-            var phi = Lat * Geo.Deg2Rad;
+            var phi = Lat * Calc.DegreeToRadian;
             // Wraps longitude with integer truncation: 190 becomes (370 - 360) - 180 = -170
             // degrees.
-            var lambda = (Lon + 180.0 - ((Int32)((Lon + 180.0) / 360.0)) * 360 - 180.0) * Geo.Deg2Rad; // [-180, 180]に正規化後、ラジアンに変換
-            var lambdaD = zone.RefLon * Geo.Deg2Rad;
+            var lambda = (Lon + 180.0 - ((Int32)((Lon + 180.0) / 360.0)) * 360 - 180.0) * Calc.DegreeToRadian; // [-180, 180]に正規化後、ラジアンに変換
+            var lambdaD = zone.RefLon * Calc.DegreeToRadian;
 
             var w = 1.0 - e * Math.Pow(Math.Sin(phi), 2.0);
             var n = a * Math.Sqrt(1.0 / w);

@@ -744,7 +744,7 @@ namespace Aid.AgriBusNavi
         #endregion
 
 
-		public StorageManager(Context context, string storagePrivateRootDirPath, string storagePrivateCacheDirPath)
+		public StorageManager(Context context, string storagePrivateRootDirPath)
 		{
 			StoragePrivateRootDirPath = storagePrivateRootDirPath;
 			string external = Android.OS.Environment.ExternalStorageState;
@@ -1043,7 +1043,8 @@ namespace Aid.AgriBusNavi
 			{
 				lock (LogOutputSyncObject)
 				{
-					var writer = LogOutputStreamWriter;
+					if (LogOutputStreamWriter == null)
+						LogOutputStreamWriter = new FileOutputStream(new Java.IO.File(LogFilePath));
 				}
 			}
 			catch (Exception ex)
