@@ -1,6 +1,7 @@
 using System;
 using Aid.AgriBusNavi;
 using Aid.Geometry;
+using Aid.Navigation;
 using Aid.Rtcm;
 
 namespace Aid.AgriBusCore
@@ -56,6 +57,12 @@ namespace Aid.AgriBusCore
         public UbxNavSatMessage Gnss1UbxNavSatMessage { get; } = new UbxNavSatMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss1);
 
         public UbxNavSatMessage Gnss2UbxNavSatMessage { get; } = new UbxNavSatMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss2);
+
+        /// <summary>
+        /// What the NMEA sentences of the device's receiver tell: fix quality, satellites,
+        /// position and time.
+        /// </summary>
+        public GnssProperties Gnss1Properties { get; } = new GnssProperties();
 
         public UbxNavPvtMessage Gnss1UbxNavPvtMessage { get; } = new UbxNavPvtMessage(MessageFunctionEnum.Value, AddressEnum.Navi, AddressEnum.Gnss1);
 
@@ -198,6 +205,10 @@ namespace Aid.AgriBusCore
                 if (msg is AgriBusMessage agriBusMessage)
                 {
                     HandleAgriBusMessage(agriBusMessage);
+                }
+                else if (msg is Nmea0183Message nmea0183Message)
+                {
+                    Nmea0183Decoder.DecodeMessage(Gnss1Properties, nmea0183Message.Message, true);
                 }
             }
             catch (ArgumentException)

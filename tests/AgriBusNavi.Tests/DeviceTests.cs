@@ -161,6 +161,12 @@ namespace AgriBusNavi.Tests
             Assert.Equal((byte)40, link.Device.Gnss1UbxNavSatMessage.AverageCarrerToNoiseRatio);
             Assert.False(link.Device.Gnss2UbxNavSatMessage.Available);
             Assert.Equal(new[] { Gga }, link.Nmea);
+            var gnss = link.Device.Gnss1Properties;
+            Assert.Equal(Aid.Navigation.GnssProperties.GnssStatusEnum.Single, gnss.GnssStatus);
+            Assert.Equal(8, gnss.NumOfSats);
+            Assert.True(gnss.PositionStatus.IsActive);
+            Assert.Equal(53.36134, gnss.LatLonPoint.Lat, 4);
+            Assert.Equal(-6.50562, gnss.LatLonPoint.Lon, 4);
         }
 
         [Fact]
