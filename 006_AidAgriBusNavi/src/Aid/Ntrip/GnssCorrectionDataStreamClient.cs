@@ -386,6 +386,9 @@ namespace Aid.Ntrip {
                                         case "ICY 200 OK":
                                             // Bytes after the reply line in the same read are
                                             // already correction data.
+                                            if(i + 1 < receivedBytes) {
+                                                ChangeStatus(ConnectionStatusEnum.ReceivingData);
+                                            }
                                             for(int j = i + 1; j < receivedBytes; j++) {
                                                 this.RtcmDecoder.AppendBinaryData(buffer[j]);
                                             }
