@@ -374,7 +374,7 @@ namespace AgriBusConnect.Stubs
 
         private void MapItems(string kind)
         {
-            App.MapGet("/{version}/" + kind, (HttpRequest request, bool? deleted) =>
+            App.MapGet("/{version}/" + kind, (HttpRequest request, bool? deleted, string since) =>
             {
                 var account = Authorized(request);
                 if (account == null)
@@ -383,6 +383,7 @@ namespace AgriBusConnect.Stubs
                 {
                     var list = new JsonArray(ItemsOf(account.Username, kind).Values
                         .Where(i => deleted == null || (bool)i["deleted"] == deleted)
+                        .Where(i => since == null || string.CompareOrdinal((string)i["lastModifiedDateTime"], since) >= 0)
                         .Select(i => i.DeepClone()).ToArray());
                     // The reference lines come as one page of contents.
                     return Results.Json(kind == "refLineItems" ? new JsonObject { ["contents"] = list } : (JsonNode)list);
