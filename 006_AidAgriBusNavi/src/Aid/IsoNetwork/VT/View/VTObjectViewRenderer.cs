@@ -181,14 +181,14 @@ namespace Aid.IsoNetwork.VT.View
             // nothing is drawn.
             GetPenFrom( la, zoom, paint );
             switch ( olo.Direction ) {
-                case OutputLineDirection.TopLeftToBottomRight:
+                case OutputLineDirection.FromTopLeftToBottomRight:
                     canvas.DrawLine( offset.X * zoom,
                                      offset.Y * zoom,
                                      ( offset.X + olo.Width ) * zoom,
                                      ( offset.Y + olo.Height ) * zoom,
                                      paint );
                     break;
-                case OutputLineDirection.BottomLeftToTopRight:
+                case OutputLineDirection.FromBottomLeftToTopRight:
                     canvas.DrawLine( offset.X * zoom,
                                      ( offset.Y + olo.Height ) * zoom,
                                      ( offset.X + olo.Width ) * zoom,
@@ -224,7 +224,7 @@ namespace Aid.IsoNetwork.VT.View
             GetPenFrom( la, zoom, paint );
             // With no suppression bits set the full outline is drawn; otherwise only the edges
             // whose bit is clear are drawn, one line each.
-            if ( oro.LineSuppression == OutputRectangleLineSuppressions.None ) {
+            if ( oro.LineSuppression == OutputRectangleLineSuppressions.ClosedRectangle ) {
                 canvas.DrawRect( offset.X * zoom,
                                  offset.Y * zoom,
                                  ( offset.X + oro.Width ) * zoom,
@@ -232,28 +232,28 @@ namespace Aid.IsoNetwork.VT.View
                                  paint );
             }
             else {
-                if ( ( oro.LineSuppression & OutputRectangleLineSuppressions.Top ) == 0 ) {
+                if ( ( oro.LineSuppression & OutputRectangleLineSuppressions.SupressTopLine ) == 0 ) {
                     canvas.DrawLine( offset.X * zoom,
                                      offset.Y * zoom,
                                      ( offset.X + oro.Width ) * zoom,
                                      offset.Y * zoom,
                                      paint );
                 }
-                if ( ( oro.LineSuppression & OutputRectangleLineSuppressions.Bottom ) == 0 ) {
+                if ( ( oro.LineSuppression & OutputRectangleLineSuppressions.SupressBottomLine ) == 0 ) {
                     canvas.DrawLine( offset.X * zoom,
                                      ( offset.Y + oro.Height ) * zoom,
                                      ( offset.X + oro.Width ) * zoom,
                                      ( offset.Y + oro.Height ) * zoom,
                                      paint );
                 }
-                if ( ( oro.LineSuppression & OutputRectangleLineSuppressions.Left ) == 0 ) {
+                if ( ( oro.LineSuppression & OutputRectangleLineSuppressions.SupressLeftSideLine ) == 0 ) {
                     canvas.DrawLine( offset.X * zoom,
                                      offset.Y * zoom,
                                      offset.X * zoom,
                                      ( offset.Y + oro.Height ) * zoom,
                                      paint );
                 }
-                if ( ( oro.LineSuppression & OutputRectangleLineSuppressions.Right ) == 0 ) {
+                if ( ( oro.LineSuppression & OutputRectangleLineSuppressions.SupressRightSideLine ) == 0 ) {
                     canvas.DrawLine( ( offset.X + oro.Width ) * zoom,
                                      offset.Y * zoom,
                                      ( offset.X + oro.Width ) * zoom,
@@ -283,7 +283,7 @@ namespace Aid.IsoNetwork.VT.View
             // every ellipse. Only CompleteEllipse is drawn; other ellipse types render nothing.
             GetPenFrom( la, zoom, paint );
             switch ( oeo.EllipseType ) {
-                case OutputEllipseType.CompleteEllipse:
+                case OutputEllipseType.ClosedEllipse:
                     if ( fa != null ) {
                         GetBrushFrom( fa, paint );
                         canvas.DrawOval( rect, paint );
@@ -401,11 +401,11 @@ namespace Aid.IsoNetwork.VT.View
                         // (10+7)/8 = 2 bytes per row, and 4 rows need 8 bytes.
                         reqBytes = ( pgo.ActualWidth + 7 ) / 8 * pgo.ActualHeight;
                         break;
-                    case GraphicsObjectFormat.FourBitsColour:
+                    case GraphicsObjectFormat.FourBitColour:
                         // Two pixels per byte. For example, a width of 5 gives 3 bytes per row.
                         reqBytes = ( pgo.ActualWidth + 1 ) / 2 * pgo.ActualHeight;
                         break;
-                    case GraphicsObjectFormat.EightBitsColour:
+                    case GraphicsObjectFormat.EightBitColour:
                         reqBytes = pgo.ActualWidth * pgo.ActualHeight;
                         break;
                 }
@@ -426,14 +426,14 @@ namespace Aid.IsoNetwork.VT.View
                                 // x=0 comes from bit 0 of its byte.
                                 colourCode = (byte) ( ( pgo.RawData[arrayIndex] >> bitIndex ) & 0x01 );
                                 break;
-                            case GraphicsObjectFormat.FourBitsColour:
+                            case GraphicsObjectFormat.FourBitColour:
                                 arrayIndex = y * ( ( pgo.ActualWidth + 1 ) / 2 ) + ( x / 2 );
                                 // The even pixel takes the low nibble and the odd pixel takes the
                                 // high nibble.
                                 bitIndex = ( x % 2 ) * 4;
                                 colourCode = (byte) ( ( pgo.RawData[arrayIndex] >> bitIndex ) & 0x0F );
                                 break;
-                            case GraphicsObjectFormat.EightBitsColour:
+                            case GraphicsObjectFormat.EightBitColour:
                                 arrayIndex = y * pgo.ActualWidth + x;
                                 colourCode = pgo.RawData[arrayIndex];
                                 break;
@@ -441,7 +441,7 @@ namespace Aid.IsoNetwork.VT.View
                         Color color;
                         // A pixel is transparent only when the Transparent option is set and its
                         // code equals TransparencyColour.
-                        if ( ( ( pgo.Options & PictureGraphicOptions.Transparent ) != 0 ) && colourCode == pgo.TransparencyColour ) {
+                        if ( ( ( pgo.Options & PictureGraphicObjectOptions.Transparent ) != 0 ) && colourCode == pgo.TransparencyColour ) {
                             color = Color.Transparent;
                         }
                         else {
@@ -483,31 +483,31 @@ namespace Aid.IsoNetwork.VT.View
             offsetY = 0;
             paint.GetFontMetrics();
             switch ( justification.Horizontal ) {
-                case Justification.HorizontalValue.Left:
+                case Justification.HorizontalValue.PositionLeft:
                     paint.TextAlign = Paint.Align.Left;
                     offsetX = 0;
                     break;
-                case Justification.HorizontalValue.Center:
+                case Justification.HorizontalValue.PositionMiddle:
                     paint.TextAlign = Paint.Align.Center;
                     // Center and Right alignment anchor at the middle or the right edge of the
                     // box, so X shifts by half or all of the width.
                     offsetX = ( rect.Right - rect.Left ) / 2;
                     break;
-                case Justification.HorizontalValue.Right:
+                case Justification.HorizontalValue.PositionRight:
                     paint.TextAlign = Paint.Align.Right;
                     offsetX = rect.Right - rect.Left;
                     break;
             }
             switch ( justification.Vertical ) {
-                case Justification.VerticalValue.Top:
+                case Justification.VerticalValue.PositionTop:
                     offsetY = fontHeight;
                     break;
-                case Justification.VerticalValue.Middle:
+                case Justification.VerticalValue.PositionMiddle:
                     // Top minus Bottom is negative, so Middle and Bottom produce values at or
                     // above the Top value.
                     offsetY = fontHeight + ( rect.Top - rect.Bottom ) / 2;
                     break;
-                case Justification.VerticalValue.Bottom:
+                case Justification.VerticalValue.PositionBottom:
                     offsetY = fontHeight + ( rect.Top - rect.Bottom );
                     break;
                 default:
