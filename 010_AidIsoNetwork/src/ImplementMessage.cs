@@ -18,6 +18,7 @@ namespace Aid.IsoNetwork {
 			}
 			set {
 				Priority = ( byte )( ( value >> 26 ) & 0x07 );
+				SourceAddress = ( byte )( value & 0xFF );
 				// Eighteen bits above the source address hold the group number and, for low
 				// groups, the destination.
 				uint pdu = ( value >> 8 ) & 0x3FFFF;

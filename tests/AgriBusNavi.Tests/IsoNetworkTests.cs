@@ -215,11 +215,16 @@ namespace AgriBusNavi.Tests
             var proxy = new IsoNetworkProxy();
             proxy.LoadSpnAndPgnFrom(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(table))));
 
-            proxy.DecodeCanMessage(new IsoCanMessage { sa = 0x00, pgn = 61444, longdata = 0x0000_1A2B_0000_0000 >> 8 });
-            proxy.DecodeCanMessage(new IsoCanMessage { sa = 0x00, pgn = 65248, longdata = unchecked((long)0x8765_4321_0000_00A0) });
+            void Receive(uint canId, long data)
+            {
+                var frame = new ImplementMessage { CanId = canId };
+                proxy.DecodeCanMessage(new IsoCanMessage { sa = frame.SourceAddress, pgn = (int)frame.Pgn, longdata = data });
+            }
+            Receive(0x0CF00417, 0x0000_1A2B_0000_0000 >> 8);
+            Receive(0x18FEE017, unchecked((long)0x8765_4321_0000_00A0));
 
             var controllers = (Dictionary<byte, IsoCF>)typeof(IsoNetworkProxy).GetField("cfTable", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proxy);
-            var values = controllers[0x00].spnValueTable;
+            var values = controllers[0x17].spnValueTable;
             Assert.Equal(0x1A2B, values[190].value);
             Assert.Equal(0x87654321, values[245].value);
             Assert.Equal(0xA, values[244].value);
@@ -229,13 +234,12 @@ namespace AgriBusNavi.Tests
         public void CanIdCarriesPriorityGroupAndAddresses()
         {
             var message = new ImplementMessage { CanId = 0x18EAFF80 };
-            Assert.Equal((6, 0xEA00u, 0xFF), (message.Priority, message.Pgn, message.DestinationAddress));
+            Assert.Equal((6, 0xEA00u, 0xFF, 0x80), (message.Priority, message.Pgn, message.DestinationAddress, message.SourceAddress));
             message.CanId = 0x18FEF180;
             Assert.Equal((0xFEF1u, 0xFF), (message.Pgn, message.DestinationAddress));
 
             // With the data page bit set, a PDU format below 0xF0 still carries the destination.
             message.CanId = 0x19EA2580;
-            message.SourceAddress = 0x80;
             Assert.Equal((0x1EA00u, 0x25), (message.Pgn, message.DestinationAddress));
             Assert.Equal(0x19EA2580u, message.CanId);
         }
