@@ -11,7 +11,6 @@ namespace Aid.AgriBusNavi
     using Android.Views.Accessibility;
     using Android.Views.Animations;
     using Aid.AgriBus;
-    using Aid.Messages.AgriBus;
     using Aid.Navigation.GnssProperties;
     using Aid.Geography;
     using Aid.AgriBusConnect.Utility;

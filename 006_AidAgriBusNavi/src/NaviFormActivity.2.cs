@@ -45,7 +45,6 @@ using Com.Tomergoldst.Tooltips;
 using Android.Graphics;
 using Aid.AgriBusNavi.InAppBilling;
 using Android.Net;
-using Aid.Messages;
 using Aid.DesignPattern;
 using BumpTech.GlideLib;
 using static Aid.AgriBusNavi.LightBarView;

@@ -22,7 +22,7 @@ using Com.Tomergoldst.Tooltips;
 
 using Aid.AgriBusConnect;
 using Aid.GeoInfo;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using Aid.Navigation;
 
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;

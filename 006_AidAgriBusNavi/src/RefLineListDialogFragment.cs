@@ -26,7 +26,7 @@ using Aid.AgriBusNavi.UI;
 using Aid.AgriBusAppModel;
 using AidAgriBusConnect = Aid.AgriBusConnect;
 using Aid.Utility;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using Aid.ModelIO;
 
 namespace Aid.AgriBusNavi

@@ -1,4 +1,4 @@
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using AidIsoNetworkLib.Network.Utilities;
 using AidUtilityLib;
 using Android.Views;

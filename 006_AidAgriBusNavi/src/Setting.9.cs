@@ -1,6 +1,5 @@
 using Aid.AgriBusConnect;
-using Aid.Messages;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using Aid.Utility;
 using Android.Views;
 using Android.Widget;
