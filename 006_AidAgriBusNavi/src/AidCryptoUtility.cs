@@ -1,3 +1,4 @@
+using System;
 using Firebase.Auth;
 using System.IO;
 using System.Security.Cryptography;

@@ -3,9 +3,7 @@ using Android.Util;
 using Aid.AgriBusConnect;
 using AndroidX.RecyclerView.Widget;
 using Java.Util;
-using NGeoHash;
 using Newtonsoft.Json;
-using Plugin.InAppBilling;
 using System;
 
 namespace Aid.AgriBusNavi

@@ -14,5 +14,12 @@ namespace Aid.AgriBusNavi
         /// </summary>
         [JsonProperty("session_ids")]
         public List<string>? SessionIds { get; set; }
+
+        public HashMap ConvertToHashMap()
+        {
+            var data = new HashMap();
+            data.Put("session_ids", SessionIds?.ToArray());
+            return data;
+        }
     }
 }

@@ -320,6 +320,7 @@ namespace AgriBusConnect.Stubs
                 lock (Lock)
                 {
                     FirebaseCustomTokens[customToken] = account.Username;
+                    Firebase.Auth.FirebaseAuth.CustomTokens[customToken] = account.Username;
                 }
                 return Results.Json(new JsonObject { ["customToken"] = customToken });
             });
