@@ -431,13 +431,17 @@ namespace AndroidX.Fragment.App
 			Dialog.SetCancelable(_Cancelable);
 			Dialog.SetOnDismissListener(this);
 			Dialog.SetOnCancelListener(this);
-			var content = new Android.Widget.FrameLayout(RequireContext());
-			base.CreateView(content);
+			base.CreateView(null);
 			if (View != null) Dialog.SetContentView(View);
 		}
 
 		private protected override void DestroyView()
 		{
+			if (Dialog?.IsShowing == true)
+			{
+				Dialog.SetOnDismissListener(null);
+				Dialog.Dismiss();
+			}
 			base.DestroyView();
 			Dialog = null;
 		}

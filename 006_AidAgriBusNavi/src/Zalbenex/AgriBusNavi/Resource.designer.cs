@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace Zalbenex.AgriBusNavi
+namespace Aid.AgriBusNavi
 {
     public partial class Resource
     {

@@ -1,0 +1,88 @@
+using System;
+using System.Globalization;
+
+using Android.Content;
+using Android.OS;
+using Android.Util;
+using AndroidX.Fragment.App;
+
+namespace Aid.AgriBusNavi
+{
+    /// <summary>
+    /// Edit box of a number. A click opens the NumberPickerDialog with the value, its limits, its
+    /// digits after the point and its unit; OK writes the picked value back as the text.
+    /// </summary>
+    public class NumericalEditText : ExtendedEditText, NumberPickerDialog.INumberPickerDialogListener
+    {
+        public const string KEY_VALUE = "Value";
+        public const string KEY_MINVALUE = "MinValue";
+        public const string KEY_MAXVALUE = "MaxValue";
+        public const string KEY_UNIT = "Unit";
+        public const string KEY_SHOWUNIT = "ShowUnit";
+        public const string KEY_NUMBEROFDIGITSAFTERPOINT = "NumberOfDigitsAfterPoint";
+        public const string KEY_MINUS_SIGN = "MinusSign";
+        public const string KEY_PLUS_SIGN = "PlusSign";
+        public const string KEY_SHOW_ADD_90_BUTTON = "ShowAdd90Button";
+
+        /// <summary>The value shown; text that is no number reads as 0.</summary>
+        public float Value
+        {
+            get => float.TryParse(this.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out float value) ? value : 0f;
+            set => this.Text = value.ToString("F" + this.NumberOfDigitsAfterPoint, CultureInfo.CurrentCulture);
+        }
+
+        public float MinValue { get; set; }
+
+        public float MaxValue { get; set; } = 10f;
+
+        public string Unit { get; set; } = "";
+
+        public int NumberOfDigitsAfterPoint { get; set; }
+
+        public NumericalEditText(Context context) : base(context)
+        {
+            this.Initialize();
+        }
+
+        public NumericalEditText(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            this.Initialize();
+        }
+
+        public NumericalEditText(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+        {
+            this.Initialize();
+        }
+
+        private void Initialize()
+        {
+            this.Focusable = false;
+            this.Click += (sender, e) => this.ShowNumberPickerDialog();
+        }
+
+        private void ShowNumberPickerDialog()
+        {
+            Bundle arguments = new Bundle();
+            arguments.PutFloat(KEY_VALUE, this.Value);
+            arguments.PutFloat(KEY_MINVALUE, this.MinValue);
+            arguments.PutFloat(KEY_MAXVALUE, this.MaxValue);
+            arguments.PutString(KEY_UNIT, this.Unit);
+            arguments.PutBoolean(KEY_SHOWUNIT, !string.IsNullOrEmpty(this.Unit));
+            arguments.PutInt(KEY_NUMBEROFDIGITSAFTERPOINT, this.NumberOfDigitsAfterPoint);
+
+            NumberPickerDialog dialog = new NumberPickerDialog();
+            dialog.Arguments = arguments;
+            dialog.Listener = this;
+            dialog.Show(((FragmentActivity)this.Context).SupportFragmentManager, nameof(NumberPickerDialog));
+        }
+
+        public void OnDialogPositiveClick(NumberPickerDialog dialog)
+        {
+            this.Value = dialog.GetValue();
+        }
+
+        public void OnDialogNegativeClick(NumberPickerDialog dialog)
+        {
+        }
+    }
+}
