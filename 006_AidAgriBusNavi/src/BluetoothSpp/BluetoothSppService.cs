@@ -1,22 +1,21 @@
 using System;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 
 using Aid.AgriBusNavi;
-using Aid.Jid;
-using Aid.Jid.Utility;
-using Aid.Rtk;
-using Aid.Rtk.RtcmMessage;
 using Aid.Utility;
 
 using Amib.Threading;
 
+using Android.App;
 using Android.Bluetooth;
 using Android.OS;
 using Android.Util;
 
 using Java.Util;
 
-namespace BluetoothSpp
+namespace Bluetooth.Classic.SPP
 {
     public class BluetoothSppService
     {
@@ -78,13 +77,12 @@ namespace BluetoothSpp
 
         public ConnectionStateEnum ConnectionState { get; set; }
 
-        private AgriBusNaviApplication NaviApplication { get; set; }
+        public bool IsConnected => ConnectionState == ConnectionStateEnum.Connected;
 
-        public BluetoothSppService(AgriBusNaviApplication naviApplication, Handler handler, SmartThreadPool threadPool)
+        public BluetoothSppService(Handler handler)
         {
-            NaviApplication = naviApplication;
             Handler = handler;
-            ThreadPool = threadPool;
+            ThreadPool = new SmartThreadPool();
 
             // Before Android 12 (S) the static default adapter is used; from S on the adapter
             // comes from the BluetoothManager system service.
@@ -94,7 +92,7 @@ namespace BluetoothSpp
             }
             else
             {
-                BluetoothManager manager = (BluetoothManager)NaviApplication
+                BluetoothManager manager = (BluetoothManager)Application.Context
                     .GetSystemService(global::Android.Content.Context.BluetoothService);
 
                 BluetoothAdapter = manager.Adapter;
@@ -122,6 +120,18 @@ namespace BluetoothSpp
                 AcceptThreadResult = ThreadPool.QueueWorkItem(() => AcceptThreadRun(), WorkItemPriority.Normal);
             }
         }
+
+        /// <summary>
+        /// An AgriBus device is tried on the serial port profile's UUID before the UUIDs it
+        /// reports.
+        /// </summary>
+        public void Connect(BluetoothDevice device, bool isAgriBusDevice)
+        {
+            UseSppUuid = isAgriBusDevice;
+            Connect(device);
+        }
+
+        private bool UseSppUuid { get; set; }
 
         public void Connect(BluetoothDevice device)
         {
@@ -209,7 +219,12 @@ namespace BluetoothSpp
 
             // Tries each service UUID the device reports, stops at the first that connects, and
             // sends MESSAGE_FAIL for every one that fails.
-            foreach (ParcelUuid parcelUuid in device.GetUuids())
+            var parcelUuids = new System.Collections.Generic.List<ParcelUuid>(device.GetUuids() ?? new ParcelUuid[0]);
+            if (UseSppUuid)
+            {
+                parcelUuids.Insert(0, new ParcelUuid(Uuid));
+            }
+            foreach (ParcelUuid parcelUuid in parcelUuids)
             {
                 try
                 {
@@ -263,7 +278,7 @@ namespace BluetoothSpp
                         {
                             ReceivedLineString?.AppendByteArray(buffer, 0, length);
 
-                            RxDataHandler?.OnReceived(buffer, 0, length);
+                            RxDataHandler?.OnReceived(new ReadOnlyMemory<byte>(buffer, 0, length)).Wait();
                         }
                     }
 
@@ -299,6 +314,29 @@ namespace BluetoothSpp
                     Log.Debug(nameof(Write), exception.Message);
                 }
             }
+        }
+
+        /// <summary>
+        /// Returns false when the link is not open or the write fails.
+        /// </summary>
+        public Task<bool> WriteAsync(byte[] buffer, int startIndex, int length, CancellationToken cancellationToken = default)
+        {
+            return Task.Run(() =>
+            {
+                lock (OutStreamLockObject)
+                {
+                    try
+                    {
+                        OutStream.Write(buffer, startIndex, length);
+                        return true;
+                    }
+                    catch (Exception exception)
+                    {
+                        Log.Debug(nameof(WriteAsync), exception.Message);
+                        return false;
+                    }
+                }
+            }, cancellationToken);
         }
 
         /// <summary>

@@ -1,19 +1,10 @@
-using Android.App;
-using Android.OS;
-using Android.Content;
-using Android.Widget;
-using Android.Bluetooth;
-using Java.Util;
-using System.Net.Sockets;
-using Java.Lang;
-using static Java.Util.Jar.Attributes;
-using Aid.AgriBusNavi.Io;
+using System;
+using System.Threading.Tasks;
 
-namespace BluetoothSpp
+namespace Bluetooth.Classic.SPP
 {
     /// <summary>
-    /// Receives Bluetooth SPP data as a slice of a buffer; only bytes from startIndex for length
-    /// bytes are valid.
+    /// Receives Bluetooth SPP data; the buffer is reused once the returned task has completed.
     /// </summary>
     public interface IBluetoothSppRxDataHandler
     {
@@ -21,8 +12,6 @@ namespace BluetoothSpp
         /// 受信データの出力
         /// </summary>
         /// <param name="buffer">受信データ</param>
-        /// <param name="startIndex">bufferの開始位置</param>
-        /// <param name="length">読み込むバイト数</param>
-        void OnReceived(byte[] buffer, int startIndex, int length);
+        Task OnReceived(ReadOnlyMemory<byte> buffer);
     }
 }
