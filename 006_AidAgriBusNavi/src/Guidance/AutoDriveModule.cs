@@ -437,7 +437,7 @@ namespace Aid.AgriBusNavi.Guidance
         /// <param name="withDeadZone">不感帯を足すかどうか（自動操舵機が設定を受け付けないときはここで足します）</param>
         /// <param name="withCenterOffset">中心のオフセットを足すかどうか</param>
         /// <returns>目標操舵角 [deg]（参照線がないときは null）</returns>
-        public double? GetSteeringAngleTargetValue(bool withOffsetIntegral, bool withDeadZone, bool withCenterOffset)
+        public float? GetSteeringAngleTargetValue(bool withOffsetIntegral, bool withDeadZone, bool withCenterOffset)
         {
             var target = this.SteeringAngle.TargetValue;
             if (target == null)
@@ -457,7 +457,7 @@ namespace Aid.AgriBusNavi.Guidance
             {
                 angle += this.SteeringCenterOffset;
             }
-            return this.TrimSteeringAngle(angle);
+            return (float)this.TrimSteeringAngle(angle);
         }
 
         public void ResetGainedOffsetIntegral()
