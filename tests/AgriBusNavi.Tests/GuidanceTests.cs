@@ -188,7 +188,9 @@ namespace AgriBusNavi.Tests
             // 2.5 m wheel base, 2 m/s and a yaw rate of 45.84 deg/s is a curvature of 0.4 /m: 45 degrees.
             Assert.Equal(45, AutoDriveModule.EstimateSteerAngleFromGyroValue(45.8366, 2, MobileStatus.DirectionEnum.Forward, 2.5).Value, 2);
             Assert.Equal(-45, AutoDriveModule.EstimateSteerAngleFromGyroValue(45.8366, 2, MobileStatus.DirectionEnum.Backward, 2.5).Value, 2);
-            Assert.Null(AutoDriveModule.EstimateSteerAngleFromGyroValue(10, 0, MobileStatus.DirectionEnum.Forward, 2.5));
+            // Standing still: straight when not turning, full lock when turning on the spot.
+            Assert.Equal(0, AutoDriveModule.EstimateSteerAngleFromGyroValue(0, 0, MobileStatus.DirectionEnum.Forward, 2.5).Value, 3);
+            Assert.Equal(90, AutoDriveModule.EstimateSteerAngleFromGyroValue(10, 0, MobileStatus.DirectionEnum.Forward, 2.5).Value, 3);
         }
 
         [Fact]

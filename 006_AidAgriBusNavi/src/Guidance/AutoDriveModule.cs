@@ -472,14 +472,14 @@ namespace Aid.AgriBusNavi.Guidance
         /// <param name="velocity">速度 [m/s]</param>
         /// <param name="direction">進行方向</param>
         /// <param name="wheelBase">ホイールベース [m]</param>
-        /// <returns>操舵角 [deg]（左が正。止まっているときは null）</returns>
+        /// <returns>操舵角 [deg]（左が正。止まって回っていなければ 0、ホイールベースが正でなければ null）</returns>
         public static double? EstimateSteerAngleFromGyroValue(double gyroZ, double velocity, MobileStatus.DirectionEnum direction, double wheelBase)
         {
-            if (velocity <= 0)
+            if (wheelBase <= 0)
             {
                 return null;
             }
-            var angle = Math.Atan(wheelBase * gyroZ * Calc.DegreeToRadian / velocity) * Calc.RadianToDegree;
+            var angle = Math.Atan2(wheelBase * gyroZ * Calc.DegreeToRadian, velocity) * Calc.RadianToDegree;
             return direction == MobileStatus.DirectionEnum.Backward ? -angle : angle;
         }
 

@@ -657,7 +657,7 @@ namespace Aid.AgriBusNavi.Guidance
             // type records 0 for all of them, so the track columns are always filled.
             switch (NaviService.AgriBusDevice.AutoDriveSteerType)
             {
-                case AutoDriveSteerTypeEnum.Hxgn:
+                case AutoDriveSteerTypeEnum.Hexagon:
                     TaskRecorderModule.TrackPointAttribute[AutoSteerEncoderPositionFeedbackEnabledInfo] = NaviService.AgriBusDevice.HxgnSteerStatus.EncoderPositionFeedbackEnabled;
                     // Only a ControlStatus of exactly 1 is recorded as 1; any other value becomes
                     // 0.
@@ -669,8 +669,8 @@ namespace Aid.AgriBusNavi.Guidance
                     TaskRecorderModule.TrackPointAttribute[AutoSteerEncoderPositionMaxInfo] = NaviService.AgriBusDevice.HxgnSteerStatus.EncoderPositionMax;
                     TaskRecorderModule.TrackPointAttribute[AutoSteerEncoderCommandPositionInfo] = NaviService.AgriBusDevice.HxgnSteerStatus.EncoderCommandPosition;
                     break;
-                case AutoDriveSteerTypeEnum.Keya:
-                case AutoDriveSteerTypeEnum.KeyaRevWork:
+                case AutoDriveSteerTypeEnum.KeyaRevA:
+                case AutoDriveSteerTypeEnum.KeyaRevB:
                     TaskRecorderModule.TrackPointAttribute[AutoSteerEncoderPositionFeedbackEnabledInfo] = NaviService.AgriBusDevice.KeyaSteerStatus.EncoderCountResponseEnabled;
                     TaskRecorderModule.TrackPointAttribute[AutoSteerControlStatusInfo] = NaviService.AgriBusDevice.KeyaSteerStatus.ControlStatus ? 1 : 0;
                     // Keya counts are scaled by 36/1000 before recording. For example, 1000 counts
@@ -838,10 +838,10 @@ namespace Aid.AgriBusNavi.Guidance
             // whatever NumOfSections is.
             for (var i = 0; i < 16; i++)
             {
-                section10_00_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[0 + i] ? 1 : 0) * sectionStatusMag;
-                section11_20_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[16 + i] ? 1 : 0) * sectionStatusMag;
-                section21_30_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[32 + i] ? 1 : 0) * sectionStatusMag;
-                section31_40_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[48 + i] ? 1 : 0) * sectionStatusMag;
+                section10_00_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[0 + i] == SectionGuidanceManager.SectionStatusEnum.On ? 1 : 0) * sectionStatusMag;
+                section11_20_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[16 + i] == SectionGuidanceManager.SectionStatusEnum.On ? 1 : 0) * sectionStatusMag;
+                section21_30_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[32 + i] == SectionGuidanceManager.SectionStatusEnum.On ? 1 : 0) * sectionStatusMag;
+                section31_40_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[48 + i] == SectionGuidanceManager.SectionStatusEnum.On ? 1 : 0) * sectionStatusMag;
                 sectionStatusMag *= 2;
             }
             TaskRecorderModule.TrackPointAttribute[SectionControlSectionStatusListInfo[0]] = section10_00_status;    //int型 32bit

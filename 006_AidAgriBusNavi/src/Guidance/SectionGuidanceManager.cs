@@ -576,32 +576,25 @@ namespace Aid.AgriBusNavi.Guidance
 
                     switch(colRange.GetOverwrapStatus(sectionRange)) {
                         //----------------------------------------------
-                        // 侵入範囲が終端を超えて、作業対象となる区画が無い場合：
-                        // 指定範囲が全部作業中区画にある場合：
-                        case Range.OverwrappedStatusEnum.StartFlush2LastInner:
-                        this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
-                        break;
-                        // 侵入範囲が終端を超えて、作業中区画から溢れいている場合：
-                        case Range.OverwrappedStatusEnum.StartFlush2LastOuter:
-                        this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
-                        break;
-                        // 指定範囲が終端とぴったり一致している場合：
-                        case Range.OverwrappedStatusEnum.Union2LastNode:
+                        // 区画の終端側だけが侵入範囲にかかる場合：
+                        case Range.OverwrapStatus.LowerSideOverlapped:
                         this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
                         break;
                         //----------------------------------------------
-                        case Range.OverwrappedStatusEnum.TargetArgIsOuter:
+                        // 区画が全部侵入範囲にある場合：
+                        case Range.OverwrapStatus.Contains:
                         this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.Off;
                         break;
                         //----------------------------------------------
-                        // 指定範囲が1区画とぴったり一致している場合：
-                        case Range.OverwrappedStatusEnum.Union2TargetArg:
+                        // 区画が侵入範囲の終端を超えている場合：
+                        case Range.OverwrapStatus.HigherSideOverlapped:
                         // The next range resumes its search at this same section, because one
                         // section can overlap several covered ranges.
                         isBreak = true;
                         this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
                         break;
-                        case Range.OverwrappedStatusEnum.UnionInside:
+                        // 侵入範囲が区画の内側にある場合：
+                        case Range.OverwrapStatus.ContainedIn:
                         isBreak = true;
                         this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
                         break;

@@ -119,7 +119,7 @@ namespace Aid.AgriBusNavi.Guidance
             float angle2 = (float)(System.Math.Atan2(refP2.Y, refP2.X) * Aid.Utility.Calc.RadianToDegree);
 
             // Any phase change needs steering on; when it is off, turn guidance ends.
-            if(this.NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.SteeringOn) {
+            if(this.NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On) {
                 switch(this.TurnDirection) {
                     case TurnDirectionEnum.Left:
                     // 終端
