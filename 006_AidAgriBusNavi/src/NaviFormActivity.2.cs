@@ -45,7 +45,6 @@ using Com.Tomergoldst.Tooltips;
 using Android.Graphics;
 using Aid.AgriBusNavi.InAppBilling;
 using Android.Net;
-using Aid.Messages;
 using Aid.DesignPattern;
 using BumpTech.GlideLib;
 using static Aid.AgriBusNavi.LightBarView;
@@ -481,7 +480,7 @@ namespace Aid.AgriBusNavi
 			{
 				return;
 			}
-			if (NaviService.AutoDriveSteerConnectionStatus != Aid.Messages.AgriBus.AutoDriveConnectionStatusEnum.Connected)
+			if (NaviService.AutoDriveSteerConnectionStatus != Aid.AgriBusCore.AutoDriveConnectionStatusEnum.Connected)
 			{
 				return;
 			}
@@ -642,7 +641,7 @@ namespace Aid.AgriBusNavi
 					AutoSteerBtnBase.Visibility = ViewStates.Visible;
 				}
 				AutoSteerConnectedView.Visibility =
-					(NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Auto) ?
+					(NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On) ?
 					ViewStates.Visible : ViewStates.Gone;
 				AutoSteerConnectedView.Invalidate();
 
