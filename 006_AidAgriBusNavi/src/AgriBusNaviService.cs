@@ -1335,7 +1335,7 @@ namespace Aid.AgriBusNavi
 						NaviSettings.GetDistanceTextFrom(distance) + ", " +
 						NaviSettings.GetAreaTextFrom(workedArea);
 					var text = this.CurrentGnssStatus.PositionStatus.IsActive ?
-						(this.CurrentGnssStatus.GnssStatus == Aid.Navigation.GnssProperties.GnssStatusEnum.None ? noFixText : "") :
+						(this.CurrentGnssStatus.GnssStatus == Aid.Navigation.GnssProperties.GnssStatusEnum.Invalid ? noFixText : "") :
 						GetResourceString(Resource.String.i_gnss_signal_lost);
 
 					intent.PutExtra("FinishNaviFormActivityIntent", true);
@@ -1650,7 +1650,7 @@ namespace Aid.AgriBusNavi
 		{
 			if (this.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
 			{
-				if (this.CurrentGnssStatus.GnssStatus != Aid.Navigation.GnssProperties.GnssStatusEnum.RtkInt)
+				if (this.CurrentGnssStatus.GnssStatus != Aid.Navigation.GnssProperties.GnssStatusEnum.RtkFix)
 				{
 					this.CheckAutoSteerGnssStatusErrorCounter2++;
 					if (this.CheckAutoSteerGnssStatusErrorCounter2 % 5 == 0)
@@ -2704,7 +2704,7 @@ namespace Aid.AgriBusNavi
 			}
 
 			// RTK Fixでなければエラー。
-			if (CurrentGnssStatus.GnssStatus != Aid.Navigation.GnssProperties.GnssStatusEnum.RtkInt)
+			if (CurrentGnssStatus.GnssStatus != Aid.Navigation.GnssProperties.GnssStatusEnum.RtkFix)
 			{
 				nv = MamRobotCommandMessage.RobotControlStatusEnum.AutoModeErrorGnss;
 			}
@@ -2785,8 +2785,8 @@ namespace Aid.AgriBusNavi
 
 			switch (CurrentGnssStatus.GnssStatus)
 			{
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.None:
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.NoData:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Invalid:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.NoConnection:
 					return;
 			}
 

@@ -866,32 +866,32 @@ namespace Aid.AgriBusNavi
 		{
 			switch (status)
 			{
-				case GnssProperties.GnssStatusEnum.NoGNSS:
+				case GnssProperties.GnssStatusEnum.NoConnection:
 					this.StatusText = "NO GNSS";
 					this.StatusDesc = Resource.String.COMMUNICATION_LOST_WITH_GNSS_RECEIVER;
 					this.StatusColor = this.NegaColor;
 					break;
-				case GnssProperties.GnssStatusEnum.NoPos:
+				case GnssProperties.GnssStatusEnum.Invalid:
 					this.StatusText = "NO POS";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_BUT_NO_POSITION;
 					this.StatusColor = this.OrangeColor;
 					break;
-				case GnssProperties.GnssStatusEnum.SinglePosition:
+				case GnssProperties.GnssStatusEnum.Single:
 					this.StatusText = "SINGLE";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_GNSS_POSITIONING_ONLY_BY_ITSELF;
 					this.StatusColor = this.YellowColor;
 					break;
-				case GnssProperties.GnssStatusEnum.DGnss:
+				case GnssProperties.GnssStatusEnum.Dgps:
 					this.StatusText = "D-GNSS";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_GNSS_POSITIONING_WITH_CORRECTION;
 					this.StatusColor = this.PosiColor;
 					break;
-				case GnssProperties.GnssStatusEnum.FixSolution:
+				case GnssProperties.GnssStatusEnum.RtkFix:
 					this.StatusText = "FIX";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_GNSS_POSITIONING_WITH_VERY_HIGH_PRECISION_STATUS;
 					this.StatusColor = this.PosiColor;
 					break;
-				case GnssProperties.GnssStatusEnum.FloatSolution:
+				case GnssProperties.GnssStatusEnum.RtkFloat:
 					this.StatusText = "FLOAT";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_GNSS_POSITIONING_WITH_HIGH_PRECISION_ASSIGNMENT_STATUS;
 					this.StatusColor = this.BlueColor;

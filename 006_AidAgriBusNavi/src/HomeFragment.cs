@@ -1414,16 +1414,16 @@ namespace Aid.AgriBusNavi
                 {
                     switch (gnss?.GnssStatus)
                     {
-                        case GnssProperties.GnssStatusEnum.None:
+                        case GnssProperties.GnssStatusEnum.Invalid:
                             id = Resource.Drawable.ic_twotone_gps_not_fixed_24;
                             break;
-                        case GnssProperties.GnssStatusEnum.Fixed:
+                        case GnssProperties.GnssStatusEnum.Single:
                             id = Resource.Drawable.ic_twotone_gps_fixed_24;
                             break;
                         case GnssProperties.GnssStatusEnum.Dgps:
                             id = Resource.Drawable.ic_gps_dgps_24;
                             break;
-                        case GnssProperties.GnssStatusEnum.Rtk:
+                        case GnssProperties.GnssStatusEnum.Ppp:
                             id = Resource.Drawable.ic_round_gps_fixed_blue_24;
                             break;
                         case GnssProperties.GnssStatusEnum.RtkFloat:

@@ -595,7 +595,7 @@ namespace Aid.AgriBusNavi
                     gnssStatusText = "NO GNSS";
                     _Paint.Color = DefaultLightColorNoConn;
                     break;
-                case GnssProperties.GnssStatusEnum.NoPositioning:                   // 測位不可
+                case GnssProperties.GnssStatusEnum.Invalid:                   // 測位不可
                     gnssStatusText = "NO POS";
                     _Paint.Color = DefaultLightColorNoPos;
                     break;
@@ -603,7 +603,7 @@ namespace Aid.AgriBusNavi
                     gnssStatusText = GetGnssStatusText("SINGLE");
                     _Paint.Color = DefaultLightColorLow;
                     break;
-                case GnssProperties.GnssStatusEnum.RtkFloat:                           // RTK-Float
+                case GnssProperties.GnssStatusEnum.Dgps:                           // RTK-Float
                     gnssStatusText = GetGnssStatusText("D-GNSS");
                     _Paint.Color = DefaultLightColorHigh;
                     break;
@@ -611,11 +611,11 @@ namespace Aid.AgriBusNavi
                     gnssStatusText = GetGnssStatusText("PPP");
                     _Paint.Color = DefaultLightColorHigh;
                     break;
-                case GnssProperties.GnssStatusEnum.Fixed:                             // FIX（RTK-Fixを含む）
+                case GnssProperties.GnssStatusEnum.RtkFix:                             // FIX（RTK-Fixを含む）
                     gnssStatusText = GetGnssStatusText("FIX");
                     _Paint.Color = DefaultLightColorHigh;
                     break;
-                case GnssProperties.GnssStatusEnum.Float:                           // FLOAT（Pseudo RTK-Floatを含む）
+                case GnssProperties.GnssStatusEnum.RtkFloat:                           // FLOAT（Pseudo RTK-Floatを含む）
                     gnssStatusText = GetGnssStatusText("FLOAT");
                     _Paint.Color = DefaultLightColorLow;
                     break;
@@ -934,7 +934,7 @@ namespace Aid.AgriBusNavi
             var SideErrorAbs = System.Math.Abs(SideError);
 
             if ((IsValid == false) ||
-                (GnssStatus <= GnssProperties.GnssStatusEnum.NoPositioning))
+                (GnssStatus <= GnssProperties.GnssStatusEnum.Invalid))
             {
                 return LightColorNG;
             }

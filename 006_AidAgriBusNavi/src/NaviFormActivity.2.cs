@@ -806,9 +806,9 @@ namespace Aid.AgriBusNavi
 			}
 			else
 			{
-				LightBarView.GnssStatus = Navigation.GnssProperties.GnssStatusEnum.Unknown;
-				StatusView.GnssStatus = Navigation.GnssProperties.GnssStatusEnum.Unknown;
-				GnssStateView.GnssStatus = Navigation.GnssProperties.GnssStatusEnum.Unknown;
+				LightBarView.GnssStatus = Navigation.GnssProperties.GnssStatusEnum.NoConnection;
+				StatusView.GnssStatus = Navigation.GnssProperties.GnssStatusEnum.NoConnection;
+				GnssStateView.GnssStatus = Navigation.GnssProperties.GnssStatusEnum.NoConnection;
 			}
 
 			//自動操舵中は、方位の品質(モバイル)をライトバーに表示する
@@ -949,7 +949,7 @@ namespace Aid.AgriBusNavi
 
 			// An Unknown status passes null instead of the stored height, so an old Z value is
 			// never formatted as the current altitude.
-			if (NaviService.CurrentGnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.Unknown)
+			if (NaviService.CurrentGnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.NoConnection)
 			{
 				NaviService.NaviSettings.GetAltitudeTextFrom(null);
 			}
@@ -1017,7 +1017,7 @@ namespace Aid.AgriBusNavi
 				string numOfSatsText;
 				// A negative count or an Unknown status shows "--". Otherwise the format pads to
 				// two digits, so 7 shows as "07".
-				if (numOfSats < 0 || gnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.Unknown)
+				if (numOfSats < 0 || gnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.NoConnection)
 				{
 					numOfSatsText = "--";
 				}
@@ -1072,7 +1072,7 @@ namespace Aid.AgriBusNavi
 					accuracyText = "DOP";
 					// For example, a DOP of 1.25 shows as "1.3", 42.7 shows as "43", and anything
 					// at or above 999 is capped at "999".
-					if (accuracy < 0 || gnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.Unknown)
+					if (accuracy < 0 || gnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.NoConnection)
 					{
 						accuracyValueText = "--";
 					}
@@ -1093,7 +1093,7 @@ namespace Aid.AgriBusNavi
 					accuracyText = "ACC";
 					// The same bands apply with a unit: 3.25 shows as "3.3 cm", 42.7 shows as "43
 					// cm", and values from 999 upward show as "999 cm".
-					if (accuracy < 0 || gnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.Unknown)
+					if (accuracy < 0 || gnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.NoConnection)
 					{
 						accuracyValueText = "--";
 					}

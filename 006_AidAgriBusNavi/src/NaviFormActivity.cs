@@ -544,7 +544,7 @@ namespace Aid.AgriBusNavi
             // or driving stops.
             if ( NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On )
             {
-                if ( NaviService.CurrentGnssStatus.GnssStatus != GnssProperties.GnssStatusEnum.FIX )
+                if ( NaviService.CurrentGnssStatus.GnssStatus != GnssProperties.GnssStatusEnum.RtkFix )
                 {
 
                     // While the prompt is open, repeated calls return here. The dialog reference
@@ -953,7 +953,7 @@ namespace Aid.AgriBusNavi
         {// 空が見えているか確認
             if ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AndroidInternalGNSS )
             {
-                if ( NaviService.CurrentGnssStatus.GnssStatus == GnssProperties.GnssStatusEnum.NONE )
+                if ( NaviService.CurrentGnssStatus.GnssStatus == GnssProperties.GnssStatusEnum.Invalid )
                 {
                     // The open-sky hint is skipped while any fragment is attached, so it never
                     // stacks over another dialog.

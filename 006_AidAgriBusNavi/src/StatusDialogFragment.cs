@@ -7,7 +7,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Aid.AgriBusCore;
-using Aid.Navigation.GnssProperties;
+using static Aid.Navigation.GnssProperties;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
@@ -678,28 +678,28 @@ namespace Aid.AgriBusNavi
                 }
 
                 // An inactive position is reported as InValid whatever the stored status is.
-                GnssStatusEnum? status = NaviService.CurrentGnssStatus.PositionStatus.IsActive ? NaviService?.CurrentGnssStatus.GnssStatus : GnssStatusEnum.InValid;
+                GnssStatusEnum? status = NaviService.CurrentGnssStatus.PositionStatus.IsActive ? NaviService?.CurrentGnssStatus.GnssStatus : GnssStatusEnum.NoConnection;
                 string gnssStatus = "";
                 if (status != null)
                 {
                     switch (status)
                     {
-                        case GnssStatusEnum.InValid:
+                        case GnssStatusEnum.NoConnection:
                             gnssStatus = "NO GNSS";
                             break;
-                        case GnssStatusEnum.NoPosition:
+                        case GnssStatusEnum.Invalid:
                             gnssStatus = "NO POS";
                             break;
                         case GnssStatusEnum.Single:
                             gnssStatus = "SINGLE";
                             break;
-                        case GnssStatusEnum.DGNSS:
+                        case GnssStatusEnum.Dgps:
                             gnssStatus = "D-GNSS";
                             break;
-                        case GnssStatusEnum.FIX:
+                        case GnssStatusEnum.RtkFix:
                             gnssStatus = "FIX";
                             break;
-                        case GnssStatusEnum.FLOAT:
+                        case GnssStatusEnum.RtkFloat:
                             gnssStatus = "FLOAT";
                             break;
                     }
@@ -786,13 +786,13 @@ namespace Aid.AgriBusNavi
                     case GnssSourceEnum.Gnss_GMiniR:
                         // The device's accuracy figure is dropped while there is no valid
                         // position. "#.#" prints no leading zero, so 0.5 becomes ".5 cm".
-                        devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.InValid || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoPosition ? null : devAcc;
+                        devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoConnection || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.Invalid ? null : devAcc;
                         accuracy = devAcc.HasValue ? string.Format("{0:#.#} cm", devAcc) : "--- cm";
                         break;
 
                     case GnssSourceEnum.Gnss_GPlus:
                     case GnssSourceEnum.Gnss_G2:
-                        devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.InValid || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoPosition ? null : devAcc;
+                        devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoConnection || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.Invalid ? null : devAcc;
                         accuracy = devAcc.HasValue ? string.Format("{0:#.#} cm", devAcc) : "--- cm";
                         break;
 

@@ -179,11 +179,11 @@ namespace Aid.AgriBusNavi
 					_Paint.Color = DefaultLightColorNoConn;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.NoPosition:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Invalid:
 					_Paint.Color = DefaultLightColorNoPos;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.Normal:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Single:
 					_Paint.Color = DefaultLightColorLow;
 					break;
 
@@ -191,11 +191,11 @@ namespace Aid.AgriBusNavi
 					_Paint.Color = DefaultLightColorHigh;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.Static:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Ppp:
 					_Paint.Color = DefaultLightColorHigh;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.Rtk:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.RtkFix:
 					_Paint.Color = DefaultLightColorHigh;
 					break;
 
@@ -203,15 +203,15 @@ namespace Aid.AgriBusNavi
 					_Paint.Color = DefaultLightColorLow;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.CorrectionSenseFatal:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Edr:
 					_Paint.Color = DefaultLightColorLow;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.CorrectionSenseFix:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Manual:
 					_Paint.Color = DefaultLightColorLow;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.CorrectionSenseFloat:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Sim:
 					_Paint.Color = DefaultLightColorLow;
 					break;
 			}
