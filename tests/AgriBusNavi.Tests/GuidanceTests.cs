@@ -298,6 +298,21 @@ namespace AgriBusNavi.Tests
             Assert.Equal(0, attitude.Y, 3);
         }
 
+        [Fact]
+        public void EctValuesAreStoredEncryptedAndReadBack()
+        {
+            var context = new Android.Content.ContextWrapper(null);
+            context.DeleteFile("ect.crp");
+            var ect = new EctManager();
+            ect.Init(context);
+            ect.Update("GnssCorrection", "secret-password");
+
+            var reloaded = new EctManager();
+            reloaded.Init(context);
+            Assert.Equal("secret-password", reloaded.Get("GnssCorrection"));
+            Assert.DoesNotContain("secret-password", System.IO.File.ReadAllText(System.IO.Path.Combine(context.FilesDir.AbsolutePath, "ect.crp")));
+        }
+
         /// <summary>
         /// The filter as PositionAndAttitudeHandler sets it up: 100 particles of (heading, delta yaw).
         /// </summary>

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Aid.Utility {
     public static class CryptUtility {
-        public static String EncryptString(String sourceString, String password, String passwordSalt) {
+        public static String EncryptString(this String sourceString, String password, String passwordSalt) {
             RijndaelManaged cryproAlgorism = new RijndaelManaged();
             byte[] key, iv;
             GenerateKeyFromPassword(password, passwordSalt, cryproAlgorism.KeySize, out key,
@@ -19,7 +19,7 @@ namespace Aid.Utility {
             return Convert.ToBase64String(encryptedBytes);
         }
 
-        public static String DecryptString(String sourceString, String password, String passwordSalt) {
+        public static String DecryptString(this String sourceString, String password, String passwordSalt) {
             RijndaelManaged cryproAlgorism = new RijndaelManaged();
             byte[] key, iv;
             GenerateKeyFromPassword(password, passwordSalt, cryproAlgorism.KeySize, out key,
