@@ -39,6 +39,14 @@ namespace Aid.AgriBusCore
 
         public RtkModeMessage RtkModeMessage { get; } = new RtkModeMessage();
 
+        /// <summary>
+        /// The firmware of the device's two controllers: the communication one (first MCU
+        /// address) and the GNSS one (second MCU address).
+        /// </summary>
+        public FwVersionMessage FwVersionEsp { get; } = new FwVersionMessage(AddressEnum.Navi, AddressEnum.MCU1);
+
+        public FwVersionMessage FwVersionNxp { get; } = new FwVersionMessage(AddressEnum.Navi, AddressEnum.MCU2);
+
         public DigitalInDataMessage DigitalInDataMessage { get; } = new DigitalInDataMessage();
 
         /// <summary>
@@ -251,6 +259,9 @@ namespace Aid.AgriBusCore
                 case MessageTypeEnum.ImuData:
                 case MessageTypeEnum.ImuDataNew:
                     HandleImuDataMessage(msg);
+                    break;
+                case MessageTypeEnum.DeviceFwVersion:
+                    (msg.SourceAddress == AddressEnum.MCU2 ? FwVersionNxp : FwVersionEsp).OverWriteWith(msg);
                     break;
                 case MessageTypeEnum.DeviceRtkMode:
                     RtkModeMessage.OverWriteWith(msg);

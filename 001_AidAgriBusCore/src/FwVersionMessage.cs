@@ -46,9 +46,45 @@ namespace Aid.AgriBusCore
             get; set;
         }
 
+        /// <summary>
+        /// The firmware version as one number, a byte each for major, minor, build and revision
+        /// from the top; for example 2.5.0.1 is 0x02050001.
+        /// </summary>
+        public uint FirmwareVersionValue => ToVersionValue(FwVerMajor, FwVerMinor, FwVerBuild, FwVerRevision);
+
+        public string FirmwareVersionString => $"{FwVerMajor}.{FwVerMinor}.{FwVerBuild}.{FwVerRevision}";
         #endregion
 
         #region -- Public Methods --
+        private static uint ToVersionValue(int major, int minor, int build, int revision)
+        {
+            return (uint)(major << 24 | minor << 16 | build << 8 | revision);
+        }
+
+        /// <summary>
+        /// An unknown version counts as 0.0.0.0.
+        /// </summary>
+        public bool CheckVersionGreaterOrEqual(int major, int minor, int build, int revision)
+        {
+            return ToVersionValue(major, minor, build, revision) <= FirmwareVersionValue;
+        }
+
+        public bool CheckVersionLessThan(int major, int minor, int build, int revision)
+        {
+            return FirmwareVersionValue < ToVersionValue(major, minor, build, revision);
+        }
+
+        /// <summary>
+        /// Forgets the version, so the message is no longer Available until the device sends it
+        /// again.
+        /// </summary>
+        public void Reset()
+        {
+            TimeStamp = 0;
+            FwVerMajor = FwVerMinor = FwVerBuild = FwVerRevision = 0;
+            BootVerMajor = BootVerMinor = BootVerBuild = BootVerRevision = 0;
+        }
+
         public FwVersionMessage() : base(BinarySize)
         {
             TimeoutTimeMs = 5000;

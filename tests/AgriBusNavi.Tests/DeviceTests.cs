@@ -213,6 +213,28 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public void FirmwareVersionOfEachControllerIsKeptComparedAndForgotten()
+        {
+            var device = new AgriBusCore();
+            var frame = GnssDeviceServer.Frame((ushort)MessageTypeEnum.DeviceFwVersion, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.MCU2, new byte[] { 2, 5, 0, 1, 1, 0, 0, 0 });
+            device.MessageDecoder.AppendByteArray(frame, 0, frame.Length);
+            Assert.True(device.MessageDecoder.GetNextMessage(out IBinaryMessage msg));
+            device.HandleMessage(msg);
+
+            Assert.False(device.FwVersionEsp.Available);
+            Assert.True(device.FwVersionNxp.Available);
+            Assert.Equal(0x02050001u, device.FwVersionNxp.FirmwareVersionValue);
+            Assert.Equal("2.5.0.1", device.FwVersionNxp.FirmwareVersionString);
+            Assert.True(device.FwVersionNxp.CheckVersionGreaterOrEqual(2, 5, 0, 1));
+            Assert.False(device.FwVersionNxp.CheckVersionGreaterOrEqual(2, 10, 0, 0));
+            Assert.True(device.FwVersionNxp.CheckVersionLessThan(3, 0, 0, 0));
+
+            device.FwVersionNxp.Reset();
+            Assert.False(device.FwVersionNxp.Available);
+            Assert.True(device.FwVersionNxp.CheckVersionLessThan(2, 5, 0, 0));
+        }
+
+        [Fact]
         public void BrokenFrameIsDroppedAndTheFrameInsideItIsStillRead()
         {
             var decoder = new MessageDecoder();
