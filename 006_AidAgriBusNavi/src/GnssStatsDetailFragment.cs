@@ -827,7 +827,7 @@ namespace Aid.AgriBusNavi
                 resId = Resource.String.ACCURACY;
                 // "#.#" drops a trailing zero and any leading zero, so 2.0 is shown as "2 cm" and
                 // 0.5 as ".5 cm". With a heading fix the text gets " / Heading".
-                text = (accuracyCentimetre != null ? (this.NaviService.AgriBusDevice.HeadingStatus == GnssMblStatusEnum.Yes ? string.Format("{0:#.#} cm / Heading", accuracyCentimetre) : string.Format("{0:#.#} cm", accuracyCentimetre)) : "--- cm");
+                text = (accuracyCentimetre != null ? (this.NaviService.AgriBusDevice.HeadingStatus == GnssMblStatusEnum.Fixed ? string.Format("{0:#.#} cm / Heading", accuracyCentimetre) : string.Format("{0:#.#} cm", accuracyCentimetre)) : "--- cm");
 
                 this.SetAccuracyTextColor(accuracyCentimetre);
             }
@@ -866,32 +866,32 @@ namespace Aid.AgriBusNavi
 		{
 			switch (status)
 			{
-				case GnssProperties.GnssStatusEnum.NoGNSS:
+				case GnssProperties.GnssStatusEnum.NoConnection:
 					this.StatusText = "NO GNSS";
 					this.StatusDesc = Resource.String.COMMUNICATION_LOST_WITH_GNSS_RECEIVER;
 					this.StatusColor = this.NegaColor;
 					break;
-				case GnssProperties.GnssStatusEnum.NoPos:
+				case GnssProperties.GnssStatusEnum.Invalid:
 					this.StatusText = "NO POS";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_BUT_NO_POSITION;
 					this.StatusColor = this.OrangeColor;
 					break;
-				case GnssProperties.GnssStatusEnum.SinglePosition:
+				case GnssProperties.GnssStatusEnum.Single:
 					this.StatusText = "SINGLE";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_GNSS_POSITIONING_ONLY_BY_ITSELF;
 					this.StatusColor = this.YellowColor;
 					break;
-				case GnssProperties.GnssStatusEnum.DGnss:
+				case GnssProperties.GnssStatusEnum.Dgps:
 					this.StatusText = "D-GNSS";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_GNSS_POSITIONING_WITH_CORRECTION;
 					this.StatusColor = this.PosiColor;
 					break;
-				case GnssProperties.GnssStatusEnum.FixSolution:
+				case GnssProperties.GnssStatusEnum.RtkFix:
 					this.StatusText = "FIX";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_GNSS_POSITIONING_WITH_VERY_HIGH_PRECISION_STATUS;
 					this.StatusColor = this.PosiColor;
 					break;
-				case GnssProperties.GnssStatusEnum.FloatSolution:
+				case GnssProperties.GnssStatusEnum.RtkFloat:
 					this.StatusText = "FLOAT";
 					this.StatusDesc = Resource.String.COMMUNICATION_NORMAL_GNSS_POSITIONING_WITH_HIGH_PRECISION_ASSIGNMENT_STATUS;
 					this.StatusColor = this.BlueColor;
@@ -966,7 +966,7 @@ namespace Aid.AgriBusNavi
 
 						if (!isVeldatraServer)
 						{
-							bool mp = (this.NaviService.AgriBusDevice.NtripClientStatus.MountpointStatus == NtripClientStatusMessage.MountpointStatusEnum.Valid);
+							bool mp = (this.NaviService.AgriBusDevice.NtripClientStatus.MountpointStatus == NtripClientStatusMessage.MountpointStatusEnum.Online);
 							this.MountPointText2.Text = string.IsNullOrEmpty(this.NaviService.AgriBusDevice.NtripClientStatus.Mountpoint) == false ? this.NaviService.AgriBusDevice.NtripClientStatus.Mountpoint : "";
 							this.MountPointText2.SetTextColor(mp ? this.PosiColor : this.NegaColor);
 							this.MountPointText3.Text = mp ? "(Online)" : "(Offline)";
@@ -990,7 +990,7 @@ namespace Aid.AgriBusNavi
 								this.CorrectionDataText2.SetTextColor(this.PosiColor);
 								this.CorrectionDataText3.SetTextColor(this.PosiColor);
 								break;
-							case NtripClientStatusMessage.ConnectionStatusEnum.AuthenticationError:
+							case NtripClientStatusMessage.ConnectionStatusEnum.Unauthorized:
 								this.CorrectionDataText2.Text = this.GetText(Resource.String.AUTH_ERROR);
 								this.CorrectionDataText2.SetTextColor(this.NegaColor);
 								this.CorrectionDataText3.SetTextColor(this.NegaColor);
@@ -1002,7 +1002,7 @@ namespace Aid.AgriBusNavi
 								this.CorrectionDataText2.SetTextColor(this.NegaColor);
 								this.CorrectionDataText3.SetTextColor(this.NegaColor);
 								break;
-							case NtripClientStatusMessage.ConnectionStatusEnum.Timeout:
+							case NtripClientStatusMessage.ConnectionStatusEnum.ConnectionTimeout:
 								this.CorrectionDataText2.Text = "Connection timeout";
 								this.CorrectionDataText2.SetTextColor(this.NegaColor);
 								this.CorrectionDataText3.SetTextColor(this.NegaColor);

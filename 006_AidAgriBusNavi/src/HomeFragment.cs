@@ -1414,27 +1414,27 @@ namespace Aid.AgriBusNavi
                 {
                     switch (gnss?.GnssStatus)
                     {
-                        case GnssProperties.GnssStatusEnum.None:
+                        case GnssProperties.GnssStatusEnum.Invalid:
                             id = Resource.Drawable.ic_twotone_gps_not_fixed_24;
                             break;
-                        case GnssProperties.GnssStatusEnum.Fixed:
+                        case GnssProperties.GnssStatusEnum.Single:
                             id = Resource.Drawable.ic_twotone_gps_fixed_24;
                             break;
                         case GnssProperties.GnssStatusEnum.Dgps:
                             id = Resource.Drawable.ic_gps_dgps_24;
                             break;
-                        case GnssProperties.GnssStatusEnum.Rtk:
+                        case GnssProperties.GnssStatusEnum.Ppp:
                             id = Resource.Drawable.ic_round_gps_fixed_blue_24;
                             break;
                         case GnssProperties.GnssStatusEnum.RtkFloat:
                             GnssMblStatusEnum? mblStatus = NaviApplication.NaviService?.AgriBusDevice?.HeadingStatus;
                             // During RTK the icon variant flags a moving-baseline heading error
                             // from the device.
-                            id = mblStatus == GnssMblStatusEnum.Error ? Resource.Drawable.ic_gps_float_nz : Resource.Drawable.ic_gps_float_24;
+                            id = mblStatus == GnssMblStatusEnum.None ? Resource.Drawable.ic_gps_float_nz : Resource.Drawable.ic_gps_float_24;
                             break;
                         case GnssProperties.GnssStatusEnum.RtkFix:
                             GnssMblStatusEnum? mblStatus2 = NaviApplication.NaviService?.AgriBusDevice?.HeadingStatus;
-                            id = mblStatus2 == GnssMblStatusEnum.Error ? Resource.Drawable.ic_round_gps_fixed_green_nz_24 : Resource.Drawable.ic_round_gps_fixed_green_24;
+                            id = mblStatus2 == GnssMblStatusEnum.None ? Resource.Drawable.ic_round_gps_fixed_green_nz_24 : Resource.Drawable.ic_round_gps_fixed_green_24;
                             break;
                     }
                 }

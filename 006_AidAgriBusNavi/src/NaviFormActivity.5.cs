@@ -58,10 +58,7 @@ using Aid.GeoInfo.Field;
 using Aid.Configuration;
 using Aid.GnssCorrection.LibInfo;
 using Aid.GnssCorrection.Messages.NTRIP;
-using Aid.Messages;
 using Aid.AgriBusCore;
-using Aid.Messages.Agric;
-using Aid.Messages.NMEA;
 using Aid.Unit;
 using Aid.Utility;
 using Aid.Utility.Android;
@@ -713,16 +710,16 @@ namespace Aid.AgriBusNavi
                     // guidance is the active command.
                     switch (NaviService.AutoDriveSteerConnectionStatus)
                     {
-                        case AutoDriveConnectionStatusEnum.Disconnected:
+                        case AutoDriveConnectionStatusEnum.NoConnection:
                             GuidanceAutoSteerButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                             GuidanceAutoSteerButtonHandler.ContinuousBlinking = false;
                             break;
-                        case AutoDriveConnectionStatusEnum.Waiting:
+                        case AutoDriveConnectionStatusEnum.NotReady:
                             GuidanceAutoSteerButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                             GuidanceAutoSteerButtonHandler.ContinuousBlinking = false;
                             break;
                         case AutoDriveConnectionStatusEnum.Connected:
-                            if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.RefLineGuidance)
+                            if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                             {
                                 GuidanceAutoSteerButtonHandler.State = ImageButtonHandler.ButtonState.Normal;
                                 GuidanceAutoSteerButtonHandler.ContinuousBlinking = true;
@@ -733,7 +730,7 @@ namespace Aid.AgriBusNavi
                                 GuidanceAutoSteerButtonHandler.ContinuousBlinking = false;
                             }
                             break;
-                        case AutoDriveConnectionStatusEnum.OutOfRange:
+                        case AutoDriveConnectionStatusEnum.Error:
                             GuidanceAutoSteerButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                             GuidanceAutoSteerButtonHandler.ContinuousBlinking = false;
                             break;

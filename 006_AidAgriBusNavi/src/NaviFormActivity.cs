@@ -22,7 +22,7 @@ using Com.Tomergoldst.Tooltips;
 
 using Aid.AgriBusConnect;
 using Aid.GeoInfo;
-using Aid.Messages.AgriBus;
+using Aid.AgriBusCore;
 using Aid.Navigation;
 
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
@@ -346,7 +346,7 @@ namespace Aid.AgriBusNavi
                 if ( NaviService.CurrentDeviceFwVersionG2Esp < needVersion && NaviService.CurrentDeviceFwVersionG2Esp != 0 )
                 {
                     ShowDeviceFwNeedUpdateDialog ( "AgriBus-G2" );
-                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
                     NaviService.NeedUpdateG2Esp = true;
                 }
                 else
@@ -360,7 +360,7 @@ namespace Aid.AgriBusNavi
                 if ( NaviService.CurrentDeviceFwVersionG2Nxp < needVersion && NaviService.CurrentDeviceFwVersionG2Nxp != 0 )
                 {
                     ShowDeviceFwNeedUpdateDialog ( "AgriBus-G2" );
-                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
                     NaviService.NeedUpdateG2Nxp = true;
                 }
                 else
@@ -377,7 +377,7 @@ namespace Aid.AgriBusNavi
                 if ( NaviService.CurrentDeviceFwVersionGMiniR < needVersion && NaviService.CurrentDeviceFwVersionGMiniR != 0 )
                 {
                     ShowDeviceFwNeedUpdateDialog ( "AgriBus-GMiniR" );
-                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                    NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
                     NaviService.NeedUpdateGMiniR = true;
                 }
                 else
@@ -542,9 +542,9 @@ namespace Aid.AgriBusNavi
             // A prompt is raised only while driving with a status other than FIX. In every other
             // state an open prompt is dismissed, so the prompt closes by itself once FIX returns
             // or driving stops.
-            if ( NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.Drive )
+            if ( NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On )
             {
-                if ( NaviService.CurrentGnssStatus.GnssStatus != GnssProperties.GnssStatusEnum.FIX )
+                if ( NaviService.CurrentGnssStatus.GnssStatus != GnssProperties.GnssStatusEnum.RtkFix )
                 {
 
                     // While the prompt is open, repeated calls return here. The dialog reference
@@ -564,7 +564,7 @@ namespace Aid.AgriBusNavi
                     // OK押下時の動作を設定
                     dialogBuilder.SetPositiveButton ( Android.Resource.String.Ok, ( _sender, _e ) =>
                     {
-                        NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                        NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
                     } );
 
                     RunOnUiThread ( ( ) =>
@@ -846,7 +846,7 @@ namespace Aid.AgriBusNavi
             {
 
                 NaviService.GuidanceController.AutoDriveModule.RefLine = BeforeStartNaviFormActivity.RestartingRefLineOldModel;
-                NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Standby );
+                NaviService.SetAutoDriveSteerControl ( AutoDriveControlCommandEnum.Off );
 
                 // 直近参照線として日時を更新
                 var refLineItem = NaviService.FirestoreService.CachedRefLineItemDocuments.Where ( item => item.Props.Id == NaviService.RestartingRefLineDocumentId ).FirstOrDefault ( );
@@ -953,7 +953,7 @@ namespace Aid.AgriBusNavi
         {// 空が見えているか確認
             if ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AndroidInternalGNSS )
             {
-                if ( NaviService.CurrentGnssStatus.GnssStatus == GnssProperties.GnssStatusEnum.NONE )
+                if ( NaviService.CurrentGnssStatus.GnssStatus == GnssProperties.GnssStatusEnum.Invalid )
                 {
                     // The open-sky hint is skipped while any fragment is attached, so it never
                     // stacks over another dialog.

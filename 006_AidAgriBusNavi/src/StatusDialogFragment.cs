@@ -7,7 +7,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Aid.AgriBusCore;
-using Aid.Navigation.GnssProperties;
+using static Aid.Navigation.GnssProperties;
 using AndroidX.AppCompat.App;
 using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
@@ -631,7 +631,7 @@ namespace Aid.AgriBusNavi
                                     if (!isHokurenFromBtDevice)
                                     {
                                         string mpString = "";
-                                        bool isOnline = NaviService.AgriBusDevice.NtripClientStatus.MountpointStatus == NtripClientStatusMessage.MountpointStatusEnum.Available;
+                                        bool isOnline = NaviService.AgriBusDevice.NtripClientStatus.MountpointStatus == NtripClientStatusMessage.MountpointStatusEnum.Online;
                                         mpString += !string.IsNullOrEmpty(NaviService.AgriBusDevice.NtripClientStatus.Mountpoint) ? NaviService.AgriBusDevice.NtripClientStatus.Mountpoint : "---";
                                         mpString += isOnline ? " / Online" : " / Offline";
                                         content += "\nMount Point : " + mpString;
@@ -678,28 +678,28 @@ namespace Aid.AgriBusNavi
                 }
 
                 // An inactive position is reported as InValid whatever the stored status is.
-                GnssStatusEnum? status = NaviService.CurrentGnssStatus.PositionStatus.IsActive ? NaviService?.CurrentGnssStatus.GnssStatus : GnssStatusEnum.InValid;
+                GnssStatusEnum? status = NaviService.CurrentGnssStatus.PositionStatus.IsActive ? NaviService?.CurrentGnssStatus.GnssStatus : GnssStatusEnum.NoConnection;
                 string gnssStatus = "";
                 if (status != null)
                 {
                     switch (status)
                     {
-                        case GnssStatusEnum.InValid:
+                        case GnssStatusEnum.NoConnection:
                             gnssStatus = "NO GNSS";
                             break;
-                        case GnssStatusEnum.NoPosition:
+                        case GnssStatusEnum.Invalid:
                             gnssStatus = "NO POS";
                             break;
                         case GnssStatusEnum.Single:
                             gnssStatus = "SINGLE";
                             break;
-                        case GnssStatusEnum.DGNSS:
+                        case GnssStatusEnum.Dgps:
                             gnssStatus = "D-GNSS";
                             break;
-                        case GnssStatusEnum.FIX:
+                        case GnssStatusEnum.RtkFix:
                             gnssStatus = "FIX";
                             break;
-                        case GnssStatusEnum.FLOAT:
+                        case GnssStatusEnum.RtkFloat:
                             gnssStatus = "FLOAT";
                             break;
                     }
@@ -786,13 +786,13 @@ namespace Aid.AgriBusNavi
                     case GnssSourceEnum.Gnss_GMiniR:
                         // The device's accuracy figure is dropped while there is no valid
                         // position. "#.#" prints no leading zero, so 0.5 becomes ".5 cm".
-                        devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.InValid || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoPosition ? null : devAcc;
+                        devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoConnection || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.Invalid ? null : devAcc;
                         accuracy = devAcc.HasValue ? string.Format("{0:#.#} cm", devAcc) : "--- cm";
                         break;
 
                     case GnssSourceEnum.Gnss_GPlus:
                     case GnssSourceEnum.Gnss_G2:
-                        devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.InValid || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoPosition ? null : devAcc;
+                        devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoConnection || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.Invalid ? null : devAcc;
                         accuracy = devAcc.HasValue ? string.Format("{0:#.#} cm", devAcc) : "--- cm";
                         break;
 
@@ -812,38 +812,38 @@ namespace Aid.AgriBusNavi
                     string steerType = "";
                     switch (NaviService.AgriBusDevice.AutoDriveSteerType)
                     {
-                        case AutoDriveSteerTypeEnum.HexagonG2:
+                        case AutoDriveSteerTypeEnum.Mam:
                             steerType = "AutoSteer/M";
                             break;
-                        case AutoDriveSteerTypeEnum.HexagonK:
+                        case AutoDriveSteerTypeEnum.Hexagon:
                             steerType = "AutoSteer/H";
                             break;
-                        case AutoDriveSteerTypeEnum.HexagonI:
+                        case AutoDriveSteerTypeEnum.IsoDanfoss:
                             steerType = "AutoSteer/I";
                             break;
-                        case AutoDriveSteerTypeEnum.KomatsuRevA:
+                        case AutoDriveSteerTypeEnum.KeyaRevA:
                             steerType = "AutoSteer/K Rev.A";
                             break;
-                        case AutoDriveSteerTypeEnum.KomatsuRevB:
+                        case AutoDriveSteerTypeEnum.KeyaRevB:
                             steerType = "AutoSteer/K Rev.B";
                             break;
-                        case AutoDriveSteerTypeEnum.Komatsu2:
+                        case AutoDriveSteerTypeEnum.KubotaRobot:
                             steerType = "AutoSteer/K Robot";
                             break;
-                        case AutoDriveSteerTypeEnum.HexagonY:
+                        case AutoDriveSteerTypeEnum.YamahaRobot:
                             steerType = "AutoSteer/Y Robot";
                             break;
                     }
                     content += "\nSteer Type : " + steerType;
 
-                    if (NaviService?.AutoDriveSteerControl == AutoDriveControlCommandEnum.Enable)
+                    if (NaviService?.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
                         content += "\nSteer Control : On";
                     else
                         content += "\nSteer Control : Off";
 
-                    if (NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.HexagonK ||
-                        NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KomatsuRevA ||
-                        NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KomatsuRevB)
+                    if (NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.Hexagon ||
+                        NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KeyaRevA ||
+                        NaviService?.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KeyaRevB)
                     {
                         if (NaviService?.CheckAutoSteerCenterStatus() == true)
                             content += "\nSteer Center : Set";
@@ -856,7 +856,7 @@ namespace Aid.AgriBusNavi
                     // The alarm is read only for the HexagonK type and only once its safety
                     // feedback message is available. Bit 0x4000 is the only alarm code decoded
                     // here, and every other code stays "---".
-                    if (NaviService.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.HexagonK && NaviService.AgriBusDevice.HxgnSafetyFeedbackMessage.Available)
+                    if (NaviService.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.Hexagon && NaviService.AgriBusDevice.HxgnSafetyFeedbackMessage.Available)
                     {
                         if (NaviService.AgriBusDevice?.HxgnSafetyFeedbackMessage.AlarmCode != 0) // アラームが出ている時
                         {

@@ -29,7 +29,7 @@ namespace Aid.AgriBusNavi
 
 		public bool ShowGuideTriangle { get; set; }
 
-		public Aid.Messages.AgriBus.GnssMblStatusEnum GPlusHeadingStatus { get; set; }
+		public Aid.AgriBusCore.GnssMblStatusEnum GPlusHeadingStatus { get; set; }
 
 		public Aid.Navigation.GnssProperties.GnssStatusEnum GnssStatus { get; set; }
 
@@ -179,11 +179,11 @@ namespace Aid.AgriBusNavi
 					_Paint.Color = DefaultLightColorNoConn;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.NoPosition:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Invalid:
 					_Paint.Color = DefaultLightColorNoPos;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.Normal:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Single:
 					_Paint.Color = DefaultLightColorLow;
 					break;
 
@@ -191,11 +191,11 @@ namespace Aid.AgriBusNavi
 					_Paint.Color = DefaultLightColorHigh;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.Static:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Ppp:
 					_Paint.Color = DefaultLightColorHigh;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.Rtk:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.RtkFix:
 					_Paint.Color = DefaultLightColorHigh;
 					break;
 
@@ -203,15 +203,15 @@ namespace Aid.AgriBusNavi
 					_Paint.Color = DefaultLightColorLow;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.CorrectionSenseFatal:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Edr:
 					_Paint.Color = DefaultLightColorLow;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.CorrectionSenseFix:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Manual:
 					_Paint.Color = DefaultLightColorLow;
 					break;
 
-				case Aid.Navigation.GnssProperties.GnssStatusEnum.CorrectionSenseFloat:
+				case Aid.Navigation.GnssProperties.GnssStatusEnum.Sim:
 					_Paint.Color = DefaultLightColorLow;
 					break;
 			}
@@ -362,19 +362,19 @@ namespace Aid.AgriBusNavi
 			// text unchanged.
 			switch (GPlusHeadingStatus)
 			{
-				case Aid.Messages.AgriBus.GnssMblStatusEnum.GpsNoPosition:
+				case Aid.AgriBusCore.GnssMblStatusEnum.None:
 					format = "{0}";
 					break;
 
-				case Aid.Messages.AgriBus.GnssMblStatusEnum.GpsAutomaticAdjustment:
+				case Aid.AgriBusCore.GnssMblStatusEnum.Diff:
 					format = "{0}";
 					break;
 
-				case Aid.Messages.AgriBus.GnssMblStatusEnum.Gps:
+				case Aid.AgriBusCore.GnssMblStatusEnum.Float:
 					format = "{0}";
 					break;
 
-				case Aid.Messages.AgriBus.GnssMblStatusEnum.HeadingNoPosition:
+				case Aid.AgriBusCore.GnssMblStatusEnum.Fixed:
 					format = "H / {0}";
 					break;
 				default:

@@ -161,6 +161,12 @@ namespace AgriBusNavi.Tests
             Assert.Equal((byte)40, link.Device.Gnss1UbxNavSatMessage.AverageCarrerToNoiseRatio);
             Assert.False(link.Device.Gnss2UbxNavSatMessage.Available);
             Assert.Equal(new[] { Gga }, link.Nmea);
+            var gnss = link.Device.Gnss1Properties;
+            Assert.Equal(Aid.Navigation.GnssProperties.GnssStatusEnum.Single, gnss.GnssStatus);
+            Assert.Equal(8, gnss.NumOfSats);
+            Assert.True(gnss.PositionStatus.IsActive);
+            Assert.Equal(53.36134, gnss.LatLonPoint.Lat, 4);
+            Assert.Equal(-6.50562, gnss.LatLonPoint.Lon, 4);
         }
 
         [Fact]
@@ -177,6 +183,55 @@ namespace AgriBusNavi.Tests
             Assert.False(await link.TrySendAsync(new CommandMessage(MessageTypeEnum.GPlusReset), 300));
             Assert.True(DateTime.UtcNow - started >= TimeSpan.FromMilliseconds(280));
             Assert.Equal(new[] { (ushort)MessageTypeEnum.GPlusStartup, (ushort)MessageTypeEnum.GPlusReset }, server.ReceivedMessageTypes);
+        }
+
+        [Fact]
+        public void ImuValuesAreLowPassFilteredInTheVehicleAxesByUpdate()
+        {
+            var device = new AgriBusCore();
+            var payload = new byte[ImuDataNewMessage.ImuMessagePayloadLength];
+            BitConverter.GetBytes(2f).CopyTo(payload, 8);     // yaw rate
+            BitConverter.GetBytes(0.5f).CopyTo(payload, 12);  // accel X
+            BitConverter.GetBytes(0.866f).CopyTo(payload, 20); // accel Z
+            var frame = GnssDeviceServer.Frame((ushort)MessageTypeEnum.ImuDataNew, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.Imu, payload);
+            device.MessageDecoder.AppendByteArray(frame, 0, frame.Length);
+            Assert.True(device.MessageDecoder.GetNextMessage(out IBinaryMessage msg));
+            device.HandleMessage(msg);
+
+            // 100 ms against a 250 ms time constant moves the filter 0.4 of the way.
+            device.Update(100);
+            Assert.Equal(0.2, device.ImuAccel.X, 6);
+            Assert.Equal(0.8, device.ImuGyroLowPass.Z, 6);
+            device.Update(1000);
+            Assert.Equal(-30.0, device.ImuRoll, 1);
+            Assert.Equal(2.0, device.ImuGyroLowPass.Z, 6);
+
+            // Mounted on the ceiling, the X axis turns round.
+            device.MountingFace = Aid.AgriBusNavi.ImuMountingFaceEnum.Ceiling;
+            device.Update(1000);
+            Assert.Equal(-0.5, device.ImuAccel.X, 3);
+        }
+
+        [Fact]
+        public void FirmwareVersionOfEachControllerIsKeptComparedAndForgotten()
+        {
+            var device = new AgriBusCore();
+            var frame = GnssDeviceServer.Frame((ushort)MessageTypeEnum.DeviceFwVersion, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.MCU2, new byte[] { 2, 5, 0, 1, 1, 0, 0, 0 });
+            device.MessageDecoder.AppendByteArray(frame, 0, frame.Length);
+            Assert.True(device.MessageDecoder.GetNextMessage(out IBinaryMessage msg));
+            device.HandleMessage(msg);
+
+            Assert.False(device.FwVersionEsp.Available);
+            Assert.True(device.FwVersionNxp.Available);
+            Assert.Equal(0x02050001u, device.FwVersionNxp.FirmwareVersionValue);
+            Assert.Equal("2.5.0.1", device.FwVersionNxp.FirmwareVersionString);
+            Assert.True(device.FwVersionNxp.CheckVersionGreaterOrEqual(2, 5, 0, 1));
+            Assert.False(device.FwVersionNxp.CheckVersionGreaterOrEqual(2, 10, 0, 0));
+            Assert.True(device.FwVersionNxp.CheckVersionLessThan(3, 0, 0, 0));
+
+            device.FwVersionNxp.Reset();
+            Assert.False(device.FwVersionNxp.Available);
+            Assert.True(device.FwVersionNxp.CheckVersionLessThan(2, 5, 0, 0));
         }
 
         [Fact]
@@ -198,8 +253,8 @@ namespace AgriBusNavi.Tests
             {
                 kinds.Add(msg.GetType());
             }
-            Assert.Equal(1, kinds.Count(k => k == typeof(Nmea0183Message)));
-            Assert.Equal(1, kinds.Count(k => k == typeof(AgriBusMessage)));
+            Assert.Equal(1, kinds.Count(k => typeof(Nmea0183Message).IsAssignableFrom(k)));
+            Assert.Equal(1, kinds.Count(k => typeof(AgriBusMessage).IsAssignableFrom(k)));
         }
     }
 }

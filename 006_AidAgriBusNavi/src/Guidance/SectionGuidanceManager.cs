@@ -285,7 +285,7 @@ namespace Aid.AgriBusNavi.Guidance
 
             // This is the unit vector along the heading rotated about Z, used as the across-track
             // direction; a heading of 0 gives (1, 0, 0).
-            Aid.Geometry.Vector3 left = Matrix3.RotateAroundAxisZ(trackShape.GetNumericAttributeValue(geoPoint, this.GuidanceController.HeadingInfo) * Angle.ToRadian) * new Aid.Geometry.Vector3(1.0, 0.0, 0.0);
+            Aid.Geometry.Vector3 left = Matrix3.RotateAroundAxisZ(trackShape.GetNumericAttributeValue(geoPoint, this.GuidanceController.HeadingInfo) * Calc.DegreeToRadian) * new Aid.Geometry.Vector3(1.0, 0.0, 0.0);
 
             // 作業機幅（＝車幅）の半分
             Aid.Geometry.Vector3 v1= System.Math.Abs(rightWidth) * left;
@@ -352,7 +352,7 @@ namespace Aid.AgriBusNavi.Guidance
             // 軌跡点から左端までの左方向距離 [m] を取得
             float leftWidth = 5;
             // パスの進行方向
-            Vector3 right = Matrix3.RotateAroundAxisZ(0 * Angle.ToRadian) * new Vector3(1, 0, 0);
+            Vector3 right = Matrix3.RotateAroundAxisZ(0 * Calc.DegreeToRadian) * new Vector3(1, 0, 0);
             Vector3 right2 = System.Math.Abs(leftWidth) * right;
             Vector3 v2 = (-1.0) * System.Math.Abs(workWidth) * right;
 
@@ -478,7 +478,7 @@ namespace Aid.AgriBusNavi.Guidance
             UtmPoint mysPoint = this.ImplementModule.MobileStatus.Position;
 
             // Object space to World space.
-            Vector3 right = Matrix3.RotateAroundAxisZ(heading * Angle.ToRadian) * new Vector3(1, 0, 0);
+            Vector3 right = Matrix3.RotateAroundAxisZ(heading * Calc.DegreeToRadian) * new Vector3(1, 0, 0);
             Vector3 v1 = System.Math.Abs(rightWidth) * right;
             Vector3 v2 = (-1.0) * System.Math.Abs(leftWidth) * right;
 
@@ -576,32 +576,25 @@ namespace Aid.AgriBusNavi.Guidance
 
                     switch(colRange.GetOverwrapStatus(sectionRange)) {
                         //----------------------------------------------
-                        // 侵入範囲が終端を超えて、作業対象となる区画が無い場合：
-                        // 指定範囲が全部作業中区画にある場合：
-                        case Range.OverwrappedStatusEnum.StartFlush2LastInner:
-                        this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
-                        break;
-                        // 侵入範囲が終端を超えて、作業中区画から溢れいている場合：
-                        case Range.OverwrappedStatusEnum.StartFlush2LastOuter:
-                        this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
-                        break;
-                        // 指定範囲が終端とぴったり一致している場合：
-                        case Range.OverwrappedStatusEnum.Union2LastNode:
+                        // 区画の終端側だけが侵入範囲にかかる場合：
+                        case Range.OverwrapStatus.LowerSideOverlapped:
                         this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
                         break;
                         //----------------------------------------------
-                        case Range.OverwrappedStatusEnum.TargetArgIsOuter:
+                        // 区画が全部侵入範囲にある場合：
+                        case Range.OverwrapStatus.Contains:
                         this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.Off;
                         break;
                         //----------------------------------------------
-                        // 指定範囲が1区画とぴったり一致している場合：
-                        case Range.OverwrappedStatusEnum.Union2TargetArg:
+                        // 区画が侵入範囲の終端を超えている場合：
+                        case Range.OverwrapStatus.HigherSideOverlapped:
                         // The next range resumes its search at this same section, because one
                         // section can overlap several covered ranges.
                         isBreak = true;
                         this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
                         break;
-                        case Range.OverwrappedStatusEnum.UnionInside:
+                        // 侵入範囲が区画の内側にある場合：
+                        case Range.OverwrapStatus.ContainedIn:
                         isBreak = true;
                         this.UpdatingSectionControlData.SectionStatus[kk] = SectionGuidanceManager.SectionStatusEnum.On;
                         break;
