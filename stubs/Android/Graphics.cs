@@ -8,17 +8,17 @@ namespace Android.Graphics
 {
 	public struct Color : IEquatable<Color>
 	{
-		private readonly uint _Argb;
+		private uint _Argb;
 		public Color(int argb) { _Argb = unchecked((uint)argb); }
 		public Color(int r, int g, int b) : this(r, g, b, 255) { }
 		public Color(int r, int g, int b, int a) { _Argb = (uint)(((a & 0xFF) << 24) | ((r & 0xFF) << 16) | ((g & 0xFF) << 8) | (b & 0xFF)); }
 		public Color(byte r, byte g, byte b) : this(r, g, b, (byte)255) { }
 		public Color(byte r, byte g, byte b, byte a) : this((int)r, g, b, a) { }
 
-		public byte A => (byte)(_Argb >> 24);
-		public byte R => (byte)(_Argb >> 16);
-		public byte G => (byte)(_Argb >> 8);
-		public byte B => (byte)_Argb;
+		public byte A { get => (byte)(_Argb >> 24); set => _Argb = (_Argb & 0x00FFFFFF) | ((uint)value << 24); }
+		public byte R { get => (byte)(_Argb >> 16); set => _Argb = (_Argb & 0xFF00FFFF) | ((uint)value << 16); }
+		public byte G { get => (byte)(_Argb >> 8); set => _Argb = (_Argb & 0xFFFF00FF) | ((uint)value << 8); }
+		public byte B { get => (byte)_Argb; set => _Argb = (_Argb & 0xFFFFFF00) | value; }
 		public int ToArgb() => unchecked((int)_Argb);
 
 		public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
@@ -104,6 +104,7 @@ namespace Android.Graphics
 		public int CenterY() => (Top + Bottom) / 2;
 		public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
 		public bool Contains(int x, int y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
+		public void Offset(int dx, int dy) { Left += dx; Right += dx; Top += dy; Bottom += dy; }
 		public static bool Intersects(Rect a, Rect b) => a.Left < b.Right && b.Left < a.Right && a.Top < b.Bottom && b.Top < a.Bottom;
 	}
 
@@ -165,6 +166,7 @@ namespace Android.Graphics
 		public void RLineTo(float dx, float dy) { }
 		public void Close() { }
 		public void Reset() { }
+		public void Rewind() { }
 	}
 
 	public enum PaintFlags { AntiAlias = 1, FilterBitmap = 2, Dither = 4, UnderlineText = 8, StrikeThruText = 16, FakeBoldText = 32 }

@@ -4,8 +4,6 @@ using System.Linq;
 using Aid.Geometry;
 using Android.Graphics;
 using Aid.Utility;
-using Aid.Geometry.dim2;
-using AgriBusAppModelLib;
 using Aid.GeoInfo;
 
 namespace AidGeoInfoView.FieldImage

@@ -3,7 +3,6 @@ using System;
 
 using Aid.Geometry;
 using Android.Graphics;
-using Android.Media;
 
 using SysPointF = System.Drawing.PointF;
 using AidGeoInfoView.FieldImage;

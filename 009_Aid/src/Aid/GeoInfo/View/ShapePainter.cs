@@ -2,18 +2,15 @@ using System;
 using System.Drawing.Drawing2D;
 using System.Linq;
 
-using Aid.Drawing;
 using Aid.Geometry;
 using Aid.Utility;
 using Android.Graphics;
 
-using Android.Media;
 using SysColor = System.Drawing.Color;
 using SysPoint = System.Drawing.Point;
 using SysPointF = System.Drawing.PointF;
 using SysRectangleF = System.Drawing.RectangleF;
 using AidGeoInfoView.FieldImage;
-using Android.Gestures;
 using Aid.GeoInfo;
 using Java.Util;
 using Android.Views;
