@@ -188,7 +188,9 @@ namespace AgriBusNavi.Tests
             // 2.5 m wheel base, 2 m/s and a yaw rate of 45.84 deg/s is a curvature of 0.4 /m: 45 degrees.
             Assert.Equal(45, AutoDriveModule.EstimateSteerAngleFromGyroValue(45.8366, 2, MobileStatus.DirectionEnum.Forward, 2.5).Value, 2);
             Assert.Equal(-45, AutoDriveModule.EstimateSteerAngleFromGyroValue(45.8366, 2, MobileStatus.DirectionEnum.Backward, 2.5).Value, 2);
-            Assert.Null(AutoDriveModule.EstimateSteerAngleFromGyroValue(10, 0, MobileStatus.DirectionEnum.Forward, 2.5));
+            // Standing still: straight when not turning, full lock when turning on the spot.
+            Assert.Equal(0, AutoDriveModule.EstimateSteerAngleFromGyroValue(0, 0, MobileStatus.DirectionEnum.Forward, 2.5).Value, 3);
+            Assert.Equal(90, AutoDriveModule.EstimateSteerAngleFromGyroValue(10, 0, MobileStatus.DirectionEnum.Forward, 2.5).Value, 3);
         }
 
         [Fact]
@@ -294,6 +296,21 @@ namespace AgriBusNavi.Tests
             var attitude = converter.CalcAttitude(new Vector3(System.Math.Cos(10 * Calc.DegreeToRadian), System.Math.Sin(10 * Calc.DegreeToRadian), 0));
             Assert.Equal(10, attitude.X, 3);
             Assert.Equal(0, attitude.Y, 3);
+        }
+
+        [Fact]
+        public void EctValuesAreStoredEncryptedAndReadBack()
+        {
+            var context = new Android.Content.ContextWrapper(null);
+            context.DeleteFile("ect.crp");
+            var ect = new EctManager();
+            ect.Init(context);
+            ect.Update("GnssCorrection", "secret-password");
+
+            var reloaded = new EctManager();
+            reloaded.Init(context);
+            Assert.Equal("secret-password", reloaded.Get("GnssCorrection"));
+            Assert.DoesNotContain("secret-password", System.IO.File.ReadAllText(System.IO.Path.Combine(context.FilesDir.AbsolutePath, "ect.crp")));
         }
 
         /// <summary>

@@ -838,10 +838,10 @@ namespace Aid.AgriBusNavi.Guidance
             // whatever NumOfSections is.
             for (var i = 0; i < 16; i++)
             {
-                section10_00_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[0 + i] ? 1 : 0) * sectionStatusMag;
-                section11_20_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[16 + i] ? 1 : 0) * sectionStatusMag;
-                section21_30_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[32 + i] ? 1 : 0) * sectionStatusMag;
-                section31_40_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[48 + i] ? 1 : 0) * sectionStatusMag;
+                section10_00_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[0 + i] == SectionGuidanceManager.SectionStatusEnum.On ? 1 : 0) * sectionStatusMag;
+                section11_20_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[16 + i] == SectionGuidanceManager.SectionStatusEnum.On ? 1 : 0) * sectionStatusMag;
+                section21_30_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[32 + i] == SectionGuidanceManager.SectionStatusEnum.On ? 1 : 0) * sectionStatusMag;
+                section31_40_status += (SectionGuidanceManager.CurrentSectionControlData.SectionStatus[48 + i] == SectionGuidanceManager.SectionStatusEnum.On ? 1 : 0) * sectionStatusMag;
                 sectionStatusMag *= 2;
             }
             TaskRecorderModule.TrackPointAttribute[SectionControlSectionStatusListInfo[0]] = section10_00_status;    //int型 32bit
