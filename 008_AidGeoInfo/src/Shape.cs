@@ -185,13 +185,11 @@ namespace Aid.GeoInfo
 
         #region 点の操作
         /// <summary>
-        /// 属性値の要素を持った新しい点を作る。点列には加えない。
+        /// 新しい点を作る。点列には加えず、属性値は加えたときに持つ。
         /// </summary>
         public GeoPoint CreateNewPoint()
         {
-            var point = new GeoPoint();
-            RegisterElement(point);
-            return point;
+            return new GeoPoint();
         }
 
         /// <summary>
@@ -711,6 +709,7 @@ namespace Aid.GeoInfo
                     var vals = (string[])rows[i];
                     var point = CreateNewPoint();
                     point.Restore(names, vals);
+                    RegisterElement(point);
                     for (int j = 0; j < Math.Min(names.Length, vals.Length); j++)
                     {
                         var info = GetNumericAttributeInfo(names[j]);
