@@ -149,6 +149,38 @@ namespace Aid.AgriBusCore
         public float ImuPitch { get; private set; }
         #endregion
 
+        #region Position and attitude
+        private const double HeadingLowPassFilterBaseTime = 2000d;
+
+        /// <summary>
+        /// The received GNSS values, and the ones Update makes of them with the antenna offsets and
+        /// the filters.
+        /// </summary>
+        public GnssProperties GnssPropertiesSource => Gnss1Properties;
+
+        public GnssProperties CalculatedGnssProperties { get; } = new GnssProperties();
+
+        /// <summary>
+        /// The course over ground that the receiver reports.
+        /// </summary>
+        public float? SingleAntennaHeadingFromPosition => GnssPropertiesSource.SingleAntennaHeading;
+
+        public MobileStatus.DirectionEnum Direction { get; private set; } = MobileStatus.DirectionEnum.Forward;
+
+        public bool UseGeoMagHeading { get; set; }
+
+        public float MagOffset { get; set; }
+
+        public ImuSourceEnum ImuSource { get; set; }
+
+        public double ImuAccelCompressionFilterRatio { get; set; } = 0.01d;
+
+        /// <summary>
+        /// Pitch, roll and heading of the vehicle as of the last Update.
+        /// </summary>
+        public Attitude ImuIntegratedAttitude { get; private set; } = Attitude.Zero;
+        #endregion
+
         #region Commands
         public AutoDriveSteerCommandMessage AutoDriveSteerCommmnd { get; } = new AutoDriveSteerCommandMessage();
 
@@ -322,6 +354,7 @@ namespace Aid.AgriBusCore
             else if (ubxClass == 0x01 && ubxId == 0x3C)
             {
                 UbxNavRelposNedMessage.OverWriteWith(Padded(msg, UbxNavRelposNedMessage.BinarySize));
+                Gnss1Properties.MultiAntennaHeading = UbxNavRelposNedMessage.MultiAntennaHeading;
             }
             else if (ubxClass == 0x01 && ubxId == 0x35)
             {
@@ -394,6 +427,74 @@ namespace Aid.AgriBusCore
 
             ImuRoll = (float)(Math.Atan2(-ImuAccel.X, ImuAccel.Z) * (180d / Math.PI) - MountingAttitude.Y);
             ImuPitch = (float)(Math.Atan2(ImuAccel.Y, ImuAccel.Z) * (180d / Math.PI) - MountingAttitude.X);
+
+            // The course over ground is filtered along the shorter turn.
+            double currentHeading = CalculatedGnssProperties.SingleAntennaHeading ?? 0d;
+            var deltaHeading = Wrap180((GnssPropertiesSource.SingleAntennaHeading ?? 0d) - currentHeading);
+            var headingRatio = (double)elapsedTime / Math.Max(SingleAntennaHeadingLowPassFilterRatio * HeadingLowPassFilterBaseTime, elapsedTime);
+            var singleAntennaHeading = Wrap180(currentHeading + deltaHeading * headingRatio);
+
+            // The antennas' heading, roll and pitch take the mounting offsets; without them the
+            // IMU gives roll and pitch.
+            float? multiAntennaHeading = GnssPropertiesSource.MultiAntennaHeading.HasValue ? Wrap180(GnssPropertiesSource.MultiAntennaHeading.Value + GnssAntennaAttitudeOffset.Z) : null;
+            float roll = GnssPropertiesSource.Roll.HasValue ? Wrap180(GnssPropertiesSource.Roll.Value + GnssAntennaAttitudeOffset.Y) : ImuRoll;
+            float pitch = GnssPropertiesSource.Pitch.HasValue ? Wrap180(GnssPropertiesSource.Pitch.Value + GnssAntennaAttitudeOffset.X) : ImuPitch;
+
+            double heading = singleAntennaHeading;
+            Direction = MobileStatus.DirectionEnum.Forward;
+            if (multiAntennaHeading.HasValue)
+            {
+                // The antennas show where the vehicle points; against the course they tell whether
+                // it moves forward, sideways or backward.
+                heading = multiAntennaHeading.Value;
+                if (GnssPropertiesSource.SingleAntennaHeading.HasValue)
+                {
+                    var deviation = Math.Abs(Wrap180(heading - GnssPropertiesSource.SingleAntennaHeading.Value));
+                    Direction = deviation < 70d ? MobileStatus.DirectionEnum.Forward : deviation < 110d ? MobileStatus.DirectionEnum.Right : MobileStatus.DirectionEnum.Backward;
+                }
+            }
+            ImuIntegratedAttitude = new Attitude(pitch, roll, heading);
+
+            CalculatedGnssProperties.UpdateWith(GnssPropertiesSource, singleAntennaHeading, GnssPropertiesSource.SingleAntennaVelocity, multiAntennaHeading, roll, pitch);
+        }
+
+        private static float Wrap180(double angle)
+        {
+            angle = ((angle % 360d) + 360d) % 360d;
+            return (float)(180d < angle ? angle - 360d : angle);
+        }
+
+        /// <summary>
+        /// The reference point's position, attitude and velocity, from the antenna position less
+        /// its offset turned by the attitude.
+        /// </summary>
+        public void UpdateMobileStatus(MobileStatus mobileStatus, Vector3 refPositionOffset)
+        {
+            var attitudeMatrix = ImuIntegratedAttitude.MatrixZyx;
+            mobileStatus.Heading = (float)ImuIntegratedAttitude.Z;
+            mobileStatus.Angle = ImuIntegratedAttitude;
+            mobileStatus.Position = CalculatedGnssProperties.UtmPoint + attitudeMatrix * (-1 * GnssAntennaPosFromRefPoint);
+            mobileStatus.Velocity = attitudeMatrix * new Vector3(0, CalculatedGnssProperties.SingleAntennaVelocity, 0);
+            mobileStatus.IsActive = CalculatedGnssProperties.PositionStatus.IsActive;
+            mobileStatus.GnssStatus = CalculatedGnssProperties.GnssStatus;
+            mobileStatus.Direction = Direction;
+        }
+
+        /// <summary>
+        /// Predicts the attitude after forecastTime seconds from the calibrated yaw rate, and the
+        /// move of the position meanwhile from the speed.
+        /// </summary>
+        public void EstimatePositionAndAttitude(double forecastTime, out float heading, out float roll, out float pitch, out Vector3 positionOffset)
+        {
+            heading = Wrap180(ImuIntegratedAttitude.Z + forecastTime * ImuGyroCalibrated.Z);
+            roll = (float)ImuIntegratedAttitude.Y;
+            pitch = (float)ImuIntegratedAttitude.X;
+
+            var velocity = CalculatedGnssProperties.SingleAntennaVelocity;
+            var velocityInVehicle = new Vector3(0, Direction == MobileStatus.DirectionEnum.Backward ? -velocity : velocity, 0);
+            // Half of the move is along the present heading and half along the predicted one.
+            var estimated = new Attitude(pitch, roll, heading);
+            positionOffset = (ImuIntegratedAttitude.MatrixZyx * velocityInVehicle + estimated.MatrixZyx * velocityInVehicle) * (0.5 * forecastTime);
         }
     }
 }

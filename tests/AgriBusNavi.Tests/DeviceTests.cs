@@ -167,6 +167,18 @@ namespace AgriBusNavi.Tests
             Assert.True(gnss.PositionStatus.IsActive);
             Assert.Equal(53.36134, gnss.LatLonPoint.Lat, 4);
             Assert.Equal(-6.50562, gnss.LatLonPoint.Lon, 4);
+
+            // What the service hands the guidance after each Update: the reference point, 1.5 m
+            // behind the antenna on a vehicle heading north.
+            link.Device.GnssAntennaPosFromRefPoint = new Aid.Geometry.Vector3(0, 1.5, 0);
+            link.Device.Update(100);
+            Assert.Equal(8, link.Device.CalculatedGnssProperties.NumOfSats);
+            var mobile = new Aid.Navigation.MobileStatus();
+            link.Device.UpdateMobileStatus(mobile, Aid.Geometry.Vector3.Zero);
+            Assert.True(mobile.IsActive);
+            Assert.Equal(Aid.Navigation.GnssProperties.GnssStatusEnum.Single, mobile.GnssStatus);
+            Assert.Equal(gnss.UtmPoint.Y - 1.5, mobile.Position.Y, 6);
+            Assert.Equal(gnss.UtmPoint.X, mobile.Position.X, 6);
         }
 
         [Fact]
@@ -232,6 +244,29 @@ namespace AgriBusNavi.Tests
             device.FwVersionNxp.Reset();
             Assert.False(device.FwVersionNxp.Available);
             Assert.True(device.FwVersionNxp.CheckVersionLessThan(2, 5, 0, 0));
+        }
+
+        [Fact]
+        public void AntennaHeadingAgainstTheCourseGivesTheDirectionAndTheCourseTurnsTheShortWay()
+        {
+            var device = new AgriBusCore();
+            var source = device.GnssPropertiesSource;
+            device.GnssAntennaAttitudeOffset = new Aid.Geometry.Attitude(0, 0, 5);
+            source.MultiAntennaHeading = 175f;
+            source.SingleAntennaHeading = 0f;
+            device.Update(100);
+            Assert.Equal(Aid.Navigation.MobileStatus.DirectionEnum.Backward, device.Direction);
+            Assert.Equal(180f, device.CalculatedGnssProperties.MultiAntennaHeading.Value, 3);
+            source.SingleAntennaHeading = 90f;
+            device.Update(100);
+            Assert.Equal(Aid.Navigation.MobileStatus.DirectionEnum.Right, device.Direction);
+
+            // 100 ms against a 1 s time constant closes a tenth of the turn from 0 to -20 degrees.
+            var other = new AgriBusCore();
+            other.GnssPropertiesSource.SingleAntennaHeading = 340f;
+            other.Update(100);
+            Assert.Equal(-2f, other.CalculatedGnssProperties.SingleAntennaHeading.Value, 3);
+            Assert.Equal(Aid.Navigation.MobileStatus.DirectionEnum.Forward, other.Direction);
         }
 
         [Fact]
