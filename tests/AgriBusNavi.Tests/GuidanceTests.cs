@@ -197,7 +197,6 @@ namespace AgriBusNavi.Tests
         public void WorkingImplementCountsAreaAndRecordsItsTrack()
         {
             var g = new Guidance();
-            g.Implement.CreateAndSetNewTrack();
             g.DriveTo(0, 0, 0);
             g.DriveTo(0, 5, 0);
             Assert.Equal(0, g.Implement.WorkedArea);

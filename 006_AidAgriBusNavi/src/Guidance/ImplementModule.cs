@@ -78,6 +78,8 @@ namespace Aid.AgriBusNavi.Guidance
             this.AddTrackPointAttributeInfo(this.HeadingInfo);
             this.AddTrackPointAttributeInfo(this.WorkWidthInfo);
             this.UpdateSectionSettings(false, 1, new double[0], 1);
+            // 重複面積は直近の軌跡点から求めるので、軌跡は初めから記録します。
+            this.CreateAndSetNewTrack();
         }
 
         /// <summary>

@@ -90,11 +90,24 @@ namespace Aid.AgriBusNavi.Guidance
         }
 
         /// <summary>
+        /// 軌跡に残す点の数（古い点から捨てます）
+        /// </summary>
+        public const int TrackPointBufferSize = 10000;
+
+        /// <summary>
+        /// 軌跡の形状。直近 TrackPointBufferSize 点のリングバッファです。
+        /// </summary>
+        protected virtual Shape CreateTrackShape()
+        {
+            return new RingBufferedPoints(this.TrackPointAttributeInfo, TrackPointBufferSize);
+        }
+
+        /// <summary>
         /// 新しい軌跡を作って記録先にします。
         /// </summary>
         public GeoInfoModule CreateAndSetNewTrack()
         {
-            this.TrackModule = new GeoInfoModule(new Points(this.TrackPointAttributeInfo));
+            this.TrackModule = new GeoInfoModule(this.CreateTrackShape());
             this.LastTrackPointPosition = null;
             return this.TrackModule;
         }
@@ -159,7 +172,9 @@ namespace Aid.AgriBusNavi.Guidance
                 }
             }
             this.LastTrackPointPosition = position;
-            var point = shape.AddNew(position);
+            var point = shape.CreateNewPoint();
+            point.UtmPoint = position;
+            shape.Add(point);
             foreach (var pair in this.TrackPointAttribute)
             {
                 shape.SetNumericAttributeValue(point, pair.Key.Name, pair.Value);

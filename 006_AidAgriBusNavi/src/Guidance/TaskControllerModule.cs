@@ -26,6 +26,14 @@ namespace Aid.AgriBusNavi.Guidance
         }
 
         /// <summary>
+        /// 作業記録の軌跡はすべての点を残します。
+        /// </summary>
+        protected override Shape CreateTrackShape()
+        {
+            return new Points(this.TrackPointAttributeInfo);
+        }
+
+        /// <summary>
         /// 記録済みの軌跡に続けて記録します。
         /// </summary>
         public void SetExistingTrack(GeoInfoModule trackModule)
