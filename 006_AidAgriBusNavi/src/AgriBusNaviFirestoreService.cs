@@ -13,19 +13,12 @@ using Firebase.Auth;
 using Firebase.Firestore;
 using Java.Util;
 using AndroidX.AppCompat.App;
-using Java.Security;
-using AidUtilityLib;
-using NGeoHash;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
-using Aid.AgriBusConnectAPI;
 using Microsoft.AppCenter.Crashes;
-using static Google.Android.Material.FloatingActionButton.FloatingActionButton;
 using System.IO;
 using Aid.AgriBusNavi.Guidance;
-using static Java.Util.Jar.Attributes;
-using Aid.AgriBusNavi.Map;
 using GeoPoint = Aid.GeoInfo.GeoPoint;
 
 namespace Aid.AgriBusNavi

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Graphics;
-using Android.Locations;
 using Android.OS;
-using Android.Preferences;
 using Android.Util;
 using Firebase.Firestore;
 using System.Reflection;
 using Microsoft.AppCenter.Crashes;
 using Aid.AgriBusConnect;
-using Aid.AgriBusConnectCommons;
 using Newtonsoft.Json;
 
 namespace Aid.AgriBusNavi

@@ -146,6 +146,13 @@ namespace Aid.AgriBusNavi
 
         [JsonProperty("follows")]
         public List<String>? Follows { get; set; }
+
+        public Java.Util.HashMap ConvertToHashMap()
+        {
+            var data = new Java.Util.HashMap();
+            data.Put("follows", Follows?.ToArray());
+            return data;
+        }
     }
 
     /// <summary>

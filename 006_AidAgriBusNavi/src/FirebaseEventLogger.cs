@@ -3,9 +3,6 @@ using System.Linq;
 using Android.OS;
 using Firebase;
 using Firebase.Analytics;
-using Aid.Navigation.GuidanceObjects;
-using Aid.Settings;
-using NGeoHash;
 using TimerCountUtility = Aid.Utility.TimerCountUtility;
 
 namespace Aid.AgriBusNavi

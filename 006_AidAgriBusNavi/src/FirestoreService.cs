@@ -16,7 +16,6 @@ using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Networking;
 using Connect.Navi.Client.Model;
 using Newtonsoft.Json;
-using AidUtilityLib;
 using Microsoft.Maui.ApplicationModel;
 using Android.Gms.Maps.Model;
 using Android.Locations;

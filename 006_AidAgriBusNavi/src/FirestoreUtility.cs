@@ -4,7 +4,6 @@ using Android.Util;
 using Aid.GeoInfo;
 using Firebase.Auth;
 using Firebase.Firestore;
-using NGeoHash;
 using Java.Util;
 using Java.Security;
 using System;

@@ -3,14 +3,13 @@ using Android.Content;
 using System;
 using Firebase.Firestore;
 using Java.Util;
-using Java.Util.Concurrent;
 using Newtonsoft.Json;
 using static Aid.AgriBusConnect.FirestoreUtility;
 
 namespace Aid.AgriBusNavi
 {
     [JsonObject("navi_settings")]
-    public class NaviBasicSettingsDocument : AgriBusConnect.FirestoreDocumentBase, AgriBusConnect.IIdentifiable
+    public class NaviBasicSettingsDocument : FirestoreDocumentBase, AgriBusConnect.IIdentifiable
     {
         /// <summary>
         /// Changing this name points at a different preferences file, so all previously saved

@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Preferences;
 using System;
 using System.Threading.Tasks;
 using Android.Content.Res;
