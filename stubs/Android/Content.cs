@@ -90,6 +90,7 @@ namespace Android.Content
 		public ComponentName StartForegroundService(Intent service) => StartService(service);
 		public virtual bool StopService(Intent service) => Android.App.ActivityThread.StopService(service);
 
+		private static readonly ClipboardManager _Clipboard = new ClipboardManager();
 		private static readonly Dictionary<string, object> _SystemServices = new Dictionary<string, object>();
 		/// <summary>Lets another stand-in provide a system service by its name.</summary>
 		public static void RegisterSystemService(string name, Func<Context, object> factory) { lock (_SystemServices) _SystemServices[name] = factory; }
@@ -99,6 +100,19 @@ namespace Android.Content
 			lock (_SystemServices)
 			{
 				if (_SystemServices.TryGetValue(name, out var factory)) return ((Func<Context, object>)factory)(this) as Java.Lang.Object;
+			}
+			switch (name)
+			{
+				case LocationService: return new Android.Locations.LocationManager();
+				case SensorService: return new Android.Hardware.SensorManager();
+				case ConnectivityService: return new Android.Net.ConnectivityManager();
+				case InputMethodService: return new Android.Views.InputMethods.InputMethodManager();
+				case NotificationService: return new Android.App.NotificationManager();
+				case PowerService: return new PowerManager();
+				case VibratorService: return new Vibrator();
+				case AudioService: return new Android.Media.AudioManager();
+				case ClipboardService: return _Clipboard;
+				case WindowService: return new Android.Views.WindowManagerImpl();
 			}
 			return null;
 		}

@@ -1,0 +1,556 @@
+// Stand-in for the platform services the app asks for by name: location (the phone's own GNSS, which
+// hears only what the host hands it), sensors (none here), sound and vibration (silent), power, animation
+// (ends at once), system settings, accounts, preferences, ICU calendar and formats, connectivity of this
+// machine, clipboard, text spans and links.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.OS;
+
+namespace Android.Locations
+{
+	public enum Availability { OutOfService = 0, TemporarilyUnavailable = 1, Available = 2 }
+
+	public class Location : Java.Lang.Object
+	{
+		public Location(string provider) { Provider = provider; }
+		public string Provider { get; }
+		public double Latitude { get; set; }
+		public double Longitude { get; set; }
+		public double Altitude { get; set; }
+		public float Accuracy { get; set; }
+		public float Bearing { get; set; }
+		public float Speed { get; set; }
+		public long Time { get; set; }
+		public Bundle Extras { get; set; }
+
+		/// <summary>The distance on the WGS84 sphere of mean radius, in metres, into results[0].</summary>
+		public static void DistanceBetween(double startLatitude, double startLongitude, double endLatitude, double endLongitude, float[] results)
+		{
+			const double R = 6371008.8;
+			double f1 = startLatitude * Math.PI / 180, f2 = endLatitude * Math.PI / 180;
+			double df = f2 - f1, dl = (endLongitude - startLongitude) * Math.PI / 180;
+			double a = Math.Sin(df / 2) * Math.Sin(df / 2) + Math.Cos(f1) * Math.Cos(f2) * Math.Sin(dl / 2) * Math.Sin(dl / 2);
+			results[0] = (float)(2 * R * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a)));
+		}
+	}
+
+	public interface ILocationListener
+	{
+		void OnLocationChanged(Location location);
+		void OnProviderDisabled(string provider);
+		void OnProviderEnabled(string provider);
+		void OnStatusChanged(string provider, Availability status, Bundle extras);
+	}
+
+	public interface IOnNmeaMessageListener
+	{
+		void OnNmeaMessage(string message, long timestamp);
+	}
+
+	public static class GpsStatus
+	{
+		public interface INmeaListener
+		{
+			void OnNmeaReceived(long timestamp, string nmea);
+		}
+	}
+
+	/// <summary>The phone's own GNSS: the GPS provider is there and enabled; what it reports is what the host hands it.</summary>
+	public class LocationManager : Java.Lang.Object
+	{
+		public const string GpsProvider = "gps";
+		public const string NetworkProvider = "network";
+
+		private static readonly List<object> _Listeners = new List<object>();
+
+		/// <summary>The last fix reported (null before the first).</summary>
+		public static Location LastFix { get; private set; }
+
+		public IList<string> AllProviders => new List<string> { GpsProvider };
+		public bool IsProviderEnabled(string provider) => provider == GpsProvider;
+		public Location GetLastKnownLocation(string provider) => LastFix;
+		public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener) { lock (_Listeners) _Listeners.Add(listener); }
+		public void RemoveUpdates(ILocationListener listener) { lock (_Listeners) _Listeners.Remove(listener); }
+		public bool AddNmeaListener(IOnNmeaMessageListener listener, Handler handler) { lock (_Listeners) _Listeners.Add(listener); return true; }
+		public bool AddNmeaListener(GpsStatus.INmeaListener listener) { lock (_Listeners) _Listeners.Add(listener); return true; }
+		public void RemoveNmeaListener(IOnNmeaMessageListener listener) { lock (_Listeners) _Listeners.Remove(listener); }
+
+		/// <summary>Host side: the receiver reports a sentence and, for a position sentence, a fix, on the main looper.</summary>
+		public static void Report(string nmea, Location location)
+		{
+			List<object> listeners;
+			lock (_Listeners) listeners = _Listeners.ToList();
+			long time = Java.Lang.JavaSystem.CurrentTimeMillis();
+			if (location != null) LastFix = location;
+			Looper.MainLooper.Post(() =>
+			{
+				foreach (var listener in listeners)
+				{
+					if (nmea != null && listener is IOnNmeaMessageListener nmeaListener) nmeaListener.OnNmeaMessage(nmea, time);
+					if (nmea != null && listener is GpsStatus.INmeaListener oldListener) oldListener.OnNmeaReceived(time, nmea);
+					if (location != null && listener is ILocationListener locationListener) locationListener.OnLocationChanged(location);
+				}
+			}, 0);
+		}
+	}
+}
+
+namespace Android.Hardware
+{
+	public enum SensorType { Accelerometer = 1, MagneticField = 2, Orientation = 3, Gyroscope = 4, Gravity = 9, LinearAcceleration = 10, RotationVector = 11 }
+
+	public enum SensorDelay { Fastest = 0, Game = 1, Ui = 2, Normal = 3 }
+
+	public enum SensorStatus { Unreliable = 0, AccuracyLow = 1, AccuracyMedium = 2, AccuracyHigh = 3 }
+
+	public class Sensor : Java.Lang.Object
+	{
+		public SensorType Type { get; set; }
+		public string Name { get; set; }
+	}
+
+	public class SensorEvent : Java.Lang.Object
+	{
+		public Sensor Sensor { get; set; }
+		public IList<float> Values { get; set; }
+		public long Timestamp { get; set; }
+		public SensorStatus Accuracy { get; set; }
+	}
+
+	public interface ISensorEventListener
+	{
+		void OnAccuracyChanged(Sensor sensor, SensorStatus accuracy);
+		void OnSensorChanged(SensorEvent e);
+	}
+
+	/// <summary>This machine has no motion sensors.</summary>
+	public class SensorManager : Java.Lang.Object
+	{
+		public IList<Sensor> GetSensorList(SensorType type) => new List<Sensor>();
+		public Sensor GetDefaultSensor(SensorType type) => null;
+		public bool RegisterListener(ISensorEventListener listener, Sensor sensor, SensorDelay rate) => false;
+		public void UnregisterListener(ISensorEventListener listener) { }
+	}
+}
+
+namespace Android.Media
+{
+	public enum Stream { VoiceCall = 0, System = 1, Ring = 2, Music = 3, Alarm = 4, Notification = 5 }
+
+	/// <summary>Plays nothing; completion is reported at once.</summary>
+	public class MediaPlayer : Java.Lang.Object
+	{
+		public interface IOnCompletionListener
+		{
+			void OnCompletion(MediaPlayer mp);
+		}
+
+		private IOnCompletionListener _Listener;
+		public static MediaPlayer Create(Context context, int resid) => new MediaPlayer();
+		public static MediaPlayer Create(Context context, Android.Net.Uri uri) => new MediaPlayer();
+		public bool IsPlaying { get; private set; }
+		public bool Looping { get; set; }
+		public event EventHandler Completion;
+		public void SetOnCompletionListener(IOnCompletionListener listener) => _Listener = listener;
+		public void SetVolume(float leftVolume, float rightVolume) { }
+		public void Start()
+		{
+			IsPlaying = !Looping;
+			if (Looping) return;
+			IsPlaying = false;
+			_Listener?.OnCompletion(this);
+			Completion?.Invoke(this, EventArgs.Empty);
+		}
+		public void Pause() => IsPlaying = false;
+		public void Stop() => IsPlaying = false;
+		public void Reset() => IsPlaying = false;
+		public void Release() => IsPlaying = false;
+		public void SeekTo(int msec) { }
+	}
+
+	public class AudioManager : Java.Lang.Object
+	{
+		public int GetStreamVolume(Stream streamType) => 0;
+		public int GetStreamMaxVolume(Stream streamType) => 15;
+		public void SetStreamVolume(Stream streamType, int index, int flags) { }
+	}
+}
+
+namespace Android.OS
+{
+	public class VibrationEffect : Java.Lang.Object
+	{
+		public const int DefaultAmplitude = -1;
+		public static VibrationEffect CreateOneShot(long milliseconds, int amplitude) => new VibrationEffect();
+	}
+
+	/// <summary>There is nothing to vibrate here.</summary>
+	public class Vibrator : Java.Lang.Object
+	{
+		public bool HasVibrator => false;
+		public void Vibrate(long milliseconds) { }
+		public void Vibrate(VibrationEffect vibe) { }
+		public void Cancel() { }
+	}
+
+	[Flags]
+	public enum WakeLockFlags { Partial = 1, ScreenDim = 6, ScreenBright = 10, Full = 26 }
+
+	public class PowerManager : Java.Lang.Object
+	{
+		public class WakeLock : Java.Lang.Object
+		{
+			public bool IsHeld { get; private set; }
+			public void Acquire() => IsHeld = true;
+			public void Release() => IsHeld = false;
+		}
+
+		public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag) => new WakeLock();
+		public bool IsInteractive => true;
+	}
+
+	/// <summary>The deprecated AsyncTask: the work runs on the thread pool, then the result on the main looper.</summary>
+	public abstract class AsyncTask<TParams, TProgress, TResult> : Java.Lang.Object
+	{
+		protected abstract TResult RunInBackground(params TParams[] @params);
+		protected virtual void OnPreExecute() { }
+		protected virtual void OnPostExecute(TResult result) { }
+		protected virtual void OnProgressUpdate(params TProgress[] values) { }
+		protected void PublishProgress(params TProgress[] values) => Looper.MainLooper.Post(() => OnProgressUpdate(values), 0);
+		public AsyncTask<TParams, TProgress, TResult> Execute(params TParams[] @params)
+		{
+			OnPreExecute();
+			System.Threading.Tasks.Task.Run(() =>
+			{
+				var result = RunInBackground(@params);
+				Looper.MainLooper.Post(() => OnPostExecute(result), 0);
+			});
+			return this;
+		}
+	}
+}
+
+namespace Android.Animation
+{
+	public class Animator : Java.Lang.Object
+	{
+		public virtual void Start() { }
+		public virtual void Cancel() { }
+		public virtual void End() { }
+		public bool IsRunning { get; protected set; }
+	}
+
+	public interface ITimeInterpolator { }
+
+	/// <summary>Runs to its end value at once: the listeners hear the last value.</summary>
+	public class ValueAnimator : Animator
+	{
+		public interface IAnimatorUpdateListener
+		{
+			void OnAnimationUpdate(ValueAnimator animation);
+		}
+
+		public class AnimatorUpdateEventArgs : EventArgs
+		{
+			public AnimatorUpdateEventArgs(ValueAnimator animation) { Animation = animation; }
+			public ValueAnimator Animation { get; }
+		}
+
+		private float[] _Values = { 0f, 1f };
+		private readonly List<IAnimatorUpdateListener> _Listeners = new List<IAnimatorUpdateListener>();
+		public static ValueAnimator OfFloat(params float[] values) => new ValueAnimator { _Values = values };
+		public Java.Lang.Object AnimatedValue { get; private set; }
+		public long Duration { get; private set; }
+		public event EventHandler<AnimatorUpdateEventArgs> Update;
+		public ValueAnimator SetDuration(long duration) { Duration = duration; return this; }
+		public void SetInterpolator(ITimeInterpolator value) { }
+		public void AddUpdateListener(IAnimatorUpdateListener listener) => _Listeners.Add(listener);
+		public override void Start()
+		{
+			AnimatedValue = new Java.Lang.Double(_Values[^1]);
+			foreach (var listener in _Listeners.ToList()) listener.OnAnimationUpdate(this);
+			Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
+		}
+	}
+}
+
+namespace Android.Views.Animations
+{
+	public class LinearInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator { }
+
+	public class AccelerateDecelerateInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator { }
+
+	public class DecelerateInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator { }
+}
+
+namespace Android.Provider
+{
+	public static class Settings
+	{
+		public const string ActionBluetoothSettings = "android.settings.BLUETOOTH_SETTINGS";
+		public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
+		public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
+
+		/// <summary>The secure settings: the device id is this machine's, kept in the app's data folder.</summary>
+		public static class Secure
+		{
+			public const string AndroidId = "android_id";
+
+			public static string GetString(ContentResolver resolver, string name)
+			{
+				if (name != AndroidId) return null;
+				string path = System.IO.Path.Combine(Context.DataRoot, "android_id");
+				lock (typeof(Secure))
+				{
+					if (!System.IO.File.Exists(path))
+					{
+						System.IO.Directory.CreateDirectory(Context.DataRoot);
+						System.IO.File.WriteAllText(path, Guid.NewGuid().ToString("N").Substring(0, 16));
+					}
+					return System.IO.File.ReadAllText(path).Trim();
+				}
+			}
+		}
+	}
+}
+
+namespace Android.Preferences
+{
+	public static class PreferenceManager
+	{
+		public static ISharedPreferences GetDefaultSharedPreferences(Context context) => context.GetSharedPreferences(context.PackageName + "_preferences", FileCreationMode.Private);
+	}
+}
+
+namespace Android.Accounts
+{
+	public class Account : Java.Lang.Object
+	{
+		public Account(string name, string type) { Name = name; Type = type; }
+		public string Name { get; }
+		public string Type { get; }
+	}
+
+	public class AccountAuthenticatorResponse : Java.Lang.Object { }
+
+	public abstract class AbstractAccountAuthenticator : Java.Lang.Object
+	{
+		protected AbstractAccountAuthenticator(Context context) { }
+		public abstract string GetAuthTokenLabel(string authTokenType);
+	}
+
+	/// <summary>The device's accounts, kept with the app's data.</summary>
+	public class AccountManager : Java.Lang.Object
+	{
+		private static readonly Dictionary<(string, string), (string Password, Dictionary<string, string> Data, Dictionary<string, string> Tokens)> _Accounts = new Dictionary<(string, string), (string, Dictionary<string, string>, Dictionary<string, string>)>();
+		public static AccountManager Get(Context context) => new AccountManager();
+		public Account[] GetAccountsByType(string type) { lock (_Accounts) return _Accounts.Keys.Where(k => k.Item2 == type).Select(k => new Account(k.Item1, k.Item2)).ToArray(); }
+		public bool AddAccountExplicitly(Account account, string password, Bundle userdata)
+		{
+			lock (_Accounts) return _Accounts.TryAdd((account.Name, account.Type), (password, new Dictionary<string, string>(), new Dictionary<string, string>()));
+		}
+		public string GetUserData(Account account, string key) { lock (_Accounts) return _Accounts.TryGetValue((account.Name, account.Type), out var a) && a.Data.TryGetValue(key, out var v) ? v : null; }
+		public void SetUserData(Account account, string key, string value) { lock (_Accounts) if (_Accounts.TryGetValue((account.Name, account.Type), out var a)) a.Data[key] = value; }
+		public string PeekAuthToken(Account account, string authTokenType) { lock (_Accounts) return _Accounts.TryGetValue((account.Name, account.Type), out var a) && a.Tokens.TryGetValue(authTokenType, out var v) ? v : null; }
+		public void SetAuthToken(Account account, string authTokenType, string authToken) { lock (_Accounts) if (_Accounts.TryGetValue((account.Name, account.Type), out var a)) a.Tokens[authTokenType] = authToken; }
+		public string GetPassword(Account account) { lock (_Accounts) return _Accounts.TryGetValue((account.Name, account.Type), out var a) ? a.Password : null; }
+		public bool RemoveAccountExplicitly(Account account) { lock (_Accounts) return _Accounts.Remove((account.Name, account.Type)); }
+	}
+}
+
+namespace Android.Icu.Util
+{
+	/// <summary>A Gregorian calendar in the local time zone.</summary>
+	public class Calendar : Java.Lang.Object
+	{
+		public const int Year = 1;
+		public const int Month = 2;
+		public const int WeekOfYear = 3;
+		public const int Date = 5;
+		public const int DayOfMonth = 5;
+		public const int DayOfYear = 6;
+		public const int DayOfWeek = 7;
+		public const int HourOfDay = 11;
+		public const int Minute = 12;
+		public const int Second = 13;
+		public const int Millisecond = 14;
+
+		private DateTime _Time = DateTime.Now;
+		public static Calendar Instance => new Calendar();
+		public long TimeInMillis { get => new DateTimeOffset(_Time).ToUnixTimeMilliseconds(); set => _Time = DateTimeOffset.FromUnixTimeMilliseconds(value).LocalDateTime; }
+		public Java.Util.Date Time { get => new Java.Util.Date(TimeInMillis); set => TimeInMillis = value.Time; }
+		public int FirstDayOfWeek { get; set; } = 1;
+
+		/// <summary>Months count from 0 and days of the week from Sunday = 1, as on the platform.</summary>
+		public int Get(int field) => field switch
+		{
+			Year => _Time.Year,
+			Month => _Time.Month - 1,
+			WeekOfYear => System.Globalization.CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(_Time, System.Globalization.CalendarWeekRule.FirstDay, System.DayOfWeek.Sunday),
+			DayOfMonth => _Time.Day,
+			DayOfYear => _Time.DayOfYear,
+			DayOfWeek => (int)_Time.DayOfWeek + 1,
+			HourOfDay => _Time.Hour,
+			Minute => _Time.Minute,
+			Second => _Time.Second,
+			Millisecond => _Time.Millisecond,
+			_ => throw new Java.Lang.IllegalArgumentException("field " + field),
+		};
+
+		public void Set(int field, int value) => Add(field, value - Get(field));
+		public void Set(int year, int month, int date) => _Time = new DateTime(year, 1, 1, _Time.Hour, _Time.Minute, _Time.Second).AddMonths(month).AddDays(date - 1);
+		public void Set(int year, int month, int date, int hourOfDay, int minute, int second) => _Time = new DateTime(year, 1, 1).AddMonths(month).AddDays(date - 1).AddHours(hourOfDay).AddMinutes(minute).AddSeconds(second);
+
+		public void Add(int field, int amount) => _Time = field switch
+		{
+			Year => _Time.AddYears(amount),
+			Month => _Time.AddMonths(amount),
+			WeekOfYear => _Time.AddDays(7 * amount),
+			DayOfMonth or DayOfYear or DayOfWeek => _Time.AddDays(amount),
+			HourOfDay => _Time.AddHours(amount),
+			Minute => _Time.AddMinutes(amount),
+			Second => _Time.AddSeconds(amount),
+			Millisecond => _Time.AddMilliseconds(amount),
+			_ => throw new Java.Lang.IllegalArgumentException("field " + field),
+		};
+	}
+}
+
+namespace Android.Net
+{
+	public enum TransportType { Cellular = 0, Wifi = 1, Bluetooth = 2, Ethernet = 3 }
+
+	public enum NetCapability { Internet = 12, Validated = 16 }
+
+	public class Network : Java.Lang.Object { }
+
+	/// <summary>This machine is on a wired network with internet.</summary>
+	public class NetworkCapabilities : Java.Lang.Object
+	{
+		public bool HasTransport(TransportType transportType) => transportType == TransportType.Ethernet;
+		public bool HasCapability(NetCapability capability) => true;
+	}
+
+	public class NetworkInfo : Java.Lang.Object
+	{
+		public bool IsConnected => true;
+		public bool IsConnectedOrConnecting => true;
+	}
+
+	public class NetworkRequest : Java.Lang.Object
+	{
+		public class Builder : Java.Lang.Object
+		{
+			public Builder AddCapability(NetCapability capability) => this;
+			public Builder AddTransportType(TransportType transportType) => this;
+			public NetworkRequest Build() => new NetworkRequest();
+		}
+	}
+
+	public class ConnectivityManager : Java.Lang.Object
+	{
+		public class NetworkCallback : Java.Lang.Object
+		{
+			public virtual void OnAvailable(Network network) { }
+			public virtual void OnLost(Network network) { }
+			public virtual void OnCapabilitiesChanged(Network network, NetworkCapabilities networkCapabilities) { }
+		}
+
+		private static readonly Network _Network = new Network();
+		public Network ActiveNetwork => _Network;
+		public NetworkInfo ActiveNetworkInfo => new NetworkInfo();
+		public NetworkCapabilities GetNetworkCapabilities(Network network) => new NetworkCapabilities();
+		public void RegisterNetworkCallback(NetworkRequest request, NetworkCallback networkCallback) => Looper.MainLooper.Post(() => networkCallback.OnAvailable(_Network), 0);
+		public void RegisterDefaultNetworkCallback(NetworkCallback networkCallback) => Looper.MainLooper.Post(() => networkCallback.OnAvailable(_Network), 0);
+		public void UnregisterNetworkCallback(NetworkCallback networkCallback) { }
+	}
+}
+
+namespace Android.Content
+{
+	public class ClipData : Java.Lang.Object
+	{
+		private ClipData(string text) { Text = text; }
+		internal string Text { get; }
+		public static ClipData NewPlainText(string label, string text) => new ClipData(text);
+	}
+
+	public class ClipboardManager : Java.Lang.Object
+	{
+		public ClipData PrimaryClip { get; set; }
+	}
+}
+
+namespace Android.Text.Style
+{
+	public class ForegroundColorSpan : Java.Lang.Object
+	{
+		public ForegroundColorSpan(Android.Graphics.Color color) { }
+	}
+
+	public class StyleSpan : Java.Lang.Object
+	{
+		public StyleSpan(Android.Graphics.TypefaceStyle style) { }
+	}
+
+	public class RelativeSizeSpan : Java.Lang.Object
+	{
+		public RelativeSizeSpan(float proportion) { }
+	}
+}
+
+namespace Android.Text
+{
+	public class SpannableString : Java.Lang.Object, ISpanned
+	{
+		private readonly string _Text;
+		public SpannableString(string source) { _Text = source ?? ""; }
+		public int Length() => _Text.Length;
+		public char CharAt(int index) => _Text[index];
+		public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) { }
+		public IEnumerator<char> GetEnumerator() => _Text.GetEnumerator();
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => _Text.GetEnumerator();
+		public override string ToString() => _Text;
+	}
+
+	public class TextPaint : Android.Graphics.Paint
+	{
+		public TextPaint() { }
+		public TextPaint(Android.Graphics.PaintFlags flags) : base(flags) { }
+	}
+}
+
+namespace Android.Text.Util
+{
+	[Flags]
+	public enum MatchOptions { WebUrls = 1, EmailAddresses = 2, PhoneNumbers = 4, All = 15 }
+
+	public static class Linkify
+	{
+		public interface ITransformFilter
+		{
+			string TransformUrl(Java.Util.Regex.Matcher match, string url);
+		}
+
+		public static bool AddLinks(Android.Widget.TextView text, MatchOptions mask) => true;
+		public static void AddLinks(Android.Widget.TextView text, Java.Util.Regex.Pattern pattern, string scheme, Java.Lang.Object matchFilter, ITransformFilter transformFilter) { }
+	}
+}
+
+namespace Android.Text.Format
+{
+	[Flags]
+	public enum FormatStyleFlags { ShowTime = 1, ShowWeekday = 2, ShowYear = 4, ShowDate = 16, NumericDate = 131072 }
+
+	public static class DateUtils
+	{
+		public static string FormatDateTime(Context context, long millis, FormatStyleFlags flags)
+		{
+			var time = DateTimeOffset.FromUnixTimeMilliseconds(millis).LocalDateTime;
+			string date = flags.HasFlag(FormatStyleFlags.ShowYear) || flags.HasFlag(FormatStyleFlags.NumericDate) ? time.ToString("yyyy/MM/dd") : time.ToString("MM/dd");
+			return flags.HasFlag(FormatStyleFlags.ShowTime) ? date + " " + time.ToString("HH:mm") : date;
+		}
+	}
+}

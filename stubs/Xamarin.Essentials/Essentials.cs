@@ -1,0 +1,205 @@
+// Stand-in for the Xamarin.Essentials and Microsoft.Maui.Essentials calls the app makes. The served
+// packages only throw NotImplementedInReferenceAssemblyException for them on net10.0 (Preferences,
+// SecureStorage, Connectivity, Geolocation), so here: preferences and secure storage are kept in files
+// of the app's data folder, connectivity is Microsoft.Maui.Networking's (stubs/Maui), the location is the last fix the phone's
+// GNSS stand-in reported, and the web authenticator follows the sign-in page's redirects to the
+// callback URI over HTTP.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Android.Content;
+
+namespace Xamarin.Essentials
+{
+	public enum NetworkAccess { Unknown = 0, None = 1, Local = 2, ConstrainedInternet = 3, Internet = 4 }
+
+	public static class Connectivity
+	{
+		public static NetworkAccess NetworkAccess => Microsoft.Maui.Networking.Connectivity.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.Internet ? NetworkAccess.Internet : NetworkAccess.None;
+	}
+
+	public static class SecureStorage
+	{
+		public static Task<string> GetAsync(string key) => Microsoft.Maui.Storage.SecureStorage.GetAsync(key);
+		public static Task SetAsync(string key, string value) => Microsoft.Maui.Storage.SecureStorage.SetAsync(key, value);
+		public static bool Remove(string key) => Microsoft.Maui.Storage.SecureStorage.Remove(key);
+	}
+
+	public static class Preferences
+	{
+		public static string Get(string key, string defaultValue) => Microsoft.Maui.Storage.Preferences.Get(key, defaultValue, null);
+		public static void Set(string key, string value) => Microsoft.Maui.Storage.Preferences.Set(key, value, null);
+		public static void Remove(string key) => Microsoft.Maui.Storage.Preferences.Remove(key, null);
+		public static void Clear() => Microsoft.Maui.Storage.Preferences.Clear(null);
+	}
+
+	public class WebAuthenticatorResult : Microsoft.Maui.Authentication.WebAuthenticatorResult
+	{
+		internal WebAuthenticatorResult(IDictionary<string, string> properties) : base(properties) { }
+	}
+
+	public static class WebAuthenticator
+	{
+		public static async Task<WebAuthenticatorResult> AuthenticateAsync(Uri url, Uri callbackUrl) =>
+			new WebAuthenticatorResult((await Microsoft.Maui.Authentication.WebAuthenticator.AuthenticateAsync(url, callbackUrl)).Properties);
+	}
+
+	public static class Platform
+	{
+		public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle) { }
+		public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
+	}
+}
+
+namespace Microsoft.Maui.Storage
+{
+	/// <summary>Preferences in a shared preferences file per share name.</summary>
+	public static class Preferences
+	{
+		private static ISharedPreferences Of(string sharedName) =>
+			((Context)Android.App.Application.Context).GetSharedPreferences(sharedName ?? ((Context)Android.App.Application.Context).PackageName + ".microsoft.maui.essentials.preferences", FileCreationMode.Private);
+		public static string Get(string key, string defaultValue, string sharedName) => Of(sharedName).GetString(key, defaultValue);
+		public static string Get(string key, string defaultValue) => Get(key, defaultValue, null);
+		public static void Set(string key, string value, string sharedName) => Of(sharedName).Edit().PutString(key, value).Commit();
+		public static void Remove(string key, string sharedName) => Of(sharedName).Edit().Remove(key).Commit();
+		public static void Remove(string key) => Remove(key, null);
+		public static void Clear(string sharedName) => Of(sharedName).Edit().Clear().Commit();
+		public static void Clear() => Clear(null);
+	}
+
+	/// <summary>Secure storage kept in a preferences file of the app's data folder.</summary>
+	public static class SecureStorage
+	{
+		private const string SharedName = "xamarinessentials.securestorage";
+		public static Task<string> GetAsync(string key) => Task.FromResult(Preferences.Get(key, null, SharedName));
+		public static Task SetAsync(string key, string value)
+		{
+			Preferences.Set(key, value, SharedName);
+			return Task.CompletedTask;
+		}
+		public static bool Remove(string key)
+		{
+			bool had = Preferences.Get(key, null, SharedName) != null;
+			Preferences.Remove(key, SharedName);
+			return had;
+		}
+		public static void RemoveAll() => Preferences.Clear(SharedName);
+	}
+}
+
+namespace Microsoft.Maui.ApplicationModel
+{
+	public static class Platform
+	{
+		public static Context AppContext => Android.App.Application.Context;
+		public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle) { }
+		public static void OnResume() { }
+		public static void OnResume(Android.App.Activity activity) { }
+		public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
+	}
+
+	public static class AppInfo
+	{
+		public static string PackageName => Android.Content.Res.Resources.App.PackageName;
+	}
+
+	public class FeatureNotEnabledException : InvalidOperationException
+	{
+		public FeatureNotEnabledException(string message) : base(message) { }
+	}
+
+	public class FeatureNotSupportedException : NotSupportedException
+	{
+		public FeatureNotSupportedException(string message) : base(message) { }
+	}
+
+	public class PermissionException : UnauthorizedAccessException
+	{
+		public PermissionException(string message) : base(message) { }
+	}
+}
+
+namespace Microsoft.Maui.Devices
+{
+	public static class DeviceInfo
+	{
+		public static string Model => Android.OS.Build.Model;
+	}
+}
+
+namespace Microsoft.Maui.Devices.Sensors
+{
+	public enum GeolocationAccuracy { Default = 0, Lowest = 1, Low = 2, Medium = 3, High = 4, Best = 5 }
+
+	public class GeolocationRequest
+	{
+		public GeolocationRequest() { }
+		public GeolocationRequest(GeolocationAccuracy accuracy) { DesiredAccuracy = accuracy; }
+		public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout) { DesiredAccuracy = accuracy; Timeout = timeout; }
+		public GeolocationAccuracy DesiredAccuracy { get; set; }
+		public TimeSpan Timeout { get; set; }
+	}
+
+	public class Location
+	{
+		public Location(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
+		public double Latitude { get; set; }
+		public double Longitude { get; set; }
+		public double? Altitude { get; set; }
+		public DateTimeOffset Timestamp { get; set; } = DateTimeOffset.UtcNow;
+	}
+
+	/// <summary>The last fix that the phone's GNSS reported (null before the first).</summary>
+	public static class Geolocation
+	{
+		private static Location Last()
+		{
+			var fix = Android.Locations.LocationManager.LastFix;
+			return fix == null ? null : new Location(fix.Latitude, fix.Longitude) { Altitude = fix.Altitude, Timestamp = DateTimeOffset.FromUnixTimeMilliseconds(fix.Time) };
+		}
+		public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(Last());
+		public static Task<Location> GetLocationAsync() => Task.FromResult(Last());
+		public static Task<Location> GetLocationAsync(GeolocationRequest request) => Task.FromResult(Last());
+	}
+}
+
+namespace Microsoft.Maui.Authentication
+{
+	public class WebAuthenticatorResult
+	{
+		public WebAuthenticatorResult(IDictionary<string, string> properties) { Properties = properties; }
+		public IDictionary<string, string> Properties { get; }
+		public string AccessToken => Properties.TryGetValue("access_token", out var value) ? value : null;
+		public string IdToken => Properties.TryGetValue("id_token", out var value) ? value : null;
+		public string Get(string key) => Properties.TryGetValue(key, out var value) ? value : null;
+	}
+
+	/// <summary>Opens the sign-in page and follows its redirects until one reaches the callback URI, whose query and fragment are the result.</summary>
+	public static class WebAuthenticator
+	{
+		public static async Task<WebAuthenticatorResult> AuthenticateAsync(Uri url, Uri callbackUrl)
+		{
+			using var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(30) };
+			Uri next = url;
+			for (int hop = 0; hop < 10; hop++)
+			{
+				if (next.AbsoluteUri.StartsWith(callbackUrl.AbsoluteUri, StringComparison.OrdinalIgnoreCase) || next.Scheme == callbackUrl.Scheme)
+				{
+					var properties = new Dictionary<string, string>();
+					foreach (var part in (next.Query.TrimStart('?') + "&" + next.Fragment.TrimStart('#')).Split('&', StringSplitOptions.RemoveEmptyEntries))
+					{
+						int eq = part.IndexOf('=');
+						if (eq > 0) properties[Uri.UnescapeDataString(part.Substring(0, eq))] = Uri.UnescapeDataString(part.Substring(eq + 1));
+					}
+					return new WebAuthenticatorResult(properties);
+				}
+				using var response = await client.GetAsync(next);
+				if (response.Headers.Location == null) break;
+				next = response.Headers.Location.IsAbsoluteUri ? response.Headers.Location : new Uri(next, response.Headers.Location);
+			}
+			throw new TaskCanceledException("The sign-in page did not reach " + callbackUrl);
+		}
+	}
+}
