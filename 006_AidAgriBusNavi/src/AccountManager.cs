@@ -215,7 +215,7 @@ namespace Aid.AgriBusNavi
             get => IapManager.Available;
         }
 
-        public PurchaseInfo IapPurchaseInfo
+        public AgriBusConnect.PurchaseInfo IapPurchaseInfo
         {
             get => IapManager.GetPurchaseInfo();
         }

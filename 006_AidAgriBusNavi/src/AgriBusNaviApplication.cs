@@ -12,8 +12,6 @@ using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using AndroidX.Core.Content.PM;
 using Aid.AgriBusNavi.Guidance;
-using Aid.AgriBusNavi.NaviActivityHelper;
-using Aid.AgriBusNavi.Prohibition.Properties;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
 using static Android.Provider.Settings;

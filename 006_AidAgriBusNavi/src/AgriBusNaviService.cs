@@ -1954,7 +1954,7 @@ namespace Aid.AgriBusNavi
 
 		private void CheckStickOutField()
 		{
-			if (NaviSettings.CurrentGuidanceMode != AgriBusNaviFirestoreSettings.GuidanceModeEnum.Realtime)
+			if (NaviSettings.CurrentGuidanceMode != AgriBusNaviFirestoreSettings.GuidanceModeEnum.Normal)
 				return;
 
 			if (!CurrentGnssStatus.PositionStatus.IsActive)
@@ -3173,7 +3173,7 @@ namespace Aid.AgriBusNavi
 					this.StorageManager.RemoveRefLineItemsAndModulesForDemo();
 					this.StorageManager.RemoveFieldItemsAndModulesForDemo();
 
-					DateTimeProxy.ProxyType = DateTimeProxy.ProxyTypeEnum.Normal;
+					DateTimeProxy.ProxyType = DateTimeProxy.ProxyTypeEnum.Real;
 				}
 				catch (Exception e)
 				{
@@ -3365,7 +3365,7 @@ namespace Aid.AgriBusNavi
 				return;
 			}
 
-			if (NaviSettings.CurrentGuidanceMode == AgriBusNaviFirestoreSettings.GuidanceModeEnum.Realtime)
+			if (NaviSettings.CurrentGuidanceMode == AgriBusNaviFirestoreSettings.GuidanceModeEnum.Normal)
 			{
 				var myPlan = this.AccountManager.MyPlan;
 				if (AgriBusConnect.PlanEnum.Premium <= myPlan && myPlan <= AgriBusConnect.PlanEnum.Demo)
@@ -3394,7 +3394,7 @@ namespace Aid.AgriBusNavi
 				this.StopTcpClient();
 				this.StartReplayLogData();
 			}
-			else if (NaviSettings.CurrentGuidanceMode == AgriBusNaviFirestoreSettings.GuidanceModeEnum.Realtime)
+			else if (NaviSettings.CurrentGuidanceMode == AgriBusNaviFirestoreSettings.GuidanceModeEnum.Normal)
 			{
 				this.StopReplayLogData();
 

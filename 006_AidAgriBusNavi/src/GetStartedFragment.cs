@@ -1,6 +1,5 @@
 using Android.OS;
 using Android.Views;
-using Aid.Control;
 using AndroidX.Fragment.App;
 
 namespace Aid.AgriBusNavi

@@ -1193,7 +1193,7 @@ namespace Aid.AgriBusNavi
                         this.GnssSourceTextVal2.Visibility = ViewStates.Visible;
                         this.GnssSourceOptionBtn.Visibility = ViewStates.Visible;
                         string host = this.NaviApplication.NaviService?.NaviSettings?.CurrentGnssSetting?.TcpHost ?? "null";
-                        ushort? port = this.NaviApplication.NaviService?.NaviSettings?.CurrentGnssSetting?.TcpPortNum;
+                        int? port = this.NaviApplication.NaviService?.NaviSettings?.CurrentGnssSetting?.TcpPortNum;
                         this.GnssSourceTextVal2.Text = $"{host}:{port}";
                         break;
                     }
@@ -1272,7 +1272,7 @@ namespace Aid.AgriBusNavi
                 }
                 if (this.NaviApplication.NaviService?.AgriBusDevice != null)
                 {
-                    Task.Run(() => this.NaviApplication.NaviService.AgriBusDevice.ExecuteBackgroundTaskEvery5Seconds());
+                    Task.Run(() => this.NaviApplication.NaviService.AgriBusDevice.ExecuteBackgroundTaskEvery5Seconds(this.NaviApplication.NaviService.EnableSatelliteInfoUpdate));
                 }
                 var s1 = this.NaviApplication.NaviService?.AgriBusDevice?.Gnss1AverageCarrerToNoiseRatio;
                 var s2 = this.NaviApplication.NaviService?.AgriBusDevice?.Gnss2AverageCarrerToNoiseRatio;
@@ -1760,7 +1760,7 @@ namespace Aid.AgriBusNavi
                         this.NtripStatusText?.SetText(Resource.String.NtripStatusStandby);
                         this.NtripStatusText?.SetTextColor(this.HomeActivity.GetColorStateList(Resource.Color.System_Blue));
                         break;
-                    case GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.Error:
+                    case GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.ConnectionError:
                         this.NtripStatusText?.SetText(Resource.String.NtripStatusError);
                         this.NtripStatusText?.SetTextColor(this.HomeActivity.GetColorStateList(Resource.Color.System_Gray));
                         break;
@@ -1769,7 +1769,7 @@ namespace Aid.AgriBusNavi
                         this.NtripStatusText?.SetText(Resource.String.NtripStatusTryingToConnect);
                         this.NtripStatusText?.SetTextColor(this.HomeActivity.GetColorStateList(Resource.Color.System_Gray));
                         break;
-                    case GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.TimeOut:
+                    case GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.Timeout:
                         this.NtripStatusText?.SetText("Connection timeout", TextView.BufferType.Normal);
                         this.NtripStatusText?.SetTextColor(this.HomeActivity.GetColorStateList(Resource.Color.System_Gray));
                         break;
@@ -2185,7 +2185,7 @@ namespace Aid.AgriBusNavi
             {
                 return null;
             }
-            return tables.Exists((st) => st.mountpoint == mountPoint);
+            return tables.Exists((st) => st.MountPoint == mountPoint);
         }
 
         private string MyBaseStationMountPoint()

@@ -62,7 +62,7 @@ namespace Aid.AgriBusNavi
 		{
 			if (string.IsNullOrEmpty(subscriptionId))
 			{
-				plan = PlanEnum.FreePlan;
+				plan = PlanEnum.Free;
 				return false;
 			}
 			foreach (string sku in ProfessionalPlans)
@@ -85,7 +85,7 @@ namespace Aid.AgriBusNavi
 			{
 				if (sku.Equals(subscriptionId))
 				{
-					plan = PlanEnum.StandardPlan;
+					plan = PlanEnum.Standard;
 					return true;
 				}
 			}
@@ -97,7 +97,7 @@ namespace Aid.AgriBusNavi
 					return true;
 				}
 			}
-			plan = PlanEnum.FreePlan;
+			plan = PlanEnum.Free;
 			return false;
 		}
 

@@ -8,7 +8,6 @@ using System;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using AidUtilityLib;
 using System.Linq;
 
 namespace Aid.AgriBusNavi

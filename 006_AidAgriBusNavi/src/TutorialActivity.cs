@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.ViewPager2.Adapter;
 using AndroidX.ViewPager2.Widget;
-using AgriBusConnect;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using Android.Graphics;
