@@ -57,6 +57,8 @@ namespace Aid.AgriBusCore
 
         public FWUpdateStatusMessage FWUpdateStatus { get; } = new FWUpdateStatusMessage();
 
+        public AutoDriveSteerSwitchMessage AutoDriveSteerSwitchMessage { get; } = new AutoDriveSteerSwitchMessage();
+
         /// <summary>
         /// Null until the device has answered a device info request.
         /// </summary>
@@ -269,6 +271,7 @@ namespace Aid.AgriBusCore
             {
                 case MessageTypeEnum.AutoDriveSteerStatus:
                     AutoDriveSteerStatus.OverWriteWith(msg);
+                    AutoDriveSteerSwitchMessage.Update(AutoDriveSteerStatus.KAutoDriveSW);
                     break;
                 case MessageTypeEnum.AutoSteerMotorStatus:
                     AutoSteerMotorStatus.OverWriteWith(msg);
@@ -344,19 +347,22 @@ namespace Aid.AgriBusCore
                 return;
             }
 
-            byte ubxClass = msg.BinaryData[index + 2];
-            byte ubxId = msg.BinaryData[index + 3];
+            if (msg.BinaryData[index + 2] != UbloxMessage.UbxClassNav)
+            {
+                return;
+            }
+            var ubxId = (UbloxMessage.UbxNAV)msg.BinaryData[index + 3];
             bool gnss2 = msg.SourceAddress == AddressEnum.Gnss2;
-            if (ubxClass == 0x01 && ubxId == 0x07)
+            if (ubxId == UbloxMessage.UbxNAV.Pvt)
             {
                 (gnss2 ? Gnss2UbxNavPvtMessage : Gnss1UbxNavPvtMessage).OverWriteWith(Padded(msg, UbxNavPvtMessage.BinarySize));
             }
-            else if (ubxClass == 0x01 && ubxId == 0x3C)
+            else if (ubxId == UbloxMessage.UbxNAV.RelPosNed)
             {
                 UbxNavRelposNedMessage.OverWriteWith(Padded(msg, UbxNavRelposNedMessage.BinarySize));
                 Gnss1Properties.MultiAntennaHeading = UbxNavRelposNedMessage.MultiAntennaHeading;
             }
-            else if (ubxClass == 0x01 && ubxId == 0x35)
+            else if (ubxId == UbloxMessage.UbxNAV.Sat)
             {
                 // The report copies a whole bus buffer, so a short frame is padded first.
                 (gnss2 ? Gnss2UbxNavSatMessage : Gnss1UbxNavSatMessage).OverWriteWith(Padded(msg, UbxNavSatMessage.BinarySize));

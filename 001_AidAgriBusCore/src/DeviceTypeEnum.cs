@@ -25,4 +25,13 @@ namespace Aid.AgriBusCore
         Pressed,
         PressCompleted
     }
+
+    /// <summary>
+    /// The RTK mode the device reports: a rover, or a static base station.
+    /// </summary>
+    public enum DeviceModeEnum : byte
+    {
+        Rover = 0,
+        Static = 1
+    }
 }

@@ -10,12 +10,10 @@ using Aid.AgriBusCore;
 using Aid.Geometry;
 using Aid.Navigation;
 using Aid.Utility;
-using Aid.Debug;
 
 using Bluetooth;
 using Bluetooth.Classic.SPP;
 using Android.Bluetooth;
-using Microsoft.Maui.ApplicationModel;
 
 namespace Aid.AgriBusNavi
 {
@@ -594,7 +592,7 @@ namespace Aid.AgriBusNavi
             {
                 if (IsConnected && RtkModeMessage.Available)
                 {
-                    return RtkModeMessage.Mode;
+                    return (DeviceModeEnum)RtkModeMessage.Mode;
                 }
 
                 return null;

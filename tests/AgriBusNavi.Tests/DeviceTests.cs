@@ -270,6 +270,45 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public void PollForSatellitesIsAUbxPollFrameToTheReceiver()
+        {
+            var poll = new UbxPollingMessage(UbloxMessage.UbxNAV.Sat, AddressEnum.Gnss2);
+            var decoder = new MessageDecoder();
+            decoder.AppendByteArray(poll.BinaryData, 0, poll.RawDataLength);
+            Assert.True(decoder.GetNextMessage(out IBinaryMessage msg));
+            var frame = (AgriBusMessage)msg;
+            Assert.Equal(MessageTypeEnum.SerialData, frame.MessageType);
+            Assert.Equal(AddressEnum.Gnss2, frame.DestinationAddress);
+            Assert.True(UbloxMessage.Validate(frame.BinaryData, AgriBusMessage.PayloadStartIndex, frame.PayloadLength));
+            Assert.Equal(new byte[] { 0x01, 0x35, 0, 0 }, frame.BinaryData.Skip(AgriBusMessage.PayloadStartIndex + 2).Take(4));
+        }
+
+        [Fact]
+        public void SteerSwitchPressIsReportedOnceUntilReleased()
+        {
+            var device = new AgriBusCore();
+            void Status(byte autoDriveSwitch)
+            {
+                var payload = new byte[14];
+                payload[11] = autoDriveSwitch;
+                var frame = GnssDeviceServer.Frame((ushort)MessageTypeEnum.AutoDriveSteerStatus, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, payload);
+                device.MessageDecoder.AppendByteArray(frame, 0, frame.Length);
+                device.MessageDecoder.GetNextMessage(out IBinaryMessage msg);
+                device.HandleMessage(msg);
+            }
+            Status(0);
+            Assert.False(device.AutoDriveSteerSwitchMessage.IsSwitchON);
+            Status(1);
+            Assert.True(device.AutoDriveSteerSwitchMessage.IsSwitchON);
+            device.AutoDriveSteerSwitchMessage.IsSwitchON = false;
+            Status(1);
+            Assert.False(device.AutoDriveSteerSwitchMessage.IsSwitchON);
+            Status(0);
+            Status(1);
+            Assert.True(device.AutoDriveSteerSwitchMessage.IsSwitchON);
+        }
+
+        [Fact]
         public void BrokenFrameIsDroppedAndTheFrameInsideItIsStillRead()
         {
             var decoder = new MessageDecoder();

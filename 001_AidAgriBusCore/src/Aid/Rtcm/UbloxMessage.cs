@@ -21,6 +21,18 @@ namespace Aid.Rtcm
         /// </summary>
         public const int RawDataSize = MaxMessageSize + 8;
 
+        /// <summary>
+        /// The class of the navigation reports, and the ids of those the app reads or polls.
+        /// </summary>
+        public const byte UbxClassNav = 0x01;
+
+        public enum UbxNAV : byte
+        {
+            Pvt = 0x07,
+            Sat = 0x35,
+            RelPosNed = 0x3C
+        }
+
         public ushort RawDataLength { get; private set; }
 
         public byte[] BinaryData { get; } = new byte[RawDataSize];
