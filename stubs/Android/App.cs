@@ -315,6 +315,37 @@ namespace Android.App
 			return intent.Component;
 		}
 
+		private static readonly Dictionary<IServiceConnection, (Type Type, ComponentName Name)> _Bindings = new Dictionary<IServiceConnection, (Type, ComponentName)>();
+
+		/// <summary>Creates the service if needed and hands its binder to the connection, on the main looper.</summary>
+		internal static bool BindService(Intent intent, IServiceConnection connection)
+		{
+			Type type = intent.Component?.Type;
+			if (type == null) return false;
+			Looper.MainLooper.Post(() =>
+			{
+				Service service;
+				bool created;
+				lock (_Services)
+				{
+					created = !_Services.TryGetValue(type, out service);
+					if (created) _Services[type] = service = (Service)Activator.CreateInstance(type);
+				}
+				if (created) service.OnCreate();
+				lock (_Bindings) _Bindings[connection] = (type, intent.Component);
+				connection.OnServiceConnected(intent.Component, service.OnBind(intent));
+			}, 0);
+			return true;
+		}
+
+		internal static void UnbindService(IServiceConnection connection)
+		{
+			lock (_Bindings)
+			{
+				if (!_Bindings.Remove(connection, out var binding)) throw new Java.Lang.IllegalArgumentException("Service not registered: " + connection);
+			}
+		}
+
 		internal static bool StopService(Intent intent)
 		{
 			Type type = intent.Component?.Type;

@@ -89,6 +89,8 @@ namespace Android.Content
 		public virtual ComponentName StartService(Intent service) => Android.App.ActivityThread.StartService(service, this);
 		public ComponentName StartForegroundService(Intent service) => StartService(service);
 		public virtual bool StopService(Intent service) => Android.App.ActivityThread.StopService(service);
+		public bool BindService(Intent service, IServiceConnection conn, Bind flags) => Android.App.ActivityThread.BindService(service, conn);
+		public void UnbindService(IServiceConnection conn) => Android.App.ActivityThread.UnbindService(conn);
 
 		private static readonly ClipboardManager _Clipboard = new ClipboardManager();
 		private static readonly Dictionary<string, object> _SystemServices = new Dictionary<string, object>();
@@ -176,6 +178,19 @@ namespace Android.Content
 	{
 		public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(uri.Path);
 		public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(uri.Path);
+
+		/// <summary>A document's name, size and type when the URI's path is a file here; no rows otherwise.</summary>
+		public ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
+		{
+			var cursor = new Android.Database.MatrixCursor(new[] { "_display_name", "_size", "mime_type" });
+			string path = uri?.Path;
+			if (path != null && File.Exists(path))
+			{
+				string mime = Path.GetExtension(path).ToLowerInvariant() switch { ".kml" => "application/vnd.google-earth.kml+xml", ".zip" => "application/zip", ".shp" => "application/octet-stream", ".csv" => "text/csv", _ => "application/octet-stream" };
+				cursor.AddRow(new[] { Path.GetFileName(path), new FileInfo(path).Length.ToString(), mime });
+			}
+			return cursor;
+		}
 	}
 
 	public class Intent : Java.Lang.Object

@@ -48,8 +48,8 @@ namespace Xamarin.Essentials
 
 	public static class Platform
 	{
-		public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle) { }
-		public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
+		public static void Init(global::Android.App.Activity activity, global::Android.OS.Bundle bundle) { }
+		public static void OnRequestPermissionsResult(int requestCode, string[] permissions, global::Android.Content.PM.Permission[] grantResults) { }
 	}
 }
 
@@ -94,10 +94,10 @@ namespace Microsoft.Maui.ApplicationModel
 	public static class Platform
 	{
 		public static Context AppContext => Android.App.Application.Context;
-		public static void Init(Android.App.Activity activity, Android.OS.Bundle bundle) { }
+		public static void Init(global::Android.App.Activity activity, global::Android.OS.Bundle bundle) { }
 		public static void OnResume() { }
 		public static void OnResume(Android.App.Activity activity) { }
-		public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
+		public static void OnRequestPermissionsResult(int requestCode, string[] permissions, global::Android.Content.PM.Permission[] grantResults) { }
 	}
 
 	public static class AppInfo
