@@ -199,7 +199,7 @@ namespace Aid.AgriBusNavi
 
 			if (this.AccountManager.MyPlan <= AgriBusConnect.PlanEnum.Normal)
 			{
-				NaviSettings.BasicSettings.DefaultRefLineType = RefLineItem.RefLineTypeEnum.RefLine;
+				NaviSettings.BasicSettings.DefaultRefLineType = RefLineItem.RefLineTypeEnum.Straight;
 				NaviSettings.BasicSettings.StraightAheadMarkerType = NaviFormActivity.StraightAheadMarkerTypeEnum.None;
 				NaviSettings.BasicSettings.HeadsetHookButtonUsage = AgriBusNaviFirestoreSettings.HeadsetHookButtonUsageEnum.None;
 				NaviSettings.BasicSettings.AgriBusNowEnabled = false;

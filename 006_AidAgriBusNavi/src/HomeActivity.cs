@@ -1028,7 +1028,7 @@ namespace Aid.AgriBusNavi
 				pass = pass.Remove(0, 1);
 			}
 			WebViewActivity.AgriBusWebPermalink = pass ?? "";
-			StartWebViewActivity((int)WebViewActivity.OpenPageType.CreateNewRegister);
+			StartWebViewActivity((int)WebViewActivity.OpenPageType.AgriBusWeb);
 		}
 
 		public void StartFragment(Fragment fragment, Bundle arguments = null)
@@ -1216,7 +1216,7 @@ namespace Aid.AgriBusNavi
 						DrawerLayout?.Close();
 						break;
 					case Resource.Id.drawermenu_userguide:
-						StartWebViewActivity((int)WebViewActivity.OpenPageType.TutorialPage);
+						StartWebViewActivity((int)WebViewActivity.OpenPageType.HowToUse);
 						DrawerLayout?.Close();
 						break;
 					case Resource.Id.drawermenu_customersupport:

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Views;
