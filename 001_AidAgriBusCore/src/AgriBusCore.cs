@@ -199,6 +199,11 @@ namespace Aid.AgriBusCore
         public DeviceAuthenticationMessage DeviceAuthentication { get; } = new DeviceAuthenticationMessage();
         #endregion
 
+        /// <summary>
+        /// The ISO 11783 network behind the device.
+        /// </summary>
+        public Aid.IsoNetwork.IsoNetworkProxy IsoNetworkProxy { get; } = new Aid.IsoNetwork.IsoNetworkProxy();
+
         #region Device state
         public DeviceTypeEnum DeviceType { get; protected set; } = DeviceTypeEnum.Invalid;
 
@@ -355,29 +360,17 @@ namespace Aid.AgriBusCore
             bool gnss2 = msg.SourceAddress == AddressEnum.Gnss2;
             if (ubxId == UbloxMessage.UbxNAV.Pvt)
             {
-                (gnss2 ? Gnss2UbxNavPvtMessage : Gnss1UbxNavPvtMessage).OverWriteWith(Padded(msg, UbxNavPvtMessage.BinarySize));
+                (gnss2 ? Gnss2UbxNavPvtMessage : Gnss1UbxNavPvtMessage).OverWriteWith(msg);
             }
             else if (ubxId == UbloxMessage.UbxNAV.RelPosNed)
             {
-                UbxNavRelposNedMessage.OverWriteWith(Padded(msg, UbxNavRelposNedMessage.BinarySize));
+                UbxNavRelposNedMessage.OverWriteWith(msg);
                 Gnss1Properties.MultiAntennaHeading = UbxNavRelposNedMessage.MultiAntennaHeading;
             }
             else if (ubxId == UbloxMessage.UbxNAV.Sat)
             {
-                // The report copies a whole bus buffer, so a short frame is padded first.
-                (gnss2 ? Gnss2UbxNavSatMessage : Gnss1UbxNavSatMessage).OverWriteWith(Padded(msg, UbxNavSatMessage.BinarySize));
+                (gnss2 ? Gnss2UbxNavSatMessage : Gnss1UbxNavSatMessage).OverWriteWith(msg);
             }
-        }
-
-        private static AgriBusMessage Padded(AgriBusMessage msg, int binarySize)
-        {
-            if (binarySize <= msg.BinaryData.Length)
-            {
-                return msg;
-            }
-            var binaryData = new byte[binarySize];
-            Array.Copy(msg.BinaryData, binaryData, msg.RawDataLength);
-            return new MessageDecoder.ReceivedMessage(binaryData, msg.RawDataLength);
         }
 
         /// <summary>

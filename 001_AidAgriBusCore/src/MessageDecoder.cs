@@ -19,6 +19,11 @@ namespace Aid.AgriBusCore
         /// The queue can reach 42 entries before trimming starts.
         /// </summary>
         public const int StoredMessageQueueSize = 40;
+        /// <summary>
+        /// A binary frame is handed on in a buffer of at least this size, since the message classes
+        /// copy their whole buffer size out of it; the UBX satellite report has the largest.
+        /// </summary>
+        public const int ReceiveBufferSize = UbxNavSatMessage.BinarySize;
 
         private enum FrameKind
         {
@@ -195,8 +200,6 @@ namespace Aid.AgriBusCore
         /// </summary>
         internal sealed class ReceivedMessage : AgriBusMessage
         {
-            public ReceivedMessage(byte[] rawData) : this(rawData, rawData.Length) { }
-
             public ReceivedMessage(byte[] binaryData, int rawDataLength)
             {
                 BinaryData = binaryData;
@@ -231,7 +234,9 @@ namespace Aid.AgriBusCore
                     switch (frame.Key)
                     {
                         case FrameKind.AgriBus:
-                            message = new ReceivedMessage(rawData);
+                            var binaryData = new byte[Math.Max(rawData.Length, ReceiveBufferSize)];
+                            Array.Copy(rawData, binaryData, rawData.Length);
+                            message = new ReceivedMessage(binaryData, rawData.Length);
                             break;
                         case FrameKind.Ubx:
                             message = new ReceivedUbloxMessage(rawData);
