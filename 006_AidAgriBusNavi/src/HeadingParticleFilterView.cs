@@ -77,7 +77,7 @@ namespace Aid.AgriBusNavi
 			Vector3 org = new Vector3(0, -(range - 5), 0);
 			Vector3 end = new Vector3(0, -(range + weight * range), 0);
 
-			Matrix3 mat = Matrix3.RotateAroundAxisZ(heading * Constants.DegToRad);
+			Matrix3 mat = Matrix3.RotateAroundAxisZ(heading * Calc.DegreeToRadian);
 			org = mat * org;
 			end = mat * end;
 

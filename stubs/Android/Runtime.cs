@@ -2,6 +2,7 @@
 // There is no Java VM here: a Java object is a plain .NET object.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Android.Runtime
 {
@@ -37,6 +38,57 @@ namespace Android.Runtime
 	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
 	public sealed class GeneratedEnumAttribute : Attribute { }
 
+	/// <summary>A java.util.Map: its entries are shared by every dictionary made from its handle.</summary>
+	public class JavaDictionary : Java.Lang.Object, System.Collections.IDictionary
+	{
+		internal readonly Dictionary<object, object> Map;
+
+		public JavaDictionary() { Map = new Dictionary<object, object>(); }
+		public JavaDictionary(System.Collections.IDictionary items) : this() { foreach (System.Collections.DictionaryEntry entry in items) Map[entry.Key] = entry.Value; }
+		public JavaDictionary(IntPtr handle, JniHandleOwnership transfer) { Map = Java.Lang.Object.GetObject<JavaDictionary>(handle, transfer)?.Map ?? new Dictionary<object, object>(); }
+
+		public object this[object key] { get => Map.TryGetValue(key, out var value) ? value : null; set => Map[key] = value; }
+		public System.Collections.ICollection Keys => Map.Keys;
+		public System.Collections.ICollection Values => Map.Values;
+		public bool IsReadOnly => false;
+		public bool IsFixedSize => false;
+		public int Count => Map.Count;
+		public bool IsSynchronized => false;
+		public object SyncRoot => Map;
+		public void Add(object key, object value) => Map.Add(key, value);
+		public void Clear() => Map.Clear();
+		public bool Contains(object key) => Map.ContainsKey(key);
+		public void Remove(object key) => Map.Remove(key);
+		public void CopyTo(Array array, int index) => ((System.Collections.ICollection)Map).CopyTo(array, index);
+		public System.Collections.IDictionaryEnumerator GetEnumerator() => ((System.Collections.IDictionary)Map).GetEnumerator();
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+	}
+
+	/// <summary>A typed view of a java.util.Map.</summary>
+	public class JavaDictionary<K, V> : JavaDictionary, IDictionary<K, V>
+	{
+		public JavaDictionary() { }
+		public JavaDictionary(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+		public V this[K key] { get => Map.TryGetValue(key, out var value) ? (V)value : default; set => Map[key] = value; }
+		public new ICollection<K> Keys => Map.Keys.Cast<K>().ToList();
+		public new ICollection<V> Values => Map.Values.Cast<V>().ToList();
+		public void Add(K key, V value) => Map.Add(key, value);
+		public bool ContainsKey(K key) => Map.ContainsKey(key);
+		public bool Remove(K key) => Map.Remove(key);
+		public bool TryGetValue(K key, out V value)
+		{
+			bool found = Map.TryGetValue(key, out var raw);
+			value = found ? (V)raw : default;
+			return found;
+		}
+		public void Add(KeyValuePair<K, V> item) => Map.Add(item.Key, item.Value);
+		public bool Contains(KeyValuePair<K, V> item) => Map.TryGetValue(item.Key, out var raw) && Equals(raw, item.Value);
+		public void CopyTo(KeyValuePair<K, V>[] array, int arrayIndex) { foreach (var pair in this) array[arrayIndex++] = pair; }
+		public bool Remove(KeyValuePair<K, V> item) => Contains(item) && Map.Remove(item.Key);
+		public new IEnumerator<KeyValuePair<K, V>> GetEnumerator() => Map.Select(p => new KeyValuePair<K, V>((K)p.Key, (V)p.Value)).GetEnumerator();
+	}
+
 	public static class Extensions
 	{
 		public static T JavaCast<T>(this IJavaObject instance) where T : class => instance as T;
@@ -58,9 +110,34 @@ namespace Java.Lang
 {
 	public class Object : Android.Runtime.IJavaObject
 	{
+		private static readonly Dictionary<IntPtr, WeakReference<Object>> _Peers = new Dictionary<IntPtr, WeakReference<Object>>();
+		private static long _NextHandle;
+		private IntPtr _Handle;
+
 		public Object() { }
 		protected Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
-		public IntPtr Handle => IntPtr.Zero;
+
+		/// <summary>The object's reference as a JNI handle would be: a number that finds it again (GetObject).</summary>
+		public IntPtr Handle
+		{
+			get
+			{
+				lock (_Peers)
+				{
+					if (_Handle == IntPtr.Zero)
+					{
+						_Handle = new IntPtr(++_NextHandle);
+						_Peers[_Handle] = new WeakReference<Object>(this);
+					}
+					return _Handle;
+				}
+			}
+		}
+
+		public static T GetObject<T>(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) where T : class
+		{
+			lock (_Peers) return _Peers.TryGetValue(handle, out var peer) && peer.TryGetTarget(out var target) ? target as T : null;
+		}
 		public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
 		protected virtual void Dispose(bool disposing) { }
 		public T JavaCast<T>() where T : class => this as T;
@@ -118,6 +195,7 @@ namespace Java.Lang
 		private readonly long _Value;
 		public Long(long value) { _Value = value; }
 		public long LongValue() => _Value;
+		public int IntValue() => (int)_Value;
 		public override string ToString() => _Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		public override bool Equals(object obj) => obj is Long l && l._Value == _Value;
 		public override int GetHashCode() => _Value.GetHashCode();
