@@ -304,7 +304,7 @@ namespace Aid.AgriBusNavi
             {
                 // The polyline is created with the guidance attribute settings before any point is
                 // added, so added points have slots for those values.
-                Polyline polyline = new Polyline(numericAttributeSettings: AutoDrivePathNumericAttributeInfo.NumericAttriuteSettings);
+                Polyline polyline = new Polyline(AutoDrivePathNumericAttributeInfo.NumericAttriuteSettings);
                 GeoInfoModule geoInfoModule = new GeoInfoModule(shape: polyline);
                 var geoPointForRefLineItems = await refLineItemDocuments.GeoPoints();
                 // A null point list leaves an empty polyline rather than failing.
@@ -437,6 +437,23 @@ namespace Aid.AgriBusNavi
             // precision; the value must be read back by parsing the string.
             editor.PutString(key, string.Format("{0}", value));
             editor.Apply();
+        }
+
+        // PutDoubleToSpで文字列として保存したdoubleの値を読み込む
+        public static double GetDoubleFromSp(ISharedPreferences prefs, string key, double defaultValue = 0)
+        {
+            return double.TryParse(prefs.GetString(key, null), out double value) ? value : defaultValue;
+        }
+
+        // PutListDoubleToSpで"|"区切りで保存したリストを読み込む（保存されていなければnull）
+        public static List<double> GetListDoubleFromSp(ISharedPreferences prefs, string key)
+        {
+            string doubleString = prefs.GetString(key, null);
+            if (doubleString == null)
+            {
+                return null;
+            }
+            return doubleString.Length == 0 ? new List<double>() : new List<string>(doubleString.Split('|')).ConvertAll(double.Parse);
         }
 
         // 指定keyに対するリストdoubleの値を格納する

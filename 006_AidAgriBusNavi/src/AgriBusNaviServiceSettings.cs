@@ -562,7 +562,7 @@ namespace Aid.AgriBusNavi
         public bool AutoDriveEnabled { get; set; } = false;
 
         [ShallBeStored]
-        public RefLineItem.RefLineTypeEnum DefaultRefLineType { get; set; } = RefLineItem.RefLineTypeEnum.AB;
+        public RefLineItem.RefLineTypeEnum DefaultRefLineType { get; set; } = RefLineItem.RefLineTypeEnum.Straight;
         [ShallBeStored]
         public GuidanceLineColorStyleEnum GuidanceLineColorStyle { get; set; } = GuidanceLineColorStyleEnum.RedBlue;
 
@@ -985,7 +985,7 @@ namespace Aid.AgriBusNavi
             AllowAutoSync = false;
             AgriBusNowEnabled = false;
             AutoDriveEnabled = false;
-            DefaultRefLineType = RefLineItem.RefLineTypeEnum.AB;
+            DefaultRefLineType = RefLineItem.RefLineTypeEnum.Straight;
             GuidanceLineColorStyle = GuidanceLineColorStyleEnum.RedBlue;
             WorkedArea = 0;
             TotalWorkedArea = 0;
@@ -1042,6 +1042,51 @@ namespace Aid.AgriBusNavi
             // The preferences are written last. On the next Load they are read before the JSON
             // file.
             SaveToSP();
+        }
+
+        /// <summary>
+        /// Reads the [ShallBeStored] properties back as SaveToSP wrote them. Null when nothing has
+        /// been saved yet, so Load falls back to the JSON file and then to factory defaults.
+        /// </summary>
+        private static AgriBusNaviServiceSettings LoadFromSP(Context context)
+        {
+            var prefs = context.GetSharedPreferences(SharedPreferencesName, FileCreationMode.Private);
+            if (!prefs.Contains(nameof(VersionCode)))
+            {
+                return null;
+            }
+            var settings = new AgriBusNaviServiceSettings() { Context = context };
+            var proeprtyItems = typeof(AgriBusNaviServiceSettings).GetProperties().Where(p => 0 < p.GetCustomAttributes(typeof(ShallBeStoredAttribute), false).Count());
+            foreach (var item in proeprtyItems.Where(p => prefs.Contains(p.Name)))
+            {
+                string key = item.Name;
+                Type valueType = item.PropertyType;
+                if (valueType == typeof(int))
+                {
+                    item.SetValue(settings, prefs.GetInt(key, 0));
+                }
+                else if (valueType == typeof(double))
+                {
+                    item.SetValue(settings, double.Parse(prefs.GetString(key, "0")));
+                }
+                else if (valueType == typeof(byte))
+                {
+                    item.SetValue(settings, (byte)prefs.GetInt(key, 0));
+                }
+                else if (valueType == typeof(string))
+                {
+                    item.SetValue(settings, prefs.GetString(key, null));
+                }
+                else if (valueType == typeof(bool))
+                {
+                    item.SetValue(settings, prefs.GetBoolean(key, false));
+                }
+                else if (valueType.IsEnum)
+                {
+                    item.SetValue(settings, Enum.ToObject(valueType, prefs.GetInt(key, 0)));
+                }
+            }
+            return settings;
         }
 
         private void SaveToSP()

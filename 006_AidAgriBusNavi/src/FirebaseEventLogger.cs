@@ -3,6 +3,7 @@ using System.Linq;
 using Android.OS;
 using Firebase;
 using Firebase.Analytics;
+using NGeoHash;
 using TimerCountUtility = Aid.Utility.TimerCountUtility;
 
 namespace Aid.AgriBusNavi

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Android.Content;
-using Android.Security.Keystore;
 
 using static System.Convert;
 using static Android.Provider.Settings;

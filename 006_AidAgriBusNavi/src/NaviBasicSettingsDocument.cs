@@ -33,7 +33,7 @@ namespace Aid.AgriBusNavi
         {
             // The default applies only when the key is absent. The result is cached on first read,
             // so the file is read at most once per instance.
-            get => unitCache ?? (int)(unitCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "unit", (int)AgriBusNaviFirestoreSettings.UnitEnum.ISO));
+            get => unitCache ?? (int)(unitCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "unit", (int)AgriBusNaviFirestoreSettings.UnitEnum.Metric));
             set
             {
                 // Storage is written before the cache. If the write throws, the cache keeps its
@@ -60,7 +60,7 @@ namespace Aid.AgriBusNavi
         [JsonProperty("headset_hook_buttom_usage")]
         private int headsetHookButtonUsage
         {
-            get => headsetHookButtonUsageCache ?? (int)(headsetHookButtonUsageCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "headset_hook_buttom_usage", (int)AgriBusNaviFirestoreSettings.HeadsetHookButtonUsageEnum.Nothing));
+            get => headsetHookButtonUsageCache ?? (int)(headsetHookButtonUsageCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "headset_hook_buttom_usage", (int)AgriBusNaviFirestoreSettings.HeadsetHookButtonUsageEnum.None));
             set
             {
                 AgriBusNaviFirestoreUtility.PutIntToSp(Prefs, "headset_hook_buttom_usage", value);
@@ -92,7 +92,7 @@ namespace Aid.AgriBusNavi
         [JsonProperty("default_ref_line_type")]
         private int defaultRefLineType
         {
-            get => defaultRefLineTypeCache ?? (int)(defaultRefLineTypeCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "default_ref_line_type", (int)RefLineItem.RefLineTypeEnum.OppositingParallel));
+            get => defaultRefLineTypeCache ?? (int)(defaultRefLineTypeCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "default_ref_line_type", (int)RefLineItem.RefLineTypeEnum.Straight));
             set
             {
                 AgriBusNaviFirestoreUtility.PutIntToSp(Prefs, "default_ref_line_type", value);
@@ -111,7 +111,7 @@ namespace Aid.AgriBusNavi
         [JsonProperty("guidance_line_color_style")]
         private int guidanceLineColorStyle
         {
-            get => guidanceLineColorStyleCache ?? (int)(guidanceLineColorStyleCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "guidance_line_color_style", (int)AgriBusNaviFirestoreSettings.GuidanceLineColorStyleEnum.Nearest));
+            get => guidanceLineColorStyleCache ?? (int)(guidanceLineColorStyleCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "guidance_line_color_style", (int)AgriBusNaviFirestoreSettings.GuidanceLineColorStyleEnum.RedBlue));
             set
             {
                 AgriBusNaviFirestoreUtility.PutIntToSp(Prefs, "guidance_line_color_style", value);
@@ -130,7 +130,7 @@ namespace Aid.AgriBusNavi
         [JsonProperty("geodetic_system")]
         private int geodeticSystem
         {
-            get => geodeticSystemCache ?? (int)(geodeticSystemCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "geodetic_system", (int)AgriBusNaviFirestoreSettings.GeodeticSystemEnum.DeviceInitDefault));
+            get => geodeticSystemCache ?? (int)(geodeticSystemCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "geodetic_system", (int)AgriBusNaviFirestoreSettings.GeodeticSystemEnum.utm));
             set
             {
                 AgriBusNaviFirestoreUtility.PutIntToSp(Prefs, "geodetic_system", value);
@@ -326,7 +326,7 @@ namespace Aid.AgriBusNavi
         [JsonProperty("straight_ahead_marker_type")]
         private int straightAheadMarkerType
         {
-            get => straightAheadMarkerTypeCache ?? (int)(straightAheadMarkerTypeCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "straight_ahead_marker_type", (int)NaviFormActivity.StraightAheadMarkerTypeEnum.Circle));
+            get => straightAheadMarkerTypeCache ?? (int)(straightAheadMarkerTypeCache = AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "straight_ahead_marker_type", (int)NaviFormActivity.StraightAheadMarkerTypeEnum.Triangle));
             set
             {
                 AgriBusNaviFirestoreUtility.PutIntToSp(Prefs, "straight_ahead_marker_type", value);
@@ -408,12 +408,12 @@ namespace Aid.AgriBusNavi
         /// </summary>
         public void Init()
         {
-            unit = (int)AgriBusNaviFirestoreSettings.UnitEnum.ISO;
-            headsetHookButtonUsage = (int)AgriBusNaviFirestoreSettings.HeadsetHookButtonUsageEnum.Nothing;
+            unit = (int)AgriBusNaviFirestoreSettings.UnitEnum.Metric;
+            headsetHookButtonUsage = (int)AgriBusNaviFirestoreSettings.HeadsetHookButtonUsageEnum.None;
             AgriBusNowEnabled = false;
-            defaultRefLineType = (int)RefLineItem.RefLineTypeEnum.OppositingParallel;
-            guidanceLineColorStyle = (int)AgriBusNaviFirestoreSettings.GuidanceLineColorStyleEnum.Nearest;
-            geodeticSystem = (int)AgriBusNaviFirestoreSettings.GeodeticSystemEnum.DeviceInitDefault;
+            defaultRefLineType = (int)RefLineItem.RefLineTypeEnum.Straight;
+            guidanceLineColorStyle = (int)AgriBusNaviFirestoreSettings.GuidanceLineColorStyleEnum.RedBlue;
+            geodeticSystem = (int)AgriBusNaviFirestoreSettings.GeodeticSystemEnum.utm;
             DefaultFillAtStartWork = true;
             AutoOnOffFill = true;
             AutoMergeTaskRecordAtComeBackField = true;
@@ -424,7 +424,7 @@ namespace Aid.AgriBusNavi
             SpecificPointAlphaRatio = 255;
             IsEnabledToSuggestOptimalRefLine = true;
             ShowMapAlpha = 128;
-            straightAheadMarkerType = (int)NaviFormActivity.StraightAheadMarkerTypeEnum.Circle;
+            straightAheadMarkerType = (int)NaviFormActivity.StraightAheadMarkerTypeEnum.Triangle;
             AutoDriveEnabled = false;
             HiddenPastWorkTrack = true;
             LightBarSetting = (int)NaviFormActivity.LightBarSettingEnum.Auto;

@@ -307,5 +307,15 @@ namespace Aid.AgriBusNavi
             Triangle
 
         }
+
+        public enum LightBarSettingEnum
+        {
+            Auto,
+        }
+
+        public enum CameraDirectionEnum
+        {
+            Follow,
+        }
     }
 }

@@ -260,8 +260,8 @@ namespace Aid.AgriBusNavi
             // Both timestamps come from one reading, so they are always equal; an overwrite also
             // replaces created_at.
             var now = DateTime.Now;
-            dataList.Put("created_at", now.GetJavaDate());
-            dataList.Put("updated_at", now.GetJavaDate());
+            dataList.Put("created_at", FirestoreUtility.GetJavaDate(now));
+            dataList.Put("updated_at", FirestoreUtility.GetJavaDate(now));
             return dataList;
         }
 

@@ -149,8 +149,8 @@ namespace Aid.AgriBusNavi
             dataList.Put("gnss_source", gnssSource);
             dataList.Put("single_antenna_heading_low_pass_filter_ratio", SingleAntennaHeadingLowPassFilterRatio);
             var now = DateTime.Now;
-            dataList.Put("created_at", now.GetJavaDate());
-            dataList.Put("updated_at", now.GetJavaDate());
+            dataList.Put("created_at", FirestoreUtility.GetJavaDate(now));
+            dataList.Put("updated_at", FirestoreUtility.GetJavaDate(now));
             return dataList;
         }
 

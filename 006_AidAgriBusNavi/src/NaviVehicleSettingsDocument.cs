@@ -531,6 +531,9 @@ namespace Aid.AgriBusNavi
         /// Needs the application instance to exist, so a document cannot be created before the app
         /// is set up.
         /// </summary>
+        [JsonIgnore]
+        public string VehicleType { get; set; }
+
         public NaviVehicleSettingsDocument()
         {
             Prefs = AgriBusNaviApplication.Instance.GetSharedPreferences(SharedPreferencesName, FileCreationMode.Private);

@@ -66,7 +66,7 @@ namespace Java.Util
 		};
 	}
 
-	public class ArrayList : Java.Lang.Object, System.Collections.IEnumerable
+	public class ArrayList : Java.Lang.Object, System.Collections.ICollection
 	{
 		private readonly List<object> _List = new List<object>();
 		public ArrayList() { }
@@ -76,8 +76,12 @@ namespace Java.Util
 		public Java.Lang.Object Get(int index) => HashMap.ToJava(_List[index]);
 		public bool Contains(object item) => _List.Contains(item);
 		public bool IsEmpty => _List.Count == 0;
-		public object[] ToArray() => _List.ToArray();
+		public Java.Lang.Object[] ToArray() => _List.ConvertAll(HashMap.ToJava).ToArray();
 		public System.Collections.IEnumerator GetEnumerator() => _List.GetEnumerator();
+		public int Count => _List.Count;
+		public bool IsSynchronized => false;
+		public object SyncRoot => _List;
+		public void CopyTo(Array array, int index) => ((System.Collections.ICollection)_List).CopyTo(array, index);
 	}
 }
 

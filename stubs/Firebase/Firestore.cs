@@ -201,8 +201,8 @@ namespace Firebase.Firestore
 			switch (value)
 			{
 				case Dictionary<string, object> fields:
-					var map = new Java.Util.HashMap();
-					foreach (var field in fields) map.Put(field.Key, ToJava(field.Value));
+					var map = new Android.Runtime.JavaDictionary();
+					foreach (var field in fields) map.Add(field.Key, ToJava(field.Value));
 					return map;
 				case List<object> items:
 					var list = new Java.Util.ArrayList();
@@ -467,7 +467,7 @@ namespace Firebase.Firestore
 
 		public bool Exists() => Fields != null;
 
-		/// <summary>The fields as Java values: strings, longs, doubles, booleans, timestamps, blobs, references, lists and maps.</summary>
+		/// <summary>The fields as Java values: strings, longs, doubles, booleans, timestamps, blobs, references, array lists and maps.</summary>
 		public IDictionary<string, Java.Lang.Object> Data => Fields?.ToDictionary(f => f.Key, f => Values.ToJava(f.Value));
 	}
 

@@ -1,4 +1,4 @@
-namespace Aid.AgriBusConnect
+namespace Aid.GeoInfo
 {
     /// <summary>
     /// 引照線のジオ情報Blobの1点：座標と誘導用の属性

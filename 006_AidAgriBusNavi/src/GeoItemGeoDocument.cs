@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Aid.AgriBusNavi;
+using Aid.AgriBusConnect;
+using Aid.GeoInfo;
 using Firebase.Firestore;
 using Java.Util;
 using Newtonsoft.Json;
 
-namespace Aid.AgriBusConnect
+namespace Aid.AgriBusNavi
 {
     /// <summary>
     /// 地物のジオ情報ドキュメント：座標列は圧縮したJSONのBlob(geo_points)として保存される

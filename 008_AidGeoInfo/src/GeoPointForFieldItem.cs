@@ -1,4 +1,4 @@
-namespace Aid.AgriBusConnect
+namespace Aid.GeoInfo
 {
     /// <summary>
     /// 圃場のジオ情報Blobの1点（JSONの名前はプロパティ名のまま）

@@ -1,4 +1,4 @@
-namespace Aid.AgriBusConnect
+namespace Aid.GeoInfo
 {
     /// <summary>
     /// 作業記録のジオ情報Blobの1点：描画に使う値
