@@ -312,6 +312,36 @@ namespace AgriBusNavi.Tests
             Assert.DoesNotContain("secret-password", System.IO.File.ReadAllText(System.IO.Path.Combine(context.FilesDir.AbsolutePath, "ect.crp")));
         }
 
+        [Fact]
+        public void TrackColourScalesFollowTheAttributeValues()
+        {
+            var shape = new Points();
+            var speed = shape.AddNumericAttributeInfo("Speed", "m/s", "0.00", "");
+            var height = shape.AddNumericAttributeInfo("Height", "m", "0.00", "");
+            foreach (var value in new[] { 1f, 3f })
+            {
+                var point = shape.AddNew(Origin);
+                shape.SetNumericAttributeValue(point, speed, value);
+                shape.SetNumericAttributeValue(point, height, value);
+            }
+            var colors = Aid.AgriBusNavi.GeoInfoItemColorAttributes.AttributeColorInfoDictionary;
+            // Speed runs from 0 to the fastest recorded, height from the lowest to the highest.
+            Assert.Equal(0.5, colors["Speed"].GetRatio(speed.StatInfo, 1.5), 6);
+            Assert.Equal(0.25, colors["Height"].GetRatio(height.StatInfo, 1.5), 6);
+            // The guidance error is coloured on a fixed scale of 0 to 1 m.
+            Assert.Equal(0.5, colors["GuidanceError"].GetRatio(speed.StatInfo, 0.5), 6);
+        }
+
+        [Fact]
+        public void DirectionsTurnBetweenGridAndTrueNorth()
+        {
+            // West of zone 54's central meridian (141E) grid north lies 1.147 degrees east of true
+            // north, so a bearing of 90 (east) is a grid direction of -91.147 anticlockwise.
+            var utm = Aid.Utility.DirectionUtility.CalDirectionUtm(90, Origin);
+            Assert.Equal(-91.147, utm, 2);
+            Assert.Equal(90, Aid.Utility.DirectionUtility.CalDirectionWgs84((float)utm, Origin), 3);
+        }
+
         /// <summary>
         /// The filter as PositionAndAttitudeHandler sets it up: 100 particles of (heading, delta yaw).
         /// </summary>

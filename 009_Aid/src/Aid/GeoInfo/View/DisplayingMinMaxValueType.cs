@@ -29,5 +29,17 @@ namespace Aid.GeoInfo.View
 		/// 標準偏差2ｺ分を表示値とします。
 		/// </summary>
 		Stdev2,
+		/// <summary>
+		/// 最小値から最大値までの幅に対する百分率の位置を表示値とします。
+		/// </summary>
+		Percent,
+		/// <summary>
+		/// 指定値（負も可）を表示値とします。
+		/// </summary>
+		MinusPercent,
+		/// <summary>
+		/// 最大値に対する百分率を表示値とします。
+		/// </summary>
+		MaxRatio,
 	}
 }

@@ -392,6 +392,15 @@ namespace Aid.GeoInfo.View
 				case DisplayingMinMaxValueType.Stdev2:
 					minVal = statInfo.Stdev * 2 * -1;
 					break;
+				case DisplayingMinMaxValueType.Percent:
+					minVal = statInfo.MinValue + (statInfo.MaxValue - statInfo.MinValue) * m_MinPaintValue / 100;
+					break;
+				case DisplayingMinMaxValueType.MinusPercent:
+					minVal = m_MinPaintValue;
+					break;
+				case DisplayingMinMaxValueType.MaxRatio:
+					minVal = statInfo.MaxValue * m_MinPaintValue / 100;
+					break;
 			}
 			#endregion Min値取得
 
@@ -415,6 +424,15 @@ namespace Aid.GeoInfo.View
 					break;
 				case DisplayingMinMaxValueType.Stdev2:
 					maxVal = statInfo.Stdev * 2;
+					break;
+				case DisplayingMinMaxValueType.Percent:
+					maxVal = statInfo.MinValue + (statInfo.MaxValue - statInfo.MinValue) * m_MaxPaintValue / 100;
+					break;
+				case DisplayingMinMaxValueType.MinusPercent:
+					maxVal = m_MaxPaintValue;
+					break;
+				case DisplayingMinMaxValueType.MaxRatio:
+					maxVal = statInfo.MaxValue * m_MaxPaintValue / 100;
 					break;
 			}
 			#endregion Max値取得
@@ -511,6 +529,15 @@ namespace Aid.GeoInfo.View
 				case DisplayingMinMaxValueType.Stdev2:
 					minVal = statInfo.Stdev * 2 * -1;
 					break;
+				case DisplayingMinMaxValueType.Percent:
+					minVal = statInfo.MinValue + (statInfo.MaxValue - statInfo.MinValue) * m_MinPaintValue / 100;
+					break;
+				case DisplayingMinMaxValueType.MinusPercent:
+					minVal = m_MinPaintValue;
+					break;
+				case DisplayingMinMaxValueType.MaxRatio:
+					minVal = statInfo.MaxValue * m_MinPaintValue / 100;
+					break;
 			}
 			#endregion 表示開始値取得
 
@@ -534,6 +561,15 @@ namespace Aid.GeoInfo.View
 					break;
 				case DisplayingMinMaxValueType.Stdev2:
 					maxVal = statInfo.Stdev * 2;
+					break;
+				case DisplayingMinMaxValueType.Percent:
+					maxVal = statInfo.MinValue + (statInfo.MaxValue - statInfo.MinValue) * m_MaxPaintValue / 100;
+					break;
+				case DisplayingMinMaxValueType.MinusPercent:
+					maxVal = m_MaxPaintValue;
+					break;
+				case DisplayingMinMaxValueType.MaxRatio:
+					maxVal = statInfo.MaxValue * m_MaxPaintValue / 100;
 					break;
 			}
 			#endregion 表示終了値取得
