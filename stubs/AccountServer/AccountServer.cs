@@ -50,6 +50,7 @@ namespace AgriBusConnect.Stubs
         public Dictionary<string, string> FirebaseCustomTokens { get; } = new Dictionary<string, string>();
         public TimeSpan AccessTokenLifetime { get; set; } = TimeSpan.FromHours(1);
         public string BaseUrl { get; private set; }
+        public string Region { get; set; } = "jp";
 
         /// <summary>Starts listening on 127.0.0.1; port 0 takes a free one. BaseUrl ends with "/".</summary>
         public AccountServer Start(int port = 0)
@@ -63,6 +64,8 @@ namespace AgriBusConnect.Stubs
             MapItems("refLineItems");
             MapItems("taskRecordItems");
             MapSettings();
+            // The region lookup answers with the region of the caller's address: this machine's.
+            App.MapGet("/region", () => Region);
             App.MapGet("/files/{name}", (string name) =>
             {
                 lock (Lock)
@@ -86,7 +89,7 @@ namespace AgriBusConnect.Stubs
         {
             lock (Lock)
             {
-                var account = new Account { Username = Guid.NewGuid().ToString(), Email = email, Password = password, Plan = plan, Region = "jp" };
+                var account = new Account { Username = Guid.NewGuid().ToString(), Email = email, Password = password, Plan = plan, Region = Region };
                 Accounts.Add(account);
                 return account;
             }
