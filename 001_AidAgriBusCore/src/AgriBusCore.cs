@@ -57,6 +57,8 @@ namespace Aid.AgriBusCore
 
         public FWUpdateStatusMessage FWUpdateStatus { get; } = new FWUpdateStatusMessage();
 
+        public AutoDriveSteerSwitchMessage AutoDriveSteerSwitchMessage { get; } = new AutoDriveSteerSwitchMessage();
+
         /// <summary>
         /// Null until the device has answered a device info request.
         /// </summary>
@@ -197,6 +199,11 @@ namespace Aid.AgriBusCore
         public DeviceAuthenticationMessage DeviceAuthentication { get; } = new DeviceAuthenticationMessage();
         #endregion
 
+        /// <summary>
+        /// The ISO 11783 network behind the device.
+        /// </summary>
+        public Aid.IsoNetwork.IsoNetworkProxy IsoNetworkProxy { get; } = new Aid.IsoNetwork.IsoNetworkProxy();
+
         #region Device state
         public DeviceTypeEnum DeviceType { get; protected set; } = DeviceTypeEnum.Invalid;
 
@@ -269,6 +276,7 @@ namespace Aid.AgriBusCore
             {
                 case MessageTypeEnum.AutoDriveSteerStatus:
                     AutoDriveSteerStatus.OverWriteWith(msg);
+                    AutoDriveSteerSwitchMessage.Update(AutoDriveSteerStatus.KAutoDriveSW);
                     break;
                 case MessageTypeEnum.AutoSteerMotorStatus:
                     AutoSteerMotorStatus.OverWriteWith(msg);
@@ -344,34 +352,25 @@ namespace Aid.AgriBusCore
                 return;
             }
 
-            byte ubxClass = msg.BinaryData[index + 2];
-            byte ubxId = msg.BinaryData[index + 3];
-            bool gnss2 = msg.SourceAddress == AddressEnum.Gnss2;
-            if (ubxClass == 0x01 && ubxId == 0x07)
+            if (msg.BinaryData[index + 2] != UbloxMessage.UbxClassNav)
             {
-                (gnss2 ? Gnss2UbxNavPvtMessage : Gnss1UbxNavPvtMessage).OverWriteWith(Padded(msg, UbxNavPvtMessage.BinarySize));
+                return;
             }
-            else if (ubxClass == 0x01 && ubxId == 0x3C)
+            var ubxId = (UbloxMessage.UbxNAV)msg.BinaryData[index + 3];
+            bool gnss2 = msg.SourceAddress == AddressEnum.Gnss2;
+            if (ubxId == UbloxMessage.UbxNAV.Pvt)
             {
-                UbxNavRelposNedMessage.OverWriteWith(Padded(msg, UbxNavRelposNedMessage.BinarySize));
+                (gnss2 ? Gnss2UbxNavPvtMessage : Gnss1UbxNavPvtMessage).OverWriteWith(msg);
+            }
+            else if (ubxId == UbloxMessage.UbxNAV.RelPosNed)
+            {
+                UbxNavRelposNedMessage.OverWriteWith(msg);
                 Gnss1Properties.MultiAntennaHeading = UbxNavRelposNedMessage.MultiAntennaHeading;
             }
-            else if (ubxClass == 0x01 && ubxId == 0x35)
+            else if (ubxId == UbloxMessage.UbxNAV.Sat)
             {
-                // The report copies a whole bus buffer, so a short frame is padded first.
-                (gnss2 ? Gnss2UbxNavSatMessage : Gnss1UbxNavSatMessage).OverWriteWith(Padded(msg, UbxNavSatMessage.BinarySize));
+                (gnss2 ? Gnss2UbxNavSatMessage : Gnss1UbxNavSatMessage).OverWriteWith(msg);
             }
-        }
-
-        private static AgriBusMessage Padded(AgriBusMessage msg, int binarySize)
-        {
-            if (binarySize <= msg.BinaryData.Length)
-            {
-                return msg;
-            }
-            var binaryData = new byte[binarySize];
-            Array.Copy(msg.BinaryData, binaryData, msg.RawDataLength);
-            return new MessageDecoder.ReceivedMessage(binaryData, msg.RawDataLength);
         }
 
         /// <summary>
