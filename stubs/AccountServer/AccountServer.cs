@@ -123,6 +123,26 @@ namespace AgriBusConnect.Stubs
             }
         }
 
+        /// <summary>Stores a settings item as the sync service's save does.</summary>
+        public JsonObject PutSetting(string username, string type, string key, string json)
+        {
+            var body = JsonNode.Parse(json) as JsonObject;
+            // The times are kept as the ticks of the clock time the item was written with.
+            var setting = new JsonObject
+            {
+                ["key"] = key,
+                ["deleted"] = false,
+                ["json"] = json,
+                ["lastModifiedDateTimeLong"] = Ticks(body["LastModifiedDateTime"]),
+                ["metaDataUpdatedAtLong"] = Ticks(body["MetaDataUpdatedAt"]),
+            };
+            lock (Lock)
+            {
+                ItemsOf(username, "settings-" + type)[key] = setting;
+            }
+            return setting;
+        }
+
         private static IResult Error(HttpStatusCode status, string code, string message)
         {
             return Results.Json(new JsonObject { ["code"] = code, ["message"] = message }, statusCode: (int)status);
@@ -483,20 +503,7 @@ namespace AgriBusConnect.Stubs
                 var account = Authorized(request);
                 if (account == null)
                     return Error(HttpStatusCode.Unauthorized, "NotAuthorizedException", "Access Token is invalid.");
-                var body = await Body(request);
-                // The times are kept as the ticks of the clock time the item was written with.
-                var setting = new JsonObject
-                {
-                    ["key"] = key,
-                    ["deleted"] = false,
-                    ["json"] = body.ToJsonString(),
-                    ["lastModifiedDateTimeLong"] = Ticks(body["LastModifiedDateTime"]),
-                    ["metaDataUpdatedAtLong"] = Ticks(body["MetaDataUpdatedAt"]),
-                };
-                lock (Lock)
-                {
-                    ItemsOf(account.Username, "settings-" + type)[key] = setting;
-                }
+                var setting = PutSetting(account.Username, type, key, (await Body(request)).ToJsonString());
                 return Results.Json(setting.DeepClone());
             });
             App.MapDelete("/v1/settings/{type}/{key}", (string type, string key, HttpRequest request) =>

@@ -8,6 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 
+using Aid.AgriBusNavi;
 using Aid.AgriBusNavi.Sync;
 
 namespace Aid.AgriBusConnect

@@ -175,7 +175,7 @@ namespace Aid.AgriBusConnect
             item.WorkedAreaOnEnded = remoteItem.WorkedAreaOnEnded ?? 0;
             item.WorkWidthOnStarted = remoteItem.WorkWidthOnStarted ?? 0;
             item.WorkedAreaOnStarted = remoteItem.WorkedAreaOnStarted ?? 0;
-            if (Enum.TryParse(null, out GnssSourceEnum gnssSource)) item.GnssSource = gnssSource;
+            if (Enum.TryParse(remoteItem.GnssSource, out GnssSourceEnum gnssSource)) item.GnssSource = gnssSource;
             item.LockBehavior = false;
             return item;
 

@@ -11,7 +11,6 @@ using Microsoft.AppCenter.Crashes;
 
 using Aid.AgriBusConnect.Navi;
 using Aid.AgriBusNavi.Sync;
-using Aid.Geo.Task;
 using Aid.GeoInfo;
 using Aid.Utility;
 

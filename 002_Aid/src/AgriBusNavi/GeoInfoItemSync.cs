@@ -1,7 +1,5 @@
-using Aid.AppModel;
 using Aid.AgriBusConnect;
 using Aid.AgriBusNavi.Sync;
-using Aid.AppModel.Request;
 using Aid.GeoInfo;
 using Aid.Utility;
 using System;
@@ -252,7 +250,7 @@ namespace Aid.AgriBusNavi
                 ++this.CurrentItemCount;
                 this.Progress(syncMode);
 
-                var remoteLastModifiedDateTime = remoteItem.LastModifiedDateTime.ToLocalDateTime();
+                var remoteLastModifiedDateTime = UTCDateTime.ToLocalDateTime(remoteItem.LastModifiedDateTime);
                 var remoteItemDeleted = false;
                 // A null Deleted counts as not deleted.
                 if(remoteItem.Deleted != null)
@@ -341,7 +339,7 @@ namespace Aid.AgriBusNavi
                             // any local metadata counts as newer.
                             var localMetaDataUpdatedAt = localItem.MetaDataUpdatedAt;
 
-                            var remoteMetaDataUpdatedAt = remoteItem.MetaDataUpdatedAt != null ? remoteItem.MetaDataUpdatedAt.ToLocalDateTime() : DateTime.MinValue.ToLocalTime();
+                            var remoteMetaDataUpdatedAt = remoteItem.MetaDataUpdatedAt != null ? UTCDateTime.ToLocalDateTime(remoteItem.MetaDataUpdatedAt) : DateTime.MinValue.ToLocalTime();
 
                             // Local metadata is pushed only in Sync mode. Newer remote metadata is
                             // applied locally in every mode, including JustCountDownloadable.
@@ -411,8 +409,8 @@ namespace Aid.AgriBusNavi
                                         // rest of the loop body, which holds no further work.
                                         continue;
                                     }
-                                case Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.Add:
-                                case Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.Edit:
+                                case Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.Insert:
+                                case Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.Update:
                                     {
                                         var modelLoaded = false;
                                         // At most LimitOfLoadItem modules (100) are loaded per

@@ -86,7 +86,7 @@ namespace Aid.AgriBusNavi
 		{
 			// On the Free plan every local reference line is reported as expired or ineligible;
 			// every other plan keeps them all.
-			if (Plan == SettingsBasic.PlanTypeEnum.Free)
+			if (Plan == Aid.AgriBusConnect.PlanEnum.Free)
 			{
 				return true;
 			}
