@@ -32,6 +32,12 @@ namespace Aid.AgriBusCore
             }
         }
 
+        /// <summary>
+        /// The new center in the motor's counts, taken when SetSteeringWheelCenterAngle is on; it
+        /// goes after the flags as 16 bits, where the status message reports the center.
+        /// </summary>
+        public int SteeringWheelCenterAngle { get; set; }
+
         public AutoSteerMotorSettingsCommandMessage()
             : base(
                 BinarySize,
@@ -48,6 +54,7 @@ namespace Aid.AgriBusCore
         {
             base.UpdateBinaryData();
             Array.Copy(BitConverter.GetBytes((UInt16)SettingsFlags), 0, BinaryData, 12, 2);
+            Array.Copy(BitConverter.GetBytes((Int16)SteeringWheelCenterAngle), 0, BinaryData, 14, 2);
 
             UpdateCrc24();
         }

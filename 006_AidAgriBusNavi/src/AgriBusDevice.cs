@@ -1226,7 +1226,7 @@ namespace Aid.AgriBusNavi
 
         private async Task SendRequestDeviceInfoMessage(CancellationToken cancellationToken = default)
         {
-            await SendMessageAsync(new RequestMessage(MessageTypeEnum.RequestDeviceId), cancellationToken);
+            await SendMessageAsync(new RequestMessage(MessageTypeEnum.GPlusDeviceInfo), cancellationToken);
         }
 
         private async Task<bool> TrySendCommandAsync(MessageTypeEnum messageType, CancellationToken cancellationToken = default)
