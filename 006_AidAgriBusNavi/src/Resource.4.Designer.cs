@@ -1235,6 +1235,10 @@ namespace Aid.AgriBusNavi {
 			public const int view_feedback_input = 2131427415;
 			public const int WebView = 2131427416;
 			public const int workreport_activity = 2131427417;
+			public const int FYI_CardBase = 2131427418;
+			public const int GnssSourceBase = 2131427419;
+			public const int HowToCardBase = 2131427420;
+			public const int MapViewCardBase = 2131427421;
 		}
 		
 		public partial class Menu {

@@ -148,6 +148,9 @@ namespace Android.App
 		public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
 		public virtual bool DispatchTouchEvent(MotionEvent ev) => false;
 
+		/// <summary>A key goes to the activity's OnKeyDown.</summary>
+		public virtual bool DispatchKeyEvent(KeyEvent e) => e.Action == KeyEventActions.Down && OnKeyDown(e.KeyCode, e);
+
 		internal event Action<AndroidX.Fragment.App.FragmentState> LifecycleChanged;
 		internal void PerformCreate(Bundle state) { OnCreate(state); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Created); OnPostCreate(state); }
 		internal void PerformStart() { OnStart(); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Started); }

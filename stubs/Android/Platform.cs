@@ -212,13 +212,17 @@ namespace Android.OS
 	}
 
 	/// <summary>The deprecated AsyncTask: the work runs on the thread pool, then the result on the main looper.</summary>
-	public abstract class AsyncTask<TParams, TProgress, TResult> : Java.Lang.Object
+	public abstract class AsyncTask : Java.Lang.Object
+	{
+		protected virtual void OnProgressUpdate(params Java.Lang.Object[] values) { }
+	}
+
+	public abstract class AsyncTask<TParams, TProgress, TResult> : AsyncTask
 	{
 		protected abstract TResult RunInBackground(params TParams[] @params);
 		protected virtual void OnPreExecute() { }
 		protected virtual void OnPostExecute(TResult result) { }
-		protected virtual void OnProgressUpdate(params TProgress[] values) { }
-		protected void PublishProgress(params TProgress[] values) => Looper.MainLooper.Post(() => OnProgressUpdate(values), 0);
+		protected void PublishProgress(params TProgress[] values) => Looper.MainLooper.Post(() => OnProgressUpdate(values.Select(v => Java.Util.HashMap.ToJava(v)).ToArray()), 0);
 		public AsyncTask<TParams, TProgress, TResult> Execute(params TParams[] @params)
 		{
 			OnPreExecute();
@@ -338,7 +342,14 @@ namespace Android.Accounts
 	public abstract class AbstractAccountAuthenticator : Java.Lang.Object
 	{
 		protected AbstractAccountAuthenticator(Context context) { }
+		public abstract Bundle AddAccount(AccountAuthenticatorResponse response, string accountType, string authTokenType, string[] requiredFeatures, Bundle options);
+		public virtual Bundle GetAccountRemovalAllowed(AccountAuthenticatorResponse response, Account account) { var result = new Bundle(); result.PutBoolean("booleanResult", true); return result; }
+		public abstract Bundle GetAuthToken(AccountAuthenticatorResponse response, Account account, string authTokenType, Bundle options);
+		public abstract Bundle ConfirmCredentials(AccountAuthenticatorResponse response, Account account, Bundle options);
+		public abstract Bundle EditProperties(AccountAuthenticatorResponse response, string accountType);
 		public abstract string GetAuthTokenLabel(string authTokenType);
+		public abstract Bundle HasFeatures(AccountAuthenticatorResponse response, Account account, string[] features);
+		public abstract Bundle UpdateCredentials(AccountAuthenticatorResponse response, Account account, string authTokenType, Bundle options);
 	}
 
 	/// <summary>The device's accounts, kept with the app's data.</summary>

@@ -720,6 +720,18 @@ namespace Android.Views.Animations
 			void OnAnimationEnd(Animation animation);
 			void OnAnimationRepeat(Animation animation);
 		}
+		public class AnimationStartEventArgs : EventArgs
+		{
+			public AnimationStartEventArgs(Animation animation) { Animation = animation; }
+			public Animation Animation { get; }
+		}
+
+		public class AnimationEndEventArgs : EventArgs
+		{
+			public AnimationEndEventArgs(Animation animation) { Animation = animation; }
+			public Animation Animation { get; }
+		}
+
 		public long Duration { get; set; }
 		public bool FillAfter { get; set; }
 		public int RepeatCount { get; set; }
@@ -739,17 +751,6 @@ namespace Android.Views.Animations
 		}
 	}
 
-	public class AnimationStartEventArgs : EventArgs
-	{
-		public AnimationStartEventArgs(Animation animation) { Animation = animation; }
-		public Animation Animation { get; }
-	}
-
-	public class AnimationEndEventArgs : EventArgs
-	{
-		public AnimationEndEventArgs(Animation animation) { Animation = animation; }
-		public Animation Animation { get; }
-	}
 
 	public static class AnimationUtils
 	{
