@@ -50,6 +50,7 @@ namespace AgriBusConnect.Stubs
         public Dictionary<string, string> FirebaseCustomTokens { get; } = new Dictionary<string, string>();
         public TimeSpan AccessTokenLifetime { get; set; } = TimeSpan.FromHours(1);
         public string BaseUrl { get; private set; }
+        public string Region { get; set; } = "jp";
 
         /// <summary>Starts listening on 127.0.0.1; port 0 takes a free one. BaseUrl ends with "/".</summary>
         public AccountServer Start(int port = 0)
@@ -63,6 +64,8 @@ namespace AgriBusConnect.Stubs
             MapItems("refLineItems");
             MapItems("taskRecordItems");
             MapSettings();
+            // The region lookup answers with the region of the caller's address: this machine's.
+            App.MapGet("/region", () => Region);
             App.MapGet("/files/{name}", (string name) =>
             {
                 lock (Lock)
@@ -86,7 +89,7 @@ namespace AgriBusConnect.Stubs
         {
             lock (Lock)
             {
-                var account = new Account { Username = Guid.NewGuid().ToString(), Email = email, Password = password, Plan = plan, Region = "jp" };
+                var account = new Account { Username = Guid.NewGuid().ToString(), Email = email, Password = password, Plan = plan, Region = Region };
                 Accounts.Add(account);
                 return account;
             }
@@ -118,6 +121,26 @@ namespace AgriBusConnect.Stubs
                 request["geoInfoUrl"] = new JsonObject { ["url"] = BaseUrl + "files/" + name };
                 ItemsOf(username, kind)[key] = request;
             }
+        }
+
+        /// <summary>Stores a settings item as the sync service's save does.</summary>
+        public JsonObject PutSetting(string username, string type, string key, string json)
+        {
+            var body = JsonNode.Parse(json) as JsonObject;
+            // The times are kept as the ticks of the clock time the item was written with.
+            var setting = new JsonObject
+            {
+                ["key"] = key,
+                ["deleted"] = false,
+                ["json"] = json,
+                ["lastModifiedDateTimeLong"] = Ticks(body["LastModifiedDateTime"]),
+                ["metaDataUpdatedAtLong"] = Ticks(body["MetaDataUpdatedAt"]),
+            };
+            lock (Lock)
+            {
+                ItemsOf(username, "settings-" + type)[key] = setting;
+            }
+            return setting;
         }
 
         private static IResult Error(HttpStatusCode status, string code, string message)
@@ -480,20 +503,7 @@ namespace AgriBusConnect.Stubs
                 var account = Authorized(request);
                 if (account == null)
                     return Error(HttpStatusCode.Unauthorized, "NotAuthorizedException", "Access Token is invalid.");
-                var body = await Body(request);
-                // The times are kept as the ticks of the clock time the item was written with.
-                var setting = new JsonObject
-                {
-                    ["key"] = key,
-                    ["deleted"] = false,
-                    ["json"] = body.ToJsonString(),
-                    ["lastModifiedDateTimeLong"] = Ticks(body["LastModifiedDateTime"]),
-                    ["metaDataUpdatedAtLong"] = Ticks(body["MetaDataUpdatedAt"]),
-                };
-                lock (Lock)
-                {
-                    ItemsOf(account.Username, "settings-" + type)[key] = setting;
-                }
+                var setting = PutSetting(account.Username, type, key, (await Body(request)).ToJsonString());
                 return Results.Json(setting.DeepClone());
             });
             App.MapDelete("/v1/settings/{type}/{key}", (string type, string key, HttpRequest request) =>
