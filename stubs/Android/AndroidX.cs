@@ -35,8 +35,8 @@ namespace AndroidX.AppCompat.App
 {
 	public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
 	{
-		public ActionBar SupportActionBar { get; private set; }
-		public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar) => SupportActionBar = new ActionBar();
+		public ActionBar SupportActionBar { get; private set; } = new ActionBar();
+		public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar) => SupportActionBar = new ActionBar { Title = toolbar?.Title };
 		public static AppCompatDelegate Delegate => null;
 	}
 
@@ -93,6 +93,12 @@ namespace AndroidX.Fragment.App
 		}
 
 		public FragmentManager SupportFragmentManager { get; }
+
+		/// <summary>Back pops the fragment back stack first, then finishes.</summary>
+		public override void OnBackPressed()
+		{
+			if (!SupportFragmentManager.PopBackStackImmediate()) base.OnBackPressed();
+		}
 	}
 
 	/// <summary>A fragment follows its manager's host: attached, created with its view in its container, started, resumed, and back down.</summary>

@@ -25,8 +25,16 @@ namespace Android.Content.Res
 	public class Resources : Java.Lang.Object
 	{
 		/// <summary>The resources of the app that runs here.</summary>
-		public static Resources App => _App.Value;
-		private static readonly Lazy<Resources> _App = new Lazy<Resources>(() => new Resources());
+		public static Resources App
+		{
+			get
+			{
+				var resources = _App;
+				if (resources == null || resources._Assembly == null) _App = resources = new Resources();
+				return resources;
+			}
+		}
+		private static Resources _App;
 
 		public static Resources System => App;
 
