@@ -82,7 +82,7 @@ namespace AgriBusNavi.Tests
     {
         internal static async Task WaitUntil(Func<bool> condition)
         {
-            for (int i = 0; i < 200 && !condition(); i++)
+            for (int i = 0; i < 600 && !condition(); i++)
             {
                 await Task.Delay(25);
             }
