@@ -388,3 +388,14 @@ namespace Google.Android.Material.Dialog
 		public MaterialAlertDialogBuilder(Context context, int overrideThemeResId) : base(context) { }
 	}
 }
+
+namespace AndroidX.Core.View
+{
+	public class GestureDetectorCompat : Java.Lang.Object
+	{
+		private readonly global::Android.Views.GestureDetector _Detector;
+		public GestureDetectorCompat(Context context, global::Android.Views.GestureDetector.IOnGestureListener listener) { _Detector = new global::Android.Views.GestureDetector(context, listener); }
+		public bool OnTouchEvent(global::Android.Views.MotionEvent e) => _Detector.OnTouchEvent(e);
+		public void SetOnDoubleTapListener(global::Android.Views.GestureDetector.IOnDoubleTapListener listener) => _Detector.SetOnDoubleTapListener(listener);
+	}
+}
