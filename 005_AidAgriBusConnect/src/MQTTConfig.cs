@@ -80,6 +80,11 @@ namespace Aid.AgriBusConnect
 
                 return cachedAwsIotEndPoint;
             }
+            set
+            {
+                // Points this instance at another broker host until the next Init.
+                cachedAwsIotEndPoint = value;
+            }
         }
 
         public string RootCAFileName
@@ -138,7 +143,7 @@ namespace Aid.AgriBusConnect
         public int AwsIotBrokerPort
         {
             get;
-            internal set;
+            set;
         }
 
         /// <summary>

@@ -1,0 +1,120 @@
+using System.Security.Cryptography.X509Certificates;
+using Aid.AgriBusConnect;
+using Aid.GeoInfo;
+using Newtonsoft.Json.Linq;
+using Stubs.Servers;
+using Xunit;
+
+namespace AgriBusNavi.Tests
+{
+    /// <summary>The vehicle position published over MQTT as the service does it, to a loopback broker.</summary>
+    public class MqttTests
+    {
+        /// <summary>Until ConnectSession is in the build: the session's members that the service's publishing reads.</summary>
+        private class OnlineSession : IConnectSession
+        {
+            public NetworkStatusEnum NetworkStatus => NetworkStatusEnum.Online;
+            public string CurrentRegion => "jp";
+            public bool IsSignedIn { get; set; } = true;
+            public string CurrentUsername => IsSignedIn ? "user-1" : string.Empty;
+            public string DeviceId => "device-1";
+            public void SignOut() { IsSignedIn = false; }
+        }
+
+        private readonly OnlineSession Session = new OnlineSession();
+        private readonly GeoPoint Position = new GeoPoint(35.6812, 139.7671, 40.0);
+
+        public MqttTests()
+        {
+            // The service's InitMqttClient; the setting then points the client at this machine.
+            MQTTConfig.Init(MQTTConfig.Environment.Production, Session, Guid.NewGuid().ToString());
+            MQTTConfig.Instance.AwsIotEndpoint = "127.0.0.1";
+        }
+
+        private static MqttBroker StartBroker(int port = 0)
+        {
+            var broker = new MqttBroker(X509CertificateLoader.LoadPkcs12FromFile("broker.pfx", null), MQTTResource.GetX509CertOfRootCA(), port);
+            MQTTConfig.Instance.AwsIotBrokerPort = broker.Port;
+            return broker;
+        }
+
+        /// <summary>The report as the service's PublishPoint builds it: heading, gyro Z and speed of the track point.</summary>
+        private MQTTJson.GeoPointJson Report()
+        {
+            var isSignedIn = Session.IsSignedIn;
+            var username = isSignedIn ? Session.CurrentUsername : "anonymous";
+            var attributeInfo = new List<KeyValuePair<string, NumericAttributeInfo>>();
+            var elements = new NumericAttributeElement();
+            foreach (var (name, value) in new[] { ("Heading", 123.5f), ("GyroZ", -4.25f), ("Speed", 6.5f) })
+            {
+                attributeInfo.Add(new KeyValuePair<string, NumericAttributeInfo>(name, new NumericAttributeInfo(name, "", "0.0", "", elements.Count, elements.Count)));
+                elements.AddNumericAttribute(value);
+            }
+            return new MQTTJson.GeoPointJson(isSignedIn, username, Session.DeviceId, "ja", 1, 2, "track-1", "field-1", attributeInfo, elements, Position, 12.5);
+        }
+
+        private static KeyValuePair<string, string>[] WaitForMessages(MqttBroker broker, int count)
+        {
+            for (var i = 0; i < 100 && broker.Published.Length < count; i++)
+            {
+                Thread.Sleep(50);
+            }
+            return broker.Published;
+        }
+
+        private static float Attribute(JObject json, string name)
+        {
+            return (float)json["attributes"].First(a => (string)a["name"] == name)["value"];
+        }
+
+        [Fact]
+        public void SignedInAndAnonymousPositionsReachTheBroker()
+        {
+            using var broker = StartBroker();
+            var publisher = new MQTTPublisher();
+            var username = Session.CurrentUsername;
+
+            Assert.True(publisher.Publish(Report()));
+            Session.SignOut();
+            Assert.True(publisher.Publish(Report()));
+
+            var messages = WaitForMessages(broker, 2);
+            Assert.Equal(2, messages.Length);
+
+            // Signed in: the user's topic, the position and heading as they are
+            Assert.Equal("navi/geo_point/" + username + "/" + Session.DeviceId, messages[0].Key);
+            var signedIn = JObject.Parse(messages[0].Value);
+            Assert.Equal(username, (string)signedIn["username"]);
+            Assert.Equal(35.6812, (double)signedIn["geo_point"]["lat_lon_point"]["lat"], 6);
+            Assert.Equal(139.7671, (double)signedIn["geo_point"]["lat_lon_point"]["lon"], 6);
+            Assert.Equal(123.5f, Attribute(signedIn, "Heading"));
+            Assert.Equal(-4.25f, Attribute(signedIn, "GyroZ"));
+
+            // Anonymous: the anonymous topic, the position on the 5 km UTM grid, no heading or turn direction
+            Assert.Equal("navi/geo_point/anonymous/" + Session.DeviceId, messages[1].Key);
+            var anonymous = JObject.Parse(messages[1].Value);
+            var latLon = anonymous["geo_point"]["lat_lon_point"];
+            var grid = new GeoPoint((double)latLon["lat"], (double)latLon["lon"], 0).UtmPoint;
+            var actual = Position.UtmPoint;
+            Assert.Equal(Math.Floor(actual.X / 5000) * 5000, grid.X, 0.01);
+            Assert.Equal(Math.Floor(actual.Y / 5000) * 5000, grid.Y, 0.01);
+            Assert.Equal(0f, Attribute(anonymous, "Heading"));
+            Assert.Equal(4.25f, Attribute(anonymous, "GyroZ"));
+            Assert.Equal(6.5f, Attribute(anonymous, "Speed"));
+        }
+
+        [Fact]
+        public void AReportWithNoBrokerIsDroppedAndTheNextOneConnects()
+        {
+            using (StartBroker())
+            {
+            }
+            var publisher = new MQTTPublisher();
+            Assert.False(publisher.Publish(Report()));
+
+            using var broker = StartBroker(MQTTConfig.Instance.AwsIotBrokerPort);
+            Assert.True(publisher.Publish(Report()));
+            Assert.Single(WaitForMessages(broker, 1));
+        }
+    }
+}
