@@ -1,10 +1,11 @@
+using System.Collections.Generic;
+using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.ViewPager2.Adapter;
 using AndroidX.ViewPager2.Widget;
-using AgriBusConnect;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using Android.Graphics;

@@ -148,6 +148,9 @@ namespace Android.App
 		public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
 		public virtual bool DispatchTouchEvent(MotionEvent ev) => false;
 
+		/// <summary>A key goes to the activity's OnKeyDown.</summary>
+		public virtual bool DispatchKeyEvent(KeyEvent e) => e.Action == KeyEventActions.Down && OnKeyDown(e.KeyCode, e);
+
 		internal event Action<AndroidX.Fragment.App.FragmentState> LifecycleChanged;
 		internal void PerformCreate(Bundle state) { OnCreate(state); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Created); OnPostCreate(state); }
 		internal void PerformStart() { OnStart(); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Started); }
@@ -313,6 +316,37 @@ namespace Android.App
 				service.OnStartCommand(intent, 0, 1);
 			}, 0);
 			return intent.Component;
+		}
+
+		private static readonly Dictionary<IServiceConnection, (Type Type, ComponentName Name)> _Bindings = new Dictionary<IServiceConnection, (Type, ComponentName)>();
+
+		/// <summary>Creates the service if needed and hands its binder to the connection, on the main looper.</summary>
+		internal static bool BindService(Intent intent, IServiceConnection connection)
+		{
+			Type type = intent.Component?.Type;
+			if (type == null) return false;
+			Looper.MainLooper.Post(() =>
+			{
+				Service service;
+				bool created;
+				lock (_Services)
+				{
+					created = !_Services.TryGetValue(type, out service);
+					if (created) _Services[type] = service = (Service)Activator.CreateInstance(type);
+				}
+				if (created) service.OnCreate();
+				lock (_Bindings) _Bindings[connection] = (type, intent.Component);
+				connection.OnServiceConnected(intent.Component, service.OnBind(intent));
+			}, 0);
+			return true;
+		}
+
+		internal static void UnbindService(IServiceConnection connection)
+		{
+			lock (_Bindings)
+			{
+				if (!_Bindings.Remove(connection, out var binding)) throw new Java.Lang.IllegalArgumentException("Service not registered: " + connection);
+			}
 		}
 
 		internal static bool StopService(Intent intent)
