@@ -176,6 +176,10 @@ namespace Android.Content
 
 	public class ContentResolver : Java.Lang.Object
 	{
+		private static readonly Dictionary<(string, string, string), bool> _Sync = new Dictionary<(string, string, string), bool>();
+		public static void SetSyncAutomatically(Android.Accounts.Account account, string authority, bool sync) { lock (_Sync) _Sync[(account.Name, account.Type, authority)] = sync; }
+		public static bool GetSyncAutomatically(Android.Accounts.Account account, string authority) { lock (_Sync) return _Sync.TryGetValue((account.Name, account.Type, authority), out var sync) && sync; }
+
 		public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(uri.Path);
 		public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(uri.Path);
 

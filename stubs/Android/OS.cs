@@ -90,7 +90,7 @@ namespace Android.OS
 			lock (_Queue)
 			{
 				long id = ++_Sequence;
-				_Queue.Add((Environment.TickCount64 + Math.Max(0, delayMillis), id), action);
+				_Queue.Add((System.Environment.TickCount64 + Math.Max(0, delayMillis), id), action);
 				Monitor.PulseAll(_Queue);
 				return id;
 			}
@@ -126,9 +126,9 @@ namespace Android.OS
 				Action next;
 				lock (_Queue)
 				{
-					while (_Queue.Count == 0 || _Queue.Keys[0].Item1 > Environment.TickCount64)
+					while (_Queue.Count == 0 || _Queue.Keys[0].Item1 > System.Environment.TickCount64)
 					{
-						Monitor.Wait(_Queue, _Queue.Count == 0 ? Timeout.Infinite : (int)Math.Max(1, _Queue.Keys[0].Item1 - Environment.TickCount64));
+						Monitor.Wait(_Queue, _Queue.Count == 0 ? Timeout.Infinite : (int)Math.Max(1, _Queue.Keys[0].Item1 - System.Environment.TickCount64));
 					}
 					next = _Queue.Values[0];
 					_Queue.RemoveAt(0);
@@ -196,16 +196,34 @@ namespace Android.OS
 		}
 	}
 
+	/// <summary>The external storage is a folder of the app's data folder, always mounted.</summary>
+	public static class Environment
+	{
+		public const string MediaMounted = "mounted";
+		public const string DirectoryDocuments = "Documents";
+		public const string DirectoryDownloads = "Download";
+		public static string ExternalStorageState => MediaMounted;
+		public static Java.IO.File ExternalStorageDirectory
+		{
+			get
+			{
+				string path = System.IO.Path.Combine(Android.Content.Context.DataRoot, "external", "storage");
+				System.IO.Directory.CreateDirectory(path);
+				return new Java.IO.File(path);
+			}
+		}
+	}
+
 	public static class SystemClock
 	{
-		public static long ElapsedRealtime() => Environment.TickCount64;
-		public static long UptimeMillis() => Environment.TickCount64;
+		public static long ElapsedRealtime() => System.Environment.TickCount64;
+		public static long UptimeMillis() => System.Environment.TickCount64;
 		public static void Sleep(long ms) => Thread.Sleep((int)ms);
 	}
 
 	public static class Process
 	{
-		public static int MyPid() => Environment.ProcessId;
-		public static void KillProcess(int pid) => Environment.Exit(0);
+		public static int MyPid() => System.Environment.ProcessId;
+		public static void KillProcess(int pid) => System.Environment.Exit(0);
 	}
 }

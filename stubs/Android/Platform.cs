@@ -352,22 +352,66 @@ namespace Android.Accounts
 		public abstract Bundle UpdateCredentials(AccountAuthenticatorResponse response, Account account, string authTokenType, Bundle options);
 	}
 
-	/// <summary>The device's accounts, kept with the app's data.</summary>
+	/// <summary>The device's accounts, kept in a file of the app's data folder so that they outlive a restart.</summary>
 	public class AccountManager : Java.Lang.Object
 	{
-		private static readonly Dictionary<(string, string), (string Password, Dictionary<string, string> Data, Dictionary<string, string> Tokens)> _Accounts = new Dictionary<(string, string), (string, Dictionary<string, string>, Dictionary<string, string>)>();
-		public static AccountManager Get(Context context) => new AccountManager();
-		public Account[] GetAccountsByType(string type) { lock (_Accounts) return _Accounts.Keys.Where(k => k.Item2 == type).Select(k => new Account(k.Item1, k.Item2)).ToArray(); }
-		public bool AddAccountExplicitly(Account account, string password, Bundle userdata)
+		private sealed class Entry
 		{
-			lock (_Accounts) return _Accounts.TryAdd((account.Name, account.Type), (password, new Dictionary<string, string>(), new Dictionary<string, string>()));
+			public string Name { get; set; }
+			public string Type { get; set; }
+			public string Password { get; set; }
+			public Dictionary<string, string> Data { get; set; } = new Dictionary<string, string>();
+			public Dictionary<string, string> Tokens { get; set; } = new Dictionary<string, string>();
 		}
-		public string GetUserData(Account account, string key) { lock (_Accounts) return _Accounts.TryGetValue((account.Name, account.Type), out var a) && a.Data.TryGetValue(key, out var v) ? v : null; }
-		public void SetUserData(Account account, string key, string value) { lock (_Accounts) if (_Accounts.TryGetValue((account.Name, account.Type), out var a)) a.Data[key] = value; }
-		public string PeekAuthToken(Account account, string authTokenType) { lock (_Accounts) return _Accounts.TryGetValue((account.Name, account.Type), out var a) && a.Tokens.TryGetValue(authTokenType, out var v) ? v : null; }
-		public void SetAuthToken(Account account, string authTokenType, string authToken) { lock (_Accounts) if (_Accounts.TryGetValue((account.Name, account.Type), out var a)) a.Tokens[authTokenType] = authToken; }
-		public string GetPassword(Account account) { lock (_Accounts) return _Accounts.TryGetValue((account.Name, account.Type), out var a) ? a.Password : null; }
-		public bool RemoveAccountExplicitly(Account account) { lock (_Accounts) return _Accounts.Remove((account.Name, account.Type)); }
+
+		private static readonly object _Lock = new object();
+		private static string FilePath => System.IO.Path.Combine(Context.DataRoot, "accounts.json");
+
+		private static List<Entry> Load() => System.IO.File.Exists(FilePath) ? System.Text.Json.JsonSerializer.Deserialize<List<Entry>>(System.IO.File.ReadAllText(FilePath)) : new List<Entry>();
+
+		private static void Save(List<Entry> entries)
+		{
+			System.IO.Directory.CreateDirectory(Context.DataRoot);
+			System.IO.File.WriteAllText(FilePath, System.Text.Json.JsonSerializer.Serialize(entries));
+		}
+
+		private static T Change<T>(Func<List<Entry>, T> change)
+		{
+			lock (_Lock)
+			{
+				var entries = Load();
+				T result = change(entries);
+				Save(entries);
+				return result;
+			}
+		}
+
+		private static Entry Find(List<Entry> entries, Account account) => entries.FirstOrDefault(e => e.Name == account.Name && e.Type == account.Type);
+
+		public static AccountManager Get(Context context) => new AccountManager();
+		public Account[] GetAccountsByType(string type) { lock (_Lock) return Load().Where(e => e.Type == type).Select(e => new Account(e.Name, e.Type)).ToArray(); }
+		public bool AddAccountExplicitly(Account account, string password, Bundle userdata) => Change(entries =>
+		{
+			if (Find(entries, account) != null) return false;
+			entries.Add(new Entry { Name = account.Name, Type = account.Type, Password = password });
+			return true;
+		});
+		public bool RemoveAccountExplicitly(Account account) => Change(entries => entries.RemoveAll(e => e.Name == account.Name && e.Type == account.Type) > 0);
+		public string GetPassword(Account account) { lock (_Lock) return Find(Load(), account)?.Password; }
+		public string GetUserData(Account account, string key) { lock (_Lock) return Find(Load(), account)?.Data.GetValueOrDefault(key); }
+		public void SetUserData(Account account, string key, string value) => Change(entries => { var e = Find(entries, account); if (e != null) e.Data[key] = value; return 0; });
+		public string PeekAuthToken(Account account, string authTokenType) { lock (_Lock) return Find(Load(), account)?.Tokens.GetValueOrDefault(authTokenType); }
+		public void SetAuthToken(Account account, string authTokenType, string authToken) => Change(entries => { var e = Find(entries, account); if (e != null) e.Tokens[authTokenType] = authToken; return 0; });
+
+		/// <summary>Forgets the token wherever an account of the type holds it.</summary>
+		public void InvalidateAuthToken(string accountType, string authToken) => Change(entries =>
+		{
+			foreach (var e in entries.Where(e => e.Type == accountType))
+			{
+				foreach (var key in e.Tokens.Where(t => t.Value == authToken).Select(t => t.Key).ToList()) e.Tokens.Remove(key);
+			}
+			return 0;
+		});
 	}
 }
 
