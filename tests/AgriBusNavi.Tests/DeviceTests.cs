@@ -309,6 +309,30 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public async Task AckAnswersOnlyItsOwnTypeFromTheAddressTheCommandWentTo()
+        {
+            var device = new AgriBusCore();
+            void Ack(MessageTypeEnum type, AddressEnum source)
+            {
+                var frame = GnssDeviceServer.Frame((ushort)type, (byte)MessageFunctionEnum.Ack, (byte)AddressEnum.Navi, (byte)source, new byte[] { 0, 0 });
+                device.MessageDecoder.AppendByteArray(frame, 0, frame.Length);
+                device.MessageDecoder.GetNextMessage(out IBinaryMessage msg);
+                device.HandleMessage(msg);
+            }
+            Ack(MessageTypeEnum.GPlusStartup, AddressEnum.GPlus);
+            Ack(MessageTypeEnum.GPlusReset, AddressEnum.MCU1);
+
+            var reset = new CommandMessage(MessageTypeEnum.GPlusReset);
+            Assert.Null(await device.AckMessageQueue.WaitMatchedAsync(reset, 50));
+            Ack(MessageTypeEnum.GPlusReset, AddressEnum.GPlus);
+            Assert.NotNull(await device.AckMessageQueue.WaitMatchedAsync(reset, 50));
+            // A broadcast is answered from any address; each ack is taken once.
+            var broadcast = new CommandMessage(MessageTypeEnum.GPlusReset, AddressEnum.Broadcast, AddressEnum.Navi);
+            Assert.NotNull(await device.AckMessageQueue.WaitMatchedAsync(broadcast, 50));
+            Assert.Null(await device.AckMessageQueue.WaitMatchedAsync(broadcast, 50));
+        }
+
+        [Fact]
         public void BrokenFrameIsDroppedAndTheFrameInsideItIsStillRead()
         {
             var decoder = new MessageDecoder();
