@@ -122,5 +122,39 @@ namespace AgriBusNavi.Tests
             button.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 120f, 50f, 0));
             Assert.Equal(SlideButton.ButtonState.Left, button.State);
         }
+
+        [Fact]
+        public void RawProgressBarShowsAndHidesWithItsProgressReset()
+        {
+            var bar = new RawProgressBar(new Application()) { ProgressPercentage = 40f };
+            bar.Show();
+            Assert.Equal(ViewStates.Visible, bar.Visibility);
+            Assert.Equal(40f, bar.ProgressPercentage);
+            bar.Hide();
+            Assert.Equal(ViewStates.Invisible, bar.Visibility);
+            Assert.Equal(0f, bar.ProgressPercentage);
+        }
+
+        [Fact]
+        public void ImageButtonHandlerShowsItsFaceAndClicksWhileBound()
+        {
+            var host = StartHost();
+            Android.Graphics.Bitmap Face() => Android.Graphics.Bitmap.CreateBitmap(4, 4, Android.Graphics.Bitmap.Config.Argb8888);
+            Android.Graphics.Bitmap normal = Face(), blank = Face();
+            var handler = new ImageButtonHandler(host, normal, Face(), Face(), blank, Face());
+            int clicks = 0;
+            handler.Click += (sender, e) => clicks++;
+            var button = new ImageView(host);
+
+            handler.BindTo(button);
+            Assert.Same(normal, ((Android.Graphics.Drawables.BitmapDrawable)button.Drawable).Bitmap);
+            button.PerformClick();
+            Assert.Equal(1, clicks);
+
+            handler.Unbind();
+            Assert.Same(blank, ((Android.Graphics.Drawables.BitmapDrawable)button.Drawable).Bitmap);
+            button.PerformClick();
+            Assert.Equal(1, clicks);
+        }
     }
 }
