@@ -37,7 +37,6 @@ namespace AndroidX.AppCompat.App
 	{
 		public ActionBar SupportActionBar { get; private set; } = new ActionBar();
 		public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar) => SupportActionBar = new ActionBar { Title = toolbar?.Title };
-		public static AppCompatDelegate Delegate => null;
 	}
 
 	public class ActionBar : Java.Lang.Object
@@ -52,9 +51,6 @@ namespace AndroidX.AppCompat.App
 
 	public abstract class AppCompatDelegate : Java.Lang.Object
 	{
-		public const int ModeNightNo = 1;
-		public const int ModeNightYes = 2;
-		public static int DefaultNightMode { get; set; } = ModeNightNo;
 	}
 
 	public class AppCompatDialog : Dialog
@@ -93,12 +89,6 @@ namespace AndroidX.Fragment.App
 		}
 
 		public FragmentManager SupportFragmentManager { get; }
-
-		/// <summary>Back pops the fragment back stack first, then finishes.</summary>
-		public override void OnBackPressed()
-		{
-			if (!SupportFragmentManager.PopBackStackImmediate()) base.OnBackPressed();
-		}
 	}
 
 	/// <summary>A fragment follows its manager's host: attached, created with its view in its container, started, resumed, and back down.</summary>
@@ -123,21 +113,16 @@ namespace AndroidX.Fragment.App
 		public Android.Content.Res.Resources Resources => RequireContext().Resources;
 		public Fragment ParentFragment => ParentFragmentManager?.ParentFragment;
 		public bool IsAdded => State >= FragmentState.Attached;
-		public bool IsResumed => State == FragmentState.Resumed;
 		public bool IsVisible => IsAdded && !IsHidden && View != null;
 		public bool IsHidden { get; internal set; }
 		public bool IsRemoving { get; internal set; }
 		public bool IsDetached => State == FragmentState.Initial;
-		public bool RetainInstance { get; set; }
 		public LayoutInflater LayoutInflater => new LayoutInflater(Context);
 
 		public Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to a context.");
 		public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to an activity.");
-		public View RequireView() => View ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " did not return a View.");
-		public Bundle RequireArguments() => Arguments ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " does not have any arguments.");
 		public string GetString(int resId) => RequireContext().GetString(resId);
 		public string GetString(int resId, params Java.Lang.Object[] formatArgs) => RequireContext().GetString(resId, formatArgs);
-		public void SetHasOptionsMenu(bool hasMenu) { }
 		public void StartActivity(Intent intent) => RequireContext().StartActivity(intent);
 		public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityForResult(intent, requestCode);
 		public void RequestPermissions(string[] permissions, int requestCode) { }
@@ -244,7 +229,6 @@ namespace AndroidX.Fragment.App
 	public class FragmentManager : Java.Lang.Object
 	{
 		private readonly List<Fragment> _Fragments = new List<Fragment>();
-		private readonly Stack<List<Action>> _BackStack = new Stack<List<Action>>();
 		private FragmentState _State;
 
 		internal FragmentManager(FragmentActivity activity, Fragment parent)
@@ -259,22 +243,10 @@ namespace AndroidX.Fragment.App
 		private FragmentState HostState => ParentFragment != null ? ParentFragment.State : _State;
 
 		public IList<Fragment> Fragments => _Fragments.ToList();
-		public int BackStackEntryCount => _BackStack.Count;
-		public bool IsStateSaved => false;
 		public bool IsDestroyed => _State == FragmentState.Initial && _Activity?.IsDestroyed == true;
 
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 		public Fragment FindFragmentByTag(string tag) => _Fragments.LastOrDefault(f => f.Tag == tag);
-		public Fragment FindFragmentById(int id) => _Fragments.LastOrDefault(f => f.ContainerId == id);
-		public bool ExecutePendingTransactions() { Looper.MainLooper.RunAndWait(() => { }); return true; }
-
-		public void PopBackStack() => Looper.MainLooper.Post(() => PopBackStackImmediate(), 0);
-		public bool PopBackStackImmediate()
-		{
-			if (_BackStack.Count == 0) return false;
-			foreach (var undo in _BackStack.Pop()) undo();
-			return true;
-		}
 
 		internal void MoveTo(FragmentState state)
 		{
@@ -315,12 +287,6 @@ namespace AndroidX.Fragment.App
 			if (fragment.View != null) fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
 			fragment.OnHiddenChanged(hidden);
 		}
-
-		internal void Run(List<Action> operations, List<Action> undo, bool addToBackStack)
-		{
-			foreach (var operation in operations) operation();
-			if (addToBackStack) _BackStack.Push(undo);
-		}
 	}
 
 	/// <summary>A set of fragment operations; committing runs them on the main looper.</summary>
@@ -328,66 +294,44 @@ namespace AndroidX.Fragment.App
 	{
 		private readonly FragmentManager _Manager;
 		private readonly List<Action> _Operations = new List<Action>();
-		private readonly List<Action> _Undo = new List<Action>();
-		private bool _AddToBackStack;
 
 		internal FragmentTransaction(FragmentManager manager) { _Manager = manager; }
 
-		private FragmentTransaction Operation(Action run, Action undo)
+		private FragmentTransaction Operation(Action run)
 		{
 			_Operations.Add(run);
-			_Undo.Insert(0, undo);
 			return this;
 		}
 
 		public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
 		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
-		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) =>
-			Operation(() => _Manager.AddFragment(fragment, containerViewId, tag), () => _Manager.RemoveFragment(fragment));
+		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Operation(() => _Manager.AddFragment(fragment, containerViewId, tag));
 		public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
+		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => Operation(() =>
 		{
-			List<Fragment> replaced = null;
-			return Operation(() =>
-			{
-				replaced = _Manager.Fragments.Where(f => f.ContainerId == containerViewId && f != fragment).ToList();
-				foreach (var old in replaced) _Manager.RemoveFragment(old);
-				_Manager.AddFragment(fragment, containerViewId, tag);
-			}, () =>
-			{
-				_Manager.RemoveFragment(fragment);
-				foreach (var old in replaced) _Manager.AddFragment(old, containerViewId, old.Tag);
-			});
-		}
-		public FragmentTransaction Remove(Fragment fragment)
+			foreach (var old in _Manager.Fragments.Where(f => f.ContainerId == containerViewId && f != fragment)) _Manager.RemoveFragment(old);
+			_Manager.AddFragment(fragment, containerViewId, tag);
+		});
+		public FragmentTransaction Remove(Fragment fragment) => Operation(() => _Manager.RemoveFragment(fragment));
+		public FragmentTransaction Show(Fragment fragment) => Operation(() => _Manager.SetHidden(fragment, false));
+		public FragmentTransaction Hide(Fragment fragment) => Operation(() => _Manager.SetHidden(fragment, true));
+
+		private void Run()
 		{
-			int container = fragment.ContainerId;
-			return Operation(() => _Manager.RemoveFragment(fragment), () => _Manager.AddFragment(fragment, container, fragment.Tag));
+			foreach (var operation in _Operations) operation();
 		}
-		public FragmentTransaction Show(Fragment fragment) => Operation(() => _Manager.SetHidden(fragment, false), () => _Manager.SetHidden(fragment, true));
-		public FragmentTransaction Hide(Fragment fragment) => Operation(() => _Manager.SetHidden(fragment, true), () => _Manager.SetHidden(fragment, false));
-		public FragmentTransaction AddToBackStack(string name) { _AddToBackStack = true; return this; }
-		public FragmentTransaction SetTransition(int transit) => this;
-		public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
-		public FragmentTransaction SetReorderingAllowed(bool reorderingAllowed) => this;
 
 		public int Commit()
 		{
-			Looper.MainLooper.Post(() => _Manager.Run(_Operations, _Undo, _AddToBackStack), 0);
+			Looper.MainLooper.Post(Run, 0);
 			return 0;
 		}
-
-		public int CommitAllowingStateLoss() => Commit();
-		public void CommitNow() => Looper.MainLooper.RunAndWait(() => _Manager.Run(_Operations, _Undo, false));
-		public void CommitNowAllowingStateLoss() => CommitNow();
 	}
 
 	/// <summary>A fragment shown as a dialog: its view goes into the dialog, which shows while the fragment is started.</summary>
 	public class DialogFragment : Fragment, IDialogInterfaceOnDismissListener, IDialogInterfaceOnCancelListener
 	{
-		public const int StyleNormal = 0;
 		public const int StyleNoTitle = 1;
-		public const int StyleNoFrame = 2;
 
 		private bool _Cancelable = true;
 
@@ -406,7 +350,6 @@ namespace AndroidX.Fragment.App
 
 		public virtual void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
 		public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
-		public void ShowNow(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).CommitNow();
 
 		public virtual void Dismiss()
 		{
@@ -415,8 +358,6 @@ namespace AndroidX.Fragment.App
 			IsRemoving = true;
 			Looper.MainLooper.Post(() => manager.RemoveFragment(this), 0);
 		}
-
-		public void DismissAllowingStateLoss() => Dismiss();
 
 		internal override void MoveTo(FragmentState target, ViewGroup container)
 		{
@@ -488,6 +429,5 @@ namespace AndroidX.AppCompat.Widget
 		public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
 		public void SetContentInsetsAbsolute(int contentInsetLeft, int contentInsetRight) { }
 		public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
-		internal void ClickMenuItem(int itemId) => MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(true, Menu.FindItem(itemId)));
 	}
 }

@@ -15,9 +15,7 @@ namespace AndroidX.CardView.Widget
 	{
 		public CardView(Context context) : base(context) { }
 		public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public float CardElevation { get; set; }
 		public float Radius { get; set; }
-		public void SetCardBackgroundColor(global::Android.Graphics.Color color) => SetBackgroundColor(color);
 	}
 }
 
@@ -29,9 +27,6 @@ namespace AndroidX.ConstraintLayout.Widget
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-			public float HorizontalBias { get; set; } = 0.5f;
-			public float VerticalBias { get; set; } = 0.5f;
-			public string DimensionRatio { get; set; }
 		}
 
 		public ConstraintLayout(Context context) : base(context) { }
@@ -122,8 +117,6 @@ namespace AndroidX.ViewPager2.Widget
 		public abstract class OnPageChangeCallback : Java.Lang.Object
 		{
 			public virtual void OnPageSelected(int position) { }
-			public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
-			public virtual void OnPageScrollStateChanged(int state) { }
 		}
 
 		private AndroidX.RecyclerView.Widget.RecyclerView.Adapter _Adapter;
@@ -136,7 +129,6 @@ namespace AndroidX.ViewPager2.Widget
 
 		public int CurrentItem { get; private set; }
 		public bool UserInputEnabled { get; set; } = true;
-		public int OffscreenPageLimit { get; set; }
 
 		public AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter
 		{
@@ -151,7 +143,6 @@ namespace AndroidX.ViewPager2.Widget
 		}
 
 		public void RegisterOnPageChangeCallback(OnPageChangeCallback callback) => _Callbacks.Add(callback);
-		public void UnregisterOnPageChangeCallback(OnPageChangeCallback callback) => _Callbacks.Remove(callback);
 		public void SetCurrentItem(int item, bool smoothScroll)
 		{
 			if (_Adapter == null || _Adapter.ItemCount == 0) return;
@@ -202,8 +193,6 @@ namespace Google.Android.Material.Button
 	{
 		public MaterialButton(Context context) : base(context) { }
 		public MaterialButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public int IconResource { get; set; }
-		public void SetIconResource(int iconResourceId) => IconResource = iconResourceId;
 	}
 }
 
@@ -240,7 +229,6 @@ namespace Google.Android.Material.TextField
 		public TextInputLayout(Context context) : base(context) { }
 		public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public string Error { get; set; }
-		public bool ErrorEnabled { get; set; }
 		public string Hint { get; set; }
 		public global::Android.Widget.EditText EditText { get { for (int i = 0; i < ChildCount; i++) if (GetChildAt(i) is global::Android.Widget.EditText e) return e; return null; } }
 	}
@@ -270,7 +258,6 @@ namespace Google.Android.Material.Tabs
 		private readonly List<Tab> _Tabs = new List<Tab>();
 		public TabLayout(Context context) : base(context) { }
 		public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public int TabCount => _Tabs.Count;
 		public int SelectedTabPosition { get; private set; } = -1;
 		public event EventHandler<TabSelectedEventArgs> TabSelected;
 		public Tab NewTab() => new Tab { Parent = this };
@@ -349,8 +336,6 @@ namespace Google.Android.Material.Snackbar
 	/// <summary>A snackbar only writes its text to the log.</summary>
 	public class Snackbar : Java.Lang.Object
 	{
-		public const int LengthIndefinite = -2;
-		public const int LengthShort = -1;
 		public const int LengthLong = 0;
 
 		private readonly string _Text;
@@ -360,7 +345,6 @@ namespace Google.Android.Material.Snackbar
 		public static Snackbar Make(View view, int resId, int duration) => new Snackbar(view, view.Context.GetString(resId));
 		public Snackbar SetAction(string text, Action<View> listener) => this;
 		public Snackbar SetAction(int resId, Action<View> listener) => this;
-		public Snackbar SetActionTextColor(global::Android.Graphics.Color color) => this;
 		public void Show() => Log.Info("Snackbar", _Text);
 		public void Dismiss() { }
 	}
@@ -370,7 +354,6 @@ namespace Google.Android.Material.BottomSheet
 {
 	public class BottomSheetBehavior : Java.Lang.Object
 	{
-		public const int StateExpanded = 3;
 		public const int StateCollapsed = 4;
 		public const int StateHidden = 5;
 		public static BottomSheetBehavior From(View view) => new BottomSheetBehavior();

@@ -39,7 +39,6 @@ namespace Android.App
 		public bool AllowBackup { get; set; }
 		public bool Debuggable { get; set; }
 		public bool LargeHeap { get; set; }
-		public bool UsesCleartextTraffic { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
@@ -58,11 +57,7 @@ namespace Android.App
 		public string[] Actions { get; }
 		public string[] Categories { get; set; }
 		public string DataScheme { get; set; }
-		public string DataHost { get; set; }
-		public string DataPath { get; set; }
-		public string DataPathPrefix { get; set; }
 		public string Label { get; set; }
-		public bool AutoVerify { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -85,12 +80,8 @@ namespace Android.App
 		public static Context Context => _Current;
 		public override Context ApplicationContext => this;
 		public virtual void OnCreate() { }
-		public virtual void OnTerminate() { }
 		public virtual void OnLowMemory() { }
-		public virtual void OnTrimMemory(TrimMemory level) { }
 	}
-
-	public enum TrimMemory { Complete = 80, Moderate = 60, Background = 40, UiHidden = 20, RunningCritical = 15, RunningLow = 10, RunningModerate = 5 }
 
 	public class Activity : ContextThemeWrapper
 	{
@@ -114,7 +105,6 @@ namespace Android.App
 		public bool IsFinishing { get; internal set; }
 		public bool IsDestroyed { get; internal set; }
 		public virtual string Title { get; set; }
-		public Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; }
 		public View CurrentFocus => null;
 		public ActionBar ActionBar => null;
 		public Activity Parent => null;
@@ -134,7 +124,6 @@ namespace Android.App
 		protected virtual void OnDestroy() { }
 		protected virtual void OnNewIntent(Intent intent) { }
 		protected virtual void OnSaveInstanceState(Bundle outState) { }
-		protected virtual void OnRestoreInstanceState(Bundle savedInstanceState) { }
 		protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 		protected virtual void OnUserLeaveHint() { }
 		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
@@ -143,7 +132,6 @@ namespace Android.App
 		public virtual void OnLowMemory() { }
 		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
-		public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 		public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
 		public virtual bool DispatchTouchEvent(MotionEvent ev) => false;
@@ -193,15 +181,9 @@ namespace Android.App
 		public void SetResult(Result resultCode) { ResultCode = resultCode; ResultData = null; }
 		public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 		public virtual void Finish() => ActivityThread.Finish(this);
-		public void FinishAffinity() { foreach (var activity in ActivityThread.Activities) activity.Finish(); }
-		public void FinishAndRemoveTask() => Finish();
 		public void FinishActivity(int requestCode) { }
-		public bool MoveTaskToBack(bool nonRoot) => true;
-		public void Recreate() { }
-		public void InvalidateOptionsMenu() { }
 		public void RequestPermissions(string[] permissions, int requestCode) => RunOnUiThread(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Android.Content.PM.Permission.Granted).ToArray()));
 		public bool ShouldShowRequestPermissionRationale(string permission) => false;
-		public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 	}
 
 	/// <summary>The activity host of the stand-in: a back stack of activities whose lifecycle runs on the main looper.</summary>
@@ -386,7 +368,6 @@ namespace Android.App
 		public void StartForeground(int id, Notification notification, Android.Content.PM.ForegroundService type) { }
 		public void StopForeground(bool removeNotification) { }
 		public void StopForeground(StopForegroundFlags flags) { }
-		public void StopSelf() => ActivityThread.StopService(new Intent(this, GetType()));
 	}
 
 	public enum StopForegroundFlags { Remove = 1, Detach = 2 }
@@ -605,7 +586,6 @@ namespace Android.App
 			public Builder SetContentText(string text) => this;
 			public Builder SetSmallIcon(int icon) => this;
 			public Builder SetContentIntent(PendingIntent intent) => this;
-			public Builder SetOngoing(bool ongoing) => this;
 			public Notification Build() => new Notification();
 		}
 	}
@@ -636,8 +616,6 @@ namespace Android.App
 		private PendingIntent(Intent intent) { Intent = intent; }
 		internal Intent Intent { get; }
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
-		public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
-		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
 	}
 }
 
@@ -667,9 +645,6 @@ namespace Android
 
 		public static class Layout
 		{
-			public const int SimpleListItem1 = 0x01090003;
-			public const int SimpleSpinnerItem = 0x01090008;
-			public const int SimpleSpinnerDropDownItem = 0x01090009;
 		}
 	}
 }

@@ -27,7 +27,6 @@ namespace Android.Content
 		public const string NotificationService = "notification";
 		public const string SensorService = "sensor";
 		public const string WindowService = "window";
-		public const string UsbService = "usb";
 		public const string PowerService = "power";
 		public const string VibratorService = "vibrator";
 		public const string AudioService = "audio";
@@ -62,11 +61,8 @@ namespace Android.Content
 		}
 
 		public Java.IO.File FilesDir => new Java.IO.File(Folder("files"));
-		public Java.IO.File CacheDir => new Java.IO.File(Folder("cache"));
 		public Java.IO.File DataDir => new Java.IO.File(Folder());
 		public Java.IO.File GetExternalFilesDir(string type) => new Java.IO.File(type == null ? Folder("external", "files") : Folder("external", "files", type));
-		public Java.IO.File GetDir(string name, FileCreationMode mode) => new Java.IO.File(Folder("app_" + name));
-		public Java.IO.File GetDatabasePath(string name) => new Java.IO.File(Path.Combine(Folder("databases"), name));
 		public Stream OpenFileOutput(string name, FileCreationMode mode) => new FileStream(Path.Combine(Folder("files"), name), mode == FileCreationMode.Append ? FileMode.Append : FileMode.Create);
 		public Stream OpenFileInput(string name)
 		{
@@ -148,7 +144,6 @@ namespace Android.Content
 		public ContextWrapper(Context baseContext) { BaseContext = baseContext; }
 		protected ContextWrapper() { }
 		public Context BaseContext { get; private set; }
-		protected void AttachBaseContext(Context baseContext) { BaseContext = baseContext; }
 		public override Context ApplicationContext => (Context)Android.App.Application.Context ?? this;
 	}
 
@@ -178,10 +173,8 @@ namespace Android.Content
 	{
 		private static readonly Dictionary<(string, string, string), bool> _Sync = new Dictionary<(string, string, string), bool>();
 		public static void SetSyncAutomatically(Android.Accounts.Account account, string authority, bool sync) { lock (_Sync) _Sync[(account.Name, account.Type, authority)] = sync; }
-		public static bool GetSyncAutomatically(Android.Accounts.Account account, string authority) { lock (_Sync) return _Sync.TryGetValue((account.Name, account.Type, authority), out var sync) && sync; }
 
 		public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(uri.Path);
-		public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(uri.Path);
 
 		/// <summary>A document's name, size and type when the URI's path is a file here; no rows otherwise.</summary>
 		public ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
@@ -202,7 +195,6 @@ namespace Android.Content
 		public const string ActionView = "android.intent.action.VIEW";
 		public const string ActionGetContent = "android.intent.action.GET_CONTENT";
 		public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
-		public const string ActionSend = "android.intent.action.SEND";
 		public const string ActionMain = "android.intent.action.MAIN";
 		public const string CategoryOpenable = "android.intent.category.OPENABLE";
 		public const string CategoryDefault = "android.intent.category.DEFAULT";
@@ -238,11 +230,8 @@ namespace Android.Content
 		public Intent PutExtra(string name, bool value) => Put(b => b.PutBoolean(name, value));
 		public Intent PutExtra(string name, IParcelable value) => Put(b => b.PutParcelable(name, value));
 		public Intent PutExtras(Bundle extras) => Put(b => b.PutAll(extras));
-		public bool HasExtra(string name) => Extras?.ContainsKey(name) == true;
 		public string GetStringExtra(string name) => Extras?.GetString(name);
 		public int GetIntExtra(string name, int defaultValue) => Extras == null ? defaultValue : Extras.GetInt(name, defaultValue);
-		public long GetLongExtra(string name, long defaultValue) => Extras == null ? defaultValue : Extras.GetLong(name, defaultValue);
-		public double GetDoubleExtra(string name, double defaultValue) => Extras == null ? defaultValue : Extras.GetDouble(name, defaultValue);
 		public bool GetBooleanExtra(string name, bool defaultValue) => Extras == null ? defaultValue : Extras.GetBoolean(name, defaultValue);
 		public Java.Lang.Object GetParcelableExtra(string name) => Extras?.GetParcelable(name);
 		public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
@@ -250,7 +239,6 @@ namespace Android.Content
 		public Intent SetType(string type) { Type = type; return this; }
 		public Intent SetAction(string action) { Action = action; return this; }
 		public Intent SetPackage(string packageName) { Package = packageName; return this; }
-		public Intent SetClass(Context packageContext, Type type) { Component = new ComponentName(packageContext, type); return this; }
 		public Intent AddCategory(string category) { Categories.Add(category); return this; }
 		/// <summary>Only the app's own activities can be resolved here.</summary>
 		public ComponentName ResolveActivity(PM.PackageManager pm) => Component;

@@ -178,9 +178,7 @@ namespace Android.Graphics
 		private Typeface(string family, TypefaceStyle style) { Family = family; Style = style; }
 		public string Family { get; }
 		public TypefaceStyle Style { get; }
-		public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
 		public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
-		public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);
 		public static Typeface SansSerif { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
 		public static Typeface Monospace { get; } = new Typeface("monospace", TypefaceStyle.Normal);
 		public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family ?? "sans-serif", style);
@@ -237,17 +235,14 @@ namespace Android.Graphics
 		public float TextSize { get; set; } = 12f;
 		public Align TextAlign { get; set; }
 		public Cap StrokeCap { get; set; }
-		public Join StrokeJoin { get; set; }
 		public int Alpha { get => Color.A; set => Color = new Color(Color.R, Color.G, Color.B, value); }
 		public Typeface Typeface { get; private set; } = Typeface.Default;
 		public void SetStyle(Style style) => _Style = style;
-		public Style GetStyle() => _Style;
 		public void SetARGB(int a, int r, int g, int b) => Color = new Color(r, g, b, a);
 		public Typeface SetTypeface(Typeface typeface) => Typeface = typeface;
 		public PathEffect SetPathEffect(PathEffect effect) => effect;
 		public Xfermode SetXfermode(Xfermode xfermode) => xfermode;
 		public float MeasureText(string text) => (text?.Length ?? 0) * TextSize * 0.6f;
-		public void GetTextBounds(string text, int start, int end, Rect bounds) => bounds.Set(0, (int)-TextSize, (int)MeasureText(text.Substring(start, end - start)), 0);
 		public FontMetrics GetFontMetrics() => new FontMetrics { Top = -TextSize * 1.06f, Ascent = -TextSize * 0.93f, Descent = TextSize * 0.24f, Bottom = TextSize * 0.27f };
 	}
 
@@ -276,7 +271,6 @@ namespace Android.Graphics
 		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height) => new Bitmap(width, height, source.BitmapConfig);
 		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter) => new Bitmap(width, height, source.BitmapConfig);
 		public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight, src.BitmapConfig);
-		public int GetPixel(int x, int y) => _Pixels[y * Width + x];
 		public void SetPixel(int x, int y, int color) => _Pixels[y * Width + x] = color;
 		public void GetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height)
 		{
@@ -292,11 +286,6 @@ namespace Android.Graphics
 	{
 		public class Options : Java.Lang.Object
 		{
-			public bool InScaled { get; set; } = true;
-			public bool InJustDecodeBounds { get; set; }
-			public int OutWidth { get; set; }
-			public int OutHeight { get; set; }
-			public Bitmap.Config InPreferredConfig { get; set; } = Bitmap.Config.Argb8888;
 		}
 
 		public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id) => DecodeResource(res, id, null);
@@ -320,8 +309,6 @@ namespace Android.Graphics
 			}
 			return Bitmap.CreateBitmap(1, 1, Bitmap.Config.Argb8888);
 		}
-
-		public static Bitmap DecodeFile(string pathName) { using var stream = File.OpenRead(pathName); return DecodeStream(stream); }
 	}
 
 	/// <summary>A canvas over a bitmap (or of a given size); it draws nothing.</summary>
@@ -344,7 +331,6 @@ namespace Android.Graphics
 		public void DrawColor(Color color, PorterDuff.Mode mode) { }
 		public void DrawARGB(int a, int r, int g, int b) { }
 		public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) { }
-		public void DrawLines(float[] pts, Paint paint) { }
 		public void DrawRect(RectF rect, Paint paint) { }
 		public void DrawRect(Rect rect, Paint paint) { }
 		public void DrawRect(float left, float top, float right, float bottom, Paint paint) { }
@@ -373,8 +359,6 @@ namespace Android.Graphics.Drawables
 		public int Alpha { get; set; } = 255;
 		public void SetBounds(int left, int top, int right, int bottom) => Bounds.Set(left, top, right, bottom);
 		public virtual void Draw(Canvas canvas) { }
-		public Drawable Mutate() => this;
-		public void SetTint(int tintColor) { }
 		public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
 		public void SetColorFilter(ColorFilter colorFilter) { }
 	}
@@ -398,20 +382,6 @@ namespace Android.Graphics.Drawables
 	{
 		public override int IntrinsicWidth => 24;
 		public override int IntrinsicHeight => 24;
-	}
-
-	public class GradientDrawable : Drawable
-	{
-		public void SetColor(int argb) { }
-		public void SetCornerRadius(float radius) { }
-		public void SetStroke(int width, Color color) { }
-	}
-
-	public class AnimationDrawable : Drawable
-	{
-		public bool IsRunning { get; private set; }
-		public void Start() => IsRunning = true;
-		public void Stop() => IsRunning = false;
 	}
 }
 

@@ -15,7 +15,6 @@ namespace Java.Util
 		public Locale(string language) : this(new CultureInfo(language)) { }
 		public static Locale Default => new Locale(CultureInfo.CurrentCulture.Name == "" ? new CultureInfo("en-US") : CultureInfo.CurrentCulture);
 		public static Locale English => new Locale(new CultureInfo("en"));
-		public static Locale Japan => new Locale(new CultureInfo("ja-JP"));
 		public string Language => _Culture.TwoLetterISOLanguageName;
 		public string Country => _Culture.Name.Contains('-') ? _Culture.Name.Substring(_Culture.Name.IndexOf('-') + 1) : "";
 		internal CultureInfo Culture => _Culture;

@@ -18,7 +18,6 @@ namespace Android
 		public static class Permission
 		{
 			public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
-			public const string AccessCoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
 			public const string BluetoothConnect = "android.permission.BLUETOOTH_CONNECT";
 			public const string BluetoothScan = "android.permission.BLUETOOTH_SCAN";
 			public const string PostNotifications = "android.permission.POST_NOTIFICATIONS";
@@ -198,9 +197,7 @@ namespace Android.Widget
 		public event EventHandler Prepared;
 		public bool IsPlaying { get; private set; }
 		public void SetVideoURI(Android.Net.Uri uri) => Post(() => Prepared?.Invoke(this, EventArgs.Empty));
-		public void SetVideoPath(string path) => Post(() => Prepared?.Invoke(this, EventArgs.Empty));
 		public void Start() => Post(() => Completion?.Invoke(this, EventArgs.Empty));
-		public void StopPlayback() => IsPlaying = false;
 		public void Pause() => IsPlaying = false;
 		public void SeekTo(int msec) { }
 	}
@@ -325,7 +322,6 @@ namespace Java.Net
 		public void Disconnect() => _Response?.Dispose();
 	}
 }
-
 
 namespace Android.Icu.Text
 {

@@ -11,21 +11,11 @@ namespace Android.Net
 			System.Uri.TryCreate(text, System.UriKind.RelativeOrAbsolute, out _Uri);
 		}
 		public static Uri Parse(string uriString) => new Uri(uriString);
-		public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.AbsolutePath).AbsoluteUri);
 		public string Scheme => _Uri != null && _Uri.IsAbsoluteUri ? _Uri.Scheme : null;
 		public string Host => _Uri != null && _Uri.IsAbsoluteUri ? _Uri.Host : null;
 		public string Path => _Uri != null && _Uri.IsAbsoluteUri ? System.Uri.UnescapeDataString(_Uri.AbsolutePath) : _Text;
 		public string Query => _Uri != null && _Uri.IsAbsoluteUri ? _Uri.Query.TrimStart('?') : null;
 		public string LastPathSegment => System.IO.Path.GetFileName(Path);
-		public string GetQueryParameter(string key)
-		{
-			foreach (var pair in (Query ?? "").Split('&'))
-			{
-				int eq = pair.IndexOf('=');
-				if (eq > 0 && System.Uri.UnescapeDataString(pair.Substring(0, eq)) == key) return System.Uri.UnescapeDataString(pair.Substring(eq + 1).Replace('+', ' '));
-			}
-			return null;
-		}
 		public override string ToString() => _Text;
 	}
 }

@@ -56,13 +56,10 @@ namespace Android.OS
 	public sealed class Message : Java.Lang.Object
 	{
 		public int What;
-		public int Arg1;
-		public int Arg2;
 		public Java.Lang.Object Obj;
 		public Handler Target { get; internal set; }
 		public Bundle Data { get; set; } = new Bundle();
 		public static Message Obtain() => new Message();
-		public void SendToTarget() => Target.SendMessage(this);
 	}
 
 	/// <summary>A message loop on one thread. The main looper's thread starts on first use and stands for the UI thread.</summary>
@@ -163,12 +160,10 @@ namespace Android.OS
 		public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) => Enqueue(new Entry { Owner = this, Runnable = runnable }, delayMillis);
 		public void RemoveCallbacks(Java.Lang.IRunnable runnable) => _Looper.Remove(a => a.Target is Entry e && e.Owner == this && e.Runnable == runnable);
 		public void RemoveCallbacks(Action action) => _Looper.Remove(a => a.Target is Entry e && e.Owner == this && e.Action == action);
-		public void RemoveCallbacksAndMessages(Java.Lang.Object token) => _Looper.Remove(a => a.Target is Entry e && e.Owner == this);
 		public Message ObtainMessage() => new Message { Target = this };
 		public Message ObtainMessage(int what) => new Message { Target = this, What = what };
 		public Message ObtainMessage(int what, Java.Lang.Object obj) => new Message { Target = this, What = what, Obj = obj };
 		public bool SendMessage(Message msg) => SendMessageDelayed(msg, 0);
-		public bool SendEmptyMessage(int what) => SendMessage(ObtainMessage(what));
 		public bool SendMessageDelayed(Message msg, long delayMillis)
 		{
 			msg.Target = this;
@@ -201,7 +196,6 @@ namespace Android.OS
 	{
 		public const string MediaMounted = "mounted";
 		public const string DirectoryDocuments = "Documents";
-		public const string DirectoryDownloads = "Download";
 		public static string ExternalStorageState => MediaMounted;
 		public static Java.IO.File ExternalStorageDirectory
 		{
@@ -212,13 +206,6 @@ namespace Android.OS
 				return new Java.IO.File(path);
 			}
 		}
-	}
-
-	public static class SystemClock
-	{
-		public static long ElapsedRealtime() => System.Environment.TickCount64;
-		public static long UptimeMillis() => System.Environment.TickCount64;
-		public static void Sleep(long ms) => Thread.Sleep((int)ms);
 	}
 
 	public static class Process

@@ -20,7 +20,6 @@ namespace Android.Locations
 		public double Longitude { get; set; }
 		public double Altitude { get; set; }
 		public float Accuracy { get; set; }
-		public float Bearing { get; set; }
 		public float Speed { get; set; }
 		public long Time { get; set; }
 		public Bundle Extras { get; set; }
@@ -61,7 +60,6 @@ namespace Android.Locations
 	public class LocationManager : Java.Lang.Object
 	{
 		public const string GpsProvider = "gps";
-		public const string NetworkProvider = "network";
 
 		private static readonly List<object> _Listeners = new List<object>();
 
@@ -70,12 +68,10 @@ namespace Android.Locations
 
 		public IList<string> AllProviders => new List<string> { GpsProvider };
 		public bool IsProviderEnabled(string provider) => provider == GpsProvider;
-		public Location GetLastKnownLocation(string provider) => LastFix;
 		public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener) { lock (_Listeners) _Listeners.Add(listener); }
 		public void RemoveUpdates(ILocationListener listener) { lock (_Listeners) _Listeners.Remove(listener); }
 		public bool AddNmeaListener(IOnNmeaMessageListener listener, Handler handler) { lock (_Listeners) _Listeners.Add(listener); return true; }
 		public bool AddNmeaListener(GpsStatus.INmeaListener listener) { lock (_Listeners) _Listeners.Add(listener); return true; }
-		public void RemoveNmeaListener(IOnNmeaMessageListener listener) { lock (_Listeners) _Listeners.Remove(listener); }
 
 		/// <summary>Host side: the receiver reports a sentence and, for a position sentence, a fix, on the main looper.</summary>
 		public static void Report(string nmea, Location location)
@@ -129,7 +125,6 @@ namespace Android.Hardware
 	public class SensorManager : Java.Lang.Object
 	{
 		public IList<Sensor> GetSensorList(SensorType type) => new List<Sensor>();
-		public Sensor GetDefaultSensor(SensorType type) => null;
 		public bool RegisterListener(ISensorEventListener listener, Sensor sensor, SensorDelay rate) => false;
 		public void UnregisterListener(ISensorEventListener listener) { }
 	}
@@ -154,7 +149,6 @@ namespace Android.Media
 		public bool Looping { get; set; }
 		public event EventHandler Completion;
 		public void SetOnCompletionListener(IOnCompletionListener listener) => _Listener = listener;
-		public void SetVolume(float leftVolume, float rightVolume) { }
 		public void Start()
 		{
 			IsPlaying = !Looping;
@@ -172,9 +166,6 @@ namespace Android.Media
 
 	public class AudioManager : Java.Lang.Object
 	{
-		public int GetStreamVolume(Stream streamType) => 0;
-		public int GetStreamMaxVolume(Stream streamType) => 15;
-		public void SetStreamVolume(Stream streamType, int index, int flags) { }
 	}
 }
 
@@ -182,33 +173,24 @@ namespace Android.OS
 {
 	public class VibrationEffect : Java.Lang.Object
 	{
-		public const int DefaultAmplitude = -1;
 		public static VibrationEffect CreateOneShot(long milliseconds, int amplitude) => new VibrationEffect();
 	}
 
 	/// <summary>There is nothing to vibrate here.</summary>
 	public class Vibrator : Java.Lang.Object
 	{
-		public bool HasVibrator => false;
 		public void Vibrate(long milliseconds) { }
 		public void Vibrate(VibrationEffect vibe) { }
 		public void Cancel() { }
 	}
-
-	[Flags]
-	public enum WakeLockFlags { Partial = 1, ScreenDim = 6, ScreenBright = 10, Full = 26 }
 
 	public class PowerManager : Java.Lang.Object
 	{
 		public class WakeLock : Java.Lang.Object
 		{
 			public bool IsHeld { get; private set; }
-			public void Acquire() => IsHeld = true;
 			public void Release() => IsHeld = false;
 		}
-
-		public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag) => new WakeLock();
-		public bool IsInteractive => true;
 	}
 
 	/// <summary>The deprecated AsyncTask: the work runs on the thread pool, then the result on the main looper.</summary>
@@ -222,7 +204,6 @@ namespace Android.OS
 		protected abstract TResult RunInBackground(params TParams[] @params);
 		protected virtual void OnPreExecute() { }
 		protected virtual void OnPostExecute(TResult result) { }
-		protected void PublishProgress(params TProgress[] values) => Looper.MainLooper.Post(() => OnProgressUpdate(values.Select(v => Java.Util.HashMap.ToJava(v)).ToArray()), 0);
 		public AsyncTask<TParams, TProgress, TResult> Execute(params TParams[] @params)
 		{
 			OnPreExecute();
@@ -282,10 +263,6 @@ namespace Android.Animation
 
 namespace Android.Views.Animations
 {
-	public class LinearInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator { }
-
-	public class AccelerateDecelerateInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator { }
-
 	public class DecelerateInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator { }
 }
 
@@ -397,7 +374,6 @@ namespace Android.Accounts
 			return true;
 		});
 		public bool RemoveAccountExplicitly(Account account) => Change(entries => entries.RemoveAll(e => e.Name == account.Name && e.Type == account.Type) > 0);
-		public string GetPassword(Account account) { lock (_Lock) return Find(Load(), account)?.Password; }
 		public string GetUserData(Account account, string key) { lock (_Lock) return Find(Load(), account)?.Data.GetValueOrDefault(key); }
 		public void SetUserData(Account account, string key, string value) => Change(entries => { var e = Find(entries, account); if (e != null) e.Data[key] = value; return 0; });
 		public string PeekAuthToken(Account account, string authTokenType) { lock (_Lock) return Find(Load(), account)?.Tokens.GetValueOrDefault(authTokenType); }
@@ -436,7 +412,6 @@ namespace Android.Icu.Util
 		public static Calendar Instance => new Calendar();
 		public long TimeInMillis { get => new DateTimeOffset(_Time).ToUnixTimeMilliseconds(); set => _Time = DateTimeOffset.FromUnixTimeMilliseconds(value).LocalDateTime; }
 		public Java.Util.Date Time { get => new Java.Util.Date(TimeInMillis); set => TimeInMillis = value.Time; }
-		public int FirstDayOfWeek { get; set; } = 1;
 
 		/// <summary>Months count from 0 and days of the week from Sunday = 1, as on the platform.</summary>
 		public int Get(int field) => field switch
@@ -485,13 +460,11 @@ namespace Android.Net
 	public class NetworkCapabilities : Java.Lang.Object
 	{
 		public bool HasTransport(TransportType transportType) => transportType == TransportType.Ethernet;
-		public bool HasCapability(NetCapability capability) => true;
 	}
 
 	public class NetworkInfo : Java.Lang.Object
 	{
 		public bool IsConnected => true;
-		public bool IsConnectedOrConnecting => true;
 	}
 
 	public class NetworkRequest : Java.Lang.Object
@@ -499,7 +472,6 @@ namespace Android.Net
 		public class Builder : Java.Lang.Object
 		{
 			public Builder AddCapability(NetCapability capability) => this;
-			public Builder AddTransportType(TransportType transportType) => this;
 			public NetworkRequest Build() => new NetworkRequest();
 		}
 	}
@@ -510,7 +482,6 @@ namespace Android.Net
 		{
 			public virtual void OnAvailable(Network network) { }
 			public virtual void OnLost(Network network) { }
-			public virtual void OnCapabilitiesChanged(Network network, NetworkCapabilities networkCapabilities) { }
 		}
 
 		private static readonly Network _Network = new Network();
@@ -518,7 +489,6 @@ namespace Android.Net
 		public NetworkInfo ActiveNetworkInfo => new NetworkInfo();
 		public NetworkCapabilities GetNetworkCapabilities(Network network) => new NetworkCapabilities();
 		public void RegisterNetworkCallback(NetworkRequest request, NetworkCallback networkCallback) => Looper.MainLooper.Post(() => networkCallback.OnAvailable(_Network), 0);
-		public void RegisterDefaultNetworkCallback(NetworkCallback networkCallback) => Looper.MainLooper.Post(() => networkCallback.OnAvailable(_Network), 0);
 		public void UnregisterNetworkCallback(NetworkCallback networkCallback) { }
 	}
 }

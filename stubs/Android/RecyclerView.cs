@@ -25,14 +25,10 @@ namespace AndroidX.RecyclerView.Widget
 			public abstract void OnBindViewHolder(ViewHolder holder, int position);
 			public virtual int GetItemViewType(int position) => 0;
 			public virtual long GetItemId(int position) => -1;
-			public bool HasStableIds { get; set; }
 			public void NotifyDataSetChanged() => Changed?.Invoke();
-			public void NotifyItemChanged(int position) => Changed?.Invoke();
 			public void NotifyItemInserted(int position) => Changed?.Invoke();
 			public void NotifyItemRemoved(int position) => Changed?.Invoke();
 			public void NotifyItemRangeChanged(int positionStart, int itemCount) => Changed?.Invoke();
-			public void NotifyItemRangeInserted(int positionStart, int itemCount) => Changed?.Invoke();
-			public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Changed?.Invoke();
 		}
 
 		public abstract class ViewHolder : Java.Lang.Object
@@ -40,9 +36,6 @@ namespace AndroidX.RecyclerView.Widget
 			protected ViewHolder(View itemView) { ItemView = itemView ?? throw new Java.Lang.IllegalArgumentException("itemView may not be null"); }
 			public View ItemView { get; }
 			public int LayoutPosition { get; internal set; } = -1;
-			public int AdapterPosition => LayoutPosition;
-			public int BindingAdapterPosition => LayoutPosition;
-			public int AbsoluteAdapterPosition => LayoutPosition;
 			public int ItemViewType { get; internal set; }
 		}
 
@@ -53,7 +46,6 @@ namespace AndroidX.RecyclerView.Widget
 		public abstract class ItemDecoration : Java.Lang.Object
 		{
 			public virtual void OnDraw(Canvas c, RecyclerView parent, State state) { }
-			public virtual void OnDrawOver(Canvas c, RecyclerView parent, State state) { }
 			public virtual void GetItemOffsets(Rect outRect, View view, RecyclerView parent, State state) { }
 		}
 
@@ -68,9 +60,7 @@ namespace AndroidX.RecyclerView.Widget
 
 		public bool NestedScrollingEnabled { get; set; } = true;
 		public bool HasFixedSize { get; set; }
-		public void SetHasFixedSize(bool hasFixedSize) => HasFixedSize = hasFixedSize;
 
-		public Adapter GetAdapter() => _Adapter;
 		public void SetAdapter(Adapter adapter)
 		{
 			if (_Adapter != null) _Adapter.Changed -= Bind;
@@ -81,15 +71,10 @@ namespace AndroidX.RecyclerView.Widget
 
 		public LayoutManager GetLayoutManager() => _LayoutManager;
 		public void SetLayoutManager(LayoutManager layout) => _LayoutManager = layout;
-		public void AddItemDecoration(ItemDecoration decor) => _Decorations.Add(decor);
-		public void RemoveItemDecoration(ItemDecoration decor) => _Decorations.Remove(decor);
 		public void ScrollToPosition(int position) { }
-		public void SmoothScrollToPosition(int position) { }
 		public int ComputeVerticalScrollRange() => Height;
 		public int ComputeVerticalScrollOffset() => 0;
 		public int ComputeVerticalScrollExtent() => Height;
-		public ViewHolder FindViewHolderForAdapterPosition(int position) => position >= 0 && position < _Holders.Count ? _Holders[position] : null;
-		public int GetChildAdapterPosition(View child) => _Holders.FindIndex(h => h.ItemView == child);
 
 		/// <summary>Creates and binds a holder for each item, in order, as the recycler's children.</summary>
 		private void Bind()

@@ -152,9 +152,6 @@ namespace Android.Content.Res
 		public string GetString(int id, params Java.Lang.Object[] formatArgs) => Java.Lang.StringFormat.Format(GetString(id), formatArgs);
 		public string GetText(int id) => GetString(id);
 		public string[] GetStringArray(int id) => Value(id).Elements("item").Select(e => Unescape(Resolve(e.Value))).ToArray();
-		public string[] GetTextArray(int id) => GetStringArray(id);
-		public int[] GetIntArray(int id) => Value(id).Elements("item").Select(e => int.Parse(Resolve(e.Value), CultureInfo.InvariantCulture)).ToArray();
-		public int GetInteger(int id) => int.Parse(Resolve(Value(id).Value), CultureInfo.InvariantCulture);
 		public bool GetBoolean(int id) => bool.Parse(Resolve(Value(id).Value));
 		public Android.Graphics.Color GetColor(int id) => Android.Graphics.Color.ParseColor(Resolve(Value(id).Value));
 		public Android.Graphics.Color GetColor(int id, Theme theme) => GetColor(id);
@@ -162,8 +159,6 @@ namespace Android.Content.Res
 
 		/// <summary>A dimension in pixels: dp and sp are scaled by the display density.</summary>
 		public float GetDimension(int id) => ParseDimension(Resolve(Value(id).Value), DisplayMetrics);
-		public int GetDimensionPixelSize(int id) => (int)Math.Round(GetDimension(id));
-		public int GetDimensionPixelOffset(int id) => (int)GetDimension(id);
 
 		public static float ParseDimension(string text, Android.Util.DisplayMetrics metrics)
 		{
@@ -186,17 +181,12 @@ namespace Android.Content.Res
 			return new Android.Graphics.Drawables.BitmapDrawable(this, Android.Graphics.BitmapFactory.DecodeResource(this, id));
 		}
 
-		public Stream OpenRawResource(int id) => OpenFile(id);
-
 		public int GetIdentifier(string name, string defType, string defPackage) => IdOf(defType, name);
-		public string GetResourceEntryName(int id) => NameOf(id).Name;
-		public string GetResourceName(int id) => PackageName + ":" + NameOf(id).Type + "/" + NameOf(id).Name;
 
 		public Theme NewTheme() => new Theme();
 
 		public class Theme : Java.Lang.Object
 		{
-			public void ApplyStyle(int resId, bool force) { }
 		}
 
 		public class NotFoundException : Java.Lang.RuntimeException
@@ -278,8 +268,6 @@ namespace Android.Content.PM
 				LongVersionCode = long.Parse((string)root.Attribute(android + "versionCode") ?? "0", CultureInfo.InvariantCulture),
 			};
 		}
-
-		public bool HasSystemFeature(string name) => false;
 
 		public class NameNotFoundException : Java.Lang.Exception
 		{

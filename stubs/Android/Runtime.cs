@@ -25,14 +25,11 @@ namespace Android.Runtime
 		public RegisterAttribute(string name) { Name = name; }
 		public RegisterAttribute(string name, string signature, string connector) { Name = name; }
 		public string Name { get; }
-		public bool DoNotGenerateAcw { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.All)]
 	public sealed class PreserveAttribute : Attribute
 	{
-		public bool AllMembers { get; set; }
-		public bool Conditional { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
@@ -221,7 +218,6 @@ namespace Java.Lang
 		public Throwable(string message) : base(message) { }
 		public Throwable(string message, System.Exception inner) : base(message, inner) { }
 		public Throwable(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
-		public string LocalizedMessage => Message;
 		public void PrintStackTrace() => Console.Error.WriteLine(this);
 		public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e.Message, e);
 	}
@@ -288,7 +284,6 @@ namespace Java.Lang
 	public static class JavaSystem
 	{
 		public static long CurrentTimeMillis() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-		public static long NanoTime() => System.Diagnostics.Stopwatch.GetTimestamp() * (1_000_000_000L / System.Diagnostics.Stopwatch.Frequency);
 	}
 }
 
@@ -315,19 +310,16 @@ namespace Java.IO
 		public string Path => AbsolutePath;
 		public string Name => System.IO.Path.GetFileName(AbsolutePath);
 		public string Parent => System.IO.Path.GetDirectoryName(AbsolutePath);
-		public File ParentFile => new File(Parent);
 		public bool Exists() => System.IO.File.Exists(AbsolutePath) || System.IO.Directory.Exists(AbsolutePath);
 		public bool IsDirectory => System.IO.Directory.Exists(AbsolutePath);
 		public bool IsFile => System.IO.File.Exists(AbsolutePath);
 		public long Length() => IsFile ? new System.IO.FileInfo(AbsolutePath).Length : 0;
-		public bool Mkdirs() { System.IO.Directory.CreateDirectory(AbsolutePath); return true; }
 		public bool Delete()
 		{
 			if (IsFile) { System.IO.File.Delete(AbsolutePath); return true; }
 			if (IsDirectory) { System.IO.Directory.Delete(AbsolutePath); return true; }
 			return false;
 		}
-		public File[] ListFiles() => IsDirectory ? System.Array.ConvertAll(System.IO.Directory.GetFileSystemEntries(AbsolutePath), p => new File(p)) : null;
 		public override string ToString() => AbsolutePath;
 	}
 }

@@ -33,13 +33,6 @@ namespace Android.Text
 		public override string ToString() => _Text;
 	}
 
-	public interface ITextWatcher
-	{
-		void AfterTextChanged(IEditable s);
-		void BeforeTextChanged(Java.Lang.ICharSequence s, int start, int count, int after);
-		void OnTextChanged(Java.Lang.ICharSequence s, int start, int before, int count);
-	}
-
 	public class TextChangedEventArgs : EventArgs
 	{
 		public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount) { Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount; }
@@ -53,12 +46,6 @@ namespace Android.Text
 	{
 		public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
 		public IEditable Editable { get; }
-	}
-
-	public static class TextUtils
-	{
-		public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
-		public static bool IsEmpty(Java.Lang.ICharSequence str) => str == null || str.Length() == 0;
 	}
 
 	/// <summary>HTML is reduced to its text: line breaks and paragraphs become new lines, tags go, entities are decoded.</summary>
@@ -97,8 +84,6 @@ namespace Android.Text.Method
 
 namespace Android.Views.InputMethods
 {
-	public enum ImeAction { Unspecified = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6, Previous = 7 }
-
 	public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
 
 	public enum ShowFlags { Implicit = 1, Forced = 2 }

@@ -59,8 +59,6 @@ namespace Android.Util
 		public int WidthPixels { get; set; } = 1920;
 		public int HeightPixels { get; set; } = 1080;
 		public float Xdpi { get; set; } = 320f;
-		public float Ydpi { get; set; } = 320f;
-		public int DensityDpi => (int)(Density * 160);
 	}
 
 	public static class TypedValue

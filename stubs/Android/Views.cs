@@ -37,8 +37,6 @@ namespace Android.Views
 
 	public enum KeyEventActions { Down = 0, Up = 1 }
 
-	public enum MeasureSpecMode { Unspecified = 0, AtMost = int.MinValue, Exactly = 1073741824 }
-
 	public class ContextThemeWrapper : ContextWrapper
 	{
 		public ContextThemeWrapper(Context baseContext, int themeResId) : base(baseContext) { }
@@ -69,28 +67,18 @@ namespace Android.Views
 		public float GetY() => _Y;
 		public float GetX(int pointerIndex) => _X;
 		public float GetY(int pointerIndex) => _Y;
-		public float RawX => _X;
-		public float RawY => _Y;
-		public long EventTime => Android.OS.SystemClock.UptimeMillis();
 		public void Recycle() { }
 	}
 
 	public static class MeasureSpec
 	{
 		public static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
-		public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
-		public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
 	}
 
 	public interface IViewParent { }
 
 	public class View : Java.Lang.Object
 	{
-		public interface IOnClickListener { void OnClick(View v); }
-		public interface IOnLongClickListener { bool OnLongClick(View v); }
-		public interface IOnTouchListener { bool OnTouch(View v, MotionEvent e); }
-		public interface IOnFocusChangeListener { void OnFocusChange(View v, bool hasFocus); }
-
 		public class TouchEventArgs : EventArgs
 		{
 			public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
@@ -104,26 +92,8 @@ namespace Android.Views
 			public bool Handled { get; set; }
 		}
 
-		public class FocusChangeEventArgs : EventArgs
-		{
-			public FocusChangeEventArgs(bool hasFocus) { HasFocus = hasFocus; }
-			public bool HasFocus { get; }
-		}
-
-		public class KeyEventArgs : EventArgs
-		{
-			public KeyEventArgs(bool handled, Keycode keyCode, KeyEvent e) { Handled = handled; KeyCode = keyCode; Event = e; }
-			public bool Handled { get; set; }
-			public Keycode KeyCode { get; }
-			public KeyEvent Event { get; }
-		}
-
 		private ViewStates _Visibility;
 		private int _Left, _Top, _Right, _Bottom;
-		private IOnClickListener _ClickListener;
-		private IOnLongClickListener _LongClickListener;
-		private IOnTouchListener _TouchListener;
-		private IOnFocusChangeListener _FocusChangeListener;
 
 		public View(Context context) { Context = context; }
 		public View(Context context, IAttributeSet attrs) : this(context) { Inflated(attrs); }
@@ -140,10 +110,7 @@ namespace Android.Views
 		public virtual ViewStates Visibility { get => _Visibility; set => _Visibility = value; }
 		public virtual bool Enabled { get; set; } = true;
 		public bool Clickable { get; set; }
-		public bool LongClickable { get; set; }
 		public bool Focusable { get; set; }
-		public bool FocusableInTouchMode { get; set; }
-		public bool Selected { get; set; }
 		public bool Activated { get; set; }
 		public bool Pressed { get; set; }
 		public bool KeepScreenOn { get; set; }
@@ -152,20 +119,12 @@ namespace Android.Views
 		public float Rotation { get; set; }
 		public float TranslationX { get; set; }
 		public float TranslationY { get; set; }
-		public float ScaleX { get; set; } = 1f;
-		public float ScaleY { get; set; } = 1f;
-		public string ContentDescription { get; set; }
 		public int SystemUiVisibility { get; set; }
 		public StatusBarVisibility SystemUiFlags { get; set; }
-		public bool HapticFeedbackEnabled { get; set; }
 		public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
 		public Android.Graphics.Drawables.Drawable Background { get; set; }
 		public Android.OS.IBinder WindowToken => null;
 		public bool IsAttachedToWindow => RootView is ViewGroup root && root.IsWindowRoot;
-		public bool IsShown { get { for (View v = this; v != null; v = v.Parent as View) if (v.Visibility != ViewStates.Visible) return false; return true; } }
-		public bool HasFocus { get; private set; }
-		public ViewTreeObserver ViewTreeObserver => _ViewTreeObserver ??= new ViewTreeObserver();
-		private ViewTreeObserver _ViewTreeObserver;
 
 		public int Left => _Left;
 		public int Top => _Top;
@@ -181,8 +140,6 @@ namespace Android.Views
 		public int PaddingBottom { get; private set; }
 		public float GetX() => _Left + TranslationX;
 		public float GetY() => _Top + TranslationY;
-		public void SetX(float x) => TranslationX = x - _Left;
-		public void SetY(float y) => TranslationY = y - _Top;
 		public void SetZ(float z) { }
 		public void GetLocationOnScreen(int[] location)
 		{
@@ -191,46 +148,35 @@ namespace Android.Views
 			location[0] = x;
 			location[1] = y;
 		}
-		public void GetLocationInWindow(int[] location) => GetLocationOnScreen(location);
 
 		public event EventHandler Click;
 		public event EventHandler<LongClickEventArgs> LongClick;
 		public event EventHandler<TouchEventArgs> Touch;
-		public event EventHandler<FocusChangeEventArgs> FocusChange;
-		public event EventHandler<KeyEventArgs> KeyPress;
 
-		public void SetOnClickListener(IOnClickListener l) { _ClickListener = l; Clickable = true; }
-		public void SetOnLongClickListener(IOnLongClickListener l) { _LongClickListener = l; LongClickable = true; }
-		public void SetOnTouchListener(IOnTouchListener l) => _TouchListener = l;
-		public void SetOnFocusChangeListener(IOnFocusChangeListener l) => _FocusChangeListener = l;
-
-		/// <summary>A click on an enabled view: the click listener and the Click event run.</summary>
+		/// <summary>A click on an enabled view: the view's own action, then the Click event.</summary>
 		public virtual bool PerformClick()
 		{
 			if (!Enabled) return false;
 			OnClicked();
-			bool handled = _ClickListener != null || Click != null;
-			_ClickListener?.OnClick(this);
 			Click?.Invoke(this, EventArgs.Empty);
-			return handled;
+			return Click != null;
 		}
 
 		/// <summary>What a view does itself when clicked, before its listeners run (a check box toggles).</summary>
 		private protected virtual void OnClicked() { }
 
+		/// <summary>The user holds the view: the LongClick event runs.</summary>
 		public bool PerformLongClick()
 		{
-			if (!Enabled) return false;
-			bool handled = _LongClickListener?.OnLongClick(this) ?? false;
+			if (!Enabled || LongClick == null) return false;
 			var args = new LongClickEventArgs(true);
-			if (LongClick != null) { LongClick(this, args); handled |= args.Handled; }
-			return handled;
+			LongClick(this, args);
+			return args.Handled;
 		}
 
-		/// <summary>Hands a touch to the touch listener, the Touch event, then the view itself.</summary>
+		/// <summary>Hands a touch to the Touch event, then the view itself.</summary>
 		public virtual bool DispatchTouchEvent(MotionEvent e)
 		{
-			if (_TouchListener != null && _TouchListener.OnTouch(this, e)) return true;
 			if (Touch != null)
 			{
 				var args = new TouchEventArgs(true, e);
@@ -244,31 +190,6 @@ namespace Android.Views
 		{
 			if (e.Action == MotionEventActions.Up && (Clickable || Click != null)) return PerformClick();
 			return Clickable;
-		}
-
-		public bool DispatchKeyEvent(KeyEvent e)
-		{
-			if (KeyPress == null) return false;
-			var args = new KeyEventArgs(true, e.KeyCode, e);
-			KeyPress(this, args);
-			return args.Handled;
-		}
-
-		public bool RequestFocus()
-		{
-			if (!HasFocus) { HasFocus = true; NotifyFocus(true); }
-			return true;
-		}
-
-		public void ClearFocus()
-		{
-			if (HasFocus) { HasFocus = false; NotifyFocus(false); }
-		}
-
-		private void NotifyFocus(bool hasFocus)
-		{
-			_FocusChangeListener?.OnFocusChange(this, hasFocus);
-			FocusChange?.Invoke(this, new FocusChangeEventArgs(hasFocus));
 		}
 
 		public virtual View FindViewById(int id) => id == Id ? this : null;
@@ -301,9 +222,6 @@ namespace Android.Views
 		protected virtual void OnDraw(Canvas canvas) { }
 		public void Invalidate() { }
 		public void PostInvalidate() { }
-		public void PostInvalidateDelayed(long delayMilliseconds) { }
-		public void RequestLayout() { }
-		public void ForceLayout() { }
 		public bool Post(Action action) { Android.OS.Looper.MainLooper.Post(action, 0); return true; }
 		public bool Post(Java.Lang.IRunnable action) => Post(action.Run);
 		public bool PostDelayed(Action action, long delayMillis) { Android.OS.Looper.MainLooper.Post(action, delayMillis); return true; }
@@ -315,13 +233,7 @@ namespace Android.Views
 		public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Resources.GetDrawable(resid, null);
 		public void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable background) => Background = background;
 		public void SetLayerType(LayerType layerType, Paint paint) { }
-		public void SetMinimumHeight(int minHeight) { }
-		public void SetMinimumWidth(int minWidth) { }
-		public void BringToFront() { }
-		public bool PerformHapticFeedback(FeedbackConstants feedbackConstant) => true;
 		public void StartAnimation(Android.Views.Animations.Animation animation) { animation?.Run(this); }
-		public void ClearAnimation() { }
-		public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
 
 		/// <summary>The plain attributes a layout gives every view: text and such are read by the widgets.</summary>
 		private void Inflated(IAttributeSet attrs)
@@ -350,37 +262,11 @@ namespace Android.Views
 		}
 	}
 
-	public enum FeedbackConstants { LongPress = 0, VirtualKey = 1, KeyboardTap = 3, ContextClick = 6 }
-
-	public class ViewPropertyAnimator : Java.Lang.Object
-	{
-		private readonly View _View;
-		internal ViewPropertyAnimator(View view) { _View = view; }
-		public ViewPropertyAnimator Alpha(float value) { _View.Alpha = value; return this; }
-		public ViewPropertyAnimator TranslationX(float value) { _View.TranslationX = value; return this; }
-		public ViewPropertyAnimator TranslationY(float value) { _View.TranslationY = value; return this; }
-		public ViewPropertyAnimator Rotation(float value) { _View.Rotation = value; return this; }
-		public ViewPropertyAnimator SetDuration(long duration) => this;
-		public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable runnable) { _View.Post(runnable); return this; }
-		public void Start() { }
-	}
-
-	public class ViewTreeObserver : Java.Lang.Object
-	{
-		public event EventHandler GlobalLayout;
-		public interface IOnGlobalLayoutListener { void OnGlobalLayout(); }
-		private readonly List<IOnGlobalLayoutListener> _Listeners = new List<IOnGlobalLayoutListener>();
-		public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener) => _Listeners.Add(listener);
-		public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener listener) => _Listeners.Remove(listener);
-		public bool IsAlive => true;
-	}
-
 	public class ViewGroup : View, IViewParent
 	{
 		public class LayoutParams : Java.Lang.Object
 		{
 			public const int MatchParent = -1;
-			public const int FillParent = -1;
 			public const int WrapContent = -2;
 			public LayoutParams(int width, int height) { Width = width; Height = height; }
 			public LayoutParams(LayoutParams source) : this(source.Width, source.Height) { }
@@ -396,7 +282,6 @@ namespace Android.Views
 			public int TopMargin { get; set; }
 			public int RightMargin { get; set; }
 			public int BottomMargin { get; set; }
-			public void SetMargins(int left, int top, int right, int bottom) { LeftMargin = left; TopMargin = top; RightMargin = right; BottomMargin = bottom; }
 		}
 
 		private readonly List<View> _Children = new List<View>();
@@ -430,8 +315,6 @@ namespace Android.Views
 			if (IsAttachedToWindow) view.Attach(false);
 			view.Parent = null;
 		}
-
-		public void RemoveViewAt(int index) => RemoveView(_Children[index]);
 
 		public virtual void RemoveAllViews()
 		{
@@ -594,23 +477,17 @@ namespace Android.Views
 		public WindowManagerLayoutParams Attributes { get; set; }
 		public void SetSoftInputMode(SoftInput mode) { }
 		public void AddFlags(WindowManagerFlags flags) { }
-		public void ClearFlags(WindowManagerFlags flags) { }
 		public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { }
 		public void SetLayout(int width, int height) { }
 		public void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable drawable) { }
-		public void SetBackgroundDrawableResource(int resId) { }
 		public void SetGravity(GravityFlags gravity) { }
-		public void SetStatusBarColor(Color color) { }
-		public void SetNavigationBarColor(Color color) { }
 		public View FindViewById(int id) => _Content.FindViewById(id);
 	}
 
 	public class WindowManagerLayoutParams : ViewGroup.LayoutParams
 	{
 		public WindowManagerLayoutParams() : base(MatchParent, MatchParent) { }
-		public float ScreenBrightness { get; set; } = -1f;
 		public GravityFlags Gravity { get; set; }
-		public float DimAmount { get; set; }
 	}
 
 	public interface IWindowManager
@@ -625,13 +502,6 @@ namespace Android.Views
 
 	public class Display : Java.Lang.Object
 	{
-		public void GetMetrics(DisplayMetrics outMetrics)
-		{
-			var metrics = Android.Content.Res.Resources.App.DisplayMetrics;
-			outMetrics.Density = metrics.Density;
-			outMetrics.WidthPixels = metrics.WidthPixels;
-			outMetrics.HeightPixels = metrics.HeightPixels;
-		}
 		public void GetSize(Point outSize) { outSize.X = Android.Content.Res.Resources.App.DisplayMetrics.WidthPixels; outSize.Y = Android.Content.Res.Resources.App.DisplayMetrics.HeightPixels; }
 		public SurfaceOrientation Rotation => SurfaceOrientation.Rotation0;
 	}
@@ -711,15 +581,9 @@ namespace Android.Views
 
 namespace Android.Views.Animations
 {
-	/// <summary>Animations end at once: their listener hears the start and the end.</summary>
+	/// <summary>Animations end at once: the start and end events run.</summary>
 	public class Animation : Java.Lang.Object
 	{
-		public interface IAnimationListener
-		{
-			void OnAnimationStart(Animation animation);
-			void OnAnimationEnd(Animation animation);
-			void OnAnimationRepeat(Animation animation);
-		}
 		public class AnimationStartEventArgs : EventArgs
 		{
 			public AnimationStartEventArgs(Animation animation) { Animation = animation; }
@@ -733,24 +597,18 @@ namespace Android.Views.Animations
 		}
 
 		public long Duration { get; set; }
-		public bool FillAfter { get; set; }
 		public int RepeatCount { get; set; }
 		public event EventHandler<AnimationStartEventArgs> AnimationStart;
 		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
-		private IAnimationListener _Listener;
-		public void SetAnimationListener(IAnimationListener listener) => _Listener = listener;
 		internal void Run(View view)
 		{
-			_Listener?.OnAnimationStart(this);
 			AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
 			view.Post(() =>
 			{
-				_Listener?.OnAnimationEnd(this);
 				AnimationEnd?.Invoke(this, new AnimationEndEventArgs(this));
 			});
 		}
 	}
-
 
 	public static class AnimationUtils
 	{

@@ -26,24 +26,11 @@ namespace Android.Webkit
 
 	public enum PluginState { On = 0, OnDemand = 1, Off = 2 }
 
-	public enum CacheModes { Default = -1, NoCache = 2, CacheElseNetwork = 1 }
-
 	public class WebSettings : Java.Lang.Object
 	{
 		public bool JavaScriptEnabled { get; set; }
 		public bool DomStorageEnabled { get; set; }
-		public bool LoadWithOverviewMode { get; set; }
-		public bool UseWideViewPort { get; set; }
-		public bool BuiltInZoomControls { get; set; }
-		public bool DisplayZoomControls { get; set; }
-		public bool AllowFileAccess { get; set; }
-		public bool JavaScriptCanOpenWindowsAutomatically { get; set; }
-		public bool SupportMultipleWindows { get; set; }
-		public string UserAgentString { get; set; } = "Mozilla/5.0 (Linux; Android 14) stand-in";
 		public PluginState PluginState { get; set; }
-		public CacheModes CacheMode { get; set; }
-		public string DefaultTextEncodingName { get; set; } = "UTF-8";
-		public void SetSupportZoom(bool support) { }
 	}
 
 	public class WebViewClient : Java.Lang.Object
@@ -59,7 +46,6 @@ namespace Android.Webkit
 	{
 		public abstract class FileChooserParams : Java.Lang.Object
 		{
-			public abstract Intent CreateIntent();
 		}
 
 		public virtual void OnProgressChanged(WebView view, int newProgress) { }
@@ -91,7 +77,6 @@ namespace Android.Webkit
 			Show(_History[^1], false);
 		}
 		public void ClearCache(bool includeDiskFiles) { }
-		public void ClearHistory() => _History.Clear();
 		public void LoadUrl(string url) => Show(url, true);
 		public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
 		{
@@ -99,8 +84,6 @@ namespace Android.Webkit
 			Show(baseUrl ?? "about:blank", true);
 		}
 		public void EvaluateJavascript(string script, IValueCallback resultCallback) => Post(() => resultCallback?.OnReceiveValue(new Java.Lang.String("null")));
-		public void Reload() => Show(Url, false);
-		public void StopLoading() { }
 		public void Destroy() { }
 
 		private void Show(string url, bool addToHistory)
@@ -129,7 +112,6 @@ namespace Android.Webkit
 	public class CookieManager : Java.Lang.Object
 	{
 		public static CookieManager Instance { get; } = new CookieManager();
-		public void RemoveAllCookies(IValueCallback callback) => callback?.OnReceiveValue(new Java.Lang.Boolean(true));
 		public void Flush() { }
 	}
 }

@@ -59,7 +59,6 @@ namespace Android.Widget
 		public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
 		protected LinearLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 		public Orientation Orientation { get; set; }
-		public float WeightSum { get; set; }
 		public void SetGravity(GravityFlags gravity) { }
 	}
 
@@ -72,7 +71,6 @@ namespace Android.Widget
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 			public void AddRule(LayoutRules verb) => _Rules[verb] = -1;
 			public void AddRule(LayoutRules verb, int subject) => _Rules[verb] = subject;
-			public void RemoveRule(LayoutRules verb) => _Rules.Remove(verb);
 		}
 
 		public RelativeLayout(Context context) : base(context) { }
@@ -124,19 +122,7 @@ namespace Android.Widget
 	{
 		public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
 
-		public interface IOnEditorActionListener { bool OnEditorAction(TextView v, Android.Views.InputMethods.ImeAction actionId, KeyEvent e); }
-
-		public class EditorActionEventArgs : EventArgs
-		{
-			public EditorActionEventArgs(bool handled, Android.Views.InputMethods.ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
-			public bool Handled { get; set; }
-			public Android.Views.InputMethods.ImeAction ActionId { get; }
-			public KeyEvent Event { get; }
-		}
-
 		private string _Text = "";
-		private readonly List<ITextWatcher> _Watchers = new List<ITextWatcher>();
-		private IOnEditorActionListener _EditorActionListener;
 
 		public TextView(Context context) : base(context) { }
 		public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -157,28 +143,21 @@ namespace Android.Widget
 				string before = _Text;
 				string after = value ?? "";
 				var beforeArgs = new TextChangedEventArgs(before, 0, before.Length, after.Length);
-				foreach (var watcher in _Watchers.ToList()) watcher.BeforeTextChanged(new Java.Lang.String(before), 0, before.Length, after.Length);
 				BeforeTextChanged?.Invoke(this, beforeArgs);
 				_Text = after;
-				foreach (var watcher in _Watchers.ToList()) watcher.OnTextChanged(new Java.Lang.String(after), 0, before.Length, after.Length);
 				TextChanged?.Invoke(this, new TextChangedEventArgs(after, 0, before.Length, after.Length));
 				var editable = new Editable(after);
-				foreach (var watcher in _Watchers.ToList()) watcher.AfterTextChanged(editable);
 				AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
 			}
 		}
 
-		public Java.Lang.ICharSequence TextFormatted { get => new Java.Lang.String(Text); set => Text = value?.ToString(); }
-		public IEditable EditableText => new Editable(Text);
 		public int Length() => Text.Length;
 		public void SetText(string text, BufferType type) => Text = text;
 		public void SetText(int resid) => Text = Context.GetString(resid);
 		public void SetText(Java.Lang.ICharSequence text, BufferType type) => Text = text?.ToString();
 		public void Append(string text) => Text += text;
 		public string Hint { get; set; }
-		public Java.Lang.ICharSequence HintFormatted { get => Hint == null ? null : new Java.Lang.String(Hint); set => Hint = value?.ToString(); }
 		private Java.Lang.ICharSequence _Error;
-		public Java.Lang.ICharSequence ErrorFormatted { get => _Error; set => SetError(value, null); }
 		public string Error { get => _Error?.ToString(); set => SetError(value == null ? null : new Java.Lang.String(value), null); }
 		public virtual void SetError(Java.Lang.ICharSequence error, Android.Graphics.Drawables.Drawable icon) => _Error = error;
 		public void SetError(string error, Android.Graphics.Drawables.Drawable icon) => SetError(error == null ? null : new Java.Lang.String(error), icon);
@@ -187,41 +166,21 @@ namespace Android.Widget
 		public Color CurrentTextColor { get; private set; } = Color.Black;
 		public void SetTextColor(Color color) => CurrentTextColor = color;
 		public void SetTextColor(Android.Content.Res.ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
-		public void SetHintTextColor(Color color) { }
 		public Typeface Typeface { get; set; } = Typeface.Default;
 		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
 		public GravityFlags Gravity { get; set; }
 		public InputTypes InputType { get; set; }
-		public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
 		public PaintFlags PaintFlags { get; set; }
 		public Paint Paint { get; } = new Paint();
 		public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
-		public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
 		public Android.Content.Res.ColorStateList BackgroundTintList { get; set; }
-		public int LineCount => Text.Split('\n').Length;
-		public void SetSingleLine(bool singleLine) { }
-		public void SetMaxLines(int maxLines) { }
-		public void SetLines(int lines) { }
 		public virtual void SetCompoundDrawables(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom) { }
 		public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
 		public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom) { }
-		public void SetTextAppearance(int resId) { }
-		public void SetTextIsSelectable(bool selectable) { }
 
 		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
 		public event EventHandler<TextChangedEventArgs> TextChanged;
 		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-		public event EventHandler<EditorActionEventArgs> EditorAction;
-		public void AddTextChangedListener(ITextWatcher watcher) => _Watchers.Add(watcher);
-		public void RemoveTextChangedListener(ITextWatcher watcher) => _Watchers.Remove(watcher);
-		public void SetOnEditorActionListener(IOnEditorActionListener l) => _EditorActionListener = l;
-
-		/// <summary>The input method's action key on this text (Done, Next, ...).</summary>
-		public void OnEditorAction(Android.Views.InputMethods.ImeAction actionCode)
-		{
-			if (_EditorActionListener != null && _EditorActionListener.OnEditorAction(this, actionCode, null)) return;
-			EditorAction?.Invoke(this, new EditorActionEventArgs(true, actionCode, null));
-		}
 	}
 
 	public class EditText : TextView
@@ -255,8 +214,6 @@ namespace Android.Widget
 
 	public class CompoundButton : Button
 	{
-		public interface IOnCheckedChangeListener { void OnCheckedChanged(CompoundButton buttonView, bool isChecked); }
-
 		public class CheckedChangeEventArgs : EventArgs
 		{
 			public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
@@ -264,7 +221,6 @@ namespace Android.Widget
 		}
 
 		private bool _Checked;
-		private IOnCheckedChangeListener _Listener;
 
 		public CompoundButton(Context context) : base(context) { }
 		public CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { _Checked = attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "checked") == "true"; }
@@ -279,7 +235,6 @@ namespace Android.Widget
 			{
 				if (_Checked == value) return;
 				_Checked = value;
-				_Listener?.OnCheckedChanged(this, value);
 				CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
 				CheckedStateChanged(value);
 			}
@@ -287,7 +242,6 @@ namespace Android.Widget
 
 		private protected virtual void CheckedStateChanged(bool isChecked) { }
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-		public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener) => _Listener = listener;
 		public virtual void Toggle() => Checked = !Checked;
 		private protected override void OnClicked() => Toggle();
 		public Android.Content.Res.ColorStateList ButtonTintList { get; set; }
@@ -326,22 +280,17 @@ namespace Android.Widget
 
 	public class RadioGroup : LinearLayout
 	{
-		public interface IOnCheckedChangeListener { void OnCheckedChanged(RadioGroup group, int checkedId); }
-
 		public class CheckedChangeEventArgs : EventArgs
 		{
 			public CheckedChangeEventArgs(int checkedId) { CheckedId = checkedId; }
 			public int CheckedId { get; }
 		}
 
-		private IOnCheckedChangeListener _Listener;
-
 		public RadioGroup(Context context) : base(context) { }
 		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public int CheckedRadioButtonId { get; private set; } = -1;
 		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-		public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener) => _Listener = listener;
 
 		public override void AddView(View child, int index)
 		{
@@ -374,15 +323,12 @@ namespace Android.Widget
 		{
 			if (CheckedRadioButtonId == id) return;
 			CheckedRadioButtonId = id;
-			_Listener?.OnCheckedChanged(this, id);
 			CheckedChange?.Invoke(this, new CheckedChangeEventArgs(id));
 		}
 	}
 
 	public class ImageView : View
 	{
-		public enum ScaleType { Center, CenterCrop, CenterInside, FitCenter, FitEnd, FitStart, FitXy, Matrix }
-
 		public ImageView(Context context) : base(context) { }
 		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
@@ -392,13 +338,8 @@ namespace Android.Widget
 		public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
 		public void SetImageResource(int resId) => Drawable = resId == 0 ? null : Resources.GetDrawable(resId, null);
 		public void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new Android.Graphics.Drawables.BitmapDrawable(Resources, bm);
-		public virtual void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable) => Drawable = drawable;
 		public void SetColorFilter(Color color) { }
 		public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
-		public void SetScaleType(ScaleType scaleType) { }
-		public void SetAdjustViewBounds(bool adjustViewBounds) { }
-		public Android.Content.Res.ColorStateList ImageTintList { get; set; }
-		public int ImageAlpha { get; set; } = 255;
 	}
 
 	public class ImageButton : ImageView
@@ -429,12 +370,8 @@ namespace Android.Widget
 		public virtual int Progress { get => _Progress; set => SetProgress(value, false); }
 		public int Min { get => _Min; set { _Min = value; if (_Max < value) _Max = value; if (_Progress < value) Progress = value; } }
 		public int Max { get => _Max; set { _Max = Math.Max(value, _Min); if (_Progress > _Max) Progress = _Max; } }
-		public int SecondaryProgress { get; set; }
 		public bool Indeterminate { get; set; }
-		public Android.Graphics.Drawables.Drawable ProgressDrawable { get; set; }
-		public Android.Content.Res.ColorStateList ProgressTintList { get; set; }
 		public void SetProgress(int progress, bool animate) => SetProgressInternal(progress, false);
-		public void IncrementProgressBy(int diff) => Progress += diff;
 
 		private protected virtual void SetProgressInternal(int progress, bool fromUser)
 		{
@@ -452,18 +389,10 @@ namespace Android.Widget
 		public AbsSeekBar(Context context) : base(context) { }
 		public AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		protected AbsSeekBar(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-		public Android.Graphics.Drawables.Drawable Thumb { get; set; }
 	}
 
 	public class SeekBar : AbsSeekBar
 	{
-		public interface IOnSeekBarChangeListener
-		{
-			void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser);
-			void OnStartTrackingTouch(SeekBar seekBar);
-			void OnStopTrackingTouch(SeekBar seekBar);
-		}
-
 		public class ProgressChangedEventArgs : EventArgs
 		{
 			public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
@@ -472,19 +401,11 @@ namespace Android.Widget
 			public bool FromUser { get; }
 		}
 
-		public class StartTrackingTouchEventArgs : EventArgs
-		{
-			public StartTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
-			public SeekBar SeekBar { get; }
-		}
-
 		public class StopTrackingTouchEventArgs : EventArgs
 		{
 			public StopTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
 			public SeekBar SeekBar { get; }
 		}
-
-		private IOnSeekBarChangeListener _Listener;
 
 		public SeekBar(Context context) : base(context) { }
 		public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -492,31 +413,23 @@ namespace Android.Widget
 		protected SeekBar(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
-		public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
 		public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
-		public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => _Listener = l;
 
-		/// <summary>The user drags the thumb to a progress: tracking starts, the progress changes from the user, tracking stops.</summary>
+		/// <summary>The user drags the thumb to a progress: the progress changes from the user, then tracking stops.</summary>
 		public void Drag(int progress)
 		{
-			_Listener?.OnStartTrackingTouch(this);
-			StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
 			SetProgressInternal(progress, true);
-			_Listener?.OnStopTrackingTouch(this);
 			StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
 		}
 
 		private protected override void ProgressRefresh(int progress, bool fromUser)
 		{
-			_Listener?.OnProgressChanged(this, progress, fromUser);
 			ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, fromUser));
 		}
 	}
 
 	public class NumberPicker : LinearLayout
 	{
-		public interface IFormatter { string Format(int value); }
-
 		public class ValueChangeEventArgs : EventArgs
 		{
 			public ValueChangeEventArgs(int oldVal, int newVal) { OldVal = oldVal; NewVal = newVal; }
@@ -554,7 +467,6 @@ namespace Android.Widget
 		}
 		private string[] _DisplayedValues;
 		public void SetDisplayedValues(string[] displayedValues) => DisplayedValues = displayedValues;
-		public void SetFormatter(IFormatter formatter) { }
 		public event EventHandler<ValueChangeEventArgs> ValueChanged;
 
 		/// <summary>The user turns the wheel to a value; the listeners hear the change.</summary>
@@ -586,7 +498,6 @@ namespace Android.Widget
 		public abstract Java.Lang.Object GetItem(int position);
 		public abstract long GetItemId(int position);
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
-		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
 		public event EventHandler DataSetChanged;
 		public void NotifyDataSetChanged() => DataSetChanged?.Invoke(this, EventArgs.Empty);
 	}
@@ -610,11 +521,8 @@ namespace Android.Widget
 		public override int Count => _Items.Count;
 		public override T this[int position] => _Items[position];
 		public override long GetItemId(int position) => position;
-		public int GetPosition(T item) => _Items.IndexOf(item);
 		public void Add(T item) { _Items.Add(item); NotifyDataSetChanged(); }
-		public void AddAll(ICollection<T> items) { _Items.AddRange(items); NotifyDataSetChanged(); }
 		public void Clear() { _Items.Clear(); NotifyDataSetChanged(); }
-		public void SetDropDownViewResource(int resource) { }
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
 			var view = convertView as TextView ?? new TextView(_Context);
@@ -633,14 +541,6 @@ namespace Android.Widget
 
 	public abstract class AdapterView : ViewGroup
 	{
-		public interface IOnItemSelectedListener
-		{
-			void OnItemSelected(AdapterView parent, View view, int position, long id);
-			void OnNothingSelected(AdapterView parent);
-		}
-
-		public interface IOnItemClickListener { void OnItemClick(AdapterView parent, View view, int position, long id); }
-
 		public class ItemSelectedEventArgs : EventArgs
 		{
 			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
@@ -655,31 +555,19 @@ namespace Android.Widget
 			public ItemClickEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
 		}
 
-		public class NothingSelectedEventArgs : EventArgs { }
-
 		protected AdapterView(Context context) : base(context) { }
 		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
-		public event EventHandler<NothingSelectedEventArgs> NothingSelected;
 		public event EventHandler<ItemClickEventArgs> ItemClick;
-		private IOnItemSelectedListener _SelectedListener;
-		private IOnItemClickListener _ClickListener;
-		public IOnItemSelectedListener OnItemSelectedListener { get => _SelectedListener; set => _SelectedListener = value; }
-		public IOnItemClickListener OnItemClickListener { get => _ClickListener; set => _ClickListener = value; }
-		public void SetOnItemSelectedListener(IOnItemSelectedListener listener) => _SelectedListener = listener;
-		public void SetOnItemClickListener(IOnItemClickListener listener) => _ClickListener = listener;
 		public int SelectedItemPosition { get; private set; } = -1;
 		internal abstract IAdapter RawAdapter { get; }
-		public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 && RawAdapter != null && SelectedItemPosition < RawAdapter.Count ? RawAdapter.GetItem(SelectedItemPosition) : null;
 		public int Count => RawAdapter?.Count ?? 0;
-		public Java.Lang.Object GetItemAtPosition(int position) => RawAdapter?.GetItem(position);
 
-		/// <summary>Selects an item; a new selection reaches the listener and the ItemSelected event.</summary>
+		/// <summary>Selects an item; a new selection reaches the ItemSelected event.</summary>
 		public void SetSelection(int position)
 		{
 			if (RawAdapter == null || position == SelectedItemPosition || position < 0 || position >= RawAdapter.Count) return;
 			SelectedItemPosition = position;
-			_SelectedListener?.OnItemSelected(this, null, position, position);
 			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, position, position));
 		}
 
@@ -691,9 +579,9 @@ namespace Android.Widget
 			if (this is Spinner && RawAdapter?.Count > 0) SetSelection(0);
 		}
 
+		/// <summary>The user clicks an item.</summary>
 		public bool PerformItemClick(View view, int position, long id)
 		{
-			_ClickListener?.OnItemClick(this, view, position, id);
 			ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
 			return true;
 		}
@@ -733,7 +621,6 @@ namespace Android.Widget
 		public ViewFlipper(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public int DisplayedChild { get; set; }
 		public void ShowNext() => DisplayedChild = ChildCount == 0 ? 0 : (DisplayedChild + 1) % ChildCount;
-		public void ShowPrevious() => DisplayedChild = ChildCount == 0 ? 0 : (DisplayedChild + ChildCount - 1) % ChildCount;
 	}
 
 	public class PopupMenu : Java.Lang.Object

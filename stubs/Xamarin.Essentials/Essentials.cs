@@ -172,7 +172,6 @@ namespace Microsoft.Maui.Authentication
 		public WebAuthenticatorResult(IDictionary<string, string> properties) { Properties = properties; }
 		public IDictionary<string, string> Properties { get; }
 		public string AccessToken => Properties.TryGetValue("access_token", out var value) ? value : null;
-		public string IdToken => Properties.TryGetValue("id_token", out var value) ? value : null;
 		public string Get(string key) => Properties.TryGetValue(key, out var value) ? value : null;
 	}
 
