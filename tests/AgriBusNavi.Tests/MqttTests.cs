@@ -1,6 +1,7 @@
 using System.Security.Cryptography.X509Certificates;
 using Aid.AgriBusConnect;
 using Aid.GeoInfo;
+using AgriBusConnect.Stubs;
 using Newtonsoft.Json.Linq;
 using Stubs.Servers;
 using Xunit;
@@ -8,27 +9,28 @@ using Xunit;
 namespace AgriBusNavi.Tests
 {
     /// <summary>The vehicle position published over MQTT as the service does it, to a loopback broker.</summary>
-    public class MqttTests
+    public class MqttTests : IDisposable
     {
-        /// <summary>Until ConnectSession is in the build: the session's members that the service's publishing reads.</summary>
-        private class OnlineSession : IConnectSession
-        {
-            public NetworkStatusEnum NetworkStatus => NetworkStatusEnum.Online;
-            public string CurrentRegion => "jp";
-            public bool IsSignedIn { get; set; } = true;
-            public string CurrentUsername => IsSignedIn ? "user-1" : string.Empty;
-            public string DeviceId => "device-1";
-            public void SignOut() { IsSignedIn = false; }
-        }
-
-        private readonly OnlineSession Session = new OnlineSession();
+        private readonly AccountServer Server = new AccountServer().Start();
+        private readonly ConnectSession Session;
         private readonly GeoPoint Position = new GeoPoint(35.6812, 139.7671, 40.0);
 
         public MqttTests()
         {
+            Session = new ConnectSession(new Android.App.Application());
+            Session.ManagerClient.BaseUrl = Server.BaseUrl;
+            Session.SignOut();
+            Server.AddAccount("farmer@field.example", "right-pass");
+            Session.SignIn("farmer@field.example", "right-pass");
             // The service's InitMqttClient; the setting then points the client at this machine.
             MQTTConfig.Init(MQTTConfig.Environment.Production, Session, Guid.NewGuid().ToString());
             MQTTConfig.Instance.AwsIotEndpoint = "127.0.0.1";
+        }
+
+        public void Dispose()
+        {
+            Session.SignOut();
+            Server.Dispose();
         }
 
         private static MqttBroker StartBroker(int port = 0)
@@ -82,7 +84,8 @@ namespace AgriBusNavi.Tests
             Assert.Equal(2, messages.Length);
 
             // Signed in: the user's topic, the position and heading as they are
-            Assert.Equal("navi/geo_point/" + username + "/" + Session.DeviceId, messages[0].Key);
+            Assert.Equal("navi/geo_point/" + Server.Accounts[0].Username + "/" + Session.DeviceId, messages[0].Key);
+            Assert.Equal(Server.Accounts[0].Username, username);
             var signedIn = JObject.Parse(messages[0].Value);
             Assert.Equal(username, (string)signedIn["username"]);
             Assert.Equal(35.6812, (double)signedIn["geo_point"]["lat_lon_point"]["lat"], 6);
