@@ -149,5 +149,29 @@ namespace AgriBusNavi.Tests
             Assert.Equal(new[] { RefLineItem.RefLineTypeEnum.Straight, RefLineItem.RefLineTypeEnum.Robot },
                 storage.RefLineItemHandler.List.CreateFilteredList().List.Select(r => r.RefLineType).OrderBy(t => t));
         }
+
+        [Fact]
+        public void SettingsAreKeptAcrossRestartsAndMovedToTheCurrentVersion()
+        {
+            var storage = Restart();
+            var vehicle = new VehicleSettingsItem(false) { WheelBase = 2.4 };
+            storage.VehicleSettingsItemHandler.Add(vehicle);
+            storage.ImplementSettingsItemHandler.Add(new ImplementSettingsItem(false));
+            vehicle.WheelBase = 2.6;
+            vehicle.SetModified();
+            storage.SaveAllSettings();
+
+            storage = Restart();
+            storage.LoadAllSettings();
+            storage.OnVersionChanged(300);
+            storage.SaveAllSettings();
+            Assert.Single(storage.ImplementSettingsItemHandler.List.CreateFilteredList().List);
+
+            storage = Restart();
+            storage.LoadAllSettings();
+            var loaded = Assert.Single(storage.VehicleSettingsItemHandler.List.CreateFilteredList().List);
+            Assert.Equal(2.6, loaded.WheelBase);
+            Assert.Equal(300, loaded.VersionCode);
+        }
     }
 }
