@@ -56,13 +56,10 @@ namespace Android.OS
 	public sealed class Message : Java.Lang.Object
 	{
 		public int What;
-		public int Arg1;
-		public int Arg2;
 		public Java.Lang.Object Obj;
 		public Handler Target { get; internal set; }
 		public Bundle Data { get; set; } = new Bundle();
 		public static Message Obtain() => new Message();
-		public void SendToTarget() => Target.SendMessage(this);
 	}
 
 	/// <summary>A message loop on one thread. The main looper's thread starts on first use and stands for the UI thread.</summary>
@@ -90,7 +87,7 @@ namespace Android.OS
 			lock (_Queue)
 			{
 				long id = ++_Sequence;
-				_Queue.Add((Environment.TickCount64 + Math.Max(0, delayMillis), id), action);
+				_Queue.Add((System.Environment.TickCount64 + Math.Max(0, delayMillis), id), action);
 				Monitor.PulseAll(_Queue);
 				return id;
 			}
@@ -126,9 +123,9 @@ namespace Android.OS
 				Action next;
 				lock (_Queue)
 				{
-					while (_Queue.Count == 0 || _Queue.Keys[0].Item1 > Environment.TickCount64)
+					while (_Queue.Count == 0 || _Queue.Keys[0].Item1 > System.Environment.TickCount64)
 					{
-						Monitor.Wait(_Queue, _Queue.Count == 0 ? Timeout.Infinite : (int)Math.Max(1, _Queue.Keys[0].Item1 - Environment.TickCount64));
+						Monitor.Wait(_Queue, _Queue.Count == 0 ? Timeout.Infinite : (int)Math.Max(1, _Queue.Keys[0].Item1 - System.Environment.TickCount64));
 					}
 					next = _Queue.Values[0];
 					_Queue.RemoveAt(0);
@@ -163,12 +160,10 @@ namespace Android.OS
 		public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) => Enqueue(new Entry { Owner = this, Runnable = runnable }, delayMillis);
 		public void RemoveCallbacks(Java.Lang.IRunnable runnable) => _Looper.Remove(a => a.Target is Entry e && e.Owner == this && e.Runnable == runnable);
 		public void RemoveCallbacks(Action action) => _Looper.Remove(a => a.Target is Entry e && e.Owner == this && e.Action == action);
-		public void RemoveCallbacksAndMessages(Java.Lang.Object token) => _Looper.Remove(a => a.Target is Entry e && e.Owner == this);
 		public Message ObtainMessage() => new Message { Target = this };
 		public Message ObtainMessage(int what) => new Message { Target = this, What = what };
 		public Message ObtainMessage(int what, Java.Lang.Object obj) => new Message { Target = this, What = what, Obj = obj };
 		public bool SendMessage(Message msg) => SendMessageDelayed(msg, 0);
-		public bool SendEmptyMessage(int what) => SendMessage(ObtainMessage(what));
 		public bool SendMessageDelayed(Message msg, long delayMillis)
 		{
 			msg.Target = this;
@@ -196,16 +191,26 @@ namespace Android.OS
 		}
 	}
 
-	public static class SystemClock
+	/// <summary>The external storage is a folder of the app's data folder, always mounted.</summary>
+	public static class Environment
 	{
-		public static long ElapsedRealtime() => Environment.TickCount64;
-		public static long UptimeMillis() => Environment.TickCount64;
-		public static void Sleep(long ms) => Thread.Sleep((int)ms);
+		public const string MediaMounted = "mounted";
+		public const string DirectoryDocuments = "Documents";
+		public static string ExternalStorageState => MediaMounted;
+		public static Java.IO.File ExternalStorageDirectory
+		{
+			get
+			{
+				string path = System.IO.Path.Combine(Android.Content.Context.DataRoot, "external", "storage");
+				System.IO.Directory.CreateDirectory(path);
+				return new Java.IO.File(path);
+			}
+		}
 	}
 
 	public static class Process
 	{
-		public static int MyPid() => Environment.ProcessId;
-		public static void KillProcess(int pid) => Environment.Exit(0);
+		public static int MyPid() => System.Environment.ProcessId;
+		public static void KillProcess(int pid) => System.Environment.Exit(0);
 	}
 }

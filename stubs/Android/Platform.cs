@@ -20,7 +20,6 @@ namespace Android.Locations
 		public double Longitude { get; set; }
 		public double Altitude { get; set; }
 		public float Accuracy { get; set; }
-		public float Bearing { get; set; }
 		public float Speed { get; set; }
 		public long Time { get; set; }
 		public Bundle Extras { get; set; }
@@ -61,7 +60,6 @@ namespace Android.Locations
 	public class LocationManager : Java.Lang.Object
 	{
 		public const string GpsProvider = "gps";
-		public const string NetworkProvider = "network";
 
 		private static readonly List<object> _Listeners = new List<object>();
 
@@ -70,12 +68,10 @@ namespace Android.Locations
 
 		public IList<string> AllProviders => new List<string> { GpsProvider };
 		public bool IsProviderEnabled(string provider) => provider == GpsProvider;
-		public Location GetLastKnownLocation(string provider) => LastFix;
 		public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener) { lock (_Listeners) _Listeners.Add(listener); }
 		public void RemoveUpdates(ILocationListener listener) { lock (_Listeners) _Listeners.Remove(listener); }
 		public bool AddNmeaListener(IOnNmeaMessageListener listener, Handler handler) { lock (_Listeners) _Listeners.Add(listener); return true; }
 		public bool AddNmeaListener(GpsStatus.INmeaListener listener) { lock (_Listeners) _Listeners.Add(listener); return true; }
-		public void RemoveNmeaListener(IOnNmeaMessageListener listener) { lock (_Listeners) _Listeners.Remove(listener); }
 
 		/// <summary>Host side: the receiver reports a sentence and, for a position sentence, a fix, on the main looper.</summary>
 		public static void Report(string nmea, Location location)
@@ -129,7 +125,6 @@ namespace Android.Hardware
 	public class SensorManager : Java.Lang.Object
 	{
 		public IList<Sensor> GetSensorList(SensorType type) => new List<Sensor>();
-		public Sensor GetDefaultSensor(SensorType type) => null;
 		public bool RegisterListener(ISensorEventListener listener, Sensor sensor, SensorDelay rate) => false;
 		public void UnregisterListener(ISensorEventListener listener) { }
 	}
@@ -154,7 +149,6 @@ namespace Android.Media
 		public bool Looping { get; set; }
 		public event EventHandler Completion;
 		public void SetOnCompletionListener(IOnCompletionListener listener) => _Listener = listener;
-		public void SetVolume(float leftVolume, float rightVolume) { }
 		public void Start()
 		{
 			IsPlaying = !Looping;
@@ -172,9 +166,6 @@ namespace Android.Media
 
 	public class AudioManager : Java.Lang.Object
 	{
-		public int GetStreamVolume(Stream streamType) => 0;
-		public int GetStreamMaxVolume(Stream streamType) => 15;
-		public void SetStreamVolume(Stream streamType, int index, int flags) { }
 	}
 }
 
@@ -182,43 +173,37 @@ namespace Android.OS
 {
 	public class VibrationEffect : Java.Lang.Object
 	{
-		public const int DefaultAmplitude = -1;
 		public static VibrationEffect CreateOneShot(long milliseconds, int amplitude) => new VibrationEffect();
 	}
 
 	/// <summary>There is nothing to vibrate here.</summary>
 	public class Vibrator : Java.Lang.Object
 	{
-		public bool HasVibrator => false;
 		public void Vibrate(long milliseconds) { }
 		public void Vibrate(VibrationEffect vibe) { }
 		public void Cancel() { }
 	}
-
-	[Flags]
-	public enum WakeLockFlags { Partial = 1, ScreenDim = 6, ScreenBright = 10, Full = 26 }
 
 	public class PowerManager : Java.Lang.Object
 	{
 		public class WakeLock : Java.Lang.Object
 		{
 			public bool IsHeld { get; private set; }
-			public void Acquire() => IsHeld = true;
 			public void Release() => IsHeld = false;
 		}
-
-		public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag) => new WakeLock();
-		public bool IsInteractive => true;
 	}
 
 	/// <summary>The deprecated AsyncTask: the work runs on the thread pool, then the result on the main looper.</summary>
-	public abstract class AsyncTask<TParams, TProgress, TResult> : Java.Lang.Object
+	public abstract class AsyncTask : Java.Lang.Object
+	{
+		protected virtual void OnProgressUpdate(params Java.Lang.Object[] values) { }
+	}
+
+	public abstract class AsyncTask<TParams, TProgress, TResult> : AsyncTask
 	{
 		protected abstract TResult RunInBackground(params TParams[] @params);
 		protected virtual void OnPreExecute() { }
 		protected virtual void OnPostExecute(TResult result) { }
-		protected virtual void OnProgressUpdate(params TProgress[] values) { }
-		protected void PublishProgress(params TProgress[] values) => Looper.MainLooper.Post(() => OnProgressUpdate(values), 0);
 		public AsyncTask<TParams, TProgress, TResult> Execute(params TParams[] @params)
 		{
 			OnPreExecute();
@@ -278,10 +263,6 @@ namespace Android.Animation
 
 namespace Android.Views.Animations
 {
-	public class LinearInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator { }
-
-	public class AccelerateDecelerateInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator { }
-
 	public class DecelerateInterpolator : Java.Lang.Object, Android.Animation.ITimeInterpolator { }
 }
 
@@ -338,25 +319,75 @@ namespace Android.Accounts
 	public abstract class AbstractAccountAuthenticator : Java.Lang.Object
 	{
 		protected AbstractAccountAuthenticator(Context context) { }
+		public abstract Bundle AddAccount(AccountAuthenticatorResponse response, string accountType, string authTokenType, string[] requiredFeatures, Bundle options);
+		public virtual Bundle GetAccountRemovalAllowed(AccountAuthenticatorResponse response, Account account) { var result = new Bundle(); result.PutBoolean("booleanResult", true); return result; }
+		public abstract Bundle GetAuthToken(AccountAuthenticatorResponse response, Account account, string authTokenType, Bundle options);
+		public abstract Bundle ConfirmCredentials(AccountAuthenticatorResponse response, Account account, Bundle options);
+		public abstract Bundle EditProperties(AccountAuthenticatorResponse response, string accountType);
 		public abstract string GetAuthTokenLabel(string authTokenType);
+		public abstract Bundle HasFeatures(AccountAuthenticatorResponse response, Account account, string[] features);
+		public abstract Bundle UpdateCredentials(AccountAuthenticatorResponse response, Account account, string authTokenType, Bundle options);
 	}
 
-	/// <summary>The device's accounts, kept with the app's data.</summary>
+	/// <summary>The device's accounts, kept in a file of the app's data folder so that they outlive a restart.</summary>
 	public class AccountManager : Java.Lang.Object
 	{
-		private static readonly Dictionary<(string, string), (string Password, Dictionary<string, string> Data, Dictionary<string, string> Tokens)> _Accounts = new Dictionary<(string, string), (string, Dictionary<string, string>, Dictionary<string, string>)>();
-		public static AccountManager Get(Context context) => new AccountManager();
-		public Account[] GetAccountsByType(string type) { lock (_Accounts) return _Accounts.Keys.Where(k => k.Item2 == type).Select(k => new Account(k.Item1, k.Item2)).ToArray(); }
-		public bool AddAccountExplicitly(Account account, string password, Bundle userdata)
+		private sealed class Entry
 		{
-			lock (_Accounts) return _Accounts.TryAdd((account.Name, account.Type), (password, new Dictionary<string, string>(), new Dictionary<string, string>()));
+			public string Name { get; set; }
+			public string Type { get; set; }
+			public string Password { get; set; }
+			public Dictionary<string, string> Data { get; set; } = new Dictionary<string, string>();
+			public Dictionary<string, string> Tokens { get; set; } = new Dictionary<string, string>();
 		}
-		public string GetUserData(Account account, string key) { lock (_Accounts) return _Accounts.TryGetValue((account.Name, account.Type), out var a) && a.Data.TryGetValue(key, out var v) ? v : null; }
-		public void SetUserData(Account account, string key, string value) { lock (_Accounts) if (_Accounts.TryGetValue((account.Name, account.Type), out var a)) a.Data[key] = value; }
-		public string PeekAuthToken(Account account, string authTokenType) { lock (_Accounts) return _Accounts.TryGetValue((account.Name, account.Type), out var a) && a.Tokens.TryGetValue(authTokenType, out var v) ? v : null; }
-		public void SetAuthToken(Account account, string authTokenType, string authToken) { lock (_Accounts) if (_Accounts.TryGetValue((account.Name, account.Type), out var a)) a.Tokens[authTokenType] = authToken; }
-		public string GetPassword(Account account) { lock (_Accounts) return _Accounts.TryGetValue((account.Name, account.Type), out var a) ? a.Password : null; }
-		public bool RemoveAccountExplicitly(Account account) { lock (_Accounts) return _Accounts.Remove((account.Name, account.Type)); }
+
+		private static readonly object _Lock = new object();
+		private static string FilePath => System.IO.Path.Combine(Context.DataRoot, "accounts.json");
+
+		private static List<Entry> Load() => System.IO.File.Exists(FilePath) ? System.Text.Json.JsonSerializer.Deserialize<List<Entry>>(System.IO.File.ReadAllText(FilePath)) : new List<Entry>();
+
+		private static void Save(List<Entry> entries)
+		{
+			System.IO.Directory.CreateDirectory(Context.DataRoot);
+			System.IO.File.WriteAllText(FilePath, System.Text.Json.JsonSerializer.Serialize(entries));
+		}
+
+		private static T Change<T>(Func<List<Entry>, T> change)
+		{
+			lock (_Lock)
+			{
+				var entries = Load();
+				T result = change(entries);
+				Save(entries);
+				return result;
+			}
+		}
+
+		private static Entry Find(List<Entry> entries, Account account) => entries.FirstOrDefault(e => e.Name == account.Name && e.Type == account.Type);
+
+		public static AccountManager Get(Context context) => new AccountManager();
+		public Account[] GetAccountsByType(string type) { lock (_Lock) return Load().Where(e => e.Type == type).Select(e => new Account(e.Name, e.Type)).ToArray(); }
+		public bool AddAccountExplicitly(Account account, string password, Bundle userdata) => Change(entries =>
+		{
+			if (Find(entries, account) != null) return false;
+			entries.Add(new Entry { Name = account.Name, Type = account.Type, Password = password });
+			return true;
+		});
+		public bool RemoveAccountExplicitly(Account account) => Change(entries => entries.RemoveAll(e => e.Name == account.Name && e.Type == account.Type) > 0);
+		public string GetUserData(Account account, string key) { lock (_Lock) return Find(Load(), account)?.Data.GetValueOrDefault(key); }
+		public void SetUserData(Account account, string key, string value) => Change(entries => { var e = Find(entries, account); if (e != null) e.Data[key] = value; return 0; });
+		public string PeekAuthToken(Account account, string authTokenType) { lock (_Lock) return Find(Load(), account)?.Tokens.GetValueOrDefault(authTokenType); }
+		public void SetAuthToken(Account account, string authTokenType, string authToken) => Change(entries => { var e = Find(entries, account); if (e != null) e.Tokens[authTokenType] = authToken; return 0; });
+
+		/// <summary>Forgets the token wherever an account of the type holds it.</summary>
+		public void InvalidateAuthToken(string accountType, string authToken) => Change(entries =>
+		{
+			foreach (var e in entries.Where(e => e.Type == accountType))
+			{
+				foreach (var key in e.Tokens.Where(t => t.Value == authToken).Select(t => t.Key).ToList()) e.Tokens.Remove(key);
+			}
+			return 0;
+		});
 	}
 }
 
@@ -381,7 +412,6 @@ namespace Android.Icu.Util
 		public static Calendar Instance => new Calendar();
 		public long TimeInMillis { get => new DateTimeOffset(_Time).ToUnixTimeMilliseconds(); set => _Time = DateTimeOffset.FromUnixTimeMilliseconds(value).LocalDateTime; }
 		public Java.Util.Date Time { get => new Java.Util.Date(TimeInMillis); set => TimeInMillis = value.Time; }
-		public int FirstDayOfWeek { get; set; } = 1;
 
 		/// <summary>Months count from 0 and days of the week from Sunday = 1, as on the platform.</summary>
 		public int Get(int field) => field switch
@@ -426,17 +456,16 @@ namespace Android.Net
 
 	public class Network : Java.Lang.Object { }
 
-	/// <summary>This machine is on a wired network with internet.</summary>
+	/// <summary>The device is on Wi-Fi with internet (the app counts only Wi-Fi and cellular networks as online).</summary>
 	public class NetworkCapabilities : Java.Lang.Object
 	{
-		public bool HasTransport(TransportType transportType) => transportType == TransportType.Ethernet;
+		public bool HasTransport(TransportType transportType) => transportType == TransportType.Wifi;
 		public bool HasCapability(NetCapability capability) => true;
 	}
 
 	public class NetworkInfo : Java.Lang.Object
 	{
 		public bool IsConnected => true;
-		public bool IsConnectedOrConnecting => true;
 	}
 
 	public class NetworkRequest : Java.Lang.Object
@@ -444,7 +473,6 @@ namespace Android.Net
 		public class Builder : Java.Lang.Object
 		{
 			public Builder AddCapability(NetCapability capability) => this;
-			public Builder AddTransportType(TransportType transportType) => this;
 			public NetworkRequest Build() => new NetworkRequest();
 		}
 	}
@@ -455,7 +483,6 @@ namespace Android.Net
 		{
 			public virtual void OnAvailable(Network network) { }
 			public virtual void OnLost(Network network) { }
-			public virtual void OnCapabilitiesChanged(Network network, NetworkCapabilities networkCapabilities) { }
 		}
 
 		private static readonly Network _Network = new Network();
@@ -463,7 +490,6 @@ namespace Android.Net
 		public NetworkInfo ActiveNetworkInfo => new NetworkInfo();
 		public NetworkCapabilities GetNetworkCapabilities(Network network) => new NetworkCapabilities();
 		public void RegisterNetworkCallback(NetworkRequest request, NetworkCallback networkCallback) => Looper.MainLooper.Post(() => networkCallback.OnAvailable(_Network), 0);
-		public void RegisterDefaultNetworkCallback(NetworkCallback networkCallback) => Looper.MainLooper.Post(() => networkCallback.OnAvailable(_Network), 0);
 		public void UnregisterNetworkCallback(NetworkCallback networkCallback) { }
 	}
 }
