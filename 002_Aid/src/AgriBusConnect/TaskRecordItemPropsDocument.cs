@@ -1,5 +1,6 @@
 using System;
 using Aid.AgriBusNavi;
+using Connect.Navi.Client.Model;
 using Firebase.Firestore;
 using Java.Util;
 using Newtonsoft.Json;
@@ -39,6 +40,12 @@ namespace Aid.AgriBusConnect
         [JsonProperty("overlapped_area")]
         public double OverlappedArea { get; set; }
 
+        /// <summary>
+        /// 作業の種類
+        /// </summary>
+        [JsonProperty("operation_type")]
+        public RemoteTaskRecordItem.OperationTypeEnum OperationType { get; set; }
+
         [JsonProperty("geo_ref")]
         public string GeoRef { get; set; }
 
@@ -77,6 +84,7 @@ namespace Aid.AgriBusConnect
             map.Put("worked_area_on_started", WorkedAreaOnStarted);
             map.Put("worked_area_on_ended", WorkedAreaOnEnded);
             map.Put("overlapped_area", OverlappedArea);
+            map.Put("operation_type", (int)OperationType);
             map.Put("geo_ref", GeoRef);
             map.Put("field_item_props_ref", FieldItemPropsRef);
             map.Put("shape_min_utm_point", ShapeMinUtmPoint?.ConvertToHashMap());
