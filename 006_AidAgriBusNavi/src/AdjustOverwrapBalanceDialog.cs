@@ -5,11 +5,8 @@ using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Aid.Logging;
 using AndroidX.Fragment.App;
 using AndroidX.AppCompat.App;
-using AidGeoInfoLib;
-using AgriBusAppModelLib;
 
 namespace Aid.AgriBusNavi
 {

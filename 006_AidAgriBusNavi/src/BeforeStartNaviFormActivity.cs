@@ -1,6 +1,5 @@
 using Aid.AgriBusConnect;
 using Aid.GeoInfo;
-using AidIsoNetworkLib;
 using Android.Content;
 using Android.Graphics;
 using Android.Gms.Maps;
@@ -9,15 +8,11 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.App;
-using Connect.Manager.Client.Model;
 using Firebase.Auth;
 using Google.Android.Material.Button;
 using Google.Android.Material.CheckBox;
 using Google.Android.Material.TextField;
 using Microsoft.Maui.Networking;
-using static Aid.AgriBusConnect.RefLineItemPropsDocument;
-using static Aid.AgriBusConnect.TaskRecordItemPropsDocument;
-using static Aid.AgriBusNavi.NaviSounds;
 
 namespace Aid.AgriBusNavi
 {

@@ -1,9 +1,5 @@
 using Aid.AgriBusConnect;
 using Aid.AgriBusNavi;
-using Aid.AgriBusNaviApplication;
-using Aid.AgriBusNaviApplication.AgriBusNaviLibAppModel;
-using Aid.AgriBusNaviApplication.AidStorageLibAppModel;
-using Aid.AgriBusNaviApplication.AidStorageLibAppModel.ActivityParams;
 using Aid.GeoInfo;
 using Aid.Geometry;
 using Aid.Utility;
@@ -18,7 +14,6 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Google.Android.Material.AppBar;
 using Google.Android.Material.Dialog;
 using Google.Android.Material.TextField;
 using Plugin.CurrentActivity;

@@ -1,4 +1,3 @@
-using Android.Annotation;
 using Android.App;
 using Android.Content;
 using Android.Gms.Extensions;
@@ -23,7 +22,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using static Android.Gms.Tasks.Tasks;
 using static Firebase.Firestore.QuerySnapshot;
 
 namespace Aid.AgriBusNavi

@@ -10,7 +10,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.AppCompat.App;
 using Com.Tomergoldst.Tooltips;
 using AndroidX.Fragment.App;
-using AgriBusNavi.Resources.res.layout.CoachMode;
 using Aid.AgriBusConnect.DialogController;
 using Android.Animation;
 

@@ -26,9 +26,7 @@ using AndroidX.Core.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Core.View;
 
-using Google.Android.Material.AppBar;
 using Google.Android.Material.Tabs;
-using Google.Android.Material.BottomNavigation;
 using Google.Android.Material.BottomSheet;
 using Google.Android.Material.Button;
 
@@ -37,52 +35,24 @@ using Newtonsoft.Json;
 using Com.Tomergoldst.Tooltips;
 
 using Aid;
-using Aid.AgriBusNavi.Device;
 using Aid.AgriBusNavi.Guidance;
-using Aid.AgriBusNavi.NaviSettings;
 using Aid.AgriBusNavi.Sync;
 using Aid.AgriBusConnect;
 using Aid.AgriBusConnect.DialogController;
-using Aid.Bluetooth;
-using Aid.Common;
-using Aid.Device;
-using Aid.Device.NMEA;
-using Aid.Device.USB;
-using Aid.Device.WiFi;
-using Aid.Doc.Camera;
-using Aid.Doc.Camera.Scanner;
-using Aid.Geospatial;
 using Aid.GeoInfo;
-using Aid.GeoInfo.Customer;
-using Aid.GeoInfo.Field;
-using Aid.Configuration;
-using Aid.GnssCorrection.LibInfo;
-using Aid.GnssCorrection.Messages.NTRIP;
 using Aid.AgriBusCore;
-using Aid.Unit;
 using Aid.Utility;
-using Aid.Utility.Android;
-using Aid.Utility.Android.Notification;
 
-using Aid.AgriBusConnect.DataExchange;
-using Android.Hardware.Camera2.Params;
 using System.Net.Http;
-using Aid.AgriBusConnect.DataExchange.License;
-using Android.Service.Media;
-using AgGateway.ADAPT.ApplicationDataModel.LogisticalInventory;
 using Plugin.InAppBilling;
 using Android.Runtime;
-using Android.Graphics.Fonts;
 using Android.Gms.Ads;
-using Android.Gms.Ads.Nativead;
 using System.Runtime.Intrinsics.Arm;
 using Android.Media;
 using System.Runtime.Intrinsics.X86;
 using static Android.Content.ClipData;
 using System.Net.Quic;
 using System.Net.Sockets;
-using static Java.Net.Proxy;
-using Android.Hardware.Lights;
 using OpenTK;
 
 namespace Aid.AgriBusNavi

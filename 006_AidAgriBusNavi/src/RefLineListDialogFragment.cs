@@ -19,15 +19,10 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using Firebase.Firestore;
-using Google.Android.Material.BottomNavigation;
-using Aid.ModularComponent;
 using Aid.GeoInfo;
-using Aid.AgriBusNavi.UI;
-using Aid.AgriBusAppModel;
 using AidAgriBusConnect = Aid.AgriBusConnect;
 using Aid.Utility;
 using Aid.AgriBusCore;
-using Aid.ModelIO;
 
 namespace Aid.AgriBusNavi
 {

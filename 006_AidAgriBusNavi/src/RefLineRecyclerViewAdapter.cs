@@ -15,7 +15,6 @@ using Microsoft.AppCenter.Crashes;
 
 using Aid.AgriBusConnect;
 using Aid.GeoInfo;
-using Aid.Navigation;
 
 namespace Aid.AgriBusNavi
 {

@@ -1,4 +1,3 @@
-using Aid.Control;
 using Firebase.Auth;
 using Firebase.Firestore;
 using System.Text;

@@ -6,21 +6,15 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Net.Wifi;
 using Android.Net;
 using Android.Bluetooth;
 using Android.Hardware.Usb;
 using Android.Hardware;
 using static Android.Media.AudioManager;
-using Aid.AgriBusConnectAPI;
-using Aid.AgriBusCruiseControlService;
 using Aid.AgriBusCore;
-using Aid.Settings;
-using Aid.UI;
 using Aid.Utility;
 using Microsoft.AppCenter.Crashes;
 using Handler = Android.OS.Handler;
-using static Aid.Gnss.Correction.CorrectionService;
 using System.Linq;
 
 namespace Aid.AgriBusNavi

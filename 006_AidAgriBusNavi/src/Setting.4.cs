@@ -1,4 +1,3 @@
-using Aid.AgriBusAppModel.Setting;
 using Android.App;
 using Android.Content;
 using Android.OS;

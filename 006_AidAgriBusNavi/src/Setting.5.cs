@@ -1,6 +1,4 @@
 using Aid.AgriBusCore;
-using AidIsoNetworkLib.Network.Utilities;
-using AidUtilityLib;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Widget;

@@ -12,9 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Aid.CHCNAV.IMU.RTK;
 using Android.App;
-using Aid.Conversion;
 using Exception = System.Exception;
 
 namespace Aid.AgriBusNavi

@@ -1,6 +1,4 @@
 using System;
-using Aid.AgGateway.ADAPT.ApplicationDataModel.Equipment;
-using AidIsoNetworkLib;
 using Android.Content;
 using Android.OS;
 using Android.Util;
@@ -9,11 +7,9 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager2.Widget;
 using AndroidX.ViewPager2.Adapter;
-using Aid.BleConnection.Managers;
 using Android.Bluetooth;
 using Android.Views;
 using Android.Graphics;
-using AidUtilityLib;
 using Microsoft.AppCenter.Crashes;
 using AndroidAlertDialog = Android.App.AlertDialog;
 using VideoView = Android.Widget.VideoView;
@@ -25,14 +21,9 @@ using Android.Content.Res;
 using OpenTK.Platform.Android;
 using Android.Content.PM;
 using Android.Provider;
-using AidAutoSteerViewLib;
-using Aid.BleConnection.Enum;
-using Aid.BleConnection.Helpers;
-using AidFormattedDataLib;
 using static Android.Manifest;
 using AlertDialog = Android.App.AlertDialog;
 using Android.Hardware.Usb;
-using static Aid.AgriBusNavi.BleDeviceSearch;
 
 
 namespace Aid.AgriBusNavi

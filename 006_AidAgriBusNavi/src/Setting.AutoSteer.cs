@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Aid.AgriBusCore;
-using Aid.Gnss;
 using Google.Android.Material.Snackbar;
 using static Aid.AgriBusNavi.Setting;
 

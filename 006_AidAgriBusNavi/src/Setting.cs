@@ -7,15 +7,7 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Aid.AgriBusAppModelAPI;
-using Aid.AgriBusAppModelAPI.V2;
-using Aid.AgriBusAppModelLib;
 using Aid.AgriBusCore;
-using Aid.AgriBusCore.Common;
-using Aid.AgriBusDevice.Usb;
-using Aid.AgriBusDevice.Bluetooth;
-using Aid.AgriBusDevice.Tcp;
-using Aid.AgriBusDevice.Ntrip;
 using Aid.Geometry;
 using Aid.Utility;
 using AndroidX.AppCompat.App;
@@ -29,7 +21,6 @@ using Android.Views.Animations;
 using AndroidX.ViewPager2.Widget;
 using AidGeoInfoView;
 using AndroidX.Fragment.App;
-using Aid.AgriBusNavi.Base;
 
 namespace Aid.AgriBusNavi
 {

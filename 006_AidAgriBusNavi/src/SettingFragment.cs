@@ -11,10 +11,8 @@ using AndroidX.AppCompat.App;
 using System;
 using AndroidX.AppCompat.Widget;
 using System.Linq;
-using Aid.AgriBusConnectAPI.Device;
 using Firebase.Firestore;
 using Java.Util;
-using Aid.AgriBusConnectAPI.Gnss;
 
 namespace Aid.AgriBusNavi
 {

@@ -1,7 +1,6 @@
 using Android.Bluetooth;
 using Android.Content;
 using Android.Content.PM;
-using Android.Gms.Common;
 using Android.OS;
 using Android.Util;
 using Android.Views;
@@ -14,7 +13,6 @@ using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager2.Adapter;
 using AndroidX.ViewPager2.Widget;
-using Connect.Manager.Client.Model;
 using Google.Android.Material.Tabs;
 using GnssCorrection.Client;
 using System;

@@ -9,10 +9,8 @@ using Android.Widget;
 using AndroidX.ViewPager2.Adapter;
 using AndroidX.ViewPager2.Widget;
 using Aid.IsoNetwork;
-using Aid.Utilities;
 using Google.Android.Material.Snackbar;
 
-using static Aid.AgriBusNavi.VehicleSettingsAssistant;
 
 namespace Aid.AgriBusNavi
 {

@@ -24,6 +24,12 @@ namespace OpenTK
 		public Vector3 Normalized() { float l = MathF.Sqrt(Dot(this, this)); return l == 0 ? this : new Vector3(X / l, Y / l, Z / l); }
 	}
 
+	public struct Vector2
+	{
+		public float X, Y;
+		public Vector2(float x, float y) { X = x; Y = y; }
+	}
+
 	public struct Vector4
 	{
 		public float X, Y, Z, W;

@@ -12,7 +12,6 @@ using Android.Graphics;
 using Connect.Navi.Client.Model;
 using Connect.Navi.Client.Api;
 using Aid.AgriBusConnect;
-using Aid.AgriBusConnect.Auth;
 using System.Globalization;
 using Android.Util;
 using Aid.AgriBusConnect.Navi;

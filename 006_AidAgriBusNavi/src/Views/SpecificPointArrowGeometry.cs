@@ -18,7 +18,7 @@ namespace Aid.AgriBusNavi.Views
         public bool Visible { get; set; } = true;
 
         public UtmPoint Position { get; set; } = UtmPoint.Zero;
-        public MobileStatus.DirectionEnum Direction { get; set; } = MobileStatus.DirectionEnum.North;
+        public MobileStatus.DirectionEnum Direction { get; set; } = MobileStatus.DirectionEnum.Forward;
         public float Heading { get; set; }
 
         public float Zoom { get; set; } = 1.0f;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Android.Content;
 using Android.Graphics;
 using Android.Util;
-using Aid.AgriBusNavi.Models;
 using Aid.Geometry;
 using Aid.GeoInfo;
 using Aid.GeoInfo.View;

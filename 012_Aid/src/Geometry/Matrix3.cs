@@ -119,6 +119,17 @@ namespace Aid.Geometry
         }
 
         /// <summary>
+        /// Operator : スカラーと行列の積
+        /// </summary>
+        public static Matrix3 operator *(double s, Matrix3 m)
+        {
+            return new Matrix3(
+                s * m.M11, s * m.M12, s * m.M13,
+                s * m.M21, s * m.M22, s * m.M23,
+                s * m.M31, s * m.M32, s * m.M33);
+        }
+
+        /// <summary>
         /// Operator : 行列とベクトルの積
         /// </summary>
         public static Vector3 operator *(Matrix3 m, Vector3 v)

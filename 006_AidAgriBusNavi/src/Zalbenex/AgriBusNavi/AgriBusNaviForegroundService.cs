@@ -1,7 +1,5 @@
 using Android.App;
 using Android.Content;
-using Android.Gms.Common.Apis;
-using Android.Gms.Wearable;
 using Android.OS;
 using Android.Util;
 using AndroidX.Core.App;
@@ -10,7 +8,7 @@ using System.Drawing;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace Zalbenex.AgriBusNavi {
+namespace Aid.AgriBusNavi {
 	[Service(Name = "com.example.AgriBusNavi.ForegroundService", ForegroundServiceType = Android.Content.PM.ForegroundService.TypeLocation)]
 	public class AgriBusNaviForegroundService : Service, DataClient.IOnDataChangedListener, IDataApiDataListener, MessageClient.IOnMessageReceivedListener, IMessageApiMessageListener {
 		public IBinder Binder { get; private set; } = new Android.OS.Binder();

@@ -14,53 +14,16 @@ using Newtonsoft.Json;
 
 using AndroidX.AppCompat.App;
 using AndroidX.ViewPager2.Widget;
-using Com.Android.Billingclient.Api;
 
-using Zalbenex.AgriBusConnect;
-using Zalbenex.AgriBusConnect.DialogController;
-using Zalbenex.Droid;
-using Zalbenex.Droid.Logger;
-using Zalbenex.Droid.GeoInfoView;
-using Zalbenex.AgriBusAppModelLib.GeoInfoView;
-using Zalbenex.AgriBusAppModelLib.GeoInfoView.DocumentForm;
-using Zalbenex.Droid.ArcShapeHandlerView;
-using Zalbenex.Droid.Logger.UIToolManager.ExpandifiedHandler;
-using AgGateway.ADAPT.ApplicationDataModel.Shapes;
 using Com.Tomergoldst.Tooltips;
 
 using Firebase.Firestore;
-using AgriBusConnectAPI;
 using Android.Animation;
 using Android.Graphics.Drawables;
-using Zalbenex.AgriBusConnect.Commons;
-using Zalbenex.GeoInfo;
-using Zalbenex.Droid.GeoInformation.Utilities;
-using Zalbenex.AgriBusAppModelLib;
-using Zalbenex.Messages.AgriBus;
-using Zalbenex.AgriBusConnect.AgriBusFile;
-using Zalbenex.AgriBusNavi.Guidance;
-using Zalbenex.AgriBusAppModelLib.AgriBusFile;
-using Zalbenex.AgriBusConnect.Localization.StringManager;
-using Zalbenex.AgriBusConnect.MultiBackgroundMap;
-using Zalbenex.AgriBusConnect.UserDefinedLineOverlay;
-using Zalbenex.AgriBusConnect.Commons.MapZoomButtonManager;
-using Zalbenex.AgriBusNavi.PrescriptionMap;
-using Android.Renderscripts;
-using Zalbenex.AgriBusConnect.ElementSizeCalculation;
-using Zalbenex.AgriBusConnect.DropAndDoTutorialManager;
-using Zalbenex.GeoInformation;
-using Zalbenex.AgriBusNavi.Views;
-using Zalbenex.AgriBusNavi.Views.OpenGLView;
-using Zalbenex.AgriBusNavi.Guidance.TrackModule;
-using AgriBusConnect.FirestoreSettings;
-using Zalbenex.Droid.InputMethod;
 using AndroidX.Core.Content;
 using Android;
-using Zalbenex.Droid.MapBoxUtilities;
-using AgGateway.ADAPT.ApplicationDataModel.Representations;
-using Zalbenex.AgriBusConnect.Commons.UpgradeInfoManager;
 
-namespace Zalbenex.AgriBusNavi
+namespace Aid.AgriBusNavi
 {
     public partial class NaviFormActivity : AppCompatActivity, IExtendedActivity, IServiceConnection, ToolTipsManager.ITipListener, IDialogInterfaceOnClickListener, VehicleSettingsAssistantDialogFragment.IOnFragmentInteractionListener, ValueAnimator.IAnimatorUpdateListener, InfoTrayView.IClickListener
     {

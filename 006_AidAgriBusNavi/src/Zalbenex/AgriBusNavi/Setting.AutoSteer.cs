@@ -1,6 +1,3 @@
-using Zalbenex.Common;
-using Zalbenex.Messages.AgriBus;
-using Zalbenex.Utility;
 using AndroidX.AppCompat.App;
 using Android.Content;
 using Android.Graphics;
@@ -12,17 +9,12 @@ using static Android.Widget.AdapterView;
 using System;
 using System.Reflection;
 using System.Net.NetworkInformation;
-using Zalbenex.AgriBusCore;
-using NaviService = AgriBusNaviService.Services;
 
-using DXFRendering;
 using static Android.App.AlertDialog;
-using Java.Lang.Annotation;
 using Android.Provider;
-using CommonHelpers;
 using static AndroidX.AppCompat.App.AppCompatDelegate;
 
-namespace Zalbenex.AgriBusNavi
+namespace Aid.AgriBusNavi
 {
     public partial class Setting
     {

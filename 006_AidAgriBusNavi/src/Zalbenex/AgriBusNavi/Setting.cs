@@ -9,25 +9,19 @@ using Android.OS;
 using Android.Views;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager2.Widget;
-using Zalbenex.Geometry;
 using Android.Widget;
 using Microsoft.AppCenter.Crashes;
 using Android.Hardware;
 using Android.Locations;
 using System.Net.Sockets;
-using Zalbenex;
-using Zalbenex.AgriBusConnect;
-using Zalbenex.AgriBusConnectAPI;
 using Android.Bluetooth;
 using Android.Runtime;
 using Android.Content.PM;
 using AndroidX.Core.Widget;
-using Java.Security.Cert;
-using ZalbenexIsoNetworkLib;
 using Newtonsoft.Json;
 using Stream = System.IO.Stream;
 
-namespace Zalbenex.AgriBusNavi
+namespace Aid.AgriBusNavi
 {
     public partial class Setting : Setting.INumberOfSections, Setting.ISectionWidthChangedListener
     {
