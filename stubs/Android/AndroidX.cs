@@ -65,7 +65,7 @@ namespace AndroidX.AppCompat.App
 
 		public string Message => Alert.Message;
 		public void SetMessage(string message) => Alert.Message = message;
-		public void SetView(View view) => SetContentView(view);
+		public void SetView(global::Android.Views.View view) => SetContentView(view);
 		public Android.Widget.Button GetButton(int whichButton) => Alert.GetButton(whichButton);
 		public Android.Widget.ListView ListView => Alert.ListView;
 

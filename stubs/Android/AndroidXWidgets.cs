@@ -88,9 +88,9 @@ namespace AndroidX.AppCompat.App
 	{
 		public ActionBarDrawerToggle(Android.App.Activity activity, AndroidX.DrawerLayout.Widget.DrawerLayout drawerLayout, AndroidX.AppCompat.Widget.Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes) { }
 		public void SyncState() { }
-		public virtual void OnDrawerClosed(View drawerView) { }
-		public virtual void OnDrawerOpened(View drawerView) { }
-		public virtual void OnDrawerSlide(View drawerView, float slideOffset) { }
+		public virtual void OnDrawerClosed(global::Android.Views.View drawerView) { }
+		public virtual void OnDrawerOpened(global::Android.Views.View drawerView) { }
+		public virtual void OnDrawerSlide(global::Android.Views.View drawerView, float slideOffset) { }
 		public virtual void OnDrawerStateChanged(int newState) { }
 	}
 }
@@ -380,5 +380,32 @@ namespace AndroidX.Core.View
 		public GestureDetectorCompat(Context context, global::Android.Views.GestureDetector.IOnGestureListener listener) { _Detector = new global::Android.Views.GestureDetector(context, listener); }
 		public bool OnTouchEvent(global::Android.Views.MotionEvent e) => _Detector.OnTouchEvent(e);
 		public void SetOnDoubleTapListener(global::Android.Views.GestureDetector.IOnDoubleTapListener listener) => _Detector.SetOnDoubleTapListener(listener);
+	}
+}
+
+namespace AndroidX.AppCompat.View.Menu
+{
+	/// <summary>A menu that tells its callback which item the user picked.</summary>
+	public class MenuBuilder : global::Android.Views.Menu
+	{
+		public interface ICallback
+		{
+			bool OnMenuItemSelected(MenuBuilder menu, global::Android.Views.IMenuItem item);
+			void OnMenuModeChange(MenuBuilder menu);
+		}
+
+		private ICallback _Callback;
+		public MenuBuilder(Context context) { }
+		public void SetCallback(ICallback callback) => _Callback = callback;
+		public bool PerformItemAction(global::Android.Views.IMenuItem item, int flags) => _Callback?.OnMenuItemSelected(this, item) ?? false;
+	}
+
+	/// <summary>Shows a menu by its anchor; showing draws nothing.</summary>
+	public class MenuPopupHelper : Java.Lang.Object
+	{
+		public MenuPopupHelper(Context context, MenuBuilder menu, global::Android.Views.View anchorView) { }
+		public int Gravity { get; set; }
+		public void SetForceShowIcon(bool forceShowIcon) { }
+		public void Show() { }
 	}
 }

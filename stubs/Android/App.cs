@@ -37,6 +37,7 @@ namespace Android.App
 		public string Icon { get; set; }
 		public string Theme { get; set; }
 		public bool AllowBackup { get; set; }
+		public bool HardwareAccelerated { get; set; }
 		public bool Debuggable { get; set; }
 		public bool LargeHeap { get; set; }
 	}
