@@ -889,7 +889,7 @@ namespace Aid.AgriBusNavi
 				throw new ArgumentNullException();
 
 			refLine.BehaviorOnSaveToStorage = AgriBusNavi.Sync.BehaviorOnSyncEnum.Update;
-			if (refLine.BehaviorOnSyncConnect == AgriBusNavi.Sync.BehaviorOnSyncEnum.NotSave)
+			if (refLine.BehaviorOnSyncConnect == AgriBusNavi.Sync.BehaviorOnSyncEnum.None)
 			{
 				refLine.BehaviorOnSyncConnect = AgriBusNavi.Sync.BehaviorOnSyncEnum.Update;
 			}
@@ -994,8 +994,8 @@ namespace Aid.AgriBusNavi
 		public void AddField(GeoInfoModule mod)
 		{
 			var fieldItem = new FieldItem(mod, ConnectSession.CurrentUsername, this.FirestoreService.CurrentSessionId,
-				AgriBusNavi.Sync.BehaviorOnSyncEnum.Save, AgriBusNavi.Sync.BehaviorOnSyncEnum.Save, false);
-			fieldItem.BehaviorOnSyncConnect = AgriBusNavi.Sync.BehaviorOnSyncEnum.Save;
+				AgriBusNavi.Sync.BehaviorOnSyncEnum.Insert, AgriBusNavi.Sync.BehaviorOnSyncEnum.Insert, false);
+			fieldItem.BehaviorOnSyncConnect = AgriBusNavi.Sync.BehaviorOnSyncEnum.Insert;
 			this.StorageManager.FieldItemHandler.Add(fieldItem, true);
 		}
 
@@ -2981,7 +2981,7 @@ namespace Aid.AgriBusNavi
 
 			var taskRecord = new TaskRecordItem(module,
 				ConnectSession.CurrentUsername, this.FirestoreService.CurrentSessionId, AgriBusConnect.FirestoreUtility.CreateAgriBusNaviFirestoreId(),
-				AgriBusNavi.Sync.BehaviorOnSyncEnum.Save, AgriBusNavi.Sync.BehaviorOnSyncEnum.Save,
+				AgriBusNavi.Sync.BehaviorOnSyncEnum.Insert, AgriBusNavi.Sync.BehaviorOnSyncEnum.Insert,
 				isDemo);
 
 			if (currentField == null)
@@ -3109,7 +3109,7 @@ namespace Aid.AgriBusNavi
 					{
 						var name = TextLocalizationTable.GetValue(module.Name, "Name");
 
-						var fieldItem = new FieldItem(module, string.Empty, this.FirestoreService.CurrentSessionId, AgriBusNavi.Sync.BehaviorOnSyncEnum.NotSave, AgriBusNavi.Sync.BehaviorOnSyncEnum.NotSave, true);
+						var fieldItem = new FieldItem(module, string.Empty, this.FirestoreService.CurrentSessionId, AgriBusNavi.Sync.BehaviorOnSyncEnum.None, AgriBusNavi.Sync.BehaviorOnSyncEnum.None, true);
 						fieldItem.Name = name;
 
 						this.StorageManager.FieldItemHandler.Add(fieldItem, false);

@@ -39,7 +39,7 @@ namespace Aid.AgriBusNavi
 
             // Seeds the last known state so the first OnAvailable after enabling is dropped when
             // internet was already present.
-            this.PreviousNetworkState = Connectivity.NetworkAccess == NetworkAccess.Internet ? NetworkStatusEnum.NetInternet : NetworkStatusEnum.Disconnected;
+            this.PreviousNetworkState = Connectivity.NetworkAccess == NetworkAccess.Internet ? NetworkStatusEnum.Online : NetworkStatusEnum.NoNetwork;
         }
 
         public void Disable()
@@ -51,7 +51,7 @@ namespace Aid.AgriBusNavi
         {
             // Suppresses repeat notices, since one validated network after another would otherwise
             // each report a gain.
-            if (this.PreviousNetworkState == NetworkStatusEnum.NetInternet)
+            if (this.PreviousNetworkState == NetworkStatusEnum.Online)
                 return;
 
             var app = (AgriBusNaviApplication)this.ContextHomeActivity.ApplicationContext;
@@ -60,7 +60,7 @@ namespace Aid.AgriBusNavi
                 app?.NaviService?.ConnectSession?.UpdateNetworkState(network);
                 // The state is recorded only after a notice is sent, so gains seen during start-up
                 // are reported later.
-                this.PreviousNetworkState = NetworkStatusEnum.NetInternet;
+                this.PreviousNetworkState = NetworkStatusEnum.Online;
             }
         }
 
@@ -75,7 +75,7 @@ namespace Aid.AgriBusNavi
 
                 app?.NaviService?.ConnectSession?.UpdateNetworkState(network);
 
-                this.PreviousNetworkState = NetworkStatusEnum.Lost;
+                this.PreviousNetworkState = NetworkStatusEnum.NoNetwork;
             }
         }
     }
