@@ -2345,12 +2345,12 @@ namespace Aid.AgriBusNavi
 						switch (autodriveType)
 						{
 							// 角度指示型
-							case Aid.AgriBusCore.AutoDriveSteerControlTypeEnum.ConstantSpeed:
+							case Aid.AgriBusCore.AutoDriveSteerControlTypeEnum.SteerAngleBase:
 								targetAngle = this.GuidanceController.AutoDriveModule.GetSteeringAngleTargetValue(true, autodriveHelpSteer, false).Value;
 								break;
 
 							// 運動制御型
-							case Aid.AgriBusCore.AutoDriveSteerControlTypeEnum.MotionControl:
+							case Aid.AgriBusCore.AutoDriveSteerControlTypeEnum.GyroFeedback:
 								targetAngle = this.GuidanceController.AutoDriveModule.GetSteeringAngleTargetValue(false, autodriveHelpSteer, false).Value;
 
 								// PD制御

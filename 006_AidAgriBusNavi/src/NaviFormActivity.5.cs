@@ -796,8 +796,8 @@ namespace Aid.AgriBusNavi
                 return;
             }
 
-            if (autoDriveModule.Quadrant != DrivingDirectionQuadrantEnum.NortheastBound
-                && autoDriveModule.Quadrant != DrivingDirectionQuadrantEnum.SouthwestBound)
+            if (autoDriveModule.Quadrant != 0
+                && autoDriveModule.Quadrant != 2)
             {
                 ShowSnackBar(ToastTextWrongDirection);
                 return;
@@ -806,7 +806,7 @@ namespace Aid.AgriBusNavi
             // Trim is only accepted while heading northeast or southwest, and the sign is flipped
             // for southwest so a press toward one side moves the line the same way on the ground
             // in both directions. Example: a trim of 0.05 heading southwest is applied as -0.05.
-            sideTrim *= autoDriveModule.Quadrant == DrivingDirectionQuadrantEnum.NortheastBound ? 1 : -1;
+            sideTrim *= autoDriveModule.Quadrant == 0 ? 1 : -1;
 
             autoDriveModule.SetXTrim(sideTrim);
 
@@ -816,7 +816,7 @@ namespace Aid.AgriBusNavi
             double sideTotalError = System.Math.Round(refLine.RefPointTrim.L * 10000) / 10000;
             // The meaning of the sign of X depends on the direction of travel, so the left and
             // right labels swap between the two accepted quadrants.
-            if (autoDriveModule.Quadrant == DrivingDirectionQuadrantEnum.NortheastBound)
+            if (autoDriveModule.Quadrant == 0)
             {
                 if (refLine.RefPointTrim.X < 0)
                 {

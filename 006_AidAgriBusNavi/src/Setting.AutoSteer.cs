@@ -138,10 +138,10 @@ namespace Aid.AgriBusNavi
             //Spinnerの選択肢IDを特定
             switch (NaviService.NaviSettings.CurrentAutoSteerSetting.AutoDriveModuleVersion)
             {
-                case AutoDriveModuleVersionEnum.MODULE_20221110s:
+                case AutoDriveModuleVersionEnum.none:
                     AutoDriveModuleVersionSpinnerCheckedItemId = 0;
                     break;
-                case AutoDriveModuleVersionEnum.MODULE_20221111b:
+                case AutoDriveModuleVersionEnum.v20221111b:
                     AutoDriveModuleVersionSpinnerCheckedItemId = 1;
                     break;
                 // An unrecognised saved version is shown as index 1 (MODULE_20221111b).
@@ -356,13 +356,13 @@ namespace Aid.AgriBusNavi
                 switch (AutoDriveModuleVersionSpinnerCheckedItemId)
                 {
                     case 0:
-                        currentAutoDriveModuleVersionspinner = AutoDriveModuleVersionEnum.MODULE_20221110s;
+                        currentAutoDriveModuleVersionspinner = AutoDriveModuleVersionEnum.none;
                         break;
                     case 1:
-                        currentAutoDriveModuleVersionspinner = AutoDriveModuleVersionEnum.MODULE_20221111b;
+                        currentAutoDriveModuleVersionspinner = AutoDriveModuleVersionEnum.v20221111b;
                         break;
                     default:
-                        currentAutoDriveModuleVersionspinner = AutoDriveModuleVersionEnum.MODULE_20221110s;
+                        currentAutoDriveModuleVersionspinner = AutoDriveModuleVersionEnum.none;
                         break;
                 }
                 return currentAutoDriveModuleVersionspinner;

@@ -283,7 +283,7 @@ namespace Zalbenex.AgriBusNavi
         {
             // Every preset selects module version v20221111, and each one resets the control type
             // and the reference point spinners to fixed positions.
-            AutoDriveModuleVersionSpinner.SetSelection((int)AutoDriveModuleVersionEnum.v20221111);
+            AutoDriveModuleVersionSpinner.SetSelection((int)AutoDriveModuleVersionEnum.v20221111b);
             AutoSteerTypeSpinner.SetSelection(AutoSteerTypeSpinnerCheckedItemId);
             AutoSteerControlTypeSpinner.SetSelection(1);
             AutoSteerRefPointTypeSpinner.SetSelection(0);
@@ -437,10 +437,10 @@ namespace Zalbenex.AgriBusNavi
                 // not listed falls back to _AutoDriveModule.
                 switch (CurrentAutoDriveModuleVersion)
                 {
-                    case AutoDriveModuleVersionEnum.v20220202:
+                    case AutoDriveModuleVersionEnum.none:
                         src = NaviService.GuidanceController._AutoDriveModule;
                         break;
-                    case AutoDriveModuleVersionEnum.v20221111:
+                    case AutoDriveModuleVersionEnum.v20221111b:
                         src = NaviService.GuidanceController._AutoDriveModule20221111b;
                         break;
                     default:
@@ -451,10 +451,10 @@ namespace Zalbenex.AgriBusNavi
                 // fallback applies.
                 switch (NaviService.NaviSettings.CurrentAutoSteerSetting.AutoDriveModuleVersion)
                 {
-                    case AutoDriveModuleVersionEnum.v20220202:
+                    case AutoDriveModuleVersionEnum.none:
                         dst = NaviService.GuidanceController._AutoDriveModule;
                         break;
-                    case AutoDriveModuleVersionEnum.v20221111:
+                    case AutoDriveModuleVersionEnum.v20221111b:
                         dst = NaviService.GuidanceController._AutoDriveModule20221111b;
                         break;
                     default:
