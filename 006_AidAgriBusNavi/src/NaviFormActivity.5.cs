@@ -26,9 +26,7 @@ using AndroidX.Core.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Core.View;
 
-using Google.Android.Material.AppBar;
 using Google.Android.Material.Tabs;
-using Google.Android.Material.BottomNavigation;
 using Google.Android.Material.BottomSheet;
 using Google.Android.Material.Button;
 
@@ -37,52 +35,24 @@ using Newtonsoft.Json;
 using Com.Tomergoldst.Tooltips;
 
 using Aid;
-using Aid.AgriBusNavi.Device;
 using Aid.AgriBusNavi.Guidance;
-using Aid.AgriBusNavi.NaviSettings;
 using Aid.AgriBusNavi.Sync;
 using Aid.AgriBusConnect;
 using Aid.AgriBusConnect.DialogController;
-using Aid.Bluetooth;
-using Aid.Common;
-using Aid.Device;
-using Aid.Device.NMEA;
-using Aid.Device.USB;
-using Aid.Device.WiFi;
-using Aid.Doc.Camera;
-using Aid.Doc.Camera.Scanner;
-using Aid.Geospatial;
 using Aid.GeoInfo;
-using Aid.GeoInfo.Customer;
-using Aid.GeoInfo.Field;
-using Aid.Configuration;
-using Aid.GnssCorrection.LibInfo;
-using Aid.GnssCorrection.Messages.NTRIP;
 using Aid.AgriBusCore;
-using Aid.Unit;
 using Aid.Utility;
-using Aid.Utility.Android;
-using Aid.Utility.Android.Notification;
 
-using Aid.AgriBusConnect.DataExchange;
-using Android.Hardware.Camera2.Params;
 using System.Net.Http;
-using Aid.AgriBusConnect.DataExchange.License;
-using Android.Service.Media;
-using AgGateway.ADAPT.ApplicationDataModel.LogisticalInventory;
 using Plugin.InAppBilling;
 using Android.Runtime;
-using Android.Graphics.Fonts;
 using Android.Gms.Ads;
-using Android.Gms.Ads.Nativead;
 using System.Runtime.Intrinsics.Arm;
 using Android.Media;
 using System.Runtime.Intrinsics.X86;
 using static Android.Content.ClipData;
 using System.Net.Quic;
 using System.Net.Sockets;
-using static Java.Net.Proxy;
-using Android.Hardware.Lights;
 using OpenTK;
 
 namespace Aid.AgriBusNavi
@@ -796,8 +766,8 @@ namespace Aid.AgriBusNavi
                 return;
             }
 
-            if (autoDriveModule.Quadrant != DrivingDirectionQuadrantEnum.NortheastBound
-                && autoDriveModule.Quadrant != DrivingDirectionQuadrantEnum.SouthwestBound)
+            if (autoDriveModule.Quadrant != 0
+                && autoDriveModule.Quadrant != 2)
             {
                 ShowSnackBar(ToastTextWrongDirection);
                 return;
@@ -806,7 +776,7 @@ namespace Aid.AgriBusNavi
             // Trim is only accepted while heading northeast or southwest, and the sign is flipped
             // for southwest so a press toward one side moves the line the same way on the ground
             // in both directions. Example: a trim of 0.05 heading southwest is applied as -0.05.
-            sideTrim *= autoDriveModule.Quadrant == DrivingDirectionQuadrantEnum.NortheastBound ? 1 : -1;
+            sideTrim *= autoDriveModule.Quadrant == 0 ? 1 : -1;
 
             autoDriveModule.SetXTrim(sideTrim);
 
@@ -816,7 +786,7 @@ namespace Aid.AgriBusNavi
             double sideTotalError = System.Math.Round(refLine.RefPointTrim.L * 10000) / 10000;
             // The meaning of the sign of X depends on the direction of travel, so the left and
             // right labels swap between the two accepted quadrants.
-            if (autoDriveModule.Quadrant == DrivingDirectionQuadrantEnum.NortheastBound)
+            if (autoDriveModule.Quadrant == 0)
             {
                 if (refLine.RefPointTrim.X < 0)
                 {
