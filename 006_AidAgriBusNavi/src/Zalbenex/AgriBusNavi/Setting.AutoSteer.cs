@@ -275,7 +275,7 @@ namespace Aid.AgriBusNavi
         {
             // Every preset selects module version v20221111, and each one resets the control type
             // and the reference point spinners to fixed positions.
-            AutoDriveModuleVersionSpinner.SetSelection((int)AutoDriveModuleVersionEnum.v20221111);
+            AutoDriveModuleVersionSpinner.SetSelection((int)AutoDriveModuleVersionEnum.v20221111b);
             AutoSteerTypeSpinner.SetSelection(AutoSteerTypeSpinnerCheckedItemId);
             AutoSteerControlTypeSpinner.SetSelection(1);
             AutoSteerRefPointTypeSpinner.SetSelection(0);
@@ -429,10 +429,10 @@ namespace Aid.AgriBusNavi
                 // not listed falls back to _AutoDriveModule.
                 switch (CurrentAutoDriveModuleVersion)
                 {
-                    case AutoDriveModuleVersionEnum.v20220202:
+                    case AutoDriveModuleVersionEnum.none:
                         src = NaviService.GuidanceController._AutoDriveModule;
                         break;
-                    case AutoDriveModuleVersionEnum.v20221111:
+                    case AutoDriveModuleVersionEnum.v20221111b:
                         src = NaviService.GuidanceController._AutoDriveModule20221111b;
                         break;
                     default:
@@ -443,10 +443,10 @@ namespace Aid.AgriBusNavi
                 // fallback applies.
                 switch (NaviService.NaviSettings.CurrentAutoSteerSetting.AutoDriveModuleVersion)
                 {
-                    case AutoDriveModuleVersionEnum.v20220202:
+                    case AutoDriveModuleVersionEnum.none:
                         dst = NaviService.GuidanceController._AutoDriveModule;
                         break;
-                    case AutoDriveModuleVersionEnum.v20221111:
+                    case AutoDriveModuleVersionEnum.v20221111b:
                         dst = NaviService.GuidanceController._AutoDriveModule20221111b;
                         break;
                     default:
