@@ -1,9 +1,10 @@
 // Stand-in for Firebase Authentication (Firebase.Auth): signs in with a custom token that the account server issued
 // (the server enters each one with its user in CustomTokens); any other token is refused. The signed-in user stays
-// until sign-out, and ID tokens last an hour.
+// until sign-out, across starts of the app (kept in the app's data folder), and ID tokens last an hour.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using Android.Gms.Tasks;
 
 namespace Firebase.Auth
@@ -22,6 +23,13 @@ namespace Firebase.Auth
 		/// <summary>The custom tokens issued so far, each with the user id it signs in.</summary>
 		public static ConcurrentDictionary<string, string> CustomTokens { get; } = new ConcurrentDictionary<string, string>();
 
+		private static string UserFile => Path.Combine(Android.Content.Context.DataRoot, "firebase_auth_user");
+
+		private FirebaseAuth()
+		{
+			if (File.Exists(UserFile)) CurrentUser = new FirebaseUser(File.ReadAllText(UserFile));
+		}
+
 		public FirebaseUser CurrentUser { get; private set; }
 
 		public Task SignInWithCustomToken(string token)
@@ -31,6 +39,8 @@ namespace Firebase.Auth
 				return Task.FromException(new Java.Lang.IllegalArgumentException("The custom token format is incorrect."));
 			}
 			CurrentUser = new FirebaseUser(uid);
+			Directory.CreateDirectory(Android.Content.Context.DataRoot);
+			File.WriteAllText(UserFile, uid);
 			Notify();
 			return Task.FromResult(CurrentUser);
 		}
@@ -38,6 +48,7 @@ namespace Firebase.Auth
 		public void SignOut()
 		{
 			CurrentUser = null;
+			File.Delete(UserFile);
 			Notify();
 		}
 

@@ -1,11 +1,15 @@
 // Stand-in for Cloud Firestore (Firebase.Firestore, Firebase.Timestamp): a small working replacement that keeps
-// documents in collections in this process on this machine. Documents are set, updated, read and deleted one by one
+// documents in collections on this machine, in a file that every write updates ($AGRIBUSNAVI_FIRESTORE/documents.json,
+// by default in the temporary folder), so they outlast the app. Documents are set, updated, read and deleted one by one
 // or in write batches, and the queries the app runs are answered from them (where ==, in, array-contains, <, <=, >=,
 // order by, start after, limit). There is no server apart from this store, so every source reads the same data.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Android.Gms.Tasks;
 
 namespace Firebase
@@ -92,10 +96,30 @@ namespace Firebase.Firestore
 
 	public class FirebaseFirestore : Java.Lang.Object
 	{
+		private static readonly string StoreFile = Path.Combine(Environment.GetEnvironmentVariable("AGRIBUSNAVI_FIRESTORE") ?? Path.Combine(Path.GetTempPath(), "agribusnavi-firestore"), "documents.json");
+
 		public static FirebaseFirestore Instance { get; } = new FirebaseFirestore();
 
 		/// <summary>The stored documents: full path to fields (string to stored value).</summary>
 		internal readonly Dictionary<string, Dictionary<string, object>> Documents = new Dictionary<string, Dictionary<string, object>>(StringComparer.Ordinal);
+
+		private FirebaseFirestore()
+		{
+			if (!File.Exists(StoreFile)) return;
+			foreach (var document in JsonNode.Parse(File.ReadAllText(StoreFile)).AsObject())
+			{
+				Documents[document.Key] = (Dictionary<string, object>)Values.Load(document.Value, this);
+			}
+		}
+
+		/// <summary>Writes the whole store to its file; called under the lock of the documents.</summary>
+		private void Save()
+		{
+			var json = new JsonObject(Documents.Select(d => KeyValuePair.Create(d.Key, Values.Save(d.Value))));
+			Directory.CreateDirectory(Path.GetDirectoryName(StoreFile));
+			File.WriteAllText(StoreFile + ".new", json.ToJsonString());
+			File.Move(StoreFile + ".new", StoreFile, true);
+		}
 
 		public CollectionReference Collection(string collectionPath) => new CollectionReference(this, CheckPath(collectionPath, 1));
 
@@ -165,6 +189,7 @@ namespace Firebase.Firestore
 					}
 					Documents[reference.Path] = fields;
 				}
+				Save();
 			}
 		}
 	}
@@ -193,6 +218,39 @@ namespace Firebase.Firestore
 					return fields;
 				case IEnumerable list: return list.Cast<object>().Select(Store).ToList();
 				default: throw new Java.Lang.IllegalArgumentException($"Could not serialize object of type {value.GetType().Name}");
+			}
+		}
+
+		/// <summary>A stored value in the store's file, tagged with its type.</summary>
+		internal static JsonNode Save(object value) => value switch
+		{
+			null => null,
+			Java.Lang.String s => new JsonObject { ["s"] = s.ToString() },
+			Java.Lang.Long l => new JsonObject { ["l"] = l.LongValue() },
+			Java.Lang.Double d => new JsonObject { ["d"] = d.DoubleValue().ToString("R", CultureInfo.InvariantCulture) },
+			Java.Lang.Boolean b => new JsonObject { ["b"] = b.BooleanValue() },
+			Timestamp t => new JsonObject { ["t"] = new JsonArray(t.Seconds, t.Nanoseconds) },
+			Blob blob => new JsonObject { ["bytes"] = Convert.ToBase64String(blob.ToBytes()) },
+			DocumentReference reference => new JsonObject { ["ref"] = reference.Path },
+			Dictionary<string, object> fields => new JsonObject { ["map"] = new JsonObject(fields.Select(f => KeyValuePair.Create(f.Key, Save(f.Value)))) },
+			_ => new JsonObject { ["list"] = new JsonArray(((List<object>)value).Select(Save).ToArray()) },
+		};
+
+		internal static object Load(JsonNode node, FirebaseFirestore firestore)
+		{
+			if (node == null) return null;
+			var (tag, value) = node.AsObject().Single();
+			switch (tag)
+			{
+				case "s": return new Java.Lang.String((string)value);
+				case "l": return new Java.Lang.Long((long)value);
+				case "d": return new Java.Lang.Double(double.Parse((string)value, CultureInfo.InvariantCulture));
+				case "b": return new Java.Lang.Boolean((bool)value);
+				case "t": return new Timestamp((long)value[0], (int)value[1]);
+				case "bytes": return Blob.FromBytes(Convert.FromBase64String((string)value));
+				case "ref": return new DocumentReference(firestore, (string)value);
+				case "map": return value.AsObject().ToDictionary(f => f.Key, f => Load(f.Value, firestore), StringComparer.Ordinal);
+				default: return value.AsArray().Select(item => Load(item, firestore)).ToList();
 			}
 		}
 
