@@ -481,10 +481,10 @@ namespace Android.Net
 
 	public class Network : Java.Lang.Object { }
 
-	/// <summary>This machine is on a wired network with internet.</summary>
+	/// <summary>The device is on Wi-Fi with internet (this machine's network), which the app counts as online.</summary>
 	public class NetworkCapabilities : Java.Lang.Object
 	{
-		public bool HasTransport(TransportType transportType) => transportType == TransportType.Ethernet;
+		public bool HasTransport(TransportType transportType) => transportType == TransportType.Wifi;
 		public bool HasCapability(NetCapability capability) => true;
 	}
 
