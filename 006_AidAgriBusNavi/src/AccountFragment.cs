@@ -870,7 +870,7 @@ namespace Aid.AgriBusNavi
             {
                 HomeActivity.PlanStartedAt = itemInfo?.PurchaseDateTimeUtc.ToLongDateString();
             }
-            else if ((!itemInfo.Purchased) && (NaviService.ConnectSession.NetworkStatus != NetworkStatusEnum.Connected))
+            else if ((!itemInfo.Purchased) && (NaviService.ConnectSession.NetworkStatus != NetworkStatusEnum.Online))
             {
                 HomeActivity.PlanStartedAt = "---";
             }
@@ -991,7 +991,7 @@ namespace Aid.AgriBusNavi
             {
                 ConnectSession session = NaviService?.ConnectSession;
                 // Sign-up requires a connected session; a null session counts as not connected.
-                if (session?.NetworkStatus != NetworkStatusEnum.Connected)
+                if (session?.NetworkStatus != NetworkStatusEnum.Online)
                 {
                     this.HomeActivity?.ShowAlartDialog(string.Empty, this.GetString(Resource.String.popup_desc_con_network_connection_error_please_check));
                     return;
@@ -1009,7 +1009,7 @@ namespace Aid.AgriBusNavi
             RegisterWithEmailButton.Click += (sender, e) =>
             {
                 ConnectSession session = NaviService?.ConnectSession;
-                if (session?.NetworkStatus != NetworkStatusEnum.Connected)
+                if (session?.NetworkStatus != NetworkStatusEnum.Online)
                 {
                     this.HomeActivity?.ShowAlartDialog(string.Empty, this.GetString(Resource.String.popup_desc_con_network_connection_error_please_check));
                     return;
@@ -1139,7 +1139,7 @@ namespace Aid.AgriBusNavi
             UserNickName.Text = this.HomeActivity.NickName ?? UserNickName.Text;
             UserEmail.Text = this.HomeActivity.UserEmail ?? UserEmail.Text;
 
-            if (NaviService.ConnectSession.NetworkStatus != NetworkStatusEnum.Connected)
+            if (NaviService.ConnectSession.NetworkStatus != NetworkStatusEnum.Online)
             {
                 UserNickName.Text = "No Internet Access";
                 UserEmail.Text = "Offline";

@@ -483,7 +483,7 @@ namespace Aid.AgriBusNavi
             {
                 // Changing the operation writes to Firestore, so the button is offered only when
                 // online and signed in.
-                if (this.NaviApplication.NaviService.ConnectSession.NetworkStatus == NetworkStatusEnum.OnLine && this.NaviApplication.NaviService.ConnectSession.IsSignedIn == true)
+                if (this.NaviApplication.NaviService.ConnectSession.NetworkStatus == NetworkStatusEnum.Online && this.NaviApplication.NaviService.ConnectSession.IsSignedIn == true)
                 {
                     this.OperationChangeBtn.Visibility = ViewStates.Visible;
                 }

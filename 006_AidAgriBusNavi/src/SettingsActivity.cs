@@ -381,7 +381,7 @@ namespace Aid.AgriBusNavi
 
                 // The unit is saved on the server only while connected, and off the UI thread.
                 // When offline, only the local setting changes.
-                if (NaviApplication.NaviService.ConnectSession.NetworkStatus == NetworkStatusEnum.Connected)
+                if (NaviApplication.NaviService.ConnectSession.NetworkStatus == NetworkStatusEnum.Online)
                 {
                     _ = Task.Run(() =>
                     {

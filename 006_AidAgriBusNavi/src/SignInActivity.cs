@@ -241,7 +241,7 @@ namespace Aid.AgriBusNavi
 
         private async void ClickGoogleSignin(object sender, EventArgs e)
         {
-            if (!this.NaviService.ConnectSession.NetworkStatus.Equals(NetworkStatusEnum.Available))
+            if (!this.NaviService.ConnectSession.NetworkStatus.Equals(NetworkStatusEnum.Online))
             {
                 // 05 = 接続できません <br>再度ログインしてください<br>アプリ連携設定からも可能です
                 this.ShowAlartDialog(string.Empty, this.GetString(Resource.String._05_NotConnected));
@@ -287,7 +287,7 @@ namespace Aid.AgriBusNavi
 
         private void ClickEmailSubmit(object sender, EventArgs e)
         {
-            if (!this.NaviService.ConnectSession.NetworkStatus.Equals(NetworkStatusEnum.Available))
+            if (!this.NaviService.ConnectSession.NetworkStatus.Equals(NetworkStatusEnum.Online))
             {
                 // 05 = 接続できません <br>再度ログインしてください<br>アプリ連携設定からも可能です
                 this.ShowAlartDialog(string.Empty, this.GetString(Resource.String._05_NotConnected));

@@ -3,6 +3,11 @@ namespace Aid.AgriBusConnect {
         NotInitialized,
         NoNetwork,
         Offline,
-        Online
+        Online,
+        Restricted,
+        Unauthorized,
+        PlanError,
+        InSaving,
+        Invalid
     }
 }

@@ -172,7 +172,7 @@ namespace Aid.AgriBusNavi.Maps
             try
             {
                 // ネットワークがつながっていない場合は処理しない
-                if (AgriBusNaviService.Instance.ConnectSession.NetworkStatus != NetworkStatusEnum.HostOnline)
+                if (AgriBusNaviService.Instance.ConnectSession.NetworkStatus != NetworkStatusEnum.Online)
                 {
                     return;
                 }
