@@ -31,8 +31,11 @@ namespace Android.Content
 		public const string VibratorService = "vibrator";
 		public const string AudioService = "audio";
 
-		/// <summary>The folder that holds the app's data on this machine (the host sets it; a temporary folder otherwise).</summary>
-		public static string DataRoot { get; set; } = System.Environment.GetEnvironmentVariable("AGRIBUSNAVI_DATA") ?? Path.Combine(Path.GetTempPath(), "agribusnavi-data");
+		/// <summary>
+		/// The folder that holds the app's data on this machine: $AGRIBUSNAVI_DATA, else a temporary
+		/// folder of this process (so that processes running side by side share no data).
+		/// </summary>
+		public static string DataRoot { get; set; } = System.Environment.GetEnvironmentVariable("AGRIBUSNAVI_DATA") ?? Path.Combine(Path.GetTempPath(), "agribusnavi-data", System.Environment.ProcessId.ToString());
 
 		public abstract Context ApplicationContext { get; }
 		public virtual Res.Resources Resources => Res.Resources.App;
@@ -366,7 +369,8 @@ namespace Android.Content
 					}
 				}
 				Directory.CreateDirectory(Path.GetDirectoryName(_Path));
-				new XDocument(root).Save(_Path);
+				new XDocument(root).Save(_Path + ".tmp");
+				File.Move(_Path + ".tmp", _Path, true);
 			}
 		}
 

@@ -349,7 +349,8 @@ namespace Android.Accounts
 		private static void Save(List<Entry> entries)
 		{
 			System.IO.Directory.CreateDirectory(Context.DataRoot);
-			System.IO.File.WriteAllText(FilePath, System.Text.Json.JsonSerializer.Serialize(entries));
+			System.IO.File.WriteAllText(FilePath + ".tmp", System.Text.Json.JsonSerializer.Serialize(entries));
+			System.IO.File.Move(FilePath + ".tmp", FilePath, true);
 		}
 
 		private static T Change<T>(Func<List<Entry>, T> change)
