@@ -393,56 +393,39 @@ namespace Android.Accounts
 
 namespace Android.Icu.Util
 {
-	/// <summary>A Gregorian calendar in the local time zone.</summary>
+	public enum CalendarField { Year = 1, Month = 2, WeekOfYear = 3, WeekOfMonth = 4, Date = 5, DayOfYear = 6, DayOfWeek = 7 }
+
+	/// <summary>A Gregorian calendar in the local time zone, weeks starting on Sunday.</summary>
 	public class Calendar : Java.Lang.Object
 	{
-		public const int Year = 1;
-		public const int Month = 2;
-		public const int WeekOfYear = 3;
-		public const int Date = 5;
-		public const int DayOfMonth = 5;
-		public const int DayOfYear = 6;
-		public const int DayOfWeek = 7;
-		public const int HourOfDay = 11;
-		public const int Minute = 12;
-		public const int Second = 13;
-		public const int Millisecond = 14;
-
 		private DateTime _Time = DateTime.Now;
 		public static Calendar Instance => new Calendar();
 		public long TimeInMillis { get => new DateTimeOffset(_Time).ToUnixTimeMilliseconds(); set => _Time = DateTimeOffset.FromUnixTimeMilliseconds(value).LocalDateTime; }
 		public Java.Util.Date Time { get => new Java.Util.Date(TimeInMillis); set => TimeInMillis = value.Time; }
 
 		/// <summary>Months count from 0 and days of the week from Sunday = 1, as on the platform.</summary>
-		public int Get(int field) => field switch
+		public int Get(CalendarField field) => field switch
 		{
-			Year => _Time.Year,
-			Month => _Time.Month - 1,
-			WeekOfYear => System.Globalization.CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(_Time, System.Globalization.CalendarWeekRule.FirstDay, System.DayOfWeek.Sunday),
-			DayOfMonth => _Time.Day,
-			DayOfYear => _Time.DayOfYear,
-			DayOfWeek => (int)_Time.DayOfWeek + 1,
-			HourOfDay => _Time.Hour,
-			Minute => _Time.Minute,
-			Second => _Time.Second,
-			Millisecond => _Time.Millisecond,
+			CalendarField.Year => _Time.Year,
+			CalendarField.Month => _Time.Month - 1,
+			CalendarField.WeekOfYear => System.Globalization.CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(_Time, System.Globalization.CalendarWeekRule.FirstDay, System.DayOfWeek.Sunday),
+			CalendarField.WeekOfMonth => (_Time.Day - 1 + (int)new DateTime(_Time.Year, _Time.Month, 1).DayOfWeek) / 7 + 1,
+			CalendarField.Date => _Time.Day,
+			CalendarField.DayOfYear => _Time.DayOfYear,
+			CalendarField.DayOfWeek => (int)_Time.DayOfWeek + 1,
 			_ => throw new Java.Lang.IllegalArgumentException("field " + field),
 		};
 
-		public void Set(int field, int value) => Add(field, value - Get(field));
+		public void Set(CalendarField field, int value) => Add(field, value - Get(field));
 		public void Set(int year, int month, int date) => _Time = new DateTime(year, 1, 1, _Time.Hour, _Time.Minute, _Time.Second).AddMonths(month).AddDays(date - 1);
-		public void Set(int year, int month, int date, int hourOfDay, int minute, int second) => _Time = new DateTime(year, 1, 1).AddMonths(month).AddDays(date - 1).AddHours(hourOfDay).AddMinutes(minute).AddSeconds(second);
+		public void Set(int year, int month, int date, int hourOfDay, int minute) => _Time = new DateTime(year, 1, 1, 0, 0, _Time.Second).AddMonths(month).AddDays(date - 1).AddHours(hourOfDay).AddMinutes(minute);
 
-		public void Add(int field, int amount) => _Time = field switch
+		public void Add(CalendarField field, int amount) => _Time = field switch
 		{
-			Year => _Time.AddYears(amount),
-			Month => _Time.AddMonths(amount),
-			WeekOfYear => _Time.AddDays(7 * amount),
-			DayOfMonth or DayOfYear or DayOfWeek => _Time.AddDays(amount),
-			HourOfDay => _Time.AddHours(amount),
-			Minute => _Time.AddMinutes(amount),
-			Second => _Time.AddSeconds(amount),
-			Millisecond => _Time.AddMilliseconds(amount),
+			CalendarField.Year => _Time.AddYears(amount),
+			CalendarField.Month => _Time.AddMonths(amount),
+			CalendarField.WeekOfYear or CalendarField.WeekOfMonth => _Time.AddDays(7 * amount),
+			CalendarField.Date or CalendarField.DayOfYear or CalendarField.DayOfWeek => _Time.AddDays(amount),
 			_ => throw new Java.Lang.IllegalArgumentException("field " + field),
 		};
 	}
@@ -568,14 +551,14 @@ namespace Android.Text.Util
 namespace Android.Text.Format
 {
 	[Flags]
-	public enum FormatStyleFlags { ShowTime = 1, ShowWeekday = 2, ShowYear = 4, ShowDate = 16, NumericDate = 131072 }
+	public enum FormatStyleFlags { ShowTime = 1, ShowWeekday = 2, ShowYear = 4, NoYear = 8, ShowDate = 16, NumericDate = 131072 }
 
 	public static class DateUtils
 	{
 		public static string FormatDateTime(Context context, long millis, FormatStyleFlags flags)
 		{
 			var time = DateTimeOffset.FromUnixTimeMilliseconds(millis).LocalDateTime;
-			string date = flags.HasFlag(FormatStyleFlags.ShowYear) || flags.HasFlag(FormatStyleFlags.NumericDate) ? time.ToString("yyyy/MM/dd") : time.ToString("MM/dd");
+			string date = !flags.HasFlag(FormatStyleFlags.NoYear) && (flags.HasFlag(FormatStyleFlags.ShowYear) || flags.HasFlag(FormatStyleFlags.NumericDate)) ? time.ToString("yyyy/MM/dd") : time.ToString("MM/dd");
 			return flags.HasFlag(FormatStyleFlags.ShowTime) ? date + " " + time.ToString("HH:mm") : date;
 		}
 	}
