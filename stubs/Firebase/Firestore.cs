@@ -1,6 +1,6 @@
 // Stand-in for Cloud Firestore (Firebase.Firestore, Firebase.Timestamp): a small working replacement that keeps
-// documents in collections on this machine, in a file that every write updates ($AGRIBUSNAVI_FIRESTORE/documents.json,
-// by default in the temporary folder), so they outlast the app. Documents are set, updated, read and deleted one by one
+// documents in collections on this machine, in a file that every write updates (firestore/documents.json in the
+// stand-in's data folder, $AGRIBUSNAVI_DATA), so they outlast the app. Documents are set, updated, read and deleted one by one
 // or in write batches, and the queries the app runs are answered from them (where ==, in, array-contains, <, <=, >=,
 // order by, start after, limit). There is no server apart from this store, so every source reads the same data.
 using System;
@@ -96,7 +96,7 @@ namespace Firebase.Firestore
 
 	public class FirebaseFirestore : Java.Lang.Object
 	{
-		private static readonly string StoreFile = Path.Combine(Environment.GetEnvironmentVariable("AGRIBUSNAVI_FIRESTORE") ?? Path.Combine(Path.GetTempPath(), "agribusnavi-firestore"), "documents.json");
+		private static readonly string StoreFile = Path.Combine(Android.Content.Context.DataRoot, "firestore", "documents.json");
 
 		public static FirebaseFirestore Instance { get; } = new FirebaseFirestore();
 
