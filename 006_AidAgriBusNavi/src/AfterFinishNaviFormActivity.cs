@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.Gms.Maps.Model;
 using Android.OS;
 using Android.Runtime;

@@ -1,5 +1,8 @@
+using System;
+using System.Threading.Tasks;
 using Aid.AgriBusConnect;
 using Aid.GeoInfo;
+using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.Gms.Maps;

@@ -25,6 +25,8 @@ using Aid.GeoInfo;
 using Aid.AgriBusCore;
 using Aid.Navigation;
 
+using DialogController = Aid.AgriBusConnect.DialogController;
+
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;

@@ -50,7 +50,7 @@ using String = System.String;
 
 namespace Aid.AgriBusNavi
 {
-    public partial class Setting : INumberOfSections, ISectionWidthChangedListener
+    public partial class Setting : Setting.INumberOfSections, Setting.ISectionWidthChangedListener
     {
         /// <summary>
         /// Copies the edited guidance interval, work width and section settings into the current
@@ -749,7 +749,7 @@ namespace Aid.AgriBusNavi
                 }
             }
 
-            public void UpdateSectionList(Com.Ralsafen.AidGeoInfo.NaviImplementSettingsDocument implementSetting)
+            public void UpdateSectionList(NaviImplementSettingsDocument implementSetting)
             {
                 // Copies as many entries as the document holds. The document list must not exceed
                 // 64, or this throws on the fixed array.

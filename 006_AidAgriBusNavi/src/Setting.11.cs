@@ -17,7 +17,7 @@ using Microsoft.AppCenter.Crashes;
 
 namespace Aid.AgriBusNavi
 {
-	public partial class Setting : INumberOfSections, ISectionWidthChangedListener
+	public partial class Setting : Setting.INumberOfSections, Setting.ISectionWidthChangedListener
 	{
 		/// <summary>
 		/// 設定画面で使用される、リサイクラービューのアダプタ

@@ -6,6 +6,10 @@ namespace Aid.AgriBusNavi
 {
     public partial class Setting : Setting.INumberOfSections, Setting.ISectionWidthChangedListener
     {
+        /// <summary>
+        /// One value per category icon. CurrentConfigurationType selects both the highlighted icon
+        /// and which profile list rename and remove work on.
+        /// </summary>
         public enum ConfigurationTypeEnum
         {
             Gnss,
@@ -29,7 +33,11 @@ namespace Aid.AgriBusNavi
             NtripV1OnDevice,
             CasterOnDevice,
             HokurenOnDevice,
-            Nothing
+            Nothing,
+            MasterCaster,
+            Hokuren,
+            ShowNTRIP,
+            MyBaseStation,
         }
 
         public interface INumberOfSections

@@ -19,8 +19,6 @@ namespace Aid.AgriBusNavi
 	public partial class Setting : Fragment
 	{
 		private AgriBusNaviApplication NaviApplication { get; set; }
-		private NaviFormActivity NaviFormActivity { get; set; }
-		private AgriBusNaviService NaviService { get; set; }
 
 		private Android.Graphics.Color ColorAidField { get; set; }
 		private Android.Graphics.Color ColorAgriBusNavi_White { get; set; }
@@ -48,20 +46,6 @@ namespace Aid.AgriBusNavi
 		View AutoSteerIconBG { get; set; }
 		View ImplementIconBG { get; set; }
 		View OtherIconBG { get; set; }
-		/// <summary>
-		/// One value per category icon. CurrentConfigurationType selects both the highlighted icon
-		/// and which profile list rename and remove work on.
-		/// </summary>
-		enum ConfigurationTypeEnum
-		{
-			Gnss,
-			GnssCorrection,
-			Imu,
-			Vehicle,
-			AutoSteer,
-			Implement,
-			Other
-		}
 		/// <summary>
 		/// Starts on GNSS to match the GNSS icon that InitLayout clicks last.
 		/// </summary>
@@ -347,13 +331,6 @@ namespace Aid.AgriBusNavi
 		TextView GnssCorrectionUpSellForProfessional { get; set; }
 		TextView GnssCorrectionMyBaseStationErrorText { get; set; }
 		Button GnssCorrectionCompleted { get; set; }
-		private enum GnssCorrectionPatternEnum
-		{
-			MasterCaster,
-			Hokuren,
-			ShowNTRIP,
-			MyBaseStation,
-		}
 		/// <summary>
 		/// Initial correction layout pattern before any saved correction setting is applied.
 		/// </summary>

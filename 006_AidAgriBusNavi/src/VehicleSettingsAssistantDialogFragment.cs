@@ -11,6 +11,8 @@ using AndroidX.ViewPager2.Widget;
 using Aid.IsoNetwork;
 using Google.Android.Material.Snackbar;
 
+using static Aid.AgriBusNavi.VehicleSettingsAssistant;
+
 
 namespace Aid.AgriBusNavi
 {

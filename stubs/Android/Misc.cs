@@ -70,7 +70,7 @@ namespace Android.Content
 	[Flags]
 	public enum Bind { None = 0, AutoCreate = 1, Important = 64 }
 
-	public interface IServiceConnection
+	public interface IServiceConnection : Android.Runtime.IJavaObject
 	{
 		void OnServiceConnected(ComponentName name, Android.OS.IBinder service);
 		void OnServiceDisconnected(ComponentName name);

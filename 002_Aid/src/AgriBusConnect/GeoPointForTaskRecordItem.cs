@@ -12,6 +12,10 @@ namespace Aid.AgriBusConnect
         public float Heading { get; set; }
         public float WorkWidth { get; set; }
         public float Index { get; set; }
+        public float SectionStatusList0 { get; set; }
+        public float SectionStatusList1 { get; set; }
+        public float SectionStatusList2 { get; set; }
+        public float SectionStatusList3 { get; set; }
     }
 
     /// <summary>
@@ -52,9 +56,5 @@ namespace Aid.AgriBusConnect
         public float HxgnEncoderPositionMin { get; set; }
         public float HxgnEncoderPositionMax { get; set; }
         public float HxgnEncoderCommandPosition { get; set; }
-        public float SectionStatusList0 { get; set; }
-        public float SectionStatusList1 { get; set; }
-        public float SectionStatusList2 { get; set; }
-        public float SectionStatusList3 { get; set; }
     }
 }

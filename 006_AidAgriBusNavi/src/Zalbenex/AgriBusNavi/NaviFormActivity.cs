@@ -16,6 +16,7 @@ using AndroidX.AppCompat.App;
 using AndroidX.ViewPager2.Widget;
 
 using Com.Tomergoldst.Tooltips;
+using Aid.AgriBusConnect.DialogController;
 
 using Firebase.Firestore;
 using Android.Animation;

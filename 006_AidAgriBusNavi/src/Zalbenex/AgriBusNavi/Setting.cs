@@ -511,15 +511,6 @@ namespace Aid.AgriBusNavi
         }
 
         /// <summary>
-        /// メニュー一覧の表示. LayoutAdapter.
-        /// </summary>
-        private MenuRecyclerViewAdapter MenuAdapter
-        {
-            get;
-            set;
-        }
-
-        /// <summary>
         /// GNSS受信中メニュー画面View
         /// </summary>
         private ScrollView ViewFlipperGnssSource { get; set; }
@@ -550,19 +541,9 @@ namespace Aid.AgriBusNavi
         private ScrollView ViewFlipperInterpolate { get; set; }
 
         /// <summary>
-        /// AgriBusNAVI取り付け角度 メニュー画面View.
-        /// </summary>
-        private ScrollView ViewFlipperAgriBusMounting { get; set; }
-
-        /// <summary>
         /// スムージング メニュー画面View.
         /// </summary>
         private ScrollView ViewFlipperSmoothing { get; set; }
-
-        /// <summary>
-        /// AgriBusNAVI ジャイロキャリブレーション メニュー画面View.
-        /// </summary>
-        private ScrollView ViewFlipperAgriBusGyroCalibration { get; set; }
 
         /// <summary>
         /// 受信アンテナ設置位置 メニュー画面View.

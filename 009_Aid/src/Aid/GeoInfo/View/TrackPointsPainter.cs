@@ -62,6 +62,56 @@ namespace Aid.GeoInfo.View
 			set { m_IsWorkingInfoName = value; }
 		}
 		/// <summary>
+		/// 重複した区間（セクション）を表示するかを設定又は取得します。
+		/// </summary>
+		public bool ShowOverlappedSections { get; set; }
+
+		/// <summary>
+		/// サーバーから読み込んだ行跡の1点です。
+		/// </summary>
+		public class GeoPointWithInfo
+		{
+			public UtmPoint UtmPoint { get; set; }
+			public float Heading { get; set; }
+			public float Index { get; set; }
+			public bool IsWorking { get; set; }
+			public float Width { get; set; }
+			public float SectionStatusList0 { get; set; }
+			public float SectionStatusList1 { get; set; }
+			public float SectionStatusList2 { get; set; }
+			public float SectionStatusList3 { get; set; }
+		}
+
+		/// <summary>
+		/// 点のリストを受け取り、作業幅と方位で行跡を描画します。
+		/// </summary>
+		public void DrawTrackByGeoPointList(System.Collections.Generic.List<GeoPointWithInfo> geoPoints, Android.Graphics.Canvas canvas, ViewParameter viewParameter, double penWidth, float alphaRatio, Vector3 offsetV)
+		{
+			float pwidth = (float)(penWidth * viewParameter.PixelPerMeter);
+			_Paint.StrokeWidth = pwidth;
+			_Paint.SetStyle(Android.Graphics.Paint.Style.Fill);
+			for (int i = 0; i + 1 < geoPoints.Count; i++)
+			{
+				GeoPointWithInfo geoPoint = geoPoints[i];
+				GeoPointWithInfo nextGeoPoint = geoPoints[i + 1];
+				SetColor(Color.FromArgb(160, 255, 255, 192), geoPoint.IsWorking, alphaRatio);
+				// Idle stretches are drawn 1 m wide, as DrawPoint does.
+				double halfWidth = (geoPoint.IsWorking ? geoPoint.Width : 1) / 2 * viewParameter.PixelPerMeter;
+				PointF p1 = viewParameter.ToScreenPoint(geoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(geoPoint.Heading * 0.017453292519943295) * offsetV);
+				PointF p2 = viewParameter.ToScreenPoint(nextGeoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(nextGeoPoint.Heading * 0.017453292519943295) * offsetV);
+				Vector3 uv1 = Matrix3.RotateAroundAxisZ(-1.0 * (geoPoint.Heading - (viewParameter.Direction + viewParameter.RefDirection)) * 0.017453292519943295) * new Vector3(1, 0, 0) * halfWidth;
+				Vector3 uv2 = Matrix3.RotateAroundAxisZ(-1.0 * (nextGeoPoint.Heading - (viewParameter.Direction + viewParameter.RefDirection)) * 0.017453292519943295) * new Vector3(1, 0, 0) * halfWidth;
+				_Path.Rewind();
+				_Path.MoveTo(p1.X + (float)uv1.X, p1.Y + (float)uv1.Y);
+				_Path.LineTo(p1.X - (float)uv1.X, p1.Y - (float)uv1.Y);
+				_Path.LineTo(p2.X - (float)uv2.X, p2.Y - (float)uv2.Y);
+				_Path.LineTo(p2.X + (float)uv2.X, p2.Y + (float)uv2.Y);
+				_Path.Close();
+				canvas.DrawPath(_Path, _Paint);
+			}
+		}
+
+		/// <summary>
 		/// Shapeを受け取り、行跡を描画します。
 		/// </summary>
 		/// <param name="shape"></param>
