@@ -198,9 +198,20 @@ namespace Android.App
 		public static Activity Top { get { lock (_Stack) return _Stack.Count == 0 ? null : _Stack[^1].Activity; } }
 
 		/// <summary>Creates the application's activity named by the intent and runs it to resumed, on the main looper.</summary>
+		/// <summary>
+		/// An intent for another app (a web page, a document picker, the system settings) finds no
+		/// activity here: it is logged, and a caller waiting for a result gets Canceled, as when the
+		/// user backs out of it.
+		/// </summary>
 		public static void Start(Intent intent, Activity caller, int requestCode)
 		{
-			Type type = intent.Component?.Type ?? throw new ActivityNotFoundException("No activity for " + intent.Action);
+			Type type = intent.Component?.Type;
+			if (type == null)
+			{
+				Android.Util.Log.Info("ActivityThread", "No activity here for " + intent.Action + " " + intent.DataString);
+				if (caller != null && requestCode >= 0) Looper.MainLooper.Post(() => caller.PerformActivityResult(requestCode, Result.Canceled, null), 0);
+				return;
+			}
 			Looper.MainLooper.Post(() => Launch(type, intent, caller, requestCode), 0);
 		}
 
@@ -343,11 +354,6 @@ namespace Android.App
 			Looper.MainLooper.Post(service.OnDestroy, 0);
 			return true;
 		}
-	}
-
-	public class ActivityNotFoundException : Java.Lang.RuntimeException
-	{
-		public ActivityNotFoundException(string message) : base(message) { }
 	}
 
 	public enum StartCommandResult { NotSticky = 2, Sticky = 1, RedeliverIntent = 3 }
