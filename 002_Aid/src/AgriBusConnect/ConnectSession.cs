@@ -385,13 +385,6 @@ namespace Aid.AgriBusConnect
                 }
                 IsSignedInViaOAuth = false;
 
-                //サインアップ時だけサインアップとして通知する
-                if (forAuthentication)
-                {
-                    OnSignUpSuccess?.Invoke(this, new ConnectSignUpEventArgs() { Email = email });
-                    return info;
-                }
-
                 RefreshError = null;
                 OnSignInSuccess?.Invoke(this, EventArgs.Empty);
 
