@@ -10,6 +10,19 @@ using Xunit;
 
 namespace AgriBusNavi.Tests
 {
+    internal static class TestDataFolder
+    {
+        /// <summary>
+        /// The host stand-in keeps the device's accounts and storage under its data folder: each test
+        /// run gets its own, so runs side by side on one machine do not sign each other out.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void KeepApart()
+        {
+            Android.Content.Context.DataRoot = Path.Combine(Path.GetTempPath(), "agribusnavi-test-" + Environment.ProcessId);
+        }
+    }
+
     /// <summary>The account jobs through ConnectSession, as the app calls it, against the loopback account server.</summary>
     [Collection("CloudAccount")]
     public class CloudAccountTests : IDisposable
