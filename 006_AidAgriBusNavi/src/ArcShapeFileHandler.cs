@@ -169,9 +169,9 @@ namespace Aid.AgriBusNavi
 
                 // 名称
                 string name = string.Empty;
-                // The index is compared with the record count, not the field count, and 0 is
-                // excluded. When the test fails, the name falls back to "#i", e.g. "#2".
-                if(0 < nameFieldIndex && nameFieldIndex < arcShape.Attribute.Records.Count)
+                // The index must name one of the fields; otherwise (-1: none) the name falls back
+                // to "#i", e.g. "#2".
+                if(0 <= nameFieldIndex && nameFieldIndex < arcShape.Attribute.FieldDescriptor.Length)
                 {
                     var nameObj = dbaseRecord.Fields![nameFieldIndex];
 
@@ -190,7 +190,7 @@ namespace Aid.AgriBusNavi
                 // 表示名
                 string caption = string.Empty;
                 // Same bounds test as for the name, but with no fallback: the caption stays empty.
-                if(0 < captionFieldIndex && captionFieldIndex < arcShape.Attribute.Records.Count)
+                if(0 <= captionFieldIndex && captionFieldIndex < arcShape.Attribute.FieldDescriptor.Length)
                 {
                     var captionObj = dbaseRecord.Fields![captionFieldIndex];
 
@@ -304,11 +304,10 @@ namespace Aid.AgriBusNavi
                         int first = beforeFirst;
                         if(j + 1 < partIndexCollection.Count)
                         {
-                            // The bound is the next part's start minus one, and the loop below
-                            // runs while k < first. For the last part the bound is the point
-                            // count. Example: parts [0, 5] with 12 points read points 0..3 and
-                            // 5..11.
-                            first = arcShapeElement.PartIndexCollection[j + 1] - 1;
+                            // The bound is the next part's start, and the loop below runs
+                            // while k < first. For the last part the bound is the point count.
+                            // Example: parts [0, 5] with 12 points read points 0..4 and 5..11.
+                            first = arcShapeElement.PartIndexCollection[j + 1];
                         }
                         else
                         {
@@ -316,8 +315,8 @@ namespace Aid.AgriBusNavi
                         }
                         if(shape is Polygon)
                         {
-                            // Polygons stop one point earlier still. With the same example, a
-                            // polygon reads points 0..2 and 5..10.
+                            // A polygon ring ends on a copy of its first point, which is left
+                            // out. With the same example, a polygon reads points 0..3 and 5..10.
                             first = first - 1;
                         }
 

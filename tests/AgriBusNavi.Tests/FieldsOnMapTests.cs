@@ -1,0 +1,133 @@
+using System.Buffers.Binary;
+using System.Text;
+using Aid.AgriBusNavi;
+using Aid.GeoInfo;
+using Aid.GeoInfo.ArcShape;
+using Xunit;
+
+namespace AgriBusNavi.Tests
+{
+    // Fields on the map: shapefile import into fields, the map edit screen and the Google Maps stand-in.
+    public class FieldsOnMapTests
+    {
+        private const string UtmZone54Prj = "PROJCS[\"WGS_1984_UTM_Zone_54N\",GEOGCS[\"GCS_WGS_1984\",DATUM[\"D_WGS_1984\",SPHEROID[\"WGS_1984\",6378137.0,298.257223563]],PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]],PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"False_Easting\",500000.0],PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",141.0],PARAMETER[\"Scale_Factor\",0.9996],PARAMETER[\"Latitude_Of_Origin\",0.0],UNIT[\"Meter\",1.0]]";
+
+        // Japanese plane rectangular zone IX (origin 36°N 139°50'E) on JGD2000.
+        private const string JgdZone9Prj = "PROJCS[\"JGD_2000_Japan_Zone_9\",GEOGCS[\"GCS_JGD_2000\",DATUM[\"D_JGD_2000\",SPHEROID[\"GRS_1980\",6378137.0,298.257222101]],PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]],PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"False_Easting\",0.0],PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",139.8333333333333],PARAMETER[\"Scale_Factor\",0.9999],PARAMETER[\"Latitude_Of_Origin\",36.0],UNIT[\"Meter\",1.0]]";
+
+        /// <summary>Writes a shapefile set (.shp polygons of closed rings, .prj, Shift-JIS .dbf with ID and NAME) and returns the .shp path.</summary>
+        internal static string WriteShapefileSet(string prj, params (string Name, (double X, double Y)[][] Rings)[] records)
+        {
+            string folder = Directory.CreateTempSubdirectory("shp").FullName;
+            string shpPath = Path.Combine(folder, "fields.shp");
+            File.WriteAllText(Path.ChangeExtension(shpPath, ".prj"), prj);
+
+            var body = new MemoryStream();
+            int number = 1;
+            foreach (var record in records)
+            {
+                var rings = record.Rings.Select(ring => ring.Append(ring[0]).ToArray()).ToArray();
+                var points = rings.SelectMany(ring => ring).ToArray();
+                var content = new List<byte>();
+                content.AddRange(LittleEndian(5));
+                foreach (double value in new[] { points.Min(p => p.X), points.Min(p => p.Y), points.Max(p => p.X), points.Max(p => p.Y) }) content.AddRange(BitConverter.GetBytes(value));
+                content.AddRange(LittleEndian(rings.Length));
+                content.AddRange(LittleEndian(points.Length));
+                int start = 0;
+                foreach (var ring in rings) { content.AddRange(LittleEndian(start)); start += ring.Length; }
+                foreach (var (x, y) in points) { content.AddRange(BitConverter.GetBytes(x)); content.AddRange(BitConverter.GetBytes(y)); }
+                body.Write(BigEndian(number++));
+                body.Write(BigEndian(content.Count / 2));
+                body.Write(content.ToArray());
+            }
+            var header = new byte[100];
+            BinaryPrimitives.WriteInt32BigEndian(header, 9994);
+            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(24), (100 + (int)body.Length) / 2);
+            BinaryPrimitives.WriteInt32LittleEndian(header.AsSpan(28), 1000);
+            BinaryPrimitives.WriteInt32LittleEndian(header.AsSpan(32), 5);
+            File.WriteAllBytes(shpPath, header.Concat(body.ToArray()).ToArray());
+
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            var sjis = Encoding.GetEncoding("shift_jis");
+            var dbf = new MemoryStream();
+            var dbfHeader = new byte[32];
+            dbfHeader[0] = 3;
+            BinaryPrimitives.WriteInt32LittleEndian(dbfHeader.AsSpan(4), records.Length);
+            BinaryPrimitives.WriteInt16LittleEndian(dbfHeader.AsSpan(8), 32 + 2 * 32 + 1);
+            BinaryPrimitives.WriteInt16LittleEndian(dbfHeader.AsSpan(10), 1 + 4 + 20);
+            dbf.Write(dbfHeader);
+            foreach (var (name, type, length) in new[] { ("ID", 'N', 4), ("NAME", 'C', 20) })
+            {
+                var descriptor = new byte[32];
+                Encoding.ASCII.GetBytes(name).CopyTo(descriptor, 0);
+                descriptor[11] = (byte)type;
+                descriptor[16] = (byte)length;
+                dbf.Write(descriptor);
+            }
+            dbf.WriteByte(0x0D);
+            for (int i = 0; i < records.Length; i++)
+            {
+                dbf.WriteByte((byte)' ');
+                dbf.Write(Encoding.ASCII.GetBytes((i + 1).ToString().PadLeft(4)));
+                var name = sjis.GetBytes(records[i].Name);
+                dbf.Write(name.Concat(Enumerable.Repeat((byte)' ', 20 - name.Length)).ToArray());
+            }
+            dbf.WriteByte(0x1A);
+            File.WriteAllBytes(Path.ChangeExtension(shpPath, ".dbf"), dbf.ToArray());
+            return shpPath;
+        }
+
+        private static byte[] LittleEndian(int value) { var bytes = new byte[4]; BinaryPrimitives.WriteInt32LittleEndian(bytes, value); return bytes; }
+        private static byte[] BigEndian(int value) { var bytes = new byte[4]; BinaryPrimitives.WriteInt32BigEndian(bytes, value); return bytes; }
+
+        private static (double X, double Y)[] Square(double x, double y, double size) => new[] { (x, y), (x, y + size), (x + size, y + size), (x + size, y) };
+
+        [Fact]
+        public void ShapefileInUtmGivesOneFieldPerRingNamedFromTheChosenShiftJisField()
+        {
+            // Two rings of one record, their corners placed from latitude/longitude through the app's own UTM conversion.
+            var zone = new UtmZone(43.0, 141.0);
+            var corner = new LatLonPoint(43.0, 141.0).ToUtmPoint(zone);
+            var farCorner = new LatLonPoint(43.01, 141.01).ToUtmPoint(zone);
+            string shp = WriteShapefileSet(UtmZone54Prj, ("北の畑", new[] { Square(corner.X, corner.Y, 100), Square(farCorner.X, farCorner.Y, 50) }));
+
+            var arcShape = ArcShapeFileHandler.LoadFrom(shp, out var result);
+            Assert.Equal(ArcShapeFileHandler.ImportResult.Success, result);
+            var modules = ArcShapeFileHandler.ConvertToGeoInfoModuleListFrom(arcShape, 1, -1);
+
+            // One module a ring, on the record's one shape: every corner of both rings, the closing copies left out.
+            Assert.Equal(2, modules.Count);
+            Assert.All(modules, module => Assert.Equal("北の畑", module.Name));
+            var shape = Assert.IsType<Aid.GeoInfo.Polygon>(modules[0].Shape);
+            Assert.Equal(8, shape.Count);
+            Assert.Equal(43.0, shape[0].LatLonPoint.Lat, 6);
+            Assert.Equal(141.0, shape[0].LatLonPoint.Lon, 6);
+            Assert.Equal(43.01, shape[4].LatLonPoint.Lat, 6);
+            Assert.Equal(141.01, shape[4].LatLonPoint.Lon, 6);
+            // No field chosen: the fields are numbered.
+            Assert.Equal("#0", ArcShapeFileHandler.ConvertToGeoInfoModuleListFrom(arcShape, -1, -1)[0].Name);
+            // A missing .prj is told apart from a broken set.
+            File.Delete(Path.ChangeExtension(shp, ".prj"));
+            Assert.Null(ArcShapeFileHandler.LoadFrom(shp, out result));
+            Assert.Equal(ArcShapeFileHandler.ImportResult.MissingFileError, result);
+        }
+
+        [Fact]
+        public void ShapefileInJapanesePlaneRectangularZoneLandsWhereItsCoordinatesSay()
+        {
+            // 1 km east and 2 km north of the zone's origin (36°N, 139°50'E).
+            string shp = WriteShapefileSet(JgdZone9Prj, ("南", new[] { Square(1000, 2000, 100) }), ("西", new[] { Square(-3000, -500, 100) }));
+
+            var modules = ArcShapeFileHandler.ConvertToGeoInfoModuleListFrom(ArcShapeFileHandler.LoadFrom(shp, out _), 1, -1);
+
+            Assert.Equal(new[] { "南", "西" }, modules.Select(module => module.Name));
+            var first = modules[0].Shape[0].LatLonPoint;
+            Assert.Equal(36.0 + 2000 / 110_950.0, first.Lat, 3);
+            Assert.Equal(139.8333333 + 1000 / 90_160.0, first.Lon, 3);
+            // Back to the plane through the app's own forward conversion: the corner is where the file put it.
+            var plane = CoordinateSystemConverter.GeogcsToProjcs(new ArcPointZ(first.Lon, first.Lat, 0, 0), Jgd2000.GeographicCoordinateSystem, (ProjectedCoordinateSystem)ArcShapeCoordinateSystem.From(JgdZone9Prj), out _, out _);
+            Assert.Equal(1000, plane.X, 2);
+            Assert.Equal(2000, plane.Y, 2);
+        }
+    }
+}
