@@ -11,45 +11,28 @@ using AndroidMenuItem = Android.Views.IMenuItem;
 using AndroidMenu = Android.Views.IMenu;
 using AndroidMenuInflater = Android.Views.MenuInflater;
 using AndroidView = Android.Views.View;
-using Aid.AgriBusMessage;
-using Aid.AgriBusNavi.AutoDrive;
-using Aid.AgriBusAppModel;
 using Aid.AgriBusCore;
-using Aid.AgriBusNavi.Commons;
 using Aid.AgriBusNavi.Guidance;
 using Aid.AgriBusConnect;
 using Aid.AgriBusConnect.DialogController;
 using Aid.Geometry;
 using Aid.IsoNetwork;
-using Aid.Utilities;
 using AndroidX.ConstraintLayout.Widget;
 using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager2.Widget;
-using BT.KIBAN.SwitchSlider;
-using GA.SSIE.UserMessageReader;
 using Google.Android.Material.FloatingActionButton;
 using Google.Android.Material.Snackbar;
-using Google.Android.Material.Switch;
-using Google.Android.Material.TabLayout;
 using Newtonsoft.Json;
 using MotionEvent = Android.Views.MotionEvent;
 using LaunchMode = Android.Content.PM.LaunchMode;
 using System.Diagnostics;
 using Aid.GeoInfo;
 using Plugin.InAppBilling;
-using Javax.Security.Auth;
-using AgriBus.Connect.API.Rs100.Api;
-using AgriBus.Connect.API.Rs100.Model;
 using Newtonsoft.Json.Linq;
-using NGeoHash;
-using Aid.AgriBusNavi.Forms.Auto;
 using Application = Android.App.Application;
-using Aid.AgriBusNavi.Forms.Manual;
-using Aid.Gnss;
-using BumpTech.Glide;
 
 namespace Aid.AgriBusNavi
 {
@@ -306,6 +289,16 @@ namespace Aid.AgriBusNavi
             Stroke,
             Triangle
 
+        }
+
+        public enum LightBarSettingEnum
+        {
+            Auto,
+        }
+
+        public enum CameraDirectionEnum
+        {
+            Follow,
         }
     }
 }

@@ -15,9 +15,7 @@ namespace AndroidX.CardView.Widget
 	{
 		public CardView(Context context) : base(context) { }
 		public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public float CardElevation { get; set; }
 		public float Radius { get; set; }
-		public void SetCardBackgroundColor(global::Android.Graphics.Color color) => SetBackgroundColor(color);
 	}
 }
 
@@ -29,9 +27,6 @@ namespace AndroidX.ConstraintLayout.Widget
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-			public float HorizontalBias { get; set; } = 0.5f;
-			public float VerticalBias { get; set; } = 0.5f;
-			public string DimensionRatio { get; set; }
 		}
 
 		public ConstraintLayout(Context context) : base(context) { }
@@ -93,9 +88,9 @@ namespace AndroidX.AppCompat.App
 	{
 		public ActionBarDrawerToggle(Android.App.Activity activity, AndroidX.DrawerLayout.Widget.DrawerLayout drawerLayout, AndroidX.AppCompat.Widget.Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes) { }
 		public void SyncState() { }
-		public virtual void OnDrawerClosed(View drawerView) { }
-		public virtual void OnDrawerOpened(View drawerView) { }
-		public virtual void OnDrawerSlide(View drawerView, float slideOffset) { }
+		public virtual void OnDrawerClosed(global::Android.Views.View drawerView) { }
+		public virtual void OnDrawerOpened(global::Android.Views.View drawerView) { }
+		public virtual void OnDrawerSlide(global::Android.Views.View drawerView, float slideOffset) { }
 		public virtual void OnDrawerStateChanged(int newState) { }
 	}
 }
@@ -122,8 +117,6 @@ namespace AndroidX.ViewPager2.Widget
 		public abstract class OnPageChangeCallback : Java.Lang.Object
 		{
 			public virtual void OnPageSelected(int position) { }
-			public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
-			public virtual void OnPageScrollStateChanged(int state) { }
 		}
 
 		private AndroidX.RecyclerView.Widget.RecyclerView.Adapter _Adapter;
@@ -136,7 +129,6 @@ namespace AndroidX.ViewPager2.Widget
 
 		public int CurrentItem { get; private set; }
 		public bool UserInputEnabled { get; set; } = true;
-		public int OffscreenPageLimit { get; set; }
 
 		public AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter
 		{
@@ -151,7 +143,6 @@ namespace AndroidX.ViewPager2.Widget
 		}
 
 		public void RegisterOnPageChangeCallback(OnPageChangeCallback callback) => _Callbacks.Add(callback);
-		public void UnregisterOnPageChangeCallback(OnPageChangeCallback callback) => _Callbacks.Remove(callback);
 		public void SetCurrentItem(int item, bool smoothScroll)
 		{
 			if (_Adapter == null || _Adapter.ItemCount == 0) return;
@@ -202,8 +193,6 @@ namespace Google.Android.Material.Button
 	{
 		public MaterialButton(Context context) : base(context) { }
 		public MaterialButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public int IconResource { get; set; }
-		public void SetIconResource(int iconResourceId) => IconResource = iconResourceId;
 	}
 }
 
@@ -240,7 +229,6 @@ namespace Google.Android.Material.TextField
 		public TextInputLayout(Context context) : base(context) { }
 		public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public string Error { get; set; }
-		public bool ErrorEnabled { get; set; }
 		public string Hint { get; set; }
 		public global::Android.Widget.EditText EditText { get { for (int i = 0; i < ChildCount; i++) if (GetChildAt(i) is global::Android.Widget.EditText e) return e; return null; } }
 	}
@@ -270,7 +258,6 @@ namespace Google.Android.Material.Tabs
 		private readonly List<Tab> _Tabs = new List<Tab>();
 		public TabLayout(Context context) : base(context) { }
 		public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public int TabCount => _Tabs.Count;
 		public int SelectedTabPosition { get; private set; } = -1;
 		public event EventHandler<TabSelectedEventArgs> TabSelected;
 		public Tab NewTab() => new Tab { Parent = this };
@@ -349,8 +336,6 @@ namespace Google.Android.Material.Snackbar
 	/// <summary>A snackbar only writes its text to the log.</summary>
 	public class Snackbar : Java.Lang.Object
 	{
-		public const int LengthIndefinite = -2;
-		public const int LengthShort = -1;
 		public const int LengthLong = 0;
 
 		private readonly string _Text;
@@ -360,7 +345,6 @@ namespace Google.Android.Material.Snackbar
 		public static Snackbar Make(View view, int resId, int duration) => new Snackbar(view, view.Context.GetString(resId));
 		public Snackbar SetAction(string text, Action<View> listener) => this;
 		public Snackbar SetAction(int resId, Action<View> listener) => this;
-		public Snackbar SetActionTextColor(global::Android.Graphics.Color color) => this;
 		public void Show() => Log.Info("Snackbar", _Text);
 		public void Dismiss() { }
 	}
@@ -370,7 +354,6 @@ namespace Google.Android.Material.BottomSheet
 {
 	public class BottomSheetBehavior : Java.Lang.Object
 	{
-		public const int StateExpanded = 3;
 		public const int StateCollapsed = 4;
 		public const int StateHidden = 5;
 		public static BottomSheetBehavior From(View view) => new BottomSheetBehavior();
@@ -397,5 +380,32 @@ namespace AndroidX.Core.View
 		public GestureDetectorCompat(Context context, global::Android.Views.GestureDetector.IOnGestureListener listener) { _Detector = new global::Android.Views.GestureDetector(context, listener); }
 		public bool OnTouchEvent(global::Android.Views.MotionEvent e) => _Detector.OnTouchEvent(e);
 		public void SetOnDoubleTapListener(global::Android.Views.GestureDetector.IOnDoubleTapListener listener) => _Detector.SetOnDoubleTapListener(listener);
+	}
+}
+
+namespace AndroidX.AppCompat.View.Menu
+{
+	/// <summary>A menu that tells its callback which item the user picked.</summary>
+	public class MenuBuilder : global::Android.Views.Menu
+	{
+		public interface ICallback
+		{
+			bool OnMenuItemSelected(MenuBuilder menu, global::Android.Views.IMenuItem item);
+			void OnMenuModeChange(MenuBuilder menu);
+		}
+
+		private ICallback _Callback;
+		public MenuBuilder(Context context) { }
+		public void SetCallback(ICallback callback) => _Callback = callback;
+		public bool PerformItemAction(global::Android.Views.IMenuItem item, int flags) => _Callback?.OnMenuItemSelected(this, item) ?? false;
+	}
+
+	/// <summary>Shows a menu by its anchor; showing draws nothing.</summary>
+	public class MenuPopupHelper : Java.Lang.Object
+	{
+		public MenuPopupHelper(Context context, MenuBuilder menu, global::Android.Views.View anchorView) { }
+		public int Gravity { get; set; }
+		public void SetForceShowIcon(bool forceShowIcon) { }
+		public void Show() { }
 	}
 }

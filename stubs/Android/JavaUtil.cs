@@ -15,7 +15,6 @@ namespace Java.Util
 		public Locale(string language) : this(new CultureInfo(language)) { }
 		public static Locale Default => new Locale(CultureInfo.CurrentCulture.Name == "" ? new CultureInfo("en-US") : CultureInfo.CurrentCulture);
 		public static Locale English => new Locale(new CultureInfo("en"));
-		public static Locale Japan => new Locale(new CultureInfo("ja-JP"));
 		public string Language => _Culture.TwoLetterISOLanguageName;
 		public string Country => _Culture.Name.Contains('-') ? _Culture.Name.Substring(_Culture.Name.IndexOf('-') + 1) : "";
 		internal CultureInfo Culture => _Culture;
@@ -66,7 +65,7 @@ namespace Java.Util
 		};
 	}
 
-	public class ArrayList : Java.Lang.Object, System.Collections.IEnumerable
+	public class ArrayList : Java.Lang.Object, System.Collections.ICollection
 	{
 		private readonly List<object> _List = new List<object>();
 		public ArrayList() { }
@@ -76,8 +75,12 @@ namespace Java.Util
 		public Java.Lang.Object Get(int index) => HashMap.ToJava(_List[index]);
 		public bool Contains(object item) => _List.Contains(item);
 		public bool IsEmpty => _List.Count == 0;
-		public object[] ToArray() => _List.ToArray();
+		public Java.Lang.Object[] ToArray() => _List.ConvertAll(HashMap.ToJava).ToArray();
 		public System.Collections.IEnumerator GetEnumerator() => _List.GetEnumerator();
+		public int Count => _List.Count;
+		public bool IsSynchronized => false;
+		public object SyncRoot => _List;
+		public void CopyTo(Array array, int index) => ((System.Collections.ICollection)_List).CopyTo(array, index);
 	}
 }
 

@@ -12,7 +12,6 @@ using Android.Graphics;
 using Connect.Navi.Client.Model;
 using Connect.Navi.Client.Api;
 using Aid.AgriBusConnect;
-using Aid.AgriBusConnect.Auth;
 using System.Globalization;
 using Android.Util;
 using Aid.AgriBusConnect.Navi;
@@ -173,7 +172,7 @@ namespace Aid.AgriBusNavi.Maps
             try
             {
                 // ネットワークがつながっていない場合は処理しない
-                if (AgriBusNaviService.Instance.ConnectSession.NetworkStatus != NetworkStatusEnum.HostOnline)
+                if (AgriBusNaviService.Instance.ConnectSession.NetworkStatus != NetworkStatusEnum.Online)
                 {
                     return;
                 }

@@ -1,6 +1,3 @@
-using Zalbenex.Common;
-using Zalbenex.Messages.AgriBus;
-using Zalbenex.Utility;
 using AndroidX.AppCompat.App;
 using Android.Content;
 using Android.Graphics;
@@ -12,17 +9,12 @@ using static Android.Widget.AdapterView;
 using System;
 using System.Reflection;
 using System.Net.NetworkInformation;
-using Zalbenex.AgriBusCore;
-using NaviService = AgriBusNaviService.Services;
 
-using DXFRendering;
 using static Android.App.AlertDialog;
-using Java.Lang.Annotation;
 using Android.Provider;
-using CommonHelpers;
 using static AndroidX.AppCompat.App.AppCompatDelegate;
 
-namespace Zalbenex.AgriBusNavi
+namespace Aid.AgriBusNavi
 {
     public partial class Setting
     {
@@ -283,7 +275,7 @@ namespace Zalbenex.AgriBusNavi
         {
             // Every preset selects module version v20221111, and each one resets the control type
             // and the reference point spinners to fixed positions.
-            AutoDriveModuleVersionSpinner.SetSelection((int)AutoDriveModuleVersionEnum.v20221111);
+            AutoDriveModuleVersionSpinner.SetSelection((int)AutoDriveModuleVersionEnum.v20221111b);
             AutoSteerTypeSpinner.SetSelection(AutoSteerTypeSpinnerCheckedItemId);
             AutoSteerControlTypeSpinner.SetSelection(1);
             AutoSteerRefPointTypeSpinner.SetSelection(0);
@@ -437,10 +429,10 @@ namespace Zalbenex.AgriBusNavi
                 // not listed falls back to _AutoDriveModule.
                 switch (CurrentAutoDriveModuleVersion)
                 {
-                    case AutoDriveModuleVersionEnum.v20220202:
+                    case AutoDriveModuleVersionEnum.none:
                         src = NaviService.GuidanceController._AutoDriveModule;
                         break;
-                    case AutoDriveModuleVersionEnum.v20221111:
+                    case AutoDriveModuleVersionEnum.v20221111b:
                         src = NaviService.GuidanceController._AutoDriveModule20221111b;
                         break;
                     default:
@@ -451,10 +443,10 @@ namespace Zalbenex.AgriBusNavi
                 // fallback applies.
                 switch (NaviService.NaviSettings.CurrentAutoSteerSetting.AutoDriveModuleVersion)
                 {
-                    case AutoDriveModuleVersionEnum.v20220202:
+                    case AutoDriveModuleVersionEnum.none:
                         dst = NaviService.GuidanceController._AutoDriveModule;
                         break;
-                    case AutoDriveModuleVersionEnum.v20221111:
+                    case AutoDriveModuleVersionEnum.v20221111b:
                         dst = NaviService.GuidanceController._AutoDriveModule20221111b;
                         break;
                     default:
