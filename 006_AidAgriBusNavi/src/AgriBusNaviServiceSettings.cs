@@ -623,7 +623,7 @@ namespace Aid.AgriBusNavi
 
         [ShallBeStored]
         public StorageManager.DoSync DoSyncFlag { get; set; } 
-            = StorageManager.DoSync.Ubuntu | StorageManager.DoSync.Cloud | StorageManager.DoSync.NRTK;
+            = StorageManager.DoSync.Field | StorageManager.DoSync.TaskRecord | StorageManager.DoSync.RefLine;
 
         /// <summary>
         /// The key is saved to preferences but left out of JSON. The linked item is found again by

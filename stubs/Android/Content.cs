@@ -290,7 +290,7 @@ namespace Android.Content
 		ISharedPreferencesEditor Edit();
 	}
 
-	public interface ISharedPreferencesEditor
+	public interface ISharedPreferencesEditor : IDisposable
 	{
 		ISharedPreferencesEditor PutString(string key, string value);
 		ISharedPreferencesEditor PutInt(string key, int value);
@@ -374,7 +374,7 @@ namespace Android.Content
 			}
 		}
 
-		private sealed class Editor : ISharedPreferencesEditor
+		private sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
 		{
 			private readonly SharedPreferences _Owner;
 			private readonly Dictionary<string, object> _Changes = new Dictionary<string, object>();
