@@ -31,6 +31,27 @@ namespace AndroidX.Core.App
 	}
 }
 
+namespace AndroidX.Core.App
+{
+	public static class NotificationCompat
+	{
+		public const int PriorityLow = -1;
+
+		/// <summary>Builds a notification; notifications show nothing here.</summary>
+		public class Builder : Java.Lang.Object
+		{
+			public Builder(Context context, string channelId) { }
+			public Builder SetPriority(int priority) => this;
+			public Builder SetSmallIcon(int icon) => this;
+			public Builder SetContentTitle(string title) => this;
+			public Builder SetContentText(string text) => this;
+			public Builder SetContentIntent(PendingIntent intent) => this;
+			public Builder AddAction(int icon, string title, PendingIntent intent) => this;
+			public Notification Build() => new Notification();
+		}
+	}
+}
+
 namespace AndroidX.AppCompat.App
 {
 	public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity

@@ -374,10 +374,8 @@ namespace Android.App
 		public void StartForeground(int id, Notification notification) { }
 		public void StartForeground(int id, Notification notification, Android.Content.PM.ForegroundService type) { }
 		public void StopForeground(bool removeNotification) { }
-		public void StopForeground(StopForegroundFlags flags) { }
+		public bool StopSelfResult(int startId) => ActivityThread.StopService(new Intent(this, GetType()));
 	}
-
-	public enum StopForegroundFlags { Remove = 1, Detach = 2 }
 
 	public class ActionBar : Java.Lang.Object
 	{
@@ -586,15 +584,6 @@ namespace Android.App
 
 	public class Notification : Java.Lang.Object
 	{
-		public class Builder : Java.Lang.Object
-		{
-			public Builder(Context context, string channelId) { }
-			public Builder SetContentTitle(string title) => this;
-			public Builder SetContentText(string text) => this;
-			public Builder SetSmallIcon(int icon) => this;
-			public Builder SetContentIntent(PendingIntent intent) => this;
-			public Notification Build() => new Notification();
-		}
 	}
 
 	public class NotificationChannel : Java.Lang.Object
