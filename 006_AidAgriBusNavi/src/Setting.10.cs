@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Firebase.Auth;
 using Microsoft.AppCenter.Crashes;
+using AndroidX.AppCompat.View.Menu;
 using AndroidX.RecyclerView.Widget;
 using Bluetooth;
 using Newtonsoft.Json;

@@ -1,5 +1,7 @@
 using Android.App;
 using Android.Content;
+using Android.Gms.Common.Apis;
+using Android.Gms.Wearable;
 using Android.OS;
 using Android.Util;
 using AndroidX.Core.App;
