@@ -1,189 +1,17 @@
-// Stand-in for Google Maps for Android (Android.Gms.Maps), not served; a map is not rendered here.
-// The map view hands its map to the ready callback; the map keeps the markers, polylines, polygons
-// and circles added to it (until removed) and its camera, which moves to the target or bounds asked
-// for and then reports idle. Nothing is drawn.
+// Stand-in for Google Maps for Android (Android.Gms.Maps, Android.Gms.Maps.Model), not served: a map that
+// keeps the markers, polylines, polygons and circles the app adds, its camera (on a Web Mercator
+// projection of the map view's size) and its listeners. A touch on the map view pans the camera; a tap
+// hits the marker under it (MarkerClick) or else the map (MapClick), as the real map hands them to the
+// app. No tiles are loaded and nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Graphics;
+using Android.Gms.Maps.Model;
 using Android.OS;
 using Android.Util;
-using Android.Gms.Maps.Model;
-
-namespace Android.Gms.Maps.Model
-{
-	public class LatLng : Java.Lang.Object
-	{
-		public LatLng(double latitude, double longitude)
-		{
-			Latitude = latitude;
-			Longitude = longitude;
-		}
-
-		public double Latitude { get; }
-		public double Longitude { get; }
-	}
-
-	public class LatLngBounds : Java.Lang.Object
-	{
-		public LatLng Southwest { get; }
-		public LatLng Northeast { get; }
-		public LatLngBounds(LatLng southwest, LatLng northeast) { Southwest = southwest; Northeast = northeast; }
-		public LatLng Center => new LatLng((Southwest.Latitude + Northeast.Latitude) / 2, (Southwest.Longitude + Northeast.Longitude) / 2);
-
-		public class Builder
-		{
-			private readonly List<LatLng> _Points = new List<LatLng>();
-			public Builder Include(LatLng point) { _Points.Add(point); return this; }
-			/// <summary>As Maps does, a builder with no point cannot build.</summary>
-			public LatLngBounds Build()
-			{
-				if (_Points.Count == 0) throw new Java.Lang.IllegalStateException("no included points");
-				return new LatLngBounds(new LatLng(_Points.Min(p => p.Latitude), _Points.Min(p => p.Longitude)), new LatLng(_Points.Max(p => p.Latitude), _Points.Max(p => p.Longitude)));
-			}
-		}
-	}
-
-	public class CameraPosition : Java.Lang.Object
-	{
-		public LatLng Target { get; }
-		public float Zoom { get; }
-		public float Bearing { get; }
-		public float Tilt { get; }
-		public CameraPosition(LatLng target, float zoom, float tilt, float bearing) { Target = target; Zoom = zoom; Tilt = tilt; Bearing = bearing; }
-
-		public class Builder
-		{
-			private LatLng _Target = new LatLng(0, 0);
-			private float _Zoom, _Bearing, _Tilt;
-			public Builder Target(LatLng target) { _Target = target; return this; }
-			public Builder Zoom(float zoom) { _Zoom = zoom; return this; }
-			public Builder Bearing(float bearing) { _Bearing = bearing; return this; }
-			public Builder Tilt(float tilt) { _Tilt = tilt; return this; }
-			public CameraPosition Build() => new CameraPosition(_Target, _Zoom, _Tilt, _Bearing);
-		}
-	}
-
-	public class BitmapDescriptor : Java.Lang.Object
-	{
-		internal Bitmap Bitmap { get; set; }
-		internal float Hue { get; set; }
-	}
-
-	public static class BitmapDescriptorFactory
-	{
-		public const float HueRed = 0f;
-		public const float HueGreen = 120f;
-		public const float HueBlue = 240f;
-		public static BitmapDescriptor FromBitmap(Bitmap image) => new BitmapDescriptor { Bitmap = image };
-		public static BitmapDescriptor DefaultMarker() => new BitmapDescriptor();
-		public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor { Hue = hue };
-	}
-
-	public class PatternItem : Java.Lang.Object
-	{
-		public float Length { get; }
-		protected PatternItem(float length) { Length = length; }
-	}
-
-	public class Dash : PatternItem
-	{
-		public Dash(float length) : base(length) { }
-	}
-
-	public class Gap : PatternItem
-	{
-		public Gap(float length) : base(length) { }
-	}
-
-	/// <summary>What every shape on the map has: removing it takes it off its map.</summary>
-	public abstract class MapShape : Java.Lang.Object
-	{
-		internal GoogleMap Map { get; set; }
-		public bool IsVisible { get; set; } = true;
-		public void Remove() => Map?.RemoveShape(this);
-	}
-
-	public class MarkerOptions : Java.Lang.Object
-	{
-		internal LatLng Position_;
-		internal BitmapDescriptor Icon_;
-		internal string Title_;
-		internal float AnchorU = 0.5f, AnchorV = 1f;
-		public MarkerOptions SetPosition(LatLng position) { Position_ = position; return this; }
-		public MarkerOptions SetIcon(BitmapDescriptor icon) { Icon_ = icon; return this; }
-		public MarkerOptions SetTitle(string title) { Title_ = title; return this; }
-		public MarkerOptions Anchor(float u, float v) { AnchorU = u; AnchorV = v; return this; }
-	}
-
-	public class Marker : MapShape
-	{
-		public LatLng Position { get; set; }
-		public BitmapDescriptor Icon { get; set; }
-		public string Title { get; set; }
-	}
-
-	public class PolylineOptions : Java.Lang.Object
-	{
-		internal readonly List<LatLng> Points = new List<LatLng>();
-		internal int Color_ = Android.Graphics.Color.Black;
-		internal float Width_ = 10f;
-		internal bool Visible_ = true;
-		internal IList<PatternItem> Pattern_;
-		public PolylineOptions Add(params LatLng[] points) { Points.AddRange(points); return this; }
-		public PolylineOptions InvokeColor(int color) { Color_ = color; return this; }
-		public PolylineOptions InvokeWidth(float width) { Width_ = width; return this; }
-		public PolylineOptions InvokePattern(IList<PatternItem> pattern) { Pattern_ = pattern; return this; }
-		public PolylineOptions Visible(bool visible) { Visible_ = visible; return this; }
-	}
-
-	public class Polyline : MapShape
-	{
-		public IList<LatLng> Points { get; set; }
-		public int Color { get; set; }
-		public float Width { get; set; }
-		public IList<PatternItem> Pattern { get; set; }
-	}
-
-	public class PolygonOptions : Java.Lang.Object
-	{
-		internal readonly List<LatLng> Points = new List<LatLng>();
-		internal int FillColor_, StrokeColor_ = Android.Graphics.Color.Black;
-		internal float StrokeWidth_ = 10f;
-		public PolygonOptions Add(params LatLng[] points) { Points.AddRange(points); return this; }
-		public PolygonOptions InvokeFillColor(int color) { FillColor_ = color; return this; }
-		public PolygonOptions InvokeStrokeColor(int color) { StrokeColor_ = color; return this; }
-		public PolygonOptions InvokeStrokeWidth(float width) { StrokeWidth_ = width; return this; }
-	}
-
-	public class Polygon : MapShape
-	{
-		public IList<LatLng> Points { get; set; }
-		public int FillColor { get; set; }
-		public int StrokeColor { get; set; }
-		public float StrokeWidth { get; set; }
-	}
-
-	public class CircleOptions : Java.Lang.Object
-	{
-		internal LatLng Center_;
-		internal double Radius_;
-		internal int FillColor_;
-		internal float StrokeWidth_ = 10f;
-		public CircleOptions InvokeCenter(LatLng center) { Center_ = center; return this; }
-		public CircleOptions InvokeRadius(double radius) { Radius_ = radius; return this; }
-		public CircleOptions InvokeFillColor(int color) { FillColor_ = color; return this; }
-		public CircleOptions InvokeStrokeWidth(float width) { StrokeWidth_ = width; return this; }
-	}
-
-	public class Circle : MapShape
-	{
-		public LatLng Center { get; set; }
-		public double Radius { get; set; }
-		public int FillColor { get; set; }
-	}
-}
+using Android.Views;
+using Android.Widget;
 
 namespace Android.Gms.Maps
 {
@@ -197,34 +25,143 @@ namespace Android.Gms.Maps
 		public static int Initialize(Context context) => 0;
 	}
 
-	public class UiSettings : Java.Lang.Object
+	/// <summary>A view holding a map: the map is made on OnCreate and handed to GetMapAsync's callback on the main looper.</summary>
+	public class MapView : FrameLayout
 	{
-		public bool ZoomControlsEnabled { get; set; }
-		public bool ZoomGesturesEnabled { get; set; } = true;
-		public bool CompassEnabled { get; set; }
-		public bool MapToolbarEnabled { get; set; } = true;
-		public bool ScrollGesturesEnabled { get; set; } = true;
-		public bool RotateGesturesEnabled { get; set; } = true;
-		public bool TiltGesturesEnabled { get; set; } = true;
-		public void SetAllGesturesEnabled(bool enabled) { ZoomGesturesEnabled = ScrollGesturesEnabled = RotateGesturesEnabled = TiltGesturesEnabled = enabled; }
+		private GoogleMap _Map;
+		private float _DownX, _DownY, _LastX, _LastY;
+		private bool _Dragged;
+
+		public MapView(Context context) : base(context) { }
+		public MapView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+		private GoogleMap Map => _Map ??= new GoogleMap(this);
+
+		/// <summary>The size the camera projects on: the laid-out size, else the screen's.</summary>
+		internal int MapWidth => Width > 0 ? Width : Resources.DisplayMetrics.WidthPixels;
+		internal int MapHeight => Height > 0 ? Height : Resources.DisplayMetrics.HeightPixels;
+
+		public void OnCreate(Bundle savedInstanceState) => _ = Map;
+		public void OnStart() { }
+		public void OnResume() { }
+		public void OnPause() { }
+		public void OnStop() { }
+		public void OnDestroy() { }
+		public void OnLowMemory() { }
+		public void OnSaveInstanceState(Bundle outState) { }
+
+		public void GetMapAsync(IOnMapReadyCallback callback)
+		{
+			var map = Map;
+			Post(() =>
+			{
+				callback.OnMapReady(map);
+				map.Load();
+			});
+		}
+
+		/// <summary>One finger: a drag pans the camera, a tap hits a marker or the map.</summary>
+		public override bool OnTouchEvent(MotionEvent e)
+		{
+			float slop = 8 * Resources.DisplayMetrics.Density;
+			switch (e.ActionMasked)
+			{
+				case MotionEventActions.Down:
+					_DownX = _LastX = e.GetX();
+					_DownY = _LastY = e.GetY();
+					_Dragged = false;
+					break;
+				case MotionEventActions.Move:
+					_Dragged |= Math.Abs(e.GetX() - _DownX) > slop || Math.Abs(e.GetY() - _DownY) > slop;
+					if (_Dragged && Map.UiSettings.ScrollGesturesEnabled)
+					{
+						Map.Pan(_LastX - e.GetX(), _LastY - e.GetY());
+						_LastX = e.GetX();
+						_LastY = e.GetY();
+					}
+					break;
+				case MotionEventActions.Up:
+					if (_Dragged)
+					{
+						Map.NotifyIdle();
+					}
+					else
+					{
+						Map.Tap(e.GetX(), e.GetY());
+					}
+					break;
+			}
+			return true;
+		}
 	}
 
-	/// <summary>A camera move: to a position, or to fit bounds (at the zoom where they fit a 256 px world tile per zoom step).</summary>
-	public class CameraUpdate : Java.Lang.Object
+	public sealed class UiSettings : Java.Lang.Object
 	{
-		internal CameraPosition Position { get; set; }
-		internal LatLngBounds Bounds { get; set; }
+		public bool ZoomControlsEnabled { get; set; }
+		public bool CompassEnabled { get; set; } = true;
+		public bool MapToolbarEnabled { get; set; } = true;
+		public bool MyLocationButtonEnabled { get; set; } = true;
+		public bool ScrollGesturesEnabled { get; set; } = true;
+		public bool ZoomGesturesEnabled { get; set; } = true;
+		public bool TiltGesturesEnabled { get; set; } = true;
+		public bool RotateGesturesEnabled { get; set; } = true;
+
+		public void SetAllGesturesEnabled(bool enabled)
+		{
+			ScrollGesturesEnabled = ZoomGesturesEnabled = TiltGesturesEnabled = RotateGesturesEnabled = enabled;
+		}
+	}
+
+	/// <summary>A camera move: the position it leads to from the map's current one.</summary>
+	public sealed class CameraUpdate : Java.Lang.Object
+	{
+		internal CameraUpdate(Func<GoogleMap, CameraPosition> target) { Target = target; }
+		internal Func<GoogleMap, CameraPosition> Target { get; }
 	}
 
 	public static class CameraUpdateFactory
 	{
-		public static CameraUpdate NewCameraPosition(CameraPosition position) => new CameraUpdate { Position = position };
-		public static CameraUpdate NewLatLng(LatLng latLng) => new CameraUpdate { Position = new CameraPosition(latLng, -1, 0, 0) };
-		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate { Position = new CameraPosition(latLng, zoom, 0, 0) };
-		public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate { Bounds = bounds };
+		public static CameraUpdate NewCameraPosition(CameraPosition cameraPosition) => new CameraUpdate(map => cameraPosition);
+
+		public static CameraUpdate NewLatLng(LatLng latLng) => new CameraUpdate(map => new CameraPosition(latLng, map.CameraPosition.Zoom, map.CameraPosition.Tilt, map.CameraPosition.Bearing));
+
+		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate(map => new CameraPosition(latLng, zoom, map.CameraPosition.Tilt, map.CameraPosition.Bearing));
+
+		public static CameraUpdate ZoomTo(float zoom) => new CameraUpdate(map => new CameraPosition(map.CameraPosition.Target, zoom, map.CameraPosition.Tilt, map.CameraPosition.Bearing));
+
+		/// <summary>The highest zoom at which the bounds fit in the map less the padding on each side, centred on them.</summary>
+		public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate(map =>
+		{
+			double width = map.View.MapWidth - 2 * padding;
+			double height = map.View.MapHeight - 2 * padding;
+			if (width <= 0 || height <= 0)
+			{
+				throw new Java.Lang.IllegalStateException("Error using newLatLngBounds(LatLngBounds, int): View size is too small after padding is applied.");
+			}
+			double spanX = Mercator.X(bounds.Northeast.Longitude) - Mercator.X(bounds.Southwest.Longitude);
+			double spanY = Mercator.Y(bounds.Southwest.Latitude) - Mercator.Y(bounds.Northeast.Latitude);
+			double scale = Math.Min(spanX > 0 ? width / spanX : double.MaxValue, spanY > 0 ? height / spanY : double.MaxValue);
+			float zoom = (float)Math.Log2(scale / (Mercator.TileSize * map.Density));
+			return new CameraPosition(bounds.Center, Math.Clamp(zoom, map.MinZoomLevel, map.MaxZoomLevel), 0, 0);
+		});
 	}
 
-	public class GoogleMap : Java.Lang.Object
+	/// <summary>Web Mercator: a world of TileSize × 2^zoom density-independent pixels, x and y from 0 to 1.</summary>
+	internal static class Mercator
+	{
+		public const double TileSize = 256;
+		public static double X(double longitude) => (longitude + 180) / 360;
+		public static double Y(double latitude)
+		{
+			double sin = Math.Sin(latitude * Math.PI / 180);
+			return 0.5 - Math.Log((1 + sin) / (1 - sin)) / (4 * Math.PI);
+		}
+		public static double Longitude(double x) => x * 360 - 180;
+		public static double Latitude(double y) => 90 - 360 * Math.Atan(Math.Exp((y - 0.5) * 2 * Math.PI)) / Math.PI;
+	}
+
+	/// <summary>The map: keeps what the app adds and its camera, and tells its listeners of taps and camera moves.</summary>
+	public sealed class GoogleMap : Java.Lang.Object
 	{
 		public const int MapTypeNone = 0;
 		public const int MapTypeNormal = 1;
@@ -243,83 +180,487 @@ namespace Android.Gms.Maps
 			void OnFinish();
 		}
 
-		private readonly List<Model.MapShape> _Shapes = new List<Model.MapShape>();
+		public interface IOnCameraMoveListener
+		{
+			void OnCameraMove();
+		}
+
+		public class MarkerClickEventArgs : EventArgs
+		{
+			public MarkerClickEventArgs(bool handled, Marker marker) { Handled = handled; Marker = marker; }
+			public bool Handled { get; set; }
+			public Marker Marker { get; }
+		}
+
+		public class MapClickEventArgs : EventArgs
+		{
+			public MapClickEventArgs(LatLng point) { Point = point; }
+			public LatLng Point { get; }
+		}
+
+		private readonly List<Marker> _Markers = new List<Marker>();
+		private readonly List<Polyline> _Polylines = new List<Polyline>();
+		private readonly List<Polygon> _Polygons = new List<Polygon>();
+		private readonly List<Circle> _Circles = new List<Circle>();
+		private readonly List<IOnMapLoadedCallback> _LoadedCallbacks = new List<IOnMapLoadedCallback>();
+		private IOnCameraMoveListener _CameraMoveListener;
+		private bool _Loaded;
+		private int _NextId;
+
+		internal GoogleMap(MapView view) { View = view; }
+
+		internal MapView View { get; }
+		internal float Density => View.Resources.DisplayMetrics.Density;
 
 		public int MapType { get; set; } = MapTypeNormal;
 		public UiSettings UiSettings { get; } = new UiSettings();
 		public CameraPosition CameraPosition { get; private set; } = new CameraPosition(new LatLng(0, 0), 2, 0, 0);
 		public float MaxZoomLevel => 21f;
 		public float MinZoomLevel => 2f;
+
+		/// <summary>What is on the map now, in the order it was added.</summary>
+		public IReadOnlyList<Marker> Markers => _Markers;
+		public IReadOnlyList<Polyline> Polylines => _Polylines;
+		public IReadOnlyList<Polygon> Polygons => _Polygons;
+		public IReadOnlyList<Circle> Circles => _Circles;
+
+		public event EventHandler<MarkerClickEventArgs> MarkerClick;
+		public event EventHandler<MapClickEventArgs> MapClick;
 		public event EventHandler CameraIdle;
 
-		public IReadOnlyList<Model.MapShape> Shapes { get { lock (_Shapes) return _Shapes.ToList(); } }
+		private string NextId(string prefix) => prefix + _NextId++;
 
-		private T Add<T>(T shape) where T : Model.MapShape
+		public Marker AddMarker(MarkerOptions options)
 		{
-			shape.Map = this;
-			lock (_Shapes) _Shapes.Add(shape);
-			return shape;
+			var marker = new Marker(this, NextId("m"), options);
+			_Markers.Add(marker);
+			return marker;
 		}
 
-		internal void RemoveShape(Model.MapShape shape) { lock (_Shapes) _Shapes.Remove(shape); }
+		public Polyline AddPolyline(PolylineOptions options)
+		{
+			var polyline = new Polyline(this, NextId("pl"), options);
+			_Polylines.Add(polyline);
+			return polyline;
+		}
 
-		public Marker AddMarker(MarkerOptions options) => Add(new Marker { Position = options.Position_, Icon = options.Icon_, Title = options.Title_ });
-		public Polyline AddPolyline(PolylineOptions options) => Add(new Polyline { Points = options.Points.ToList(), Color = options.Color_, Width = options.Width_, Pattern = options.Pattern_, IsVisible = options.Visible_ });
-		public Polygon AddPolygon(PolygonOptions options) => Add(new Polygon { Points = options.Points.ToList(), FillColor = options.FillColor_, StrokeColor = options.StrokeColor_, StrokeWidth = options.StrokeWidth_ });
-		public Circle AddCircle(CircleOptions options) => Add(new Circle { Center = options.Center_, Radius = options.Radius_, FillColor = options.FillColor_ });
-		public void Clear() { lock (_Shapes) _Shapes.Clear(); }
+		public Polygon AddPolygon(PolygonOptions options)
+		{
+			var polygon = new Polygon(this, NextId("pg"), options);
+			_Polygons.Add(polygon);
+			return polygon;
+		}
 
-		public void SetOnMapLoadedCallback(IOnMapLoadedCallback callback) => callback?.OnMapLoaded();
+		public Circle AddCircle(CircleOptions options)
+		{
+			var circle = new Circle(this, NextId("ci"), options);
+			_Circles.Add(circle);
+			return circle;
+		}
+
+		internal void Remove(Java.Lang.Object item)
+		{
+			switch (item)
+			{
+				case Marker marker: _Markers.Remove(marker); break;
+				case Polyline polyline: _Polylines.Remove(polyline); break;
+				case Polygon polygon: _Polygons.Remove(polygon); break;
+				case Circle circle: _Circles.Remove(circle); break;
+			}
+		}
+
+		/// <summary>Removes every marker, polyline, polygon and circle.</summary>
+		public void Clear()
+		{
+			_Markers.Clear();
+			_Polylines.Clear();
+			_Polygons.Clear();
+			_Circles.Clear();
+		}
 
 		public void MoveCamera(CameraUpdate update)
 		{
-			CameraPosition = Apply(update);
-			CameraIdle?.Invoke(this, EventArgs.Empty);
+			SetCamera(update.Target(this));
+			NotifyIdle();
 		}
 
 		public void AnimateCamera(CameraUpdate update) => AnimateCamera(update, 0, null);
 
+		/// <summary>The camera is at the new position at once; the callback and idle listeners hear of it on the main looper.</summary>
 		public void AnimateCamera(CameraUpdate update, int durationMs, ICancelableCallback callback)
 		{
-			MoveCamera(update);
-			callback?.OnFinish();
+			SetCamera(update.Target(this));
+			View.Post(() =>
+			{
+				callback?.OnFinish();
+				CameraIdle?.Invoke(this, EventArgs.Empty);
+			});
 		}
 
-		private CameraPosition Apply(CameraUpdate update)
+		public void SetOnCameraMoveListener(IOnCameraMoveListener listener) => _CameraMoveListener = listener;
+
+		/// <summary>The callback runs once the map has loaded (on the main looper if it already has).</summary>
+		public void SetOnMapLoadedCallback(IOnMapLoadedCallback callback)
 		{
-			if (update.Bounds != null)
+			if (callback == null) return;
+			if (_Loaded) View.Post(callback.OnMapLoaded);
+			else _LoadedCallbacks.Add(callback);
+		}
+
+		internal void Load()
+		{
+			_Loaded = true;
+			foreach (var callback in _LoadedCallbacks.ToList()) callback.OnMapLoaded();
+			_LoadedCallbacks.Clear();
+		}
+
+		private void SetCamera(CameraPosition position)
+		{
+			CameraPosition = new CameraPosition(position.Target, Math.Clamp(position.Zoom, MinZoomLevel, MaxZoomLevel), position.Tilt, position.Bearing);
+			_CameraMoveListener?.OnCameraMove();
+		}
+
+		internal void NotifyIdle() => View.Post(() => CameraIdle?.Invoke(this, EventArgs.Empty));
+
+		private double WorldSize => Mercator.TileSize * Math.Pow(2, CameraPosition.Zoom) * Density;
+
+		/// <summary>The point of the map at a place on the view (north up).</summary>
+		internal LatLng FromScreenLocation(float x, float y)
+		{
+			double worldX = Mercator.X(CameraPosition.Target.Longitude) + (x - View.MapWidth / 2.0) / WorldSize;
+			double worldY = Mercator.Y(CameraPosition.Target.Latitude) + (y - View.MapHeight / 2.0) / WorldSize;
+			return new LatLng(Mercator.Latitude(worldY), Mercator.Longitude(worldX));
+		}
+
+		internal (double X, double Y) ToScreenLocation(LatLng point)
+		{
+			double x = View.MapWidth / 2.0 + (Mercator.X(point.Longitude) - Mercator.X(CameraPosition.Target.Longitude)) * WorldSize;
+			double y = View.MapHeight / 2.0 + (Mercator.Y(point.Latitude) - Mercator.Y(CameraPosition.Target.Latitude)) * WorldSize;
+			return (x, y);
+		}
+
+		/// <summary>Moves the camera by a drag of (dx, dy) pixels.</summary>
+		internal void Pan(float dx, float dy)
+		{
+			var target = FromScreenLocation(View.MapWidth / 2f + dx, View.MapHeight / 2f + dy);
+			SetCamera(new CameraPosition(target, CameraPosition.Zoom, CameraPosition.Tilt, CameraPosition.Bearing));
+		}
+
+		/// <summary>A tap: the topmost visible marker within a finger's reach gets it, else the map.</summary>
+		internal void Tap(float x, float y)
+		{
+			double reach = 24 * Density;
+			var marker = _Markers.Where(m => m.Visible).LastOrDefault(m =>
 			{
-				// The zoom at which the larger side of the bounds spans one 256 px tile.
-				double span = Math.Max(update.Bounds.Northeast.Latitude - update.Bounds.Southwest.Latitude, update.Bounds.Northeast.Longitude - update.Bounds.Southwest.Longitude);
-				float zoom = span <= 0 ? MaxZoomLevel : (float)Math.Clamp(Math.Log2(360.0 / span), MinZoomLevel, MaxZoomLevel);
-				return new CameraPosition(update.Bounds.Center, zoom, 0, 0);
+				var (mx, my) = ToScreenLocation(m.Position);
+				return Math.Abs(mx - x) <= reach && Math.Abs(my - y) <= reach;
+			});
+			if (marker != null)
+			{
+				var args = new MarkerClickEventArgs(true, marker);
+				MarkerClick?.Invoke(this, args);
+				if (MarkerClick == null || !args.Handled)
+				{
+					marker.ShowInfoWindow();
+					AnimateCamera(CameraUpdateFactory.NewLatLng(marker.Position));
+				}
 			}
-			var p = update.Position;
-			return new CameraPosition(p.Target, p.Zoom < 0 ? CameraPosition.Zoom : Math.Clamp(p.Zoom, MinZoomLevel, MaxZoomLevel), p.Tilt, p.Bearing);
+			else
+			{
+				MapClick?.Invoke(this, new MapClickEventArgs(FromScreenLocation(x, y)));
+			}
+		}
+
+		internal void InfoWindowShown(Marker shown)
+		{
+			foreach (var marker in _Markers.Where(m => m != shown)) marker.HideInfoWindow();
+		}
+	}
+}
+
+namespace Android.Gms.Maps.Model
+{
+	public class LatLng : Java.Lang.Object
+	{
+		public LatLng(double latitude, double longitude)
+		{
+			Latitude = latitude;
+			Longitude = longitude;
+		}
+
+		public double Latitude { get; set; }
+		public double Longitude { get; set; }
+
+		public override bool Equals(object obj) => obj is LatLng other && other.Latitude == Latitude && other.Longitude == Longitude;
+		public override int GetHashCode() => HashCode.Combine(Latitude, Longitude);
+		public override string ToString() => FormattableString.Invariant($"lat/lng: ({Latitude},{Longitude})");
+	}
+
+	public sealed class LatLngBounds : Java.Lang.Object
+	{
+		public LatLngBounds(LatLng southwest, LatLng northeast)
+		{
+			Southwest = southwest;
+			Northeast = northeast;
+		}
+
+		public LatLng Southwest { get; }
+		public LatLng Northeast { get; }
+		public LatLng Center => new LatLng((Southwest.Latitude + Northeast.Latitude) / 2, (Southwest.Longitude + Northeast.Longitude) / 2);
+
+		public bool Contains(LatLng point) =>
+			Southwest.Latitude <= point.Latitude && point.Latitude <= Northeast.Latitude &&
+			Southwest.Longitude <= point.Longitude && point.Longitude <= Northeast.Longitude;
+
+		public sealed class Builder : Java.Lang.Object
+		{
+			private double _South = double.PositiveInfinity, _West = double.PositiveInfinity;
+			private double _North = double.NegativeInfinity, _East = double.NegativeInfinity;
+
+			public Builder Include(LatLng point)
+			{
+				_South = Math.Min(_South, point.Latitude);
+				_North = Math.Max(_North, point.Latitude);
+				_West = Math.Min(_West, point.Longitude);
+				_East = Math.Max(_East, point.Longitude);
+				return this;
+			}
+
+			public LatLngBounds Build()
+			{
+				if (double.IsInfinity(_South))
+				{
+					throw new Java.Lang.IllegalStateException("no included points");
+				}
+				return new LatLngBounds(new LatLng(_South, _West), new LatLng(_North, _East));
+			}
 		}
 	}
 
-	/// <summary>The map's view: its map is handed to the ready callback once asked for.</summary>
-	public class MapView : Android.Widget.FrameLayout
+	public sealed class CameraPosition : Java.Lang.Object
 	{
-		private GoogleMap _Map;
-
-		public MapView(Context context) : base(context) { }
-		public MapView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
-		public void GetMapAsync(IOnMapReadyCallback callback)
+		public CameraPosition(LatLng target, float zoom, float tilt, float bearing)
 		{
-			_Map ??= new GoogleMap();
-			Post(() => callback.OnMapReady(_Map));
+			Target = target;
+			Zoom = zoom;
+			Tilt = tilt;
+			Bearing = bearing;
 		}
 
-		public void OnCreate(Bundle savedInstanceState) { }
-		public void OnStart() { }
-		public void OnResume() { }
-		public void OnPause() { }
-		public void OnStop() { }
-		public void OnDestroy() { }
-		public void OnLowMemory() { }
-		public void OnSaveInstanceState(Bundle outState) { }
+		public LatLng Target { get; }
+		public float Zoom { get; }
+		public float Tilt { get; }
+		public float Bearing { get; }
+
+		public sealed class Builder : Java.Lang.Object
+		{
+			private LatLng _Target = new LatLng(0, 0);
+			private float _Zoom, _Tilt, _Bearing;
+
+			public Builder Target(LatLng target) { _Target = target; return this; }
+			public Builder Zoom(float zoom) { _Zoom = zoom; return this; }
+			public Builder Tilt(float tilt) { _Tilt = tilt; return this; }
+			public Builder Bearing(float bearing) { _Bearing = bearing; return this; }
+			public CameraPosition Build() => new CameraPosition(_Target, _Zoom, _Tilt, _Bearing);
+		}
+	}
+
+	/// <summary>An image for a marker: the default pin of a hue, a bitmap or a drawable resource.</summary>
+	public sealed class BitmapDescriptor : Java.Lang.Object
+	{
+		internal BitmapDescriptor(string source) { Source = source; }
+		internal string Source { get; }
+		public override string ToString() => Source;
+	}
+
+	public static class BitmapDescriptorFactory
+	{
+		public const float HueRed = 0f;
+		public const float HueOrange = 30f;
+		public const float HueYellow = 60f;
+		public const float HueGreen = 120f;
+		public const float HueCyan = 180f;
+		public const float HueAzure = 210f;
+		public const float HueBlue = 240f;
+		public const float HueViolet = 270f;
+		public const float HueMagenta = 300f;
+		public const float HueRose = 330f;
+
+		public static BitmapDescriptor DefaultMarker() => new BitmapDescriptor("default");
+		public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor(FormattableString.Invariant($"default hue {hue}"));
+		public static BitmapDescriptor FromBitmap(Android.Graphics.Bitmap image) => new BitmapDescriptor("bitmap");
+		public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor("resource " + resourceId);
+	}
+
+	public class PatternItem : Java.Lang.Object
+	{
+		internal PatternItem(float length) { Length = length; }
+		public float Length { get; }
+	}
+
+	public sealed class Dash : PatternItem
+	{
+		public Dash(float length) : base(length) { }
+	}
+
+	public sealed class Gap : PatternItem
+	{
+		public Gap(float length) : base(length) { }
+	}
+
+	public sealed class MarkerOptions : Java.Lang.Object
+	{
+		internal LatLng PositionValue;
+		internal string TitleValue;
+		internal BitmapDescriptor IconValue = BitmapDescriptorFactory.DefaultMarker();
+		internal float AnchorU = 0.5f, AnchorV = 1f;
+		internal bool VisibleValue = true;
+
+		public MarkerOptions SetPosition(LatLng position) { PositionValue = position; return this; }
+		public MarkerOptions SetTitle(string title) { TitleValue = title; return this; }
+		public MarkerOptions SetIcon(BitmapDescriptor icon) { IconValue = icon; return this; }
+		public MarkerOptions Anchor(float u, float v) { AnchorU = u; AnchorV = v; return this; }
+		public MarkerOptions Visible(bool visible) { VisibleValue = visible; return this; }
+	}
+
+	public sealed class PolylineOptions : Java.Lang.Object
+	{
+		internal readonly List<LatLng> PointsValue = new List<LatLng>();
+		internal int ColorValue = unchecked((int)0xff000000);
+		internal float WidthValue = 10f;
+		internal bool VisibleValue = true;
+		internal IList<PatternItem> PatternValue;
+
+		public PolylineOptions Add(params LatLng[] points) { PointsValue.AddRange(points); return this; }
+		public PolylineOptions InvokeColor(int color) { ColorValue = color; return this; }
+		public PolylineOptions InvokeWidth(float width) { WidthValue = width; return this; }
+		public PolylineOptions Visible(bool visible) { VisibleValue = visible; return this; }
+		public PolylineOptions InvokePattern(IList<PatternItem> pattern) { PatternValue = pattern; return this; }
+	}
+
+	public sealed class PolygonOptions : Java.Lang.Object
+	{
+		internal readonly List<LatLng> PointsValue = new List<LatLng>();
+		internal int FillColorValue;
+		internal int StrokeColorValue = unchecked((int)0xff000000);
+		internal float StrokeWidthValue = 10f;
+		internal bool VisibleValue = true;
+
+		public PolygonOptions Add(params LatLng[] points) { PointsValue.AddRange(points); return this; }
+		public PolygonOptions InvokeFillColor(int color) { FillColorValue = color; return this; }
+		public PolygonOptions InvokeStrokeColor(int color) { StrokeColorValue = color; return this; }
+		public PolygonOptions InvokeStrokeWidth(float width) { StrokeWidthValue = width; return this; }
+		public PolygonOptions Visible(bool visible) { VisibleValue = visible; return this; }
+	}
+
+	public sealed class CircleOptions : Java.Lang.Object
+	{
+		internal LatLng CenterValue;
+		internal double RadiusValue;
+		internal int FillColorValue;
+		internal float StrokeWidthValue = 10f;
+
+		public CircleOptions InvokeCenter(LatLng center) { CenterValue = center; return this; }
+		public CircleOptions InvokeRadius(double radius) { RadiusValue = radius; return this; }
+		public CircleOptions InvokeFillColor(int color) { FillColorValue = color; return this; }
+		public CircleOptions InvokeStrokeWidth(float width) { StrokeWidthValue = width; return this; }
+	}
+
+	/// <summary>What the map keeps of each thing on it: its id and the map, from which Remove takes it.</summary>
+	public abstract class MapObject : Java.Lang.Object
+	{
+		private protected MapObject(GoogleMap map, string id) { Map = map; Id = id; }
+
+		private protected GoogleMap Map { get; }
+
+		public string Id { get; }
+		public bool Visible { get; set; } = true;
+
+		public void Remove() => Map.Remove(this);
+	}
+
+	public sealed class Marker : MapObject
+	{
+		private LatLng _Position;
+
+		internal Marker(GoogleMap map, string id, MarkerOptions options) : base(map, id)
+		{
+			Position = options.PositionValue ?? throw new Java.Lang.IllegalArgumentException("no position");
+			Title = options.TitleValue;
+			Icon = options.IconValue;
+			Visible = options.VisibleValue;
+		}
+
+		/// <summary>A copy of the position, as the real map hands it out.</summary>
+		public LatLng Position
+		{
+			get => new LatLng(_Position.Latitude, _Position.Longitude);
+			set => _Position = new LatLng(value.Latitude, value.Longitude);
+		}
+
+		public string Title { get; set; }
+		public Java.Lang.Object Tag { get; set; }
+		public BitmapDescriptor Icon { get; private set; }
+		public bool IsInfoWindowShown { get; private set; }
+
+		public void SetIcon(BitmapDescriptor icon) => Icon = icon;
+
+		public void ShowInfoWindow()
+		{
+			Map.InfoWindowShown(this);
+			IsInfoWindowShown = Title != null;
+		}
+
+		public void HideInfoWindow() => IsInfoWindowShown = false;
+	}
+
+	public sealed class Polyline : MapObject
+	{
+		internal Polyline(GoogleMap map, string id, PolylineOptions options) : base(map, id)
+		{
+			Points = new List<LatLng>(options.PointsValue);
+			Color = options.ColorValue;
+			Width = options.WidthValue;
+			Visible = options.VisibleValue;
+			Pattern = options.PatternValue;
+		}
+
+		public IList<LatLng> Points { get; set; }
+		public int Color { get; set; }
+		public float Width { get; set; }
+		public IList<PatternItem> Pattern { get; set; }
+	}
+
+	public sealed class Polygon : MapObject
+	{
+		internal Polygon(GoogleMap map, string id, PolygonOptions options) : base(map, id)
+		{
+			Points = new List<LatLng>(options.PointsValue);
+			FillColor = options.FillColorValue;
+			StrokeColor = options.StrokeColorValue;
+			StrokeWidth = options.StrokeWidthValue;
+			Visible = options.VisibleValue;
+		}
+
+		public IList<LatLng> Points { get; set; }
+		public int FillColor { get; set; }
+		public int StrokeColor { get; set; }
+		public float StrokeWidth { get; set; }
+	}
+
+	public sealed class Circle : MapObject
+	{
+		internal Circle(GoogleMap map, string id, CircleOptions options) : base(map, id)
+		{
+			Center = options.CenterValue;
+			Radius = options.RadiusValue;
+			FillColor = options.FillColorValue;
+			StrokeWidth = options.StrokeWidthValue;
+		}
+
+		public LatLng Center { get; set; }
+		public double Radius { get; set; }
+		public int FillColor { get; set; }
+		public float StrokeWidth { get; set; }
 	}
 }
