@@ -175,6 +175,16 @@ namespace Microsoft.Maui.Authentication
 		public string Get(string key) => Properties.TryGetValue(key, out var value) ? value : null;
 	}
 
+	/// <summary>The activity the sign-in page's redirect opens; the redirect is followed over HTTP here, so it only finishes.</summary>
+	public class WebAuthenticatorCallbackActivity : global::Android.App.Activity
+	{
+		protected override void OnCreate(global::Android.OS.Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+			Finish();
+		}
+	}
+
 	/// <summary>Opens the sign-in page and follows its redirects until one reaches the callback URI, whose query and fragment are the result.</summary>
 	public static class WebAuthenticator
 	{
