@@ -5,6 +5,7 @@ using Aid.GeoInfo;
 using Android.Gms.Extensions;
 using Firebase.Firestore;
 using Xunit;
+using FirestoreUtility = Aid.AgriBusConnect.FirestoreUtility;
 using GeoPoint = Aid.GeoInfo.GeoPoint;
 
 namespace AgriBusNavi.Tests
