@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using FirestoreService;
+using static Aid.AgriBusNavi.FirestoreService;
 
 namespace Aid.AgriBusNavi
 {

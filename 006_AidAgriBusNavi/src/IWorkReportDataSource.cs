@@ -1,6 +1,6 @@
 using Android.Graphics;
 using Firebase.Firestore;
-using FirestoreService;
+using static Aid.AgriBusNavi.FirestoreService;
 using System;
 using System.Collections.Generic;
 

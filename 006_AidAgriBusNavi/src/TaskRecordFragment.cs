@@ -11,7 +11,6 @@ using AndroidX.Core.Content;
 using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;
 using Android.Graphics;
-using Android.Icu.Number;
 using Android.Widget;
 using Android.Content;
 using Android.Util;
@@ -20,7 +19,6 @@ using Android.Graphics.Drawables;
 
 using Google.Android.Material.Button;
 using Google.Android.Material.Dialog;
-using Google.Android.Material.TextView;
 
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.ApplicationModel;

@@ -10,10 +10,9 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.AppCompat.App;
 using Android.Content;
-using Aid.AgriBusNavi.FirestoreService;
+using static Aid.AgriBusNavi.FirestoreService;
 using Aid.AgriBusConnect;
 using Firebase.Firestore;
-using Aid.AgriBusConnect.Tasks;
 using RecyclerView = AndroidX.RecyclerView.Widget.RecyclerView;
 
 namespace Aid.AgriBusNavi {

@@ -4,7 +4,6 @@ using System.Linq;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Icu.Number;
 using Android.Icu.Text;
 using Android.Runtime;
 using Android.Text;
@@ -15,8 +14,6 @@ using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager2.Widget;
 using AndroidX.ViewPager.Widget;
 using Aid.AgriBusNavi;
-using Aid.Control;
-using Aid.Geo;
 using Android.OS;
 
 namespace Aid.AgriBusNavi

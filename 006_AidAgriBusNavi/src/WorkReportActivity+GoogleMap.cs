@@ -5,8 +5,6 @@ using Android.Graphics;
 using Android.Util;
 using Android.Views;
 using Aid.AgriBusConnect;
-using AidGeoInfoLib;
-using FirebaseFirestore;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,27 +11,20 @@ using Android.Gms.Maps.Model;
 using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
-using AidGeoInfoLib;
-using AidGeoInfoLib.AidFileConverter;
 using Connect.Manager.Client.Model;
 using Plugin.InAppBilling;
 using System.Collections.Generic;
 using System.Linq;
-using AidArcShapeHandlerLib;
-using AglTask;
 using Aid.AgriBusConnect;
-using AidIsoNetworkLib.AgriBusAppModel;
 using System.Threading.Tasks;
 using static Aid.AgriBusNavi.AgriBusNaviService;
 using static Aid.AgriBusNavi.FirestoreService;
 using static Aid.AgriBusNavi.WorkReportActivity;
 using Google.Android.Material.BottomSheet;
-using Java.Util.Logging;
 using static Google.Android.Material.Tabs.TabLayout;
 using Android.Icu.Util;
 using Google.Android.Material.Button;
 using Google.Android.Material.Tabs;
-using static Android.Provider.ContactsContract;
 
 namespace Aid.AgriBusNavi
 {

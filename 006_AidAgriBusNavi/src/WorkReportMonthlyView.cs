@@ -13,11 +13,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
-using Aid.Logging;
-using AgriBusAppModelLib;
-using AidGeoInfoLib;
-using AidIsoNetworkLib;
-using AidUtilityLib;
 using static Aid.AgriBusNavi.WorkReportBaseView;
 using static Android.Graphics.Paint;
 

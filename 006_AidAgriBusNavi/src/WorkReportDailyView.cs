@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using Android.Content;
+using Android.Graphics;
+using Android.Text;
+using Android.Util;
+using Android.Views;
+
+namespace Aid.AgriBusNavi
+{
+    // 日間作業記録ビュー
+    public class WorkReportDailyView : WorkReportBaseView
+    {
+        public WorkReportDailyView(Context context)
+            : base(context)
+        {
+            Initialize();
+        }
+        public WorkReportDailyView(Context context, IAttributeSet attrs)
+            : base(context, attrs)
+        {
+            Initialize();
+        }
+        public WorkReportDailyView(Context context, IAttributeSet attrs, int defStyleAttr)
+            : base(context, attrs, defStyleAttr)
+        {
+            Initialize();
+        }
+        public WorkReportDailyView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes)
+            : base(context, attrs, defStyleAttr, defStyleRes)
+        {
+            Initialize();
+        }
+
+        /// <summary>
+        /// The day's records as blocks on an hour scale, each labelled with its name and worked
+        /// area.
+        /// </summary>
+        public override void Draw(Canvas canvas)
+        {
+            base.Draw(canvas);
+
+            GenerateWorkStartEndTime();
+
+            TextPaint textPaint = new TextPaint();
+            textPaint.TextSize = Dp2Px(12);
+
+            var borderLinePaint = new Paint();
+            borderLinePaint.SetStyle(Paint.Style.Stroke);
+            borderLinePaint.StrokeWidth = 1;
+            borderLinePaint.Color = Color.LightGray;
+
+            var itemPaint = new Paint();
+            itemPaint.Color = FillColor;
+            var selectedItemPaint = new Paint();
+            selectedItemPaint.Color = Color.Argb(255, 255, 192, 255);
+
+            float headerHeight = Dp2Px(16);
+            float leftMargin = Dp2Px(8);
+            float rightMargin = Dp2Px(8);
+            float bottomMargin = Dp2Px(8);
+            float xMargin = Dp2Px(4);
+            int leftLabelWidth = (int)Dp2Px(48);
+            int hourHeight = (int)Dp2Px(64);
+            float left = leftMargin + leftLabelWidth + xMargin;
+            float colWidth = canvas.Width - rightMargin - left;
+
+            // hour
+            for (int i = 0; i < EndHour - BeginHour + 1; i++)
+            {
+                string hourText = $"{BeginHour + i:00}:00";
+                canvas.DrawLine(left, hourHeight * i + headerHeight, left + colWidth, hourHeight * i + headerHeight, borderLinePaint);
+
+                StaticLayout layout = StaticLayout.Builder.Obtain(hourText, 0, hourText.Length, textPaint, leftLabelWidth).SetAlignment(Layout.Alignment.AlignNormal).Build();
+                canvas.Save();
+                canvas.Translate(leftMargin, hourHeight * i + headerHeight - layout.Height / 2);
+                layout.Draw(canvas);
+                canvas.Restore();
+            }
+
+            if (DataSource != null && DataSource.TaskRecordItemDocuments != null)
+            {
+                // As in the weekly view, the blocks are made again only when the shown date changes.
+                if (currentDateTime != DataSource.CurrentDate)
+                {
+                    DrawItems = MakeWorkReportDrawItems(DataSource.TaskRecordItemDocuments, hourHeight, hourHeight / 4);
+                }
+
+                foreach (var drawItem in DrawItems)
+                {
+                    float w = colWidth / drawItem.numOfColumns;
+                    float x = left + w * drawItem.columnIndex;
+                    drawItem.itemRect = new RectF(x + xMargin, drawItem.top + headerHeight - (hourHeight * BeginHour), x + w - xMargin, drawItem.bottom + headerHeight - (hourHeight * BeginHour));
+                    canvas.DrawRoundRect(drawItem.itemRect, Dp2Px(2), Dp2Px(2), drawItem == selectedItem ? selectedItemPaint : itemPaint);
+
+                    var text = $"{drawItem.taskRecordItem.Name}\n{AgriBusNaviApplication.Instance.NaviService.NaviSettings.GetAreaTextFrom(drawItem.taskRecordItem.WorkedArea)}";
+                    var textLayout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, (int)(drawItem.itemRect.Width() - Dp2Px(4))).SetAlignment(Layout.Alignment.AlignNormal).Build();
+                    canvas.Save();
+                    canvas.Translate(drawItem.itemRect.Left + Dp2Px(2), drawItem.itemRect.Top + Dp2Px(2));
+                    textLayout.Draw(canvas);
+                    canvas.Restore();
+                }
+                currentDateTime = DataSource.CurrentDate;
+            }
+
+            ViewGroup.LayoutParams lp = LayoutParameters;
+            lp.Height = (int)(headerHeight + bottomMargin + ((EndHour - BeginHour) * hourHeight));
+            LayoutParameters = lp;
+        }
+    }
+}
