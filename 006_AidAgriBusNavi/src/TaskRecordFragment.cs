@@ -29,6 +29,7 @@ using Aid.AgriBusConnect;
 
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
+using Polyline = Android.Gms.Maps.Model.Polyline;
 
 using static AndroidX.Core.App.ActivityCompat;
 
