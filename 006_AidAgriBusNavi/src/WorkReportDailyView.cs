@@ -70,7 +70,7 @@ namespace Aid.AgriBusNavi
                 string hourText = $"{BeginHour + i:00}:00";
                 canvas.DrawLine(left, hourHeight * i + headerHeight, left + colWidth, hourHeight * i + headerHeight, borderLinePaint);
 
-                StaticLayout layout = StaticLayout.Builder.Obtain(hourText, 0, hourText.Length, textPaint, leftLabelWidth).SetAlignment(Layout.Alignment.AlignNormal).Build();
+                StaticLayout layout = StaticLayout.Builder.Obtain(hourText, 0, hourText.Length, textPaint, leftLabelWidth).SetAlignment(Android.Text.Layout.Alignment.AlignNormal).Build();
                 canvas.Save();
                 canvas.Translate(leftMargin, hourHeight * i + headerHeight - layout.Height / 2);
                 layout.Draw(canvas);
@@ -93,7 +93,7 @@ namespace Aid.AgriBusNavi
                     canvas.DrawRoundRect(drawItem.itemRect, Dp2Px(2), Dp2Px(2), drawItem == selectedItem ? selectedItemPaint : itemPaint);
 
                     var text = $"{drawItem.taskRecordItem.Name}\n{AgriBusNaviApplication.Instance.NaviService.NaviSettings.GetAreaTextFrom(drawItem.taskRecordItem.WorkedArea)}";
-                    var textLayout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, (int)(drawItem.itemRect.Width() - Dp2Px(4))).SetAlignment(Layout.Alignment.AlignNormal).Build();
+                    var textLayout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, (int)(drawItem.itemRect.Width() - Dp2Px(4))).SetAlignment(Android.Text.Layout.Alignment.AlignNormal).Build();
                     canvas.Save();
                     canvas.Translate(drawItem.itemRect.Left + Dp2Px(2), drawItem.itemRect.Top + Dp2Px(2));
                     textLayout.Draw(canvas);

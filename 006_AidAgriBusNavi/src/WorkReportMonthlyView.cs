@@ -96,7 +96,7 @@ namespace Aid.AgriBusNavi
                     var rect = new Rect((int)(leftMargin + cellSize.Width * i), (int)Dp2Px(12), (int)(leftMargin + cellSize.Width * (i + 1)), (int)Dp2Px(24));
                     calendarDisp.Set(CalendarField.DayOfWeek, i + 1);
                     var text = simpleDateFormat.Format(calendarDisp.Time);
-                    var textLayout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, rect.Width()).SetAlignment(Layout.Alignment.AlignCenter).Build();
+                    var textLayout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, rect.Width()).SetAlignment(Android.Text.Layout.Alignment.AlignCenter).Build();
                     canvas.Save();
                     canvas.Translate(rect.Left, rect.Top);
                     textLayout.Draw(canvas);
@@ -175,7 +175,7 @@ namespace Aid.AgriBusNavi
                         textPaint.Color = Color.Black;
                         var totalLayoutText = $"{distanceText}\n{areaText}";
                         textPaint.TextSize = Dp2Px(12);
-                        var layout = StaticLayout.Builder.Obtain(totalLayoutText, 0, totalLayoutText.Length, textPaint, (int)(blockRectF.Width() - Dp2Px(4))).SetAlignment(Layout.Alignment.AlignNormal).Build();
+                        var layout = StaticLayout.Builder.Obtain(totalLayoutText, 0, totalLayoutText.Length, textPaint, (int)(blockRectF.Width() - Dp2Px(4))).SetAlignment(Android.Text.Layout.Alignment.AlignNormal).Build();
                         canvas.Save();
                         canvas.Translate(blockRectF.Left + Dp2Px(2), blockRectF.Top + Dp2Px(16));
                         layout.Draw(canvas);
@@ -184,7 +184,7 @@ namespace Aid.AgriBusNavi
                     textPaint.Color = Color.Rgb(97, 97, 97);
                     textPaint.TextSize = Dp2Px(12);
                     var dayText = $"{i}";
-                    var dayLayout = StaticLayout.Builder.Obtain(dayText, 0, dayText.Length, textPaint, cellRect.Width()).SetAlignment(Layout.Alignment.AlignCenter).Build();
+                    var dayLayout = StaticLayout.Builder.Obtain(dayText, 0, dayText.Length, textPaint, cellRect.Width()).SetAlignment(Android.Text.Layout.Alignment.AlignCenter).Build();
                     canvas.Save();
                     canvas.Translate(cellRect.Left, cellRect.Top + Dp2Px(2)); // 日付の行では2pxラベルのエリアから少しずらす
                     dayLayout.Draw(canvas);

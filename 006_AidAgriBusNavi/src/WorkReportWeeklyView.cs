@@ -87,7 +87,7 @@ namespace Aid.AgriBusNavi
 
                 canvas.DrawLine(rightMargin + leftLabelWidth + xMargin, hourHeight * i + headerHeight, rightMargin + leftLabelWidth + xMargin + colWidth * 7, hourHeight * i + headerHeight, borderLinePaint);
 
-                StaticLayout layout = StaticLayout.Builder.Obtain(hourText, 0, hourText.Length, textPaint, leftLabelWidth).SetAlignment(Layout.Alignment.AlignNormal).Build();
+                StaticLayout layout = StaticLayout.Builder.Obtain(hourText, 0, hourText.Length, textPaint, leftLabelWidth).SetAlignment(Android.Text.Layout.Alignment.AlignNormal).Build();
                 canvas.Save();
                 canvas.Translate(leftMargin, hourHeight * i + headerHeight - layout.Height / 2);
                 layout.Draw(canvas);
@@ -117,7 +117,7 @@ namespace Aid.AgriBusNavi
                 {
                     textPaint.TextSize = Dp2Px(12);
                     var text = simpleDateFormat.Format(calendar.Time);
-                    StaticLayout layout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, colWidth).SetAlignment(Layout.Alignment.AlignCenter).Build();
+                    StaticLayout layout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, colWidth).SetAlignment(Android.Text.Layout.Alignment.AlignCenter).Build();
                     canvas.Save();
                     canvas.Translate(rightMargin + leftLabelWidth + xMargin + colWidth * colIndex, bottomMargin);
                     layout.Draw(canvas);
@@ -125,7 +125,7 @@ namespace Aid.AgriBusNavi
 
                     textPaint.TextSize = Dp2Px(16);
                     text = simpleDateFormat2.Format(calendar.Time);
-                    layout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, colWidth).SetAlignment(Layout.Alignment.AlignCenter).Build();
+                    layout = StaticLayout.Builder.Obtain(text, 0, text.Length, textPaint, colWidth).SetAlignment(Android.Text.Layout.Alignment.AlignCenter).Build();
                     canvas.Save();
                     canvas.Translate(rightMargin + leftLabelWidth + xMargin + colWidth * colIndex, bottomMargin + Dp2Px(14) + xMargin);
                     layout.Draw(canvas);

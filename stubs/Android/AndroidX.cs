@@ -97,6 +97,7 @@ namespace AndroidX.Fragment.App
 		internal FragmentState State = FragmentState.Initial;
 
 		public Fragment() { }
+		public bool HasOptionsMenu { get; set; }
 		protected Fragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
 
 		public Bundle Arguments { get; set; }

@@ -360,6 +360,7 @@ namespace Google.Android.Material.BottomSheet
 		public int State { get; set; } = StateCollapsed;
 		public bool Hideable { get; set; }
 		public void SetPeekHeight(int peekHeight) { }
+		public void SetPeekHeight(int peekHeight, bool animate) { }
 	}
 }
 

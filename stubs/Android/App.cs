@@ -520,14 +520,15 @@ namespace Android.App
 			_Buttons[(DialogButtonType)whichButton] = button;
 		}
 
-		public void SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
+		/// <summary>A pick closes the dialog, unless it only checks one of single-choice items.</summary>
+		public void SetItems(string[] items, EventHandler<DialogClickEventArgs> handler, bool dismiss = true)
 		{
 			var list = new Android.Widget.ListView(_Dialog.Context);
 			list.Adapter = new Android.Widget.ArrayAdapter<string>(_Dialog.Context, 0, items);
 			list.ItemClick += (sender, e) =>
 			{
 				handler?.Invoke(_Dialog, new DialogClickEventArgs(e.Position));
-				_Dialog.Dismiss();
+				if (dismiss) _Dialog.Dismiss();
 			};
 			ListView = list;
 		}
@@ -563,6 +564,7 @@ namespace Android.App
 		public TBuilder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetButton((int)DialogButtonType.Neutral, text, handler));
 		public TBuilder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(Context.GetString(textId), handler);
 		public TBuilder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetItems(items, handler));
+		public TBuilder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetItems(items, handler, false));
 		public TBuilder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => Step(d => d.SetOnDismissListener(listener));
 		public TBuilder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => Step(d => d.SetOnCancelListener(listener));
 

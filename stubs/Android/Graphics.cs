@@ -123,6 +123,7 @@ namespace Android.Graphics
 		public float CenterY() => (Top + Bottom) / 2;
 		public void Set(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
 		public bool Contains(float x, float y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
+		public void Inset(float dx, float dy) { Left += dx; Top += dy; Right -= dx; Bottom -= dy; }
 	}
 
 	public class Matrix : Java.Lang.Object

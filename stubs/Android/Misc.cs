@@ -78,7 +78,10 @@ namespace Android.Content
 
 	public interface ICursor : IDisposable
 	{
+		int Count { get; }
 		int ColumnCount { get; }
+		long GetLong(int columnIndex);
+		int GetInt(int columnIndex);
 		bool MoveToNext();
 		string GetColumnName(int columnIndex);
 		string GetString(int columnIndex);
@@ -96,7 +99,10 @@ namespace Android.Database
 		private int _Position = -1;
 		public MatrixCursor(string[] columnNames) { _Columns = columnNames; }
 		public void AddRow(string[] values) => _Rows.Add(values);
+		public int Count => _Rows.Count;
 		public int ColumnCount => _Columns.Length;
+		public long GetLong(int columnIndex) => long.Parse(_Rows[_Position][columnIndex]);
+		public int GetInt(int columnIndex) => int.Parse(_Rows[_Position][columnIndex]);
 		public bool MoveToNext() => ++_Position < _Rows.Count;
 		public string GetColumnName(int columnIndex) => _Columns[columnIndex];
 		public string GetString(int columnIndex) => _Rows[_Position][columnIndex];

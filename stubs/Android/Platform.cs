@@ -268,6 +268,38 @@ namespace Android.Views.Animations
 
 namespace Android.Provider
 {
+	public static class BaseColumns
+	{
+		public const string Id = "_id";
+	}
+
+	/// <summary>The calendar provider's names; this device keeps no calendars, so its queries find no rows.</summary>
+	public static class CalendarContract
+	{
+		public static class Calendars
+		{
+			public static Android.Net.Uri ContentUri => Android.Net.Uri.Parse("content://com.android.calendar/calendars");
+
+			public static class InterfaceConsts
+			{
+				public const string CalendarDisplayName = "calendar_displayName";
+				public const string AccountName = "account_name";
+				public const string AccountType = "account_type";
+				public const string CalendarColor = "calendar_color";
+				public const string CalendarAccessLevel = "calendar_access_level";
+				public const string CalendarTimeZone = "calendar_timezone";
+				public const string Visible = "visible";
+				public const string SyncEvents = "sync_events";
+				public const string OwnerAccount = "ownerAccount";
+			}
+		}
+
+		public static class Events
+		{
+			public static Android.Net.Uri ContentUri => Android.Net.Uri.Parse("content://com.android.calendar/events");
+		}
+	}
+
 	public static class Settings
 	{
 		public const string ActionBluetoothSettings = "android.settings.BLUETOOTH_SETTINGS";

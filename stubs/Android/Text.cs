@@ -2,6 +2,7 @@
 // editable text, HTML reduced to its plain text, and an input method that shows no keyboard.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Android.Text
@@ -48,9 +49,37 @@ namespace Android.Text
 		public IEditable Editable { get; }
 	}
 
+	public abstract class Layout : Java.Lang.Object
+	{
+		public enum Alignment { AlignNormal, AlignOpposite, AlignCenter }
+		public int Height { get; protected set; }
+		public void Draw(Android.Graphics.Canvas canvas) { }
+	}
+
+	/// <summary>Text laid out in lines of the given width: its height is the line count times the text size.</summary>
+	public class StaticLayout : Layout
+	{
+		public sealed class Builder : Java.Lang.Object
+		{
+			private string _Text;
+			private TextPaint _Paint;
+			private int _Width;
+			public static Builder Obtain(string source, int start, int end, TextPaint paint, int width) => new Builder { _Text = source.Substring(start, end - start), _Paint = paint, _Width = width };
+			public Builder SetAlignment(Alignment alignment) => this;
+			public StaticLayout Build()
+			{
+				int charsPerLine = Math.Max(1, (int)(_Width / Math.Max(1f, _Paint.TextSize * 0.6f)));
+				int lines = _Text.Split('\n').Sum(line => Math.Max(1, (line.Length + charsPerLine - 1) / charsPerLine));
+				return new StaticLayout { Height = (int)Math.Ceiling(lines * _Paint.TextSize * 1.2f) };
+			}
+		}
+	}
+
 	/// <summary>HTML is reduced to its text: line breaks and paragraphs become new lines, tags go, entities are decoded.</summary>
 	public static class Html
 	{
+		public static ISpanned FromHtml(string source) => FromHtml(source, FromHtmlOptions.ModeLegacy);
+
 		public static ISpanned FromHtml(string source, FromHtmlOptions flags)
 		{
 			string text = Regex.Replace(source ?? "", @"<br\s*/?>|</p>", "\n", RegexOptions.IgnoreCase);

@@ -52,6 +52,13 @@ namespace Android.Util
 		}
 	}
 
+	public class Size : Java.Lang.Object
+	{
+		public Size(int width, int height) { Width = width; Height = height; }
+		public int Width { get; }
+		public int Height { get; }
+	}
+
 	public class DisplayMetrics : Java.Lang.Object
 	{
 		public float Density { get; set; } = 2f;

@@ -504,6 +504,13 @@ namespace Android.Views
 	{
 		public void GetSize(Point outSize) { outSize.X = Android.Content.Res.Resources.App.DisplayMetrics.WidthPixels; outSize.Y = Android.Content.Res.Resources.App.DisplayMetrics.HeightPixels; }
 		public SurfaceOrientation Rotation => SurfaceOrientation.Rotation0;
+		public void GetRealMetrics(Android.Util.DisplayMetrics outMetrics)
+		{
+			var metrics = Android.Content.Res.Resources.App.DisplayMetrics;
+			outMetrics.Density = metrics.Density;
+			outMetrics.WidthPixels = metrics.WidthPixels;
+			outMetrics.HeightPixels = metrics.HeightPixels;
+		}
 	}
 
 	public enum SurfaceOrientation { Rotation0 = 0, Rotation90 = 1, Rotation180 = 2, Rotation270 = 3 }

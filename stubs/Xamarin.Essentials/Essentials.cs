@@ -2,8 +2,8 @@
 // packages only throw NotImplementedInReferenceAssemblyException for them on net10.0 (Preferences,
 // SecureStorage, Connectivity, Geolocation), so here: preferences and secure storage are kept in files
 // of the app's data folder, connectivity is Microsoft.Maui.Networking's (stubs/Maui), the location is the last fix the phone's
-// GNSS stand-in reported, and the web authenticator follows the sign-in page's redirects to the
-// callback URI over HTTP.
+// GNSS stand-in reported, the web authenticator follows the sign-in page's redirects to the
+// callback URI over HTTP, and no browser opens.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -103,6 +103,18 @@ namespace Microsoft.Maui.ApplicationModel
 	public static class AppInfo
 	{
 		public static string PackageName => Android.Content.Res.Resources.App.PackageName;
+	}
+
+	public enum BrowserLaunchMode { SystemPreferred, External }
+
+	/// <summary>No browser on this machine: the page is only written to the console.</summary>
+	public static class Browser
+	{
+		public static Task<bool> OpenAsync(string uri, BrowserLaunchMode launchMode)
+		{
+			Console.WriteLine("Browser: " + uri);
+			return Task.FromResult(true);
+		}
 	}
 
 	public class FeatureNotEnabledException : InvalidOperationException
