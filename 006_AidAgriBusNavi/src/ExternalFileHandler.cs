@@ -6,14 +6,9 @@ using Android.Content;
 using Android.Net;
 using Android.Database;
 using AndroidX.AppCompat.App;
-using Aid.Logging;
 using Aid.GeoInfo;
 using Aid.Navigation;
-using Aid.Navigation.GuidanceObjects;
-using Aid.Settings;
-using Aid.Hardware;
 using Aid.AgriBusNavi.Home;
-using TimerCountUtility = Aid.Utility.TimerCountUtility;
 using Microsoft.AppCenter.Crashes;
 
 namespace Aid.AgriBusNavi
@@ -305,9 +300,9 @@ namespace Aid.AgriBusNavi
 
 									// OK
 									var selectedIndex = 0;
-									// selectedIndex holds a field column index, not a list
-									// position; the paint entry maps to -1 and the initial value
-									// is 0.
+									// selectedIndex holds a field column index plus one (the paint
+									// entry stands first), not a list position; the paint entry maps
+									// to -1 and the initial value is 0.
 									dialogBuilder.SetPositiveButton(Android.Resource.String.Ok, (s, e) =>
 									{
 										// With the paint entry or nothing chosen, OK closes the
@@ -315,8 +310,8 @@ namespace Aid.AgriBusNavi
 										// or Cancelled.
 										if (selectedIndex > 0) // ペイント項目の判定もあるので安全サイド (ペイント項目々以上で締める)
 										{
-											// The argument is one less than the selected column
-											// index, so a pick of column 3 passes 2.
+											// One less gives the selected column index back, so a
+											// pick of column 3 passes 3.
 											giMods = ArcShapeFileHandler.ConvertToGeoInfoModuleListFrom(arcShape, selectedIndex - 1, -1); // フィールド、ペイント指定取り込み : ペイントフィールドが [0] 番目に挿入されているので、インデックスをひとつ減じる
 											if (null != giMods)
 											{
@@ -354,8 +349,8 @@ namespace Aid.AgriBusNavi
 									{
 										var field = fields[i];
 										// Only character fields are offered; fieldIdList keeps
-										// each entry's real column index so a skipped column does
-										// not shift the mapping.
+										// each entry's real column index, shifted by the paint
+										// entry, so a skipped column does not shift the mapping.
 										if ((ArcShape.dBaseFieldType)'C' == field.Type) // C : string 型のデータのみが対象
 										{
 											var v = field.Name;
@@ -368,7 +363,7 @@ namespace Aid.AgriBusNavi
 											}
 
 											items.Add(v);
-											fieldIdList.Add(i);
+											fieldIdList.Add(i + 1);
 										}
 									}
 									var itemsArray = items.ToArray();

@@ -18,6 +18,7 @@ using System.Threading.Tasks;
 using BitmapFactory = Android.Graphics.BitmapFactory;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
 using Math = System.Math;
+using Polyline = Android.Gms.Maps.Model.Polyline;
 
 namespace Aid.AgriBusNavi;
 

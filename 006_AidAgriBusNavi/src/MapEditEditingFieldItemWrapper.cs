@@ -6,6 +6,7 @@ using Aid.GeoInfo;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Firebase.Firestore;
+using Polygon = Aid.GeoInfo.Polygon;
 
 namespace Aid.AgriBusNavi
 {

@@ -3,6 +3,9 @@ using Android.Gms.Maps.Model;
 using Android.Graphics;
 using Aid.AgriBusConnect;
 using static Aid.AgriBusNavi.FirestoreService;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Aid.AgriBusNavi
 {

@@ -129,5 +129,20 @@ namespace AgriBusNavi.Tests
             Assert.Equal(1000, plane.X, 2);
             Assert.Equal(2000, plane.Y, 2);
         }
+        [Fact]
+        public void KmlPlacemarksBecomeFieldsWithoutTheClosingPoint()
+        {
+            string kml = "<kml xmlns=\"http://www.opengis.net/kml/2.2\"><Document><Placemark><name>東の畑</name><Polygon><outerBoundaryIs><LinearRing><coordinates>141.0,43.0,0 141.001,43.0,0 141.001,43.001,0 141.0,43.001,0 141.0,43.0,0</coordinates></LinearRing></outerBoundaryIs></Polygon></Placemark></Document></kml>";
+
+            var modules = new KmlGeoInfoModuleFileHandler().Import(new MemoryStream(Encoding.UTF8.GetBytes(kml)));
+
+            var module = Assert.Single(modules);
+            Assert.Equal("東の畑", module.Name);
+            Assert.IsType<Aid.GeoInfo.Polygon>(module.Shape);
+            Assert.Equal(4, module.Shape.Count);
+            Assert.Equal(43.001, module.Shape[2].LatLonPoint.Lat, 9);
+            Assert.Equal(141.001, module.Shape[2].LatLonPoint.Lon, 9);
+            Assert.True(KmlGeoInfoModuleFileHandler.IsSuitableForMime("application/vnd.google-earth.kml+xml"));
+        }
     }
 }
