@@ -141,13 +141,57 @@ namespace Android.App
 		public virtual bool DispatchKeyEvent(KeyEvent e) => e.Action == KeyEventActions.Down && OnKeyDown(e.KeyCode, e);
 
 		internal event Action<AndroidX.Fragment.App.FragmentState> LifecycleChanged;
+		private enum Stage { Created, Started, Resumed, Paused, Stopped, Destroyed }
+		private Stage _Stage = Stage.Created;
+
 		internal void PerformCreate(Bundle state) { OnCreate(state); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Created); OnPostCreate(state); }
-		internal void PerformStart() { OnStart(); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Started); }
-		internal void PerformRestart() => OnRestart();
-		internal void PerformResume() { OnResume(); LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Resumed); OnPostResume(); HasWindowFocus = true; OnWindowFocusChanged(true); }
-		internal void PerformPause() { HasWindowFocus = false; LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Started); OnPause(); }
-		internal void PerformStop() { LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Created); OnStop(); }
-		internal void PerformDestroy() { IsDestroyed = true; LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Initial); OnDestroy(); }
+
+		/// <summary>Brings the activity to resumed: restarted and started first where it was stopped.</summary>
+		internal void PerformResume()
+		{
+			if (_Stage == Stage.Destroyed || _Stage == Stage.Resumed) return;
+			if (_Stage == Stage.Stopped) OnRestart();
+			if (_Stage == Stage.Created || _Stage == Stage.Stopped)
+			{
+				OnStart();
+				LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Started);
+			}
+			_Stage = Stage.Resumed;
+			OnResume();
+			LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Resumed);
+			OnPostResume();
+			HasWindowFocus = true;
+			OnWindowFocusChanged(true);
+		}
+
+		internal void PerformPause()
+		{
+			if (_Stage != Stage.Resumed) return;
+			_Stage = Stage.Paused;
+			HasWindowFocus = false;
+			LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Started);
+			OnPause();
+		}
+
+		internal void PerformStop()
+		{
+			PerformPause();
+			if (_Stage != Stage.Paused && _Stage != Stage.Started) return;
+			_Stage = Stage.Stopped;
+			LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Created);
+			OnStop();
+		}
+
+		internal void PerformDestroy()
+		{
+			PerformStop();
+			if (_Stage == Stage.Destroyed) return;
+			_Stage = Stage.Destroyed;
+			IsDestroyed = true;
+			LifecycleChanged?.Invoke(AndroidX.Fragment.App.FragmentState.Initial);
+			OnDestroy();
+		}
+
 		internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
 		internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
 
@@ -222,7 +266,7 @@ namespace Android.App
 			var mode = attribute?.LaunchMode ?? Android.Content.PM.LaunchMode.Multiple;
 			bool clearTask = intent.Flags.HasFlag(ActivityFlags.ClearTask) && intent.Flags.HasFlag(ActivityFlags.NewTask);
 			Activity existing;
-			lock (_Stack) existing = _Stack.Select(e => e.Activity).LastOrDefault(a => a.GetType() == type);
+			lock (_Stack) existing = _Stack.Select(e => e.Activity).LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
 			if (!clearTask && existing != null && (existing == previous && mode == Android.Content.PM.LaunchMode.SingleTop || mode == Android.Content.PM.LaunchMode.SingleTask || intent.Flags.HasFlag(ActivityFlags.ClearTop)))
 			{
 				List<Activity> above;
@@ -230,12 +274,7 @@ namespace Android.App
 				above.Reverse();
 				foreach (var activity in above) Destroy(activity, false);
 				existing.PerformNewIntent(intent);
-				if (existing != previous)
-				{
-					existing.PerformRestart();
-					existing.PerformStart();
-					existing.PerformResume();
-				}
+				existing.PerformResume();
 				return;
 			}
 
@@ -244,8 +283,11 @@ namespace Android.App
 			previous?.PerformPause();
 			lock (_Stack) _Stack.Add((created, caller, requestCode));
 			created.PerformCreate(null);
-			if (created.IsFinishing) { Destroy(created, true); previous?.PerformResume(); return; }
-			created.PerformStart();
+			if (created.IsFinishing)
+			{
+				Destroy(created, true);
+				return;
+			}
 			created.PerformResume();
 			if (clearTask)
 			{
@@ -280,16 +322,13 @@ namespace Android.App
 				_Stack.RemoveAt(index);
 			}
 			activity.IsFinishing = true;
-			if (wasTop) activity.PerformPause();
+			activity.PerformPause();
 			var below = Top;
 			if (wasTop && resumeBelow && below != null)
 			{
 				if (entry.RequestCode >= 0 && entry.Caller == below) below.PerformActivityResult(entry.RequestCode, activity.ResultCode, activity.ResultData);
-				below.PerformRestart();
-				below.PerformStart();
 				below.PerformResume();
 			}
-			activity.PerformStop();
 			activity.PerformDestroy();
 		}
 
