@@ -8,13 +8,7 @@ namespace Aid.AgriBusNavi
     using Android.Text;
     using Android.Util;
     using Android.Views;
-    using Android.Views.Accessibility;
     using Android.Views.Animations;
-    using Aid.AgriBus;
-    using Aid.Navigation.GnssProperties;
-    using Aid.Geography;
-    using Aid.AgriBusConnect.Utility;
-    using Aid.AgriBusConnect.Database.FarmDatabase;
 
     /// <summary>
     /// Guided tour overlay for the guidance screen; CurrentStep picks which button is framed and

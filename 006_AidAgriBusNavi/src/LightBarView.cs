@@ -1,6 +1,5 @@
 using System;
 using System.Timers;
-using AndroidX.Preference;
 using Android.App;
 using Android.Content;
 using Android.Content.Res;

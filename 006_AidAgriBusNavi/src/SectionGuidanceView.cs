@@ -8,8 +8,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Graphics;
 using Aid.AgriBusNavi.Guidance;
-using Aid.AgriBusNavi.Commons;
-using Aid.Gnss;
 using static Aid.AgriBusNavi.Guidance.SectionGuidanceManager;
 using Aid.Utility;
 
