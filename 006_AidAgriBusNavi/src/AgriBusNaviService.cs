@@ -3096,7 +3096,7 @@ namespace Aid.AgriBusNavi
 			using (Stream stream = this.NaviApplication.Assets.Open(resourceName))
 			using (StreamReader reader = new StreamReader(stream))  //using to avoid leaks
 			{
-				moduleList = (new TsvGeoInfoModuleFileHandler()).Import(reader);
+				moduleList = (new TsvGeoInfoModuleFileHandler()).Import(stream);
 			}
 
 			if (moduleList != null)
