@@ -1295,6 +1295,16 @@ namespace Aid.AgriBusNavi
 		public const int REQUEST_CODE_GTOOL = 900;
 
 		/// <summary>
+		/// StartWebViewActivityに渡すWebViewActivityのページ
+		/// </summary>
+		public static class WebViewRequestCodes
+		{
+			public const int OnLineManual = (int)WebViewActivity.OpenPageType.HowToUse;
+			public const int OffDevice = (int)WebViewActivity.OpenPageType.ImportantNotice;
+			public const int Questionnaire = (int)WebViewActivity.OpenPageType.Questionnaire;
+		}
+
+		/// <summary>
 		/// Stays true while the system Bluetooth prompt is open so repeated calls do not stack
 		/// prompts.
 		/// </summary>
