@@ -26,10 +26,10 @@ namespace Aid.AgriBusNavi
         public List<TPoint> GeoPoints { get; set; }
 
         [JsonProperty("geo_points")]
-        private byte[] GeoPointsBlob
+        public byte[] GeoPointsBytes
         {
-            get => DataOperationUtility.CompressFromString(JsonConvert.SerializeObject(GeoPoints, Formatting.None));
-            set => GeoPoints = JsonConvert.DeserializeObject<List<TPoint>>(DataOperationUtility.DecompressToString(value));
+            get => GeoPoints == null ? null : DataOperationUtility.CompressFromString(JsonConvert.SerializeObject(GeoPoints, Formatting.None));
+            set => GeoPoints = value == null ? null : JsonConvert.DeserializeObject<List<TPoint>>(DataOperationUtility.DecompressToString(value));
         }
 
         [JsonProperty("created_at")]
@@ -51,7 +51,7 @@ namespace Aid.AgriBusNavi
         {
             var map = new HashMap();
             map.Put("session_id", SessionId);
-            map.Put("geo_points", Blob.FromBytes(GeoPointsBlob));
+            map.Put("geo_points", Blob.FromBytes(GeoPointsBytes));
             map.Put("created_at", FirestoreUtility.GetJavaDate(CreatedAt));
             map.Put("updated_at", FirestoreUtility.GetJavaDate(UpdatedAt));
             return map;

@@ -301,7 +301,7 @@ namespace Aid.AgriBusNavi
             {
                 // Reloading is left to the explicit load below, which is limited to this one
                 // field.
-                await firestoreService.BatchCommit(batch, reloadDocuments: false);
+                await firestoreService.BatchCommit(batch);
                 firestoreService.LoadFieldItemDocumentsByProps(
                     new List<FieldItemPropsDocument>() { FieldItemDocuments.Props },
                     fieldItemDocuments =>

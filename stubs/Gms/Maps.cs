@@ -1,8 +1,6 @@
-// Stand-in for Google Maps for Android (Android.Gms.Maps, Android.Gms.Maps.Model), not served: a map that
-// keeps the markers, polylines, polygons and circles the app adds, its camera (on a Web Mercator
-// projection of the map view's size) and its listeners. A touch on the map view pans the camera; a tap
-// hits the marker under it (MarkerClick) or else the map (MapClick), as the real map hands them to the
-// app. No tiles are loaded and nothing is drawn.
+// Stand-in for Google Maps for Android (Android.Gms.Maps), not served: a map view whose map is handed over on the main
+// looper, a map that keeps its markers, polylines, polygons, circles and camera, and the option builders the app calls.
+// Camera moves take effect at once and end in CameraIdle. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,8 +8,6 @@ using Android.Content;
 using Android.Gms.Maps.Model;
 using Android.OS;
 using Android.Util;
-using Android.Views;
-using Android.Widget;
 
 namespace Android.Gms.Maps
 {
@@ -22,26 +18,25 @@ namespace Android.Gms.Maps
 
 	public static class MapsInitializer
 	{
+		/// <summary>0: success, as ConnectionResult.Success.</summary>
 		public static int Initialize(Context context) => 0;
 	}
 
-	/// <summary>A view holding a map: the map is made on OnCreate and handed to GetMapAsync's callback on the main looper.</summary>
-	public class MapView : FrameLayout
+	public class MapView : Android.Views.View
 	{
-		private GoogleMap _Map;
-		private float _DownX, _DownY, _LastX, _LastY;
-		private bool _Dragged;
+		private GoogleMap Map;
 
 		public MapView(Context context) : base(context) { }
 		public MapView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-		private GoogleMap Map => _Map ??= new GoogleMap(this);
+		/// <summary>The map comes to the callback from the main looper, as the real view hands it once loaded.</summary>
+		public void GetMapAsync(IOnMapReadyCallback callback)
+		{
+			Map ??= new GoogleMap();
+			new Handler(Looper.MainLooper).Post(() => callback.OnMapReady(Map));
+		}
 
-		/// <summary>The size the camera projects on: the laid-out size, else the screen's.</summary>
-		internal int MapWidth => Width > 0 ? Width : Resources.DisplayMetrics.WidthPixels;
-		internal int MapHeight => Height > 0 ? Height : Resources.DisplayMetrics.HeightPixels;
-
-		public void OnCreate(Bundle savedInstanceState) => _ = Map;
+		public void OnCreate(Bundle savedInstanceState) { }
 		public void OnStart() { }
 		public void OnResume() { }
 		public void OnPause() { }
@@ -49,126 +44,40 @@ namespace Android.Gms.Maps
 		public void OnDestroy() { }
 		public void OnLowMemory() { }
 		public void OnSaveInstanceState(Bundle outState) { }
-
-		public void GetMapAsync(IOnMapReadyCallback callback)
-		{
-			var map = Map;
-			Post(() =>
-			{
-				callback.OnMapReady(map);
-				map.Load();
-			});
-		}
-
-		/// <summary>One finger: a drag pans the camera, a tap hits a marker or the map.</summary>
-		public override bool OnTouchEvent(MotionEvent e)
-		{
-			float slop = 8 * Resources.DisplayMetrics.Density;
-			switch (e.ActionMasked)
-			{
-				case MotionEventActions.Down:
-					_DownX = _LastX = e.GetX();
-					_DownY = _LastY = e.GetY();
-					_Dragged = false;
-					break;
-				case MotionEventActions.Move:
-					_Dragged |= Math.Abs(e.GetX() - _DownX) > slop || Math.Abs(e.GetY() - _DownY) > slop;
-					if (_Dragged && Map.UiSettings.ScrollGesturesEnabled)
-					{
-						Map.Pan(_LastX - e.GetX(), _LastY - e.GetY());
-						_LastX = e.GetX();
-						_LastY = e.GetY();
-					}
-					break;
-				case MotionEventActions.Up:
-					if (_Dragged)
-					{
-						Map.NotifyIdle();
-					}
-					else
-					{
-						Map.Tap(e.GetX(), e.GetY());
-					}
-					break;
-			}
-			return true;
-		}
 	}
 
-	public sealed class UiSettings : Java.Lang.Object
+	public class UiSettings : Java.Lang.Object
 	{
 		public bool ZoomControlsEnabled { get; set; }
-		public bool CompassEnabled { get; set; } = true;
 		public bool MapToolbarEnabled { get; set; } = true;
-		public bool MyLocationButtonEnabled { get; set; } = true;
-		public bool ScrollGesturesEnabled { get; set; } = true;
-		public bool ZoomGesturesEnabled { get; set; } = true;
-		public bool TiltGesturesEnabled { get; set; } = true;
-		public bool RotateGesturesEnabled { get; set; } = true;
-
-		public void SetAllGesturesEnabled(bool enabled)
-		{
-			ScrollGesturesEnabled = ZoomGesturesEnabled = TiltGesturesEnabled = RotateGesturesEnabled = enabled;
-		}
+		public bool CompassEnabled { get; set; } = true;
+		public bool AllGesturesEnabled { get; private set; } = true;
+		public void SetAllGesturesEnabled(bool enabled) => AllGesturesEnabled = enabled;
 	}
 
-	/// <summary>A camera move: the position it leads to from the map's current one.</summary>
-	public sealed class CameraUpdate : Java.Lang.Object
+	public class CameraUpdate : Java.Lang.Object
 	{
-		internal CameraUpdate(Func<GoogleMap, CameraPosition> target) { Target = target; }
-		internal Func<GoogleMap, CameraPosition> Target { get; }
+		internal readonly Func<CameraPosition, CameraPosition> Apply;
+		internal CameraUpdate(Func<CameraPosition, CameraPosition> apply) { Apply = apply; }
 	}
 
 	public static class CameraUpdateFactory
 	{
-		public static CameraUpdate NewCameraPosition(CameraPosition cameraPosition) => new CameraUpdate(map => cameraPosition);
+		public static CameraUpdate NewLatLng(LatLng latLng) => new CameraUpdate(camera => new CameraPosition(latLng, camera.Zoom));
 
-		public static CameraUpdate NewLatLng(LatLng latLng) => new CameraUpdate(map => new CameraPosition(latLng, map.CameraPosition.Zoom, map.CameraPosition.Tilt, map.CameraPosition.Bearing));
+		public static CameraUpdate NewCameraPosition(CameraPosition cameraPosition) => new CameraUpdate(camera => cameraPosition);
 
-		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate(map => new CameraPosition(latLng, zoom, map.CameraPosition.Tilt, map.CameraPosition.Bearing));
-
-		public static CameraUpdate ZoomTo(float zoom) => new CameraUpdate(map => new CameraPosition(map.CameraPosition.Target, zoom, map.CameraPosition.Tilt, map.CameraPosition.Bearing));
-
-		/// <summary>The highest zoom at which the bounds fit in the map less the padding on each side, centred on them.</summary>
-		public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate(map =>
+		/// <summary>Centres the bounds, at the zoom whose 256-pixel world tile spans them on a 1080-pixel view less the padding.</summary>
+		public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate(camera =>
 		{
-			double width = map.View.MapWidth - 2 * padding;
-			double height = map.View.MapHeight - 2 * padding;
-			if (width <= 0 || height <= 0)
-			{
-				throw new Java.Lang.IllegalStateException("Error using newLatLngBounds(LatLngBounds, int): View size is too small after padding is applied.");
-			}
-			double spanX = Mercator.X(bounds.Northeast.Longitude) - Mercator.X(bounds.Southwest.Longitude);
-			double spanY = Mercator.Y(bounds.Southwest.Latitude) - Mercator.Y(bounds.Northeast.Latitude);
-			double scale = Math.Min(spanX > 0 ? width / spanX : double.MaxValue, spanY > 0 ? height / spanY : double.MaxValue);
-			float zoom = (float)Math.Log2(scale / (Mercator.TileSize * map.Density));
-			return new CameraPosition(bounds.Center, Math.Clamp(zoom, map.MinZoomLevel, map.MaxZoomLevel), 0, 0);
+			double span = Math.Max(bounds.Northeast.Longitude - bounds.Southwest.Longitude, bounds.Northeast.Latitude - bounds.Southwest.Latitude);
+			float zoom = span <= 0 ? GoogleMap.MaxZoom : (float)Math.Min(GoogleMap.MaxZoom, Math.Log2(360 / span * Math.Max(1, 1080 - 2 * padding) / 256));
+			return new CameraPosition(new LatLng((bounds.Northeast.Latitude + bounds.Southwest.Latitude) / 2, (bounds.Northeast.Longitude + bounds.Southwest.Longitude) / 2), zoom);
 		});
 	}
 
-	/// <summary>Web Mercator: a world of TileSize × 2^zoom density-independent pixels, x and y from 0 to 1.</summary>
-	internal static class Mercator
+	public class GoogleMap : Java.Lang.Object
 	{
-		public const double TileSize = 256;
-		public static double X(double longitude) => (longitude + 180) / 360;
-		public static double Y(double latitude)
-		{
-			double sin = Math.Sin(latitude * Math.PI / 180);
-			return 0.5 - Math.Log((1 + sin) / (1 - sin)) / (4 * Math.PI);
-		}
-		public static double Longitude(double x) => x * 360 - 180;
-		public static double Latitude(double y) => 90 - 360 * Math.Atan(Math.Exp((y - 0.5) * 2 * Math.PI)) / Math.PI;
-	}
-
-	/// <summary>The map: keeps what the app adds and its camera, and tells its listeners of taps and camera moves.</summary>
-	public sealed class GoogleMap : Java.Lang.Object
-	{
-		public const int MapTypeNone = 0;
-		public const int MapTypeNormal = 1;
-		public const int MapTypeSatellite = 2;
-		public const int MapTypeTerrain = 3;
-		public const int MapTypeHybrid = 4;
-
 		public interface IOnMapLoadedCallback
 		{
 			void OnMapLoaded();
@@ -176,8 +85,8 @@ namespace Android.Gms.Maps
 
 		public interface ICancelableCallback
 		{
-			void OnCancel();
 			void OnFinish();
+			void OnCancel();
 		}
 
 		public interface IOnCameraMoveListener
@@ -187,193 +96,64 @@ namespace Android.Gms.Maps
 
 		public class MarkerClickEventArgs : EventArgs
 		{
-			public MarkerClickEventArgs(bool handled, Marker marker) { Handled = handled; Marker = marker; }
+			public MarkerClickEventArgs(bool handled, Marker marker)
+			{
+				Handled = handled;
+				Marker = marker;
+			}
+
 			public bool Handled { get; set; }
 			public Marker Marker { get; }
 		}
 
-		public class MapClickEventArgs : EventArgs
-		{
-			public MapClickEventArgs(LatLng point) { Point = point; }
-			public LatLng Point { get; }
-		}
+		public const int MapTypeNormal = 1;
+		public const int MapTypeSatellite = 2;
+		internal const float MaxZoom = 21;
 
-		private readonly List<Marker> _Markers = new List<Marker>();
-		private readonly List<Polyline> _Polylines = new List<Polyline>();
-		private readonly List<Polygon> _Polygons = new List<Polygon>();
-		private readonly List<Circle> _Circles = new List<Circle>();
-		private readonly List<IOnMapLoadedCallback> _LoadedCallbacks = new List<IOnMapLoadedCallback>();
-		private IOnCameraMoveListener _CameraMoveListener;
-		private bool _Loaded;
-		private int _NextId;
+		internal readonly List<Java.Lang.Object> Shapes = new List<Java.Lang.Object>();
+		private IOnCameraMoveListener CameraMoveListener;
 
-		internal GoogleMap(MapView view) { View = view; }
-
-		internal MapView View { get; }
-		internal float Density => View.Resources.DisplayMetrics.Density;
+		public event EventHandler CameraIdle;
+		public event EventHandler<MarkerClickEventArgs> MarkerClick;
 
 		public int MapType { get; set; } = MapTypeNormal;
 		public UiSettings UiSettings { get; } = new UiSettings();
-		public CameraPosition CameraPosition { get; private set; } = new CameraPosition(new LatLng(0, 0), 2, 0, 0);
-		public float MaxZoomLevel => 21f;
-		public float MinZoomLevel => 2f;
+		public CameraPosition CameraPosition { get; private set; } = new CameraPosition(new LatLng(0, 0), 2);
+		public float MaxZoomLevel => MaxZoom;
 
-		/// <summary>What is on the map now, in the order it was added.</summary>
-		public IReadOnlyList<Marker> Markers => _Markers;
-		public IReadOnlyList<Polyline> Polylines => _Polylines;
-		public IReadOnlyList<Polygon> Polygons => _Polygons;
-		public IReadOnlyList<Circle> Circles => _Circles;
-
-		public event EventHandler<MarkerClickEventArgs> MarkerClick;
-		public event EventHandler<MapClickEventArgs> MapClick;
-		public event EventHandler CameraIdle;
-
-		private string NextId(string prefix) => prefix + _NextId++;
-
-		public Marker AddMarker(MarkerOptions options)
+		private T Keep<T>(T shape) where T : Java.Lang.Object
 		{
-			var marker = new Marker(this, NextId("m"), options);
-			_Markers.Add(marker);
-			return marker;
+			lock (Shapes) Shapes.Add(shape);
+			return shape;
 		}
 
-		public Polyline AddPolyline(PolylineOptions options)
+		internal void Forget(Java.Lang.Object shape)
 		{
-			var polyline = new Polyline(this, NextId("pl"), options);
-			_Polylines.Add(polyline);
-			return polyline;
+			lock (Shapes) Shapes.Remove(shape);
 		}
 
-		public Polygon AddPolygon(PolygonOptions options)
-		{
-			var polygon = new Polygon(this, NextId("pg"), options);
-			_Polygons.Add(polygon);
-			return polygon;
-		}
+		public Marker AddMarker(MarkerOptions options) => Keep(new Marker(this, options));
+		public Polyline AddPolyline(PolylineOptions options) => Keep(new Polyline(this, options));
+		public Polygon AddPolygon(PolygonOptions options) => Keep(new Polygon(this, options));
+		public Circle AddCircle(CircleOptions options) => Keep(new Circle(this, options));
 
-		public Circle AddCircle(CircleOptions options)
-		{
-			var circle = new Circle(this, NextId("ci"), options);
-			_Circles.Add(circle);
-			return circle;
-		}
-
-		internal void Remove(Java.Lang.Object item)
-		{
-			switch (item)
-			{
-				case Marker marker: _Markers.Remove(marker); break;
-				case Polyline polyline: _Polylines.Remove(polyline); break;
-				case Polygon polygon: _Polygons.Remove(polygon); break;
-				case Circle circle: _Circles.Remove(circle); break;
-			}
-		}
-
-		/// <summary>Removes every marker, polyline, polygon and circle.</summary>
 		public void Clear()
 		{
-			_Markers.Clear();
-			_Polylines.Clear();
-			_Polygons.Clear();
-			_Circles.Clear();
+			lock (Shapes) Shapes.Clear();
 		}
 
-		public void MoveCamera(CameraUpdate update)
-		{
-			SetCamera(update.Target(this));
-			NotifyIdle();
-		}
+		public void SetOnMapLoadedCallback(IOnMapLoadedCallback callback) => new Handler(Looper.MainLooper).Post(callback.OnMapLoaded);
 
-		public void AnimateCamera(CameraUpdate update) => AnimateCamera(update, 0, null);
+		public void SetOnCameraMoveListener(IOnCameraMoveListener listener) => CameraMoveListener = listener;
 
-		/// <summary>The camera is at the new position at once; the callback and idle listeners hear of it on the main looper.</summary>
+		public void MoveCamera(CameraUpdate update) => AnimateCamera(update, 0, null);
+
 		public void AnimateCamera(CameraUpdate update, int durationMs, ICancelableCallback callback)
 		{
-			SetCamera(update.Target(this));
-			View.Post(() =>
-			{
-				callback?.OnFinish();
-				CameraIdle?.Invoke(this, EventArgs.Empty);
-			});
-		}
-
-		public void SetOnCameraMoveListener(IOnCameraMoveListener listener) => _CameraMoveListener = listener;
-
-		/// <summary>The callback runs once the map has loaded (on the main looper if it already has).</summary>
-		public void SetOnMapLoadedCallback(IOnMapLoadedCallback callback)
-		{
-			if (callback == null) return;
-			if (_Loaded) View.Post(callback.OnMapLoaded);
-			else _LoadedCallbacks.Add(callback);
-		}
-
-		internal void Load()
-		{
-			_Loaded = true;
-			foreach (var callback in _LoadedCallbacks.ToList()) callback.OnMapLoaded();
-			_LoadedCallbacks.Clear();
-		}
-
-		private void SetCamera(CameraPosition position)
-		{
-			CameraPosition = new CameraPosition(position.Target, Math.Clamp(position.Zoom, MinZoomLevel, MaxZoomLevel), position.Tilt, position.Bearing);
-			_CameraMoveListener?.OnCameraMove();
-		}
-
-		internal void NotifyIdle() => View.Post(() => CameraIdle?.Invoke(this, EventArgs.Empty));
-
-		private double WorldSize => Mercator.TileSize * Math.Pow(2, CameraPosition.Zoom) * Density;
-
-		/// <summary>The point of the map at a place on the view (north up).</summary>
-		internal LatLng FromScreenLocation(float x, float y)
-		{
-			double worldX = Mercator.X(CameraPosition.Target.Longitude) + (x - View.MapWidth / 2.0) / WorldSize;
-			double worldY = Mercator.Y(CameraPosition.Target.Latitude) + (y - View.MapHeight / 2.0) / WorldSize;
-			return new LatLng(Mercator.Latitude(worldY), Mercator.Longitude(worldX));
-		}
-
-		internal (double X, double Y) ToScreenLocation(LatLng point)
-		{
-			double x = View.MapWidth / 2.0 + (Mercator.X(point.Longitude) - Mercator.X(CameraPosition.Target.Longitude)) * WorldSize;
-			double y = View.MapHeight / 2.0 + (Mercator.Y(point.Latitude) - Mercator.Y(CameraPosition.Target.Latitude)) * WorldSize;
-			return (x, y);
-		}
-
-		/// <summary>Moves the camera by a drag of (dx, dy) pixels.</summary>
-		internal void Pan(float dx, float dy)
-		{
-			var target = FromScreenLocation(View.MapWidth / 2f + dx, View.MapHeight / 2f + dy);
-			SetCamera(new CameraPosition(target, CameraPosition.Zoom, CameraPosition.Tilt, CameraPosition.Bearing));
-		}
-
-		/// <summary>A tap: the topmost visible marker within a finger's reach gets it, else the map.</summary>
-		internal void Tap(float x, float y)
-		{
-			double reach = 24 * Density;
-			var marker = _Markers.Where(m => m.Visible).LastOrDefault(m =>
-			{
-				var (mx, my) = ToScreenLocation(m.Position);
-				return Math.Abs(mx - x) <= reach && Math.Abs(my - y) <= reach;
-			});
-			if (marker != null)
-			{
-				var args = new MarkerClickEventArgs(true, marker);
-				MarkerClick?.Invoke(this, args);
-				if (MarkerClick == null || !args.Handled)
-				{
-					marker.ShowInfoWindow();
-					AnimateCamera(CameraUpdateFactory.NewLatLng(marker.Position));
-				}
-			}
-			else
-			{
-				MapClick?.Invoke(this, new MapClickEventArgs(FromScreenLocation(x, y)));
-			}
-		}
-
-		internal void InfoWindowShown(Marker shown)
-		{
-			foreach (var marker in _Markers.Where(m => m != shown)) marker.HideInfoWindow();
+			CameraPosition = update.Apply(CameraPosition);
+			CameraMoveListener?.OnCameraMove();
+			callback?.OnFinish();
+			CameraIdle?.Invoke(this, EventArgs.Empty);
 		}
 	}
 }
@@ -393,11 +173,27 @@ namespace Android.Gms.Maps.Model
 
 		public override bool Equals(object obj) => obj is LatLng other && other.Latitude == Latitude && other.Longitude == Longitude;
 		public override int GetHashCode() => HashCode.Combine(Latitude, Longitude);
-		public override string ToString() => FormattableString.Invariant($"lat/lng: ({Latitude},{Longitude})");
 	}
 
-	public sealed class LatLngBounds : Java.Lang.Object
+	public class LatLngBounds : Java.Lang.Object
 	{
+		public class Builder : Java.Lang.Object
+		{
+			private readonly List<LatLng> Points = new List<LatLng>();
+
+			public Builder Include(LatLng point)
+			{
+				Points.Add(point);
+				return this;
+			}
+
+			public LatLngBounds Build()
+			{
+				if (Points.Count == 0) throw new Java.Lang.IllegalStateException("no included points");
+				return new LatLngBounds(new LatLng(Points.Min(p => p.Latitude), Points.Min(p => p.Longitude)), new LatLng(Points.Max(p => p.Latitude), Points.Max(p => p.Longitude)));
+			}
+		}
+
 		public LatLngBounds(LatLng southwest, LatLng northeast)
 		{
 			Southwest = southwest;
@@ -406,95 +202,57 @@ namespace Android.Gms.Maps.Model
 
 		public LatLng Southwest { get; }
 		public LatLng Northeast { get; }
-		public LatLng Center => new LatLng((Southwest.Latitude + Northeast.Latitude) / 2, (Southwest.Longitude + Northeast.Longitude) / 2);
+	}
 
-		public bool Contains(LatLng point) =>
-			Southwest.Latitude <= point.Latitude && point.Latitude <= Northeast.Latitude &&
-			Southwest.Longitude <= point.Longitude && point.Longitude <= Northeast.Longitude;
-
-		public sealed class Builder : Java.Lang.Object
+	public class CameraPosition : Java.Lang.Object
+	{
+		public class Builder : Java.Lang.Object
 		{
-			private double _South = double.PositiveInfinity, _West = double.PositiveInfinity;
-			private double _North = double.NegativeInfinity, _East = double.NegativeInfinity;
+			private LatLng TargetPoint = new LatLng(0, 0);
+			private float ZoomLevel;
 
-			public Builder Include(LatLng point)
+			public Builder Target(LatLng location)
 			{
-				_South = Math.Min(_South, point.Latitude);
-				_North = Math.Max(_North, point.Latitude);
-				_West = Math.Min(_West, point.Longitude);
-				_East = Math.Max(_East, point.Longitude);
+				TargetPoint = location;
 				return this;
 			}
 
-			public LatLngBounds Build()
+			public Builder Zoom(float zoom)
 			{
-				if (double.IsInfinity(_South))
-				{
-					throw new Java.Lang.IllegalStateException("no included points");
-				}
-				return new LatLngBounds(new LatLng(_South, _West), new LatLng(_North, _East));
+				ZoomLevel = zoom;
+				return this;
 			}
-		}
-	}
 
-	public sealed class CameraPosition : Java.Lang.Object
-	{
-		public CameraPosition(LatLng target, float zoom, float tilt, float bearing)
+			public CameraPosition Build() => new CameraPosition(TargetPoint, ZoomLevel);
+		}
+
+		public CameraPosition(LatLng target, float zoom)
 		{
 			Target = target;
 			Zoom = zoom;
-			Tilt = tilt;
-			Bearing = bearing;
 		}
 
 		public LatLng Target { get; }
 		public float Zoom { get; }
-		public float Tilt { get; }
-		public float Bearing { get; }
-
-		public sealed class Builder : Java.Lang.Object
-		{
-			private LatLng _Target = new LatLng(0, 0);
-			private float _Zoom, _Tilt, _Bearing;
-
-			public Builder Target(LatLng target) { _Target = target; return this; }
-			public Builder Zoom(float zoom) { _Zoom = zoom; return this; }
-			public Builder Tilt(float tilt) { _Tilt = tilt; return this; }
-			public Builder Bearing(float bearing) { _Bearing = bearing; return this; }
-			public CameraPosition Build() => new CameraPosition(_Target, _Zoom, _Tilt, _Bearing);
-		}
 	}
 
-	/// <summary>An image for a marker: the default pin of a hue, a bitmap or a drawable resource.</summary>
-	public sealed class BitmapDescriptor : Java.Lang.Object
+	public class BitmapDescriptor : Java.Lang.Object
 	{
-		internal BitmapDescriptor(string source) { Source = source; }
-		internal string Source { get; }
-		public override string ToString() => Source;
 	}
 
 	public static class BitmapDescriptorFactory
 	{
-		public const float HueRed = 0f;
-		public const float HueOrange = 30f;
-		public const float HueYellow = 60f;
-		public const float HueGreen = 120f;
-		public const float HueCyan = 180f;
-		public const float HueAzure = 210f;
-		public const float HueBlue = 240f;
-		public const float HueViolet = 270f;
-		public const float HueMagenta = 300f;
-		public const float HueRose = 330f;
+		public const float HueGreen = 120;
 
-		public static BitmapDescriptor DefaultMarker() => new BitmapDescriptor("default");
-		public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor(FormattableString.Invariant($"default hue {hue}"));
-		public static BitmapDescriptor FromBitmap(Android.Graphics.Bitmap image) => new BitmapDescriptor("bitmap");
-		public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor("resource " + resourceId);
+		public static BitmapDescriptor DefaultMarker() => new BitmapDescriptor();
+		public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor();
+		public static BitmapDescriptor FromBitmap(Android.Graphics.Bitmap image) => new BitmapDescriptor();
+		public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor();
 	}
 
 	public class PatternItem : Java.Lang.Object
 	{
-		internal PatternItem(float length) { Length = length; }
+		public PatternItem(float length) { Length = length; }
 		public float Length { get; }
 	}
 
@@ -510,157 +268,192 @@ namespace Android.Gms.Maps.Model
 
 	public sealed class MarkerOptions : Java.Lang.Object
 	{
-		internal LatLng PositionValue;
-		internal string TitleValue;
-		internal BitmapDescriptor IconValue = BitmapDescriptorFactory.DefaultMarker();
-		internal float AnchorU = 0.5f, AnchorV = 1f;
-		internal bool VisibleValue = true;
+		internal LatLng Position;
+		internal string Title;
+		internal BitmapDescriptor Icon;
 
-		public MarkerOptions SetPosition(LatLng position) { PositionValue = position; return this; }
-		public MarkerOptions SetTitle(string title) { TitleValue = title; return this; }
-		public MarkerOptions SetIcon(BitmapDescriptor icon) { IconValue = icon; return this; }
-		public MarkerOptions Anchor(float u, float v) { AnchorU = u; AnchorV = v; return this; }
-		public MarkerOptions Visible(bool visible) { VisibleValue = visible; return this; }
+		public MarkerOptions SetPosition(LatLng position)
+		{
+			Position = position;
+			return this;
+		}
+
+		public MarkerOptions SetTitle(string title)
+		{
+			Title = title;
+			return this;
+		}
+
+		public MarkerOptions SetIcon(BitmapDescriptor icon)
+		{
+			Icon = icon;
+			return this;
+		}
+
+		public MarkerOptions Anchor(float u, float v) => this;
 	}
 
 	public sealed class PolylineOptions : Java.Lang.Object
 	{
-		internal readonly List<LatLng> PointsValue = new List<LatLng>();
-		internal int ColorValue = unchecked((int)0xff000000);
-		internal float WidthValue = 10f;
-		internal bool VisibleValue = true;
-		internal IList<PatternItem> PatternValue;
+		internal readonly List<LatLng> Points = new List<LatLng>();
+		internal bool IsVisible = true;
+		internal int Color;
+		internal float Width = 10;
+		internal IList<PatternItem> Pattern;
 
-		public PolylineOptions Add(params LatLng[] points) { PointsValue.AddRange(points); return this; }
-		public PolylineOptions InvokeColor(int color) { ColorValue = color; return this; }
-		public PolylineOptions InvokeWidth(float width) { WidthValue = width; return this; }
-		public PolylineOptions Visible(bool visible) { VisibleValue = visible; return this; }
-		public PolylineOptions InvokePattern(IList<PatternItem> pattern) { PatternValue = pattern; return this; }
+		public PolylineOptions Add(params LatLng[] points)
+		{
+			Points.AddRange(points);
+			return this;
+		}
+
+		public PolylineOptions Visible(bool visible)
+		{
+			IsVisible = visible;
+			return this;
+		}
+
+		public PolylineOptions Geodesic(bool geodesic) => this;
+
+		public PolylineOptions InvokeColor(int color)
+		{
+			Color = color;
+			return this;
+		}
+
+		public PolylineOptions InvokeWidth(float width)
+		{
+			Width = width;
+			return this;
+		}
+
+		public PolylineOptions InvokePattern(IList<PatternItem> pattern)
+		{
+			Pattern = pattern;
+			return this;
+		}
 	}
 
 	public sealed class PolygonOptions : Java.Lang.Object
 	{
-		internal readonly List<LatLng> PointsValue = new List<LatLng>();
-		internal int FillColorValue;
-		internal int StrokeColorValue = unchecked((int)0xff000000);
-		internal float StrokeWidthValue = 10f;
-		internal bool VisibleValue = true;
+		internal readonly List<LatLng> Points = new List<LatLng>();
+		internal int FillColor;
+		internal int StrokeColor;
+		internal float StrokeWidth = 10;
 
-		public PolygonOptions Add(params LatLng[] points) { PointsValue.AddRange(points); return this; }
-		public PolygonOptions InvokeFillColor(int color) { FillColorValue = color; return this; }
-		public PolygonOptions InvokeStrokeColor(int color) { StrokeColorValue = color; return this; }
-		public PolygonOptions InvokeStrokeWidth(float width) { StrokeWidthValue = width; return this; }
-		public PolygonOptions Visible(bool visible) { VisibleValue = visible; return this; }
+		public PolygonOptions Add(params LatLng[] points)
+		{
+			Points.AddRange(points);
+			return this;
+		}
+
+		public PolygonOptions InvokeFillColor(int color)
+		{
+			FillColor = color;
+			return this;
+		}
+
+		public PolygonOptions InvokeStrokeColor(int color)
+		{
+			StrokeColor = color;
+			return this;
+		}
+
+		public PolygonOptions InvokeStrokeWidth(float width)
+		{
+			StrokeWidth = width;
+			return this;
+		}
 	}
 
 	public sealed class CircleOptions : Java.Lang.Object
 	{
-		internal LatLng CenterValue;
-		internal double RadiusValue;
-		internal int FillColorValue;
-		internal float StrokeWidthValue = 10f;
+		internal LatLng Center;
+		internal double Radius;
+		internal int FillColor;
+		internal float StrokeWidth = 10;
 
-		public CircleOptions InvokeCenter(LatLng center) { CenterValue = center; return this; }
-		public CircleOptions InvokeRadius(double radius) { RadiusValue = radius; return this; }
-		public CircleOptions InvokeFillColor(int color) { FillColorValue = color; return this; }
-		public CircleOptions InvokeStrokeWidth(float width) { StrokeWidthValue = width; return this; }
-	}
-
-	/// <summary>What the map keeps of each thing on it: its id and the map, from which Remove takes it.</summary>
-	public abstract class MapObject : Java.Lang.Object
-	{
-		private protected MapObject(GoogleMap map, string id) { Map = map; Id = id; }
-
-		private protected GoogleMap Map { get; }
-
-		public string Id { get; }
-		public bool Visible { get; set; } = true;
-
-		public void Remove() => Map.Remove(this);
-	}
-
-	public sealed class Marker : MapObject
-	{
-		private LatLng _Position;
-
-		internal Marker(GoogleMap map, string id, MarkerOptions options) : base(map, id)
+		public CircleOptions InvokeCenter(LatLng center)
 		{
-			Position = options.PositionValue ?? throw new Java.Lang.IllegalArgumentException("no position");
-			Title = options.TitleValue;
-			Icon = options.IconValue;
-			Visible = options.VisibleValue;
+			Center = center;
+			return this;
 		}
 
-		/// <summary>A copy of the position, as the real map hands it out.</summary>
-		public LatLng Position
+		public CircleOptions InvokeRadius(double radius)
 		{
-			get => new LatLng(_Position.Latitude, _Position.Longitude);
-			set => _Position = new LatLng(value.Latitude, value.Longitude);
+			Radius = radius;
+			return this;
 		}
 
+		public CircleOptions InvokeFillColor(int color)
+		{
+			FillColor = color;
+			return this;
+		}
+
+		public CircleOptions InvokeStrokeWidth(float width)
+		{
+			StrokeWidth = width;
+			return this;
+		}
+	}
+
+	/// <summary>A shape on a map; removing it takes it off the map.</summary>
+	public abstract class MapShape : Java.Lang.Object
+	{
+		private readonly GoogleMap Map;
+
+		internal MapShape(GoogleMap map) { Map = map; }
+
+		public void Remove() => Map.Forget(this);
+	}
+
+	public sealed class Marker : MapShape
+	{
+		internal Marker(GoogleMap map, MarkerOptions options) : base(map)
+		{
+			Position = options.Position;
+			Title = options.Title;
+			Icon = options.Icon;
+		}
+
+		public LatLng Position { get; set; }
 		public string Title { get; set; }
 		public Java.Lang.Object Tag { get; set; }
-		public BitmapDescriptor Icon { get; private set; }
-		public bool IsInfoWindowShown { get; private set; }
+		internal BitmapDescriptor Icon;
+		internal bool InfoWindowShown;
 
 		public void SetIcon(BitmapDescriptor icon) => Icon = icon;
 
-		public void ShowInfoWindow()
-		{
-			Map.InfoWindowShown(this);
-			IsInfoWindowShown = Title != null;
-		}
-
-		public void HideInfoWindow() => IsInfoWindowShown = false;
+		public void ShowInfoWindow() => InfoWindowShown = true;
 	}
 
-	public sealed class Polyline : MapObject
+	public sealed class Polyline : MapShape
 	{
-		internal Polyline(GoogleMap map, string id, PolylineOptions options) : base(map, id)
+		internal readonly PolylineOptions Options;
+
+		internal Polyline(GoogleMap map, PolylineOptions options) : base(map)
 		{
-			Points = new List<LatLng>(options.PointsValue);
-			Color = options.ColorValue;
-			Width = options.WidthValue;
-			Visible = options.VisibleValue;
-			Pattern = options.PatternValue;
+			Options = options;
+			Width = options.Width;
 		}
 
-		public IList<LatLng> Points { get; set; }
-		public int Color { get; set; }
 		public float Width { get; set; }
-		public IList<PatternItem> Pattern { get; set; }
 	}
 
-	public sealed class Polygon : MapObject
+	public sealed class Polygon : MapShape
 	{
-		internal Polygon(GoogleMap map, string id, PolygonOptions options) : base(map, id)
-		{
-			Points = new List<LatLng>(options.PointsValue);
-			FillColor = options.FillColorValue;
-			StrokeColor = options.StrokeColorValue;
-			StrokeWidth = options.StrokeWidthValue;
-			Visible = options.VisibleValue;
-		}
+		internal readonly PolygonOptions Options;
 
-		public IList<LatLng> Points { get; set; }
-		public int FillColor { get; set; }
-		public int StrokeColor { get; set; }
-		public float StrokeWidth { get; set; }
+		internal Polygon(GoogleMap map, PolygonOptions options) : base(map) { Options = options; }
+
+		public bool Visible { get; set; } = true;
 	}
 
-	public sealed class Circle : MapObject
+	public sealed class Circle : MapShape
 	{
-		internal Circle(GoogleMap map, string id, CircleOptions options) : base(map, id)
-		{
-			Center = options.CenterValue;
-			Radius = options.RadiusValue;
-			FillColor = options.FillColorValue;
-			StrokeWidth = options.StrokeWidthValue;
-		}
+		internal readonly CircleOptions Options;
 
-		public LatLng Center { get; set; }
-		public double Radius { get; set; }
-		public int FillColor { get; set; }
-		public float StrokeWidth { get; set; }
+		internal Circle(GoogleMap map, CircleOptions options) : base(map) { Options = options; }
 	}
 }
