@@ -215,14 +215,13 @@ namespace Aid.AgriBusNavi
                     {
                         this.NaviService.FirestoreService.LoadTaskRecordItemDocuments(
                                             preload: preload, 
-                                            planMy: this.NaviService.AccountManager.MyPlan, 
-                                            firestoreSettingsVersion: "v1",
-                                            isMapView: false, 
-                                            loadSize: DrawRefLineLength),
+                                            plan: this.NaviService.AccountManager.MyPlan, 
+                                            version: "v1",
+                                            limit: DrawRefLineLength),
                         this.NaviService.FirestoreService.LoadRefLineItemDocuments(
                                             preload: preload,
-                                            firestoreSettingsVersion: "v1",
-                                            loadSize: DrawRefLineLength) 
+                                            version: "v1",
+                                            limit: DrawRefLineLength) 
                     });
 
                     // 表示の更新
@@ -505,10 +504,10 @@ namespace Aid.AgriBusNavi
             for (int i = 0; i < this.TaskRecordPolylines.Count; i++)
             {
                 this.TaskRecordPolylines[i].TaskRecordLine.Width = GoogleMapUtility.GetLineWidth(
-                    widthM: this.TaskRecordPolylines[i].WorkWidth,
-                    mapZoom: this.GoogleMap.CameraPosition.Zoom,
-                    lat: this.GoogleMap.CameraPosition.Target.Latitude,
-                    displayDensity: density);
+                    workWidth: this.TaskRecordPolylines[i].WorkWidth,
+                    zoom: this.GoogleMap.CameraPosition.Zoom,
+                    latitude: this.GoogleMap.CameraPosition.Target.Latitude,
+                    density: density);
             }
         }
 
@@ -677,10 +676,10 @@ namespace Aid.AgriBusNavi
                                                             .InvokeColor((int)colors[preIndex % colors.Length])
                                                             .InvokeWidth(
                                                                 GoogleMapUtility.GetLineWidth(
-                                                                    widthM: preWorkWidth,
-                                                                    mapZoom: this.GoogleMap.CameraPosition.Zoom,
-                                                                    lat: geoPoint.Lat,
-                                                                    displayDensity: (float)density))
+                                                                    workWidth: preWorkWidth,
+                                                                    zoom: this.GoogleMap.CameraPosition.Zoom,
+                                                                    latitude: geoPoint.Lat,
+                                                                    density: (float)density))
                                                             );
                         this.TaskRecordPolylines.Add(taskRecordPolyline);
                         // The split point is put back as the first point of the next segment, so
@@ -718,10 +717,10 @@ namespace Aid.AgriBusNavi
                     case RefLineItemPropsDocument.RefLineTypeEnum.Straight:
                         DrawRefLineStraight(guidanceLineColorStyle, props, geoPoints, markerAPoint, markerBPoint);
                         break;
-                    case RefLineItemPropsDocument.RefLineTypeEnum.Curve:
+                    case RefLineItemPropsDocument.RefLineTypeEnum.Curved:
                         DrawRefLineCurve(guidanceLineColorStyle, props, geoPoints, markerAPoint, markerBPoint);
                         break;
-                    case RefLineItemPropsDocument.RefLineTypeEnum.Path:
+                    case RefLineItemPropsDocument.RefLineTypeEnum.Robot:
                         DrawRefLinePath(guidanceLineColorStyle, props, geoPoints, markerAPoint, markerBPoint);
                         break;
                 }

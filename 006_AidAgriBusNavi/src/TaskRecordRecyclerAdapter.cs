@@ -307,7 +307,7 @@ namespace Aid.AgriBusNavi {
 			// JGD2000 shows the stored direction as is; WGS84 recomputes it from the trimmed
 			// direction and the shape's minimum UTM point, with missing coordinates taken as 0.
 			switch (NaviService.NaviSettings.BasicSettings.GeodeticSystem) {
-				case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.JGD2000:
+				case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.utm:
 					vh.Direction.Text = string.Format("{0:0.0000}", props.RefDirection);
 					break;
 
@@ -333,7 +333,7 @@ namespace Aid.AgriBusNavi {
 				vh.LengthTitle.Visibility = ViewStates.Gone;
 				vh.LengthUnit.Visibility = ViewStates.Gone;
 
-			} else if (props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.ABLine) {
+			} else if (props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.Straight) {
 				vh.Slash1.Visibility = ViewStates.Gone;
 				vh.Direction.Visibility = ViewStates.Gone;
 				vh.DirectionUnit.Visibility = ViewStates.Gone;
@@ -541,7 +541,7 @@ namespace Aid.AgriBusNavi {
 				case RefLineItemPropsDocument.RefLineTypeEnum.Direction:
 					refLineTypeText = Android.App.Application.Context.GetString(Resource.String.str_direction);
 					break;
-				case RefLineItemPropsDocument.RefLineTypeEnum.ABLine:
+				case RefLineItemPropsDocument.RefLineTypeEnum.Straight:
 					refLineTypeText = Android.App.Application.Context.GetString(Resource.String.str_abline);
 					break;
 				case RefLineItemPropsDocument.RefLineTypeEnum.Robot:
@@ -561,7 +561,7 @@ namespace Aid.AgriBusNavi {
 				case RefLineItem.RefLineTypeEnum.Direction:
 					refLineTypeText = Android.App.Application.Context.GetString(Resource.String.str_direction);
 					break;
-				case RefLineItem.RefLineTypeEnum.ABLine:
+				case RefLineItem.RefLineTypeEnum.Straight:
 					refLineTypeText = Android.App.Application.Context.GetString(Resource.String.str_abline);
 					break;
 				case RefLineItem.RefLineTypeEnum.Robot:

@@ -373,7 +373,7 @@ namespace Aid.AgriBusNavi
                             i = NaviService.CurrentTaskRecord;
                         }
 
-                        Click(this, new GeoInfoItemEventArgs(i));
+                        Click(this, new GeoInfoItemEventArgs(i, -1));
                     }
                 };
 

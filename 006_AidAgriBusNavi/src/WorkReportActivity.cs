@@ -612,8 +612,8 @@ namespace Aid.AgriBusNavi
             // also avoids Average throwing on an empty sequence.
             if (taskRecordItemDocuments.Count == 0)
             {
-                TotalDistanceText.Text = NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == UnitEnum.Si ? "0m" : "0mi";
-                TotalWorkedAreaText.Text = NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == UnitEnum.Si ? "0ha" : "0ac";
+                TotalDistanceText.Text = NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == AgriBusNaviFirestoreSettings.UnitEnum.Metric ? "0m" : "0mi";
+                TotalWorkedAreaText.Text = NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == AgriBusNaviFirestoreSettings.UnitEnum.Metric ? "0ha" : "0ac";
 
                 WorkTimeText.Text = "0h 0min";
                 AvgSpeedText.Text = "0km/h";

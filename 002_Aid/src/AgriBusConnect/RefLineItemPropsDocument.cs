@@ -20,7 +20,8 @@ namespace Aid.AgriBusConnect
         {
             Straight = 0,
             Curved,
-            Robot
+            Robot,
+            Direction
         }
 
         [JsonProperty("name")]
@@ -54,10 +55,10 @@ namespace Aid.AgriBusConnect
         public double RefPointTrimZ { get; set; }
 
         [JsonProperty("ref_line_start_index")]
-        public int? RefLineStartIndex { get; set; }
+        public int RefLineStartIndex { get; set; }
 
         [JsonProperty("ref_line_end_index")]
-        public int? RefLineEndIndex { get; set; }
+        public int RefLineEndIndex { get; set; }
 
         [JsonProperty("geo_ref")]
         public string GeoReference { get; set; }

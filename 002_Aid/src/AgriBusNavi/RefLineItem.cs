@@ -21,7 +21,8 @@ namespace Aid.AgriBusNavi
         {
             Straight = 0,
             Curved,
-            Robot
+            Robot,
+            Direction
         }
 
         public RefLineTypeEnum RefLineType { get; set; }
