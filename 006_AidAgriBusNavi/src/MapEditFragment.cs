@@ -1,6 +1,7 @@
 using Aid.AgriBusConnect;
 using Aid.AgriBusNavi.Guidance;
 using Aid.AgriBusNavi.Sync;
+using Aid.DPath.Model;
 using Aid.Geometry;
 using Aid.GeoInfo;
 using Aid.Utility;
