@@ -535,6 +535,7 @@ namespace Android.Gms.Maps.Model
 		public PolylineOptions InvokeColor(int color) { ColorValue = color; return this; }
 		public PolylineOptions InvokeWidth(float width) { WidthValue = width; return this; }
 		public PolylineOptions Visible(bool visible) { VisibleValue = visible; return this; }
+		public PolylineOptions Geodesic(bool geodesic) => this;
 		public PolylineOptions InvokePattern(IList<PatternItem> pattern) { PatternValue = pattern; return this; }
 	}
 
