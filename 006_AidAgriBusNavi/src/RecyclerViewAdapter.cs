@@ -24,6 +24,7 @@ namespace Aid.AgriBusNavi
 
         protected NaviFormActivity NaviFormActivity { get; set; }
         protected AgriBusNaviService NaviService { get; set; }
+        protected HomeActivity HomeActivity { get; set; }
 
         public int BackgroundResourceId { get; set; }
         public List<string> SelectedItemKeyList { get; } = new List<string>();
@@ -31,8 +32,13 @@ namespace Aid.AgriBusNavi
 
         public event EventHandler<RecyclerViewHolderEventArgs> SelectionChanged;
 
+        /// <summary>
+        /// A list of the home screen: the running service and the application's home activity.
+        /// </summary>
         protected RecyclerViewAdapter()
         {
+            NaviService = AgriBusNaviService.Instance;
+            HomeActivity = AgriBusNaviApplication.Instance?.HomeActivity;
         }
 
         protected RecyclerViewAdapter(NaviFormActivity naviFormActivity, AgriBusNaviService naviService)

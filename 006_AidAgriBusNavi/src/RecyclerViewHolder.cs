@@ -1,5 +1,6 @@
 using System;
 
+using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 
@@ -21,6 +22,8 @@ namespace Aid.AgriBusNavi
         public TextView TextView4 { get; protected set; }
         public TextView TextView5 { get; protected set; }
         public TextView TextView6 { get; protected set; }
+        public EditText NameEdit { get; protected set; }
+        public EditText CaptionEdit { get; protected set; }
 
         /// <summary>
         /// Key of the bound item; null until the row is bound the first time.
@@ -31,6 +34,14 @@ namespace Aid.AgriBusNavi
         public RecyclerViewHolder(View view) : base(view)
         {
             View = view;
+        }
+
+        public void SetTextColor(Color color)
+        {
+            foreach (var textView in new[] { TextView1, TextView2, TextView3, TextView4, TextView5, TextView6 })
+            {
+                textView?.SetTextColor(color);
+            }
         }
     }
 
