@@ -16,6 +16,8 @@ using Google.Android.Material.Button;
 using Google.Android.Material.CheckBox;
 using Google.Android.Material.TextField;
 using Microsoft.Maui.Networking;
+using System.Linq;
+using System.Collections.Generic;
 
 namespace Aid.AgriBusNavi
 {

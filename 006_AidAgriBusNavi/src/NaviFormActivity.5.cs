@@ -261,7 +261,7 @@ namespace Aid.AgriBusNavi
 
             switch (NaviService.NaviSettings.BasicSettings.StraightAheadMarkerType)
             {
-                case StraightAheadMarkerTypeEnum.NotDisplay:
+                case StraightAheadMarkerTypeEnum.None:
                     HideMarkers();
                     return;
                 case StraightAheadMarkerTypeEnum.Stroke:

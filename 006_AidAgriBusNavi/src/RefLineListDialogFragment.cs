@@ -23,6 +23,7 @@ using Aid.GeoInfo;
 using AidAgriBusConnect = Aid.AgriBusConnect;
 using Aid.Utility;
 using Aid.AgriBusCore;
+using Aid.AgriBusConnect;
 
 namespace Aid.AgriBusNavi
 {

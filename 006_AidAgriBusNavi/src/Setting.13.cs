@@ -1,6 +1,7 @@
 using Firebase.Auth;
 using Firebase.Firestore;
 using System.Text;
+using System.Linq;
 
 namespace Aid.AgriBusNavi
 {

@@ -23,6 +23,7 @@ using Android.Animation;
 using Android.Graphics.Drawables;
 using AndroidX.Core.Content;
 using Android;
+using Aid.AgriBusCore;
 
 namespace Aid.AgriBusNavi
 {

@@ -13,6 +13,8 @@ using System.Net.NetworkInformation;
 using static Android.App.AlertDialog;
 using Android.Provider;
 using static AndroidX.AppCompat.App.AppCompatDelegate;
+using Aid.AgriBusCore;
+using Aid.Utility;
 
 namespace Aid.AgriBusNavi
 {

@@ -20,6 +20,7 @@ using Android.Content.PM;
 using AndroidX.Core.Widget;
 using Newtonsoft.Json;
 using Stream = System.IO.Stream;
+using Aid.Geometry;
 
 namespace Aid.AgriBusNavi
 {

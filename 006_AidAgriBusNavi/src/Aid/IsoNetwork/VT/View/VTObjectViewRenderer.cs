@@ -640,7 +640,7 @@ namespace Aid.IsoNetwork.VT.View
         {
             Color color = GetColorFrom( lineAttributes.LineColour );
             paint.SetARGB( color.A, color.R, color.G, color.B );
-            byte lineArt = lineAttributes.LineArt;
+            ushort lineArt = lineAttributes.LineArt;
             paint.SetStyle( Android.Graphics.Paint.Style.Stroke );
         }
     }
