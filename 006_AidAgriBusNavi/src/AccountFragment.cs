@@ -15,7 +15,6 @@ using Plugin.InAppBilling;
 using Aid.AgriBusConnect.DialogController;
 using Connect.Manager.Client.Model;
 using Android.Content.Res;
-using Aid.MauiActivityProxy;
 
 namespace Aid.AgriBusNavi
 {
@@ -680,17 +679,17 @@ namespace Aid.AgriBusNavi
 
             view.FindViewById(Resource.Id.adRemovedInfo_StandardProTermsButton).Click += (sender, e) =>
             {
-                this.HomeActivity.StartWebViewActivity(WebViewActivity.WebMode.Terms);
+                this.HomeActivity.StartWebViewActivity((int)WebViewActivity.OpenPageType.Term);
             };
 
             view.FindViewById(Resource.Id.standardInfo_StandardProTermsButton).Click += (sender, e) =>
             {
-                this.HomeActivity.StartWebViewActivity(WebViewActivity.WebMode.Terms);
+                this.HomeActivity.StartWebViewActivity((int)WebViewActivity.OpenPageType.Term);
             };
 
             view.FindViewById(Resource.Id.premiumInfo_StandardProTermsButton).Click += (sender, e) =>
             {
-                this.HomeActivity.StartWebViewActivity(WebViewActivity.WebMode.Terms);
+                this.HomeActivity.StartWebViewActivity((int)WebViewActivity.OpenPageType.Term);
             };
 
             view.FindViewById(Resource.Id.button_cancel_subscription).Click += (sender, e) =>
@@ -706,7 +705,7 @@ namespace Aid.AgriBusNavi
                 // Stripe-billed plans cannot be changed through the in-app store, so those users
                 // are sent to the web billing page instead.
                 if (NaviService.AccountManager.UserInfo.PurchaseInfo != null
-                 && NaviService.AccountManager.UserInfo.PurchaseInfo.BillingVendor == PurchaseInfo.BillingVendorEnum.Stripe)
+                 && NaviService.AccountManager.UserInfo.PurchaseInfo.BillingVendor == Connect.Manager.Client.Model.PurchaseInfo.BillingVendorEnum.Stripe)
                 {
                     this.HomeActivity.GoToAgriBusWebPage("/billing");
                 }
@@ -947,7 +946,7 @@ namespace Aid.AgriBusNavi
 
             view.FindViewById(Resource.Id.AccountFragmentPrimaryRequirementsButton).Click += (sender, e) =>
             {
-                this.HomeActivity?.StartWebViewActivity(WebViewActivity.WebMode.PrimaryRequirements);
+                this.HomeActivity?.StartWebViewActivity((int)WebViewActivity.OpenPageType.PrimaryRequirements);
             };
 
             var signUpWithEmailBtn = view.FindViewById(Resource.Id.registerWityEmailbutton);
@@ -959,7 +958,7 @@ namespace Aid.AgriBusNavi
                 view.FindViewById(Resource.Id.signup_editEmailLayout).Visibility = ViewStates.Gone;
                 view.FindViewById(Resource.Id.signup_editPasswordLayout).Visibility = ViewStates.Visible;
 
-                if (this.Resources.Configuration?.Orientation == Orientation.Landscape)
+                if (this.Resources.Configuration?.Orientation == Android.Content.Res.Orientation.Landscape)
                 {
                     view.FindViewById(Resource.Id.forgotyournameButton).Visibility = ViewStates.Gone;
                     view.FindViewById(Resource.Id.forgotPasswordButton).Visibility = ViewStates.Gone;
@@ -975,7 +974,7 @@ namespace Aid.AgriBusNavi
                 view.FindViewById(Resource.Id.signup_editEmailLayout).Visibility = ViewStates.Visible;
                 view.FindViewById(Resource.Id.signup_editPasswordLayout).Visibility = ViewStates.Gone;
 
-                if (this.Resources.Configuration?.Orientation == Orientation.Landscape)
+                if (this.Resources.Configuration?.Orientation == Android.Content.Res.Orientation.Landscape)
                 {
                     view.FindViewById(Resource.Id.forgotyournameButton).Visibility = ViewStates.Visible;
                     view.FindViewById(Resource.Id.forgotPasswordButton).Visibility = ViewStates.Visible;

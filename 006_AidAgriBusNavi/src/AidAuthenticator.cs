@@ -33,7 +33,7 @@ namespace Aid.AgriBusNavi
             if (packageManager.CheckSignatures(Context.PackageName, callerPackageName) >= 0)
             {
                 Android.OS.Bundle bundle = new Android.OS.Bundle();
-                bundle.PutString(AccountManager.KeyAuthtoken, null);
+                bundle.PutString(Android.Accounts.AccountManager.KeyAuthtoken, null);
                 return bundle;
             }
             return Android.OS.Bundle.Empty;

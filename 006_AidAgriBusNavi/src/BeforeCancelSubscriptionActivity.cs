@@ -1,6 +1,7 @@
 using Google.Android.Material.Button;
 using Google.Android.Material.CheckBox;
 using Google.Android.Material.TextField;
+using Android.App;
 using Android.Widget;
 using Android.Content;
 using Android.Media;
@@ -65,7 +66,7 @@ namespace Aid.AgriBusNavi
             var userInfo = NaviApplication.NaviService.AccountManager.UserInfo;
             // IsEnterprise is compared to true so that a null value counts as false. Without
             // purchase info, the user gets the default Google Play guide.
-            if (userInfo.IsEnterprise == true || userInfo.PurchaseInfo?.BillingVendor == PurchaseInfo.BillingVendorEnum.Stripe)
+            if (userInfo.IsEnterprise == true || userInfo.PurchaseInfo?.BillingVendor == Connect.Manager.Client.Model.PurchaseInfo.BillingVendorEnum.Stripe)
             {
                 defaultGuideContainer.Visibility = ViewStates.Gone;
                 adminGuideContainer.Visibility = ViewStates.Visible;
@@ -141,7 +142,7 @@ namespace Aid.AgriBusNavi
 
         private void AboutStandardPlan()
         {
-            NaviApplication.HomeActivity?.StartWebViewActivity(HomeActivity.IntentFlagStartWebView.StandardPlan);
+            NaviApplication.HomeActivity?.StartWebViewActivity((int)WebViewActivity.OpenPageType.StandardPlan);
         }
         /// <summary>
         /// Only reads the cached UserInfo on a thread-pool thread. It does not fetch anything new.

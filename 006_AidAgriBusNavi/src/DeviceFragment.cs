@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using AndroidX.Fragment.App;
-using AidUtilityLib;
 using Google.Android.Material.FloatingActionButton;
 using Google.Android.Material.Tabs;
 using Java.Util;

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Content;
-using Android.Net.Http;
 using Android.OS;
 using Android.Runtime;
 using Java.Net;

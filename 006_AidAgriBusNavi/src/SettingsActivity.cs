@@ -336,7 +336,7 @@ namespace Aid.AgriBusNavi
                 NaviApplication.NaviService.NaviSettings.ResetInitSettings();
 
                 // Remove the accounts of this type from the device.
-                var manager = AccountManager.Get(this);
+                var manager = Android.Accounts.AccountManager.Get(this);
                 // Removes every account of this type that this app can see on the device. An empty
                 // result removes nothing.
                 var accounts = manager.GetAccountsByType("AgriBus-Web");

@@ -109,7 +109,7 @@ namespace Aid.AgriBusNavi
         /// <summary>
         /// Androidアカウントマネージャー
         /// </summary>
-        private AccountManager AndroidAccountManager { get; set; }
+        private Android.Accounts.AccountManager AndroidAccountManager { get; set; }
 
         /// <summary>
         /// Androidアカウント(既存アカウント)
@@ -143,7 +143,7 @@ namespace Aid.AgriBusNavi
             this.ConnectSession = NaviService.ConnectSession;
 
             // ========== 2025/02/07 アカウントマネージャー対応 ==========
-            this.AndroidAccountManager = AccountManager.Get(this);
+            this.AndroidAccountManager = Android.Accounts.AccountManager.Get(this);
             this.AmAccounts = this.AndroidAccountManager.GetAccountsByType(AidAuthenticator.AccountType);
 
             // アカウント情報が入っていればログイン済とみなす

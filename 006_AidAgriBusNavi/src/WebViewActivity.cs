@@ -34,7 +34,10 @@ namespace Aid.AgriBusNavi
 			Questionnaire,
 			AgriBusWeb,
 			AgriBusStore,
-			ImportantNotice
+			ImportantNotice,
+			CustomerSupportPage,
+			HomePage,
+			PrimaryRequirements
 		}
 
 		/// <summary>

@@ -110,6 +110,10 @@ namespace Android.App
 		public ActionBar ActionBar => null;
 		public Activity Parent => null;
 		public bool HasWindowFocus { get; internal set; }
+		/// <summary>The class name without the package, as the activity's own name.</summary>
+		public string LocalClassName => GetType().Name;
+		/// <summary>The activity that started this one for a result; null when it was started without one.</summary>
+		public ComponentName CallingActivity => ActivityThread.CallerOf(this) is Activity caller ? new ComponentName(caller, caller.GetType()) : null;
 		internal Result ResultCode { get; private set; } = Result.Canceled;
 		internal Intent ResultData { get; private set; }
 		internal ViewGroup ContentView => _Content;
@@ -257,6 +261,11 @@ namespace Android.App
 				var previousAttribute = (ActivityAttribute)Attribute.GetCustomAttribute(previous.GetType(), typeof(ActivityAttribute));
 				if (previousAttribute?.NoHistory == true) Destroy(previous, false);
 			}
+		}
+
+		internal static Activity CallerOf(Activity activity)
+		{
+			lock (_Stack) return _Stack.Where(e => e.Activity == activity && e.RequestCode >= 0).Select(e => e.Caller).FirstOrDefault();
 		}
 
 		/// <summary>Finishes an activity (on the main looper); the one below it comes back with the result.</summary>

@@ -216,6 +216,7 @@ namespace Android.Content
 
 		public string Action { get; set; }
 		public Android.Net.Uri Data { get; set; }
+		public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 		public string DataString => Data?.ToString();
 		public string Type { get; set; }
 		public string Package { get; set; }

@@ -319,6 +319,7 @@ namespace Android.Accounts
 	public abstract class AbstractAccountAuthenticator : Java.Lang.Object
 	{
 		protected AbstractAccountAuthenticator(Context context) { }
+		public Android.OS.IBinder IBinder { get; } = new Android.OS.Binder();
 		public abstract Bundle AddAccount(AccountAuthenticatorResponse response, string accountType, string authTokenType, string[] requiredFeatures, Bundle options);
 		public virtual Bundle GetAccountRemovalAllowed(AccountAuthenticatorResponse response, Account account) { var result = new Bundle(); result.PutBoolean("booleanResult", true); return result; }
 		public abstract Bundle GetAuthToken(AccountAuthenticatorResponse response, Account account, string authTokenType, Bundle options);
@@ -332,6 +333,7 @@ namespace Android.Accounts
 	/// <summary>The device's accounts, kept in a file of the app's data folder so that they outlive a restart.</summary>
 	public class AccountManager : Java.Lang.Object
 	{
+		public const string KeyAuthtoken = "authtoken";
 		private sealed class Entry
 		{
 			public string Name { get; set; }

@@ -254,6 +254,8 @@ namespace Android.Content.PM
 	/// <summary>Knows only the app itself: its version comes from its manifest.</summary>
 	public class PackageManager : Java.Lang.Object
 	{
+		/// <summary>0 (match) for two packages of this app, -4 (unknown package) otherwise: no other app is installed here.</summary>
+		public int CheckSignatures(string packageName1, string packageName2) => packageName1 == Android.Content.Res.Resources.App.PackageName && packageName2 == packageName1 ? 0 : -4;
 		public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => GetPackageInfo(packageName, (int)flags);
 		public PackageInfo GetPackageInfo(string packageName, int flags)
 		{

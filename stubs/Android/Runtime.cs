@@ -103,6 +103,16 @@ namespace Java.Interop
 	}
 }
 
+namespace Android.Runtime
+{
+	/// <summary>An array handed to Java as one object.</summary>
+	public sealed class JavaArray<T> : Java.Lang.Object
+	{
+		public JavaArray(IList<T> items) { Items = items; }
+		public IList<T> Items { get; }
+	}
+}
+
 namespace Java.Lang
 {
 	public class Object : Android.Runtime.IJavaObject
@@ -143,6 +153,7 @@ namespace Java.Lang
 		public static implicit operator Object(int value) => new Integer(value);
 		public static implicit operator Object(long value) => new Long(value);
 		public static implicit operator Object(double value) => new Double(value);
+		public static implicit operator Object(Object[] value) => value == null ? null : new Android.Runtime.JavaArray<Object>(value);
 		public static explicit operator string(Object value) => value?.ToString();
 	}
 

@@ -24,13 +24,15 @@ namespace Android.Webkit
 		public string Description => DescriptionFormatted?.ToString();
 	}
 
-	public enum PluginState { On = 0, OnDemand = 1, Off = 2 }
-
 	public class WebSettings : Java.Lang.Object
 	{
 		public bool JavaScriptEnabled { get; set; }
 		public bool DomStorageEnabled { get; set; }
-		public PluginState PluginState { get; set; }
+
+		public enum PluginState { On = 0, OnDemand = 1, Off = 2 }
+		public void SetPluginState(PluginState state) { }
+		public void SetAppCacheEnabled(bool flag) { }
+		public void SetAppCacheMaxSize(long appCacheMaxSize) { }
 	}
 
 	public class WebViewClient : Java.Lang.Object

@@ -20,6 +20,9 @@ namespace Aid.AgriBusConnect
     {
         Free = 0,
         Standard,
-        FreeTrial
+        FreeTrial,
+        FreeWithAd,
+        StandardWithAd,
+        Premium
     }
 }
