@@ -11,7 +11,6 @@ using AndroidX.Core.Content;
 using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;
 using Android.Graphics;
-using Android.Icu.Number;
 using Android.Widget;
 using Android.Content;
 using Android.Util;
@@ -20,7 +19,6 @@ using Android.Graphics.Drawables;
 
 using Google.Android.Material.Button;
 using Google.Android.Material.Dialog;
-using Google.Android.Material.TextView;
 
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.ApplicationModel;
@@ -31,6 +29,7 @@ using Aid.AgriBusConnect;
 
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
+using Polyline = Android.Gms.Maps.Model.Polyline;
 
 using static AndroidX.Core.App.ActivityCompat;
 

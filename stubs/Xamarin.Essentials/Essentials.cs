@@ -2,8 +2,8 @@
 // packages only throw NotImplementedInReferenceAssemblyException for them on net10.0 (Preferences,
 // SecureStorage, Connectivity, Geolocation), so here: preferences and secure storage are kept in files
 // of the app's data folder, connectivity is Microsoft.Maui.Networking's (stubs/Maui), the location is the last fix the phone's
-// GNSS stand-in reported, and the web authenticator follows the sign-in page's redirects to the
-// callback URI over HTTP.
+// GNSS stand-in reported, the web authenticator follows the sign-in page's redirects to the
+// callback URI over HTTP, and no browser opens.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -105,6 +105,18 @@ namespace Microsoft.Maui.ApplicationModel
 		public static string PackageName => Android.Content.Res.Resources.App.PackageName;
 	}
 
+	public enum BrowserLaunchMode { SystemPreferred, External }
+
+	/// <summary>No browser on this machine: the page is only written to the console.</summary>
+	public static class Browser
+	{
+		public static Task<bool> OpenAsync(string uri, BrowserLaunchMode launchMode)
+		{
+			Console.WriteLine("Browser: " + uri);
+			return Task.FromResult(true);
+		}
+	}
+
 	public class FeatureNotEnabledException : InvalidOperationException
 	{
 		public FeatureNotEnabledException(string message) : base(message) { }
@@ -173,6 +185,16 @@ namespace Microsoft.Maui.Authentication
 		public IDictionary<string, string> Properties { get; }
 		public string AccessToken => Properties.TryGetValue("access_token", out var value) ? value : null;
 		public string Get(string key) => Properties.TryGetValue(key, out var value) ? value : null;
+	}
+
+	/// <summary>The activity the sign-in page's redirect opens; the redirect is followed over HTTP here, so it only finishes.</summary>
+	public class WebAuthenticatorCallbackActivity : global::Android.App.Activity
+	{
+		protected override void OnCreate(global::Android.OS.Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+			Finish();
+		}
 	}
 
 	/// <summary>Opens the sign-in page and follows its redirects until one reaches the callback URI, whose query and fragment are the result.</summary>
