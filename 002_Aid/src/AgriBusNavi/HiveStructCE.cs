@@ -21,6 +21,9 @@ namespace Aid.AgriBusConnect
         Free = 0,
         Standard,
         FreeTrial,
+        Visitor,
+        Basic,
+        Light,
         FreeWithAd,
         StandardWithAd,
         Premium
