@@ -291,7 +291,7 @@ namespace Aid.AgriBusNavi
                         // When PositionStatus is not active, the status is forced to NoGNSS
                         // whatever GnssStatus says. This makes the headline read "NO GNSS"
                         // whenever the position feed has stopped.
-                        GnssProperties.GnssStatusEnum backupStatus = gnssStatus.PositionStatus.IsActive == true ? gnssStatus.GnssStatus : GnssStatusEnum.NoGNSS;
+                        GnssProperties.GnssStatusEnum backupStatus = gnssStatus.PositionStatus.IsActive == true ? gnssStatus.GnssStatus : GnssStatusEnum.NoConnection;
                         this.SetGnssStatus(backupStatus);
 
                         this.SetVersionText();
@@ -819,7 +819,7 @@ namespace Aid.AgriBusNavi
 
             if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel)
 			{
-                if (gnssStatus.GnssStatus == GnssStatusEnum.NoGNSS || gnssStatus.GnssStatus == GnssStatusEnum.NoPos)
+                if (gnssStatus.GnssStatus == GnssStatusEnum.NoConnection || gnssStatus.GnssStatus == GnssStatusEnum.Invalid)
                 {
                     accuracyCentimetre = null;
                 }
@@ -833,7 +833,7 @@ namespace Aid.AgriBusNavi
             }
 			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusR1Internal && accuracyCentimetre != null)
 			{
-                if (gnssStatus.GnssStatus == GnssStatusEnum.NoGNSS || gnssStatus.GnssStatus == GnssStatusEnum.NoPos)
+                if (gnssStatus.GnssStatus == GnssStatusEnum.NoConnection || gnssStatus.GnssStatus == GnssStatusEnum.Invalid)
                 {
                     accuracyCentimetre = null;
                 }

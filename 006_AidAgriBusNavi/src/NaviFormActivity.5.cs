@@ -42,6 +42,7 @@ using Aid.AgriBusConnect.DialogController;
 using Aid.GeoInfo;
 using Aid.AgriBusCore;
 using Aid.Utility;
+using static Aid.Navigation.GnssProperties;
 
 using System.Net.Http;
 using Plugin.InAppBilling;
@@ -585,7 +586,7 @@ namespace Aid.AgriBusNavi
             RefLineItem refLineItem = autoDriveModule.RefLine;
 
             //gnss受信機の状態
-            if (NaviService.CurrentGnssStatus.GnssStatus <= GnssStatusEnum.GpsStaticMode)
+            if (NaviService.CurrentGnssStatus.GnssStatus <= GnssStatusEnum.Invalid)
             {//受信機の受信状態確認
                 GuidanceSetPointAButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                 GuidanceSetPointAButtonHandler.ContinuousBlinking = false;
@@ -732,7 +733,7 @@ namespace Aid.AgriBusNavi
 
                 // The trim-position button repeats the fix check because it can be enabled by an
                 // existing line even while the fix is poor.
-                if (NaviService.CurrentGnssStatus.GnssStatus <= GnssStatusEnum.GpsStaticMode)
+                if (NaviService.CurrentGnssStatus.GnssStatus <= GnssStatusEnum.Invalid)
                 {
                     RefLineSetCurrentPositionButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                 }
