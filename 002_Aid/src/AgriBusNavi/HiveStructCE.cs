@@ -23,6 +23,9 @@ namespace Aid.AgriBusConnect
         FreeTrial,
         Visitor,
         Basic,
-        Light
+        Light,
+        FreeWithAd,
+        StandardWithAd,
+        Premium
     }
 }
