@@ -717,19 +717,19 @@ namespace Aid.AgriBusNavi
                     {
                         case PlanEnum.Standard:
                             await NaviService.AccountManager.PurchasePaidItemAsync("professional_subscription_1_year_2023_02",
-                                                                                   disableAdvertising: true,
+                                                                                   upgrade: true,
                                                                                    itemType: ItemType.Subscription);
                             break;
 
                         case PlanEnum.StandardWithAd:
                             await NaviService.AccountManager.PurchasePaidItemAsync("professional_subscription_1_year_2023_01",
-                                                                                   disableAdvertising: true,
+                                                                                   upgrade: true,
                                                                                    itemType: ItemType.Subscription);
                             break;
 
                         case PlanEnum.Premium:
                             await NaviService.AccountManager.PurchasePaidItemAsync("premium_subscription_1_year_2023_0001",
-                                                                                   disableAdvertising: true,
+                                                                                   upgrade: true,
                                                                                    itemType: ItemType.Subscription);
                             break;
                     }
@@ -803,7 +803,7 @@ namespace Aid.AgriBusNavi
                 naviApplication.CampaignController.OnSubscribeStdPlan();
 
                 await NaviService.AccountManager.PurchasePaidItemAsync("in_app_item_remove_ads_2023_0001",
-                                                                       disableAdvertising: false,
+                                                                       upgrade: false,
                                                                        itemType: ItemType.InAppPurchase);
             };
 
@@ -819,7 +819,7 @@ namespace Aid.AgriBusNavi
                 naviApplication.CampaignController.OnSubscribeStdPlan();
 
                 await NaviService.AccountManager.PurchasePaidItemAsync("premium_subscription_1_year_2023_0001",
-                                                                       disableAdvertising: false,
+                                                                       upgrade: false,
                                                                        itemType: ItemType.Subscription);
             };
 
@@ -836,7 +836,7 @@ namespace Aid.AgriBusNavi
                 naviApplication.CampaignController.OnSubscribeStdPlan();
 
                 await NaviService.AccountManager.PurchasePaidItemAsync("professional_subscription_1_year_2023_01",
-                                                                       disableAdvertising: false,
+                                                                       upgrade: false,
                                                                        itemType: ItemType.Subscription);
             };
 
@@ -882,7 +882,7 @@ namespace Aid.AgriBusNavi
             {
                 HomeActivity.PlanStatus = ((Context)HomeActivity)?.GetString(Resource.String.plan_monthly);
             }
-            else if (NaviService.AccountManager.MyPlanType == IapManager.PlanType.Annual)
+            else if (NaviService.AccountManager.MyPlanType == IapManager.PlanType.Yearly)
             {
                 HomeActivity.PlanStatus = ((Context)HomeActivity)?.GetString(Resource.String.plan_yearly_with_trial);
             }

@@ -1193,7 +1193,7 @@ namespace Aid.AgriBusNavi
 						break;
 					case Resource.Id.drawermenu_myplan:
 						// The account screen is rebuilt unless it is already on that tab.
-						if (AccountFragment == null || AccountFragment.DisplayScreen != AccountFragment.Tabs.Onegume)
+						if (AccountFragment == null || AccountFragment.DisplayScreen != AccountFragment.Tabs.Subscription)
 						{
 							StartFragment(new AccountFragment());
 						}

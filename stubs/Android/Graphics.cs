@@ -247,7 +247,7 @@ namespace Android.Graphics
 		public FontMetrics GetFontMetrics() => new FontMetrics { Top = -TextSize * 1.06f, Ascent = -TextSize * 0.93f, Descent = TextSize * 0.24f, Bottom = TextSize * 0.27f };
 	}
 
-	public sealed class Bitmap : Java.Lang.Object
+	public sealed class Bitmap : Java.Lang.Object, Android.OS.IParcelable
 	{
 		public enum Config { Alpha8, Rgb565, Argb4444, Argb8888 }
 		public enum CompressFormat { Jpeg, Png, Webp }
