@@ -24,7 +24,6 @@ namespace Aid.AgriBusNavi
 
         protected NaviFormActivity NaviFormActivity { get; set; }
         protected AgriBusNaviService NaviService { get; set; }
-        protected HomeActivity HomeActivity { get; set; }
 
         public int BackgroundResourceId { get; set; }
         public List<string> SelectedItemKeyList { get; } = new List<string>();
@@ -33,12 +32,11 @@ namespace Aid.AgriBusNavi
         public event EventHandler<RecyclerViewHolderEventArgs> SelectionChanged;
 
         /// <summary>
-        /// A list of the home screen: the running service and the application's home activity.
+        /// A list outside the guidance screen shows the running service.
         /// </summary>
         protected RecyclerViewAdapter()
         {
             NaviService = AgriBusNaviService.Instance;
-            HomeActivity = AgriBusNaviApplication.Instance?.HomeActivity;
         }
 
         protected RecyclerViewAdapter(NaviFormActivity naviFormActivity, AgriBusNaviService naviService)

@@ -25,6 +25,8 @@ namespace Aid.AgriBusNavi {
 
 		IGeoItemDocuments CurrentItem { get; set; }
 
+		private HomeActivity HomeActivity => AgriBusNaviApplication.Instance.HomeActivity;
+
 		public List<IGeoItemDocuments> TaskAndRefList { get; private set; }
 
 		public enum ViewType : int {
