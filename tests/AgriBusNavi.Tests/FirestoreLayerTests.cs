@@ -121,6 +121,30 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public void FirebaseSignInTakesTheAccountServersCustomToken()
+        {
+            // FirestoreService signs in to Firebase with the token that ConnectSession gets for the
+            // signed-in account; the Firebase user is then that account's user name.
+            using var server = new AgriBusConnect.Stubs.AccountServer().Start();
+            ManagerClient.RegionUrl = server.BaseUrl + "region";
+            var session = new ConnectSession(Android.App.Application.Context);
+            session.ManagerClient.BaseUrl = server.BaseUrl;
+            server.AddAccount("grower@field.example", "pass");
+            Assert.NotNull(session.SignIn("grower@field.example", "pass", false));
+            try
+            {
+                Firebase.Auth.FirebaseAuth.Instance.SignInWithCustomToken(session.GetFirebaseCustomToken()).GetAwaiter().GetResult();
+                Assert.Equal(session.CurrentUsername, Firebase.Auth.FirebaseAuth.Instance.CurrentUser.Uid);
+                Assert.False(Firebase.Auth.FirebaseAuth.Instance.SignInWithCustomToken("made-up").IsSuccessful);
+            }
+            finally
+            {
+                Firebase.Auth.FirebaseAuth.Instance.SignOut();
+                session.SignOut();
+            }
+        }
+
+        [Fact]
         public void NtripPasswordIsStoredEncrypted()
         {
             var stored = AidCryptoUtility.Encrypt("caster-secret");
