@@ -410,7 +410,7 @@ namespace Aid.AgriBusNavi
                 // Only AB lines show a heading. In the local system the trimmed direction is shown
                 // as stored. In WGS84 it is converted at the shape's minimum UTM point, and any
                 // missing coordinates or zone default to 0 or an empty string.
-                if (RestartingRefLineDocument.Props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.AB)
+                if (RestartingRefLineDocument.Props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.Straight)
                 {
                     switch (NaviApplication.NaviService.NaviSettings.BasicSettings.GeodeticSystem)
                     {

@@ -68,12 +68,12 @@ namespace Aid.AgriBusNavi
         {
             switch (NaviService.NaviSettings.BasicSettings.DefaultRefLineType)
             {
-                case RefLineItem.RefLineTypeEnum.AB:
+                case RefLineItem.RefLineTypeEnum.Straight:
                     SetImageButtonResource(GuidanceSetPointAButtonHandler, Resource.Drawable.reflin_point_a_without_triangle_maker, Resource.Drawable.reflin_point_a_without_triangle_maker, Resource.Drawable.reflin_point_a_without_triangle_maker);
                     SetImageButtonResource(GuidanceSetPointBButtonHandler, Resource.Drawable.reflin_point_b_without_triangle_maker, Resource.Drawable.reflin_point_b_without_triangle_maker, Resource.Drawable.reflin_point_b_without_triangle_maker);
                     SetImageButtonResource(GuidanceSetPointABButtonHandler, Resource.Drawable.reflin_ab, Resource.Drawable.reflin_ab, Resource.Drawable.reflin_ab);
                     break;
-                case RefLineItem.RefLineTypeEnum.APlusHeading:
+                case RefLineItem.RefLineTypeEnum.Direction:
                     SetImageButtonResource(GuidanceSetPointAButtonHandler, Resource.Drawable.reflin_point_a, Resource.Drawable.reflin_point_a, Resource.Drawable.reflin_point_a);
                     SetImageButtonResource(GuidanceSetPointBButtonHandler, Resource.Drawable.reflin_point_b, Resource.Drawable.reflin_point_b, Resource.Drawable.reflin_point_b);
                     SetImageButtonResource(GuidanceSetPointABButtonHandler, Resource.Drawable.reflin_ab_heading, Resource.Drawable.reflin_ab_heading, Resource.Drawable.reflin_ab_heading);

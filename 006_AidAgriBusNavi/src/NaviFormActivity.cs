@@ -306,13 +306,13 @@ namespace Aid.AgriBusNavi
             // Types without a case fall through to an empty string.
             switch ( refLineType )
             {
-                case RefLineItem.RefLineTypeEnum.ABLine:
+                case RefLineItem.RefLineTypeEnum.Straight:
                     refLineTypeText = GetString ( Resource.String.m10126 );
                     break;
-                case RefLineItem.RefLineTypeEnum.Curve:
+                case RefLineItem.RefLineTypeEnum.Curved:
                     refLineTypeText = GetString ( Resource.String.m10128 );
                     break;
-                case RefLineItem.RefLineTypeEnum.PathLine:
+                case RefLineItem.RefLineTypeEnum.Robot:
                     refLineTypeText = "Robot";
                     break;
             }

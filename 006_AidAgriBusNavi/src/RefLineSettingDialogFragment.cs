@@ -401,7 +401,7 @@ namespace Aid.AgriBusNavi
             // field untouched, and only the no-line case sets it to 0.
             if (NaviService.CurrentRefLine != null && NaviService.CurrentRefLine.Module != null)
             {
-                if (NaviService.CurrentRefLine.RefLineType == RefLineItem.RefLineTypeEnum.LineA)　//直線ABの場合は直線に変換（曲線ABは入力不可）
+                if (NaviService.CurrentRefLine.RefLineType == RefLineItem.RefLineTypeEnum.Straight)　//直線ABの場合は直線に変換（曲線ABは入力不可）
                 {
                     // This branch reads CurrentGeodeticSystem, which is assigned only further down
                     // in this method.
@@ -537,7 +537,7 @@ namespace Aid.AgriBusNavi
 
             // The null-conditional here makes a missing current line simply skip the refill, so
             // the field keeps its previous number.
-            if (NaviService.CurrentRefLine?.RefLineType == RefLineItem.RefLineTypeEnum.LineA)　//直線ABの場合は直線に変換（曲線ABは入力不可）
+            if (NaviService.CurrentRefLine?.RefLineType == RefLineItem.RefLineTypeEnum.Straight)　//直線ABの場合は直線に変換（曲線ABは入力不可）
             {
                 switch (CurrentGeodeticSystem)
                 {

@@ -223,11 +223,11 @@ namespace Aid.AgriBusNavi.Views
                             DrawStraightRefLines(canvas, viewParam, refLine, appendingPoint, colorStyle, drawRefLine);
                             break;
 
-                        case RefLineItem.RefLineTypeEnum.MultiPointParallelRefLais:
+                        case RefLineItem.RefLineTypeEnum.Curved:
                             DrawMultiPointParallelRefLines(canvas, viewParam, refLine, appendingPoint, refLineShape, colorStyle, drawRefLine);
                             break;
 
-                        case RefLineItem.RefLineTypeEnum.Path:
+                        case RefLineItem.RefLineTypeEnum.Robot:
                             DrawPathRefLines(canvas, viewParam, refLine, appendingPoint, refLineShape, drawRefLine);
                             break;
                         default:
