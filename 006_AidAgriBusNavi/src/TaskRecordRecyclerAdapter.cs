@@ -665,7 +665,30 @@ namespace Aid.AgriBusNavi {
 			builder.Show();
 		}
 
+		/// <summary>
+		/// Writes each selected task record that this device recorded as a text file in public
+		/// storage, named after its field and creation time (FieldName_yyyyMMddHHmmss.txt, NOFIELD
+		/// without a field, _0, _1 and so on on a name clash), in the module format of the storage.
+		/// </summary>
 		public void ExportTaskRecord() {
+			string dirPath = NaviService.StorageManager.StoragePublicRootDirPath;
+			if (string.IsNullOrEmpty(dirPath)) {
+				return;
+			}
+			var handler = NaviService.StorageManager.TaskRecordItemHandler;
+			foreach (string key in SelectedItemKeyList) {
+				var item = handler.Load(handler.List.ItemListArray.Where(record => record.PropsDocumentId == key).FirstOrDefault());
+				if (item?.Module == null) {
+					continue;
+				}
+				string path = System.IO.Path.Combine(dirPath, (string.IsNullOrEmpty(item.FieldName) ? "NOFIELD" : item.FieldName) + "_" + item.CreatedDateTime.ToString("yyyyMMddHHmmss"));
+				string targetPath = path + ".txt";
+				for (int c = 0; System.IO.File.Exists(targetPath); c++) {
+					targetPath = path + string.Format("_{0}", c) + ".txt";
+				}
+				System.IO.Directory.CreateDirectory(dirPath);
+				System.IO.File.WriteAllText(targetPath, item.Module.ToString() + "\r\n");
+			}
 		}
 
 		/// <summary>
