@@ -662,6 +662,11 @@ namespace Aid.AgriBusNavi
                 public ImageView MenuButton { get; private set; }
                 public View BackGround { get; private set; }
 
+                /// <summary>
+                /// Id of the configuration bound to the row.
+                /// </summary>
+                public string Key => BoundString;
+
                 public ConfigurationDetailViewHolder(View view) : base(view)
                 {
                     Name        = view.FindViewById<TextView>(Resource.Id.setting_configuration_name_body);

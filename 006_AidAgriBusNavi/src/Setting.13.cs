@@ -51,7 +51,7 @@ namespace Aid.AgriBusNavi
             void OnSectionWidthChanged();
         }
 
-        public async void RemoveGnssSetting(GnssSettingsIndexViewHolder holder)
+        public async void RemoveGnssSetting(ConfigurationRecyclerViewAdapter.ConfigurationDetailViewHolder holder)
         {
             if (!NetworkUtility.CheckInternetIsAvailable())
             {
