@@ -1142,6 +1142,9 @@ namespace Aid.AgriBusNavi {
 			public const int workTimeText = 2131233681;
 			public const int WorkWidthEditText = 2131233682;
 			public const int WorkWidthLabel = 2131233683;
+			public const int setting_implement_nmea_output_baudrate_spinner = 2131239001;
+			public const int setting_implement_nmea_output_message_rate_spinner = 2131239002;
+			public const int setting_implement_nmea_output_switch = 2131239003;
 		}
 		
 		public partial class Layout {

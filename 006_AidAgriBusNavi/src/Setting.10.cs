@@ -252,7 +252,7 @@ namespace Aid.AgriBusNavi
                             // nothing.
                             switch (_NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                             {
-                                case Com.Ralsafen.AidGeoInfo.GnssSourceEnum.G_PLUS:
+                                case GnssSourceEnum.G_PLUS:
                                     {
                                         if (BluetoothPrefix.IsGPlus(device.Name))
                                         {
@@ -260,7 +260,7 @@ namespace Aid.AgriBusNavi
                                         }
                                         break;
                                     }
-                                case Com.Ralsafen.AidGeoInfo.GnssSourceEnum.G_METER:
+                                case GnssSourceEnum.G_METER:
                                 {
                                     if (BluetoothPrefix.IsG2Series(device.Name))
                                     {
@@ -268,7 +268,7 @@ namespace Aid.AgriBusNavi
                                     }
                                     break;
                                 }
-                                case Com.Ralsafen.AidGeoInfo.GnssSourceEnum.G_MINI:
+                                case GnssSourceEnum.G_MINI:
                                 {
                                     if (BluetoothPrefix.IsGMini(device.Name))
                                     {
@@ -276,7 +276,7 @@ namespace Aid.AgriBusNavi
                                     }
                                     break;
                                 }
-                                case Com.Ralsafen.AidGeoInfo.GnssSourceEnum.G_MINI_R:
+                                case GnssSourceEnum.G_MINI_R:
                                 {
                                     if (BluetoothPrefix.IsGMiniRSeries(device.Name))
                                     {
@@ -284,12 +284,12 @@ namespace Aid.AgriBusNavi
                                     }
                                     break;
                                 }
-                                case Com.Ralsafen.AidGeoInfo.GnssSourceEnum.BLUETOOTH:
+                                case GnssSourceEnum.BLUETOOTH:
                                 {
                                     _BluetoothDeviceDataList.Add(new BluetoothDeviceData(device.Name, device.Address));
                                     break;
                                 }
-                                case Com.Ralsafen.AidGeoInfo.GnssSourceEnum.BLUETOOTH_IMU_BALANCE:
+                                case GnssSourceEnum.BLUETOOTH_IMU_BALANCE:
                                 {
                                     _BluetoothDeviceDataList.Add(new BluetoothDeviceData(device.Name, device.Address));
                                     break;

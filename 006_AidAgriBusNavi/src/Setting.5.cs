@@ -81,7 +81,7 @@ namespace Aid.AgriBusNavi
                         }
                         catch (Exception e)
                         {
-                            _ = Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
+                            Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
                         }
                     }
                 }
@@ -97,7 +97,7 @@ namespace Aid.AgriBusNavi
             }
             catch (Exception ex)
             {
-                _ = Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
         }
 
@@ -186,7 +186,7 @@ namespace Aid.AgriBusNavi
             }
             catch (Exception e)
             {
-                _ = Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
             }
         }
 

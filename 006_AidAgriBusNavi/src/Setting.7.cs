@@ -576,5 +576,111 @@ namespace Aid.AgriBusNavi
         }
         #endregion
 
+        /// <summary>
+        /// 共有マウントポイント使用フラグ: 入力されたマウントポイントがログイン名から作る自己基準局のものと違うとき、共有マウントポイントを使います。
+        /// </summary>
+        private bool UseSharedMountPoint => GnssCorrectionMyBaseStationMountPointEditText.Text != MyBaseStationMountPoint();
+
+        /// <summary>
+        /// 自己基準局マウントポイントが自分のものでないときだけ、元に戻すボタンを表示します。
+        /// </summary>
+        private void SetMyBaseStaionTextAndBtn()
+        {
+            MyBaseStationMountPointRestore.Visibility = UseSharedMountPoint ? ViewStates.Visible : ViewStates.Gone;
+        }
+
+        /// <summary>
+        /// 画面のスイッチとラジオボタンから補正データの受信パターンを決めます。
+        /// </summary>
+        private void AssignGnssCorrectionType()
+        {
+            bool onNaviApp = GnssCorrectionNtripClientNavi.Checked;
+            if (GnssCorrectionMasterSwitch.Checked == false)
+            {
+                GnssCorrectionPattern = GnssCorrectionPatternEnum.None;
+            }
+            else if (GnssCorrectionCasterSwitch.Checked)
+            {
+                GnssCorrectionPattern = onNaviApp ? GnssCorrectionPatternEnum.CasterOnNaviApp : GnssCorrectionPatternEnum.CasterOnDevice;
+            }
+            else if (GnssCorrectionHokurenSwitch.Checked && NaviApplication.IsJapanese)
+            {
+                GnssCorrectionPattern = onNaviApp ? GnssCorrectionPatternEnum.HokurenOnNaviApp : GnssCorrectionPatternEnum.HokurenOnDevice;
+            }
+            else if (GnssCorrectionOtherTypeTcpRaw.Checked)
+            {
+                GnssCorrectionPattern = onNaviApp ? GnssCorrectionPatternEnum.TcpRawOnNaviApp : GnssCorrectionPatternEnum.TcpRawOnDevice;
+            }
+            else if (GnssCorrectionOtherTypeLoRa.Checked)
+            {
+                // LoRa is received by the device only.
+                GnssCorrectionPattern = GnssCorrectionPatternEnum.LoWAOnDevice;
+            }
+            else
+            {
+                GnssCorrectionPattern = onNaviApp ? GnssCorrectionPatternEnum.NtripV1OnNaviApp : GnssCorrectionPatternEnum.NtripV1OnDevice;
+            }
+        }
+
+        /// <summary>
+        /// 受信パターンに合わせてスイッチとラジオボタンを設定し、必要な入力欄だけを表示します。
+        /// </summary>
+        private void UpdateGnssCorrectionView()
+        {
+            var pattern = GnssCorrectionPattern;
+            bool enabled = pattern != GnssCorrectionPatternEnum.None && pattern != GnssCorrectionPatternEnum.Nothing;
+            bool caster = pattern == GnssCorrectionPatternEnum.CasterOnNaviApp || pattern == GnssCorrectionPatternEnum.CasterOnDevice;
+            bool hokuren = pattern == GnssCorrectionPatternEnum.HokurenOnNaviApp || pattern == GnssCorrectionPatternEnum.HokurenOnDevice;
+            bool ntrip = pattern == GnssCorrectionPatternEnum.NtripV1OnNaviApp || pattern == GnssCorrectionPatternEnum.NtripV1OnDevice;
+            bool tcpRaw = pattern == GnssCorrectionPatternEnum.TcpRawOnNaviApp || pattern == GnssCorrectionPatternEnum.TcpRawOnDevice;
+            bool onNaviApp = pattern == GnssCorrectionPatternEnum.CasterOnNaviApp || pattern == GnssCorrectionPatternEnum.HokurenOnNaviApp
+                || pattern == GnssCorrectionPatternEnum.NtripV1OnNaviApp || pattern == GnssCorrectionPatternEnum.TcpRawOnNaviApp;
+
+            GnssCorrectionMasterSwitch.Checked = enabled;
+            if (enabled)
+            {
+                GnssCorrectionCasterSwitch.Checked = caster;
+                GnssCorrectionHokurenSwitch.Checked = hokuren;
+                GnssCorrectionNtripClientNavi.Checked = onNaviApp;
+                GnssCorrectionNtripClientDevice.Checked = !onNaviApp;
+                GnssCorrectionOtherTypeNtripV1.Checked = ntrip;
+                GnssCorrectionOtherTypeTcpRaw.Checked = tcpRaw;
+                GnssCorrectionOtherTypeLoRa.Checked = pattern == GnssCorrectionPatternEnum.LoWAOnDevice;
+            }
+
+            ViewStates Show(bool visible) => visible ? ViewStates.Visible : ViewStates.Gone;
+            GnssCorrectionInputFields.Visibility = Show(enabled);
+            GnssCorrectionHokurenSwitch.Visibility = Show(enabled && NaviApplication.IsJapanese);
+            GnssCorrectionCasterSwitch.Visibility = Show(enabled);
+            GnssCorrectioNtripClientTextView.Visibility = Show(enabled);
+            GnssCorrectionNtripClientRadio.Visibility = Show(enabled);
+            GnssCorrectionOtherTypeTextView.Visibility = Show(enabled && !caster && !hokuren);
+            GnssCorrectionOtherTypeRadio.Visibility = Show(enabled && !caster && !hokuren);
+            GnssCorrectionHostLayout.Visibility = Show(ntrip || tcpRaw);
+            GnssCorrectionPortLayout.Visibility = Show(ntrip || tcpRaw);
+            GnssCorrectionNtripPathLayout.Visibility = Show(ntrip);
+            GnssCorrectionNtripUserLayout.Visibility = Show(ntrip);
+            GnssCorrectionNtripPasswordLayout.Visibility = Show(ntrip);
+            GnssCorrectionMyBaseStationMountPointLayout.Visibility = Show(caster);
+            GnssCorrectionHokurenFields.Visibility = Show(hokuren);
+        }
+
+        /// <summary>
+        /// GNSS補正データ画面のラジオボタンが切り替わったときの処理
+        /// </summary>
+        private void AssignAndUpdateView(object sender, RadioGroup.CheckedChangeEventArgs e)
+        {
+            AssignGnssCorrectionType();
+            UpdateGnssCorrectionView();
+            SaveGnssCorrectioValue();
+        }
+
+        /// <summary>
+        /// GNSS補正データ画面のチェックボックスが切り替わったときの処理
+        /// </summary>
+        private void GnssCorrection_CheckBox_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
+        {
+            SaveGnssCorrectioValue();
+        }
     }
 }
