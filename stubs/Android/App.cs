@@ -450,6 +450,10 @@ namespace Android.App
 			Window = new Window(context, _Content);
 		}
 
+		private static readonly List<Dialog> _Showing = new List<Dialog>();
+		/// <summary>The dialogs on the screen, oldest first.</summary>
+		public static IReadOnlyList<Dialog> Showing { get { lock (_Showing) return _Showing.ToList(); } }
+
 		public Context Context { get; }
 		public Window Window { get; }
 		public bool IsShowing { get; private set; }
@@ -478,6 +482,7 @@ namespace Android.App
 			Create();
 			if (IsShowing) return;
 			IsShowing = true;
+			lock (_Showing) _Showing.Add(this);
 			OnStart();
 			ShowEvent?.Invoke(this, EventArgs.Empty);
 		}
@@ -486,6 +491,7 @@ namespace Android.App
 		{
 			if (!IsShowing) return;
 			IsShowing = false;
+			lock (_Showing) _Showing.Remove(this);
 			OnStop();
 			DismissEvent?.Invoke(this, EventArgs.Empty);
 			_DismissListener?.OnDismiss(this);
