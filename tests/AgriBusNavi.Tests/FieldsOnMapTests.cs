@@ -144,5 +144,31 @@ namespace AgriBusNavi.Tests
             Assert.Equal(141.001, module.Shape[2].LatLonPoint.Lon, 9);
             Assert.True(KmlGeoInfoModuleFileHandler.IsSuitableForMime("application/vnd.google-earth.kml+xml"));
         }
+        [Fact]
+        public void CreatedPathRunsToAndFroOverTheFieldDrawnInByTheMargin()
+        {
+            var zone = new UtmZone(43.0, 141.0);
+            var rectangle = new Aid.GeoInfo.Polygon();
+            foreach (var (x, y) in Square(500000, 4760000, 60).Select(p => (p.X + (p.X > 500000 ? 40 : 0), p.Y)))
+            {
+                rectangle.AddNew(new UtmPoint(x, y, 0, zone));
+            }
+            var creator = new Aid.DPath.Model.PathCreatorConcrete { Margin = 0.5, WorkWidth = 10 };
+
+            var reduced = creator.CreateReducedField(new FieldItem(new GeoInfoModule(rectangle) { Name = "A" }, "user", "session"));
+            var path = creator.CreatePathForPowerHallow(reduced);
+
+            Assert.Equal(99 * 59, System.Math.Abs(((Aid.GeoInfo.Polygon)reduced.Module.Shape).AreaXY), 0);
+            Assert.Equal(RefLineItem.RefLineTypeEnum.Robot, path.RefLineType);
+            var points = Enumerable.Range(0, path.Module.Shape.Count).Select(i => path.Module.Shape[i].UtmPoint).ToList();
+            // Nine tracks 10 m apart, northward then southward, each turn a half circle of seven points.
+            Assert.Equal(9 * 2 + 8 * 7, points.Count);
+            Assert.Equal(500005.5, points[0].X, 3);
+            Assert.Equal(4760000.5, points[0].Y, 3);
+            Assert.Equal(4760059.5, points[1].Y, 3);
+            Assert.Equal(500015.5, points[9].X, 3);
+            Assert.Equal(4760000.5, points[10].Y, 3);
+            Assert.True(points[5].Y > 4760059.5);
+        }
     }
 }
