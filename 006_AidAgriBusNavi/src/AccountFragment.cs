@@ -15,7 +15,6 @@ using Plugin.InAppBilling;
 using Aid.AgriBusConnect.DialogController;
 using Connect.Manager.Client.Model;
 using Android.Content.Res;
-using Aid.MauiActivityProxy;
 
 namespace Aid.AgriBusNavi
 {
@@ -680,17 +679,17 @@ namespace Aid.AgriBusNavi
 
             view.FindViewById(Resource.Id.adRemovedInfo_StandardProTermsButton).Click += (sender, e) =>
             {
-                this.HomeActivity.StartWebViewActivity(WebViewActivity.WebMode.Terms);
+                this.HomeActivity.StartWebViewActivity((int)WebViewActivity.OpenPageType.Term);
             };
 
             view.FindViewById(Resource.Id.standardInfo_StandardProTermsButton).Click += (sender, e) =>
             {
-                this.HomeActivity.StartWebViewActivity(WebViewActivity.WebMode.Terms);
+                this.HomeActivity.StartWebViewActivity((int)WebViewActivity.OpenPageType.Term);
             };
 
             view.FindViewById(Resource.Id.premiumInfo_StandardProTermsButton).Click += (sender, e) =>
             {
-                this.HomeActivity.StartWebViewActivity(WebViewActivity.WebMode.Terms);
+                this.HomeActivity.StartWebViewActivity((int)WebViewActivity.OpenPageType.Term);
             };
 
             view.FindViewById(Resource.Id.button_cancel_subscription).Click += (sender, e) =>
@@ -706,7 +705,7 @@ namespace Aid.AgriBusNavi
                 // Stripe-billed plans cannot be changed through the in-app store, so those users
                 // are sent to the web billing page instead.
                 if (NaviService.AccountManager.UserInfo.PurchaseInfo != null
-                 && NaviService.AccountManager.UserInfo.PurchaseInfo.BillingVendor == PurchaseInfo.BillingVendorEnum.Stripe)
+                 && NaviService.AccountManager.UserInfo.PurchaseInfo.BillingVendor == Connect.Manager.Client.Model.PurchaseInfo.BillingVendorEnum.Stripe)
                 {
                     this.HomeActivity.GoToAgriBusWebPage("/billing");
                 }
@@ -718,19 +717,19 @@ namespace Aid.AgriBusNavi
                     {
                         case PlanEnum.Standard:
                             await NaviService.AccountManager.PurchasePaidItemAsync("professional_subscription_1_year_2023_02",
-                                                                                   disableAdvertising: true,
+                                                                                   upgrade: true,
                                                                                    itemType: ItemType.Subscription);
                             break;
 
                         case PlanEnum.StandardWithAd:
                             await NaviService.AccountManager.PurchasePaidItemAsync("professional_subscription_1_year_2023_01",
-                                                                                   disableAdvertising: true,
+                                                                                   upgrade: true,
                                                                                    itemType: ItemType.Subscription);
                             break;
 
                         case PlanEnum.Premium:
                             await NaviService.AccountManager.PurchasePaidItemAsync("premium_subscription_1_year_2023_0001",
-                                                                                   disableAdvertising: true,
+                                                                                   upgrade: true,
                                                                                    itemType: ItemType.Subscription);
                             break;
                     }
@@ -804,7 +803,7 @@ namespace Aid.AgriBusNavi
                 naviApplication.CampaignController.OnSubscribeStdPlan();
 
                 await NaviService.AccountManager.PurchasePaidItemAsync("in_app_item_remove_ads_2023_0001",
-                                                                       disableAdvertising: false,
+                                                                       upgrade: false,
                                                                        itemType: ItemType.InAppPurchase);
             };
 
@@ -820,7 +819,7 @@ namespace Aid.AgriBusNavi
                 naviApplication.CampaignController.OnSubscribeStdPlan();
 
                 await NaviService.AccountManager.PurchasePaidItemAsync("premium_subscription_1_year_2023_0001",
-                                                                       disableAdvertising: false,
+                                                                       upgrade: false,
                                                                        itemType: ItemType.Subscription);
             };
 
@@ -837,7 +836,7 @@ namespace Aid.AgriBusNavi
                 naviApplication.CampaignController.OnSubscribeStdPlan();
 
                 await NaviService.AccountManager.PurchasePaidItemAsync("professional_subscription_1_year_2023_01",
-                                                                       disableAdvertising: false,
+                                                                       upgrade: false,
                                                                        itemType: ItemType.Subscription);
             };
 
@@ -883,7 +882,7 @@ namespace Aid.AgriBusNavi
             {
                 HomeActivity.PlanStatus = ((Context)HomeActivity)?.GetString(Resource.String.plan_monthly);
             }
-            else if (NaviService.AccountManager.MyPlanType == IapManager.PlanType.Annual)
+            else if (NaviService.AccountManager.MyPlanType == IapManager.PlanType.Yearly)
             {
                 HomeActivity.PlanStatus = ((Context)HomeActivity)?.GetString(Resource.String.plan_yearly_with_trial);
             }
@@ -947,7 +946,7 @@ namespace Aid.AgriBusNavi
 
             view.FindViewById(Resource.Id.AccountFragmentPrimaryRequirementsButton).Click += (sender, e) =>
             {
-                this.HomeActivity?.StartWebViewActivity(WebViewActivity.WebMode.PrimaryRequirements);
+                this.HomeActivity?.StartWebViewActivity((int)WebViewActivity.OpenPageType.PrimaryRequirements);
             };
 
             var signUpWithEmailBtn = view.FindViewById(Resource.Id.registerWityEmailbutton);
@@ -959,7 +958,7 @@ namespace Aid.AgriBusNavi
                 view.FindViewById(Resource.Id.signup_editEmailLayout).Visibility = ViewStates.Gone;
                 view.FindViewById(Resource.Id.signup_editPasswordLayout).Visibility = ViewStates.Visible;
 
-                if (this.Resources.Configuration?.Orientation == Orientation.Landscape)
+                if (this.Resources.Configuration?.Orientation == Android.Content.Res.Orientation.Landscape)
                 {
                     view.FindViewById(Resource.Id.forgotyournameButton).Visibility = ViewStates.Gone;
                     view.FindViewById(Resource.Id.forgotPasswordButton).Visibility = ViewStates.Gone;
@@ -975,7 +974,7 @@ namespace Aid.AgriBusNavi
                 view.FindViewById(Resource.Id.signup_editEmailLayout).Visibility = ViewStates.Visible;
                 view.FindViewById(Resource.Id.signup_editPasswordLayout).Visibility = ViewStates.Gone;
 
-                if (this.Resources.Configuration?.Orientation == Orientation.Landscape)
+                if (this.Resources.Configuration?.Orientation == Android.Content.Res.Orientation.Landscape)
                 {
                     view.FindViewById(Resource.Id.forgotyournameButton).Visibility = ViewStates.Visible;
                     view.FindViewById(Resource.Id.forgotPasswordButton).Visibility = ViewStates.Visible;

@@ -42,6 +42,7 @@ using Aid.AgriBusConnect.DialogController;
 using Aid.GeoInfo;
 using Aid.AgriBusCore;
 using Aid.Utility;
+using static Aid.Navigation.GnssProperties;
 
 using System.Net.Http;
 using Plugin.InAppBilling;
@@ -67,12 +68,12 @@ namespace Aid.AgriBusNavi
         {
             switch (NaviService.NaviSettings.BasicSettings.DefaultRefLineType)
             {
-                case RefLineItem.RefLineTypeEnum.AB:
+                case RefLineItem.RefLineTypeEnum.Straight:
                     SetImageButtonResource(GuidanceSetPointAButtonHandler, Resource.Drawable.reflin_point_a_without_triangle_maker, Resource.Drawable.reflin_point_a_without_triangle_maker, Resource.Drawable.reflin_point_a_without_triangle_maker);
                     SetImageButtonResource(GuidanceSetPointBButtonHandler, Resource.Drawable.reflin_point_b_without_triangle_maker, Resource.Drawable.reflin_point_b_without_triangle_maker, Resource.Drawable.reflin_point_b_without_triangle_maker);
                     SetImageButtonResource(GuidanceSetPointABButtonHandler, Resource.Drawable.reflin_ab, Resource.Drawable.reflin_ab, Resource.Drawable.reflin_ab);
                     break;
-                case RefLineItem.RefLineTypeEnum.APlusHeading:
+                case RefLineItem.RefLineTypeEnum.Direction:
                     SetImageButtonResource(GuidanceSetPointAButtonHandler, Resource.Drawable.reflin_point_a, Resource.Drawable.reflin_point_a, Resource.Drawable.reflin_point_a);
                     SetImageButtonResource(GuidanceSetPointBButtonHandler, Resource.Drawable.reflin_point_b, Resource.Drawable.reflin_point_b, Resource.Drawable.reflin_point_b);
                     SetImageButtonResource(GuidanceSetPointABButtonHandler, Resource.Drawable.reflin_ab_heading, Resource.Drawable.reflin_ab_heading, Resource.Drawable.reflin_ab_heading);
@@ -261,7 +262,7 @@ namespace Aid.AgriBusNavi
 
             switch (NaviService.NaviSettings.BasicSettings.StraightAheadMarkerType)
             {
-                case StraightAheadMarkerTypeEnum.NotDisplay:
+                case StraightAheadMarkerTypeEnum.None:
                     HideMarkers();
                     return;
                 case StraightAheadMarkerTypeEnum.Stroke:
@@ -585,7 +586,7 @@ namespace Aid.AgriBusNavi
             RefLineItem refLineItem = autoDriveModule.RefLine;
 
             //gnss受信機の状態
-            if (NaviService.CurrentGnssStatus.GnssStatus <= GnssStatusEnum.GpsStaticMode)
+            if (NaviService.CurrentGnssStatus.GnssStatus <= GnssStatusEnum.Invalid)
             {//受信機の受信状態確認
                 GuidanceSetPointAButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                 GuidanceSetPointAButtonHandler.ContinuousBlinking = false;
@@ -732,7 +733,7 @@ namespace Aid.AgriBusNavi
 
                 // The trim-position button repeats the fix check because it can be enabled by an
                 // existing line even while the fix is poor.
-                if (NaviService.CurrentGnssStatus.GnssStatus <= GnssStatusEnum.GpsStaticMode)
+                if (NaviService.CurrentGnssStatus.GnssStatus <= GnssStatusEnum.Invalid)
                 {
                     RefLineSetCurrentPositionButtonHandler.State = ImageButtonHandler.ButtonState.LowLight;
                 }

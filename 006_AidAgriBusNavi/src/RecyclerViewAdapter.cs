@@ -31,8 +31,12 @@ namespace Aid.AgriBusNavi
 
         public event EventHandler<RecyclerViewHolderEventArgs> SelectionChanged;
 
+        /// <summary>
+        /// A list outside the guidance screen shows the running service.
+        /// </summary>
         protected RecyclerViewAdapter()
         {
+            NaviService = AgriBusNaviService.Instance;
         }
 
         protected RecyclerViewAdapter(NaviFormActivity naviFormActivity, AgriBusNaviService naviService)

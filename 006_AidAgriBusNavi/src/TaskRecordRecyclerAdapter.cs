@@ -25,6 +25,8 @@ namespace Aid.AgriBusNavi {
 
 		IGeoItemDocuments CurrentItem { get; set; }
 
+		private HomeActivity HomeActivity => AgriBusNaviApplication.Instance.HomeActivity;
+
 		public List<IGeoItemDocuments> TaskAndRefList { get; private set; }
 
 		public enum ViewType : int {
@@ -307,7 +309,7 @@ namespace Aid.AgriBusNavi {
 			// JGD2000 shows the stored direction as is; WGS84 recomputes it from the trimmed
 			// direction and the shape's minimum UTM point, with missing coordinates taken as 0.
 			switch (NaviService.NaviSettings.BasicSettings.GeodeticSystem) {
-				case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.JGD2000:
+				case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.utm:
 					vh.Direction.Text = string.Format("{0:0.0000}", props.RefDirection);
 					break;
 
@@ -333,7 +335,7 @@ namespace Aid.AgriBusNavi {
 				vh.LengthTitle.Visibility = ViewStates.Gone;
 				vh.LengthUnit.Visibility = ViewStates.Gone;
 
-			} else if (props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.ABLine) {
+			} else if (props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.Straight) {
 				vh.Slash1.Visibility = ViewStates.Gone;
 				vh.Direction.Visibility = ViewStates.Gone;
 				vh.DirectionUnit.Visibility = ViewStates.Gone;
@@ -541,7 +543,7 @@ namespace Aid.AgriBusNavi {
 				case RefLineItemPropsDocument.RefLineTypeEnum.Direction:
 					refLineTypeText = Android.App.Application.Context.GetString(Resource.String.str_direction);
 					break;
-				case RefLineItemPropsDocument.RefLineTypeEnum.ABLine:
+				case RefLineItemPropsDocument.RefLineTypeEnum.Straight:
 					refLineTypeText = Android.App.Application.Context.GetString(Resource.String.str_abline);
 					break;
 				case RefLineItemPropsDocument.RefLineTypeEnum.Robot:
@@ -561,7 +563,7 @@ namespace Aid.AgriBusNavi {
 				case RefLineItem.RefLineTypeEnum.Direction:
 					refLineTypeText = Android.App.Application.Context.GetString(Resource.String.str_direction);
 					break;
-				case RefLineItem.RefLineTypeEnum.ABLine:
+				case RefLineItem.RefLineTypeEnum.Straight:
 					refLineTypeText = Android.App.Application.Context.GetString(Resource.String.str_abline);
 					break;
 				case RefLineItem.RefLineTypeEnum.Robot:
@@ -663,7 +665,30 @@ namespace Aid.AgriBusNavi {
 			builder.Show();
 		}
 
+		/// <summary>
+		/// Writes each selected task record that this device recorded as a text file in public
+		/// storage, named after its field and creation time (FieldName_yyyyMMddHHmmss.txt, NOFIELD
+		/// without a field, _0, _1 and so on on a name clash), in the module format of the storage.
+		/// </summary>
 		public void ExportTaskRecord() {
+			string dirPath = NaviService.StorageManager.StoragePublicRootDirPath;
+			if (string.IsNullOrEmpty(dirPath)) {
+				return;
+			}
+			var handler = NaviService.StorageManager.TaskRecordItemHandler;
+			foreach (string key in SelectedItemKeyList) {
+				var item = handler.Load(handler.List.ItemListArray.Where(record => record.PropsDocumentId == key).FirstOrDefault());
+				if (item?.Module == null) {
+					continue;
+				}
+				string path = System.IO.Path.Combine(dirPath, (string.IsNullOrEmpty(item.FieldName) ? "NOFIELD" : item.FieldName) + "_" + item.CreatedDateTime.ToString("yyyyMMddHHmmss"));
+				string targetPath = path + ".txt";
+				for (int c = 0; System.IO.File.Exists(targetPath); c++) {
+					targetPath = path + string.Format("_{0}", c) + ".txt";
+				}
+				System.IO.Directory.CreateDirectory(dirPath);
+				System.IO.File.WriteAllText(targetPath, item.Module.ToString() + "\r\n");
+			}
 		}
 
 		/// <summary>

@@ -20,6 +20,12 @@ namespace Aid.AgriBusConnect
     {
         Free = 0,
         Standard,
-        FreeTrial
+        FreeTrial,
+        Visitor,
+        Basic,
+        Light,
+        FreeWithAd,
+        StandardWithAd,
+        Premium
     }
 }
