@@ -1,13 +1,16 @@
 // Stand-in for the Xamarin.Essentials and Microsoft.Maui.Essentials calls the app makes. The served
 // packages only throw NotImplementedInReferenceAssemblyException for them on net10.0 (Preferences,
 // SecureStorage, Connectivity, Geolocation), so here: preferences and secure storage are kept in files
-// of the app's data folder, connectivity is Microsoft.Maui.Networking's (stubs/Maui), the location is the last fix the phone's
+// of the app's data folder (Xamarin.Essentials' secure storage encrypted as its Android key store does, in
+// "{package}.xamarinessentials", where the app's legacy secure storage reads it back), connectivity is Microsoft.Maui.Networking's (stubs/Maui), the location is the last fix the phone's
 // GNSS stand-in reported, the web authenticator follows the sign-in page's redirects to the
 // callback URI over HTTP, and no browser opens.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using Android.Content;
 
@@ -20,11 +23,53 @@ namespace Xamarin.Essentials
 		public static NetworkAccess NetworkAccess => Microsoft.Maui.Networking.Connectivity.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.Internet ? NetworkAccess.Internet : NetworkAccess.None;
 	}
 
+	/// <summary>
+	/// Each value is encrypted with AES-GCM (12-byte nonce, cipher text, 16-byte tag, in base64) under the
+	/// key that the device key store keeps for the alias, here in the preferences "{alias}.keystore".
+	/// </summary>
 	public static class SecureStorage
 	{
-		public static Task<string> GetAsync(string key) => Microsoft.Maui.Storage.SecureStorage.GetAsync(key);
-		public static Task SetAsync(string key, string value) => Microsoft.Maui.Storage.SecureStorage.SetAsync(key, value);
-		public static bool Remove(string key) => Microsoft.Maui.Storage.SecureStorage.Remove(key);
+		private static string Alias => Microsoft.Maui.ApplicationModel.AppInfo.PackageName + ".xamarinessentials";
+		private static ISharedPreferences Store => ((Context)global::Android.App.Application.Context).GetSharedPreferences(Alias, FileCreationMode.Private);
+
+		private static byte[] Key()
+		{
+			var keyStore = ((Context)global::Android.App.Application.Context).GetSharedPreferences(Alias + ".keystore", FileCreationMode.Private);
+			var key = keyStore.GetString("key", null);
+			if (key == null)
+			{
+				key = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
+				keyStore.Edit().PutString("key", key).Commit();
+			}
+			return Convert.FromBase64String(key);
+		}
+
+		public static Task<string> GetAsync(string key)
+		{
+			var stored = Store.GetString(key, null);
+			if (stored == null) return Task.FromResult<string>(null);
+			var data = Convert.FromBase64String(stored);
+			var plain = new byte[data.Length - 28];
+			using (var aes = new AesGcm(Key(), 16)) aes.Decrypt(data.AsSpan(0, 12), data.AsSpan(12, plain.Length), data.AsSpan(data.Length - 16), plain);
+			return Task.FromResult(Encoding.UTF8.GetString(plain));
+		}
+
+		public static Task SetAsync(string key, string value)
+		{
+			var plain = Encoding.UTF8.GetBytes(value ?? throw new ArgumentNullException(nameof(value)));
+			var data = new byte[plain.Length + 28];
+			RandomNumberGenerator.Fill(data.AsSpan(0, 12));
+			using (var aes = new AesGcm(Key(), 16)) aes.Encrypt(data.AsSpan(0, 12), plain, data.AsSpan(12, plain.Length), data.AsSpan(data.Length - 16));
+			Store.Edit().PutString(key, Convert.ToBase64String(data)).Commit();
+			return Task.CompletedTask;
+		}
+
+		public static bool Remove(string key)
+		{
+			bool had = Store.Contains(key);
+			Store.Edit().Remove(key).Commit();
+			return had;
+		}
 	}
 
 	public static class Preferences

@@ -145,6 +145,21 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public async Task ChosenSettingIdIsKeptEncryptedAndReadBackFromSecureStorage()
+        {
+            // The app saves the chosen setting's id with Xamarin.Essentials' secure storage and
+            // reads it back at the next start through its legacy secure storage.
+            var id = FirestoreUtility.CreateAgriBusNaviFirestoreId();
+            await Xamarin.Essentials.SecureStorage.SetAsync("CurrentVehicleSettingDocumentId", id);
+            var stored = Microsoft.Maui.Storage.Preferences.Get("CurrentVehicleSettingDocumentId", null, Microsoft.Maui.ApplicationModel.AppInfo.PackageName + ".xamarinessentials");
+            Assert.DoesNotContain(id, stored);
+            Assert.Equal(id, await LegacySecureStorage.GetAsync("CurrentVehicleSettingDocumentId"));
+
+            LegacySecureStorage.Remove("CurrentVehicleSettingDocumentId");
+            Assert.Equal("", await LegacySecureStorage.GetAsync("CurrentVehicleSettingDocumentId"));
+        }
+
+        [Fact]
         public void NtripPasswordIsStoredEncrypted()
         {
             var stored = AidCryptoUtility.Encrypt("caster-secret");
