@@ -817,5 +817,215 @@ namespace Aid.AgriBusNavi
             // unchanged.
             NaviService.ResetSideError();
         }
+
+        /// <summary>
+        /// 横ずれトリムボタン1回で動かす距離 [m]
+        /// </summary>
+        private const double SideTrimStep = 0.05;
+
+        /// <summary>
+        /// ガイダンス画面のボタンにアイコンと動作を割り当て、GuidanceFormButton0～13 に結び付けます。
+        /// Click handlers are subscribed before BindTo, which attaches only those present at bind time.
+        /// The turn and overlap balance handlers have no slot and stay unbound.
+        /// </summary>
+        private void SetButtonIconAndClicks()
+        {
+            ChangeToHomeButtonHandler = CreateImageButtonHandler(Resource.Drawable.roundicon_swipe_up, Resource.Drawable.roundicon_swipe_up, Resource.Drawable.roundicon_swipe_up, Resource.Drawable.roundicon_swipe_up);
+            ChangeToHomeButtonHandler.Click += (sender, e) => ShowFinishGuidanceViewDialog();
+
+            ChangeToSettingsViewButtonHandler = CreateImageButtonHandler(Resource.Drawable.icon_settings_applications, Resource.Drawable.icon_settings_applications, Resource.Drawable.icon_settings_applications, Resource.Drawable.icon_settings_applications);
+            ChangeToSettingsViewButtonHandler.Click += (sender, e) => ChangeViewTo(SettingsForm);
+
+            ChangeToGuidanceViewButtonHandler = CreateImageButtonHandler(Resource.Drawable.icon_map_gps, Resource.Drawable.icon_map_gps, Resource.Drawable.icon_map_gps, Resource.Drawable.icon_map_gps);
+            ChangeToGuidanceViewButtonHandler.Click += (sender, e) => ChangeViewTo(GuidanceForm);
+
+            ChangeToInfoTrayButtonHandler = CreateImageButtonHandler(Resource.Drawable.icon_tray_pencil__64, Resource.Drawable.icon_tray_pencil__64, Resource.Drawable.icon_tray_pencil_grey__64, Resource.Drawable.icon_tray_pencil__64);
+            ChangeToInfoTrayButtonHandler.Click += (sender, e) => GuidanceFormInfoTrayView.IsValid = !GuidanceFormInfoTrayView.IsValid;
+
+            RefLineListButtonHandler = CreateImageButtonHandler(Resource.Drawable.icon_linedraw, Resource.Drawable.icon_linedraw, Resource.Drawable.icon_linedraw, Resource.Drawable.icon_linedraw);
+            RefLineListButtonHandler.Click += (sender, e) =>
+            {
+                var ft = SupportFragmentManager.BeginTransaction();
+                var prev = SupportFragmentManager.FindFragmentByTag("RefLineListDialog");
+                if (prev != null)
+                {
+                    ft.Remove(prev);
+                }
+                RefLineListDialogFragment = new RefLineListDialogFragment();
+                RefLineListDialogFragment.Show(ft, "RefLineListDialog");
+            };
+
+            GuidanceSetPointAButtonHandler = CreateImageButtonHandler(Resource.Drawable.reflin_point_a, Resource.Drawable.reflin_point_a, Resource.Drawable.reflin_point_a, Resource.Drawable.reflin_point_a);
+            // A short press does not replace an existing line; that takes a long press.
+            GuidanceSetPointAButtonHandler.Click += (sender, e) =>
+            {
+                if (NaviService.CurrentRefLine?.RefLineExists == true)
+                {
+                    ShowSnackBar(ToastTextNeedsALongPress);
+                    return;
+                }
+                GuidanceSetPointA();
+            };
+            GuidanceSetPointAButtonHandler.LongClick += (sender, e) => GuidanceSetPointA();
+
+            GuidanceSetPointBButtonHandler = CreateImageButtonHandler(Resource.Drawable.reflin_point_b, Resource.Drawable.reflin_point_b, Resource.Drawable.reflin_point_b, Resource.Drawable.reflin_point_b);
+            GuidanceSetPointBButtonHandler.Click += (sender, e) => GuidanceSetPointB();
+
+            GuidanceSetPointABButtonHandler = CreateImageButtonHandler(Resource.Drawable.reflin_ab, Resource.Drawable.reflin_ab, Resource.Drawable.reflin_ab, Resource.Drawable.reflin_ab);
+            GuidanceSetPointABButtonHandler.Click += (sender, e) =>
+            {
+                NaviService.FindRefLine();
+                var refLine = NaviService.CurrentRefLine;
+                if (refLine?.RefLineExists == true)
+                {
+                    NaviService.OnRefLineCreated(refLine, null, true);
+                    ShowSnackBar(ToastTextABPointsFound);
+                }
+                else
+                {
+                    ShowSnackBar(ToastTextABPointsNotFound);
+                }
+            };
+
+            GuidanceAutoSteerButtonHandler = CreateImageButtonHandler(Resource.Drawable.icon_wheeltrack, Resource.Drawable.icon_wheeltrack, Resource.Drawable.icon_wheeltrack, Resource.Drawable.icon_wheeltrack);
+            // Engaging is refused until the safe-use notice has been shown and dismissed once.
+            GuidanceAutoSteerButtonHandler.Click += (sender, e) =>
+            {
+                if (NaviService.AutoDriveSteerConnectionStatus != AutoDriveConnectionStatusEnum.Connected)
+                {
+                    return;
+                }
+                if (NaviService.AutoDriveSteerControl == AutoDriveControlCommandEnum.On)
+                {
+                    NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
+                }
+                else if (NaviService.IsDismissedAutoDriveSafeUse == false)
+                {
+                    ShowAutoDriveAgreeDialog();
+                }
+                else
+                {
+                    NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
+                }
+            };
+
+            RefLineTrimLeftButtonHandler = CreateImageButtonHandler(Resource.Drawable.directionenemy, Resource.Drawable.directionenemy, Resource.Drawable.directionenemy, Resource.Drawable.directionenemy);
+            RefLineTrimLeftButtonHandler.Click += (sender, e) => GuidanceSetSideTrim(-SideTrimStep);
+
+            RefLineTrimRightButtonHandler = CreateImageButtonHandler(Resource.Drawable.directionenemy, Resource.Drawable.directionenemy, Resource.Drawable.directionenemy, Resource.Drawable.directionenemy);
+            RefLineTrimRightButtonHandler.Click += (sender, e) => GuidanceSetSideTrim(SideTrimStep);
+
+            RefLineSetCurrentPositionButtonHandler = CreateImageButtonHandler(Resource.Drawable.icon_my_location, Resource.Drawable.icon_my_location, Resource.Drawable.icon_my_location, Resource.Drawable.icon_my_location);
+            RefLineSetCurrentPositionButtonHandler.Click += (sender, e) =>
+            {
+                if (NaviService.CurrentRefLine?.RefLineExists != true)
+                {
+                    ShowSnackBar(ToastTextRefLineNotExists);
+                    return;
+                }
+                NaviService.GuidanceController.AutoDriveModule.SetRefPoint();
+                NaviService.ResetSideError();
+                ShowSnackBar(ToastTextOriginalRefPointRecalced);
+            };
+
+            RefLineResetErrorButtonHandler = CreateImageButtonHandler(Resource.Drawable.ic_ref_off, Resource.Drawable.ic_ref_off, Resource.Drawable.ic_ref_off, Resource.Drawable.ic_ref_off);
+            RefLineResetErrorButtonHandler.Click += (sender, e) =>
+            {
+                var refLine = NaviService.CurrentRefLine;
+                if (refLine?.RefLineExists != true)
+                {
+                    ShowSnackBar(ToastTextRefLineNotExists);
+                    return;
+                }
+                if (refLine.RefPointTrim.L == 0)
+                {
+                    ShowSnackBar(ToastTextRefPointIsNotModified);
+                    return;
+                }
+                refLine.RefPointTrim = new Aid.Geometry.Vector3(0, 0, 0);
+                NaviService.ResetSideError();
+                ShowSnackBar(ToastTextOriginalRefPointResumed);
+            };
+
+            SetSteeringCenterButtonHandler = CreateImageButtonHandler(Resource.Drawable.compass, Resource.Drawable.compass, Resource.Drawable.compass, Resource.Drawable.compass);
+            SetSteeringCenterButtonHandler.Click += (sender, e) => ShowSteeringCenterDialog(true);
+
+            LocusFillButtonHandler = CreateImageButtonHandler(Resource.Drawable.icon_tray_pencil__64, Resource.Drawable.icon_tray_pencil__64, Resource.Drawable.icon_tray_pencil_grey__64, Resource.Drawable.icon_tray_pencil__64);
+            LocusFillButtonHandler.Click += (sender, e) =>
+            {
+                if (IsLocusFillColorButtonShown)
+                {
+                    CloseLocuFillColorButtons();
+                }
+                else
+                {
+                    OpenLocusFillColorButtons();
+                }
+            };
+
+            AdjustOverwrapBalanceHandler = CreateImageButtonHandler(Resource.Drawable.icon_show_chart, Resource.Drawable.icon_show_chart, Resource.Drawable.icon_show_chart, Resource.Drawable.icon_show_chart);
+            AdjustOverwrapBalanceHandler.Click += (sender, e) => ShowAdjustOverwrapBalanceDialog();
+            TurnLeftButtonHandler = CreateImageButtonHandler(Resource.Drawable.img_turning_left, Resource.Drawable.img_turning_left, Resource.Drawable.img_turning_left, Resource.Drawable.img_turning_left);
+            TurnRightButtonHandler = CreateImageButtonHandler(Resource.Drawable.img_turning_right, Resource.Drawable.img_turning_right, Resource.Drawable.img_turning_right, Resource.Drawable.img_turning_right);
+
+            ImageButtonHandler[] slots =
+            {
+                ChangeToHomeButtonHandler, ChangeToSettingsViewButtonHandler, ChangeToInfoTrayButtonHandler, RefLineListButtonHandler,
+                GuidanceSetPointAButtonHandler, GuidanceSetPointBButtonHandler, GuidanceSetPointABButtonHandler, GuidanceAutoSteerButtonHandler,
+                RefLineTrimLeftButtonHandler, RefLineTrimRightButtonHandler, RefLineSetCurrentPositionButtonHandler, RefLineResetErrorButtonHandler,
+                SetSteeringCenterButtonHandler, LocusFillButtonHandler,
+            };
+            int[] slotIds =
+            {
+                Resource.Id.GuidanceFormButton0, Resource.Id.GuidanceFormButton1, Resource.Id.GuidanceFormButton2, Resource.Id.GuidanceFormButton3,
+                Resource.Id.GuidanceFormButton4, Resource.Id.GuidanceFormButton5, Resource.Id.GuidanceFormButton6, Resource.Id.GuidanceFormButton7,
+                Resource.Id.GuidanceFormButton8, Resource.Id.GuidanceFormButton9, Resource.Id.GuidanceFormButton10, Resource.Id.GuidanceFormButton11,
+                Resource.Id.GuidanceFormButton12, Resource.Id.GuidanceFormButton13,
+            };
+            for (int i = 0; i < slots.Length; i++)
+            {
+                slots[i].BindTo(FindViewById<ImageView>(slotIds[i]));
+            }
+        }
+
+        /// <summary>
+        /// Sets point A at the current reference point; a line of its own replaces the current one.
+        /// </summary>
+        private void GuidanceSetPointA()
+        {
+            if (NaviService.CurrentGnssStatus.GnssStatus <= GnssStatusEnum.Invalid)
+            {
+                ShowSnackBar(ToastTextGnssNotAvailable);
+                return;
+            }
+            ShowSnackBar(NaviService.GuidanceController.AutoDriveModule.SetPointA() ? ToastTextAPointRegistered : ToastTextAPointNotRegistered);
+        }
+
+        /// <summary>
+        /// Sets point B and hands the finished line to the service, which stores it.
+        /// </summary>
+        private void GuidanceSetPointB()
+        {
+            var autoDriveModule = NaviService.GuidanceController.AutoDriveModule;
+            if (autoDriveModule.RefLine?.RefLineStart == null)
+            {
+                ShowSnackBar(ToastTextStartPointIsNeeded);
+                return;
+            }
+            if (autoDriveModule.RefLine.RefLineExists && autoDriveModule.RefLine.RefLineType == RefLineItem.RefLineTypeEnum.Curved)
+            {
+                ShowSnackBar(ToastTextBPointCanNotChangeInCurvedRefLine);
+                return;
+            }
+            if (autoDriveModule.SetPointB())
+            {
+                NaviService.OnRefLineCreated(autoDriveModule.RefLine);
+                ShowSnackBar(ToastTextBPointRegistered);
+            }
+            else
+            {
+                ShowSnackBar(ToastTextBPointNotRegistered);
+            }
+        }
     }
 }
