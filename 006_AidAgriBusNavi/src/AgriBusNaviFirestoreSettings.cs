@@ -146,6 +146,13 @@ namespace Aid.AgriBusNavi
         public NaviImuSettingsDocument CurrentImuSetting { get; set; }
         public NaviVehicleSettingsDocument CurrentVehicleSetting { get; set; }
         public NaviSettingGroupsDocument CurrentSettingGroup { get; set; }
+        //設定画面で操作の対象となっている設定
+        public NaviGnssCorrectionSettingsDocument TargetGnssCorrectionSetting { get; set; }
+        public NaviAutoSteerSettingsDocument TargetAutoSteerSetting { get; set; }
+        public NaviGnssSettingsDocument TargetGnssSetting { get; set; }
+        public NaviImplementSettingsDocument TargetImplementSetting { get; set; }
+        public NaviImuSettingsDocument TargetImuSetting { get; set; }
+        public NaviVehicleSettingsDocument TargetVehicleSetting { get; set; }
 
         public GuidanceModeEnum CurrentGuidanceMode { get; private set; }
         /// <summary>
@@ -601,6 +608,20 @@ namespace Aid.AgriBusNavi
 
             }
 
+        }
+
+        /// <summary>
+        /// Writes every current setting to the preferences that the documents read their values from.
+        /// </summary>
+        public void SaveSettingsToPreference()
+        {
+            foreach (FirestoreDocumentBase setting in new FirestoreDocumentBase[] { BasicSettings, CurrentGnssCorrectionSetting, CurrentAutoSteerSetting, CurrentGnssSetting, CurrentImplementSetting, CurrentImuSetting, CurrentVehicleSetting })
+            {
+                if (setting != null)
+                {
+                    SetPrefsValueForMigration(setting);
+                }
+            }
         }
 
         /// <summary>

@@ -736,6 +736,23 @@ namespace Aid.AgriBusNavi
         }
 
         /// <summary>
+        /// このユーザーの全セッションの設定ドキュメントを取得する
+        /// </summary>
+        public Task<List<NaviGnssSettingsDocument>> LoadGnssSettings() => LoadSettingsOfSessions<NaviGnssSettingsDocument>("navi_settings_gnss");
+        public Task<List<NaviGnssCorrectionSettingsDocument>> LoadGnssCorrectionSettings() => LoadSettingsOfSessions<NaviGnssCorrectionSettingsDocument>("navi_settings_gnss_correction");
+        public Task<List<NaviImuSettingsDocument>> LoadImuSettings() => LoadSettingsOfSessions<NaviImuSettingsDocument>("navi_settings_imu");
+        public Task<List<NaviVehicleSettingsDocument>> LoadVehicleSettings() => LoadSettingsOfSessions<NaviVehicleSettingsDocument>("navi_settings_vehicle");
+        public Task<List<NaviAutoSteerSettingsDocument>> LoadAutoSteerSettings() => LoadSettingsOfSessions<NaviAutoSteerSettingsDocument>("navi_settings_auto_steer");
+        public Task<List<NaviImplementSettingsDocument>> LoadImplementSettings() => LoadSettingsOfSessions<NaviImplementSettingsDocument>("navi_settings_implement");
+
+        private async Task<List<T>> LoadSettingsOfSessions<T>(string rootCollectionKey) where T : IIdentifiable
+        {
+            var results = await Task.WhenAll(new List<string>(SessionIds).Select(sessionId =>
+                GetDocumentsByCollection<T>(AgriBusNaviFirestoreUtility.GetCollectionReference(rootCollectionKey, "settings", sessionId))));
+            return results.SelectMany(result => result).ToList();
+        }
+
+        /// <summary>
         /// 【使用されていない機能】特定のgeo × normal item のデータを取得
         /// assetsから新規アプリ導入時にDBに置いて削除したデータを取得するのに使用
         /// </summary>
