@@ -1,6 +1,7 @@
 // Stand-in for Firebase Authentication (Firebase.Auth): signs in with a custom token that the account server issued
 // (the server enters each one with its user in CustomTokens); any other token is refused. The signed-in user stays
-// until sign-out, across starts of the app (kept in the app's data folder), and ID tokens last an hour.
+// until sign-out, across starts of the app (kept in the app's data folder); state listeners hear it on the main looper, and ID
+// tokens last an hour.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -52,11 +53,11 @@ namespace Firebase.Auth
 			Notify();
 		}
 
-		/// <summary>The listener hears the current state at once, then every sign-in and sign-out.</summary>
+		/// <summary>The listener hears the current state, then every sign-in and sign-out, on the main looper as on the UI thread.</summary>
 		public void AddAuthStateListener(IAuthStateListener listener)
 		{
 			lock (Listeners) Listeners.Add(listener);
-			listener.OnAuthStateChanged(this);
+			new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => listener.OnAuthStateChanged(this));
 		}
 
 		public void RemoveAuthStateListener(IAuthStateListener listener)
@@ -68,7 +69,7 @@ namespace Firebase.Auth
 		{
 			IAuthStateListener[] listeners;
 			lock (Listeners) listeners = Listeners.ToArray();
-			foreach (var listener in listeners) listener.OnAuthStateChanged(this);
+			foreach (var listener in listeners) new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => listener.OnAuthStateChanged(this));
 		}
 	}
 
