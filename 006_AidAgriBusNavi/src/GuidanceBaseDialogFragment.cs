@@ -942,6 +942,74 @@ namespace Aid.AgriBusNavi
         }
 
         /// <summary>
+        /// 記録中の作業記録を描き直す間隔 [ms]
+        /// </summary>
+        private const int CurrentTaskUpdateInterval = 1000;
+
+        /// <summary>
+        /// 記録中の作業記録を描き直すタイマー
+        /// </summary>
+        private System.Threading.Timer? CurrentTaskUpdateTimer { get; set; }
+
+        /// <summary>
+        /// 表示中の作業記録の軌跡
+        /// </summary>
+        private Android.Gms.Maps.Model.Polyline? DrawnTaskRecord { get; set; }
+
+        /// <summary>
+        /// 記録中の作業記録を表示し、記録が伸びる間は描き直し続ける
+        /// </summary>
+        public void DrawCurrentTaskRecord()
+        {
+            DisableCurrentTaskUpdateTimer();
+            MoveCameraToTaskRecordBounding(NaviService.CurrentTaskRecord);
+            CurrentTaskUpdateTimer = new System.Threading.Timer(_ =>
+            {
+                NaviFormActivity?.RunOnUiThread(() => DrawTaskRecord(NaviService?.CurrentTaskRecord));
+            }, null, 0, CurrentTaskUpdateInterval);
+        }
+
+        /// <summary>
+        /// 記録中の作業記録の描き直しを止める
+        /// </summary>
+        public void DisableCurrentTaskUpdateTimer()
+        {
+            CurrentTaskUpdateTimer?.Dispose();
+            CurrentTaskUpdateTimer = null;
+        }
+
+        /// <summary>
+        /// 作業記録の軌跡を地図に描く（前の軌跡は消す）
+        /// </summary>
+        private void DrawTaskRecord(TaskRecordItem? taskRecord)
+        {
+            DrawnTaskRecord?.Remove();
+            DrawnTaskRecord = null;
+            if (taskRecord?.Module?.Shape == null || GoogleMap == null)
+            {
+                return;
+            }
+            var latLngList = new List<Android.Gms.Maps.Model.LatLng>();
+            for (int i = 0; i < taskRecord.Module.Shape.Count; i++)
+            {
+                latLngList.Add(PointUtil.ToLatLng(taskRecord.Module.Shape[i].UtmPoint.ToLatLonPoint()));
+            }
+            DrawnTaskRecord = GoogleMap.AddPolyline(new Android.Gms.Maps.Model.PolylineOptions()
+                .Add(latLngList.ToArray())
+                .InvokeWidth(DrawRefLinetWidth));
+        }
+
+        /// <summary>
+        /// 表示中の作業記録を解除する
+        /// </summary>
+        public virtual void UnsetTaskRecord()
+        {
+            DisableCurrentTaskUpdateTimer();
+            DrawnTaskRecord?.Remove();
+            DrawnTaskRecord = null;
+        }
+
+        /// <summary>
         /// 現在の参照ラインおよびAB線を解除する
         /// </summary>
         public virtual void UnsetRefLine()

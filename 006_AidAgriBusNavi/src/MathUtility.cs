@@ -4,7 +4,7 @@ namespace Aid.AgriBusNavi
 {
 	public static class MathUtility
 	{		
-		public static double ToRound(double value, int digits)
+		public static double ToRound(this double value, int digits)
 		{
 			// Halves round away from zero: 2.5 gives 3 and -2.5 gives -3.
 			return Math.Round(value, digits, MidpointRounding.AwayFromZero);
