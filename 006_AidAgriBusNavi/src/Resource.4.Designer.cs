@@ -1145,6 +1145,12 @@ namespace Aid.AgriBusNavi {
 			public const int setting_implement_nmea_output_baudrate_spinner = 2131239001;
 			public const int setting_implement_nmea_output_message_rate_spinner = 2131239002;
 			public const int setting_implement_nmea_output_switch = 2131239003;
+			public const int VSAWPageAntennaPositionY = 2131239004;
+			public const int VSAWPageAntennaPositionZ = 2131239005;
+			public const int VSAWPageCancelButton = 2131239006;
+			public const int VSAWPageCommandButton = 2131239007;
+			public const int VSAWPageMessage = 2131239008;
+			public const int VSAWPagePrevButton = 2131239009;
 		}
 		
 		public partial class Layout {
@@ -1242,6 +1248,7 @@ namespace Aid.AgriBusNavi {
 			public const int GnssSourceBase = 2131427419;
 			public const int HowToCardBase = 2131427420;
 			public const int MapViewCardBase = 2131427421;
+			public const int fragment_vsaw_page = 2131429001;
 		}
 		
 		public partial class Menu {
@@ -1781,6 +1788,17 @@ namespace Aid.AgriBusNavi {
 			public const int workreport_share_calender_succeeded = 2131756761;
 			public const int WorkReportTitle_Work = 2131756762;
 			public const int WRONG_PLAN = 2131756763;
+			public const int vsaw_antenna_position = 2131759001;
+			public const int vsaw_backward_trip = 2131759002;
+			public const int vsaw_finish = 2131759003;
+			public const int vsaw_first_measurement = 2131759004;
+			public const int vsaw_first_page = 2131759005;
+			public const int vsaw_make_uturn = 2131759006;
+			public const int vsaw_outward_trip = 2131759007;
+			public const int vsaw_second_measurement = 2131759008;
+			public const int vsaw_stop_backward_trip = 2131759009;
+			public const int vsaw_stop_outward_trip = 2131759010;
+			public const int vsaw_wait_set_start_point = 2131759011;
 		}
 		
 		public partial class Style {
