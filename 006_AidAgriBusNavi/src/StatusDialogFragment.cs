@@ -32,6 +32,11 @@ namespace Aid.AgriBusNavi
     public class StatusDialogFragment : DialogFragment, IDialogInterfaceOnClickListener, IDialogInterfaceOnDismissListener
     {
         /// <summary>
+        /// Address of the help-desk ticket API the feedback form posts to.
+        /// </summary>
+        public static string HelpDeskTicketsUrl { get; set; } = "https://helpdesk.example/api/v2/tickets.json";
+
+        /// <summary>
         /// Page indexes for the constructor argument. They match FragmentList order: the GNSS page
         /// is always added first, and the auto-steer page is added second only for G2 and GMiniR
         /// sources.
@@ -898,7 +903,7 @@ namespace Aid.AgriBusNavi
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", System.Convert.ToBase64String(byteArray));
                 // .Result blocks the UI thread until the post completes. A failed send keeps the
                 // form open, with the user's text in it, so it can be tried again.
-                var response = client.PostAsync("https://helpdesk.example/api/v2/tickets.json", zendeskPostData).Result;
+                var response = client.PostAsync(HelpDeskTicketsUrl, zendeskPostData).Result;
 
                 // Only 201 Created counts as success. Any other status shows the error toast.
                 if (response.StatusCode == System.Net.HttpStatusCode.Created)
