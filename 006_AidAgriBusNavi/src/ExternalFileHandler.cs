@@ -9,6 +9,7 @@ using AndroidX.AppCompat.App;
 using Aid.GeoInfo;
 using Aid.Navigation;
 using Aid.AgriBusNavi.Home;
+using ArcShape = Aid.GeoInfo.ArcShape;
 using Microsoft.AppCenter.Crashes;
 
 namespace Aid.AgriBusNavi

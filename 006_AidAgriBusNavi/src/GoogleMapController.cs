@@ -19,6 +19,7 @@ using BitmapFactory = Android.Graphics.BitmapFactory;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
 using Math = System.Math;
 using Polyline = Android.Gms.Maps.Model.Polyline;
+using GlobalConstants = Aid.Utility.Calc;
 
 namespace Aid.AgriBusNavi;
 
@@ -570,10 +571,10 @@ public class GoogleMapController : Java.Lang.Object, IOnMapReadyCallback,
                 case RefLineItemPropsDocument.RefLineTypeEnum.Straight:
                     DrawRefLineStraight(guidanceLineColorStyle, props, geoPoints);
                     break;
-                case RefLineItemPropsDocument.RefLineTypeEnum.Curve:
+                case RefLineItemPropsDocument.RefLineTypeEnum.Curved:
                     DrawRefLineCurve(guidanceLineColorStyle, props, geoPoints);
                     break;
-                case RefLineItemPropsDocument.RefLineTypeEnum.Path:
+                case RefLineItemPropsDocument.RefLineTypeEnum.Robot:
                     DrawRefLinePath(guidanceLineColorStyle, props, geoPoints);
                     break;
             }

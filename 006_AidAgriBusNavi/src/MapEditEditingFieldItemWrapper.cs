@@ -453,7 +453,7 @@ namespace Aid.AgriBusNavi
             this.UpdateMapView();
         }
 
-        public void StartPointAppend(LatLng point, bool appendToLastPoint)
+        public void StartPointAppend(LatLng point, bool appendToLastPoint = false)
         {
             this.EditingPoint = point;
             if (appendToLastPoint)

@@ -495,7 +495,7 @@ namespace Aid.AgriBusNavi
 						{
 							double refDir = 0;           // Reference direction for shape
 							double longestDiff = 0;      // Used to determine the longest edge for direction
-							var geopoints = (await NaviService.FirestoreService.GetDocumentByDocumentPath<Aid.AgriBusConnect.FieldItemGeoDocument>
+							var geopoints = (await NaviService.FirestoreService.GetDocumentByDocumentPath<Aid.AgriBusNavi.FieldItemGeoDocument>
 								(wrapper.FieldItemDocuments.Props.GeoReference)).GeoPoints;
 							for (int i = 0; i < geopoints.Count; i++)
 							{

@@ -688,6 +688,7 @@ namespace Android
 			public const int Ok = 0x0104000a;
 			public const int Yes = 0x01040013;
 			public const int No = 0x01040009;
+			public const int DialogAlertTitle = 0x01040014;
 		}
 
 		public static class Attribute

@@ -59,7 +59,7 @@ namespace AndroidX.RecyclerView.Widget
 		public RecyclerView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
 
 		public bool NestedScrollingEnabled { get; set; } = true;
-		public event EventHandler<Android.Widget.ScrollChangeEventArgs> ScrollChange;
+		public event EventHandler<Android.Views.View.ScrollChangeEventArgs> ScrollChange;
 		public bool HasFixedSize { get; set; }
 
 		public void SetAdapter(Adapter adapter)

@@ -146,6 +146,7 @@ namespace Android.Content.Res
 		{
 			[global::Android.Resource.String.Cancel] = "Cancel", [global::Android.Resource.String.Ok] = "OK",
 			[global::Android.Resource.String.Yes] = "Yes", [global::Android.Resource.String.No] = "No",
+			[global::Android.Resource.String.DialogAlertTitle] = "Alert",
 		};
 
 		public string GetString(int id) => _PlatformStrings.TryGetValue(id, out var text) ? text : Unescape(Resolve(Value(id).Value));

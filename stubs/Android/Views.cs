@@ -92,6 +92,16 @@ namespace Android.Views
 			public bool Handled { get; set; }
 		}
 
+		public class ScrollChangeEventArgs : EventArgs
+		{
+			public ScrollChangeEventArgs(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY) { V = v; ScrollX = scrollX; ScrollY = scrollY; OldScrollX = oldScrollX; OldScrollY = oldScrollY; }
+			public View V { get; }
+			public int ScrollX { get; }
+			public int ScrollY { get; }
+			public int OldScrollX { get; }
+			public int OldScrollY { get; }
+		}
+
 		private ViewStates _Visibility;
 		private int _Left, _Top, _Right, _Bottom;
 
@@ -607,6 +617,7 @@ namespace Android.Views.Animations
 		public int RepeatCount { get; set; }
 		public event EventHandler<AnimationStartEventArgs> AnimationStart;
 		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
+		public void Cancel() { }
 		internal void Run(View view)
 		{
 			AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));

@@ -89,12 +89,12 @@ namespace Android.Widget
 		public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		public int ScrollX { get; private set; }
 		public int ScrollY { get; private set; }
-		public event EventHandler<ScrollChangeEventArgs> ScrollChange;
+		public event EventHandler<View.ScrollChangeEventArgs> ScrollChange;
 		public void ScrollTo(int x, int y)
 		{
 			int oldX = ScrollX, oldY = ScrollY;
 			ScrollX = x; ScrollY = y;
-			if (oldX != x || oldY != y) ScrollChange?.Invoke(this, new ScrollChangeEventArgs(this, x, y, oldX, oldY));
+			if (oldX != x || oldY != y) ScrollChange?.Invoke(this, new View.ScrollChangeEventArgs(this, x, y, oldX, oldY));
 		}
 		public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
 		public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Up ? 0 : Height); return true; }
@@ -107,16 +107,6 @@ namespace Android.Widget
 	}
 
 	public enum FocusSearchDirection { Up = 33, Down = 130, Left = 17, Right = 66 }
-
-	public class ScrollChangeEventArgs : EventArgs
-	{
-		public ScrollChangeEventArgs(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY) { V = v; ScrollX = scrollX; ScrollY = scrollY; OldScrollX = oldScrollX; OldScrollY = oldScrollY; }
-		public View V { get; }
-		public int ScrollX { get; }
-		public int ScrollY { get; }
-		public int OldScrollX { get; }
-		public int OldScrollY { get; }
-	}
 
 	public class TextView : View
 	{
