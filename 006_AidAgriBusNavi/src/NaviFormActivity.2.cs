@@ -32,6 +32,7 @@ using Plugin.InAppBilling;
 using Com.Tomergoldst.Tooltips;
 using Android.Graphics;
 using Android.Net;
+using BumpTech.GlideLib;
 using Microsoft.AppCenter.Crashes;
 
 namespace Aid.AgriBusNavi

@@ -18,6 +18,7 @@ using AndroidX.AppCompat.App;
 using Com.Tomergoldst.Tooltips;
 using Aid.AgriBusConnect.DialogController;
 using Aid.AgriBusNavi.Views;
+using BumpTech.GlideLib;
 
 namespace Aid.AgriBusNavi
 {

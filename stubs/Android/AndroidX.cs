@@ -133,6 +133,7 @@ namespace AndroidX.Fragment.App
 		public FragmentActivity Activity => ParentFragmentManager?.HostActivity;
 		public Context Context => Activity;
 		public Android.Content.Res.Resources Resources => RequireContext().Resources;
+		public string GetText(int resId) => RequireContext().GetString(resId);
 		public Fragment ParentFragment => ParentFragmentManager?.ParentFragment;
 		public bool IsAdded => State >= FragmentState.Attached;
 		public bool IsVisible => IsAdded && !IsHidden && View != null;
@@ -427,6 +428,11 @@ namespace AndroidX.Lifecycle
 
 namespace AndroidX.AppCompat.Widget
 {
+	public class PopupMenu : Android.Widget.PopupMenu
+	{
+		public PopupMenu(Context context, Android.Views.View anchor) : base(context, anchor) { }
+	}
+
 	public class SwitchCompat : Android.Widget.CompoundButton
 	{
 		public SwitchCompat(Context context) : base(context) { }

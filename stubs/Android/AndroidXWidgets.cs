@@ -27,6 +27,7 @@ namespace AndroidX.ConstraintLayout.Widget
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+			public int CircleRadius { get; set; }
 		}
 
 		public ConstraintLayout(Context context) : base(context) { }

@@ -75,6 +75,14 @@ namespace Android.App
 		private static Application _Current;
 
 		public Application() { _Current = this; }
+
+		/// <summary>Posts to the main looper, as the UI thread's context does.</summary>
+		public static System.Threading.SynchronizationContext SynchronizationContext { get; } = new MainLooperSynchronizationContext();
+
+		private sealed class MainLooperSynchronizationContext : System.Threading.SynchronizationContext
+		{
+			public override void Post(System.Threading.SendOrPostCallback d, object state) => Looper.MainLooper.Post(() => d(state), 0);
+		}
 		public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : this() { }
 
 		/// <summary>The running application's context.</summary>

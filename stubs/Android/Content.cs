@@ -255,6 +255,13 @@ namespace Android.Content
 		void Dismiss();
 	}
 
+	public static class DialogInterface
+	{
+		public const int ButtonPositive = -1;
+		public const int ButtonNegative = -2;
+		public const int ButtonNeutral = -3;
+	}
+
 	public interface IDialogInterfaceOnClickListener
 	{
 		void OnClick(IDialogInterface dialog, int which);

@@ -6,6 +6,8 @@ using Android.Content;
 
 namespace Android.Graphics
 {
+	public enum Format { Unknown = 0, Rgba8888 = 1, Rgbx8888 = 2, Rgb888 = 3, Rgb565 = 4 }
+
 	public struct Color : IEquatable<Color>
 	{
 		private uint _Argb;
@@ -276,6 +278,19 @@ namespace Android.Graphics
 		public void GetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height)
 		{
 			for (int row = 0; row < height; row++) Array.Copy(_Pixels, (y + row) * Width + x, pixels, offset + row * stride, width);
+		}
+		public void SetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height)
+		{
+			for (int row = 0; row < height; row++) Array.Copy(pixels, offset + row * stride, _Pixels, (y + row) * Width + x, width);
+		}
+		/// <summary>Every bitmap here is mutable; a copy takes the pixels.</summary>
+		public bool IsMutable => true;
+		public Config GetConfig() => BitmapConfig;
+		public Bitmap Copy(Config config, bool isMutable)
+		{
+			var copy = new Bitmap(Width, Height, config);
+			Array.Copy(_Pixels, copy._Pixels, _Pixels.Length);
+			return copy;
 		}
 		public void EraseColor(int color) => Array.Fill(_Pixels, color);
 		public void Recycle() => IsRecycled = true;

@@ -229,6 +229,23 @@ namespace Android.Animation
 
 	public interface ITimeInterpolator { }
 
+	/// <summary>Sets the named property of its target to the end value at once.</summary>
+	public class ObjectAnimator : Animator
+	{
+		private Java.Lang.Object _Target;
+		private string _PropertyName;
+		private float[] _Values;
+		public long Duration { get; private set; }
+		public static ObjectAnimator OfFloat(Java.Lang.Object target, string propertyName, params float[] values) => new ObjectAnimator { _Target = target, _PropertyName = propertyName, _Values = values };
+		public ObjectAnimator SetDuration(long duration) { Duration = duration; return this; }
+		public void SetInterpolator(ITimeInterpolator value) { }
+		public override void Start()
+		{
+			string name = char.ToUpperInvariant(_PropertyName[0]) + _PropertyName.Substring(1);
+			_Target.GetType().GetProperty(name)?.SetValue(_Target, _Values[^1]);
+		}
+	}
+
 	/// <summary>Runs to its end value at once: the listeners hear the last value.</summary>
 	public class ValueAnimator : Animator
 	{

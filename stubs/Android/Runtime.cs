@@ -117,6 +117,7 @@ namespace Java.Lang
 {
 	public class Object : Android.Runtime.IJavaObject
 	{
+		public static explicit operator int(Object value) => Integer.ToInt(value);
 		private static readonly Dictionary<IntPtr, WeakReference<Object>> _Peers = new Dictionary<IntPtr, WeakReference<Object>>();
 		private static long _NextHandle;
 		private IntPtr _Handle;
@@ -189,6 +190,14 @@ namespace Java.Lang
 
 	public sealed class Integer : Object
 	{
+		/// <summary>A boxed number as an int, truncated as Java's intValue.</summary>
+		internal static int ToInt(Object value) => value switch
+		{
+			Integer i => i._Value,
+			Long l => l.IntValue(),
+			Double d => (int)d.DoubleValue(),
+			_ => throw new InvalidCastException(),
+		};
 		private readonly int _Value;
 		public Integer(int value) { _Value = value; }
 		public int IntValue() => _Value;
@@ -222,6 +231,27 @@ namespace Java.Lang
 	}
 
 	public sealed class Void : Object { }
+
+	public static class Math
+	{
+		public static float Min(float a, float b) => System.Math.Min(a, b);
+		public static float Max(float a, float b) => System.Math.Max(a, b);
+	}
+
+	/// <summary>This process's runtime: its memory limit is the GC's.</summary>
+	public sealed class Runtime : Object
+	{
+		private static readonly Runtime _Runtime = new Runtime();
+		public static Runtime GetRuntime() => _Runtime;
+		public long MaxMemory() => GC.GetGCMemoryInfo().TotalAvailableMemoryBytes;
+	}
+
+	public sealed class Class : Object
+	{
+		private Class(Type type) { Type = type; }
+		public Type Type { get; }
+		public static Class FromType(Type type) => new Class(type);
+	}
 
 	public class Throwable : System.Exception
 	{
@@ -288,6 +318,7 @@ namespace Java.Lang
 		public bool IsAlive => _Thread.IsAlive;
 		public string Name { get => _Thread.Name; set => _Thread.Name = value; }
 		public static Thread CurrentThread() => _Current ??= new Thread(System.Threading.Thread.CurrentThread);
+		public IUncaughtExceptionHandler UncaughtExceptionHandler { get; set; }
 		public static void Sleep(long millis) => System.Threading.Thread.Sleep((int)millis);
 		public static IUncaughtExceptionHandler DefaultUncaughtExceptionHandler { get; set; }
 	}

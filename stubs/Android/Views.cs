@@ -35,7 +35,7 @@ namespace Android.Views
 
 	public enum Keycode { Back = 4, VolumeUp = 24, VolumeDown = 25, Enter = 66, Headsethook = 79, MediaPlayPause = 85, MediaNext = 87, MediaPrevious = 88, MediaPlay = 126, MediaPause = 127 }
 
-	public enum KeyEventActions { Down = 0, Up = 1 }
+	public enum KeyEventActions { Down = 0, Up = 1, Multiple = 2 }
 
 	public class ContextThemeWrapper : ContextWrapper
 	{
@@ -67,6 +67,8 @@ namespace Android.Views
 		public float GetY() => _Y;
 		public float GetX(int pointerIndex) => _X;
 		public float GetY(int pointerIndex) => _Y;
+		public float GetHistoricalX(int pointerIndex, int pos) => _X;
+		public float GetHistoricalY(int pointerIndex, int pos) => _Y;
 		public void Recycle() { }
 	}
 
@@ -136,10 +138,10 @@ namespace Android.Views
 		public Android.OS.IBinder WindowToken => null;
 		public bool IsAttachedToWindow => RootView is ViewGroup root && root.IsWindowRoot;
 
-		public int Left => _Left;
-		public int Top => _Top;
-		public int Right => _Right;
-		public int Bottom => _Bottom;
+		public int Left { get => _Left; set => _Left = value; }
+		public int Top { get => _Top; set => _Top = value; }
+		public int Right { get => _Right; set => _Right = value; }
+		public int Bottom { get => _Bottom; set => _Bottom = value; }
 		public int Width => _Right - _Left;
 		public int Height => _Bottom - _Top;
 		public int MeasuredWidth { get; private set; }
@@ -171,6 +173,15 @@ namespace Android.Views
 			Click?.Invoke(this, EventArgs.Empty);
 			return Click != null;
 		}
+
+		/// <summary>Calls the click listeners directly, enabled or not; false when there are none.</summary>
+		public bool CallOnClick()
+		{
+			Click?.Invoke(this, EventArgs.Empty);
+			return Click != null;
+		}
+
+		public void RefreshDrawableState() { }
 
 		/// <summary>What a view does itself when clicked, before its listeners run (a check box toggles).</summary>
 		private protected virtual void OnClicked() { }

@@ -329,6 +329,7 @@ namespace Android.Widget
 		public void SetImageResource(int resId) => Drawable = resId == 0 ? null : Resources.GetDrawable(resId, null);
 		public void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new Android.Graphics.Drawables.BitmapDrawable(Resources, bm);
 		public void SetColorFilter(Color color) { }
+		public void SetColorFilter(ColorFilter colorFilter) { }
 		public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
 	}
 
@@ -591,6 +592,7 @@ namespace Android.Widget
 		public Spinner(Context context) : base(context) { }
 		public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+		public long SelectedItemId => SelectedItemPosition;
 	}
 
 	public class ListView : AdapterView
@@ -610,6 +612,7 @@ namespace Android.Widget
 		public ViewFlipper(Context context) : base(context) { }
 		public ViewFlipper(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public int DisplayedChild { get; set; }
+		public View CurrentView => GetChildAt(DisplayedChild);
 		public void ShowNext() => DisplayedChild = ChildCount == 0 ? 0 : (DisplayedChild + 1) % ChildCount;
 	}
 

@@ -169,6 +169,16 @@ namespace OpenTK.Platform.Android
 		protected AndroidGameView(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public OpenTK.Graphics.GLVersion ContextRenderingApi { get; set; }
+		public global::Android.Graphics.Format SurfaceFormat { get; set; }
+
+		/// <summary>Raised when the view's size changes.</summary>
+		public event EventHandler Resize;
+
+		protected override void OnSizeChanged(int w, int h, int oldw, int oldh)
+		{
+			base.OnSizeChanged(w, h, oldw, oldh);
+			Resize?.Invoke(this, EventArgs.Empty);
+		}
 		public OpenTK.Graphics.GraphicsMode GraphicsMode { get; set; }
 
 		protected virtual void CreateFrameBuffer() { }
