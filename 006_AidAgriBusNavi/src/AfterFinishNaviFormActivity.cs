@@ -453,9 +453,9 @@ namespace Aid.AgriBusNavi
             {
                 // Without a record, zero values are shown in the chosen unit system instead of
                 // being converted.
-                WorkedKm.Text = this.NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == Unit.METRIC_SYSTEM ? "0m" : "0mi";
-                WorkedArea.Text = this.NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == Unit.METRIC_SYSTEM ? "0ha" : "0ac";
-                OverrapedArea.Text = this.NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == Unit.METRIC_SYSTEM ? "0ha" : "0ac";
+                WorkedKm.Text = this.NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == AgriBusNaviFirestoreSettings.UnitEnum.Metric ? "0m" : "0mi";
+                WorkedArea.Text = this.NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == AgriBusNaviFirestoreSettings.UnitEnum.Metric ? "0ha" : "0ac";
+                OverrapedArea.Text = this.NaviApplication.NaviService.NaviSettings.BasicSettings.Unit == AgriBusNaviFirestoreSettings.UnitEnum.Metric ? "0ha" : "0ac";
             }
             else
             {

@@ -254,11 +254,11 @@ namespace Aid.AgriBusNavi
         {
             if (NaviService.AgriBusDevice.HxgnSafetyFeedbackMessage.Available)
             {
-                if (NaviService.AgriBusDevice?.HxgnSafetyFeedbackMessage.AlarmCode != (uint)HxAutoGuideSafetyFeedbackMessage.ACBit.Nothing)
+                if (NaviService.AgriBusDevice?.HxgnSafetyFeedbackMessage.AlarmCode != (uint)HxgnSafetyFeedbackMessage.AlarmCodeEnum.None)
                 {
                     // Only the angle sensor bit sets the text; a nonzero code without that bit
                     // leaves the previous text in place.
-                    if ((NaviService.AgriBusDevice!.HxgnSafetyFeedbackMessage.AlarmCode & (uint)HxAutoGuideSafetyFeedbackMessage.ACBit.AngleSensorError) != 0)
+                    if ((NaviService.AgriBusDevice!.HxgnSafetyFeedbackMessage.AlarmCode & (uint)HxgnSafetyFeedbackMessage.AlarmCodeEnum.NotGettingReadingFromPwmEncoder) != 0)
                     {
 						AlarmText.Text = NaviApplication.NaviFormActivity?.GetString(Resource.String.label_alarm_anglesensorerror);
 						AlarmText.SetTextColor(NegaColor);

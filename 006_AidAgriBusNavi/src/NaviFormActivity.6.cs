@@ -299,6 +299,8 @@ namespace Aid.AgriBusNavi
         public enum CameraDirectionEnum
         {
             Follow,
+            RefLine,
+            NorthUp,
         }
     }
 }

@@ -21,6 +21,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
+using Connect.Manager.Client.Model;
 
 namespace Aid.AgriBusNavi
 {

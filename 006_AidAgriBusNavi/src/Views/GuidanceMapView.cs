@@ -7,6 +7,7 @@ using Aid.GeoInfo.View;
 using Aid.Geometry;
 using System.Drawing;
 using Vector3 = Aid.Geometry.Vector3;
+using Aid.Utility;
 
 namespace Aid.AgriBusNavi.Views
 {
@@ -79,7 +80,7 @@ namespace Aid.AgriBusNavi.Views
       MobileStatus.OverwriteWith(((Aid.AgriBusNavi.Guidance.MobileModule)GuidanceController.AutoDriveModule).MobileStatus);
       // The rear end is -6 units along the body, so its absolute value moves the look-at point 6
       // units forward of the position along the heading. At heading 0 the offset is (0, 6).
-      Vector3 gpPos = Matrix3.RotateAroundAxisZ(MobileStatus.Heading * Calc.ToRadian) *
+      Vector3 gpPos = Matrix3.RotateAroundAxisZ(MobileStatus.Heading * Calc.DegreeToRadian) *
           new Vector3(0, System.Math.Abs(VehicleGeometry.DefaultVehicleRearEnd), 0);
 
       // An all-zero position with an empty zone counts as no fix. The target is then left at zero
@@ -98,12 +99,12 @@ namespace Aid.AgriBusNavi.Views
         ViewParameter.TargetUtmPoint = new GeoInfo.UtmPoint(MobileStatus.Position.X + gpPos.X, MobileStatus.Position.Y + gpPos.Y, 0, MobileStatus.Position.Zone);
       }
 
-      if (NaviService.NaviSettings.BasicSettings.CameraDirectionSetting == NaviSettings.CameraDirectionTypeEnum.North)
+      if (NaviService.NaviSettings.BasicSettings.CameraDirectionSetting == (int)NaviFormActivity.CameraDirectionEnum.NorthUp)
       {
         ViewParameter.RefDirection = 0;
         ViewParameter.CameraRotation = 0;
       }
-      else if (NaviService.NaviSettings.BasicSettings.CameraDirectionSetting == NaviSettings.CameraDirectionTypeEnum.RefLine
+      else if (NaviService.NaviSettings.BasicSettings.CameraDirectionSetting == (int)NaviFormActivity.CameraDirectionEnum.RefLine
            && GuidanceController?.AutoDriveModule?.IsValidOffset == true)
       {// RefLineによる自動走行の有効中の場合は、RefLineの方位を合わせる
           // In quadrant 2 the view is turned 180 degrees, so the reference line direction faces

@@ -27,7 +27,7 @@ namespace Aid.AgriBusNavi.Views
             Activity = activity;
             MapViewController = new ModuleMapViewBufferController();
             // The channel order passed to Argb is A, B, G, R from the System.Drawing colour.
-            MapViewController.BaseColor = Color.Argb(groundColor.A, groundColor.B, groundColor.G, groundColor.R);
+            MapViewController.BaseColor = SD.Color.FromArgb(groundColor.A, groundColor.B, groundColor.G, groundColor.R);
             MapViewController.PointsPainter.ColorMode = ShapePainter.ColorModeEnum.Constant;
             MapViewController.PolygonPainter.ColorMode = ShapePainter.ColorModeEnum.Constant;
             MapViewController.PolylinePainter.ColorMode = ShapePainter.ColorModeEnum.Constant;
@@ -84,7 +84,7 @@ namespace Aid.AgriBusNavi.Views
         {
             Activity = activity;
             MapViewController = new ModuleMapViewBufferController();
-            MapViewController.BaseColor = Color.Argb(groundColor.A, groundColor.B, groundColor.G, groundColor.R);
+            MapViewController.BaseColor = SD.Color.FromArgb(groundColor.A, groundColor.B, groundColor.G, groundColor.R);
             MapViewController.PointsPainter.ColorMode = ShapePainter.ColorModeEnum.Vertex;
             MapViewController.PolygonPainter.ColorMode = ShapePainter.ColorModeEnum.Vertex;
             MapViewController.PolylinePainter.ColorMode = ShapePainter.ColorModeEnum.Vertex;
@@ -463,12 +463,12 @@ namespace Aid.AgriBusNavi.Views
                             double nearLineInterval = refLine.GuidanceInterval * viewParam.PixelPerMeter;
                             if (module != null)
                             {
-                                // screenPoints is passed by ref and reused for every k. Only the
+                                // screenPoints is filled anew for every k. Only the
                                 // first screenPointCount entries belong to the current line.
                                 screenPointCount = this.PolylinePainter.RenderPointsToPointF(
                                     module.Shape,
                                     viewParam,
-                                    ref screenPoints,
+                                    out screenPoints,
                                     refLine.RefPointTrim + dY * k);
                             }
                             for (var l = 0; l < screenPointCount - 1; l++)
@@ -547,7 +547,7 @@ namespace Aid.AgriBusNavi.Views
                         screenPointCount = this.PolylinePainter.RenderPointsToPointF(
                             module.Shape,
                             viewParam,
-                            ref screenPoints);
+                            out screenPoints);
                     }
                     if (0 < screenPointCount && screenPoints != null)
                     {
@@ -645,7 +645,7 @@ namespace Aid.AgriBusNavi.Views
                     screenPointCount = this.PolylinePainter.RenderPointsToPointF(
                         module.Shape,
                         viewParam,
-                        ref screenPoints,
+                        out screenPoints,
                         refLine.RefPointTrim);
                 }
                 using (var ppnt = new Paint())

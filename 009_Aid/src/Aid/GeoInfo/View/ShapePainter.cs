@@ -34,7 +34,11 @@ namespace Aid.GeoInfo.View
 		public enum ColorModeEnum
 		{
 			Rgb,
-			Bgr
+			Bgr,
+			Constant,
+			Vertex,
+			Specified,
+			UserColor
 		}
 
 		/// <summary>
