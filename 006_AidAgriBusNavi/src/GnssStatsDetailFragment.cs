@@ -849,7 +849,7 @@ namespace Aid.AgriBusNavi
                 // An inactive position gives an HDOP of 0, which shows "---". Values in (0,1] are
                 // marked Good and shown green. Values in (1,99] are shown in red, and anything
                 // else shows "---".
-                float hdop = (gnssStatus.PositionStatus.IsActive == true ? gnssStatus.Hdop : 0);
+                float hdop = (gnssStatus.PositionStatus.IsActive == true ? (float)gnssStatus.Hdop : 0);
                 text = (hdop > 0 && hdop <= 1) ? hdop.ToString() + "  (Good)" : (hdop > 1 && hdop <= 99) ? hdop.ToString() : "---";
 
                 this.HdopAccText.SetTextColor((hdop > 0 && hdop <= 1) ? this.PosiColor : this.NegaColor);

@@ -859,9 +859,9 @@ namespace Aid.AgriBusNavi
 			else
 			{
 				LightBarView.GnssAccuracyType = LightBarView.AccuracyTypeEnum.Dop;
-				LightBarView.GnssAccuracy = gnssStatus.Hdop;
+				LightBarView.GnssAccuracy = (float)gnssStatus.Hdop;
 				StatusView.GnssAccuracyType = StatusView.AccuracyTypeEnum.Dop;
-				StatusView.GnssAccuracy = gnssStatus.Hdop;
+				StatusView.GnssAccuracy = (float)gnssStatus.Hdop;
 			}
 
 			LightBarView.Speed = (float)gnssStatus.SingleAntennaVelocity;
@@ -989,6 +989,30 @@ namespace Aid.AgriBusNavi
 		}
 
 		/// <summary>
+		/// 速度を更新します。整数部と小数第1位を分けて表示し、受信がなければ無効表示にします。
+		/// </summary>
+		private void UpdateSpeedView()
+		{
+			var gnssStatus = NaviService.CurrentGnssStatus;
+			float? speed = gnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.NoConnection ? null : (float)gnssStatus.SingleAntennaVelocity;
+			string speedText = NaviService.NaviSettings.GetSpeedTextFrom(speed);
+
+			if (double.TryParse(speedText, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double value))
+			{
+				// Truncated to one decimal, e.g. 12.37 shows as "12" and ".3".
+				int tenths = (int)System.Math.Floor(value * 10);
+				SpeedIntegerPartView.Text = (tenths / 10).ToString();
+				SpeedDecimalPartView.Text = "." + (tenths % 10).ToString();
+			}
+			else
+			{
+				SpeedIntegerPartView.Text = speedText;
+				SpeedDecimalPartView.Text = string.Empty;
+			}
+			SpeedUnitView.Text = NaviService.NaviSettings.SpeedUnit;
+		}
+
+		/// <summary>
 		/// 衛星測位状態(Satellite Status数値)の表示内容を更新します。
 		/// </summary>
 		private void UpdateGnssStateView()
@@ -1045,7 +1069,7 @@ namespace Aid.AgriBusNavi
 			else
 			{
 				accuracyType = LightBarView.AccuracyTypeEnum.Dop;
-				accuracy = gnssStatus.Hdop;
+				accuracy = (float)gnssStatus.Hdop;
 			}
 
 			string accuracyText = string.Empty;

@@ -779,7 +779,7 @@ namespace Aid.AgriBusNavi
             // in both directions. Example: a trim of 0.05 heading southwest is applied as -0.05.
             sideTrim *= autoDriveModule.Quadrant == 0 ? 1 : -1;
 
-            autoDriveModule.SetXTrim(sideTrim);
+            autoDriveModule.SetXTrim((float)sideTrim);
 
             string direction = string.Empty;
             // Rounds the accumulated trim distance to four decimal places for display. Example:

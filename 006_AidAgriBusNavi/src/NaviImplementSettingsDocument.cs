@@ -27,6 +27,11 @@ namespace Aid.AgriBusNavi
             Prefs = AgriBusNaviApplication.Instance.GetSharedPreferences(SharedPreferencesName, FileCreationMode.Private);
         }
 
+        public NaviImplementSettingsDocument(string sessionId) : this()
+        {
+            SessionId = sessionId;
+        }
+
         // Constants //
 
         public const string SharedPreferencesName = "com.galridor.AgriBusNavi_settings_v3_implement";

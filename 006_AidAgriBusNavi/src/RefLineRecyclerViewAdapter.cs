@@ -185,7 +185,7 @@ namespace Aid.AgriBusNavi
 				refLineNameFormat = (item.Name != null ? item.Name : string.Empty);
 
 				AgriBusNaviFirestoreSettings naviSettings = this.NaviService.NaviSettings;
-				guidanceIntervalFormat = naviSettings.GetWidthAndIntervalTextFrom(item.GuidanceInterval);
+				guidanceIntervalFormat = naviSettings.GetWidthAndIntervalTextFrom(item.GuidanceInterval, false);
 				guidanceIntervalUnit = naviSettings.WidthAndIntervalUnitText;
 				refLineLengthFormat = naviSettings.GetDistanceValueTextFrom(item.Length);
 				refLineLengthUnit = naviSettings.GetDistanceUnitText(item.Length);
@@ -247,7 +247,7 @@ namespace Aid.AgriBusNavi
 								refLine = NaviService.CurrentRefLine;
 							}
 						}
-						Click(this, new GeoInfoItemEventArgs(refLine));
+						Click(this, new GeoInfoItemEventArgs(refLine, -1));
 					}
 				};
 				refLineHolder.View.LongClick += (sender, e) =>

@@ -803,7 +803,7 @@ namespace Aid.AgriBusNavi
                     default:
                         // Other sources report HDOP instead of centimetres. Only values above 0
                         // and up to 99 are shown, and an inactive position is shown as "---".
-                        float hdop = NaviService.CurrentGnssStatus.PositionStatus.IsActive ? NaviService.CurrentGnssStatus.Hdop : 0;
+                        float hdop = NaviService.CurrentGnssStatus.PositionStatus.IsActive ? (float)NaviService.CurrentGnssStatus.Hdop : 0;
                         accuracy = hdop > 0 && hdop <= 99 ? hdop.ToString() : "---";
                         break;
                 }

@@ -69,6 +69,7 @@ namespace Java.Util
 	{
 		private readonly List<object> _List = new List<object>();
 		public ArrayList() { }
+		public ArrayList(int initialCapacity) { }
 		public ArrayList(System.Collections.IEnumerable items) { foreach (var item in items) _List.Add(item); }
 		public int Size() => _List.Count;
 		public bool Add(object item) { _List.Add(item); return true; }

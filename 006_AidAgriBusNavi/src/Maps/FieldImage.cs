@@ -14,6 +14,7 @@ using Connect.Navi.Client.Api;
 using Aid.AgriBusConnect;
 using System.Globalization;
 using Android.Util;
+using Path = System.IO.Path;
 using Aid.AgriBusConnect.Navi;
 
 namespace Aid.AgriBusNavi.Maps
