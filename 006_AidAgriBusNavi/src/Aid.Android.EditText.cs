@@ -12,6 +12,36 @@ namespace Aid.AgriBusNavi
         public ExtendedEditText(Android.Content.Context context, Android.Util.IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         /// <summary>
+        /// An empty box is an error; the message of msgResId is shown on it.
+        /// </summary>
+        public bool ValidateAsRequiredEditText(int msgResId)
+        {
+            return this.Validate(!string.IsNullOrEmpty(this.Text), msgResId);
+        }
+
+        /// <summary>
+        /// Text that is no IP address is an error.
+        /// </summary>
+        public bool ValidateAsIPAddressEditText(int msgResId)
+        {
+            return this.Validate(System.Net.IPAddress.TryParse(this.Text, out _), msgResId);
+        }
+
+        /// <summary>
+        /// Text that is no 16-bit integer is an error.
+        /// </summary>
+        public bool ValidateAsInt16EditText(int msgResId)
+        {
+            return this.Validate(short.TryParse(this.Text, out _), msgResId);
+        }
+
+        private bool Validate(bool valid, int msgResId)
+        {
+            this.Error = valid ? null : this.Context.GetString(msgResId);
+            return valid;
+        }
+
+        /// <summary>
         /// Sets the right-hand side error icon of the edit box.
         /// </summary>
         public override void SetError(Java.Lang.ICharSequence error, Android.Graphics.Drawables.Drawable icon)

@@ -39,6 +39,12 @@ namespace Aid.AgriBusNavi
 
         public int NumberOfDigitsAfterPoint { get; set; }
 
+        /// <summary>Whether the picker offers the +90 and -90 buttons (for headings).</summary>
+        public bool ShowAdd90Button { get; set; }
+
+        /// <summary>Raised when a value is taken from the picker.</summary>
+        public event EventHandler OnValueChanged;
+
         public NumericalEditText(Context context) : base(context)
         {
             this.Initialize();
@@ -69,6 +75,7 @@ namespace Aid.AgriBusNavi
             arguments.PutString(KEY_UNIT, this.Unit);
             arguments.PutBoolean(KEY_SHOWUNIT, !string.IsNullOrEmpty(this.Unit));
             arguments.PutInt(KEY_NUMBEROFDIGITSAFTERPOINT, this.NumberOfDigitsAfterPoint);
+            arguments.PutBoolean(KEY_SHOW_ADD_90_BUTTON, this.ShowAdd90Button);
 
             NumberPickerDialog dialog = new NumberPickerDialog();
             dialog.Arguments = arguments;
@@ -79,6 +86,7 @@ namespace Aid.AgriBusNavi
         public void OnDialogPositiveClick(NumberPickerDialog dialog)
         {
             this.Value = dialog.GetValue();
+            this.OnValueChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public void OnDialogNegativeClick(NumberPickerDialog dialog)

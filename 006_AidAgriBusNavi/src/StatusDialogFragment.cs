@@ -1,6 +1,7 @@
 using Android.Bluetooth;
 using Android.Content;
 using Android.Content.PM;
+using Android.Gms.Common;
 using Android.OS;
 using Android.Util;
 using Android.Views;

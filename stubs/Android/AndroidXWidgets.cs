@@ -128,7 +128,9 @@ namespace AndroidX.ViewPager2.Widget
 		public ViewPager2(Context context) : base(context) { }
 		public ViewPager2(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-		public int CurrentItem { get; private set; }
+		private int _CurrentItem;
+		/// <summary>Setting it shows that page, as SetCurrentItem does.</summary>
+		public int CurrentItem { get => _CurrentItem; set => SetCurrentItem(value, true); }
 		public bool UserInputEnabled { get; set; } = true;
 
 		public AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter
@@ -138,8 +140,8 @@ namespace AndroidX.ViewPager2.Widget
 			{
 				_Adapter = value;
 				_Pages.Clear();
-				CurrentItem = 0;
-				Post(() => Show(CurrentItem));
+				_CurrentItem = 0;
+				Post(() => Show(_CurrentItem));
 			}
 		}
 
@@ -148,8 +150,8 @@ namespace AndroidX.ViewPager2.Widget
 		{
 			if (_Adapter == null || _Adapter.ItemCount == 0) return;
 			item = Math.Clamp(item, 0, _Adapter.ItemCount - 1);
-			if (item == CurrentItem && _Shown != null) return;
-			CurrentItem = item;
+			if (item == _CurrentItem && _Shown != null) return;
+			_CurrentItem = item;
 			Show(item);
 		}
 

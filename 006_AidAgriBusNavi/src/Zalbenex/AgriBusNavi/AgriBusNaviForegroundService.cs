@@ -274,7 +274,7 @@ namespace Aid.AgriBusNavi {
 
 			var ad = naviService.GuidanceController.AutoDriveModule;
 			request.DataMap.PutBoolean("refLineExists", ad.RefLine != null && ad.RefLine.RefLineExists);
-			request.DataMap.PutBoolean("isValid", ((Guidance.GuidanceModule)ad).IsValidOffset);
+			request.DataMap.PutBoolean("isValid", ad.IsValidOffset);
 			request.DataMap.PutInt("sideError", (int)naviService.NaviSettings.GetTrackErrorFrom((float)naviService.SideError));
 			request.DataMap.PutInt("lightBarSetting", naviService.NaviSettings.BasicSettings.LightBarSetting);
 
