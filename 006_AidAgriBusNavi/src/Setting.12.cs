@@ -31,7 +31,7 @@ namespace Aid.AgriBusNavi
 		private async Task ReadConfigurationAsync()
 		{
 			// formで表示するコントロール（プログレスバーを表示）
-			NaviFormActivity.RunOnUiThread(() => { progressbar.Visibility = ViewStates.Visible; });
+			SetProgressBarVisivility(ViewStates.Visible);
 
 			// 読み込み
 			switch (CurrentConfigurationType)
@@ -82,7 +82,7 @@ namespace Aid.AgriBusNavi
 			NaviFormActivity.RunOnUiThread(() =>
 			{
 				// ListViewをセットする
-				ListView.Adapter = Adapter;
+				ConfigurationRecyclerView.SetAdapter(_ConfigurationRecyclerViewAdapter);
 			});
 
 			// Runs after the adapter is posted to the UI thread, so it may run before the adapter

@@ -675,7 +675,7 @@ namespace Aid.AgriBusNavi
             dialog.SetPositiveButton(Android.Resource.String.Ok, (dsender, de) =>
             {
                 // 인터넷 확인 필요.
-                if (!Aid.Network.NetworkUtility.CheckInternetIsAvailable())
+                if (!NetworkUtility.CheckInternetIsAvailable())
                 {
                     NaviFormActivity.ShowAlartDialog(String.Empty, NaviFormActivity.GetString(Resource.String.ntrip_internet_disconnect));
                     return;
