@@ -2,7 +2,6 @@ using Android.Content;
 using Aid.AgriBusConnect;
 using Aid.AgriBusNavi;
 using Connect.Manager.Client.Model;
-using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Plugin.InAppBilling;
 using System;

@@ -8,7 +8,7 @@ namespace Aid.AgriBusNavi
     using Android.Widget;
 
     using Aid.AgriBusCore;
-    using Aid.Navigation.GnssProperties;
+    using static Aid.Navigation.GnssProperties;
 
     /// <summary>
     /// Shows one icon for the combination of GNSS fix status and heading status; it does not redraw
@@ -17,7 +17,7 @@ namespace Aid.AgriBusNavi
     public class GnssStateView : ImageView
     {
         /// <summary>信号状態</summary>
-        public GnssStatusEnum GnssStatus { get; set; } = GnssStatusEnum.INVALID;
+        public GnssStatusEnum GnssStatus { get; set; } = GnssStatusEnum.NoConnection;
 
         public GnssMblStatusEnum GPlusHeadingStatus { get; set; }
 
@@ -52,20 +52,20 @@ namespace Aid.AgriBusNavi
         {
             switch(this.GnssStatus)
             {
-                case GnssStatusEnum.INVALID:
+                case GnssStatusEnum.NoConnection:
                     this.SetImageResource(Resource.Drawable.gnss_invalid_icon);
                     break;
-                case GnssStatusEnum.FIX_FAIL:
+                case GnssStatusEnum.Invalid:
                     this.SetImageResource(Resource.Drawable.gnss_fix_fail_icon);
                     break;
-                case GnssStatusEnum.FIX_SUCCEED:
+                case GnssStatusEnum.Single:
                     this.SetImageResource(Resource.Drawable.gnss_success_icon);
                     break;
-                case GnssStatusEnum.CORRECT_FAIL:
+                case GnssStatusEnum.RtkFloat:
                     this.SetImageResource(Resource.Drawable.gnss_correct_fail_icon);
                     break;
-                case GnssStatusEnum.CORRECT_SUCCEED:
-                    // Only STATUS_HEADING_OK_HIGH picks the high variant; every other heading
+                case GnssStatusEnum.RtkFix:
+                    // Only a fixed heading picks the high variant; every other heading
                     // status, including its default value, shows the low icon.
                     if (this.GPlusHeadingStatus == GnssMblStatusEnum.Fixed)
                     {
@@ -77,7 +77,7 @@ namespace Aid.AgriBusNavi
                     }
                     break;
                 // Simulation reuses the invalid icon family and splits only by heading quality.
-                case GnssStatusEnum.SIMULATION:
+                case GnssStatusEnum.Sim:
                     if (this.GPlusHeadingStatus == GnssMblStatusEnum.Fixed)
                     {
                         this.SetImageResource(Resource.Drawable.gnss_invalid_high_icon);

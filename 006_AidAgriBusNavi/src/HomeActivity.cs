@@ -18,7 +18,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.DrawerLayout.Widget;
 using AndroidX.Fragment.App;
 using Com.Google.Android.Play.Core.Appupdate;
-using Google.Android.Material.AppBar;
 using Google.Android.Material.Navigation;
 
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;

@@ -1,6 +1,5 @@
 using Android.Locations;
 
-using Aid.GeoInfo.Nmea;
 
 using System;
 
