@@ -414,7 +414,7 @@ namespace Aid.AgriBusNavi
                 {
                     switch (NaviApplication.NaviService.NaviSettings.BasicSettings.GeodeticSystem)
                     {
-                        case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.local:
+                        case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.utm:
                             RestartingRefLineRefDirectionTextView.Text = GetString(Resource.String.ref_direction) + " : " + string.Format("{0:0.000}", RestartingRefLineDocument.Props.TrimmedRefDirection) + GetString(Resource.String.degree_symbol);
                             break;
                         case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.wgs84:

@@ -1076,11 +1076,11 @@ namespace Aid.AgriBusNavi
 
                     RefLineType.Text = GetRefLineTypeText(DisplayedRefLine.RefLineType);
 
-                    // The direction comes from TrimmedRefDirection for jgd2011_zone5 and is
+                    // The direction comes from TrimmedRefDirection for the plane (utm) system and is
                     // computed for wgs84. Any other system leaves the previous text unchanged.
                     switch (NaviService.NaviSettings.BasicSettings.GeodeticSystem)
                     {
-                        case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.jgd2011_zone5:
+                        case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.utm:
                             RefLineDirection.Text = string.Format("{0:0.0000}", DisplayedRefLine.TrimmedRefDirection);
                             break;
                         case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.wgs84:

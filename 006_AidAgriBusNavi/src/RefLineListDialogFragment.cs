@@ -671,7 +671,7 @@ namespace Aid.AgriBusNavi
                     // whatever it held before.
                     switch(NaviService.NaviSettings.BasicSettings.GeodeticSystem)
                     {
-                        case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.jgd2000:
+                        case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.utm:
                             vh.Direction.Text = string.Format("{0:0.0000}", item.Props.TrimmedRefDirection);
                             // jgd2000（平面直角座標系）の場合は、
                             // 指定方位角＋偏角の角度で表示される
@@ -702,7 +702,7 @@ namespace Aid.AgriBusNavi
                         vh.LengthUnit.Visibility = ViewStates.Gone;
                     }
                     // 曲線
-                    else if (item.Props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.Circular)
+                    else if (item.Props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.Curved)
                     {
                         vh.Slash1.Visibility = ViewStates.Gone;
                         vh.Direction.Visibility = ViewStates.Gone;
@@ -1047,7 +1047,7 @@ namespace Aid.AgriBusNavi
                         sortedItems = sortedItems.Where(item => item.Props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.Straight).ToList();
                         break;
                     case FilteredRefLineType.Curved:
-                        sortedItems = sortedItems.Where(item => item.Props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.Circular).ToList();
+                        sortedItems = sortedItems.Where(item => item.Props.RefLineType == RefLineItemPropsDocument.RefLineTypeEnum.Curved).ToList();
                         break;
                 }
                 #endregion
