@@ -292,7 +292,7 @@ namespace Aid.AgriBusNavi.Views
       }
       else
       {
-        MapViewBuffer.MapViewController.TrackPointsPainter.DrawShapeByAttrInfo(gimod.Shape,
+        MapViewBuffer.MapViewController.TrackPointsPainter.DrawShape(gimod.Shape,
         e.NavigatorMapBuffer.Canvas, e.NavigatorMapBuffer.ViewParameter,
         currentInfoTrayAttrInfo, base.TrackPointsNumericAttributeColorInfo,
         null, alphaRatio, GuidanceController.AutoDriveModule.ImplmentOffset);

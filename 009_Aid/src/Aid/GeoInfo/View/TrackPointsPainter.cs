@@ -67,6 +67,13 @@ namespace Aid.GeoInfo.View
 		public bool ShowOverlappedSections { get; set; }
 
 		/// <summary>
+		/// 作業記録の区間（セクション）制御の設定を設定又は取得します。
+		/// </summary>
+		public bool UseSectionControl { get; set; }
+		public int NumOfSections { get; set; }
+		public System.Collections.Generic.List<double> SectionWidthList { get; set; }
+
+		/// <summary>
 		/// サーバーから読み込んだ行跡の1点です。
 		/// </summary>
 		public class GeoPointWithInfo
