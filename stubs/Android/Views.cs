@@ -131,7 +131,7 @@ namespace Android.Views
 		public float Rotation { get; set; }
 		public float TranslationX { get; set; }
 		public float TranslationY { get; set; }
-		public int SystemUiVisibility { get; set; }
+		public StatusBarVisibility SystemUiVisibility { get; set; }
 		public StatusBarVisibility SystemUiFlags { get; set; }
 		public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
 		public Android.Graphics.Drawables.Drawable Background { get; set; }
