@@ -29,6 +29,8 @@ namespace Aid.AgriBusCore
       MountpointError = 3,
       Unauthorized = 4,
       ConnectionTimeout = 5,
+      Connecting = 6,
+      ConnectionError = 7,
       Invalid = 255
     }
 

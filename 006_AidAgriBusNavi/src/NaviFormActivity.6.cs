@@ -226,7 +226,7 @@ namespace Aid.AgriBusNavi
                             // The same half width is also taken off the X of the active reference
                             // point, vehicle antenna or implement centre, with no quadrant sign;
                             // any other reference point type leaves positions unchanged.
-                            case AutoDriveRefPointTypeEnum.Vehicle:
+                            case AutoDriveRefPointTypeEnum.Tractor:
                                 {
                                     var settings = NaviService.NaviSettings.CurrentVehicleSetting;
                                     Vector3 gnssAntennaPosition = settings.GnssAntennaPosition;
