@@ -1773,7 +1773,7 @@ namespace Aid.AgriBusNavi
 					switch (this.AgriBusDevice.NtripClientStatus.ConnectionStatus)
 					{
 						case NtripClientStatusMessage.ConnectionStatusEnum.ReceivingData:
-						case NtripClientStatusMessage.ConnectionStatusEnum.Waiting:
+						case NtripClientStatusMessage.ConnectionStatusEnum.Connected:
 							break;
 						case NtripClientStatusMessage.ConnectionStatusEnum.Connecting:
 							ShowToastMsg(GetResourceString(Resource.String.toast_msg_gnss_connection_do_connect));
@@ -1784,10 +1784,10 @@ namespace Aid.AgriBusNavi
 						case NtripClientStatusMessage.ConnectionStatusEnum.Unauthorized:
 							ShowToastMsg(GetResourceString(Resource.String.toast_msg_gnss_connection_not_authorized));
 							break;
-						case NtripClientStatusMessage.ConnectionStatusEnum.LostModuleResource:
+						case NtripClientStatusMessage.ConnectionStatusEnum.ConnectionError:
 							ShowToastMsg(GetResourceString(Resource.String.toast_msg_gnss_connection_error));
 							break;
-						case NtripClientStatusMessage.ConnectionStatusEnum.NoData:
+						case NtripClientStatusMessage.ConnectionStatusEnum.ConnectionTimeout:
 							ShowToastMsg(GetResourceString(Resource.String.toast_msg_gnss_connection_idle));
 							break;
 					}
@@ -2193,7 +2193,7 @@ namespace Aid.AgriBusNavi
 
 			var control_ = this.AgriBusDevice.AutoSteerMotorCommand.Control;
 			var motorSteerAngle_ = this.AgriBusDevice.AutoSteerMotorCommand.SteerAngle;
-			var motorSteerAngleCenterDrift_ = this.AgriBusDevice.AutoSteerMotorCommand.SteerAngleCenterDrift;
+			var motorSteerAngleCenterDrift_ = this.AgriBusDevice.AutoSteerMotorCommand.SteerAngleOffset;
 
 			this.GuidanceController.AutoDriveModule.SteeringAnglePGainAdjustment = 1;
 
@@ -2435,7 +2435,7 @@ namespace Aid.AgriBusNavi
 			{
 				this.AgriBusDevice.AutoSteerMotorCommand.Control = control_;
 				this.AgriBusDevice.AutoSteerMotorCommand.SteerAngle = motorSteerAngle_;
-				this.AgriBusDevice.AutoSteerMotorCommand.SteerAngleCenterDrift = motorSteerAngleCenterDrift_;
+				this.AgriBusDevice.AutoSteerMotorCommand.SteerAngleOffset = motorSteerAngleCenterDrift_;
 			}
 		}
 
@@ -2658,12 +2658,12 @@ namespace Aid.AgriBusNavi
 
 			sc = MamRobotCommandMessage.SwitchControlStateEnum.On;
 			pb = MamRobotCommandMessage.SwitchControlStateEnum.NoControl;
-			nv = MamRobotCommandMessage.RobotControlStatusEnum.Ready;
+			nv = MamRobotCommandMessage.RobotControlStatusEnum.AutoModeAutoControl;
 
 			switch (this.GuidanceController.AutoDriveModule.GearPosition.TargetValue)
 			{
 				case -1:    // 後進ギア
-					dr = MamRobotCommandMessage.DirectionControlStateEnum.Stop;
+					dr = MamRobotCommandMessage.DirectionControlStateEnum.Neutral;
 					break;
 
 				case 0:     // ニュートラルギア
@@ -2679,7 +2679,7 @@ namespace Aid.AgriBusNavi
 					break;
 
 				default:    // ギア信号不明（非正規の目標値）なら停止指令
-					dr = MamRobotCommandMessage.DirectionControlStateEnum.Stop;
+					dr = MamRobotCommandMessage.DirectionControlStateEnum.Neutral;
 					break;
 			}
 
@@ -2712,7 +2712,7 @@ namespace Aid.AgriBusNavi
 			// 参照線がない場合はエラー。
 			if ((CurrentField == null || refLine == null || CurrentField.Key != refLine.FieldItemKey))
 			{
-				nv = MamRobotCommandMessage.RobotControlStatusEnum.NoReferenceLine;
+				nv = MamRobotCommandMessage.RobotControlStatusEnum.AutoModeErrorOthers;
 			}
 
 			// store

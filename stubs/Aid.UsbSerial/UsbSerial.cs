@@ -12,6 +12,11 @@ namespace Android.Hardware.Usb
     public sealed class UsbManager : Java.Lang.Object
     {
     }
+
+    public sealed class UsbDevice : Java.Lang.Object
+    {
+        public string ProductName { get; set; }
+    }
 }
 
 namespace Aid.UsbSerial
@@ -39,11 +44,15 @@ namespace Aid.UsbSerial
         public void ResetParameters() { }
 
         public Task<int> WriteAsync(byte[] buffer, int offset, int count, int timeoutMilliseconds) => Task.FromResult(0);
+
+        public int Write(byte[] buffer, int timeoutMilliseconds) => 0;
     }
 
     public class UsbSerialDevice
     {
         public IList<UsbSerialPort> Ports { get; } = new List<UsbSerialPort>();
+
+        public Android.Hardware.Usb.UsbDevice UsbDevice { get; set; }
     }
 
     public class UsbSerialDeviceEventArgs : EventArgs
