@@ -9,5 +9,7 @@ namespace Connect.Manager.Client.Model
     [DataContract]
     public partial class Purchase
     {
+        [DataMember(Name="planId", EmitDefaultValue=false)]
+        public string PlanId { get; set; }
     }
 }

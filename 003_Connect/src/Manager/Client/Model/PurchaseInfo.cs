@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -55,5 +56,8 @@ namespace Connect.Manager.Client.Model
 
         [DataMember(Name="planStartedAt", EmitDefaultValue=false)]
         public string PlanStartedAt { get; set; }
+
+        [DataMember(Name="purchases", EmitDefaultValue=false)]
+        public List<Purchase> Purchases { get; set; }
     }
 }
