@@ -134,7 +134,7 @@ namespace Aid.AgriBusNavi
                 var name = e.OldField.Name;
                 ShowSnackBar ( string.Format ( GetString ( Resource.String.m50031 ), $" ({(string.IsNullOrEmpty ( name ) ? "-----" : name)}) " ) );
             }
-            else if ( e.EnterLeave == AgriBusNaviService.FieldChangingEventArgs.EnterLeaveEnum.Entry )
+            else if ( e.EnterLeave == AgriBusNaviService.FieldChangingEventArgs.EnterLeaveEnum.Enter )
             {
                 var name = e.NewField.Name;
                 ShowSnackBar ( string.Format ( GetString ( Resource.String.m50029 ), $" ({(string.IsNullOrEmpty ( name ) ? "-----" : name)}) " ) );

@@ -7,6 +7,15 @@ namespace Aid.GeoInfo.View
 
 	#endregion
 
+
+	/// <summary>
+	/// 凡例の配色パターン
+	/// </summary>
+	public enum ColorPattern
+	{
+		GreenDense,
+	}
+
 	/// <summary>
 	/// ペンサイズと塗りつぶし表現の情報クラス
 	/// </summary>
@@ -99,6 +108,24 @@ namespace Aid.GeoInfo.View
 					new AhsbColor(1, 240, 1, 0.45),
 					new AhsbColor(1, 0, 1, 0.5),
 					new AhsbColor(1, 240, 1, 0.5),
+					DEFAULT_GRADATIONSTEP,
+				new PenSize(DEFAULT_PENSIZE, DEFAULT_PENSIZE))
+		{
+		}
+
+		/// <summary>
+		/// A pattern of one hue: GreenDense runs from a light green at the minimum to a dense green at
+		/// the maximum, as a continuous blend.
+		/// </summary>
+		public NumericAttributeColorInfo(DisplayingMinMaxValue minVal, DisplayingMinMaxValue maxVal, ColorPattern pattern) :
+			this
+				(
+					minVal,
+					maxVal,
+					new AhsbColor(1, 120, 1, 0.8),
+					new AhsbColor(1, 120, 1, 0.25),
+					new AhsbColor(1, 120, 1, 0.8),
+					new AhsbColor(1, 120, 1, 0.25),
 					DEFAULT_GRADATIONSTEP,
 				new PenSize(DEFAULT_PENSIZE, DEFAULT_PENSIZE))
 		{
