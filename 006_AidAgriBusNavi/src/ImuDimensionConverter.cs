@@ -14,27 +14,38 @@ namespace Aid.AgriBusNavi
         public ImuDeviceFaceEnum DeviceFace { get; set; } = ImuDeviceFaceEnum.Top;
 
         /// <summary>
-        /// IMU の軸の値を車体の軸に直します。取付面が重力を受ける軸を Z に、デバイス面が Z 周りの向きを決めます。
+        /// IMU の軸から車体の軸への変換行列。取付面が重力を受ける軸を Z に、デバイス面が Z 周りの向きを決めます。
+        /// </summary>
+        public Matrix3 DimensionConversionMatrix
+        {
+            get
+            {
+                Matrix3 mounting;
+                switch (this.MountingFace)
+                {
+                    case ImuMountingFaceEnum.Ceiling: mounting = new Matrix3(-1, 0, 0, 0, 1, 0, 0, 0, -1); break;
+                    case ImuMountingFaceEnum.Back: mounting = new Matrix3(1, 0, 0, 0, 0, -1, 0, 1, 0); break;
+                    case ImuMountingFaceEnum.Front: mounting = new Matrix3(1, 0, 0, 0, 0, 1, 0, -1, 0); break;
+                    case ImuMountingFaceEnum.Right: mounting = new Matrix3(0, 0, -1, 0, 1, 0, 1, 0, 0); break;
+                    case ImuMountingFaceEnum.Left: mounting = new Matrix3(0, 0, 1, 0, 1, 0, -1, 0, 0); break;
+                    default: mounting = Matrix3.Identity; break;
+                }
+                switch (this.DeviceFace)
+                {
+                    case ImuDeviceFaceEnum.Bottom: return new Matrix3(-1, 0, 0, 0, -1, 0, 0, 0, 1) * mounting;
+                    case ImuDeviceFaceEnum.Right: return new Matrix3(0, 1, 0, -1, 0, 0, 0, 0, 1) * mounting;
+                    case ImuDeviceFaceEnum.Left: return new Matrix3(0, -1, 0, 1, 0, 0, 0, 0, 1) * mounting;
+                    default: return mounting;
+                }
+            }
+        }
+
+        /// <summary>
+        /// IMU の軸の値を車体の軸に直します。
         /// </summary>
         public Vector3 Convert(Vector3 v)
         {
-            Vector3 m;
-            switch (this.MountingFace)
-            {
-                case ImuMountingFaceEnum.Ceiling: m = new Vector3(-v.X, v.Y, -v.Z); break;
-                case ImuMountingFaceEnum.Back: m = new Vector3(v.X, -v.Z, v.Y); break;
-                case ImuMountingFaceEnum.Front: m = new Vector3(v.X, v.Z, -v.Y); break;
-                case ImuMountingFaceEnum.Right: m = new Vector3(-v.Z, v.Y, v.X); break;
-                case ImuMountingFaceEnum.Left: m = new Vector3(v.Z, v.Y, -v.X); break;
-                default: m = v; break;
-            }
-            switch (this.DeviceFace)
-            {
-                case ImuDeviceFaceEnum.Bottom: return new Vector3(-m.X, -m.Y, m.Z);
-                case ImuDeviceFaceEnum.Right: return new Vector3(m.Y, -m.X, m.Z);
-                case ImuDeviceFaceEnum.Left: return new Vector3(-m.Y, m.X, m.Z);
-                default: return m;
-            }
+            return this.DimensionConversionMatrix * v;
         }
 
         /// <summary>
