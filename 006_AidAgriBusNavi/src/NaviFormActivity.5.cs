@@ -355,7 +355,7 @@ namespace Aid.AgriBusNavi
             // again once it is showing.
             if (autoDriveModule.RefLine != null)
             {
-                if (autoDriveModule.RefLine.ItemStatus == Aid.AgriBusNavi.Sync.ItemStatusEnum.Valid)
+                if (autoDriveModule.RefLine.ItemStatus == Aid.AgriBusNavi.Sync.ItemStatusEnum.Load)
                 {
                     var areaRefLineType = autoDriveModule.RefLine.RefLineType;
                 }

@@ -72,9 +72,9 @@ namespace Aid.AgriBusNavi.Views
                 this.ViewParameter.RefUtmPoint = this.Item.ShapeMinUtmPoint + size / 2.0;
 
                 //DI受信完了した農場の場合
-                if (this.Item.ItemStatus == Aid.AgriBusNavi.Sync.ItemStatusEnum.DownloadedDI)
+                if (this.Item.ItemStatus == Aid.AgriBusNavi.Sync.ItemStatusEnum.Load)
                 {
-                    // Only fields whose DI download is complete have a shape to take the reference
+                    // Only fields whose module is loaded have a shape to take the reference
                     // direction from; others are drawn unrotated.
                     this.ViewParameter.RefDirection = Item.Module.Shape.RefDirection;
                 }

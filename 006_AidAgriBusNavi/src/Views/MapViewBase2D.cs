@@ -304,8 +304,8 @@ namespace Aid.AgriBusNavi.Views
                 {
                     var fieldItem = filterdFieldItems[i];
 
-                    // 同期済みでないアイテムは、MapViewControllerから削除する
-                    if (fieldItem.ItemStatus != ItemStatusEnum.Synchronized)
+                    // モジュールを読み込んでいないアイテムは、MapViewControllerから削除する
+                    if (fieldItem.ItemStatus != ItemStatusEnum.Load)
                     {
                         // The item is removed by its ModuleKey because its module may not be
                         // loaded.

@@ -608,9 +608,9 @@ namespace Aid.AgriBusNavi.Views
 
         private void ClipItem(GeoInfoItem item)
         {
-            // Items not present on both sides are taken off the map before their shape is looked
+            // Items whose module is not loaded are taken off the map before their shape is looked
             // at.
-            if (item.ItemStatus != Sync.ItemStatusEnum.EXISTS_BOTH)
+            if (item.ItemStatus != Sync.ItemStatusEnum.Load)
             {
                 MapViewController.RemoveFromItemsByKey(item.ModuleKey);
 
@@ -636,7 +636,7 @@ namespace Aid.AgriBusNavi.Views
 
         private void ClipOverlayItem(GeoInfoItem item)
         {
-            if (item.ItemStatus != Sync.ItemStatusEnum.EXISTS_BOTH)
+            if (item.ItemStatus != Sync.ItemStatusEnum.Load)
             {
                 MapViewController.RemoveFromOverlayItemsByKey(item.ModuleKey);
 

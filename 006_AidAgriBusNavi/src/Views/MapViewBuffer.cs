@@ -620,7 +620,7 @@ namespace Aid.AgriBusNavi.Views
             Aid.GeoInfo.Shape refLineShape,
             bool drawRefLine)
         {
-            if (refLine.ItemStatus != ItemStatusEnum.Registered ||
+            if (refLine.ItemStatus != ItemStatusEnum.Load ||
                 refLine.Module == null || refLine.Module.Shape == null ||
                 refLine.RefLineStart == null)
             {
