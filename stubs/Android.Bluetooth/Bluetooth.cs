@@ -109,6 +109,8 @@ namespace Android.Bluetooth
         public Bond BondState => Bond.None;
 
         public bool CreateBond() => false;
+        /// <summary>No device is ever reached, so no PIN is taken.</summary>
+        public bool SetPin(byte[] pin) => false;
 
         public ParcelUuid[] GetUuids() => null;
 
