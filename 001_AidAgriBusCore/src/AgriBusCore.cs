@@ -163,9 +163,9 @@ namespace Aid.AgriBusCore
         public GnssProperties CalculatedGnssProperties { get; } = new GnssProperties();
 
         /// <summary>
-        /// The course over ground that the receiver reports.
+        /// The course over ground that the receiver reports (0 before it reports one).
         /// </summary>
-        public float? SingleAntennaHeadingFromPosition => GnssPropertiesSource.SingleAntennaHeading;
+        public float SingleAntennaHeadingFromPosition => GnssPropertiesSource.SingleAntennaHeading ?? 0;
 
         public MobileStatus.DirectionEnum Direction { get; private set; } = MobileStatus.DirectionEnum.Forward;
 

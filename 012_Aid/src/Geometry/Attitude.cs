@@ -73,6 +73,14 @@ namespace Aid.Geometry
         }
 
         /// <summary>
+        /// Operator : 掛け算演算子
+        /// </summary>
+        public static Attitude operator *(Attitude v, double a)
+        {
+            return new Attitude(a * v.X, a * v.Y, a * v.Z);
+        }
+
+        /// <summary>
         /// Operator : 割り算演算子
         /// </summary>
         public static Attitude operator /(Attitude v, double a)
