@@ -91,7 +91,7 @@ namespace Aid.AgriBusNavi
                 {
                     SetRestartingTaskContent();
                 }
-                else if (NaviApplication.NaviService.AccountManager.MyPlan == PlanEnum.none & ad_enabled && Connectivity.NetworkAccess != NetworkAccess.Internet)
+                else if (NaviApplication.NaviService.AccountManager.MyPlan == PlanEnum.None & ad_enabled && Connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
                     SetAdsNoticeContent();
                 }

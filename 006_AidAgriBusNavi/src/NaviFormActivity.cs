@@ -155,7 +155,7 @@ namespace Aid.AgriBusNavi
         /// </summary>
         private FirestoreService.RefLineItemDocuments? OptimalRefLineExists ( GeoInfoModule field )
         {
-            if ( NaviService.AccountManager.MyPlan == PlanEnum.NAVI_FREE || NaviService.AccountManager.MyPlan == PlanEnum.NAVI_Free_2nd_Gen )
+            if ( NaviService.AccountManager.MyPlan == PlanEnum.Free || NaviService.AccountManager.MyPlan == PlanEnum.NAVI_Free_2nd_Gen )
             {
                 return null;
             }

@@ -43,7 +43,7 @@ namespace Aid.AgriBusNavi
 				int itemCount = 0;
 				// The plan check comes before the list is read, so on the free plan the line list
 				// stays empty whatever it holds.
-				if (NaviService.AccountManager.MyPlan == PlanEnum.FreePlan)
+				if (NaviService.AccountManager.MyPlan == PlanEnum.Free)
 				{
 					return 0;
 				}
