@@ -264,6 +264,13 @@ namespace Aid.AgriBusCore
         IsoDanfoss = 0x03,      
         KeyaRevA = 0x04,        
         KeyaRevB = 0x05,        
+        /// <summary>
+        /// Tractor CAN steering, which the guidance screen names for its turn buttons; the values
+        /// follow the steer units' and are this program's own.
+        /// </summary>
+        TractorCAN = 0x06,
+        TractorCANElectricSteering = 0x07,
+        TractorCANHydraulicSteering = 0x08,
 
         /// <summary>
         /// Robot steer types start at 0x20, apart from the steer units numbered from 0x01.

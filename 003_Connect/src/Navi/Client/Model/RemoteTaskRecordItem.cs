@@ -17,12 +17,20 @@ namespace Connect.Navi.Client.Model
         [JsonConverter(typeof(StringEnumConverter))]
         public enum OperationTypeEnum
         {
-            [EnumMember(Value = "Create")]
-            Create,
-            [EnumMember(Value = "Update")]
-            Update,
-            [EnumMember(Value = "Delete")]
-            Delete,
+            [EnumMember(Value = "CrownShift")]
+            CrownShift,
+            [EnumMember(Value = "Seeding")]
+            Seeding,
+            [EnumMember(Value = "SprayChemicals")]
+            SprayChemicals,
+            [EnumMember(Value = "Harvest")]
+            Harvest,
+            [EnumMember(Value = "Fertilize")]
+            Fertilize,
+            [EnumMember(Value = "Irrigation")]
+            Irrigation,
+            [EnumMember(Value = "Other")]
+            Other,
         }
 
         /// <summary>
