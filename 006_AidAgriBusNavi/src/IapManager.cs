@@ -69,7 +69,7 @@ namespace Aid.AgriBusNavi
 			{
 				if (sku.Equals(subscriptionId))
 				{
-					plan = PlanEnum.ProfessionalPlan;
+					plan = PlanEnum.Professional;
 					return true;
 				}
 			}
