@@ -3,6 +3,7 @@ using Aid.AgriBusNavi;
 using Aid.GeoInfo;
 using Android.App;
 using Android.Content;
+using Android.Gms.Extensions;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -34,7 +35,9 @@ namespace AgriBusNavi.Tests
                     intent.SetFlags(ActivityFlags.NewTask);
                     ActivityThread.Start(intent, null, -1);
                 }
-                Until(() => AgriBusNaviApplication.Instance?.HomeActivity != null && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null);
+                // Home is up once the service has its Firestore session and its first settings.
+                Until(() => AgriBusNaviApplication.Instance?.HomeActivity != null && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null
+                    && AgriBusNaviService.Instance.NaviSettings?.BasicSettings?.Prefs.Contains("unit") == true);
                 return AgriBusNaviApplication.Instance.HomeActivity;
             }
         }
@@ -175,7 +178,7 @@ namespace AgriBusNavi.Tests
         {
             OnMain(() => report.FindViewById(Resource.Id.displayPeriodText).PerformClick());
             WorkReportDatePickerDialog picker = null;
-            Until(() => OnMain(() => (picker = (WorkReportDatePickerDialog)report.SupportFragmentManager.FindFragmentByTag("DatePicker"))?.Dialog?.FindViewById<NumberPicker>(Resource.Id.work_report_date_picker_day) != null));
+            Until(() => OnMain(() => (picker = (WorkReportDatePickerDialog)report.SupportFragmentManager.FindFragmentByTag("DatePicker"))?.Dialog?.FindViewById<ViewGroup>(Resource.Id.work_report_pager)?.ChildCount > 0));
             OnMain(() =>
             {
                 if (day != null)
