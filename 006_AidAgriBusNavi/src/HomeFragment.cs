@@ -1752,7 +1752,7 @@ namespace Aid.AgriBusNavi
                         this.NtripStatusText?.SetText(Resource.String.NtripStatusDisConnected);
                         this.NtripStatusText?.SetTextColor(this.HomeActivity.GetColorStateList(Resource.Color.System_Gray));
                         break;
-                    case GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.NotReady:
+                    case GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.Idle:
                         this.NtripStatusText?.SetText(Resource.String.NtripStatusNotReady);
                         this.NtripStatusText?.SetTextColor(this.HomeActivity.GetColorStateList(Resource.Color.System_Gray));
                         break;
@@ -1773,7 +1773,7 @@ namespace Aid.AgriBusNavi
                         this.NtripStatusText?.SetText("Connection timeout", TextView.BufferType.Normal);
                         this.NtripStatusText?.SetTextColor(this.HomeActivity.GetColorStateList(Resource.Color.System_Gray));
                         break;
-                    case GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.Completed:
+                    case GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.Closed:
                         this.NtripStatusText?.SetText(Resource.String.NtripStatusNotReady);
                         this.NtripStatusText?.SetTextColor(this.HomeActivity.GetColorStateList(Resource.Color.System_Gray));
                         break;

@@ -44,6 +44,8 @@ namespace GnssCorrection.Client {
             NoUsersId,
             NoExpiryDate,
             Disconnected,
+            Ready,
+            ConnectingWithoutCredential,
 
             Idle = ConnectionStopped,
             Inactive = ConnectionStopped,
