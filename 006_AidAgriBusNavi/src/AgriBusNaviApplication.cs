@@ -306,7 +306,9 @@ namespace Aid.AgriBusNavi
             PortraitOverW720dp = 2,
             LandscapeUnderW960dp = 3,
             LandscapeOverW960dp = 4,
-            LandscapeOver1024dp = 5
+            LandscapeOver1024dp = 5,
+            ForEasy = 6,
+            ForEasyWithTips = 7
         }
 
         /// <summary>

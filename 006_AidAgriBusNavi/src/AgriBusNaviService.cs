@@ -790,6 +790,16 @@ namespace Aid.AgriBusNavi
 			return this.NaviApplication.Resources.GetString(id);
 		}
 
+		/// <summary>
+		/// 画面の部品から使うスレッドプール
+		/// </summary>
+		public Amib.Threading.SmartThreadPool ThreadPool { get; } = new Amib.Threading.SmartThreadPool();
+
+		public void SendSnackBarMessage(string msg, Android.Views.View view)
+		{
+			Google.Android.Material.Snackbar.Snackbar.Make(view, msg, Google.Android.Material.Snackbar.Snackbar.LengthLong).Show();
+		}
+
 		private Android.Widget.Toast ShownToast { get; set; }
 
 		public void ShowToastMsg(string msg)
