@@ -1011,7 +1011,7 @@ namespace Aid.AgriBusNavi
             var gnssSource = NaviService.NaviSettings.CurrentGnssSetting.GnssSource;
 
             // ガイダンス初回取得
-            var gmini = NaviService.NaviSettings.CurrentGuidanceMode == GuidanceModeEnum.GMini;
+            var gmini = NaviService.NaviSettings.CurrentGuidanceMode == AgriBusNaviFirestoreSettings.GuidanceModeEnum.GMini;
             if (gmini)
             {
                 if (gnssSource == GnssSourceEnum.NtripAg_UbxRcvrM8P || gnssSource == GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official)
@@ -1033,7 +1033,7 @@ namespace Aid.AgriBusNavi
             var gnssSource = NaviService.NaviSettings.CurrentGnssSetting.GnssSource;
 
             // G+マウント箇所情報
-            var gmini = NaviService.NaviSettings.CurrentGuidanceMode == GuidanceModeEnum.GMini;
+            var gmini = NaviService.NaviSettings.CurrentGuidanceMode == AgriBusNaviFirestoreSettings.GuidanceModeEnum.GMini;
             if (gmini)
             {
                 if (gnssSource == GnssSourceEnum.NtripAg_UbxRcvrM8P ||
@@ -1113,7 +1113,7 @@ namespace Aid.AgriBusNavi
             MessageDecoder.AppendByteArray(buffer.Span);
 
             // 一致したメッセージの取得
-            if (NaviService.NaviSettings.CurrentGuidanceMode == GuidanceModeEnum.GMini)
+            if (NaviService.NaviSettings.CurrentGuidanceMode == AgriBusNaviFirestoreSettings.GuidanceModeEnum.GMini)
             {
                 switch(NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                 {
@@ -1167,14 +1167,14 @@ namespace Aid.AgriBusNavi
             }
 
             // ソフトウェアリセット指令送出
-            if (await TrySendCommandAsync(MessageTypeEnum.SoftwareResetStart, cancellationToken) == false)
+            if (await TrySendCommandAsync(MessageTypeEnum.GPlusReset, cancellationToken) == false)
             {
                 Activated = false;
                 return;
             }
 
             // GNSSモード設定
-            if (await SendGnssModeCommand(GPlusGnssModeCommandMessage.GnssModeEnum.Normal, cancellationToken) == false)
+            if (await SendGnssModeCommand(GPlusGnssModeCommandMessage.GnssModeEnum.SingleGnss, cancellationToken) == false)
             {
                 Activated = false;
                 return;
@@ -1188,7 +1188,7 @@ namespace Aid.AgriBusNavi
             }
 
             // ソフトウェアリセット指令送出
-            if (await TrySendCommandAsync(MessageTypeEnum.SoftwareResetEnd, cancellationToken) == false)
+            if (await TrySendCommandAsync(MessageTypeEnum.GPlusStartup, cancellationToken) == false)
             {
                 Activated = false;
                 return;

@@ -26,7 +26,7 @@ namespace Aid.AgriBusNavi
         public enum HeadsetHookButtonUsageEnum { None, ToggleWorkState, TurnWorkStateOnWhilePushing, TurnWorkStateOffWhilePushing, AutoSteerOnOffLinkedWorkState, AutoSteerOnOffNotLinkedWorkState }
         public enum GeodeticSystemEnum { utm, wgs84 }
         public enum GuidanceLineColorStyleEnum { Red, RedBlue, Black, BlackWhite }
-        public enum GuidanceModeEnum { Normal, DemoReplay, DemoVirtual }
+        public enum GuidanceModeEnum { Normal, DemoReplay, DemoVirtual, GMini, AutoDrive }
         #endregion
         #region Variables
         /// <summary>
