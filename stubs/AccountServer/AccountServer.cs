@@ -192,7 +192,7 @@ namespace AgriBusConnect.Stubs
                 ["systemOfUnits"] = a.SystemOfUnits,
                 ["calclatedPlan"] = a.Plan,
                 ["functionality"] = a.Plan == "Free" ? "Basic" : "Standard",
-                ["purchaseInfo"] = new JsonObject { ["plan"] = a.Plan },
+                ["purchaseInfo"] = new JsonObject { ["plan"] = a.Plan, ["purchases"] = new JsonArray() },
             };
         }
 
