@@ -21,7 +21,9 @@ namespace Aid.AgriBusConnect
             Straight = 0,
             Curved,
             Robot,
-            Direction
+            Direction,
+            Guidance,
+            FrontMarker
         }
 
         [JsonProperty("name")]
