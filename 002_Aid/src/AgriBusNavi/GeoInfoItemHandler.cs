@@ -671,6 +671,11 @@ namespace Aid.AgriBusNavi
 			}
 		}
 
+		/// <summary>
+		/// Raised when SaveAll has written the items to the storage.
+		/// </summary>
+		public event EventHandler BatchCommitEnded;
+
 		public void SaveAll()
 		{
 			List<T> tempList = new List<T>();
@@ -715,6 +720,7 @@ namespace Aid.AgriBusNavi
 					}
 				}
 			}
+			BatchCommitEnded?.Invoke(this, EventArgs.Empty);
 		}
 
 		/// <summary>
