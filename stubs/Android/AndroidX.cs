@@ -29,6 +29,24 @@ namespace AndroidX.Core.App
 		public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
 		public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
 	}
+
+	/// <summary>Remembers, in the app's preferences, that an activity was started by the launcher's main intent.</summary>
+	public static class AppLaunchChecker
+	{
+		private const string Prefs = "android.support.AppLaunchChecker";
+		private const string Key = "startedFromLauncher";
+
+		public static bool HasStartedFromLauncher(Android.Content.Context context) => context.GetSharedPreferences(Prefs, Android.Content.FileCreationMode.Private).GetBoolean(Key, false);
+
+		public static void OnActivityCreate(Activity activity)
+		{
+			var intent = activity.Intent;
+			if (intent.Action == Android.Content.Intent.ActionMain && intent.Categories.Contains(Android.Content.Intent.CategoryLauncher))
+			{
+				activity.GetSharedPreferences(Prefs, Android.Content.FileCreationMode.Private).Edit().PutBoolean(Key, true).Apply();
+			}
+		}
+	}
 }
 
 namespace AndroidX.Core.App

@@ -227,6 +227,7 @@ namespace Android.Content
 
 		private Intent Put(Action<Bundle> put) { put(Extras ??= new Bundle()); return this; }
 		public Intent PutExtra(string name, string value) => Put(b => b.PutString(name, value));
+		public Intent PutExtra(string name, string[] value) => Put(b => b.PutStringArray(name, value));
 		public Intent PutExtra(string name, int value) => Put(b => b.PutInt(name, value));
 		public Intent PutExtra(string name, long value) => Put(b => b.PutLong(name, value));
 		public Intent PutExtra(string name, float value) => Put(b => b.PutFloat(name, value));

@@ -206,6 +206,8 @@ namespace Android.Widget
 		public void Start() => Post(() => Completion?.Invoke(this, EventArgs.Empty));
 		public void Pause() => IsPlaying = false;
 		public void SeekTo(int msec) { }
+		/// <summary>The listener hears the end of the video with a player of its own, which replays nothing.</summary>
+		public void SetOnCompletionListener(Android.Media.MediaPlayer.IOnCompletionListener listener) => Completion += (s, e) => listener.OnCompletion(new Android.Media.MediaPlayer());
 	}
 
 	public class SurfaceViewBase : View

@@ -35,6 +35,8 @@ namespace Android.OS
 		public object Get(string key) => _Values.TryGetValue(key, out var value) ? value : null;
 		private T Read<T>(string key, T defaultValue) => _Values.TryGetValue(key, out var value) && value is T typed ? typed : defaultValue;
 		public void PutString(string key, string value) => _Values[key] = value;
+		public void PutStringArray(string key, string[] value) => _Values[key] = value;
+		public string[] GetStringArray(string key) => Read<string[]>(key, null);
 		public void PutInt(string key, int value) => _Values[key] = value;
 		public void PutLong(string key, long value) => _Values[key] = value;
 		public void PutFloat(string key, float value) => _Values[key] = value;

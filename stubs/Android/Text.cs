@@ -7,6 +7,15 @@ using System.Text.RegularExpressions;
 
 namespace Android.Text
 {
+	public interface IInputFilter { }
+
+	/// <summary>Caps the length of the text an edit box takes.</summary>
+	public class InputFilterLengthFilter : Java.Lang.Object, IInputFilter
+	{
+		public InputFilterLengthFilter(int max) { Max = max; }
+		public int Max { get; }
+	}
+
 	[Flags]
 	public enum InputTypes { Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, NumberFlagSigned = 4096, NumberFlagDecimal = 8192, TextVariationEmailAddress = 32, TextVariationPassword = 128, TextVariationVisiblePassword = 144 }
 

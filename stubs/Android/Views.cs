@@ -81,6 +81,11 @@ namespace Android.Views
 
 	public class View : Java.Lang.Object
 	{
+		public static class MeasureSpec
+		{
+			public static int GetSize(int measureSpec) => Android.Views.MeasureSpec.GetSize(measureSpec);
+		}
+
 		public class TouchEventArgs : EventArgs
 		{
 			public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
@@ -548,6 +553,8 @@ namespace Android.Views
 		IMenuItem SetChecked(bool @checked);
 		IMenuItem SetTitle(string title);
 		IMenuItem SetIcon(int iconRes);
+		IMenuItem SetIcon(Android.Graphics.Drawables.Drawable icon);
+		int GroupId { get; }
 	}
 
 	public interface IMenu
@@ -557,6 +564,7 @@ namespace Android.Views
 		IMenuItem FindItem(int id);
 		IMenuItem Add(int groupId, int itemId, int order, string title);
 		void Clear();
+		void SetGroupVisible(int group, bool visible);
 	}
 
 	/// <summary>A menu that keeps its items (read from Resources/menu by the menu inflater).</summary>
@@ -568,15 +576,17 @@ namespace Android.Views
 		public IMenuItem FindItem(int id) => _Items.FirstOrDefault(i => i.ItemId == id);
 		public IMenuItem Add(int groupId, int itemId, int order, string title)
 		{
-			var item = new MenuItem(itemId, title);
+			var item = new MenuItem(groupId, itemId, title);
 			_Items.Add(item);
 			return item;
 		}
 		public void Clear() => _Items.Clear();
+		public void SetGroupVisible(int group, bool visible) { foreach (var item in _Items.Where(i => i.GroupId == group)) item.SetVisible(visible); }
 
 		private sealed class MenuItem : Java.Lang.Object, IMenuItem
 		{
-			public MenuItem(int id, string title) { ItemId = id; TitleFormatted = title; }
+			public MenuItem(int groupId, int id, string title) { GroupId = groupId; ItemId = id; TitleFormatted = title; }
+			public int GroupId { get; }
 			public int ItemId { get; }
 			public string TitleFormatted { get; private set; }
 			public bool IsVisible { get; private set; } = true;
@@ -587,6 +597,7 @@ namespace Android.Views
 			public IMenuItem SetChecked(bool @checked) { IsChecked = @checked; return this; }
 			public IMenuItem SetTitle(string title) { TitleFormatted = title; return this; }
 			public IMenuItem SetIcon(int iconRes) => this;
+			public IMenuItem SetIcon(Android.Graphics.Drawables.Drawable icon) => this;
 		}
 	}
 
@@ -597,11 +608,17 @@ namespace Android.Views
 		public void Inflate(int menuRes, IMenu menu)
 		{
 			var resources = _Context.Resources;
-			foreach (var item in resources.LoadXml(menuRes).Root.Elements("item"))
+			var idName = XName.Get("id", LayoutInflater.AndroidNamespace);
+			foreach (var element in resources.LoadXml(menuRes).Root.Elements())
 			{
-				int id = resources.IdOfReference((string)item.Attribute(XName.Get("id", LayoutInflater.AndroidNamespace)));
-				string title = View.TextOf(_Context, new XmlAttributeSet(item), "title");
-				menu.Add(0, id, 0, title);
+				bool isGroup = element.Name.LocalName == "group";
+				int groupId = isGroup && element.Attribute(idName) != null ? resources.IdOfReference((string)element.Attribute(idName)) : 0;
+				foreach (var item in isGroup ? element.Elements("item") : element.Name.LocalName == "item" ? new[] { element } : Enumerable.Empty<XElement>())
+				{
+					int id = resources.IdOfReference((string)item.Attribute(idName));
+					string title = View.TextOf(_Context, new XmlAttributeSet(item), "title");
+					menu.Add(groupId, id, 0, title);
+				}
 			}
 		}
 	}

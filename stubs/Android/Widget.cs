@@ -184,6 +184,8 @@ namespace Android.Widget
 		public void SetSelection(int index) { SelectionStart = SelectionEnd = Math.Min(index, Text.Length); }
 		public void SetSelection(int start, int stop) { SelectionStart = start; SelectionEnd = stop; }
 		public void SelectAll() { SelectionStart = 0; SelectionEnd = Text.Length; }
+		public Android.Text.IInputFilter[] Filters { get; private set; } = new Android.Text.IInputFilter[0];
+		public void SetFilters(Android.Text.IInputFilter[] filters) => Filters = filters;
 	}
 
 	public class AutoCompleteTextView : EditText
