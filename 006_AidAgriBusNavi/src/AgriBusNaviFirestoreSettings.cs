@@ -153,6 +153,25 @@ namespace Aid.AgriBusNavi
         public NaviImplementSettingsDocument TargetImplementSetting { get; set; }
         public NaviImuSettingsDocument TargetImuSetting { get; set; }
         public NaviVehicleSettingsDocument TargetVehicleSetting { get; set; }
+        /// <summary>
+        /// The NTRIP login of the current correction setting: user name, password (kept encrypted
+        /// as the correction setting keeps it) and mount point (its path).
+        /// </summary>
+        public NtripSetting CurrentNtripSetting => new NtripSetting(CurrentGnssCorrectionSetting);
+
+        public class NtripSetting
+        {
+            private readonly NaviGnssCorrectionSettingsDocument Setting;
+
+            public NtripSetting(NaviGnssCorrectionSettingsDocument setting)
+            {
+                Setting = setting;
+            }
+
+            public string ID { set => Setting.UserName = value; }
+            public string Pass { set => Setting.NtripPassword = string.IsNullOrEmpty(value) ? "" : AidCryptoUtility.Encrypt(value); }
+            public string MountPoint { set => Setting.Path = value; }
+        }
 
         public GuidanceModeEnum CurrentGuidanceMode { get; private set; }
         /// <summary>

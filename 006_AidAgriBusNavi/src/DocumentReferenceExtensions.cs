@@ -28,6 +28,14 @@ namespace Aid.AgriBusNavi
 		}
 
 		/// <summary>
+		/// The document as the lists hold it: its Id is already its own id within its collection.
+		/// </summary>
+		public static T WithoutCollectionId<T>(this T document) where T : FirestoreDocumentBase
+		{
+			return document;
+		}
+
+		/// <summary>
 		/// Failed documents are added as default, so the list can contain nulls.
 		/// </summary>
 		public static List<T> Convert<T>(this QuerySnapshot docs) where T : IIdentifiable

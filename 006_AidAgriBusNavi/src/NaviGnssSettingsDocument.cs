@@ -19,6 +19,23 @@ namespace Aid.AgriBusNavi
     public class NaviGnssSettingsDocument : NaviSettingsBase, IIdentifiable
     {
         /// <summary>
+        /// The login of the CORS networks (Are, Rinex) that this GNSS setting connects through, as
+        /// the document stores it.
+        /// </summary>
+        [JsonProperty("cors")]
+        public CorsSettings CORS { get; set; } = new CorsSettings();
+
+        public class CorsSettings
+        {
+            [JsonProperty("are_user_id")] public string AreUserId { get; set; }
+            [JsonProperty("are_user_password")] public string AreUserPassword { get; set; }
+            [JsonProperty("are_mount_point")] public string AreMountPoint { get; set; }
+            [JsonProperty("rinex_user_id")] public string RinexUserId { get; set; }
+            [JsonProperty("rinex_user_password")] public string RinexUserPassword { get; set; }
+            [JsonProperty("rinex_mount_point")] public string RinexMountPoint { get; set; }
+        }
+
+        /// <summary>
         /// Renaming this file name leaves values saved under the old name unread.
         /// </summary>
         public const string SharedPreferencesName = "com.galridor.AgriBusNavi_settings_v3_gnss";
