@@ -26,7 +26,7 @@ namespace Aid.AgriBusNavi
         public enum HeadsetHookButtonUsageEnum { None, ToggleWorkState, TurnWorkStateOnWhilePushing, TurnWorkStateOffWhilePushing, AutoSteerOnOffLinkedWorkState, AutoSteerOnOffNotLinkedWorkState }
         public enum GeodeticSystemEnum { utm, wgs84 }
         public enum GuidanceLineColorStyleEnum { Red, RedBlue, Black, BlackWhite }
-        public enum GuidanceModeEnum { Normal, DemoReplay, DemoVirtual }
+        public enum GuidanceModeEnum { Normal, DemoReplay, DemoVirtual, GMini, AutoDrive }
         #endregion
         #region Variables
         /// <summary>
@@ -153,6 +153,25 @@ namespace Aid.AgriBusNavi
         public NaviImplementSettingsDocument TargetImplementSetting { get; set; }
         public NaviImuSettingsDocument TargetImuSetting { get; set; }
         public NaviVehicleSettingsDocument TargetVehicleSetting { get; set; }
+        /// <summary>
+        /// The NTRIP login of the current correction setting: user name, password (kept encrypted
+        /// as the correction setting keeps it) and mount point (its path).
+        /// </summary>
+        public NtripSetting CurrentNtripSetting => new NtripSetting(CurrentGnssCorrectionSetting);
+
+        public class NtripSetting
+        {
+            private readonly NaviGnssCorrectionSettingsDocument Setting;
+
+            public NtripSetting(NaviGnssCorrectionSettingsDocument setting)
+            {
+                Setting = setting;
+            }
+
+            public string ID { set => Setting.UserName = value; }
+            public string Pass { set => Setting.NtripPassword = string.IsNullOrEmpty(value) ? "" : AidCryptoUtility.Encrypt(value); }
+            public string MountPoint { set => Setting.Path = value; }
+        }
 
         public GuidanceModeEnum CurrentGuidanceMode { get; private set; }
         /// <summary>
