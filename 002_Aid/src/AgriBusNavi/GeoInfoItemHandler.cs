@@ -133,6 +133,19 @@ namespace Aid.AgriBusNavi
 		{
 			Repository.Update(item);
 		}
+
+		/// <summary>
+		/// {info text="参照線のGeoInfoItemとそのGeoInfoModuleをローカルに保存する"}
+		/// </summary>
+		public System.Threading.Tasks.Task SaveRefLine(T item)
+		{
+			return System.Threading.Tasks.Task.Run(() =>
+			{
+				Update(item);
+				if (item.Module != null)
+					SaveGeoInfoModule(item.Module);
+			});
+		}
 		/// <summary>
 		/// {info text="SqliteデータベースのGeoInfoItemに削除属性を設定する"}
 		/// </summary>
