@@ -114,6 +114,8 @@ namespace Android.App
 		public bool IsFinishing { get; internal set; }
 		public bool IsDestroyed { get; internal set; }
 		public virtual string Title { get; set; }
+		public void SetTitle(int titleId) => Title = GetString(titleId);
+		public bool RequestWindowFeature(WindowFeatures featureId) => true;
 		public View CurrentFocus => null;
 		public ActionBar ActionBar => null;
 		public Activity Parent => null;

@@ -26,6 +26,8 @@ namespace Android.Views
 	public enum StatusBarVisibility { Visible = 0, Hidden = 1 }
 
 	[Flags]
+	public enum WindowFeatures { OptionsPanel = 0, NoTitle = 1, Progress = 2, LeftIcon = 3, RightIcon = 4, IndeterminateProgress = 5 }
+
 	public enum SoftInput { StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, StateAlwaysVisible = 5, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48 }
 
 	[Flags]

@@ -39,6 +39,8 @@ namespace Aid.GeoInfo.View {
         }
         public float FontSize { get; set; }
         public float Scale { get; set; }
+        public float BarScale { get; set; } = 1.0f;
+        public float BarOffset { get; set; }
 		public int BarAlpha { get; set; }
 
 		/// <summary>
