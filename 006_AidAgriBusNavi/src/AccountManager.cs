@@ -28,6 +28,10 @@ namespace Aid.AgriBusNavi
         private ConnectSession ConnectSession { get; set; }
         private IapManager IapManager { get; } = new IapManager();
 
+        /// <summary>
+        /// キャッシュしたユーザープロファイル。読み込むまでは通常の設定配布として扱います。
+        /// </summary>
+        public FireProfile MyCachedFireProfile { get; set; } = new FireProfile();
 
         // To share atomic operation around the thread.
         private static SemaphoreSlim TokenSemaphoreSlim = new SemaphoreSlim(1, 1);

@@ -114,6 +114,9 @@ namespace Android.App
 		public bool IsFinishing { get; internal set; }
 		public bool IsDestroyed { get; internal set; }
 		public virtual string Title { get; set; }
+		public void SetTitle(int titleId) => Title = GetString(titleId);
+		/// <summary>Window features draw nothing here; the request is granted.</summary>
+		public bool RequestWindowFeature(Android.Views.WindowFeatures featureId) => true;
 		public View CurrentFocus => null;
 		public ActionBar ActionBar => null;
 		public Activity Parent => null;

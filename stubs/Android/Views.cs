@@ -24,6 +24,7 @@ namespace Android.Views
 
 	[Flags]
 	public enum StatusBarVisibility { Visible = 0, Hidden = 1 }
+	public enum WindowFeatures { IndeterminateProgress = 5 }
 
 	[Flags]
 	public enum SoftInput { StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, StateAlwaysVisible = 5, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48 }
