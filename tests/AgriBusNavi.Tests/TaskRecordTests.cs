@@ -35,9 +35,9 @@ namespace AgriBusNavi.Tests
                     intent.SetFlags(ActivityFlags.NewTask);
                     ActivityThread.Start(intent, null, -1);
                 }
-                // Home is up once the service has its Firestore session and its first settings.
-                Until(() => AgriBusNaviApplication.Instance?.HomeActivity != null && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null
-                    && AgriBusNaviService.Instance.NaviSettings?.BasicSettings?.Prefs.Contains("unit") == true);
+                // Home is up once the plan is fixed, the settings are in and the service has its Firestore session.
+                Until(() => AgriBusNaviApplication.Instance?.HomeActivity != null && AgriBusNaviApplication.Instance.HasFinisedStartUpSequence
+                    && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null);
                 return AgriBusNaviApplication.Instance.HomeActivity;
             }
         }
