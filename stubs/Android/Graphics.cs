@@ -115,6 +115,8 @@ namespace Android.Graphics
 		public RectF() { }
 		public RectF(float left, float top, float right, float bottom) { Set(left, top, right, bottom); }
 		public RectF(Rect r) : this(r.Left, r.Top, r.Right, r.Bottom) { }
+		public RectF(RectF r) : this(r.Left, r.Top, r.Right, r.Bottom) { }
+		public void Offset(float dx, float dy) { Left += dx; Right += dx; Top += dy; Bottom += dy; }
 		public float Left { get; set; }
 		public float Top { get; set; }
 		public float Right { get; set; }

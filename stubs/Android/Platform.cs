@@ -580,6 +580,7 @@ namespace Android.Text
 	{
 		public TextPaint() { }
 		public TextPaint(Android.Graphics.PaintFlags flags) : base(flags) { }
+		public TextPaint(Android.Graphics.Paint paint) : base(paint) { }
 	}
 }
 
