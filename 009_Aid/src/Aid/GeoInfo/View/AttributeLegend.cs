@@ -42,9 +42,6 @@ namespace Aid.GeoInfo.View {
         public float BarScale { get; set; } = 1.0f;
         public float BarOffset { get; set; }
 		public int BarAlpha { get; set; }
-		/// <summary>Zoom of the bar's value range (1 shows all of it) and the start of the shown part, 0 to 1.</summary>
-		public float BarScale { get; set; } = 1.0f;
-		public float BarOffset { get; set; }
 
 		/// <summary>
 		/// When null, no red pointer is drawn; when set, it is placed on the bar through the colour
