@@ -5,6 +5,7 @@ using AgriBusConnect.Stubs;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.App;
 using Xunit;
@@ -96,6 +97,146 @@ namespace AgriBusNavi.Tests
             OnMain(() => removeDialog = new RemoveAccountDialogController(host, Session));
             Submit(removeDialog, quit, Resource.Id.RemoveAccountButton);
             Assert.True(account.RemovalRequested);
+        }
+    }
+
+    /// <summary>The account, settings and deep-link screens of the app started as the launcher starts it, against the loopback account server.</summary>
+    [Collection("CloudAccount")]
+    public class AccountScreensAppTests : IDisposable
+    {
+        private readonly AccountServer Server = new AccountServer().Start();
+        private readonly HomeActivity Home;
+        private readonly AgriBusNaviApplication App;
+
+        private static void OnMain(System.Action action) => Looper.MainLooper.RunAndWait(action);
+
+        private static T WaitFor<T>(Func<T> find) where T : class
+        {
+            T found = null;
+            for (int i = 0; i < 200 && found == null; i++)
+            {
+                OnMain(() => found = find());
+                if (found == null) Thread.Sleep(50);
+            }
+            Assert.NotNull(found);
+            return found;
+        }
+
+        private static void Click(Android.Views.View view) => OnMain(() => view.PerformClick());
+
+        public AccountScreensAppTests()
+        {
+            ManagerClient.RegionUrl = Server.BaseUrl + "region";
+            if (AgriBusNaviApplication.Instance == null)
+            {
+                OnMain(() => new AgriBusNaviApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate());
+                var intent = new Intent(AgriBusNaviApplication.Instance, typeof(SplashActivity)) { Action = Intent.ActionMain };
+                intent.SetFlags(ActivityFlags.NewTask);
+                ActivityThread.Start(intent, null, -1);
+            }
+            App = AgriBusNaviApplication.Instance;
+            WaitFor(() => App.NaviService).ConnectSession.ManagerClient.BaseUrl = Server.BaseUrl;
+            App.NaviService.ConnectSession.SignOut();
+            Home = WaitFor(() => ActivityThread.Top as HomeActivity ?? (ActivityThread.Top is TutorialActivity tutorial ? Next(tutorial) : null));
+        }
+
+        /// <summary>The first start shows the tutorial: its next button leads home.</summary>
+        private static HomeActivity Next(TutorialActivity tutorial)
+        {
+            tutorial.FindViewById(Resource.Id.btn_tutorial_page_next).PerformClick();
+            return null;
+        }
+
+        public void Dispose()
+        {
+            App.NaviService.ConnectSession.SignOut();
+            OnMain(() => { foreach (var dialog in Dialog.Showing) dialog.Dismiss(); });
+            Server.Dispose();
+        }
+
+        private AccountFragment OpenAccountScreen()
+        {
+            OnMain(() => Home.StartFragment(new AccountFragment()));
+            return WaitFor(() => Home.AccountFragment?.View != null ? Home.AccountFragment : null);
+        }
+
+        private void SignInFromTheSignInScreen(string email, string password)
+        {
+            Click(Home.AccountFragment.View.FindViewById(Resource.Id.SignInAsUserBtn));
+            var signIn = WaitFor(() => ActivityThread.Top as SignInActivity);
+            OnMain(() =>
+            {
+                signIn.FindViewById(Resource.Id.SignInButtonWithEmail).PerformClick();
+                signIn.FindViewById<EditText>(Resource.Id.EmailEditText).Text = email;
+                signIn.FindViewById<EditText>(Resource.Id.PasswordEditText).Text = password;
+                signIn.FindViewById(Resource.Id.SignInWithEmailSubmitButton).PerformClick();
+            });
+            WaitFor(() => ActivityThread.Top as HomeActivity);
+        }
+
+        private string AlertShown() => WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().LastOrDefault()?.Message);
+
+        [Fact]
+        public void SignInShowsTheErrorOrTheAccountAndItsPlanThenSignsOut()
+        {
+            Server.AddAccount("farmer@field.example", "right-pass");
+            Server.AddAccount("plus@field.example", "plus-pass", "Standard");
+            var account = OpenAccountScreen();
+
+            SignInFromTheSignInScreen("farmer@field.example", "wrong-pass");
+            Assert.Contains("Incorrect username or password.", AlertShown());
+            Assert.False(App.NaviService.ConnectSession.IsSignedIn);
+            OnMain(() => { foreach (var dialog in Dialog.Showing) dialog.Dismiss(); });
+
+            SignInFromTheSignInScreen("farmer@field.example", "right-pass");
+            Assert.Contains("farmer@field.example", AlertShown());
+            Assert.True(App.NaviService.ConnectSession.IsSignedIn);
+            Click(account.View.FindViewById(Resource.Id.accountFragmentTab2));
+            OnMain(() =>
+            {
+                Assert.Equal("farmer@field.example", account.View.FindViewById<TextView>(Resource.Id.userEmail).Text);
+                Assert.Equal(PlanEnum.Free, App.NaviService.AccountManager.MyPlan);
+                Assert.Equal(ViewStates.Visible, account.View.FindViewById(Resource.Id.accountFragmentSubscriptionRL).Visibility);
+                Assert.Equal(App.GetString(Resource.String.FreePlanDisplayName), account.View.FindViewById<TextView>(Resource.Id.planTitle).Text);
+            });
+
+            OnMain(() => { foreach (var dialog in Dialog.Showing) dialog.Dismiss(); });
+            Click(account.View.FindViewById(Resource.Id.AccountFragmentSignOutButton));
+            OnMain(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().Last().GetButton((int)DialogButtonType.Positive).PerformClick());
+            WaitFor(() => App.NaviService.ConnectSession.IsSignedIn ? null : "signed out");
+
+            SignInFromTheSignInScreen("plus@field.example", "plus-pass");
+            account = OpenAccountScreen();
+            Click(account.View.FindViewById(Resource.Id.accountFragmentTab2));
+            WaitFor(() => account.View.FindViewById<TextView>(Resource.Id.planTitle).Text == "Plus" ? "Plus" : null);
+            OnMain(() => Assert.Equal(ViewStates.Visible, account.View.FindViewById(Resource.Id.accountFragmentSubscriptionRL2).Visibility));
+        }
+
+        [Fact]
+        public void DeepLinkReachesHomeAndSettingsSaveTheUnitsToTheServer()
+        {
+            var account = Server.AddAccount("farmer@field.example", "right-pass");
+            OpenAccountScreen();
+            SignInFromTheSignInScreen("farmer@field.example", "right-pass");
+
+            OnMain(() => App.StartActivity(new Intent(App, typeof(DeepLinkActivity)) { Action = Intent.ActionView, Data = Android.Net.Uri.Parse("agribusnavi://field/north") }));
+            Assert.Same(Home, WaitFor(() => ActivityThread.Top as HomeActivity));
+            WaitFor(() => App.HasFinisedStartUpSequence ? "started" : null);
+            OnMain(() => Home.StartFragment(new HomeFragment()));
+            WaitFor(() => Home.HomeFragment?.View?.FindViewById<TextView>(Resource.Id.OfflineBar).Text == "field/north" ? "shown" : null);
+
+            OnMain(() => _ = Home.StartSettingsActivity());
+            var settings = WaitFor(() => ActivityThread.Top as SettingsActivity);
+            Click(settings.FindViewById(Resource.Id.layout_settings_unit));
+            OnMain(() =>
+            {
+                var choice = Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().Last();
+                choice.ListView.PerformItemClick(null, 1, 1);
+                choice.GetButton((int)DialogButtonType.Positive).PerformClick();
+            });
+            WaitFor(() => account.SystemOfUnits == "Imperial" ? "saved" : null);
+            OnMain(() => Assert.Equal(App.GetString(Resource.String.settings_unit_imperial), settings.FindViewById<TextView>(Resource.Id.settings_unit_value).Text));
+            OnMain(() => settings.Finish());
         }
     }
 }
