@@ -107,11 +107,11 @@ namespace Aid.AgriBusConnect
                         {
                             // Heading is sent as 0 for anonymous users so the direction of travel
                             // is not revealed.
-                            if (name == NumericAttributeInfo.Heading)
+                            if (name == Aid.AgriBusNavi.Guidance.GuidanceController.HeadingInfoName)
                             {
                                 value = 0f;
                             }
-                            else if (name == NumericAttributeInfo.GyroZ)
+                            else if (name == Aid.AgriBusNavi.Guidance.GuidanceController.GyroZInfoName)
                             {
                                 // Gyroz の送信を絶対値を送るようにします（方向性は、秘匿性の為に送らない）
                                 value = Math.Abs(value);

@@ -30,12 +30,6 @@ namespace Aid.GeoInfo
                                    + "SqAverage" + TabString
                                    + "Stdev";
 
-        /// <summary>
-        /// Names of the track point attributes that the position report hides from anonymous users.
-        /// </summary>
-        public const String Heading = "Heading";
-        public const String GyroZ = "GyroZ";
-
         private Int32 _AttributeIndex;
         private String _Name;
         private String _Order;
