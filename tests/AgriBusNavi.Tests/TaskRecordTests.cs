@@ -38,7 +38,14 @@ namespace AgriBusNavi.Tests
                 // Home is up once the plan is fixed, the settings are in and the service has its Firestore session.
                 Until(() => AgriBusNaviApplication.Instance?.HomeActivity != null && AgriBusNaviApplication.Instance.HasFinisedStartUpSequence
                     && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null);
-                return AgriBusNaviApplication.Instance.HomeActivity;
+                // Another screen on top: home is opened again, as from the launcher.
+                if (!(ActivityThread.Top is HomeActivity))
+                {
+                    var application = AgriBusNaviApplication.Instance;
+                    OnMain(() => { application.StartActivity(new Intent(application, typeof(HomeActivity)).AddFlags(ActivityFlags.NewTask)); return 0; });
+                    Until(() => ActivityThread.Top is HomeActivity);
+                }
+                return (HomeActivity)ActivityThread.Top;
             }
         }
 
@@ -207,14 +214,15 @@ namespace AgriBusNavi.Tests
             Until(() => ActivityThread.Top is WorkReportActivity);
             var report = (WorkReportActivity)ActivityThread.Top;
             string Text(int id) => OnMain(() => report.FindViewById<TextView>(id).Text);
-            string Area(double squareMetres) => $"{service.NaviSettings.GetAreaValueFrom(squareMetres).ToString("N2")}{service.NaviSettings.AreaUnitText}";
+            // The report sums each record's area in the unit shown.
+            string Area(params double[] squareMetres) => $"{squareMetres.Sum(area => service.NaviSettings.GetAreaValueFrom(area)).ToString("N2")}{service.NaviSettings.AreaUnitText}";
             // The report opens on the day of the latest record once the map and that day's records are in.
             Until(() => !string.IsNullOrEmpty(Text(Resource.Id.totalWorksText)));
 
             Pick(report, 0, new DateTime(2025, 3, 10));
             Until(() => Text(Resource.Id.totalWorksText) == "2" && Text(Resource.Id.displayPeriodText) == new DateTime(2025, 3, 10).ToShortDateString());
             Assert.Equal(service.NaviSettings.GetDistanceTextFrom(8000), Text(Resource.Id.totalDistanceText));
-            Assert.Equal(Area(30000), Text(Resource.Id.totalWorkedAreaText));
+            Assert.Equal(Area(20000, 10000), Text(Resource.Id.totalWorkedAreaText));
             Assert.Equal("3h 30min", Text(Resource.Id.workTimeText));
             var ready = new MapReady();
             OnMain(() => { report.FindViewById<Android.Gms.Maps.MapView>(Resource.Id.mapview).GetMapAsync(ready); return 0; });
@@ -222,13 +230,13 @@ namespace AgriBusNavi.Tests
 
             Pick(report, 1);
             Until(() => Text(Resource.Id.totalWorksText) == "3");
-            Assert.Equal(Area(35000), Text(Resource.Id.totalWorkedAreaText));
+            Assert.Equal(Area(20000, 10000, 5000), Text(Resource.Id.totalWorkedAreaText));
             Assert.Equal("4h 30min", Text(Resource.Id.workTimeText));
 
             Pick(report, 2);
             Until(() => Text(Resource.Id.totalWorksText) == "4");
             Assert.Equal(service.NaviSettings.GetDistanceTextFrom(10000), Text(Resource.Id.totalDistanceText));
-            Assert.Equal(Area(40000), Text(Resource.Id.totalWorkedAreaText));
+            Assert.Equal(Area(20000, 10000, 5000, 5000), Text(Resource.Id.totalWorkedAreaText));
             OnMain(() => report.FindViewById(Resource.Id.showWorkReportButton).PerformClick());
             Until(() => OnMain(() => ready.Map.Polylines.Count > 0));
         }
