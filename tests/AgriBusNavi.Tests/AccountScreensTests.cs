@@ -1,3 +1,9 @@
+using Firebase.Firestore;
+using Android.Gms.Extensions;
+using AndroidX.RecyclerView.Widget;
+using Android.Gms.Maps.Model;
+using Android.Gms.Maps;
+using System.Reflection;
 using Aid.AgriBusConnect;
 using Aid.AgriBusConnect.DialogController;
 using Aid.AgriBusNavi;
@@ -152,6 +158,112 @@ namespace AgriBusNavi.Tests
             App.NaviService.ConnectSession.SignOut();
             OnMain(() => { foreach (var dialog in Dialog.Showing) dialog.Dismiss(); });
             Server.Dispose();
+        }
+
+        private static void WaitUntil(System.Func<bool> condition)
+        {
+            var until = DateTime.Now.AddSeconds(30);
+            bool met = false;
+            while (true)
+            {
+                OnMain(() => met = condition());
+                if (met) return;
+                Assert.True(DateTime.Now < until, "timed out");
+                Thread.Sleep(50);
+            }
+        }
+
+        private static void PressDialogButton(int which)
+        {
+            var dialog = (AndroidX.AppCompat.App.AlertDialog)Dialog.Showing.Last();
+            OnMain(() => dialog.GetButton(which).PerformClick());
+        }
+
+        // Fields on the map: a field drawn by its corners on the map edit screen, saved, listed, edited and deleted.
+        [Fact]
+        public async Task FieldIsDrawnOnTheMapSavedListedEditedAndDeleted()
+        {
+            var home = Home;
+            var service = AgriBusNaviApplication.Instance.NaviService;
+            MapEditFragment fragment = null;
+            OnMain(() => home.StartFragment(new MapEditFragment()));
+            WaitUntil(() => (fragment = home.MapEditFragment)?.View?.FindViewById<MapView>(Resource.Id.mapview) != null);
+            var view = fragment.View;
+            var mapView = view.FindViewById<MapView>(Resource.Id.mapview);
+            GoogleMap map = null;
+            // The map comes to the fragment on the main looper.
+            WaitUntil(() => (map = (GoogleMap)typeof(MapEditFragment).GetProperty("GoogleMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fragment)) != null);
+
+            // New field: each corner is brought under the centre pin by panning, then pinned.
+            OnMain(() => view.FindViewById(Resource.Id.mapedit_floatingactionbutton_add).PerformClick());
+            var corners = new[] { (43.0, 141.0), (43.001, 141.0), (43.001, 141.001), (43.0, 141.001) };
+            foreach (var (lat, lon) in corners)
+            {
+                OnMain(() =>
+                {
+                    map.MoveCamera(CameraUpdateFactory.NewLatLng(new LatLng(lat, lon)));
+                    home.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 0, 0, 0));
+                    view.FindViewById(Resource.Id.mapedit_floatingactionbutton_addpin).PerformClick();
+                });
+            }
+            int pins = 0;
+            OnMain(() => pins = map.Markers.Count(m => m.Visible && m.Title == null));
+            Assert.Equal(4, pins - 1);
+            OnMain(() =>
+            {
+                view.FindViewById<EditText>(Resource.Id.mapedit_group_bar_edit_panel_fieldname).Text = "北の畑";
+                view.FindViewById(Resource.Id.mapedit_group_bar_edit_editfinish_button_add).PerformClick();
+            });
+            PressDialogButton(-1);
+
+            // Saved to Firestore under this session, listed, drawn as a polygon with its name pin.
+            WaitUntil(() => service.FirestoreService.CachedFieldItemDocuments.Any(d => d.Props.Name == "北の畑"));
+            var documents = service.FirestoreService.CachedFieldItemDocuments.First(d => d.Props.Name == "北の畑");
+            var stored = (DocumentSnapshot)await FirebaseFirestore.Instance.Document(documents.Props.DocumentPath).Get();
+            Assert.True(stored.Exists());
+            WaitUntil(() => map.Polygons.Any(p => p.Points.Count == 4) && map.Markers.Any(m => m.Title == "北の畑"));
+            var recycler = view.FindViewById<RecyclerView>(Resource.Id.mapedit_RecyclerView);
+            List<string> names = null;
+            OnMain(() => names = Enumerable.Range(0, recycler.ChildCount).Select(i => recycler.GetChildAt(i).FindViewById<TextView>(Resource.Id.tvFieldName).Text).ToList());
+            Assert.Contains("北の畑", names);
+            Assert.True(System.Math.Abs(documents.Props.Area) > 8000);
+
+            // Edit: the corner's marker is tapped, the map panned so the corner moves, and the move fixed.
+            OnMain(() => recycler.GetChildAt(0).FindViewById(Resource.Id.rlEdit).PerformClick());
+            WaitUntil(() => map.Markers.Count(m => m.Title == null) >= 4);
+            var metrics = mapView.Resources.DisplayMetrics;
+            float centreX = metrics.WidthPixels / 2f, centreY = metrics.HeightPixels / 2f;
+            OnMain(() =>
+            {
+                map.MoveCamera(CameraUpdateFactory.NewLatLng(new LatLng(43.001, 141.001)));
+                mapView.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, centreX, centreY, 0));
+                mapView.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, centreX, centreY, 0));
+            });
+            Assert.Equal(MapEditFragment.EditingModeEnum.MovePoint, fragment.EditingMode);
+            OnMain(() =>
+            {
+                map.MoveCamera(CameraUpdateFactory.NewLatLng(new LatLng(43.002, 141.002)));
+                home.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, centreX, centreY, 0));
+                view.FindViewById(Resource.Id.mapedit_group_bar_edit_movemode_button_add).PerformClick();
+                view.FindViewById(Resource.Id.mapedit_group_bar_edit_editfinish_button_add).PerformClick();
+            });
+            PressDialogButton(-1);
+            var geoPath = documents.Props.GeoReference;
+            var until = DateTime.Now.AddSeconds(30);
+            while (!(await service.FirestoreService.GetDocumentByDocumentPath<FieldItemGeoDocument>(geoPath)).GeoPoints.Any(p => System.Math.Abs(p.Lat - 43.002) < 1e-9 && System.Math.Abs(p.Lon - 141.002) < 1e-9))
+            {
+                Assert.True(DateTime.Now < until, "the moved corner never reached Firestore");
+                await Task.Delay(50);
+            }
+
+            // Delete: the field leaves Firestore, the list and the map.
+            OnMain(() => recycler.GetChildAt(0).FindViewById(Resource.Id.rlEdit).PerformClick());
+            OnMain(() => view.FindViewById(Resource.Id.mapedit_group_bar_edit_panel_field_delete_buttton).PerformClick());
+            PressDialogButton(-1);
+            WaitUntil(() => !service.FirestoreService.CachedFieldItemDocuments.Any(d => d.Props.Name == "北の畑"));
+            Assert.False(((DocumentSnapshot)await FirebaseFirestore.Instance.Document(documents.Props.DocumentPath).Get()).Exists());
+            WaitUntil(() => !map.Polygons.Any(p => p.Visible && p.Points.Count == 4));
+            OnMain(() => home.StartFragment(new HomeFragment()));
         }
 
         private AccountFragment OpenAccountScreen()

@@ -1,16 +1,8 @@
 using System.Buffers.Binary;
-using System.Reflection;
 using System.Text;
 using Aid.AgriBusNavi;
-using Android.Gms.Maps;
-using Android.Gms.Maps.Model;
-using Android.Views;
-using Android.Widget;
-using AndroidX.RecyclerView.Widget;
 using Aid.GeoInfo;
 using Aid.GeoInfo.ArcShape;
-using Android.Gms.Extensions;
-using Firebase.Firestore;
 using Xunit;
 
 namespace AgriBusNavi.Tests
@@ -177,129 +169,6 @@ namespace AgriBusNavi.Tests
             Assert.Equal(500015.5, points[9].X, 3);
             Assert.Equal(4760000.5, points[10].Y, 3);
             Assert.True(points[5].Y > 4760059.5);
-        }
-
-        private static void OnMain(System.Action action) => Android.OS.Looper.MainLooper.RunAndWait(action);
-
-        private static T OnMain<T>(System.Func<T> function)
-        {
-            T result = default;
-            Android.OS.Looper.MainLooper.RunAndWait(() => { result = function(); });
-            return result;
-        }
-
-        private static void WaitFor(System.Func<bool> condition)
-        {
-            var until = DateTime.Now.AddSeconds(30);
-            while (!OnMain(condition))
-            {
-                Assert.True(DateTime.Now < until, "timed out");
-                Thread.Sleep(50);
-            }
-        }
-
-        /// <summary>The home screen as the launcher brings it up past the tutorial, with the service running.</summary>
-        private static HomeActivity StartHome()
-        {
-            if (AgriBusNaviApplication.Instance == null)
-            {
-                OnMain(() => new AgriBusNaviApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate());
-            }
-            var application = AgriBusNaviApplication.Instance;
-            application.GetSharedPreferences("com.galridor.AgriBusNavi_on_boarding", Android.Content.FileCreationMode.Private).Edit().PutInt("shownpageoftutrialpage", 1).Commit();
-            if (application.HomeActivity == null)
-            {
-                application.StartActivity(new Android.Content.Intent(application, typeof(HomeActivity)));
-            }
-            WaitFor(() => application.HomeActivity != null && application.NaviService?.FirestoreService?.CurrentSessionId != null);
-            return application.HomeActivity;
-        }
-
-        private static void PressDialogButton(int which)
-        {
-            var dialog = (AndroidX.AppCompat.App.AlertDialog)Android.App.Dialog.Showing.Last();
-            OnMain(() => dialog.GetButton(which).PerformClick());
-        }
-
-        [Fact]
-        public async Task FieldIsDrawnOnTheMapSavedListedEditedAndDeleted()
-        {
-            var home = StartHome();
-            var service = AgriBusNaviApplication.Instance.NaviService;
-            MapEditFragment fragment = null;
-            OnMain(() => home.StartFragment(new MapEditFragment()));
-            WaitFor(() => (fragment = home.MapEditFragment)?.View?.FindViewById<MapView>(Resource.Id.mapview) != null);
-            var view = fragment.View;
-            var mapView = view.FindViewById<MapView>(Resource.Id.mapview);
-            GoogleMap map = null;
-            // The map comes to the fragment on the main looper.
-            WaitFor(() => (map = (GoogleMap)typeof(MapEditFragment).GetProperty("GoogleMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fragment)) != null);
-
-            // New field: each corner is brought under the centre pin by panning, then pinned.
-            OnMain(() => view.FindViewById(Resource.Id.mapedit_floatingactionbutton_add).PerformClick());
-            var corners = new[] { (43.0, 141.0), (43.001, 141.0), (43.001, 141.001), (43.0, 141.001) };
-            foreach (var (lat, lon) in corners)
-            {
-                OnMain(() =>
-                {
-                    map.MoveCamera(CameraUpdateFactory.NewLatLng(new LatLng(lat, lon)));
-                    home.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 0, 0, 0));
-                    view.FindViewById(Resource.Id.mapedit_floatingactionbutton_addpin).PerformClick();
-                });
-            }
-            Assert.Equal(4, OnMain(() => map.Markers.Count(m => m.Visible && m.Title == null)) - 1);
-            OnMain(() =>
-            {
-                view.FindViewById<EditText>(Resource.Id.mapedit_group_bar_edit_panel_fieldname).Text = "北の畑";
-                view.FindViewById(Resource.Id.mapedit_group_bar_edit_editfinish_button_add).PerformClick();
-            });
-            PressDialogButton(-1);
-
-            // Saved to Firestore under this session, listed, drawn as a polygon with its name pin.
-            WaitFor(() => service.FirestoreService.CachedFieldItemDocuments.Any(d => d.Props.Name == "北の畑"));
-            var documents = service.FirestoreService.CachedFieldItemDocuments.First(d => d.Props.Name == "北の畑");
-            var stored = (DocumentSnapshot)await FirebaseFirestore.Instance.Document(documents.Props.DocumentPath).Get();
-            Assert.True(stored.Exists());
-            WaitFor(() => map.Polygons.Any(p => p.Points.Count == 4) && map.Markers.Any(m => m.Title == "北の畑"));
-            var recycler = view.FindViewById<RecyclerView>(Resource.Id.mapedit_RecyclerView);
-            Assert.Contains("北の畑", OnMain(() => Enumerable.Range(0, recycler.ChildCount).Select(i => recycler.GetChildAt(i).FindViewById<TextView>(Resource.Id.tvFieldName).Text).ToList()));
-            Assert.True(System.Math.Abs(documents.Props.Area) > 8000);
-
-            // Edit: the corner's marker is tapped, the map panned so the corner moves, and the move fixed.
-            OnMain(() => recycler.GetChildAt(0).FindViewById(Resource.Id.rlEdit).PerformClick());
-            WaitFor(() => map.Markers.Count(m => m.Title == null) >= 4);
-            var metrics = mapView.Resources.DisplayMetrics;
-            float centreX = metrics.WidthPixels / 2f, centreY = metrics.HeightPixels / 2f;
-            OnMain(() =>
-            {
-                map.MoveCamera(CameraUpdateFactory.NewLatLng(new LatLng(43.001, 141.001)));
-                mapView.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, centreX, centreY, 0));
-                mapView.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, centreX, centreY, 0));
-            });
-            Assert.Equal(MapEditFragment.EditingModeEnum.MovePoint, fragment.EditingMode);
-            OnMain(() =>
-            {
-                map.MoveCamera(CameraUpdateFactory.NewLatLng(new LatLng(43.002, 141.002)));
-                home.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, centreX, centreY, 0));
-                view.FindViewById(Resource.Id.mapedit_group_bar_edit_movemode_button_add).PerformClick();
-                view.FindViewById(Resource.Id.mapedit_group_bar_edit_editfinish_button_add).PerformClick();
-            });
-            PressDialogButton(-1);
-            var geoPath = documents.Props.GeoReference;
-            var until = DateTime.Now.AddSeconds(30);
-            while (!(await service.FirestoreService.GetDocumentByDocumentPath<FieldItemGeoDocument>(geoPath)).GeoPoints.Any(p => System.Math.Abs(p.Lat - 43.002) < 1e-9 && System.Math.Abs(p.Lon - 141.002) < 1e-9))
-            {
-                Assert.True(DateTime.Now < until, "the moved corner never reached Firestore");
-                await Task.Delay(50);
-            }
-
-            // Delete: the field leaves Firestore, the list and the map.
-            OnMain(() => recycler.GetChildAt(0).FindViewById(Resource.Id.rlEdit).PerformClick());
-            OnMain(() => view.FindViewById(Resource.Id.mapedit_group_bar_edit_panel_field_delete_buttton).PerformClick());
-            PressDialogButton(-1);
-            WaitFor(() => !service.FirestoreService.CachedFieldItemDocuments.Any(d => d.Props.Name == "北の畑"));
-            Assert.False(((DocumentSnapshot)await FirebaseFirestore.Instance.Document(documents.Props.DocumentPath).Get()).Exists());
-            WaitFor(() => !map.Polygons.Any(p => p.Visible && p.Points.Count == 4));
         }
     }
 }
