@@ -274,6 +274,7 @@ namespace Java.Lang
 	{
 		public RuntimeException() { }
 		public RuntimeException(string message) : base(message) { }
+		public RuntimeException(string message, System.Exception inner) : base(message, inner) { }
 	}
 
 	public class IllegalStateException : RuntimeException

@@ -488,7 +488,7 @@ namespace Android.Views
 	public class InflateException : Java.Lang.RuntimeException
 	{
 		public InflateException(string message) : base(message) { }
-		public InflateException(string message, System.Exception inner) : base(message) { }
+		public InflateException(string message, System.Exception inner) : base(message, inner) { }
 	}
 
 	public class Window : Java.Lang.Object
