@@ -14,7 +14,8 @@ namespace Aid.AgriBusConnect
 {
     /// <summary>
     /// Stored or compared as integers, so keep the existing numeric values and append new plans at
-    /// the end.
+    /// the end. The plans that HigherPlan ranks (the store's and the account's) come last, in rising
+    /// order.
     /// </summary>
     public enum PlanEnum
     {
@@ -27,9 +28,6 @@ namespace Aid.AgriBusConnect
         FreeWithAd,
         StandardWithAd,
         Premium,
-        Advanced,
-        Professional,
-        Developer,
         None,
         Normal,
         FreeNoRegist,
@@ -51,9 +49,6 @@ namespace Aid.AgriBusConnect
         Single,
         SIGMA,
         SIGMA_TRIAL,
-        RemovedAd,
-        ProfessionalPlan,
-        PlusPlan,
         PlanS,
         PlanM,
         Paid,
@@ -64,6 +59,12 @@ namespace Aid.AgriBusConnect
         Enterprise,
         CsBasic,
         Bronze,
-        Admin
+        Admin,
+        RemovedAd,
+        PlusPlan,
+        ProfessionalPlan,
+        Advanced,
+        Professional,
+        Developer
     }
 }
