@@ -266,6 +266,35 @@ namespace AgriBusNavi.Tests
             OnMain(() => home.StartFragment(new HomeFragment()));
         }
 
+        // Fields on the map: a shapefile set picked on the import screen becomes fields named from the chosen attribute.
+        [Fact]
+        public void ShapefilePickedOnTheImportScreenBecomesNamedFields()
+        {
+            string shp = FieldsOnMapTests.WriteShapefileSet(FieldsOnMapTests.JgdZone9Prj, ("南", new[] { new[] { (1000.0, 2000.0), (1000.0, 2100.0), (1100.0, 2100.0), (1100.0, 2000.0) } }));
+            var added = new List<Aid.AgriBusNavi.GeoInfoItem>();
+            App.NaviService.StorageManager.FieldItemHandler.List.Added += (s, e) => added.Add(e.Item);
+            OnMain(() => Home.StartActivity(new Intent(Home, typeof(Aid.AgriBusNavi.Home.ImportFileActivity))));
+            var import = WaitFor(() => ActivityThread.Top as Aid.AgriBusNavi.Home.ImportFileActivity);
+            string completed = null;
+            import.ExternalFileHandler.Completed += (s, e) => completed = e.Message;
+
+            Task.Run(() => import.ExternalFileHandler.ImportFile(import, Android.Net.Uri.Parse("file://" + shp))).Wait();
+            // The attribute dialog: the NAME field is picked, then OK.
+            var dialog = WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().LastOrDefault(d => d.ListView != null));
+            OnMain(() =>
+            {
+                dialog.ListView.PerformItemClick(null, 1, 1);
+                dialog.GetButton(-1).PerformClick();
+            });
+
+            WaitUntil(() => completed != null);
+            var field = Assert.Single(added);
+            Assert.Equal("南", field.Module.Name);
+            Assert.Equal(36.0 + 2000 / 110_950.0, field.Module.Shape[0].LatLonPoint.Lat, 3);
+            Assert.Equal(139.8333333 + 1000 / 90_160.0, field.Module.Shape[0].LatLonPoint.Lon, 3);
+            OnMain(() => { foreach (var shown in Dialog.Showing) shown.Dismiss(); import.Finish(); });
+        }
+
         private AccountFragment OpenAccountScreen()
         {
             OnMain(() => Home.StartFragment(new AccountFragment()));
