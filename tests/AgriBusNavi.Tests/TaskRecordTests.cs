@@ -38,14 +38,16 @@ namespace AgriBusNavi.Tests
                 // Home is up once the plan is fixed, the settings are in and the service has its Firestore session.
                 Until(() => AgriBusNaviApplication.Instance?.HomeActivity != null && AgriBusNaviApplication.Instance.HasFinisedStartUpSequence
                     && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null);
-                // Another screen on top: home is opened again, as from the launcher.
-                if (!(ActivityThread.Top is HomeActivity))
+                // Screens and dialogs left open above home are closed, as with the back button.
+                var home = AgriBusNaviApplication.Instance.HomeActivity;
+                OnMain(() => { foreach (var dialog in Dialog.Showing) dialog.Dismiss(); return 0; });
+                while (ActivityThread.Activities.Contains(home) && ActivityThread.Top != home)
                 {
-                    var application = AgriBusNaviApplication.Instance;
-                    OnMain(() => { application.StartActivity(new Intent(application, typeof(HomeActivity)).AddFlags(ActivityFlags.NewTask)); return 0; });
-                    Until(() => ActivityThread.Top is HomeActivity);
+                    var top = ActivityThread.Top;
+                    OnMain(() => { top.Finish(); return 0; });
+                    Until(() => ActivityThread.Top != top);
                 }
-                return (HomeActivity)ActivityThread.Top;
+                return home;
             }
         }
 
@@ -239,6 +241,7 @@ namespace AgriBusNavi.Tests
             Assert.Equal(Area(20000, 10000, 5000, 5000), Text(Resource.Id.totalWorkedAreaText));
             OnMain(() => report.FindViewById(Resource.Id.showWorkReportButton).PerformClick());
             Until(() => OnMain(() => ready.Map.Polylines.Count > 0));
+            OnMain(() => { report.Finish(); return 0; });
         }
     }
 }
