@@ -107,70 +107,26 @@ namespace AgriBusNavi.Tests
     }
 
     /// <summary>The account, settings and deep-link screens of the app started as the launcher starts it, against the loopback account server.</summary>
-    [Collection("CloudAccount")]
-    public class AccountScreensAppTests : IDisposable
+    [Collection("App")]
+    public class AccountScreensAppTests
     {
-        private readonly AccountServer Server = new AccountServer().Start();
+        private readonly AccountServer Server;
         private readonly HomeActivity Home;
         private readonly AgriBusNaviApplication App;
 
-        private static void OnMain(System.Action action) => Looper.MainLooper.RunAndWait(action);
+        private static void OnMain(System.Action action) => AppFixture.OnMain(action);
 
-        private static T WaitFor<T>(Func<T> find) where T : class
-        {
-            T found = null;
-            for (int i = 0; i < 200 && found == null; i++)
-            {
-                OnMain(() => found = find());
-                if (found == null) Thread.Sleep(50);
-            }
-            Assert.NotNull(found);
-            return found;
-        }
+        private static T WaitFor<T>(Func<T> find) where T : class => AppFixture.WaitFor(find);
+
+        private static void WaitUntil(System.Func<bool> condition) => AppFixture.WaitUntil(condition);
 
         private static void Click(Android.Views.View view) => OnMain(() => view.PerformClick());
 
-        public AccountScreensAppTests()
+        public AccountScreensAppTests(AppFixture app)
         {
-            ManagerClient.RegionUrl = Server.BaseUrl + "region";
-            if (AgriBusNaviApplication.Instance == null)
-            {
-                OnMain(() => new AgriBusNaviApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate());
-                var intent = new Intent(AgriBusNaviApplication.Instance, typeof(SplashActivity)) { Action = Intent.ActionMain };
-                intent.SetFlags(ActivityFlags.NewTask);
-                ActivityThread.Start(intent, null, -1);
-            }
-            App = AgriBusNaviApplication.Instance;
-            WaitFor(() => App.NaviService).ConnectSession.ManagerClient.BaseUrl = Server.BaseUrl;
-            App.NaviService.ConnectSession.SignOut();
-            Home = WaitFor(() => ActivityThread.Top as HomeActivity ?? (ActivityThread.Top is TutorialActivity tutorial ? Next(tutorial) : null));
-        }
-
-        /// <summary>The first start shows the tutorial: its next button leads home.</summary>
-        private static HomeActivity Next(TutorialActivity tutorial)
-        {
-            tutorial.FindViewById(Resource.Id.btn_tutorial_page_next).PerformClick();
-            return null;
-        }
-
-        public void Dispose()
-        {
-            App.NaviService.ConnectSession.SignOut();
-            OnMain(() => { foreach (var dialog in Dialog.Showing) dialog.Dismiss(); });
-            Server.Dispose();
-        }
-
-        private static void WaitUntil(System.Func<bool> condition)
-        {
-            var until = DateTime.Now.AddSeconds(30);
-            bool met = false;
-            while (true)
-            {
-                OnMain(() => met = condition());
-                if (met) return;
-                Assert.True(DateTime.Now < until, "timed out");
-                Thread.Sleep(50);
-            }
+            Server = app.Server;
+            Home = app.Home();
+            App = app.App;
         }
 
         private static void PressDialogButton(int which)
@@ -356,9 +312,9 @@ namespace AgriBusNavi.Tests
         [Fact]
         public void DeepLinkReachesHomeAndSettingsSaveTheUnitsToTheServer()
         {
-            var account = Server.AddAccount("farmer@field.example", "right-pass");
+            var account = Server.AddAccount("units@field.example", "right-pass");
             OpenAccountScreen();
-            SignInFromTheSignInScreen("farmer@field.example", "right-pass");
+            SignInFromTheSignInScreen("units@field.example", "right-pass");
 
             OnMain(() => App.StartActivity(new Intent(App, typeof(DeepLinkActivity)) { Action = Intent.ActionView, Data = Android.Net.Uri.Parse("agribusnavi://field/north") }));
             Assert.Same(Home, WaitFor(() => ActivityThread.Top as HomeActivity));

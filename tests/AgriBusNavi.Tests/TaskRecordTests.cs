@@ -15,58 +15,19 @@ using GeoPoint = Aid.GeoInfo.GeoPoint;
 
 namespace AgriBusNavi.Tests
 {
+    [Collection("App")]
     public class TaskRecordTests
     {
-        private static readonly object StartLock = new object();
+        private readonly HomeActivity _home;
 
-        /// <summary>
-        /// Starts the app as the launcher does and waits for its home screen and Firestore session.
-        /// </summary>
-        private static HomeActivity Home()
+        public TaskRecordTests(AppFixture app)
         {
-            lock (StartLock)
-            {
-                if (AgriBusNaviApplication.Instance?.HomeActivity == null)
-                {
-                    var application = new AgriBusNaviApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
-                    Looper.MainLooper.RunAndWait(application.OnCreate);
-                    var intent = new Intent(application, typeof(SplashActivity)) { Action = Intent.ActionMain };
-                    intent.AddCategory(Intent.CategoryLauncher);
-                    intent.SetFlags(ActivityFlags.NewTask);
-                    ActivityThread.Start(intent, null, -1);
-                }
-                // Home is up once the plan is fixed, the settings are in and the service has its Firestore session.
-                Until(() => AgriBusNaviApplication.Instance?.HomeActivity != null && AgriBusNaviApplication.Instance.HasFinisedStartUpSequence
-                    && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null);
-                // Screens and dialogs left open above home are closed, as with the back button.
-                var home = AgriBusNaviApplication.Instance.HomeActivity;
-                OnMain(() => { foreach (var dialog in Dialog.Showing) dialog.Dismiss(); return 0; });
-                while (ActivityThread.Activities.Contains(home) && ActivityThread.Top != home)
-                {
-                    var top = ActivityThread.Top;
-                    OnMain(() => { top.Finish(); return 0; });
-                    Until(() => ActivityThread.Top != top);
-                }
-                return home;
-            }
+            _home = app.Home();
         }
 
-        private static void Until(Func<bool> condition)
-        {
-            var end = DateTime.Now.AddSeconds(20);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Thread.Sleep(50);
-            }
-        }
+        private static void Until(Func<bool> condition) => AppFixture.WaitUntil(condition);
 
-        private static T OnMain<T>(Func<T> func)
-        {
-            T result = default;
-            Looper.MainLooper.RunAndWait(() => result = func());
-            return result;
-        }
+        private static T OnMain<T>(Func<T> func) => AppFixture.OnMain(func);
 
         /// <summary>
         /// A task record as the cloud keeps it for a session: its props, its track and its task group.
@@ -131,7 +92,7 @@ namespace AgriBusNavi.Tests
         [Fact]
         public async Task TaskRecordsAreListedDeletedAndExported()
         {
-            var home = Home();
+            var home = _home;
             var service = AgriBusNaviService.Instance;
             var session = service.FirestoreService.CurrentSessionId;
             var now = DateTime.Now;
@@ -161,7 +122,7 @@ namespace AgriBusNavi.Tests
         [Fact]
         public async Task RecordsOlderThanTheFreePlansRetentionAreNotListed()
         {
-            var home = Home();
+            var home = _home;
             var service = AgriBusNaviService.Instance;
             Assert.Equal(PlanEnum.Free, service.AccountManager.MyPlan);
             var session = service.FirestoreService.CurrentSessionId;
@@ -204,7 +165,7 @@ namespace AgriBusNavi.Tests
         [Fact]
         public async Task WorkReportTotalsTheRecordsOfADayAWeekAndAMonth()
         {
-            var home = Home();
+            var home = _home;
             var service = AgriBusNaviService.Instance;
             var session = service.FirestoreService.CurrentSessionId;
             await Record(session, "a", new DateTime(2025, 3, 10, 8, 0, 0), TimeSpan.FromHours(2), 20000, 5000);

@@ -1,0 +1,104 @@
+using Aid.AgriBusConnect;
+using Aid.AgriBusNavi;
+using AgriBusConnect.Stubs;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Xunit;
+
+namespace AgriBusNavi.Tests
+{
+    /// <summary>The tests that run the whole app: they share its one instance.</summary>
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+
+    /// <summary>
+    /// The one app instance of the test process, started as the launcher starts it, against the
+    /// loopback account server.
+    /// </summary>
+    public class AppFixture : IDisposable
+    {
+        public readonly AccountServer Server = new AccountServer().Start();
+
+        public AgriBusNaviApplication App => AgriBusNaviApplication.Instance;
+
+        public AppFixture()
+        {
+            ManagerClient.RegionUrl = Server.BaseUrl + "region";
+            if (AgriBusNaviApplication.Instance == null)
+            {
+                OnMain(() => new AgriBusNaviApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate());
+                var intent = new Intent(AgriBusNaviApplication.Instance, typeof(SplashActivity)) { Action = Intent.ActionMain };
+                intent.AddCategory(Intent.CategoryLauncher);
+                intent.SetFlags(ActivityFlags.NewTask);
+                ActivityThread.Start(intent, null, -1);
+            }
+            WaitFor(() => App.NaviService).ConnectSession.ManagerClient.BaseUrl = Server.BaseUrl;
+        }
+
+        /// <summary>The tests after these find the app signed out.</summary>
+        public void Dispose()
+        {
+            App.NaviService.ConnectSession.SignOut();
+            Server.Dispose();
+        }
+
+        /// <summary>
+        /// The home screen once the start is done (the tutorial's pages passed on the first start),
+        /// signed out, with every screen above it finished and every dialog dismissed, as with the
+        /// back button.
+        /// </summary>
+        public HomeActivity Home()
+        {
+            ManagerClient.RegionUrl = Server.BaseUrl + "region";
+            App.NaviService.ConnectSession.ManagerClient.BaseUrl = Server.BaseUrl;
+            App.NaviService.ConnectSession.SignOut();
+            var home = WaitFor(() => ActivityThread.Top is TutorialActivity tutorial ? Next(tutorial) : ActivityThread.Top is SplashActivity ? null : App.HomeActivity);
+            WaitUntil(() => App.HasFinisedStartUpSequence && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null);
+            OnMain(() => { foreach (var dialog in Dialog.Showing.ToList()) dialog.Dismiss(); });
+            while (ActivityThread.Activities.Contains(home) && ActivityThread.Top != home)
+            {
+                var top = ActivityThread.Top;
+                OnMain(() => top.Finish());
+                WaitUntil(() => ActivityThread.Top != top);
+            }
+            return home;
+        }
+
+        /// <summary>The first start shows the tutorial: its next button leads home.</summary>
+        private static HomeActivity Next(TutorialActivity tutorial)
+        {
+            tutorial.FindViewById(Resource.Id.btn_tutorial_page_next).PerformClick();
+            return null;
+        }
+
+        public static void OnMain(System.Action action) => Looper.MainLooper.RunAndWait(action);
+
+        public static T OnMain<T>(Func<T> func)
+        {
+            T result = default;
+            Looper.MainLooper.RunAndWait(() => result = func());
+            return result;
+        }
+
+        /// <summary>Waits on the main looper for what <paramref name="find"/> finds.</summary>
+        public static T WaitFor<T>(Func<T> find) where T : class
+        {
+            T found = null;
+            WaitUntil(() => (found = find()) != null);
+            return found;
+        }
+
+        public static void WaitUntil(Func<bool> condition)
+        {
+            var until = DateTime.Now.AddSeconds(30);
+            while (!OnMain(condition))
+            {
+                Assert.True(DateTime.Now < until, "timed out");
+                Thread.Sleep(50);
+            }
+        }
+    }
+}
