@@ -819,6 +819,20 @@ namespace Aid.AgriBusNavi
         }
 
         /// <summary>
+        /// Starts the U-turn onto the next line on the given side, from the reference point the
+        /// auto-steer steers by.
+        /// </summary>
+        private void GuidanceStartTurn(TurnDirectionEnum turnDirection)
+        {
+            Aid.AgriBusNavi.Guidance.AutoDriveModule autoDriveModule = NaviService.GuidanceController.AutoDriveModule;
+            // The cross-track error counts to the right of travel; as a vector it runs from the
+            // line to the reference point.
+            double travelHeading = autoDriveModule.RefLineHeading + (autoDriveModule.Quadrant == 2 ? 180 : 0);
+            var crossTrackErrorV = Aid.Geometry.Matrix3.RotateAroundAxisZ(travelHeading * Calc.DegreeToRadian) * new Aid.Geometry.Vector3(autoDriveModule.CrossTrackErrorActual, 0, 0);
+            NaviService.TurnGuidanceController.StartTurnGuidance(turnDirection, autoDriveModule.EstimatedRefPoint, autoDriveModule.MobileStatus.Velocity.L, autoDriveModule.RefLineHeading, autoDriveModule.Quadrant, crossTrackErrorV);
+        }
+
+        /// <summary>
         /// 横ずれトリムボタン1回で動かす距離 [m]
         /// </summary>
         private const double SideTrimStep = 0.05;
@@ -966,7 +980,9 @@ namespace Aid.AgriBusNavi
             AdjustOverwrapBalanceHandler = CreateImageButtonHandler(Resource.Drawable.icon_show_chart, Resource.Drawable.icon_show_chart, Resource.Drawable.icon_show_chart, Resource.Drawable.icon_show_chart);
             AdjustOverwrapBalanceHandler.Click += (sender, e) => ShowAdjustOverwrapBalanceDialog();
             TurnLeftButtonHandler = CreateImageButtonHandler(Resource.Drawable.img_turning_left, Resource.Drawable.img_turning_left, Resource.Drawable.img_turning_left, Resource.Drawable.img_turning_left);
+            TurnLeftButtonHandler.Click += (sender, e) => GuidanceStartTurn(TurnDirectionEnum.Left);
             TurnRightButtonHandler = CreateImageButtonHandler(Resource.Drawable.img_turning_right, Resource.Drawable.img_turning_right, Resource.Drawable.img_turning_right, Resource.Drawable.img_turning_right);
+            TurnRightButtonHandler.Click += (sender, e) => GuidanceStartTurn(TurnDirectionEnum.Right);
 
             ImageButtonHandler[] slots =
             {
