@@ -1,5 +1,5 @@
 // Stand-in for a GNSS device (receiver with its controller) that the app reaches over TCP. It
-// listens on loopback only, sends the bytes it is given (binary frames, UBX, NMEA) to the
+// listens on loopback only, or connects to the app where the app listens (ConnectTo), sends the bytes it is given (binary frames, UBX, NMEA) to the
 // connected app, keeps every byte the app sends (commands, RTCM corrections), and answers each
 // binary command or request frame with an ack frame, unless its message type is in
 // UnansweredMessageTypes. It makes no data of its own.
@@ -42,10 +42,30 @@ namespace Stubs.Servers
         {
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
-            Task.Run(AcceptAsync);
+            Task.Run(() => ServeAsync(null));
         }
 
         public Task WaitConnectedAsync() => _connected.Task;
+
+        /// <summary>
+        /// Connects to the app where the app is the server, as a device set to send to a TCP port
+        /// does; false while nothing listens there.
+        /// </summary>
+        public bool ConnectTo(string host, int port)
+        {
+            var client = new TcpClient();
+            try
+            {
+                client.Connect(host, port);
+            }
+            catch (SocketException)
+            {
+                client.Dispose();
+                return false;
+            }
+            Task.Run(() => ServeAsync(client));
+            return true;
+        }
 
         /// <summary>All bytes the app has sent so far.</summary>
         public byte[] ReceivedBytes
@@ -63,11 +83,11 @@ namespace Stubs.Servers
             }
         }
 
-        private async Task AcceptAsync()
+        private async Task ServeAsync(TcpClient client)
         {
             try
             {
-                var client = await _listener.AcceptTcpClientAsync(_stop.Token);
+                client ??= await _listener.AcceptTcpClientAsync(_stop.Token);
                 _stream = client.GetStream();
                 _connected.TrySetResult(true);
                 var buffer = new byte[1024];

@@ -4,6 +4,9 @@ using AgriBusConnect.Stubs;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Stubs.Servers;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace AgriBusNavi.Tests
@@ -41,6 +44,7 @@ namespace AgriBusNavi.Tests
         /// <summary>The tests after these find the app signed out.</summary>
         public void Dispose()
         {
+            PutBackGnssSource();
             App.NaviService.ConnectSession.SignOut();
             Server.Dispose();
         }
@@ -55,6 +59,7 @@ namespace AgriBusNavi.Tests
             ManagerClient.RegionUrl = Server.BaseUrl + "region";
             App.NaviService.ConnectSession.ManagerClient.BaseUrl = Server.BaseUrl;
             App.NaviService.ConnectSession.SignOut();
+            PutBackGnssSource();
             var home = WaitFor(() => ActivityThread.Top is TutorialActivity tutorial ? Next(tutorial) : ActivityThread.Top is SplashActivity ? null : App.HomeActivity);
             WaitUntil(() => App.HasFinisedStartUpSequence && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null);
             OnMain(() => { foreach (var dialog in Dialog.Showing.ToList()) dialog.Dismiss(); });
@@ -65,6 +70,62 @@ namespace AgriBusNavi.Tests
                 WaitUntil(() => ActivityThread.Top != top);
             }
             return home;
+        }
+
+        /// <summary>
+        /// The guidance screen, reached from home as a user reaches it: the start-guidance button,
+        /// then the before-start screen's start button. Home() finishes it again.
+        /// </summary>
+        public NaviFormActivity GuidanceScreen()
+        {
+            var home = Home();
+            OnMain(() => home.FindViewById(Resource.Id.StartNaviFormActivityBtn).PerformClick());
+            var beforeStart = WaitFor(() => ActivityThread.Top as BeforeStartNaviFormActivity);
+            OnMain(() => beforeStart.FindViewById(Resource.Id.StartNaviFormButton).PerformClick());
+            return WaitFor(() => ActivityThread.Top as NaviFormActivity);
+        }
+
+        /// <summary>
+        /// The GNSS source set to TCP, as the home screen's source dialog sets it: the app listens on
+        /// a port of this machine (the service's TCP server), and the device stand-in connects to it.
+        /// Home() and Dispose put the source back.
+        /// </summary>
+        public AgriBusDevice UseTcpDevice(GnssDeviceServer server)
+        {
+            var service = App.NaviService;
+            var gnss = service.NaviSettings.CurrentGnssSetting;
+            var (source, host, port) = (gnss.GnssSource, gnss.TcpHost, gnss.TcpPortNum);
+            _undoTcpDevice ??= () =>
+            {
+                gnss.GnssSource = source;
+                gnss.TcpHost = host;
+                gnss.TcpPortNum = port;
+                service.StopTcpServer();
+            };
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            gnss.TcpPortNum = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            gnss.TcpHost = "localhost";
+            gnss.GnssSource = GnssSourceEnum.TcpServer;
+            service.StartTcpServer();
+            var until = DateTime.Now.AddSeconds(30);
+            while (!server.ConnectTo("localhost", gnss.TcpPortNum))
+            {
+                Assert.True(DateTime.Now < until, "the service's TCP server did not start");
+                Thread.Sleep(100);
+            }
+            Assert.True(server.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
+            WaitUntil(() => service.TcpServerRunning);
+            return service.AgriBusDevice;
+        }
+
+        private System.Action _undoTcpDevice;
+
+        private void PutBackGnssSource()
+        {
+            _undoTcpDevice?.Invoke();
+            _undoTcpDevice = null;
         }
 
         /// <summary>The first start shows the tutorial: its next button leads home.</summary>
