@@ -1,9 +1,13 @@
+using Aid.AgriBusCore;
 using Aid.AgriBusNavi;
 using Aid.AgriBusNavi.Guidance;
 using Aid.GeoInfo;
 using Aid.Geometry;
 using Aid.Navigation;
+using Aid.Rtcm;
 using Aid.Utility;
+using Stubs.Servers;
+using MessageTypeEnum = Aid.AgriBusCore.MessageTypeEnum;
 using Xunit;
 
 namespace AgriBusNavi.Tests
@@ -13,7 +17,7 @@ namespace AgriBusNavi.Tests
         /// <summary>
         /// A position and attitude source fed with positions the test makes.
         /// </summary>
-        private class PositionSource : IPositionAndAttitudeHandler
+        internal class PositionSource : IPositionAndAttitudeHandler
         {
             public UtmPoint Position { get; set; }
             public float Heading { get; set; }
@@ -54,7 +58,7 @@ namespace AgriBusNavi.Tests
             }
         }
 
-        private static readonly UtmPoint Origin = new LatLonPoint(35.0, 139.0, 0).ToUtmPoint();
+        internal static readonly UtmPoint Origin = new LatLonPoint(35.0, 139.0, 0).ToUtmPoint();
 
         /// <summary>
         /// The modules joined as GuidanceController joins them, with the default auto-steer settings
@@ -381,6 +385,166 @@ namespace AgriBusNavi.Tests
             filter.Particles.ForEach(p => p.Weight = 0);
             filter.Normalize();
             Assert.All(filter.Particles, p => Assert.Equal(0.01, p.Weight, 9));
+        }
+    }
+
+    /// <summary>
+    /// The guidance classes in the running app, as its service joins them: the settings documents
+    /// it holds, its device and its auto-steer control. Each test drives a guidance controller of
+    /// its own, as the service's positioning task drives its one.
+    /// </summary>
+    [Collection("App")]
+    public class GuidanceAppTests
+    {
+        private readonly AgriBusNaviService Service;
+
+        public GuidanceAppTests(AppFixture app)
+        {
+            app.Home();
+            this.Service = AgriBusNaviService.Instance;
+        }
+
+        private static void DriveTo(GuidanceController controller, GuidanceTests.PositionSource source, double x, double y, float heading)
+        {
+            source.Position = GuidanceTests.Origin + new Vector3(x, y, 0);
+            source.Heading = heading;
+            controller.Update(100, source, false);
+        }
+
+        [Fact]
+        public void SectionsOverWorkedGroundSwitchOffAndTheOverlapFollows()
+        {
+            var implement = this.Service.NaviSettings.CurrentImplementSetting;
+            var saved = (implement.WorkWidth, implement.UseSectionControl, implement.NumOfSections, implement.SectionWidthList.ToArray());
+            try
+            {
+                // A 4 m implement of four 1 m sections.
+                implement.WorkWidth = 4;
+                implement.UseSectionControl = true;
+                implement.NumOfSections = 4;
+                implement.SectionWidthList.RemoveRange(0, 4);
+                implement.SectionWidthList.InsertRange(0, new double[] { 1, 1, 1, 1 });
+                var controller = new GuidanceController();
+                var source = new GuidanceTests.PositionSource();
+                controller.ImplementModule.IsWorking = true;
+                controller.TaskRecorderModule.CreateAndSetNewTrack();
+
+                // A strip worked northwards, then back southwards 3 m to the east of it: the metre
+                // on the driver's right runs over the strip.
+                for (int y = 0; y <= 10; y++)
+                {
+                    DriveTo(controller, source, 0, y, 0);
+                }
+                DriveTo(controller, source, 3, 10, 180);
+                controller.SectionGuidanceManager.UpdateTrackPointCache(controller.ImplementModule.WorkWidth * 1.3 + controller.ImplementModule.MobileStatus.Velocity.L * 2.0);
+                DriveTo(controller, source, 3, 8.5, 180);
+                var on = SectionGuidanceManager.SectionStatusEnum.On;
+                var off = SectionGuidanceManager.SectionStatusEnum.Off;
+                Assert.Equal(new[] { on, on, on, off }, controller.SectionGuidanceManager.CurrentSectionControlData.SectionStatus[0..4]);
+                DriveTo(controller, source, 3, 7.5, 180);
+
+                // A quarter of the 2.5 m southwards, 10 m2, was worked twice.
+                Assert.Equal(2.5, controller.ImplementModule.OverlappedArea, 3);
+            }
+            finally
+            {
+                (implement.WorkWidth, implement.UseSectionControl, implement.NumOfSections, _) = saved;
+                implement.SectionWidthList.Clear();
+                implement.SectionWidthList.AddRange(saved.Item4);
+            }
+        }
+
+        [Fact]
+        public void UTurnSteersAlongItsCirclesAndChordAndEndsOnTheNextLine()
+        {
+            // A steer unit reports in and the auto-steer is switched on.
+            var status = new byte[14];
+            status[0] = (byte)AutoDriveSteerTypeEnum.Mam;
+            this.Service.AgriBusDevice.MessageDecoder.AppendByteArray(GnssDeviceServer.Frame((ushort)MessageTypeEnum.AutoDriveSteerStatus, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, status));
+            Assert.True(this.Service.AgriBusDevice.MessageDecoder.GetNextMessage(out IBinaryMessage message));
+            this.Service.AgriBusDevice.HandleMessage(message);
+            this.Service.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
+            try
+            {
+                var controller = new GuidanceController();
+                var autoDrive = controller.AutoDriveModule;
+                var turn = new TurnGuidanceController();
+                var source = new GuidanceTests.PositionSource();
+
+                // Northwards 0.2 m right of a line, a left turn is started as the guidance screen's
+                // turn button starts it.
+                autoDrive.CreateRefLineFromDirection(0, GuidanceTests.Origin);
+                DriveTo(controller, source, 0.2, 0, 0);
+                var crossTrackErrorV = Matrix3.RotateAroundAxisZ(autoDrive.RefLineHeading * Calc.DegreeToRadian) * new Vector3(autoDrive.CrossTrackErrorActual, 0, 0);
+                turn.StartTurnGuidance(TurnDirectionEnum.Left, autoDrive.EstimatedRefPoint, autoDrive.MobileStatus.Velocity.L, autoDrive.RefLineHeading, autoDrive.Quadrant, crossTrackErrorV);
+                // With the settings' defaults (a 3.5 m radius, skipping one 10 m interval) the
+                // turn leads to the line 20 m to the left; its second circle lies a radius short of
+                // that line, its first a radius left of the tractor.
+                Assert.Equal(-20, (turn.TargetRefLine - GuidanceTests.Origin).X, 6);
+                var c1 = turn.C1 - GuidanceTests.Origin;
+                var c2 = turn.C2 - GuidanceTests.Origin;
+                Assert.Equal(-16.5, c2.X, 6);
+                Assert.Equal(-3.3, c1.X, 6);
+                UtmPoint OnCircle(Vector3 centre, double angle) => GuidanceTests.Origin + centre + 3.5 * new Vector3(Math.Cos(angle * Calc.DegreeToRadian), Math.Sin(angle * Calc.DegreeToRadian), 0);
+
+                // Up to the first circle the auto-steer's own guidance steers.
+                Assert.Null(turn.CalcSteerAngle(GuidanceTests.Origin + new Vector3(0.2, 2, 0), 0));
+                Assert.False(turn.IsTurning);
+                // On the circles: atan(wheel base 2.5 / radius 3.5) times the turning gain 1.5,
+                // plus the dead zone 4, to the left; on the chord between them, the dead zone.
+                Assert.Equal(57.307, turn.CalcSteerAngle(OnCircle(c1, 45), 45).Value, 3);
+                Assert.True(turn.IsTurning);
+                Assert.Equal(4, turn.CalcSteerAngle(GuidanceTests.Origin + c1 + new Vector3(-6, 3.5, 0), 90).Value, 3);
+                Assert.Equal(57.307, turn.CalcSteerAngle(OnCircle(c2, 100), 100).Value, 3);
+
+                // Heading back south the turn ends, and the guidance takes the line it leads to.
+                Assert.Null(turn.CalcSteerAngle(OnCircle(c2, 136), 136));
+                Assert.False(turn.IsTurning);
+                var end = OnCircle(c2, 180) - GuidanceTests.Origin;
+                DriveTo(controller, source, end.X, end.Y, 180);
+                Assert.Equal(-20, end.X, 6);
+                Assert.Equal(2, autoDrive.Quadrant);
+                Assert.Equal(0, autoDrive.CrossTrackErrorActual, 6);
+            }
+            finally
+            {
+                this.Service.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
+            }
+        }
+
+        [Fact]
+        public void VehicleSetupWizardStepsOnOnlyWhenContinueIsOffered()
+        {
+            var vehicle = this.Service.NaviSettings.CurrentVehicleSetting;
+            var antenna = vehicle.GnssAntennaPosition;
+            try
+            {
+                var controller = new GuidanceController();
+                var wizard = controller.VehicleSettingsAssistant;
+                var source = new GuidanceTests.PositionSource() { Speed = 0 };
+                wizard.Start(vehicle, this.Service.NaviSettings.CurrentImuSetting);
+                DriveTo(controller, source, 0, 0, 0);
+                Assert.Equal(VehicleSettingsAssistant.VehicleSettingsStatusEnum.WaitSetStartPoint, wizard.CurrentStatus);
+
+                // A press before the step offers to continue is not taken.
+                wizard.Continue();
+                var until = System.DateTime.Now.AddSeconds(10);
+                while (!wizard.ContinueAvailable && System.DateTime.Now < until)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    DriveTo(controller, source, 0, 0, 0);
+                }
+                Assert.True(wizard.ContinueAvailable);
+                Assert.Equal(VehicleSettingsAssistant.VehicleSettingsStatusEnum.WaitSetStartPoint, wizard.CurrentStatus);
+                wizard.Continue();
+                DriveTo(controller, source, 0, 0, 0);
+                Assert.Equal(VehicleSettingsAssistant.VehicleSettingsStatusEnum.OutwardTrip, wizard.CurrentStatus);
+                wizard.Cancel();
+            }
+            finally
+            {
+                vehicle.SetGnssAntennaPosition(antenna);
+            }
         }
     }
 }
