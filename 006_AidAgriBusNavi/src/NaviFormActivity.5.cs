@@ -1002,6 +1002,8 @@ namespace Aid.AgriBusNavi
             {
                 slots[i].BindTo(FindViewById<ImageView>(slotIds[i]));
             }
+            // The track colour button shows the current colour on its own slot.
+            LocusFillCurrentColorButton = FindViewById<ImageView>(Resource.Id.GuidanceFormButton13);
         }
 
         /// <summary>

@@ -114,6 +114,7 @@ namespace Android.Content
 				case AudioService: return new Android.Media.AudioManager();
 				case ClipboardService: return _Clipboard;
 				case WindowService: return new Android.Views.WindowManagerImpl();
+				case ActivityService: return new Android.App.ActivityManager();
 			}
 			return null;
 		}
