@@ -54,6 +54,26 @@ namespace Aid.AgriBusNavi
 		}
 
 		/// <summary>
+		/// The service outlives a closed home screen, so its session events are let go when this
+		/// home is destroyed.
+		/// </summary>
+		private void RemoveEventListenersForConnectSessions()
+		{
+			if (NaviApplication.NaviService == null)
+				return;
+			var connectSession = NaviApplication.NaviService.ConnectSession;
+			connectSession.OnSignInSuccess -= OnSignInSuccessAsync;
+			connectSession.OnSignInFailed -= OnSignInFailed;
+			connectSession.OnSignOutSuccess -= OnSignOutSuccess;
+			connectSession.OnSignOutFailed -= OnSignOutFailed;
+			connectSession.OnSignUpSuccess -= OnSignUpSuccess;
+			connectSession.OnSignUpFailed -= OnSignUpFailed;
+			connectSession.OnRefreshTokenSuccess -= OnRefreshTokenSuccess;
+			connectSession.OnRefreshTokenFailed -= OnRefreshTokenFailed;
+			connectSession.NetworkStatusChanged -= OnNetworkStatusChanged;
+		}
+
+		/// <summary>
 		/// Runs from a session event, which may come from a background thread; the dialog helpers
 		/// post their work to the UI thread.
 		/// </summary>
@@ -348,6 +368,9 @@ namespace Aid.AgriBusNavi
 			PreventLinkerFromStrippingCommonLocalizationReferences();
 			NaviApplication = (AgriBusNaviApplication)Application;
 			NaviApplication.HomeActivity = this;
+			// A start after home was closed finds the service running (OnStart starts it only
+			// once), so its session events are taken here.
+			SetEventListenersForConnectSessions();
 			AndroidX.Core.App.AppLaunchChecker.OnActivityCreate(this);
 			StartTutorialActivity(false);
 			SetContentView(Resource.Layout.layout_home);
@@ -487,6 +510,7 @@ namespace Aid.AgriBusNavi
 				System.Console.WriteLine("__ 強制終了");
 				NaviApplication.NaviService?.StorageManager.StopLogging();
 			}
+			RemoveEventListenersForConnectSessions();
 			NaviApplication.HomeActivity = null;
 			base.OnDestroy();
 		}

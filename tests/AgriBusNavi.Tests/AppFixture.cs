@@ -4,6 +4,7 @@ using AgriBusConnect.Stubs;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Android.Views;
 using Stubs.Servers;
 using System.Net;
 using System.Net.Sockets;
@@ -74,15 +75,36 @@ namespace AgriBusNavi.Tests
 
         /// <summary>
         /// The guidance screen, reached from home as a user reaches it: the start-guidance button,
-        /// then the before-start screen's start button. Home() finishes it again.
+        /// then the before-start screen's start button where it shows one. Home() finishes it again.
         /// </summary>
         public NaviFormActivity GuidanceScreen()
         {
             var home = Home();
-            OnMain(() => home.FindViewById(Resource.Id.StartNaviFormActivityBtn).PerformClick());
-            var beforeStart = WaitFor(() => ActivityThread.Top as BeforeStartNaviFormActivity);
-            OnMain(() => beforeStart.FindViewById(Resource.Id.StartNaviFormButton).PerformClick());
-            return WaitFor(() => ActivityThread.Top as NaviFormActivity);
+            // Another card (account, device, task records) gives way to the home card, as the back
+            // button does.
+            bool back = false;
+            var start = WaitFor(() =>
+            {
+                if (!back && home.HomeFragment == null)
+                {
+                    back = true;
+                    home.StartFragment(new HomeFragment());
+                }
+                return home.HomeFragment?.View?.FindViewById(Resource.Id.StartNaviFormActivityBtn);
+            });
+            OnMain(() => start.PerformClick());
+            // The before-start screen shows what can be resumed, or the ads notice, with its start
+            // button; with neither it closes at once.
+            bool started = false;
+            return WaitFor(() =>
+            {
+                if (!started && ActivityThread.Top is BeforeStartNaviFormActivity beforeStart && beforeStart.FindViewById(Resource.Id.StartNaviFormButtonProgress).Visibility == ViewStates.Invisible)
+                {
+                    started = true;
+                    beforeStart.FindViewById(Resource.Id.StartNaviFormButton).PerformClick();
+                }
+                return ActivityThread.Top as NaviFormActivity;
+            });
         }
 
         /// <summary>

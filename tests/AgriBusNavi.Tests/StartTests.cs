@@ -1,7 +1,12 @@
 using Aid.AgriBusConnect;
 using Aid.AgriBusNavi;
+using Android.App;
+using Android.Content;
+using Android.Gms.Extensions;
+using Firebase.Firestore;
 using Plugin.InAppBilling;
 using Xunit;
+using FirestoreUtility = Aid.AgriBusNavi.FirestoreUtility;
 
 namespace AgriBusNavi.Tests
 {
@@ -63,6 +68,77 @@ namespace AgriBusNavi.Tests
                 await Task.Delay(20);
             }
             Assert.Empty(await CrossInAppBilling.Current.GetPurchasesAsync(ItemType.InAppPurchase));
+        }
+    }
+
+    /// <summary>The start chain as the launcher runs it, and the way from home to guidance.</summary>
+    [Collection("App")]
+    public class StartAppTests
+    {
+        private readonly AppFixture _app;
+
+        public StartAppTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        private static List<Activity> AppScreens() => ActivityThread.Activities.Where(activity => activity.GetType().Assembly == typeof(HomeActivity).Assembly).ToList();
+
+        private static Activity AppTop() => AppScreens().LastOrDefault();
+
+        /// <summary>Closes every screen of the app, as leaving it does, and starts it from the launcher.</summary>
+        private static void StartFromLauncher()
+        {
+            AppFixture.OnMain(() => AppScreens().ForEach(activity => activity.Finish()));
+            AppFixture.WaitUntil(() => AppScreens().Count == 0);
+            var intent = new Intent(AgriBusNaviApplication.Instance, typeof(SplashActivity)) { Action = Intent.ActionMain };
+            intent.AddCategory(Intent.CategoryLauncher);
+            intent.SetFlags(ActivityFlags.NewTask);
+            ActivityThread.Start(intent, null, -1);
+        }
+
+        private static Task<string> StoredSessionId() => FirestoreUtility.GetValueFromSecureStorage(FirestoreService.FirestoreSecureStorageKey.CurrentSessionId);
+
+        [Fact]
+        public async Task FirstStartMakesASessionAndShowsTheTutorialASecondStartGoesStraightHome()
+        {
+            // As on a fresh install: no session id kept and the tutorial not passed.
+            FirestoreUtility.RemoveSecureStorageKey(FirestoreService.FirestoreSecureStorageKey.CurrentSessionId);
+            _app.Home().ShownPageOfTutrialPage = 0;
+            StartFromLauncher();
+
+            var tutorial = AppFixture.WaitFor(() => AppTop() as TutorialActivity);
+            AppFixture.WaitFor(() => tutorial.FindViewById(Resource.Id.termfrag_termtext2));
+            var sessionId = await StoredSessionId();
+            var pooled = (DocumentSnapshot)await FirebaseFirestore.Instance.Collection("session_id_pool").Document(sessionId).Get();
+            Assert.True(pooled.Exists());
+            // The get-started page follows; with the permissions granted it leads home at once.
+            var getStarted = AppFixture.OnMain(() =>
+            {
+                tutorial.FindViewById(Resource.Id.btn_tutorial_page_next).PerformClick();
+                return tutorial.FindViewById(Resource.Id.allow_permission_button);
+            });
+            Assert.NotNull(getStarted);
+            var home = AppFixture.WaitFor(() => AppTop() as HomeActivity);
+            Assert.DoesNotContain(tutorial, ActivityThread.Activities);
+            Assert.Equal(1, home.ShownPageOfTutrialPage);
+
+            StartFromLauncher();
+            AppFixture.WaitFor(() => AppTop() as HomeActivity);
+            Assert.DoesNotContain(ActivityThread.Activities, activity => activity is TutorialActivity);
+            Assert.Equal(sessionId, await StoredSessionId());
+        }
+
+        [Fact]
+        public void StartGuidanceLeadsThroughTheBeforeStartScreenToTheGuidanceScreen()
+        {
+            var home = _app.Home();
+
+            var guidance = _app.GuidanceScreen();
+
+            Assert.Same(guidance, _app.App.NaviFormActivity);
+            Assert.Contains(home, ActivityThread.Activities);
+            Assert.DoesNotContain(ActivityThread.Activities, activity => activity is BeforeStartNaviFormActivity);
         }
     }
 }
