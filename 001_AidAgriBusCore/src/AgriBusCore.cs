@@ -415,6 +415,12 @@ namespace Aid.AgriBusCore
         /// </summary>
         public virtual void Update(ulong elapsedTime)
         {
+            // The messages received since the last epoch are taken in first.
+            while (MessageDecoder.GetNextMessage(out IBinaryMessage msg))
+            {
+                HandleMessage(msg);
+            }
+
             ImuDimensionConv.MountingFace = MountingFace;
             ImuDimensionConv.DeviceFace = DeviceFace;
 

@@ -114,7 +114,6 @@ namespace Aid.AgriBusNavi
         Tcp,
         TcpClient,
         TcpPort,
-        TcpServer,
         TcpSocket,
         UbxCaster_CORE_CommunityMode,
         UbxRcvrF9POfficial,
@@ -127,5 +126,7 @@ namespace Aid.AgriBusNavi
         WinTaosUdp,
         Yanmar,
         gNALIS,
+        /// <summary>The home screen's name of the TCP source, on which the app listens.</summary>
+        TcpServer = Tcp,
     }
 }

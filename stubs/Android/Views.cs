@@ -439,7 +439,10 @@ namespace Android.Views
 						parent.AddView(included);
 						break;
 					default:
-						parent.AddView(Create(child));
+						var view = Create(child);
+						// A view inflated into a parent gets the parent's layout params, here with margins.
+						view.LayoutParameters ??= new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+						parent.AddView(view);
 						break;
 				}
 			}

@@ -156,9 +156,9 @@ namespace Aid.AgriBusNavi.Guidance
         public Vector3 ImplmentOffset => this.TractorImplmentHitchPointRear + this.ImplmentCenterPointFromTractorHitchRear;
 
         /// <summary>
-        /// 誘導の基準点が作業機の中心かどうか
+        /// 位置が得られていて、参照線からのずれが有効かどうか
         /// </summary>
-        public bool IsValidOffset => this.RefPointType == AutoDriveRefPointTypeEnum.Implement;
+        public bool IsValidOffset => this.MobileStatus.IsActive;
 
         /// <summary>
         /// 曲線の参照線で最寄りだった区間の始まりの点の番号
@@ -529,7 +529,7 @@ namespace Aid.AgriBusNavi.Guidance
         private UtmPoint GetRefPoint()
         {
             var position = this.MobileStatus.Position;
-            if (this.IsValidOffset)
+            if (this.RefPointType == AutoDriveRefPointTypeEnum.Implement)
             {
                 position += Matrix3.RotateAroundAxisZ(this.MobileStatus.Heading * Calc.DegreeToRadian) * this.ImplmentOffset;
             }
