@@ -52,16 +52,18 @@ namespace Aid.AgriBusNavi
 
         public NumericalEditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            this.Initialize();
+            this.Initialize(attrs);
         }
 
         public NumericalEditText(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
         {
-            this.Initialize();
+            this.Initialize(attrs);
         }
 
-        private void Initialize()
+        /// <summary>The layout may give the digits after the point (app:numberOfDigitsAfterPoint).</summary>
+        private void Initialize(IAttributeSet attrs = null)
         {
+            this.NumberOfDigitsAfterPoint = int.TryParse(attrs?.GetAttributeValue(null, "numberOfDigitsAfterPoint"), out int digits) ? digits : 0;
             this.Focusable = false;
             this.Click += (sender, e) => this.ShowNumberPickerDialog();
         }

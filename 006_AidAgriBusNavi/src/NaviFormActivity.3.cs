@@ -591,7 +591,8 @@ namespace Aid.AgriBusNavi
         /// <summary>
         /// Commands from the assistant dialog steps. "start" first overwrites the antenna Y and Z
         /// from the fields entered here, keeping the current X, and only then starts the assistant
-        /// with that vehicle setting. Both "cancel" and "ok" finish the whole activity.
+        /// with that vehicle setting. "cancel" stops the assistant; both "cancel" and "ok" finish
+        /// the whole activity.
         /// </summary>
         public void OnFragmentInteraction(object data)
         {
@@ -615,6 +616,7 @@ namespace Aid.AgriBusNavi
                     AssistantDialog.Prev();
                     break;
                 case "cancel":
+                    NaviService.GuidanceController.VehicleSettingsAssistant.Cancel();
                     Finish();
                     break;
                 case "ok":

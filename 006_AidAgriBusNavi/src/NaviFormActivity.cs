@@ -774,8 +774,6 @@ namespace Aid.AgriBusNavi
 
             BindService ( foregroundServiceIntent, this, Bind.AutoCreate );
             InitVehicleSettingsAssistant ( );
-            
-            NaviService.GuidanceController.VehicleSettingsAssistant.StatusChanged += ( a, b ) => OnVehicleSettingsAssistantStatusChanged ( );
         }
 
         private void SetMemberVal ( )

@@ -107,15 +107,6 @@ namespace Aid.AgriBusNavi
 
             var VehicleView = FindViewById<View>(Resource.Id.VehicleSprite);
             VehicleView.Invalidate();
-
-            // The wizard is not cancelable, so the user cannot dismiss it by touching outside it
-            // or pressing back.
-            if (StartVehicleSettingsAssistantMode == true)
-            {
-                AssistantDialog = new VehicleSettingsAssistantDialogFragment();
-                AssistantDialog.Cancelable = false;
-                AssistantDialog.Show(SupportFragmentManager, "wizard");
-            }
         }
 
         protected override void OnPause()
