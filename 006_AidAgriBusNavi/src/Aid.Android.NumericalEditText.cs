@@ -45,6 +45,9 @@ namespace Aid.AgriBusNavi
         /// <summary>Raised when a value is taken from the picker.</summary>
         public event EventHandler OnValueChanged;
 
+        /// <summary>Raised after the text changed; its handlers take plain event arguments.</summary>
+        public new event EventHandler<EventArgs> AfterTextChanged;
+
         public NumericalEditText(Context context) : base(context)
         {
             this.Initialize();
@@ -65,6 +68,7 @@ namespace Aid.AgriBusNavi
         {
             this.NumberOfDigitsAfterPoint = int.TryParse(attrs?.GetAttributeValue(null, "numberOfDigitsAfterPoint"), out int digits) ? digits : 0;
             this.Focusable = false;
+            base.AfterTextChanged += (sender, e) => this.AfterTextChanged?.Invoke(this, e);
             this.Click += (sender, e) => this.ShowNumberPickerDialog();
         }
 

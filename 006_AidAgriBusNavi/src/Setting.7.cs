@@ -302,15 +302,17 @@ namespace Aid.AgriBusNavi
             EnableGnssCorrectionEventHandler();
         }
 
+        private Task GnssCorrectionSaveTask { get; set; } = Task.CompletedTask;
+
         /// <summary>
         /// GNSS補正データ画面のセンサー機器の設定値を保存します。
         /// </summary>
         private void SaveGnssCorrectioValue()
         {
-            // Runs on a worker task, so each save reads the widgets off the UI thread and writes
-            // the shared settings without a lock; back-to-back edits start separate tasks that can
-            // finish in any order.
-            Task.Run(() =>
+            // Runs on a worker task, so each save reads the widgets off the UI thread. Saves run one
+            // after another in the order they were asked for, so the last one reads the latest
+            // widgets and an earlier save cannot overwrite a later edit.
+            GnssCorrectionSaveTask = GnssCorrectionSaveTask.ContinueWith(_ =>
             {
                 GnssCorrectionDataSourceEnum enumDataSource;
                 switch (GnssCorrectionPattern)
