@@ -977,6 +977,8 @@ namespace Aid.AgriBusNavi
 			{
 				if (!IsInDemoMode)
 				{
+					// サーバーには現在のセッションの参照線として保存し、そこから読み直す
+					refLineItem.SessionId = FirestoreService.CurrentSessionId;
 					Task.Run(async () =>
 					{
 						// ローカルに保存

@@ -1,8 +1,10 @@
 using Aid.AgriBusConnect;
 using Aid.AgriBusNavi;
 using Aid.AgriBusNavi.Guidance;
+using Aid.AgriBusNavi.Sync;
 using Aid.GeoInfo;
 using Android.Gms.Extensions;
+using LatLng = Android.Gms.Maps.Model.LatLng;
 using Firebase.Firestore;
 using Xunit;
 using FirestoreUtility = Aid.AgriBusConnect.FirestoreUtility;
@@ -165,6 +167,122 @@ namespace AgriBusNavi.Tests
             var stored = AidCryptoUtility.Encrypt("caster-secret");
             Assert.DoesNotContain("caster-secret", stored);
             Assert.Equal("caster-secret", AidCryptoUtility.Decrypt(stored));
+        }
+    }
+}
+
+namespace AgriBusNavi.Tests
+{
+    /// <summary>
+    /// Cloud sync through the running app: its service, its FirestoreService and its storage handlers.
+    /// </summary>
+    [Collection("App")]
+    public class CloudSyncTests
+    {
+        private readonly AppFixture App;
+
+        public CloudSyncTests(AppFixture app)
+        {
+            App = app;
+            app.Home();
+        }
+
+        private static readonly List<LatLonPoint> Outline = new List<LatLonPoint> { new LatLonPoint(35.0, 139.0, 0), new LatLonPoint(35.001, 139.0, 0), new LatLonPoint(35.001, 139.001, 0) };
+
+        private static async Task Set(IIdentifiable document, DocumentReference reference) => await reference.Set(document.ConvertToHashMap());
+
+        /// <summary>
+        /// The other device of the user: its session id, pooled under the user and in the user's
+        /// relations, and a field and a reference line that it wrote.
+        /// </summary>
+        private static async Task<(string Field, string RefLine)> OtherSession(string session, string user)
+        {
+            var pool = new Java.Util.HashMap();
+            pool.Put("username", user);
+            pool.Put("created_at", FirestoreUtility.GetJavaDate(DateTime.Now));
+            await FirebaseFirestore.Instance.Collection("session_id_pool").Document(session).Set(pool);
+            var relations = new Java.Util.HashMap();
+            var sessionIds = new Java.Util.ArrayList();
+            sessionIds.Add(session);
+            relations.Put("session_ids", sessionIds);
+            await FirebaseFirestore.Instance.Document("session_id_relations/" + user).Set(relations);
+
+            var ids = (Field: FirestoreUtility.CreateAgriBusNaviFirestoreId(), RefLine: FirestoreUtility.CreateAgriBusNaviFirestoreId());
+            var fieldGeo = new FieldItemGeoDocument { Id = ids.Field, SessionId = session, GeoPoints = Outline.Select(p => new GeoPointForFieldItem(p.Lat, p.Lon, p.Z)).ToList() };
+            await Set(fieldGeo, fieldGeo.GetDocumentReference());
+            var field = new FieldItemPropsDocument { Id = ids.Field, SessionId = session, Name = "other field", GeoReference = fieldGeo.GetDocumentReference().Path, CreatedAt = DateTime.Now.AddHours(-1) };
+            await Set(field, field.GetDocumentReference());
+            var lineGeo = new RefLineItemGeoDocument { Id = ids.RefLine, SessionId = session, GeoPoints = Outline.Select(p => new GeoPointForRefLineItem(p.Lat, p.Lon, p.Z)).ToList() };
+            await Set(lineGeo, lineGeo.GetDocumentReference());
+            var line = new RefLineItemPropsDocument { Id = ids.RefLine, SessionId = session, Name = "other line", GeoReference = lineGeo.GetDocumentReference().Path, CreatedAt = DateTime.Now.AddHours(-1) };
+            await Set(line, line.GetDocumentReference());
+            return ids;
+        }
+
+        [Fact]
+        public async Task ItemsSavedByTheAppReachFirestoreAndThoseOfTheUsersOtherSessionAreListed()
+        {
+            var service = AgriBusNaviService.Instance;
+            var firestore = service.FirestoreService;
+            var user = App.Server.AddAccount("sync@field.example", "pass").Username;
+            var other = FirestoreUtility.CreateAgriBusNaviFirestoreId();
+            var otherItems = await OtherSession(other, user);
+            var otherTask = await TaskRecordTests.Record(other, "other work", DateTime.Now.AddHours(-2), TimeSpan.FromHours(1), 1000, 100);
+
+            // Signed in, the app finds the other session id of the user and joins its own to the relations.
+            service.ConnectSession.SignIn("sync@field.example", "pass");
+            AppFixture.WaitUntil(() => firestore.SessionIds.Contains(other));
+            var session = firestore.CurrentSessionId;
+            var relations = await firestore.GetDocumentByDocumentPath<SessionIdRelationsDocument>("session_id_relations/" + user);
+            Assert.Equal(new[] { other, session }, relations.SessionIds);
+
+            // A field drawn on the map, a reference line of the A-B button and a finished task record.
+            await firestore.CreateFieldItem("north", 12000, Outline.Select(p => new LatLng(p.Lat, p.Lon)).ToList());
+            var line = AppFixture.OnMain(() =>
+            {
+                var created = service.GuidanceController.AutoDriveModule.CreateRefLineFromDirection(33.3f, Outline[0].ToUtmPoint());
+                service.OnRefLineCreated(created, null, true);
+                return created;
+            });
+            var track = new Polyline();
+            Outline.ForEach(p => track.AddNew(p));
+            var task = new TaskRecordItem(new GeoInfoModule(track), user, session, FirestoreUtility.CreateAgriBusNaviFirestoreId(), BehaviorOnSyncEnum.Insert, BehaviorOnSyncEnum.Insert, false)
+            {
+                StartTime = DateTime.Now.AddMinutes(-30), EndTime = DateTime.Now, DistanceOnEnded = 250,
+            };
+            service.StorageManager.TaskRecordItemHandler.Add(task, false);
+            task.SetModified();
+            service.StorageManager.SaveAll();
+            try
+            {
+                AppFixture.WaitUntil(() => firestore.CachedRefLineItemDocuments.Any(d => d.PropsDocumentId == line.ModuleKey));
+
+                // The app's lists hold both sessions' items, each with the points of its geometry blob.
+                await firestore.LoadFieldItemDocuments(true);
+                await firestore.LoadRefLineItemDocuments(true);
+                await firestore.LoadTaskRecordItemDocuments(true, PlanEnum.Free);
+                var fields = firestore.CachedFieldItemDocuments.Where(d => d.Props.SessionId == session || d.Props.SessionId == other).ToList();
+                Assert.Equal(new[] { "north", "other field" }, fields.Select(d => d.Props.Name).OrderBy(n => n));
+                var lines = firestore.CachedRefLineItemDocuments.Where(d => d.Props.Id == line.ModuleKey || d.Props.Id == otherItems.RefLine).ToList();
+                Assert.Equal(2, lines.Count);
+                var tasks = firestore.CachedTaskRecordItemDocuments.Where(d => d.PropsDocumentId == task.PropsDocumentId || d.PropsDocumentId == otherTask).ToList();
+                Assert.Equal(2, tasks.Count);
+                foreach (var field in fields)
+                {
+                    Assert.Equal(Outline.Select(p => p.Lat), (await field.GeoPoints()).Select(p => p.Lat));
+                }
+                Assert.Equal(new[] { line.Module.Shape[0].LatLonPoint.Lat, line.Module.Shape[1].LatLonPoint.Lat }, (await lines.Single(d => d.Props.Id == line.ModuleKey).GeoPoints()).Select(p => p.Lat));
+                Assert.Equal(33.3, lines.Single(d => d.Props.Id == line.ModuleKey).Props.RefDirection, 3);
+                Assert.Equal(Outline.Select(p => p.Lat), (await tasks.Single(d => d.PropsDocumentId == task.PropsDocumentId).GeoPoints()).Single().Select(p => p.Lat));
+                Assert.Equal(250, tasks.Single(d => d.PropsDocumentId == task.PropsDocumentId).Distance);
+            }
+            finally
+            {
+                AppFixture.OnMain(() => service.GuidanceController.AutoDriveModule.ClearRefLine());
+                service.StorageManager.RefLineItemHandler.Remove(line.ModuleKey);
+                service.StorageManager.TaskRecordItemHandler.Remove(task.Key);
+                service.ConnectSession.SignOut();
+            }
         }
     }
 }

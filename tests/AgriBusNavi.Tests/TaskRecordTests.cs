@@ -32,7 +32,7 @@ namespace AgriBusNavi.Tests
         /// <summary>
         /// A task record as the cloud keeps it for a session: its props, its track and its task group.
         /// </summary>
-        private static async Task<string> Record(string session, string name, DateTime start, TimeSpan length, double workedArea, double distance)
+        internal static async Task<string> Record(string session, string name, DateTime start, TimeSpan length, double workedArea, double distance)
         {
             var id = FirestoreUtility.CreateAgriBusNaviFirestoreId();
             var track = new Polyline();

@@ -4,6 +4,7 @@ using Aid.GeoInfo;
 using Aid.ModularComponent;
 using Aid.Utility.Common;
 using Android.Util;
+using Firebase.Firestore;
 using Java.IO;
 using Microsoft.AppCenter.Crashes;
 using System;
@@ -135,7 +136,7 @@ namespace Aid.AgriBusNavi
 		}
 
 		/// <summary>
-		/// {info text="参照線のGeoInfoItemとそのGeoInfoModuleをローカルに保存する"}
+		/// {info text="参照線のGeoInfoItemとそのGeoInfoModuleをローカルに保存し、Firestoreに送る"}
 		/// </summary>
 		public System.Threading.Tasks.Task SaveRefLine(T item)
 		{
@@ -144,6 +145,9 @@ namespace Aid.AgriBusNavi
 				Update(item);
 				if (item.Module != null)
 					SaveGeoInfoModule(item.Module);
+				var batch = FirebaseFirestore.Instance.Batch();
+				SetToFirestore(batch, item);
+				batch.Commit();
 			});
 		}
 		/// <summary>
@@ -698,6 +702,7 @@ namespace Aid.AgriBusNavi
 			// Items is replaced with the current contents of List, so later counts and queries see
 			// what was saved.
 			this.Items = tempList;
+			var batch = FirebaseFirestore.Instance.Batch();
 			foreach (var item in List.ItemListArray)
 			{
 				item.Update();
@@ -727,13 +732,85 @@ namespace Aid.AgriBusNavi
 							break;
 					}
 
+					if (item is TaskRecordItem)
+					{
+						SetToFirestore(batch, item);
+					}
+
 					if (item.Module != null && item.Module.IsModified)
 					{
 						SaveGeoInfoModule(item.Module);
 					}
 				}
 			}
+			batch.Commit();
 			BatchCommitEnded?.Invoke(this, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// {info text="作業記録・参照線のプロパティと、点列をBlob(geo_points)にしたジオ情報をFirestoreのバッチに加える。作業記録はそのまとまり(root_tasks)も"}
+		/// </summary>
+		private void SetToFirestore(WriteBatch batch, T item)
+		{
+			// Items of the cloud sync before Firestore have no session or props document.
+			if (item.Module?.Shape == null || item.Module.Shape.Count == 0 || string.IsNullOrEmpty(item.SessionId))
+				return;
+			var shape = item.Module.Shape;
+			var geoPoints = Enumerable.Range(0, shape.Count).Select(i => shape[i]).ToList();
+			var min = item.ShapeMinUtmPoint;
+			var max = item.ShapeMaxUtmPoint;
+			var now = DateTime.Now;
+			var geo = new Java.Util.HashMap();
+			geo.Put("session_id", item.SessionId);
+			geo.Put("created_at", AgriBusConnect.FirestoreUtility.GetJavaDate(item.CreatedDateTime));
+			geo.Put("updated_at", AgriBusConnect.FirestoreUtility.GetJavaDate(now));
+
+			if (item is TaskRecordItem taskRecord && !string.IsNullOrEmpty(taskRecord.PropsDocumentId))
+			{
+				var geoRef = new TaskRecordItemGeoDocument { Id = taskRecord.PropsDocumentId, SessionId = item.SessionId }.GetDocumentReference();
+				geo.Put("geo_points", Blob.FromBytes(AgriBusConnect.FirestoreUtility.GetTaskRecordItemsGeometriesBlob(geoPoints, shape)));
+				batch.Set(geoRef, geo);
+				var props = new TaskRecordItemPropsDocument
+				{
+					Id = taskRecord.PropsDocumentId, SessionId = item.SessionId, Name = item.Name, Caption = item.Caption,
+					StartDatetime = taskRecord.StartTime, EndDatetime = taskRecord.EndTime, Distance = taskRecord.Distance,
+					WorkedArea = taskRecord.WorkedArea, WorkedAreaOnStarted = taskRecord.WorkedAreaOnStarted, WorkedAreaOnEnded = taskRecord.WorkedAreaOnEnded,
+					OverlappedArea = taskRecord.OverlappedArea, GeoRef = geoRef.Path, FieldItemPropsRef = taskRecord.FieldItemPropsPath,
+					ShapeMinUtmPoint = new ShapeUtmPoint(min.X, min.Y, min.Z, min.Zone.ZoneString),
+					ShapeMaxUtmPoint = new ShapeUtmPoint(max.X, max.Y, max.Z, max.Zone.ZoneString),
+					UpdatedAt = now,
+				};
+				batch.Set(props.GetDocumentReference(), props.ConvertToHashMap());
+
+				// The records of one work share the group of the first record's props document.
+				var rootId = string.IsNullOrEmpty(taskRecord.RootTaskItemPropsIdToBeMerged) ? taskRecord.PropsDocumentId : taskRecord.RootTaskItemPropsIdToBeMerged;
+				var records = List.ItemListArray.OfType<TaskRecordItem>().Where(record => record.PropsDocumentId == rootId || record.RootTaskItemPropsIdToBeMerged == rootId).ToList();
+				var group = new TaskGroupDocument
+				{
+					Id = rootId, SessionId = item.SessionId, StartDatetime = records.Min(record => record.StartTime),
+					PropsDocumentRefs = records.Select(record => new TaskRecordItemPropsDocument { Id = record.PropsDocumentId, SessionId = record.SessionId }.GetDocumentReference().Path).ToList(),
+				};
+				batch.Set(AgriBusConnect.FirestoreUtility.GetTaskGroupDocumnetReference(item.SessionId, rootId), group.ConvertToHashMap());
+			}
+			else if (item is RefLineItem refLine)
+			{
+				var geoRef = new RefLineItemGeoDocument { Id = item.ModuleKey, SessionId = item.SessionId }.GetDocumentReference();
+				geo.Put("geo_points", Blob.FromBytes(AgriBusConnect.FirestoreUtility.GetRefLineItemsGeometriesBlob(geoPoints, shape)));
+				batch.Set(geoRef, geo);
+				var props = new RefLineItemPropsDocument
+				{
+					Id = item.ModuleKey, SessionId = item.SessionId, Name = item.Name, Caption = item.Caption,
+					RefLineType = (RefLineItemPropsDocument.RefLineTypeEnum)refLine.RefLineType, Length = refLine.Length, GuidanceInterval = refLine.GuidanceInterval,
+					RefDirection = refLine.RefDirection, RefDirectionTrim = refLine.RefDirectionTrim,
+					RefPointTrimX = refLine.RefPointTrimX, RefPointTrimY = refLine.RefPointTrimY, RefPointTrimZ = refLine.RefPointTrimZ,
+					RefLineStartIndex = refLine.RefLineStartIndex ?? 0, RefLineEndIndex = refLine.RefLineEndIndex ?? 0,
+					GeoReference = geoRef.Path, FieldItemPropsRef = refLine.FieldItemPropsPath,
+					ShapeMinUtmPoint = new ShapeUtmPoint(min.X, min.Y, min.Z, min.Zone.ZoneString),
+					ShapeMaxUtmPoint = new ShapeUtmPoint(max.X, max.Y, max.Z, max.Zone.ZoneString),
+					CreatedAt = item.CreatedDateTime, UpdatedAt = now,
+				};
+				batch.Set(props.GetDocumentReference(), props.ConvertToHashMap());
+			}
 		}
 
 		/// <summary>

@@ -213,7 +213,7 @@ namespace Aid.AgriBusNavi.Guidance
             {
                 return false;
             }
-            var shape = new Polyline();
+            var shape = new Polyline(AutoDrivePathNumericAttributeInfo.NumericAttriuteSettings);
             shape.AddNew(this.GetRefPoint());
             this.RefLine = new RefLineItem(new GeoInfoModule(shape), null, this.GuidanceInterval, this.ForDemo)
             {
@@ -285,7 +285,7 @@ namespace Aid.AgriBusNavi.Guidance
         /// <param name="point">A 点</param>
         public RefLineItem CreateRefLineFromDirection(float direction, UtmPoint point)
         {
-            var shape = new Polyline();
+            var shape = new Polyline(AutoDrivePathNumericAttributeInfo.NumericAttriuteSettings);
             shape.AddNew(point);
             shape.AddNew(point + Matrix3.RotateAroundAxisZ(direction * Calc.DegreeToRadian) * new Vector3(0, DirectionRefLineLength, 0));
             var refLine = new RefLineItem(new GeoInfoModule(shape), null, this.GuidanceInterval, this.ForDemo)
