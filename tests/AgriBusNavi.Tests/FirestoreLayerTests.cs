@@ -174,14 +174,15 @@ namespace AgriBusNavi.Tests
 namespace AgriBusNavi.Tests
 {
     /// <summary>
-    /// Cloud sync through the running app: its service, its FirestoreService and its storage handlers.
+    /// The Firestore layer in the running app: its service, its settings, its FirestoreService and
+    /// its storage handlers.
     /// </summary>
     [Collection("App")]
-    public class CloudSyncTests
+    public class FirestoreLayerAppTests
     {
         private readonly AppFixture App;
 
-        public CloudSyncTests(AppFixture app)
+        public FirestoreLayerAppTests(AppFixture app)
         {
             App = app;
             app.Home();
@@ -220,6 +221,54 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public async Task ChangedSettingsAreKeptSentToFirestoreAndChosenAgainWithTheirGroupAfterARestart()
+        {
+            var service = AgriBusNaviService.Instance;
+            var firestore = service.FirestoreService;
+            var session = firestore.CurrentSessionId;
+            var settings = service.NaviSettings;
+            var before = (settings.CurrentVehicleSetting.WheelBase, settings.CurrentImplementSetting.WorkWidth, settings.CurrentGnssSetting.SingleAntennaHeadingLowPassFilterRatio, settings.CurrentImuSetting.GyroLowPassFilterRatio, settings.CurrentAutoSteerSetting.SightPointOffset);
+            string[] keys = { "CurrentVehicleSettingDocumentId", "CurrentImplementSettingDocumentId", "CurrentAutoSteerSettingDocumentId", "CurrentSettingGroupDocumtnId" };
+            try
+            {
+                settings.CurrentVehicleSetting.WheelBase = 2.45;
+                settings.CurrentImplementSetting.WorkWidth = 4.2;
+                settings.CurrentGnssSetting.SingleAntennaHeadingLowPassFilterRatio = 0.35;
+                settings.CurrentImuSetting.GyroLowPassFilterRatio = 0.15;
+                settings.CurrentAutoSteerSetting.SightPointOffset = 1.25;
+
+                // The settings as the service makes them at its start: read back from the preferences and sent to Firestore.
+                var restarted = new AgriBusNaviFirestoreSettings(firestore, App.App.VersionCode);
+                restarted.CreateInitialSettingIfNeed(firestore.SessionIds);
+                Assert.Equal((2.45, 4.2, 0.35, 0.15, 1.25), (restarted.CurrentVehicleSetting.WheelBase, restarted.CurrentImplementSetting.WorkWidth, restarted.CurrentGnssSetting.SingleAntennaHeadingLowPassFilterRatio, restarted.CurrentImuSetting.GyroLowPassFilterRatio, restarted.CurrentAutoSteerSetting.SightPointOffset));
+                AppFixture.WaitUntil(() => firestore.LoadVehicleSettings().Result.Any(v => v.Id == restarted.CurrentVehicleSetting.Id && v.WheelBase == 2.45));
+
+                // Its GNSS, correction and IMU settings saved as a group, which is chosen with the others.
+                var groupRef = restarted.GetSettingGroupDocumentReference(session, FirestoreUtility.CreateAgriBusNaviFirestoreId());
+                await groupRef.Set(new NaviSettingGroupsDocument(session, restarted.CurrentGnssCorrectionSetting.Id, restarted.CurrentGnssSetting.Id, restarted.CurrentImuSetting.Id).ConvertToHashMap());
+                var chosen = new[] { restarted.CurrentVehicleSetting.Id, restarted.CurrentImplementSetting.Id, restarted.CurrentAutoSteerSetting.Id, groupRef.Id };
+                for (int i = 0; i < keys.Length; i++)
+                {
+                    await Xamarin.Essentials.SecureStorage.SetAsync(keys[i], chosen[i]);
+                }
+                var again = new AgriBusNaviFirestoreSettings(firestore, App.App.VersionCode);
+                await again.LoadAllFireSettings(firestore.SessionIds);
+                await again.SetCurrentSettings();
+                Assert.Equal(chosen, new[] { again.CurrentVehicleSetting.Id, again.CurrentImplementSetting.Id, again.CurrentAutoSteerSetting.Id, again.CurrentSettingGroup.Id });
+                Assert.Equal((restarted.CurrentGnssSetting.Id, restarted.CurrentImuSetting.Id), (again.CurrentGnssSetting.Id, again.CurrentImuSetting.Id));
+                Assert.Equal((2.45, 0.35, 0.15), (again.CurrentVehicleSetting.WheelBase, again.CurrentGnssSetting.SingleAntennaHeadingLowPassFilterRatio, again.CurrentImuSetting.GyroLowPassFilterRatio));
+            }
+            finally
+            {
+                (settings.CurrentVehicleSetting.WheelBase, settings.CurrentImplementSetting.WorkWidth, settings.CurrentGnssSetting.SingleAntennaHeadingLowPassFilterRatio, settings.CurrentImuSetting.GyroLowPassFilterRatio, settings.CurrentAutoSteerSetting.SightPointOffset) = before;
+                foreach (var key in keys)
+                {
+                    LegacySecureStorage.Remove(key);
+                }
+            }
+        }
+
+        [Fact]
         public async Task ItemsSavedByTheAppReachFirestoreAndThoseOfTheUsersOtherSessionAreListed()
         {
             var service = AgriBusNaviService.Instance;
@@ -235,6 +284,7 @@ namespace AgriBusNavi.Tests
             var session = firestore.CurrentSessionId;
             var relations = await firestore.GetDocumentByDocumentPath<SessionIdRelationsDocument>("session_id_relations/" + user);
             Assert.Equal(new[] { other, session }, relations.SessionIds);
+            Assert.Equal(user, (await firestore.GetDocumentByDocumentPath<SessionIdPoolDocument>("session_id_pool/" + session)).Username);
 
             // A field drawn on the map, a reference line of the A-B button and a finished task record.
             await firestore.CreateFieldItem("north", 12000, Outline.Select(p => new LatLng(p.Lat, p.Lon)).ToList());
