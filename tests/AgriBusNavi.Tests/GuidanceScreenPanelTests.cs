@@ -14,13 +14,11 @@ namespace AgriBusNavi.Tests
     [Collection("App")]
     public class GuidanceScreenPanelTests
     {
-        private readonly AppFixture _app;
         private readonly HomeActivity _home;
         private readonly AgriBusNaviService _service;
 
         public GuidanceScreenPanelTests(AppFixture app)
         {
-            _app = app;
             _home = app.Home();
             _service = AgriBusNaviService.Instance;
         }
@@ -35,7 +33,8 @@ namespace AgriBusNavi.Tests
             var settings = _service.NaviSettings;
             var (antenna, width, mounting, wheelBase) = (settings.CurrentVehicleSetting.GnssAntennaPosition, settings.CurrentImplementSetting.WorkWidth, settings.CurrentImuSetting.MountingAttitude, settings.CurrentAutoSteerSetting.WheelBase);
             var (host, port, source) = (settings.CurrentGnssCorrectionSetting.Host, settings.CurrentGnssCorrectionSetting.Port, settings.CurrentGnssSetting.GnssSource);
-            var navi = _app.GuidanceScreen();
+            OnMain(() => _home.StartNaviFormActivity());
+            var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
             void Open(int icon) => OnMain(() => navi.FindViewById(icon).PerformClick());
             void Type(int field, string text) => OnMain(() => navi.FindViewById<TextView>(field).Text = text);
             string Shown(int field) => OnMain(() => navi.FindViewById<TextView>(field).Text);
