@@ -45,6 +45,9 @@ namespace Aid.AgriBusNavi
         /// <summary>Raised when a value is taken from the picker.</summary>
         public event EventHandler OnValueChanged;
 
+        /// <summary>Raised after the text changed; its handlers take plain event arguments.</summary>
+        public new event EventHandler<EventArgs> AfterTextChanged;
+
         public NumericalEditText(Context context) : base(context)
         {
             this.Initialize();
@@ -52,17 +55,20 @@ namespace Aid.AgriBusNavi
 
         public NumericalEditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            this.Initialize();
+            this.Initialize(attrs);
         }
 
         public NumericalEditText(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
         {
-            this.Initialize();
+            this.Initialize(attrs);
         }
 
-        private void Initialize()
+        /// <summary>The layout may give the digits after the point (app:numberOfDigitsAfterPoint).</summary>
+        private void Initialize(IAttributeSet attrs = null)
         {
+            this.NumberOfDigitsAfterPoint = int.TryParse(attrs?.GetAttributeValue(null, "numberOfDigitsAfterPoint"), out int digits) ? digits : 0;
             this.Focusable = false;
+            base.AfterTextChanged += (sender, e) => this.AfterTextChanged?.Invoke(this, e);
             this.Click += (sender, e) => this.ShowNumberPickerDialog();
         }
 
