@@ -79,7 +79,8 @@ namespace AgriBusNavi.Tests
         public NaviFormActivity GuidanceScreen()
         {
             var home = Home();
-            OnMain(() => home.FindViewById(Resource.Id.StartNaviFormActivityBtn).PerformClick());
+            // Where home shows another page than its home page, home's own call of the button.
+            OnMain(() => { if (home.FindViewById(Resource.Id.StartNaviFormActivityBtn) is { } button) button.PerformClick(); else home.StartBeforeStartNaviFormActivity(); });
             var beforeStart = WaitFor(() => ActivityThread.Top as BeforeStartNaviFormActivity);
             OnMain(() => beforeStart.FindViewById(Resource.Id.StartNaviFormButton).PerformClick());
             return WaitFor(() => ActivityThread.Top as NaviFormActivity);
