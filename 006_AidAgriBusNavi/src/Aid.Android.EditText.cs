@@ -20,19 +20,19 @@ namespace Aid.AgriBusNavi
         }
 
         /// <summary>
-        /// Text that is no IP address is an error.
+        /// Text that is no IP address, nor "localhost", is an error.
         /// </summary>
         public bool ValidateAsIPAddressEditText(int msgResId)
         {
-            return this.Validate(System.Net.IPAddress.TryParse(this.Text, out _), msgResId);
+            return this.Validate(Aid.Utility.ValidationUtils.ValidateAsIPAddressEditText(this, msgResId), msgResId);
         }
 
         /// <summary>
-        /// Text that is no 16-bit integer is an error.
+        /// Text that is no 16-bit unsigned integer (a port, 0 to 65535) is an error.
         /// </summary>
         public bool ValidateAsInt16EditText(int msgResId)
         {
-            return this.Validate(short.TryParse(this.Text, out _), msgResId);
+            return this.Validate(Aid.Utility.ValidationUtils.ValidateAsInt16EditText(this, msgResId), msgResId);
         }
 
         private bool Validate(bool valid, int msgResId)

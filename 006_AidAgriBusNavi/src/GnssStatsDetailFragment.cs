@@ -1092,11 +1092,17 @@ namespace Aid.AgriBusNavi
                     break;
 
                 case GnssSourceEnum.BluetoothNmea:
+                case GnssSourceEnum.BluetoothSpp:
                     resId = Resource.String.BLUETOOTH_NMEA;
                     break;
 
                 case GnssSourceEnum.UsbNmea:
+                case GnssSourceEnum.UsbSerial:
                     resId = Resource.String.USB_NMEA;
+                    break;
+
+                case GnssSourceEnum.TcpServer:
+                    resId = Resource.String.GnssSourceNmeaServer;
                     break;
 
                 case GnssSourceEnum.AgBusTablet:

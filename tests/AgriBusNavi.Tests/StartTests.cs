@@ -3,8 +3,14 @@ using Aid.AgriBusNavi;
 using Android.App;
 using Android.Content;
 using Android.Gms.Extensions;
+using Android.Gms.Maps;
+using Android.Widget;
 using Firebase.Firestore;
 using Plugin.InAppBilling;
+using Stubs.Servers;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using Xunit;
 using FirestoreUtility = Aid.AgriBusNavi.FirestoreUtility;
 
@@ -73,13 +79,25 @@ namespace AgriBusNavi.Tests
 
     /// <summary>The start chain as the launcher runs it, and the way from home to guidance.</summary>
     [Collection("App")]
-    public class StartAppTests
+    public class StartAppTests : IDisposable
     {
         private readonly AppFixture _app;
+        private readonly NaviGnssSettingsDocument _gnss;
+        private readonly (GnssSourceEnum Source, string Host, int Port) _gnssBefore;
 
         public StartAppTests(AppFixture app)
         {
             _app = app;
+            app.Home();
+            _gnss = app.App.NaviService.NaviSettings.CurrentGnssSetting;
+            _gnssBefore = (_gnss.GnssSource, _gnss.TcpHost, _gnss.TcpPortNum);
+        }
+
+        /// <summary>The GNSS source that a test chose on home is put back.</summary>
+        public void Dispose()
+        {
+            (_gnss.GnssSource, _gnss.TcpHost, _gnss.TcpPortNum) = _gnssBefore;
+            _app.App.NaviService.StopTcpServer();
         }
 
         private static List<Activity> AppScreens() => ActivityThread.Activities.Where(activity => activity.GetType().Assembly == typeof(HomeActivity).Assembly).ToList();
@@ -139,6 +157,77 @@ namespace AgriBusNavi.Tests
             Assert.Same(guidance, _app.App.NaviFormActivity);
             Assert.Contains(home, ActivityThread.Activities);
             Assert.DoesNotContain(ActivityThread.Activities, activity => activity is BeforeStartNaviFormActivity);
+        }
+
+        private sealed class MapReady : Java.Lang.Object, IOnMapReadyCallback
+        {
+            public GoogleMap Map { get; private set; }
+
+            public void OnMapReady(GoogleMap googleMap) => Map = googleMap;
+        }
+
+        private static AndroidX.AppCompat.App.AlertDialog Shown(int viewId) => AppFixture.WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().LastOrDefault(dialog => dialog.FindViewById(viewId) != null));
+
+        private static void Choose(AndroidX.AppCompat.App.AlertDialog dialog, System.Action fill) => AppFixture.OnMain(() =>
+        {
+            fill();
+            dialog.GetButton((int)DialogButtonType.Positive).PerformClick();
+        });
+
+        [Fact]
+        public void GnssSourceChosenOnHomeAndATcpDeviceGivesHomeItsPositionAndState()
+        {
+            var home = _app.Home();
+            var change = AppFixture.WaitFor(() => home.FindViewById(Resource.Id.GnssSourceChange));
+            TextView Text(int id) => home.FindViewById<TextView>(id);
+            foreach (var (button, source, name) in new[]
+            {
+                (Resource.Id.GnssSourceRadioButton3, GnssSourceEnum.BluetoothSpp, Resource.String.BLUETOOTH_NMEA),
+                (Resource.Id.GnssSourceRadioButton5, GnssSourceEnum.UsbSerial, Resource.String.USB_NMEA),
+                (Resource.Id.GnssSourceRadioButtonInternal, GnssSourceEnum.Internal, Resource.String.INTERNAL),
+                (Resource.Id.GnssSourceRadioButtonNmea, GnssSourceEnum.TcpServer, Resource.String.GnssSourceNmeaServer),
+            })
+            {
+                AppFixture.OnMain(() => change.PerformClick());
+                var dialog = Shown(Resource.Id.GnssSourceRadioGroup);
+                Choose(dialog, () => dialog.FindViewById<RadioButton>(button).PerformClick());
+                Assert.Equal(source, _gnss.GnssSource);
+                AppFixture.WaitUntil(() => Text(Resource.Id.GnssSourceText).Text == home.GetString(name));
+            }
+
+            // The TCP source's options: the app listens on this machine's port, where the device connects.
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            AppFixture.OnMain(() => home.FindViewById(Resource.Id.GnssSourceDetail).PerformClick());
+            var options = Shown(Resource.Id.TcpPortPortEditText);
+            Choose(options, () => options.FindViewById<EditText>(Resource.Id.TcpPortPortEditText).Text = port.ToString());
+            Assert.Equal(("localhost", port), (_gnss.TcpHost, _gnss.TcpPortNum));
+            AppFixture.WaitUntil(() => Text(Resource.Id.GnssSourceText2).Text == $"localhost:{port}");
+
+            using var device = new GnssDeviceServer();
+            var until = DateTime.Now.AddSeconds(30);
+            while (!device.ConnectTo("localhost", port))
+            {
+                Assert.True(DateTime.Now < until, "the home screen's TCP server did not start");
+                Thread.Sleep(100);
+            }
+            Assert.True(device.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
+            var map = new MapReady();
+            AppFixture.OnMain(() => home.FindViewById<MapView>(Resource.Id.MapView).GetMapAsync(map));
+            until = DateTime.Now.AddSeconds(30);
+            while (!AppFixture.OnMain(() => Math.Abs(map.Map?.CameraPosition.Target.Latitude - 53.3613 ?? 1) < 1e-3 && Math.Abs(map.Map.CameraPosition.Target.Longitude + 6.5056) < 1e-3))
+            {
+                Assert.True(DateTime.Now < until, "the device's position did not reach the home map");
+                device.Send(Encoding.ASCII.GetBytes("$GPGGA,092750.000,5321.6802,N,00630.3372,W,1,8,1.03,61.7,M,55.2,M,,*76\r\n"));
+                Thread.Sleep(100);
+            }
+            AppFixture.OnMain(() =>
+            {
+                Assert.Equal($"{home.GetString(Resource.String.GnssSourceNmeaServer)} {home.GetString(Resource.String.GnssSourceRunning)}", Text(Resource.Id.MapViewTextView3).Text);
+                Assert.Equal(Aid.Navigation.GnssProperties.GnssStatusEnum.Single, _app.App.NaviService.CurrentGnssStatus.GnssStatus);
+            });
         }
     }
 }
