@@ -755,7 +755,7 @@ namespace Aid.AgriBusNavi
                 this.UsbDeviceText2.Text = this.NaviService.UsbDeviceName ?? this.GetText(Resource.String.NOT_CONNECTED);
                 this.UsbDeviceText2.SetTextColor(this.NaviService.UsbDeviceName != null ? this.PosiColor : this.NegaColor);
 			}
-			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusTablet)
+			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.TcpServer)
 			{
                 this.TcpRunningText1.Visibility = ViewStates.Visible;
                 this.TcpRunningText2.Visibility = ViewStates.Visible;
@@ -1099,7 +1099,7 @@ namespace Aid.AgriBusNavi
                     resId = Resource.String.USB_NMEA;
                     break;
 
-                case GnssSourceEnum.AgBusTablet:
+                case GnssSourceEnum.TcpServer:
                     resId = Resource.String.AGBUS_TABLET;
                     break;
 

@@ -102,8 +102,8 @@ namespace Aid.AgriBusNavi
             FragmentKeyList.Add(s);
             // The auto-steer tab exists only for these two receiver sources. Both lists are
             // appended in step, so a key always sits at the same index as its fragment.
-            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gnss_G2 ||
-                NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gnss_GMiniR)
+            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2 ||
+                NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
             {
                 AutoSteerStatsDetailFragment = new AutoSteerStatsDetailFragment();
                 FragmentList.Add(AutoSteerStatsDetailFragment);
@@ -387,7 +387,7 @@ namespace Aid.AgriBusNavi
                     case GnssSourceEnum.DemoVirtual:
                         gnssSource = "DemoVirtual";
                         break;
-                    case GnssSourceEnum.Gnss_GPlus:
+                    case GnssSourceEnum.Gplus:
                         gnssSource = "AgriBus-GPlus";
                         break;
                     case GnssSourceEnum.TcpClient:
@@ -396,13 +396,13 @@ namespace Aid.AgriBusNavi
                     case GnssSourceEnum.AutoSteerGnssTest:
                         gnssSource = "AutoSteerGnssTest";
                         break;
-                    case GnssSourceEnum.Gnss_GMini:
+                    case GnssSourceEnum.GMini:
                         gnssSource = "AgriBus-GMini";
                         break;
-                    case GnssSourceEnum.Gnss_GMiniR:
+                    case GnssSourceEnum.GMiniRSeries:
                         gnssSource = "AgriBus-GMiniR";
                         break;
-                    case GnssSourceEnum.Gnss_G2:
+                    case GnssSourceEnum.G2:
                         gnssSource = "AgriBus-G2";
                         break;
                     case GnssSourceEnum.NtripClient:
@@ -424,10 +424,10 @@ namespace Aid.AgriBusNavi
                 }
 
                 if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Bluetooth ||
-                    NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gnss_GPlus ||
-                    NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gnss_GMini ||
-                    NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gnss_GMiniR ||
-                    NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gnss_G2)
+                    NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gplus ||
+                    NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMini ||
+                    NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries ||
+                    NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
                 {
                     var deviceId = NaviService.NaviSettings.CurrentGnssSetting.BluetoothDeviceAddress;
                     // GetRemoteDevice is called only with a non-empty address. An empty address,
@@ -442,7 +442,7 @@ namespace Aid.AgriBusNavi
                 // are read only while the SPP link is up, and "---" stands in otherwise.
                 switch (NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                 {
-                    case GnssSourceEnum.Gnss_GMiniR:
+                    case GnssSourceEnum.GMiniRSeries:
                         string firmwareVersionMiniR = "---";
                         if (NaviService.BluetoothSppService.IsConnected)
                             firmwareVersionMiniR = NaviService.AgriBusDevice.EspFirmwareVersionString ?? "---";
@@ -450,7 +450,7 @@ namespace Aid.AgriBusNavi
                         content += "\nFirmware : " + firmwareVersionMiniR;
                         break;
 
-                    case GnssSourceEnum.Gnss_G2:
+                    case GnssSourceEnum.G2:
                         string firmwareVersionEsp = "---";
                         string firmwareVersionNxp = "---";
                         if (NaviService.BluetoothSppService.IsConnected)
@@ -467,9 +467,9 @@ namespace Aid.AgriBusNavi
                 switch (NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                 {
                     case GnssSourceEnum.Bluetooth:
-                    case GnssSourceEnum.Gnss_GPlus:
-                    case GnssSourceEnum.Gnss_GMiniR:
-                    case GnssSourceEnum.Gnss_G2:
+                    case GnssSourceEnum.Gplus:
+                    case GnssSourceEnum.GMiniRSeries:
+                    case GnssSourceEnum.G2:
                     case GnssSourceEnum.NtripClient:
                         switch (NaviService.NaviSettings.CurrentGnssCorrectionSetting.DataSource)
                         {
@@ -714,8 +714,8 @@ namespace Aid.AgriBusNavi
                 string heading = "---";
                 switch (NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                 {
-                    case GnssSourceEnum.Gnss_GPlus:
-                    case GnssSourceEnum.Gnss_G2:
+                    case GnssSourceEnum.Gplus:
+                    case GnssSourceEnum.G2:
                         switch (NaviService.AgriBusDevice.HeadingStatus)
                         {
                             case GnssMblStatusEnum.None:
@@ -737,7 +737,7 @@ namespace Aid.AgriBusNavi
 
                 switch (NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                 {
-                    case GnssSourceEnum.Gnss_GMiniR:
+                    case GnssSourceEnum.GMiniRSeries:
                         // These are per-antenna averages from the device. A null value means the
                         // device has not reported one yet, so "Retrieving" is shown.
                         byte? cnr = NaviService.AgriBusDevice?.Gnss1AverageCarrerToNoiseRatio;
@@ -745,8 +745,8 @@ namespace Aid.AgriBusNavi
                         content += "\nSignal Strength : " + cnrString;
                         break;
 
-                    case GnssSourceEnum.Gnss_GPlus:
-                    case GnssSourceEnum.Gnss_G2:
+                    case GnssSourceEnum.Gplus:
+                    case GnssSourceEnum.G2:
                         byte? cnr1 = NaviService.AgriBusDevice?.Gnss1AverageCarrerToNoiseRatio;
                         byte? cnr2 = NaviService.AgriBusDevice?.Gnss2AverageCarrerToNoiseRatio;
                         string cnr1String = cnr1.HasValue ? cnr1.ToString() + " dB" : "Retrieving";
@@ -764,13 +764,13 @@ namespace Aid.AgriBusNavi
 
                 switch (NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                 {
-                    case GnssSourceEnum.Gnss_GMiniR:
+                    case GnssSourceEnum.GMiniRSeries:
                         int? gmr1satellites = NaviService.AgriBusDevice?.Gnss1AvailableSats;
                         content += "\nSatellites : " + (gmr1satellites == null ? "Retrieving" : gmr1satellites.ToString());
                         break;
 
-                    case GnssSourceEnum.Gnss_GPlus:
-                    case GnssSourceEnum.Gnss_G2:
+                    case GnssSourceEnum.Gplus:
+                    case GnssSourceEnum.G2:
                         int? g2_1satellites = NaviService.AgriBusDevice?.Gnss1AvailableSats;
                         int? g2_2satellites = NaviService.AgriBusDevice?.Gnss2AvailableSats;
                         content += "\nSatellites : " + (g2_1satellites == null ? "Retrieving" : g2_1satellites.ToString()) + ", " + (g2_2satellites == null ? "Retrieving" : g2_2satellites.ToString());
@@ -788,15 +788,15 @@ namespace Aid.AgriBusNavi
                 string accuracy = "";
                 switch (NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                 {
-                    case GnssSourceEnum.Gnss_GMiniR:
+                    case GnssSourceEnum.GMiniRSeries:
                         // The device's accuracy figure is dropped while there is no valid
                         // position. "#.#" prints no leading zero, so 0.5 becomes ".5 cm".
                         devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoConnection || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.Invalid ? null : devAcc;
                         accuracy = devAcc.HasValue ? string.Format("{0:#.#} cm", devAcc) : "--- cm";
                         break;
 
-                    case GnssSourceEnum.Gnss_GPlus:
-                    case GnssSourceEnum.Gnss_G2:
+                    case GnssSourceEnum.Gplus:
+                    case GnssSourceEnum.G2:
                         devAcc = NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.NoConnection || NaviService.CurrentGnssStatus.GnssStatus == GnssStatusEnum.Invalid ? null : devAcc;
                         accuracy = devAcc.HasValue ? string.Format("{0:#.#} cm", devAcc) : "--- cm";
                         break;

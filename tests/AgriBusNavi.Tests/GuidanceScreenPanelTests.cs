@@ -1,8 +1,11 @@
+using System.Text;
 using Aid.AgriBusNavi;
+using Aid.Navigation;
 using Aid.Geometry;
 using Android.App;
 using Android.Widget;
 using AndroidX.ViewPager2.Widget;
+using Stubs.Servers;
 using Xunit;
 using static AgriBusNavi.Tests.AppFixture;
 using Resource = Aid.AgriBusNavi.Resource;
@@ -14,25 +17,33 @@ namespace AgriBusNavi.Tests
     [Collection("App")]
     public class GuidanceScreenPanelTests
     {
+        private readonly AppFixture _app;
         private readonly HomeActivity _home;
         private readonly AgriBusNaviService _service;
 
+        /// <summary>An RTK fixed position of 8 satellites as the device sends it.</summary>
+        private const string Gga = "$GPGGA,092750.000,5321.6802,N,00630.3372,W,4,8,1.03,61.7,M,55.2,M,,*73\r\n";
+
         public GuidanceScreenPanelTests(AppFixture app)
         {
+            _app = app;
             _home = app.Home();
             _service = AgriBusNaviService.Instance;
         }
 
         /// <summary>
         /// Each category of the setting panel opens its page from its icon, and a value typed there
-        /// reaches the service's settings; the page shows the stored value back.
+        /// reaches the service's settings, and the antenna and mounting reach the device the service
+        /// reads; the page shows the stored value back.
         /// </summary>
         [Fact]
-        public void SettingPanelPagesWriteTheServiceSettings()
+        public void SettingPanelPagesWriteTheServiceSettingsAndTheDevice()
         {
             var settings = _service.NaviSettings;
             var (antenna, width, mounting, wheelBase) = (settings.CurrentVehicleSetting.GnssAntennaPosition, settings.CurrentImplementSetting.WorkWidth, settings.CurrentImuSetting.MountingAttitude, settings.CurrentAutoSteerSetting.WheelBase);
-            var (host, port, source) = (settings.CurrentGnssCorrectionSetting.Host, settings.CurrentGnssCorrectionSetting.Port, settings.CurrentGnssSetting.GnssSource);
+            var (host, port) = (settings.CurrentGnssCorrectionSetting.Host, settings.CurrentGnssCorrectionSetting.Port);
+            using var server = new GnssDeviceServer();
+            var device = _app.UseTcpDevice(server);
             OnMain(() => _home.StartNaviFormActivity());
             var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
             void Open(int icon) => OnMain(() => navi.FindViewById(icon).PerformClick());
@@ -54,6 +65,8 @@ namespace AgriBusNavi.Tests
                 Open(Resource.Id.imu_icon);
                 Type(Resource.Id.edittext_interpolate_roll, "2.5");
                 Assert.Equal(2.5, settings.CurrentImuSetting.MountingAttitude.Y, 3);
+                server.Send(Encoding.ASCII.GetBytes(Gga));
+                WaitUntil(() => device.GnssAntennaPosFromRefPoint.Y == 1.25 && device.MountingAttitude.Y == 2.5);
 
                 Open(Resource.Id.auto_steer_icon);
                 Type(Resource.Id.AutoSteerWheelBaseEditText, "2.45");
@@ -64,8 +77,9 @@ namespace AgriBusNavi.Tests
                 WaitUntil(() => settings.CurrentGnssCorrectionSetting.Port == 2101);
 
                 Open(Resource.Id.gps_icon);
-                OnMain(() => navi.FindViewById(Resource.Id.SettingGnssSourceTcpPort).PerformClick());
-                Assert.Equal(GnssSourceEnum.TcpServer, settings.CurrentGnssSetting.GnssSource);
+                Assert.True(OnMain(() => navi.FindViewById<RadioButton>(Resource.Id.SettingGnssSourceTcpPort).Checked));
+                OnMain(() => navi.FindViewById(Resource.Id.SettingGnssSourceInternal).PerformClick());
+                Assert.Equal(GnssSourceEnum.Internal, settings.CurrentGnssSetting.GnssSource);
 
                 // Back on a page, the stored values are shown again.
                 Open(Resource.Id.vehicle_icon);
@@ -82,8 +96,31 @@ namespace AgriBusNavi.Tests
                 settings.CurrentAutoSteerSetting.WheelBase = wheelBase;
                 settings.CurrentGnssCorrectionSetting.Host = host;
                 settings.CurrentGnssCorrectionSetting.Port = port;
-                settings.CurrentGnssSetting.GnssSource = source;
             }
+        }
+
+        /// <summary>
+        /// The status area opens the status dialog, whose GNSS page shows what the device stand-in
+        /// reports over TCP: an RTK fix of 8 satellites at HDOP 1.03, and the link receiving.
+        /// </summary>
+        [Fact]
+        public void StatusDialogShowsTheGnssStatisticsOfTheDevice()
+        {
+            using var server = new GnssDeviceServer();
+            _app.UseTcpDevice(server);
+            OnMain(() => _home.StartNaviFormActivity());
+            var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
+            server.Send(Encoding.ASCII.GetBytes(Gga));
+            WaitUntil(() => _service.CurrentGnssStatus.GnssStatus == GnssProperties.GnssStatusEnum.RtkFix);
+
+            OnMain(() => navi.FindViewById(Resource.Id.StatusTapArea).PerformClick());
+            var page = WaitFor(() => navi.SupportFragmentManager.Fragments.OfType<GnssStatsDetailFragment>().FirstOrDefault()?.View);
+            string Row(int id) => OnMain(() => page.FindViewById<TextView>(id).Text);
+            Assert.Equal("FIX", Row(Resource.Id.gnssStatusText));
+            Assert.Equal("8", Row(Resource.Id.numOfSatsText));
+            Assert.Contains("1.03", Row(Resource.Id.hdopAccText));
+            Assert.StartsWith(navi.GetString(Resource.String.RECEIVING), Row(Resource.Id.tcpRunningText2));
+            Assert.Equal(navi.GetString(Resource.String.PACKET), Row(Resource.Id.tcpDataReceivingText2));
         }
 
         /// <summary>
