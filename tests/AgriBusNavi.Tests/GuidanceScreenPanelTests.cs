@@ -115,8 +115,9 @@ namespace AgriBusNavi.Tests
 
             OnMain(() => navi.FindViewById(Resource.Id.StatusTapArea).PerformClick());
             var page = WaitFor(() => navi.SupportFragmentManager.Fragments.OfType<GnssStatsDetailFragment>().FirstOrDefault()?.View);
-            string Row(int id) => OnMain(() => page.FindViewById<TextView>(id).Text);
-            Assert.Equal("FIX", Row(Resource.Id.gnssStatusText));
+            string Row(int id) => page.FindViewById<TextView>(id).Text;
+            // The page is refreshed with the screen's timer.
+            WaitUntil(() => Row(Resource.Id.gnssStatusText) == "FIX");
             Assert.Equal("8", Row(Resource.Id.numOfSatsText));
             Assert.Contains("1.03", Row(Resource.Id.hdopAccText));
             Assert.StartsWith(navi.GetString(Resource.String.RECEIVING), Row(Resource.Id.tcpRunningText2));
