@@ -185,7 +185,7 @@ namespace AgriBusNavi.Tests
                 (Resource.Id.GnssSourceRadioButton3, GnssSourceEnum.BluetoothSpp, Resource.String.BLUETOOTH_NMEA),
                 (Resource.Id.GnssSourceRadioButton5, GnssSourceEnum.UsbSerial, Resource.String.USB_NMEA),
                 (Resource.Id.GnssSourceRadioButtonInternal, GnssSourceEnum.Internal, Resource.String.INTERNAL),
-                (Resource.Id.GnssSourceRadioButtonNmea, GnssSourceEnum.TcpServer, Resource.String.GnssSourceNmeaServer),
+                (Resource.Id.GnssSourceRadioButtonNmea, GnssSourceEnum.TcpServer, Resource.String.AGBUS_TABLET),
             })
             {
                 AppFixture.OnMain(() => change.PerformClick());
