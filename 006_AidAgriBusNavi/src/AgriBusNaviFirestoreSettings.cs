@@ -26,7 +26,8 @@ namespace Aid.AgriBusNavi
         public enum HeadsetHookButtonUsageEnum { None, ToggleWorkState, TurnWorkStateOnWhilePushing, TurnWorkStateOffWhilePushing, AutoSteerOnOffLinkedWorkState, AutoSteerOnOffNotLinkedWorkState }
         public enum GeodeticSystemEnum { utm, wgs84 }
         public enum GuidanceLineColorStyleEnum { Red, RedBlue, Black, BlackWhite }
-        public enum GuidanceModeEnum { Normal, DemoReplay, DemoVirtual, GMini, AutoDrive }
+        /// <summary>AutoDrive is the mode the screen names for driving with the device: Normal.</summary>
+        public enum GuidanceModeEnum { Normal, DemoReplay, DemoVirtual, GMini, AutoDrive = Normal }
         #endregion
         #region Variables
         /// <summary>

@@ -1,10 +1,13 @@
 // Stand-in for Android.Bluetooth (with the java.util.UUID and android.os.ParcelUuid it uses): a
-// phone whose Bluetooth radio is on but finds, knows and reaches no device. Discovery starts and
-// ends with nothing found, no device is bonded, and opening an RFCOMM socket fails as it does
-// when the peer is out of range. Only the members the app calls.
+// phone whose Bluetooth radio is on but finds no device. Discovery starts and ends with nothing
+// found. The only bonded devices are those paired with Pair: device stand-ins on this machine,
+// whose RFCOMM socket is a loopback TCP connection to their port; opening a socket to any other
+// device fails as it does when the peer is out of range. Only the members the app calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Android.App;
@@ -66,7 +69,28 @@ namespace Android.Bluetooth
 
         public ScanMode ScanMode => ScanMode.Connectable;
 
-        public ICollection<BluetoothDevice> BondedDevices => new List<BluetoothDevice>();
+        private static readonly Dictionary<string, (string Name, int Port)> _Paired = new Dictionary<string, (string Name, int Port)>();
+
+        /// <summary>Bonds a device stand-in that listens on a loopback TCP port; Unpair forgets it.</summary>
+        public static void Pair(string address, string name, int port)
+        {
+            lock (_Paired) _Paired[address] = (name, port);
+        }
+
+        public static void Unpair(string address)
+        {
+            lock (_Paired) _Paired.Remove(address);
+        }
+
+        internal static bool TryGetPaired(string address, out (string Name, int Port) paired)
+        {
+            lock (_Paired) return _Paired.TryGetValue(address, out paired);
+        }
+
+        public ICollection<BluetoothDevice> BondedDevices
+        {
+            get { lock (_Paired) return _Paired.Keys.Select(address => new BluetoothDevice(address)).ToList(); }
+        }
 
         public static bool CheckBluetoothAddress(string address) => address != null && Regex.IsMatch(address, "^([0-9A-F]{2}:){5}[0-9A-F]{2}$");
 
@@ -104,9 +128,9 @@ namespace Android.Bluetooth
         public string Address { get; }
 
         /// <summary>A device that was never seen has no name.</summary>
-        public string Name => null;
+        public string Name => BluetoothAdapter.TryGetPaired(Address, out var paired) ? paired.Name : null;
 
-        public Bond BondState => Bond.None;
+        public Bond BondState => BluetoothAdapter.TryGetPaired(Address, out _) ? Bond.Bonded : Bond.None;
 
         public bool CreateBond() => false;
         /// <summary>No device is ever reached, so no PIN is taken.</summary>
@@ -123,13 +147,22 @@ namespace Android.Bluetooth
 
         public BluetoothDevice RemoteDevice { get; }
 
-        public Stream InputStream => throw new IOException("socket not connected");
+        private TcpClient _Client;
 
-        public Stream OutputStream => throw new IOException("socket not connected");
+        public Stream InputStream => _Client?.GetStream() ?? throw new IOException("socket not connected");
 
-        public void Connect() => throw new IOException("read failed, socket might closed or timeout");
+        public Stream OutputStream => _Client?.GetStream() ?? throw new IOException("socket not connected");
 
-        public void Close() { }
+        public void Connect()
+        {
+            if (!BluetoothAdapter.TryGetPaired(RemoteDevice.Address, out var paired))
+            {
+                throw new IOException("read failed, socket might closed or timeout");
+            }
+            _Client = new TcpClient("127.0.0.1", paired.Port);
+        }
+
+        public void Close() => _Client?.Dispose();
     }
 
     public sealed class BluetoothServerSocket : Java.Lang.Object

@@ -3,10 +3,16 @@ using System.Text;
 using Aid.AgriBusNavi;
 using Aid.IsoNetwork.VT.View;
 using Android.App;
+using Aid.AgriBusCore;
+using Android.Bluetooth;
 using Android.Content;
+using Android.Widget;
 using Stubs.Servers;
 using Xunit;
 using static AgriBusNavi.Tests.AppFixture;
+using Aid.Rtcm;
+using MessageTypeEnum = Aid.AgriBusCore.MessageTypeEnum;
+using SectionStatusEnum = Aid.AgriBusNavi.Guidance.SectionGuidanceManager.SectionStatusEnum;
 
 namespace AgriBusNavi.Tests
 {
@@ -54,14 +60,17 @@ namespace AgriBusNavi.Tests
     }
 
     /// <summary>
-    /// A vehicle driving north at 2 m/s on the central meridian of UTM zone 54, as the device
-    /// stand-in streams it: GGA (RTK fixed) and RMC ten times a second, East metres off the meridian.
+    /// A vehicle driving north at 2 m/s (south with North false) on the central meridian of UTM
+    /// zone 54, as the device stand-in streams it: GGA (RTK fixed) and RMC ten times a second, East
+    /// metres off the meridian, with the device's own Status frame after each pair.
     /// </summary>
     internal sealed class FieldDrive : IDisposable
     {
         private readonly CancellationTokenSource _stop = new CancellationTokenSource();
         private readonly Task _feed;
         public double East { get; set; }
+        public bool North { get; set; } = true;
+        public byte[] Status { get; set; } = new byte[0];
 
         public FieldDrive(GnssDeviceServer server)
         {
@@ -70,12 +79,12 @@ namespace AgriBusNavi.Tests
             {
                 while (!_stop.IsCancellationRequested)
                 {
-                    lat += 0.2 / 110950.0;
+                    lat += (North ? 0.2 : -0.2) / 110950.0;
                     string time = DateTime.UtcNow.ToString("HHmmss.ff", CultureInfo.InvariantCulture);
                     string position = Degrees(lat, "00") + ",N," + Degrees(141.0 + East / 91290.0, "000") + ",E";
                     try
                     {
-                        server.Send(Encoding.ASCII.GetBytes(Sentence($"GPGGA,{time},{position},4,12,0.8,10.0,M,30.0,M,1.0,0000") + Sentence($"GPRMC,{time},A,{position},3.888,0.0,131226,,,A")));
+                        server.Send(Encoding.ASCII.GetBytes(Sentence($"GPGGA,{time},{position},4,12,0.8,10.0,M,30.0,M,1.0,0000") + Sentence($"GPRMC,{time},A,{position},3.888,{(North ? "0.0" : "180.0")},131226,,,A")).Concat(Status).ToArray());
                     }
                     catch (IOException)
                     {
@@ -155,6 +164,94 @@ namespace AgriBusNavi.Tests
             var finish = WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().FirstOrDefault());
             OnMain(() => finish.GetButton((int)DialogButtonType.Positive).PerformClick());
             WaitFor(() => ActivityThread.Top as AfterFinishNaviFormActivity);
+        }
+
+        /// <summary>
+        /// Signed in on a paid plan, with the device reached over Bluetooth, the setting panel gives
+        /// the implement four sections; driving back half a width beside the worked strip, the
+        /// sections over it switch off and the others stay on. The device reports a steering
+        /// controller: the safe-use notice comes first, the auto-steer button engages only once it
+        /// is dismissed, and the device then receives steer commands that say so.
+        /// </summary>
+        [Fact]
+        public void SectionsOverWorkedGroundSwitchOffAndEngagedAutoSteerSendsSteerCommands()
+        {
+            const string address = "00:11:22:33:44:55";
+            var service = _app.App.NaviService;
+            var home = _app.Home();
+            var (gnss, implement) = (service.NaviSettings.CurrentGnssSetting, service.NaviSettings.CurrentImplementSetting);
+            var (source, device, bluetooth) = (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable);
+            var (useSections, sections, widths) = (implement.UseSectionControl, implement.NumOfSections, implement.SectionWidthList.ToList());
+            using var server = new GnssDeviceServer();
+            BluetoothAdapter.Pair(address, "AgriBus-G3Mini", server.Port);
+            _app.Server.AddAccount("sections@field.example", "paid-pass", "Standard");
+            try
+            {
+                service.ConnectSession.SignIn("sections@field.example", "paid-pass");
+                WaitUntil(() => service.AccountManager.MyPlan == Aid.AgriBusConnect.PlanEnum.Standard);
+                // The device as the service's Bluetooth route reads it, with Bluetooth on.
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (GnssSourceEnum.BlueG3Mini, address, true);
+                OnMain(() => home.StartNaviFormActivity());
+                var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
+                Assert.True(server.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
+                using var drive = new FieldDrive(server);
+
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.implement_icon).PerformClick());
+                OnMain(() => navi.FindViewById<CompoundButton>(Resource.Id.use_section_guidance_switch_compat).Checked = true);
+                OnMain(() => navi.FindViewById(Resource.Id.section_guidance_num_of_sections).PerformClick());
+                var picker = Showing<AndroidX.AppCompat.App.AlertDialog>(Resource.Id.numberPicker_Int);
+                OnMain(() => picker.FindViewById<NumberPicker>(Resource.Id.numberPicker_Int).Value = 4);
+                OnMain(() => picker.GetButton((int)DialogButtonType.Positive).PerformClick());
+                var control = service.GuidanceController.SectionGuidanceManager;
+                // An A-B line along the first strip, by the A and B buttons.
+                WaitUntil(() => service.CurrentGnssStatus.PositionStatus.IsActive);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton4).PerformLongClick());
+                double workedArea = service.GuidanceController.ImplementModule.WorkedArea;
+                WaitUntil(() => implement.UseSectionControl && control.CurrentSectionControlData.NumOfSections == 4 && service.GuidanceController.ImplementModule.WorkedArea > workedArea + 100);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton5).PerformClick());
+                Assert.True(service.GuidanceController.AutoDriveModule.RefLine.RefLineExists);
+                (drive.North, drive.East) = (false, implement.WorkWidth / 2);
+                var overWorkedOnTheRight = new[] { SectionStatusEnum.On, SectionStatusEnum.On, SectionStatusEnum.Off, SectionStatusEnum.Off };
+                WaitUntil(() => control.CurrentSectionControlData.SectionStatus.Take(4).SequenceEqual(overWorkedOnTheRight));
+
+                var steerStatus = new byte[14];
+                steerStatus[0] = (byte)AutoDriveSteerTypeEnum.KubotaRobot;
+                steerStatus[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
+                drive.Status = GnssDeviceServer.Frame((ushort)MessageTypeEnum.AutoDriveSteerStatus, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, steerStatus);
+                var notice = WaitFor(() => navi.SupportFragmentManager.FindFragmentByTag("AutoSteerSafeUse") as AutoSteerSafeUseDialogFragment);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
+                Assert.Equal(AutoDriveControlCommandEnum.Off, service.AutoDriveSteerControl);
+                OnMain(() => ((AndroidX.AppCompat.App.AlertDialog)notice.Dialog).GetButton((int)DialogButtonType.Positive).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
+                Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
+                WaitUntil(() => SteerCommandsReceived(server).Contains(AutoDriveControlCommandEnum.On));
+            }
+            finally
+            {
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (source, device, bluetooth);
+                (implement.UseSectionControl, implement.NumOfSections, implement.SectionWidthList) = (useSections, sections, widths);
+                implement.SetSectionWidthListToPrefs();
+                (service.IsNoticedAutoDriveSafeUse, service.IsDismissedAutoDriveSafeUse) = (false, false);
+                BluetoothAdapter.Unpair(address);
+                service.ConnectSession.SignOut();
+            }
+        }
+
+        /// <summary>The control command of each steer command the device has received, read with the app's decoder.</summary>
+        private static List<AutoDriveControlCommandEnum> SteerCommandsReceived(GnssDeviceServer server)
+        {
+            var decoder = new MessageDecoder();
+            decoder.AppendByteArray(server.ReceivedBytes);
+            var commands = new List<AutoDriveControlCommandEnum>();
+            while (decoder.GetNextMessage(out IBinaryMessage message))
+            {
+                if (message is AgriBusMessage command && command.MessageType == MessageTypeEnum.AutoDriveSteerCommand)
+                {
+                    commands.Add((AutoDriveControlCommandEnum)command.BinaryData[AgriBusMessage.PayloadStartIndex + 1]);
+                }
+            }
+            return commands;
         }
     }
 }
