@@ -5,6 +5,11 @@ using Xunit;
 
 namespace AgriBusNavi.Tests
 {
+    /// <summary>
+    /// The correction stream client fetches only while the service's session is online, so these
+    /// run beside the app.
+    /// </summary>
+    [Collection("App")]
     public class NtripTests : IDisposable
     {
         private const string Gga = "$GPGGA,092750.000,3600.0000,N,14000.0000,E,1,8,1.03,61.7,M,55.2,M,,*7C";
@@ -12,13 +17,8 @@ namespace AgriBusNavi.Tests
         private readonly string _rtcmFile = Path.GetTempFileName();
         private readonly GnssCorrectionClient _client;
 
-        public NtripTests()
+        public NtripTests(AppFixture app)
         {
-            // The client reads the app's version for its User-Agent from the running application.
-            if (Android.App.Application.Context == null)
-            {
-                new Android.App.Application();
-            }
             File.WriteAllBytes(_rtcmFile, RtcmFrame(1005, 19).Concat(RtcmFrame(1077, 40)).ToArray());
             _client = new GnssCorrectionClient();
         }

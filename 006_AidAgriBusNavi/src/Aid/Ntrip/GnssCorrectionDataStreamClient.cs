@@ -277,19 +277,23 @@ namespace Aid.Ntrip {
             }
             this.ConnectionLoopCounter = 0;
             while(this.IsWorking) {
-                switch(ConnectionProtocol) {
-                    case ConnectionProtocolEnum.TcpRaw:
-                        this.TcpRawDataConection();
-                        break;
-                    case ConnectionProtocolEnum.NtripV1:
-                        this.NtripV1Loop();
-                        break;
-                    case ConnectionProtocolEnum.Hokuren:
-                        this.HokurenLoop();
-                        break;
+                // While the session is not online nothing is fetched; the interval is waited all
+                // the same, so the loop does not spin until the state changes.
+                if(AgriBusNaviService.Instance.ConnectSession.NetworkStatus == NetworkStatusEnum.Online) {
+                    switch(ConnectionProtocol) {
+                        case ConnectionProtocolEnum.TcpRaw:
+                            this.TcpRawDataConection();
+                            break;
+                        case ConnectionProtocolEnum.NtripV1:
+                            this.NtripV1Loop();
+                            break;
+                        case ConnectionProtocolEnum.Hokuren:
+                            this.HokurenLoop();
+                            break;
+                    }
+                    this.ConnectionLoopCounter++;
                 }
                 Thread.Sleep(ConnectSessionInterval);
-                this.ConnectionLoopCounter++;
             }
             if(this.ConnectionProtocol == ConnectionProtocolEnum.Hokuren) {
                 this.HokurenLogout();
