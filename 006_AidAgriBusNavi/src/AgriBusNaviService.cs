@@ -3875,8 +3875,12 @@ namespace Aid.AgriBusNavi
 						sharedMountPoint = NaviSettings.CurrentGnssCorrectionSetting.SharedMountPoint;
 					}
 
-					host = "caster.ntrip.example";
-					port = 2101;
+					// The correction settings' host and port point the caster where they are set.
+					if (string.IsNullOrEmpty(host))
+					{
+						host = "caster.ntrip.example";
+						port = 2101;
+					}
 					mountPoint = sharedMountPoint ?? cas_username;
 					username = cas_username;
 					useInternalGgaMessage = false;
@@ -3884,8 +3888,11 @@ namespace Aid.AgriBusNavi
 				}
 				else
 				{
-					host = "caster.ntrip.example";
-					port = 2101;
+					if (string.IsNullOrEmpty(host))
+					{
+						host = "caster.ntrip.example";
+						port = 2101;
+					}
 					mountPoint = string.Empty;
 					username = string.Empty;
 					useInternalGgaMessage = false;

@@ -19,7 +19,6 @@ namespace Aid.AgriBusNavi
         AgriBusCasterVirtualRefStation,
         AgribusCaster,
         AgribusVeldatra,
-        AuAgriBus,
         AuGpsLab,
         Bizsta,
         Caster,
@@ -33,11 +32,9 @@ namespace Aid.AgriBusNavi
         EnotechGpsCoreNagano,
         EnotechGpsGencho,
         Hokkaido,
-        Hokuren,
         HokurenOnDevice,
         HokurenOnNaviApp,
         HokurenServer,
-        HokurenServerSp,
         HokurenViaG2,
         ImezAgriBus,
         ImezAmuclip,
@@ -47,7 +44,6 @@ namespace Aid.AgriBusNavi
         LoWAOnDevice,
         NoDevice,
         NoUse,
-        Ntrip,
         NtripEgnosCodeDifferential,
         NtripMobileRefStation,
         NtripNetworkRtk,
@@ -58,9 +54,6 @@ namespace Aid.AgriBusNavi
         NtripViaG2,
         NtripVirtualRefStation,
         OfflineMode,
-        Pull,
-        Push,
-        RtkLib,
         TcpRawOnDevice,
         TcpRawOnNaviApp,
         UbxBizsta,
@@ -81,6 +74,19 @@ namespace Aid.AgriBusNavi
         Virtualport,
         VirtualportViaG2,
         VpnV1OnDevice,
-        VpnV1OnNaviApp
+        VpnV1OnNaviApp,
+        /// <summary>
+        /// The sources for which the app's own client receives the corrections, from RtkLib to
+        /// HokurenServerSp, as the service reads them.
+        /// </summary>
+        RtkLib,
+        Pull,
+        Push,
+        AuAgriBus,
+        HokurenServerSp,
+        /// <summary>The home screen's NTRIP: the AgriBus caster, at the mount point of its dialog.</summary>
+        Ntrip = AuAgriBus,
+        /// <summary>The home screen's Hokuren: the Hokuren server, with the port and user of its dialog.</summary>
+        Hokuren = HokurenServerSp,
     }
 }

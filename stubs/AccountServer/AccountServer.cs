@@ -31,6 +31,8 @@ namespace AgriBusConnect.Stubs
             public bool SendMeNews { get; set; }
             public string SystemOfUnits { get; set; } = "Metric";
             public string Plan { get; set; } = "Free";
+            /// <summary>The functions the plan gives (Advanced, Professional, ...); by default those of the plan.</summary>
+            public string Functionality { get; set; }
             public bool RemovalRequested { get; set; }
             public Dictionary<string, JsonObject> Purchases { get; } = new Dictionary<string, JsonObject>();
         }
@@ -191,7 +193,7 @@ namespace AgriBusConnect.Stubs
                 ["sendMeNews"] = a.SendMeNews,
                 ["systemOfUnits"] = a.SystemOfUnits,
                 ["calclatedPlan"] = a.Plan,
-                ["functionality"] = a.Plan == "Free" ? "Basic" : "Standard",
+                ["functionality"] = a.Functionality ?? (a.Plan == "Free" ? "Basic" : "Standard"),
                 ["purchaseInfo"] = new JsonObject { ["plan"] = a.Plan, ["purchases"] = new JsonArray() },
             };
         }

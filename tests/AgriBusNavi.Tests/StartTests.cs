@@ -229,5 +229,45 @@ namespace AgriBusNavi.Tests
                 Assert.Equal(Aid.Navigation.GnssProperties.GnssStatusEnum.Single, _app.App.NaviService.CurrentGnssStatus.GnssStatus);
             });
         }
+
+        [Fact]
+        public void NtripChosenOnHomeReachesTheCasterOfTheSettingsForAPaidAccountOnly()
+        {
+            var home = _app.Home();
+            var service = _app.App.NaviService;
+            var correction = service.NaviSettings.CurrentGnssCorrectionSetting;
+            var before = (correction.DataSource, correction.Host, correction.Port, correction.UseSharedMountPoint, correction.SharedMountPoint);
+            var rtcm = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(rtcm, new byte[] { 0xD3, 0x00, 0x00, 0x47, 0xEA, 0x4B });
+                var account = _app.Server.AddAccount("caster@field.example", "caster-pass", "Standard");
+                account.Functionality = "Professional";
+                // The caster's user is the account's, its password made from it as the service makes it.
+                var user = account.Username.Substring(account.Username.Length - 8);
+                using var caster = new NtripCasterServer("MP000001", user, service.AgriBusCasterCalcPw(user), rtcm);
+                (correction.Host, correction.Port) = ("127.0.0.1", caster.Port);
+
+                AppFixture.OnMain(() => AppFixture.WaitFor(() => home.FindViewById(Resource.Id.NtripChange)).PerformClick());
+                var sources = Shown(Resource.Id.NtripDataSourceRadioGroup);
+                Choose(sources, () => sources.FindViewById<RadioButton>(Resource.Id.NtripRadioButton11).PerformClick());
+                AppFixture.OnMain(() => home.FindViewById(Resource.Id.NtripOptionBtn).PerformClick());
+                var mountPoint = Shown(Resource.Id.ntripMountPointText);
+                Choose(mountPoint, () => mountPoint.FindViewById<EditText>(Resource.Id.ntripMountPointText).Text = "MP000001");
+                Assert.Equal((GnssCorrectionDataSourceEnum.Ntrip, true, "MP000001"), (correction.DataSource, correction.UseSharedMountPoint, correction.SharedMountPoint));
+                // The free plan gets no corrections.
+                Assert.Null(service.GnssCorrectionClient);
+
+                service.ConnectSession.SignIn("caster@field.example", "caster-pass");
+                AppFixture.WaitUntil(() => home.FindViewById<TextView>(Resource.Id.NtripStatusText).Text == home.GetString(Resource.String.NtripStatusConnected));
+                Assert.Equal(GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.Connected, service.GnssCorrectionClient.Status);
+            }
+            finally
+            {
+                service.StopGnssCorrectionDataStreamClient();
+                (correction.DataSource, correction.Host, correction.Port, correction.UseSharedMountPoint, correction.SharedMountPoint) = before;
+                File.Delete(rtcm);
+            }
+        }
     }
 }

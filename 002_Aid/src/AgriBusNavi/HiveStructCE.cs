@@ -14,8 +14,9 @@ namespace Aid.AgriBusConnect
 {
     /// <summary>
     /// Stored or compared as integers, so keep the existing numeric values and append new plans at
-    /// the end. The plans that HigherPlan ranks (the store's and the account's) come last, in rising
-    /// order.
+    /// the end. The plans that HigherPlan ranks (the store's and the account's) come in rising order
+    /// after the free ones and before Demo, where the service's plan ranges (free up to Normal and
+    /// Free_AutoSync, paid from Premium to Demo) find them.
     /// </summary>
     public enum PlanEnum
     {
@@ -39,6 +40,12 @@ namespace Aid.AgriBusConnect
         MfFree,
         Free01,
         Free02,
+        RemovedAd,
+        PlusPlan,
+        ProfessionalPlan,
+        Advanced,
+        Professional,
+        Developer,
         Demo,
         CsFree,
         Community,
@@ -59,12 +66,6 @@ namespace Aid.AgriBusConnect
         Enterprise,
         CsBasic,
         Bronze,
-        Admin,
-        RemovedAd,
-        PlusPlan,
-        ProfessionalPlan,
-        Advanced,
-        Professional,
-        Developer
+        Admin
     }
 }
