@@ -1,8 +1,11 @@
 using System.Text;
+using Aid.AgriBusCore;
 using Aid.AgriBusNavi;
 using Aid.Navigation;
 using Aid.Geometry;
 using Android.App;
+using Android.Bluetooth;
+using Android.Content;
 using Android.Widget;
 using AndroidX.ViewPager2.Widget;
 using Stubs.Servers;
@@ -96,6 +99,59 @@ namespace AgriBusNavi.Tests
                 settings.CurrentAutoSteerSetting.WheelBase = wheelBase;
                 settings.CurrentGnssCorrectionSetting.Host = host;
                 settings.CurrentGnssCorrectionSetting.Port = port;
+            }
+        }
+
+        /// <summary>
+        /// With a steering controller on the device reached over Bluetooth, the auto-steer page's
+        /// centre button, confirmed, sends the steering centre to the device, which acks it (one
+        /// command, no resend).
+        /// </summary>
+        [Fact]
+        public void AutoSteerPageSendsTheSteeringCentreToTheDevice()
+        {
+            const string address = "00:11:22:33:44:66";
+            var gnss = _service.NaviSettings.CurrentGnssSetting;
+            var (source, paired, bluetooth) = (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable);
+            using var server = new GnssDeviceServer();
+            using var stop = new CancellationTokenSource();
+            BluetoothAdapter.Pair(address, "AgriBus-G3Mini", server.Port);
+            try
+            {
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (GnssSourceEnum.BlueG3Mini, address, true);
+                OnMain(() => _home.StartNaviFormActivity());
+                var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
+                Assert.True(server.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
+                var steer = new byte[14];
+                steer[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
+                byte[] Status(MessageTypeEnum type, byte[] payload) => GnssDeviceServer.Frame((ushort)type, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, payload);
+                var status = Status(MessageTypeEnum.AutoDriveSteerStatus, steer).Concat(Status(MessageTypeEnum.AutoSteerMotorStatus, new byte[16])).ToArray();
+                Task.Run(async () =>
+                {
+                    while (!stop.IsCancellationRequested)
+                    {
+                        server.Send(status);
+                        await Task.Delay(100);
+                    }
+                });
+                WaitUntil(() => _service.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected && _service.AgriBusDevice.AutoSteerMotorStatus.Available);
+
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.auto_steer_icon).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.AutoSteerCenterCalButton).PerformClick());
+                var confirm = WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().LastOrDefault());
+                OnMain(() => confirm.GetButton((int)DialogButtonType.Positive).PerformClick());
+
+                WaitUntil(() => server.ReceivedMessageTypes.Contains((ushort)MessageTypeEnum.AutoSteerMotorSettingsCommand));
+                // Without an ack the command would be sent again after a second.
+                Thread.Sleep(1500);
+                Assert.Single(server.ReceivedMessageTypes.ToArray(), type => type == (ushort)MessageTypeEnum.AutoSteerMotorSettingsCommand);
+            }
+            finally
+            {
+                stop.Cancel();
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (source, paired, bluetooth);
+                BluetoothAdapter.Unpair(address);
             }
         }
 
