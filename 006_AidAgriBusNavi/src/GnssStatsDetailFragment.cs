@@ -1092,10 +1092,12 @@ namespace Aid.AgriBusNavi
                     break;
 
                 case GnssSourceEnum.BluetoothNmea:
+                case GnssSourceEnum.BluetoothSpp:
                     resId = Resource.String.BLUETOOTH_NMEA;
                     break;
 
                 case GnssSourceEnum.UsbNmea:
+                case GnssSourceEnum.UsbSerial:
                     resId = Resource.String.USB_NMEA;
                     break;
 
