@@ -157,7 +157,8 @@ namespace AgriBusNavi.Tests
 
         /// <summary>
         /// The status area opens the status dialog, whose GNSS page shows what the device stand-in
-        /// reports over TCP: an RTK fix of 8 satellites at HDOP 1.03, and the link receiving.
+        /// reports over TCP: an RTK fix of 8 satellites at HDOP 1.03, and the link receiving. Its
+        /// feedback form posts a ticket with that status to the help-desk stand-in.
         /// </summary>
         [Fact]
         public void StatusDialogShowsTheGnssStatisticsOfTheDevice()
@@ -178,6 +179,30 @@ namespace AgriBusNavi.Tests
             Assert.Contains("1.03", Row(Resource.Id.hdopAccText));
             Assert.StartsWith(navi.GetString(Resource.String.RECEIVING), Row(Resource.Id.tcpRunningText2));
             Assert.Equal(navi.GetString(Resource.String.PACKET), Row(Resource.Id.tcpDataReceivingText2));
+
+            using var helpDesk = new HelpDeskServer("").Start();
+            var ticketsUrl = StatusDialogFragment.HelpDeskTicketsUrl;
+            StatusDialogFragment.HelpDeskTicketsUrl = helpDesk.TicketsUrl;
+            try
+            {
+                var status = WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().LastOrDefault());
+                OnMain(() => status.GetButton((int)DialogButtonType.Neutral).PerformClick());
+                var form = WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().FirstOrDefault(dialog => dialog.FindViewById(Resource.Id.etName) != null));
+                OnMain(() =>
+                {
+                    form.FindViewById<EditText>(Resource.Id.etName).Text = "Driver";
+                    form.FindViewById<EditText>(Resource.Id.etMail).Text = "driver@field.example";
+                    form.FindViewById<EditText>(Resource.Id.etContent).Text = "No fix at the gate";
+                    form.GetButton((int)DialogButtonType.Positive).PerformClick();
+                });
+                var body = helpDesk.Tickets.Single()["comment"]["body"].ToString();
+                Assert.Contains("GNSS Status : FIX", body);
+                Assert.Contains("Satellites : 8", body);
+            }
+            finally
+            {
+                StatusDialogFragment.HelpDeskTicketsUrl = ticketsUrl;
+            }
         }
 
         /// <summary>
