@@ -1342,13 +1342,13 @@ namespace Aid.AgriBusNavi
 
 			switch (NaviApplication.NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
 			{
-				case GnssSourceEnum.BluetoothQRG:
-				case GnssSourceEnum.BluetoothNmea2000:
-				case GnssSourceEnum.BluetoothNtrip:
-				case GnssSourceEnum.BluetoothNtripGga:
-				case GnssSourceEnum.BluetoothNtripMsm:
-				case GnssSourceEnum.BluetoothNtripRtcm:
-				case GnssSourceEnum.BluetoothNtripRevCc:
+				case GnssSourceEnum.Bluetooth:
+				case GnssSourceEnum.BlueG3Mini:
+				case GnssSourceEnum.BlueNmeaList:
+				case GnssSourceEnum.Mobet:
+				case GnssSourceEnum.Yanmar:
+				case GnssSourceEnum.Efix:
+				case GnssSourceEnum.Geonics:
 					if (NaviApplication.NaviService.BluetoothAdapter != null)
 					{
 						if (!NaviApplication.NaviService.BluetoothAdapter.IsEnabled)

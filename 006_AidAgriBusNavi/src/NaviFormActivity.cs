@@ -906,13 +906,13 @@ namespace Aid.AgriBusNavi
         {
             // 接続方式がBluetoothの場合のみ実行
 
-            if ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.BluetoothGnssReceiver
-                && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.Nmea0183_UsbSerial )
-                && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.Nmea0183Bt )
+            if ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.Bluetooth
+                && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.BlueG3Mini )
+                && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.BlueNmeaList )
                 && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.AgriBusG2Receiver )
-                && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.AgriBusG1Receiver )
+                && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.Efix )
                 && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.AgriBusGpsBoard )
-                && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.AgriBusGpsBoard4G )
+                && ( NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.Geonics )
                 )
             {
                 return;

@@ -136,7 +136,8 @@ namespace Android.Bluetooth
         /// <summary>No device is ever reached, so no PIN is taken.</summary>
         public bool SetPin(byte[] pin) => false;
 
-        public ParcelUuid[] GetUuids() => null;
+        /// <summary>A paired stand-in offers the serial port profile, as a Bluetooth GNSS receiver does.</summary>
+        public ParcelUuid[] GetUuids() => BondState == Bond.Bonded ? new[] { new ParcelUuid(UUID.FromString("00001101-0000-1000-8000-00805F9B34FB")) } : null;
 
         public BluetoothSocket CreateInsecureRfcommSocketToServiceRecord(UUID uuid) => new BluetoothSocket(this);
     }

@@ -190,7 +190,7 @@ namespace AgriBusNavi.Tests
                 service.ConnectSession.SignIn("sections@field.example", "paid-pass");
                 WaitUntil(() => service.AccountManager.MyPlan == Aid.AgriBusConnect.PlanEnum.Standard);
                 // The device as the service's Bluetooth route reads it, with Bluetooth on.
-                (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (GnssSourceEnum.BlueG3Mini, address, true);
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress) = (GnssSourceEnum.Gplus, address);
                 OnMain(() => home.StartNaviFormActivity());
                 var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
                 Assert.True(server.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));

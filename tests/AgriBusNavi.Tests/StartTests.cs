@@ -159,6 +159,16 @@ namespace AgriBusNavi.Tests
             Assert.DoesNotContain(ActivityThread.Activities, activity => activity is BeforeStartNaviFormActivity);
         }
 
+        [Fact]
+        public void FreePlanPutsAnExternalGnssSourceBackToInternal()
+        {
+            _gnss.GnssSource = GnssSourceEnum.BluetoothSpp;
+
+            _app.App.NaviService.OptOutPaidFunctions();
+
+            Assert.Equal(GnssSourceEnum.Internal, _gnss.GnssSource);
+        }
+
         private sealed class MapReady : Java.Lang.Object, IOnMapReadyCallback
         {
             public GoogleMap Map { get; private set; }
