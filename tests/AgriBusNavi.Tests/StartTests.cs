@@ -3,6 +3,7 @@ using Aid.AgriBusNavi;
 using Android.App;
 using Android.Content;
 using Android.Gms.Extensions;
+using Android.Bluetooth;
 using Android.Gms.Maps;
 using Android.Widget;
 using Firebase.Firestore;
@@ -241,16 +242,23 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
-        public void NtripChosenOnHomeReachesTheCasterOfTheSettingsForAPaidAccountOnly()
+        public void NtripChosenOnHomeBringsTheCastersCorrectionsToTheDeviceForAPaidAccountOnly()
         {
+            const string address = "00:11:22:33:44:66";
             var home = _app.Home();
             var service = _app.App.NaviService;
             var correction = service.NaviSettings.CurrentGnssCorrectionSetting;
-            var before = (correction.DataSource, correction.Host, correction.Port, correction.UseSharedMountPoint, correction.SharedMountPoint);
+            var before = (correction.DataSource, correction.Host, correction.Port, correction.UseSharedMountPoint, correction.SharedMountPoint, _gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable);
             var rtcm = Path.GetTempFileName();
+            using var device = new GnssDeviceServer();
+            BluetoothAdapter.Pair(address, "GNSS receiver", device.Port);
             try
             {
-                File.WriteAllBytes(rtcm, new byte[] { 0xD3, 0x00, 0x00, 0x47, 0xEA, 0x4B });
+                // One RTCM 3 frame (message 1005, cut short) with its CRC-24Q.
+                var frame = new byte[] { 0xD3, 0x00, 0x02, 0x3E, 0xD0, 0, 0, 0 };
+                var crc = GnssDeviceServer.Crc24(frame, 5);
+                (frame[5], frame[6], frame[7]) = ((byte)(crc >> 16), (byte)(crc >> 8), (byte)crc);
+                File.WriteAllBytes(rtcm, frame);
                 var account = _app.Server.AddAccount("caster@field.example", "caster-pass", "Standard");
                 account.Functionality = "Professional";
                 // The caster's user is the account's, its password made from it as the service makes it.
@@ -269,13 +277,22 @@ namespace AgriBusNavi.Tests
                 Assert.Null(service.GnssCorrectionClient);
 
                 service.ConnectSession.SignIn("caster@field.example", "caster-pass");
+                AppFixture.WaitUntil(() => service.AccountManager.MyPlan == PlanEnum.Professional);
+                AppFixture.OnMain(() => home.FindViewById(Resource.Id.GnssSourceChange).PerformClick());
+                var gnssSources = Shown(Resource.Id.GnssSourceRadioGroup);
+                Choose(gnssSources, () => gnssSources.FindViewById<RadioButton>(Resource.Id.GnssSourceRadioButton3).PerformClick());
+                _gnss.BluetoothDeviceAddress = address;
                 AppFixture.WaitUntil(() => home.FindViewById<TextView>(Resource.Id.NtripStatusText).Text == home.GetString(Resource.String.NtripStatusConnected));
-                Assert.Equal(GnssCorrection.Client.GnssCorrectionClient.ConnectionStatus.Connected, service.GnssCorrectionClient.Status);
+                Assert.True(device.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
+                AppFixture.WaitUntil(() => device.ReceivedBytes.Length >= frame.Length);
+                Assert.Equal(frame, device.ReceivedBytes.Take(frame.Length));
             }
             finally
             {
                 service.StopGnssCorrectionDataStreamClient();
-                (correction.DataSource, correction.Host, correction.Port, correction.UseSharedMountPoint, correction.SharedMountPoint) = before;
+                (correction.DataSource, correction.Host, correction.Port, correction.UseSharedMountPoint, correction.SharedMountPoint, _gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = before;
+                service.StopBluetoothSpp();
+                BluetoothAdapter.Unpair(address);
                 File.Delete(rtcm);
             }
         }
