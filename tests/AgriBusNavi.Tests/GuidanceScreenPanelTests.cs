@@ -206,14 +206,19 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
-        /// The wizard opens once over the guidance screen; its antenna page starts the assistant, its
-        /// "continue" waits for the assistant, and cancelling stops the assistant and the screen.
+        /// The wizard opens once over the guidance screen. Its antenna page starts the assistant with
+        /// the height and offset typed there; "continue" is offered once the tractor stands still;
+        /// after 10 m of the outward trip the wizard turns one page, to stopping; cancelling stops
+        /// the assistant and the screen.
         /// </summary>
         [Fact]
-        public void VehicleSetupWizardStepsThroughItsPagesAndCancelStopsTheAssistant()
+        public void VehicleSetupWizardRunsItsStepsFromItsDialog()
         {
             var assistant = _service.GuidanceController.VehicleSettingsAssistant;
             var antenna = _service.NaviSettings.CurrentVehicleSetting.GnssAntennaPosition;
+            using var server = new GnssDeviceServer();
+            _app.UseTcpDevice(server);
+            using var drive = new FieldDrive(server) { Moving = false };
             OnMain(() => _home.StartVehicleConfigurationAssistant());
             var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
             var pager = WaitFor(() => navi.AssistantDialog?.View?.FindViewById<ViewPager2>(Resource.Id.pager));
@@ -230,11 +235,16 @@ namespace AgriBusNavi.Tests
                 OnMain(() => pager.FindViewById<NumericalEditText>(Resource.Id.VSAWPageAntennaPositionY).Value = 1.5f);
                 OnMain(() => pager.FindViewById<NumericalEditText>(Resource.Id.VSAWPageAntennaPositionZ).Value = 2.5f);
                 Press(Resource.Id.VSAWPageCommandButton);
-
                 Assert.Equal((1.5f, 2.5f), (navi.AntennaPositionY, navi.AntennaPositionZ));
-                Assert.NotEqual(VehicleSettingsStatusEnum.WaitStart, assistant.CurrentStatus);
                 Assert.Equal(navi.GetString(Resource.String.vsaw_wait_set_start_point), Message());
-                Assert.False(OnMain(() => pager.FindViewById(Resource.Id.VSAWPageCommandButton).Enabled));
+
+                WaitUntil(() => pager.FindViewById(Resource.Id.VSAWPageCommandButton).Enabled);
+                Press(Resource.Id.VSAWPageCommandButton);
+                Assert.Equal(navi.GetString(Resource.String.vsaw_outward_trip), Message());
+                drive.Moving = true;
+                var stopping = navi.GetString(Resource.String.vsaw_stop_outward_trip);
+                WaitUntil(() => assistant.CurrentStatus == VehicleSettingsStatusEnum.StopOutwardTrip && pager.FindViewById<TextView>(Resource.Id.VSAWPageMessage).Text == stopping);
+                Assert.Equal(stopping, Message());
 
                 Press(Resource.Id.VSAWPageCancelButton);
                 WaitUntil(() => ActivityThread.Top == _home);

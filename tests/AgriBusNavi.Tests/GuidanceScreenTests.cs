@@ -70,6 +70,8 @@ namespace AgriBusNavi.Tests
         private readonly Task _feed;
         public double East { get; set; }
         public bool North { get; set; } = true;
+        /// <summary>While false, the tractor stands where it is.</summary>
+        public bool Moving { get; set; } = true;
         public byte[] Status { get; set; } = new byte[0];
 
         public FieldDrive(GnssDeviceServer server)
@@ -79,12 +81,12 @@ namespace AgriBusNavi.Tests
             {
                 while (!_stop.IsCancellationRequested)
                 {
-                    lat += (North ? 0.2 : -0.2) / 110950.0;
+                    lat += Moving ? (North ? 0.2 : -0.2) / 110950.0 : 0;
                     string time = DateTime.UtcNow.ToString("HHmmss.ff", CultureInfo.InvariantCulture);
                     string position = Degrees(lat, "00") + ",N," + Degrees(141.0 + East / 91290.0, "000") + ",E";
                     try
                     {
-                        server.Send(Encoding.ASCII.GetBytes(Sentence($"GPGGA,{time},{position},4,12,0.8,10.0,M,30.0,M,1.0,0000") + Sentence($"GPRMC,{time},A,{position},3.888,{(North ? "0.0" : "180.0")},131226,,,A")).Concat(Status).ToArray());
+                        server.Send(Encoding.ASCII.GetBytes(Sentence($"GPGGA,{time},{position},4,12,0.8,10.0,M,30.0,M,1.0,0000") + Sentence($"GPRMC,{time},A,{position},{(Moving ? "3.888" : "0.000")},{(North ? "0.0" : "180.0")},131226,,,A")).Concat(Status).ToArray());
                     }
                     catch (IOException)
                     {
