@@ -569,15 +569,15 @@ namespace Aid.AgriBusNavi
 
 
         /// <summary>
-        /// These subscriptions use lambdas, so they cannot be removed later. Calling this more than
-        /// once would double every handler.
+        /// Calling this more than once would double every handler. The service outlives this
+        /// screen, so OnDestroy removes the three handlers that reach the screen.
         /// </summary>
         private void InitVehicleSettingsAssistant()
         {
             //event handlers
-            NaviService.GuidanceController.VehicleSettingsAssistant.StatusChanged += (a, b) => { OnVehicleSettingsAssistantStatusChanged(); };
-            NaviService.GuidanceController.VehicleSettingsAssistant.ContinueAvailableUpdated += (a, b) => { OnVehicleSettingsAssistantContinueStatusUpdated(); };
-            NaviService.GuidanceController.VehicleSettingsAssistant.MessageRaised += (a, b) => { OnVehicleSettingsAssistantMessageRaised(); };
+            NaviService.GuidanceController.VehicleSettingsAssistant.StatusChanged += OnVehicleSettingsAssistantStatusChanged;
+            NaviService.GuidanceController.VehicleSettingsAssistant.ContinueAvailableUpdated += OnVehicleSettingsAssistantContinueStatusUpdated;
+            NaviService.GuidanceController.VehicleSettingsAssistant.MessageRaised += OnVehicleSettingsAssistantMessageRaised;
             NaviService.GuidanceController.VehicleSettingsAssistant.Cancelled += (a, b) => {  };
             NaviService.GuidanceController.VehicleSettingsAssistant.Finished += (a, b) => {  };
         }
@@ -640,7 +640,7 @@ namespace Aid.AgriBusNavi
         /// four trip stages, which follow the vehicle's movement. Other statuses are advanced by
         /// the dialog's own commands.
         /// </summary>
-        private void OnVehicleSettingsAssistantStatusChanged()
+        private void OnVehicleSettingsAssistantStatusChanged(object sender, EventArgs e)
         {
             var state = NaviService.GuidanceController.VehicleSettingsAssistant.CurrentStatus;
 
@@ -665,7 +665,7 @@ namespace Aid.AgriBusNavi
                     break;
             }
         }
-        private void OnVehicleSettingsAssistantContinueStatusUpdated()
+        private void OnVehicleSettingsAssistantContinueStatusUpdated(object sender, EventArgs e)
         {
             var continueAvailable = NaviService.GuidanceController.VehicleSettingsAssistant.ContinueAvailable;
             Log.Debug("VehicleSettingsAssistant", $"ContinueAvailable: {continueAvailable}");
@@ -674,7 +674,7 @@ namespace Aid.AgriBusNavi
         /// <summary>
         /// Messages can arrive when no assistant dialog is open; they are dropped then.
         /// </summary>
-        private void OnVehicleSettingsAssistantMessageRaised()
+        private void OnVehicleSettingsAssistantMessageRaised(object sender, EventArgs e)
         {
             if (AssistantDialog != null)
             {

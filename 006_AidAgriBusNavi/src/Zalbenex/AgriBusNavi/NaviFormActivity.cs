@@ -134,8 +134,8 @@ namespace Aid.AgriBusNavi
 
         protected override void OnDestroy()
         {
-            // Drops the application's reference to this activity and unhooks the field event so
-            // the destroyed activity is not kept alive or called back.
+            // Drops the application's reference to this activity and unhooks the field and
+            // assistant events so the destroyed activity is not kept alive or called back.
             if (NaviApplication != null)
             {
                 NaviApplication.NaviFormActivity = null;
@@ -144,6 +144,9 @@ namespace Aid.AgriBusNavi
             if (NaviService != null)
             {
                 NaviService.FieldChanging -= FieldChangingEventHandler;
+                NaviService.GuidanceController.VehicleSettingsAssistant.StatusChanged -= OnVehicleSettingsAssistantStatusChanged;
+                NaviService.GuidanceController.VehicleSettingsAssistant.ContinueAvailableUpdated -= OnVehicleSettingsAssistantContinueStatusUpdated;
+                NaviService.GuidanceController.VehicleSettingsAssistant.MessageRaised -= OnVehicleSettingsAssistantMessageRaised;
             }
 
             // Unbinds only when bound. The flag is cleared so the unbind is not repeated.
