@@ -19,7 +19,10 @@ namespace Launcher
 			var program = Assembly.Load("AidAgriBusNavi");
 			var types = program.GetTypes();
 			var applicationType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
-			var launcherType = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+			// Android shows an icon for each MainLauncher activity; the splash screen (NoHistory, it hands
+			// on to the others) is the one started here.
+			var launcherType = types.Where(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
+				.OrderByDescending(t => t.GetCustomAttribute<ActivityAttribute>().NoHistory).FirstOrDefault();
 			if (applicationType == null || launcherType == null)
 			{
 				Console.Error.WriteLine("The program holds no application class or no MainLauncher activity.");
