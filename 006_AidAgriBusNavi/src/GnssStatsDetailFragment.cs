@@ -316,7 +316,7 @@ namespace Aid.AgriBusNavi
 		/// </summary>
 		private void SetNumOfSatsText(GnssProperties gnssStatus)
 		{
-			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel)
+			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
             {
                 int? available_sats_g1 = this.NaviService.AgriBusDevice?.Gnss1AvailableSats;
                 int? available_sats_g2 = this.NaviService.AgriBusDevice?.Gnss2AvailableSats;
@@ -361,7 +361,7 @@ namespace Aid.AgriBusNavi
                 // R1 Internal overrides both of the rules above and always uses the device's GNSS1
                 // count, even when the position is inactive. If the device is null this gives
                 // null, which shows as INVALID.
-                if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusR1Internal)
+                if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
                 {
                     num_of_sats = this.NaviService.AgriBusDevice?.Gnss1AvailableSats;
                 }
@@ -559,7 +559,7 @@ namespace Aid.AgriBusNavi
         /// </summary>
         private void SetSignalStrength(GnssProperties gnssStatus)
         {
-			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel)
+			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
 			{
 				byte? carrier_to_noise_ratio_g1 = this.NaviService.AgriBusDevice?.Gnss1AverageCarrerToNoiseRatio;
                 byte? carrier_to_noise_ratio_g2 = this.NaviService.AgriBusDevice?.Gnss2AverageCarrerToNoiseRatio;
@@ -594,7 +594,7 @@ namespace Aid.AgriBusNavi
 				// the average strength, for example 34.5 becomes 35, but only while the position
 				// is active; otherwise the value stays null and shows INVALID.
 				byte? carrier_to_noise_ratio = null;
-				if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusR1Internal)
+				if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
 				{
 					carrier_to_noise_ratio = this.NaviService.AgriBusDevice?.Gnss1AverageCarrerToNoiseRatio;
 				}
@@ -683,9 +683,9 @@ namespace Aid.AgriBusNavi
 			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.BluetoothNmea
 				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.BluetoothNmeaAndGcm
 				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk
-				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel
+				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2
                 || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Internal
-				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusR1Internal)
+				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
             {
 				this.BluetoothEnabledText1.Visibility = ViewStates.Visible;
 				this.BluetoothEnabledText2.Visibility = ViewStates.Visible;
@@ -699,11 +699,11 @@ namespace Aid.AgriBusNavi
                 // false.
                 if(AgriBusNaviApplication.Instance.RemoteConfig.IsReady == true)
 				{
-                    if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel)
+                    if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
                     {
                         needUpdate = (this.NaviService.NeedUpdateG2Esp | this.NaviService.NeedUpdateG2Nxp);
                     }
-                    else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusR1Internal)
+                    else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
                     {
                         needUpdate = (this.NaviService.NeedUpdateGMiniR);
                     }
@@ -724,8 +724,8 @@ namespace Aid.AgriBusNavi
 				this.BluetoothDeviceText2.SetTextColor(this.NaviService.BluetoothSppService.IsConnected == true ? this.PosiColor : this.NegaColor);
                 this.BluetoothDeviceText2UnderLine.SetBackgroundColor(this.NaviService.BluetoothSppService.IsConnected == true ? Android.Graphics.Color.ParseColor("#00a26a") : Android.Graphics.Color.ParseColor("#ffee1700"));
 
-                if(this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusR1Internal
-				    || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel)
+                if(this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries
+				    || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
 				{
                     this.Firmware1.Visibility = ViewStates.Visible;
                     this.Firmware2.Visibility = ViewStates.Visible;
@@ -781,8 +781,8 @@ namespace Aid.AgriBusNavi
 		{
             double? accuracyCentimetre = null;
             if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk
-                || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel
-                || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusR1Internal)
+                || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2
+                || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
             {
                 accuracyCentimetre = this.NaviService.AgriBusDevice?.GnssAccuracyCentimetre;
             }
@@ -817,7 +817,7 @@ namespace Aid.AgriBusNavi
 
             double? accuracyCentimetre = GetAccuracyCentimetre();  // （単位はcm）
 
-            if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel)
+            if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
 			{
                 if (gnssStatus.GnssStatus == GnssStatusEnum.NoConnection || gnssStatus.GnssStatus == GnssStatusEnum.Invalid)
                 {
@@ -831,7 +831,7 @@ namespace Aid.AgriBusNavi
 
                 this.SetAccuracyTextColor(accuracyCentimetre);
             }
-			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusR1Internal && accuracyCentimetre != null)
+			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries && accuracyCentimetre != null)
 			{
                 if (gnssStatus.GnssStatus == GnssStatusEnum.NoConnection || gnssStatus.GnssStatus == GnssStatusEnum.Invalid)
                 {
@@ -906,7 +906,7 @@ namespace Aid.AgriBusNavi
 		/// </summary>
 		private void SetCorrectionDataStatusG2()
 		{
-			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel)
+			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
 			{
 				if (this.NaviService.NaviSettings.CurrentGnssCorrectionSetting.DataSource == GnssCorrectionDataSourceEnum.AgBusVeldatraMp
 					|| this.NaviService.NaviSettings.CurrentGnssCorrectionSetting.DataSource == GnssCorrectionDataSourceEnum.AgBusVrsMp
@@ -1050,12 +1050,12 @@ namespace Aid.AgriBusNavi
 		{
 			// Sources other than R1 Internal and G2 Parallel leave the firmware text unchanged,
 			// and its rows are hidden for them.
-			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusR1Internal)
+			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
 			{
                 string version = (this.NaviService.AgriBusDevice.EspFirmwareVersionString ?? "---");
                 this.Firmware2.Text = version;
 			}
-			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Parallel)
+			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
             {
                 string versionESP = (this.NaviService.AgriBusDevice.EspFirmwareVersionString ?? "---");
                 string versionNXP = (this.NaviService.AgriBusDevice.NxpFirmwareVersionString ?? "---");
@@ -1075,7 +1075,7 @@ namespace Aid.AgriBusNavi
                     resId = Resource.String.AGBUS_G1G3_RTK;
                     break;
 
-                case GnssSourceEnum.AgBusG2Parallel:
+                case GnssSourceEnum.G2:
                     resId = Resource.String.AGBUS_G2_PARALLEL;
                     break;
 
@@ -1083,7 +1083,7 @@ namespace Aid.AgriBusNavi
                     resId = Resource.String.AGBUS_G2_INTERNAL;
                     break;
 
-                case GnssSourceEnum.AgBusR1Internal:
+                case GnssSourceEnum.GMiniRSeries:
                     resId = Resource.String.AGBUS_R1_INTERNAL;
                     break;
 

@@ -103,29 +103,29 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
-        /// With a steering controller on the device reached over Bluetooth, the auto-steer page's
-        /// centre button, confirmed, sends the steering centre to the device, which acks it (one
-        /// command, no resend).
+        /// Runs <paramref name="job"/> on the guidance screen with the device stand-in reached over
+        /// Bluetooth as the G2, reporting a connected steering controller with its motor every
+        /// 100 ms; the source, the pairing and the safe-use notice are put back after.
         /// </summary>
-        [Fact]
-        public void AutoSteerPageSendsTheSteeringCentreToTheDevice()
+        private void WithSteeringControllerOverBluetooth(Action<NaviFormActivity, GnssDeviceServer> job)
         {
             const string address = "00:11:22:33:44:66";
             var gnss = _service.NaviSettings.CurrentGnssSetting;
             var (source, paired, bluetooth) = (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable);
             using var server = new GnssDeviceServer();
             using var stop = new CancellationTokenSource();
-            BluetoothAdapter.Pair(address, "AgriBus-G3Mini", server.Port);
+            BluetoothAdapter.Pair(address, "AgriBus-G2", server.Port);
             try
             {
-                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (GnssSourceEnum.BlueG3Mini, address, true);
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (GnssSourceEnum.G2, address, true);
                 OnMain(() => _home.StartNaviFormActivity());
                 var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
                 Assert.True(server.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
                 var steer = new byte[14];
+                steer[0] = (byte)AutoDriveSteerTypeEnum.KubotaRobot;
                 steer[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
                 byte[] Status(MessageTypeEnum type, byte[] payload) => GnssDeviceServer.Frame((ushort)type, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, payload);
-                var status = Status(MessageTypeEnum.AutoDriveSteerStatus, steer).Concat(Status(MessageTypeEnum.AutoSteerMotorStatus, new byte[16])).ToArray();
+                var status = Status(MessageTypeEnum.AutoDriveSteerStatus, steer).Concat(Status(MessageTypeEnum.AutoSteerMotorStatus, new byte[16])).Concat(Encoding.ASCII.GetBytes(Gga)).ToArray();
                 Task.Run(async () =>
                 {
                     while (!stop.IsCancellationRequested)
@@ -135,7 +135,27 @@ namespace AgriBusNavi.Tests
                     }
                 });
                 WaitUntil(() => _service.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected && _service.AgriBusDevice.AutoSteerMotorStatus.Available);
+                job(navi, server);
+            }
+            finally
+            {
+                stop.Cancel();
+                _service.StopBluetoothSpp();
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (source, paired, bluetooth);
+                (_service.IsNoticedAutoDriveSafeUse, _service.IsDismissedAutoDriveSafeUse) = (false, false);
+                BluetoothAdapter.Unpair(address);
+            }
+        }
 
+        /// <summary>
+        /// With a steering controller on the device, the auto-steer page's centre button, confirmed,
+        /// sends the steering centre to the device, which acks it (one command, no resend).
+        /// </summary>
+        [Fact]
+        public void AutoSteerPageSendsTheSteeringCentreToTheDevice()
+        {
+            WithSteeringControllerOverBluetooth((navi, server) =>
+            {
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
                 OnMain(() => navi.FindViewById(Resource.Id.auto_steer_icon).PerformClick());
                 OnMain(() => navi.FindViewById(Resource.Id.AutoSteerCenterCalButton).PerformClick());
@@ -146,13 +166,26 @@ namespace AgriBusNavi.Tests
                 // Without an ack the command would be sent again after a second.
                 Thread.Sleep(1500);
                 Assert.Single(server.ReceivedMessageTypes.ToArray(), type => type == (ushort)MessageTypeEnum.AutoSteerMotorSettingsCommand);
-            }
-            finally
+            });
+        }
+
+        /// <summary>
+        /// For the G2, the status dialog has the auto-steer page, which shows the steering
+        /// controller the device reports.
+        /// </summary>
+        [Fact]
+        public void StatusDialogShowsTheAutoSteerStatisticsOfTheDevice()
+        {
+            WithSteeringControllerOverBluetooth((navi, server) =>
             {
-                stop.Cancel();
-                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (source, paired, bluetooth);
-                BluetoothAdapter.Unpair(address);
-            }
+                OnMain(() => navi.FindViewById(Resource.Id.StatusTapArea).PerformClick());
+                var status = WaitFor(() => navi.SupportFragmentManager.FindFragmentByTag("StatusDialog") as StatusDialogFragment);
+                var pages = WaitFor(() => status.Dialog?.FindViewById<ViewPager2>(Resource.Id.viewpager2));
+                OnMain(() => pages.CurrentItem = StatusDialogFragment.AutoSteerPage);
+                var page = WaitFor(() => navi.SupportFragmentManager.Fragments.OfType<AutoSteerStatsDetailFragment>().FirstOrDefault()?.View);
+                WaitUntil(() => page.FindViewById<TextView>(Resource.Id.autosteerconnectiontext).Text == navi.GetString(Resource.String.label_connected));
+                Assert.Equal("AutoSteer/K Robot", OnMain(() => page.FindViewById<TextView>(Resource.Id.autosteertypetext).Text));
+            });
         }
 
         /// <summary>
