@@ -559,7 +559,7 @@ namespace Aid.AgriBusNavi
         /// </summary>
         private void SetSignalStrength(GnssProperties gnssStatus)
         {
-			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
+			if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gplus || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
 			{
 				byte? carrier_to_noise_ratio_g1 = this.NaviService.AgriBusDevice?.Gnss1AverageCarrerToNoiseRatio;
                 byte? carrier_to_noise_ratio_g2 = this.NaviService.AgriBusDevice?.Gnss2AverageCarrerToNoiseRatio;
@@ -680,9 +680,9 @@ namespace Aid.AgriBusNavi
 				this.InternalGpsActiveText2.SetText(gnssStatus.PositionStatus.IsActive == true ? Resource.String.TRUE : Resource.String.FALSE);
 				this.InternalGpsActiveText2.SetTextColor(gnssStatus.PositionStatus.IsActive == true ? this.PosiColor : this.NegaColor);
 			}
-			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.BluetoothNmea
+			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.BluetoothSpp
 				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.BluetoothNmeaAndGcm
-				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk
+				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gplus
 				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2
                 || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG2Internal
 				|| this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
@@ -742,7 +742,7 @@ namespace Aid.AgriBusNavi
                     this.Firmware2.SetTextColor(this.BlackColor);
                 }
             }
-			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.UsbNmea)
+			else if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.UsbSerial)
 			{
 				this.UsbOpenedText1.Visibility = ViewStates.Visible;
 				this.UsbOpenedText2.Visibility = ViewStates.Visible;
@@ -780,7 +780,7 @@ namespace Aid.AgriBusNavi
         private double? GetAccuracyCentimetre()
 		{
             double? accuracyCentimetre = null;
-            if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk
+            if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gplus
                 || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2
                 || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
             {
@@ -817,7 +817,7 @@ namespace Aid.AgriBusNavi
 
             double? accuracyCentimetre = GetAccuracyCentimetre();  // （単位はcm）
 
-            if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.AgBusG1G3Rtk || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
+            if (this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Gplus || this.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.G2)
 			{
                 if (gnssStatus.GnssStatus == GnssStatusEnum.NoConnection || gnssStatus.GnssStatus == GnssStatusEnum.Invalid)
                 {
@@ -1071,7 +1071,7 @@ namespace Aid.AgriBusNavi
             int resId = 0;
             switch ((GnssSourceEnum)source)
             {
-                case GnssSourceEnum.AgBusG1G3Rtk:
+                case GnssSourceEnum.Gplus:
                     resId = Resource.String.AGBUS_G1G3_RTK;
                     break;
 

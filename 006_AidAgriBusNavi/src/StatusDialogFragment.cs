@@ -372,13 +372,13 @@ namespace Aid.AgriBusNavi
                     case GnssSourceEnum.Internal:
                         gnssSource = "Internal";
                         break;
-                    case GnssSourceEnum.Usb:
+                    case GnssSourceEnum.UsbSerial:
                         gnssSource = "Usb";
                         break;
                     case GnssSourceEnum.Bluetooth:
                         gnssSource = "Bluetooth";
                         break;
-                    case GnssSourceEnum.Port:
+                    case GnssSourceEnum.TcpServer:
                         gnssSource = "Port";
                         break;
                     case GnssSourceEnum.DemoReplay:

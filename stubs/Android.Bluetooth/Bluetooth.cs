@@ -150,7 +150,7 @@ namespace Android.Bluetooth
 
         private TcpClient _Client;
 
-        public Stream InputStream => _Client?.GetStream() ?? throw new IOException("socket not connected");
+        public Stream InputStream => _Client != null ? new RfcommInputStream(_Client.Client) : throw new IOException("socket not connected");
 
         public Stream OutputStream => _Client?.GetStream() ?? throw new IOException("socket not connected");
 
@@ -164,6 +164,14 @@ namespace Android.Bluetooth
         }
 
         public void Close() => _Client?.Dispose();
+
+        /// <summary>A link the device closes throws on read, as the RFCOMM stream does, instead of reading 0 bytes.</summary>
+        private sealed class RfcommInputStream : NetworkStream
+        {
+            public RfcommInputStream(Socket socket) : base(socket) { }
+
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, count) is int length && (length > 0 || count == 0) ? length : throw new Java.IO.IOException("socket closed");
+        }
     }
 
     public sealed class BluetoothServerSocket : Java.Lang.Object

@@ -229,6 +229,7 @@ namespace AgriBusNavi.Tests
                     form.GetButton((int)DialogButtonType.Positive).PerformClick();
                 });
                 var body = helpDesk.Tickets.Single()["comment"]["body"].ToString();
+                Assert.Contains("GNSS Source : Port", body);
                 Assert.Contains("GNSS Status : FIX", body);
                 Assert.Contains("Satellites : 8", body);
             }
