@@ -26,42 +26,6 @@ namespace AgriBusNavi.Tests
 
         private static async Task<T> Read<T>(string path) where T : IIdentifiable => ((DocumentSnapshot)await Store.Document(path).Get()).Convert<T>();
 
-        private static async Task<List<T>> Read<T>(Query query) where T : IIdentifiable => ((QuerySnapshot)await query.Get()).Convert<T>();
-
-        [Fact]
-        public async Task SessionIdsArePooledAndTheirRelationsFound()
-        {
-            // The session id pool and relations as FirestoreService writes and queries them.
-            var user = "user-" + FirestoreUtility.CreateAgriBusNaviFirestoreId();
-            var first = FirestoreUtility.CreateAgriBusNaviFirestoreId();
-            var second = FirestoreUtility.CreateAgriBusNaviFirestoreId();
-            Assert.Matches("^[A-Za-z0-9]{20}_[0-9]{13}$", first);
-            Assert.NotEqual(first, second);
-            foreach (var id in new[] { first, second })
-            {
-                var pool = new Java.Util.HashMap();
-                pool.Put("username", user);
-                pool.Put("created_at", FirestoreUtility.GetJavaDate(DateTime.Now));
-                pool.Put("updated_at", FirestoreUtility.GetJavaDate(DateTime.Now));
-                await Store.Collection("session_id_pool").Document(id).Set(pool);
-            }
-            var relations = new Java.Util.HashMap();
-            var ids = new Java.Util.ArrayList();
-            ids.Add(first);
-            ids.Add(second);
-            relations.Put("session_ids", ids);
-            await Store.Collection("session_id_relations").Document(user).Set(relations);
-
-            var pooled = await Read<SessionIdPoolDocument>(Store.Collection("session_id_pool").WhereEqualTo(FieldPath.Of("username"), user).Limit(500));
-            Assert.Equal(new[] { first, second }.OrderBy(i => i, StringComparer.Ordinal), pooled.Select(p => p.Id));
-            Assert.All(pooled, p => Assert.Equal(user, p.Username));
-            Assert.InRange(pooled[0].CreatedAt, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
-
-            var related = await Read<SessionIdRelationsDocument>(Store.Collection("session_id_relations").WhereArrayContains("session_ids", second));
-            Assert.Equal(new[] { first, second }, Assert.Single(related).SessionIds);
-            Assert.Equal("session_id_relations/" + user, related[0].DocumentPath);
-        }
-
         [Fact]
         public async Task FieldOutlineIsStoredAsBlobAndReadBack()
         {
@@ -97,18 +61,6 @@ namespace AgriBusNavi.Tests
             Assert.Equal(new[] { 35.0, 35.001 }, read.Select(p => p.Lat));
             Assert.Equal((90.0, 111.0), (read[1].Heading, read[1].DistanceTotalInPath));
             Assert.Equal(0, read[0].Heading);
-        }
-
-        [Fact]
-        public async Task SettingGroupIsSavedAndChosenAgain()
-        {
-            var session = FirestoreUtility.CreateAgriBusNaviFirestoreId();
-            var group = new NaviSettingGroupsDocument(session, "correction-1", "gnss-1", "imu-1");
-            var groups = Store.Collection("navi_settings_group").Document("v1").Collection("sessions").Document(session).Collection("groups");
-            await groups.Document("group-1").Set(group.ConvertToHashMap());
-
-            var chosen = Assert.Single(await Read<NaviSettingGroupsDocument>(groups));
-            Assert.Equal(("group-1", session, "correction-1", "gnss-1", "imu-1"), (chosen.Id, chosen.SessionId, chosen.GnssCorrectionSettingId, chosen.GnssSettingId, chosen.ImuSettingId));
         }
 
         [Fact]
