@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.Graphics;
+using Android.Text;
 using Android.Util;
 using Android.Views;
 
@@ -68,6 +69,44 @@ namespace Aid.AgriBusNavi
         protected float Dp2Px(float dp)
         {
             return dp * Resources.DisplayMetrics.Density;
+        }
+
+        /// <summary>
+        /// The paints of the daily and weekly views: labels at 12dp, grey row and column lines,
+        /// blocks in the fill colour, the selected block in pink.
+        /// </summary>
+        protected (TextPaint Text, Paint BorderLine, Paint Item, Paint SelectedItem) CreatePaints()
+        {
+            var textPaint = new TextPaint();
+            textPaint.TextSize = Dp2Px(12);
+            var borderLinePaint = new Paint();
+            borderLinePaint.SetStyle(Paint.Style.Stroke);
+            borderLinePaint.StrokeWidth = 1;
+            borderLinePaint.Color = Color.LightGray;
+            var itemPaint = new Paint();
+            itemPaint.Color = FillColor;
+            var selectedItemPaint = new Paint();
+            selectedItemPaint.Color = Color.Argb(255, 255, 192, 255);
+            return (textPaint, borderLinePaint, itemPaint, selectedItemPaint);
+        }
+
+        /// <summary>
+        /// The hour rows from BeginHour to EndHour: a line from <paramref name="left"/> across
+        /// <paramref name="width"/>, and the hour's label at <paramref name="leftMargin"/>, centred on it.
+        /// </summary>
+        protected void DrawHourRows(Canvas canvas, TextPaint textPaint, Paint linePaint, float leftMargin, int leftLabelWidth, float left, float width, float headerHeight, int hourHeight)
+        {
+            for (int i = 0; i < EndHour - BeginHour + 1; i++)
+            {
+                string hourText = $"{BeginHour + i:00}:00";
+                canvas.DrawLine(left, hourHeight * i + headerHeight, left + width, hourHeight * i + headerHeight, linePaint);
+
+                StaticLayout layout = StaticLayout.Builder.Obtain(hourText, 0, hourText.Length, textPaint, leftLabelWidth).SetAlignment(Android.Text.Layout.Alignment.AlignNormal).Build();
+                canvas.Save();
+                canvas.Translate(leftMargin, hourHeight * i + headerHeight - layout.Height / 2);
+                layout.Draw(canvas);
+                canvas.Restore();
+            }
         }
 
         /// <summary>

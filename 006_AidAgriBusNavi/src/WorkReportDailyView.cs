@@ -41,18 +41,7 @@ namespace Aid.AgriBusNavi
 
             GenerateWorkStartEndTime();
 
-            TextPaint textPaint = new TextPaint();
-            textPaint.TextSize = Dp2Px(12);
-
-            var borderLinePaint = new Paint();
-            borderLinePaint.SetStyle(Paint.Style.Stroke);
-            borderLinePaint.StrokeWidth = 1;
-            borderLinePaint.Color = Color.LightGray;
-
-            var itemPaint = new Paint();
-            itemPaint.Color = FillColor;
-            var selectedItemPaint = new Paint();
-            selectedItemPaint.Color = Color.Argb(255, 255, 192, 255);
+            var (textPaint, borderLinePaint, itemPaint, selectedItemPaint) = CreatePaints();
 
             float headerHeight = Dp2Px(16);
             float leftMargin = Dp2Px(8);
@@ -64,18 +53,7 @@ namespace Aid.AgriBusNavi
             float left = leftMargin + leftLabelWidth + xMargin;
             float colWidth = canvas.Width - rightMargin - left;
 
-            // hour
-            for (int i = 0; i < EndHour - BeginHour + 1; i++)
-            {
-                string hourText = $"{BeginHour + i:00}:00";
-                canvas.DrawLine(left, hourHeight * i + headerHeight, left + colWidth, hourHeight * i + headerHeight, borderLinePaint);
-
-                StaticLayout layout = StaticLayout.Builder.Obtain(hourText, 0, hourText.Length, textPaint, leftLabelWidth).SetAlignment(Android.Text.Layout.Alignment.AlignNormal).Build();
-                canvas.Save();
-                canvas.Translate(leftMargin, hourHeight * i + headerHeight - layout.Height / 2);
-                layout.Draw(canvas);
-                canvas.Restore();
-            }
+            DrawHourRows(canvas, textPaint, borderLinePaint, leftMargin, leftLabelWidth, left, colWidth, headerHeight, hourHeight);
 
             if (DataSource != null && DataSource.TaskRecordItemDocuments != null)
             {

@@ -51,18 +51,7 @@ namespace Aid.AgriBusNavi
             // after this call.
             GenerateWorkStartEndTime();
 
-            TextPaint textPaint = new TextPaint();
-            textPaint.TextSize = Dp2Px(12);
-
-            var borderLinePaint = new Paint();
-            borderLinePaint.SetStyle(Paint.Style.Stroke);
-            borderLinePaint.StrokeWidth = 1;
-            borderLinePaint.Color = Color.LightGray;
-
-            var itemPaint = new Paint();
-            itemPaint.Color = FillColor;
-            var selectedItemPaint = new Paint();
-            selectedItemPaint.Color = Color.Argb(255, 255, 192, 255);
+            var (textPaint, borderLinePaint, itemPaint, selectedItemPaint) = CreatePaints();
 
             float headerHeight = Dp2Px(48);
             float leftMargin = Dp2Px(8);
@@ -81,18 +70,7 @@ namespace Aid.AgriBusNavi
             float rightMarginWidth = leftMargin + leftLabelWidth + xMargin;
 
             // hour
-            for (int i = 0; i < EndHour - BeginHour + 1; i++)
-            {
-                string hourText = $"{BeginHour + i:00}:00";
-
-                canvas.DrawLine(rightMargin + leftLabelWidth + xMargin, hourHeight * i + headerHeight, rightMargin + leftLabelWidth + xMargin + colWidth * 7, hourHeight * i + headerHeight, borderLinePaint);
-
-                StaticLayout layout = StaticLayout.Builder.Obtain(hourText, 0, hourText.Length, textPaint, leftLabelWidth).SetAlignment(Android.Text.Layout.Alignment.AlignNormal).Build();
-                canvas.Save();
-                canvas.Translate(leftMargin, hourHeight * i + headerHeight - layout.Height / 2);
-                layout.Draw(canvas);
-                canvas.Restore();
-            }
+            DrawHourRows(canvas, textPaint, borderLinePaint, leftMargin, leftLabelWidth, rightMargin + leftLabelWidth + xMargin, colWidth * 7, headerHeight, hourHeight);
 
             Calendar calendar = Calendar.Instance;
             // The week starts at CurrentDate itself; each column advances the calendar by one day.
