@@ -20,27 +20,10 @@ namespace AgriBusNavi.Tests
 {
     /// <summary>The account dialogs and screens on the host stand-in, against the loopback account server.</summary>
     [Collection("CloudAccount")]
-    public class AccountScreensTests : IDisposable
+    public class AccountScreensTests : AccountServerTestsBase
     {
         private class HostActivity : AppCompatActivity
         {
-        }
-
-        private readonly AccountServer Server = new AccountServer().Start();
-        private readonly ConnectSession Session;
-
-        public AccountScreensTests()
-        {
-            ManagerClient.RegionUrl = Server.BaseUrl + "region";
-            Session = new ConnectSession(new Android.App.Application());
-            Session.ManagerClient.BaseUrl = Server.BaseUrl;
-            Session.SignOut();
-        }
-
-        public void Dispose()
-        {
-            Session.SignOut();
-            Server.Dispose();
         }
 
         private static void OnMain(System.Action action) => Looper.MainLooper.RunAndWait(action);

@@ -23,14 +23,13 @@ namespace AgriBusNavi.Tests
         }
     }
 
-    /// <summary>The account jobs through ConnectSession, as the app calls it, against the loopback account server.</summary>
-    [Collection("CloudAccount")]
-    public class CloudAccountTests : IDisposable
+    /// <summary>A signed-out ConnectSession pointed at its own loopback account server.</summary>
+    public abstract class AccountServerTestsBase : IDisposable
     {
-        private readonly AccountServer Server = new AccountServer().Start();
-        private readonly ConnectSession Session;
+        protected readonly AccountServer Server = new AccountServer().Start();
+        protected readonly ConnectSession Session;
 
-        public CloudAccountTests()
+        protected AccountServerTestsBase()
         {
             ManagerClient.RegionUrl = Server.BaseUrl + "region";
             Session = new ConnectSession(new Android.App.Application());
@@ -43,6 +42,12 @@ namespace AgriBusNavi.Tests
             Session.SignOut();
             Server.Dispose();
         }
+    }
+
+    /// <summary>The account jobs through ConnectSession, as the app calls it, against the loopback account server.</summary>
+    [Collection("CloudAccount")]
+    public class CloudAccountTests : AccountServerTestsBase
+    {
 
         [Fact]
         public void SignInChecksThePassword()
