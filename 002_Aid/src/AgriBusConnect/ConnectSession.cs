@@ -140,6 +140,12 @@ namespace Aid.AgriBusConnect
 
         public void SetConnectServerMaintenance(bool isUnderMaintenance)
         {
+            // Only a change is announced: the service sets the flag again from its handler of the
+            // change to online, which would otherwise announce that change again without end.
+            if (IsConnectServerMaintenance == isUnderMaintenance)
+            {
+                return;
+            }
             IsConnectServerMaintenance = isUnderMaintenance;
             UpdateNetworkState();
         }
