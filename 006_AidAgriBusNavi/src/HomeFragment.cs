@@ -693,7 +693,7 @@ namespace Aid.AgriBusNavi
                 var plan = this.NaviApplication.NaviService.AccountManager.MyPlan;
                 // On free plans these four external-receiver options are shown but disabled and
                 // marked "(*)".
-                if (plan == PlanEnum.FreeNoRegist || plan == PlanEnum.FreeRegist || plan == PlanEnum.CsFree || plan == PlanEnum.MfFree)
+                if (plan == PlanEnum.Free || plan == PlanEnum.FreeNoRegist || plan == PlanEnum.FreeRegist || plan == PlanEnum.CsFree || plan == PlanEnum.MfFree)
                 {
                     var unavailable1 = dialog.FindViewById<TextView>(Resource.Id.GnssSourceRadioButton3);
                     var unavailable2 = dialog.FindViewById<TextView>(Resource.Id.GnssSourceRadioButton5);

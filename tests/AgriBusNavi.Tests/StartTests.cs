@@ -1,5 +1,6 @@
 using Aid.AgriBusConnect;
 using Aid.AgriBusNavi;
+using AgriBusConnect.Stubs;
 using Android.App;
 using Android.Content;
 using Android.Gms.Extensions;
@@ -185,10 +186,36 @@ namespace AgriBusNavi.Tests
             dialog.GetButton((int)DialogButtonType.Positive).PerformClick();
         });
 
+        /// <summary>Signs in an account of the account stand-in with the professional functionality.</summary>
+        private void SignInProfessional(AccountServer.Account account)
+        {
+            account.Functionality = "Professional";
+            _app.App.NaviService.ConnectSession.SignIn(account.Email, account.Password);
+            AppFixture.WaitUntil(() => _app.App.NaviService.AccountManager.MyPlan == PlanEnum.Professional);
+        }
+
+        [Fact]
+        public void UnpaidUserCannotChooseTcpOnHome()
+        {
+            var home = _app.Home();
+            var before = _gnss.GnssSource;
+            AppFixture.OnMain(() => AppFixture.WaitFor(() => home.FindViewById(Resource.Id.GnssSourceChange)).PerformClick());
+            var dialog = Shown(Resource.Id.GnssSourceRadioGroup);
+            var tcp = dialog.FindViewById<RadioButton>(Resource.Id.GnssSourceRadioButtonNmea);
+
+            Choose(dialog, () => tcp.PerformClick());
+
+            Assert.Equal(PlanEnum.Free, _app.App.NaviService.AccountManager.MyPlan);
+            Assert.False(tcp.Enabled);
+            Assert.Equal(before, _gnss.GnssSource);
+            Assert.False(_app.App.NaviService.TcpServerRunning);
+        }
+
         [Fact]
         public void GnssSourceChosenOnHomeAndATcpDeviceGivesHomeItsPositionAndState()
         {
             var home = _app.Home();
+            SignInProfessional(_app.Server.AddAccount("receiver@field.example", "receiver-pass"));
             var change = AppFixture.WaitFor(() => home.FindViewById(Resource.Id.GnssSourceChange));
             TextView Text(int id) => home.FindViewById<TextView>(id);
             foreach (var (button, source, name) in new[]
