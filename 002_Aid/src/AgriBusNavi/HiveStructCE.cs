@@ -14,9 +14,10 @@ namespace Aid.AgriBusConnect
 {
     /// <summary>
     /// Stored or compared as integers, so keep the existing numeric values and append new plans at
-    /// the end. The plans that HigherPlan ranks (the store's and the account's) come in rising order
-    /// after the free ones and before Demo, where the service's plan ranges (free up to Normal and
-    /// Free_AutoSync, paid from Premium to Demo) find them.
+    /// the end. After the first three come the free plans, then the store's ad removal, then the
+    /// bounds of the service's free ranges (Normal, Free_AutoSync), then the paid plans from Premium
+    /// to Demo, where the plans that HigherPlan ranks (the store's and the account's) rise in rank.
+    /// Standard keeps its value 1, so it stays in the free ranges and below the ad removal.
     /// </summary>
     public enum PlanEnum
     {
@@ -28,29 +29,30 @@ namespace Aid.AgriBusConnect
         Light,
         FreeWithAd,
         StandardWithAd,
-        Premium,
         None,
-        Normal,
         FreeNoRegist,
         Omotenashi,
-        Free_AutoSync,
         FreeRegist,
-        Pro,
-        PreTrial,
         MfFree,
         Free01,
         Free02,
+        CsFree,
+        ZERO,
+        ZERO_TRIAL,
+        NAVI_Free_2nd_Gen,
         RemovedAd,
+        Normal,
+        Free_AutoSync,
+        Premium,
+        Pro,
+        PreTrial,
         PlusPlan,
         ProfessionalPlan,
         Advanced,
         Professional,
         Developer,
         Demo,
-        CsFree,
         Community,
-        ZERO,
-        ZERO_TRIAL,
         Wired_Selective,
         Wired_All,
         Single,
@@ -61,7 +63,6 @@ namespace Aid.AgriBusConnect
         Paid,
         OMEGA,
         OMEGA_TRIAL,
-        NAVI_Free_2nd_Gen,
         MfBasic,
         Enterprise,
         CsBasic,
