@@ -97,6 +97,11 @@ namespace Aid.AgriBusCore
                     if (StoredRawBytes.Count == 3)
                     {
                         FrameLength = AgriBusMessage.MessageHeaderSize + (StoredRawBytes[1] | (StoredRawBytes[2] << 8)) + AgriBusMessage.CrcSize;
+                        // A length past the receive buffer is no frame's, as in the UBX branch.
+                        if (ReceiveBufferSize < FrameLength)
+                        {
+                            Resync();
+                        }
                     }
                     if (3 <= StoredRawBytes.Count && StoredRawBytes.Count == FrameLength)
                     {

@@ -354,5 +354,21 @@ namespace AgriBusNavi.Tests
             Assert.Equal(1, kinds.Count(k => typeof(Nmea0183Message).IsAssignableFrom(k)));
             Assert.Equal(1, kinds.Count(k => typeof(AgriBusMessage).IsAssignableFrom(k)));
         }
+
+        [Fact]
+        public void StrayBytesClaimingAFrameLongerThanAnyDoNotHoldBackTheFramesAfterThem()
+        {
+            var decoder = new MessageDecoder();
+            // A preamble whose length bytes would make a frame of 30,015 bytes.
+            var stream = new byte[] { 0xAD, 0x30, 0x75 }.Concat(SteerStatusFrame()).Concat(NavSatFrame()).ToArray();
+            decoder.AppendByteArray(stream, 0, stream.Length);
+
+            var types = new List<MessageTypeEnum>();
+            while (decoder.GetNextMessage(out IBinaryMessage msg))
+            {
+                types.Add(((AgriBusMessage)msg).MessageType);
+            }
+            Assert.Equal(new[] { MessageTypeEnum.AutoDriveSteerStatus, MessageTypeEnum.SerialData }, types);
+        }
     }
 }
