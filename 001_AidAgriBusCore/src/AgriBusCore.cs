@@ -200,7 +200,8 @@ namespace Aid.AgriBusCore
         #endregion
 
         /// <summary>
-        /// The ISO 11783 network behind the device.
+        /// The ISO 11783 network behind the device; the working-set frames that the device hands on
+        /// go to its virtual terminal.
         /// </summary>
         public Aid.IsoNetwork.IsoNetworkProxy IsoNetworkProxy { get; } = new Aid.IsoNetwork.IsoNetworkProxy();
 
@@ -320,6 +321,16 @@ namespace Aid.AgriBusCore
                     break;
                 case MessageTypeEnum.SerialData:
                     HandleSerialDataMessage(msg);
+                    break;
+                case MessageTypeEnum.IsoWSData:
+                    var wsMessage = new IsoWSMessage();
+                    wsMessage.OverWriteWith(msg);
+                    IsoNetworkProxy.VTServer.HandleMessage(wsMessage.WsMessage);
+                    break;
+                case MessageTypeEnum.IsoWSDataFragment:
+                    var wsFragmentMessage = new IsoWSFragmentMessage();
+                    wsFragmentMessage.OverWriteWith(msg);
+                    IsoNetworkProxy.VTServer.HandleMessage(wsFragmentMessage.WsMessage);
                     break;
             }
         }

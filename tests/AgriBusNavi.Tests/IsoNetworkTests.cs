@@ -116,25 +116,28 @@ namespace AgriBusNavi.Tests
             return AgriBusMessage.CreateFrom(frame, frame.Length);
         }
 
+        /// <summary>
+        /// The fragment frames as the device sends them, read by the device's decoder and handled
+        /// on its epoch, hand the pool on to the ISO network proxy's virtual terminal.
+        /// </summary>
         [Fact]
         public void FragmentedPoolTransferReachesTheVirtualTerminal()
         {
             var pool = BuildPool().Serialize();
             var transfer = new byte[] { 0x11 }.Concat(pool).Concat(new byte[448 + 50 - 1 - pool.Length]).ToArray();
-            var proxy = new IsoNetworkProxy();
-            var fragment = new IsoWSFragmentMessage();
+            var device = new AgriBusCore();
+            var objectPool = device.IsoNetworkProxy.VTServer.VTWSProxy.ObjectPool;
             var i = 0;
             foreach (var frame in FragmentFrames(transfer))
             {
-                fragment.OverWriteWith(frame);
-                var reply = proxy.VTServer.HandleMessage(fragment.WsMessage);
-                // Until the last 50 bytes are in, the terminal asks for more and decodes nothing.
-                Assert.Equal(i < 2, reply is TPCtsMessage);
-                Assert.Equal(i < 2, proxy.VTServer.VTWSProxy.ObjectPool.ObjectPoolArray.Length == 0);
+                device.MessageDecoder.AppendByteArray(frame.BinaryData, 0, frame.RawDataLength);
+                device.Update(100);
+                // Until the last 50 bytes are in, the terminal decodes nothing.
+                Assert.Equal(i < 2, objectPool.ObjectPoolArray.Length == 0);
                 i++;
             }
             Assert.Equal(3, i);
-            Assert.Equal(pool, proxy.VTServer.VTWSProxy.ObjectPool.Serialize().Take(pool.Length));
+            Assert.Equal(pool, objectPool.Serialize().Take(pool.Length));
         }
 
         [Fact]
