@@ -40,8 +40,8 @@ namespace Aid.AgriBusNavi
                 return;
             }
 
-            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official &&
-                NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.NtripAg_UbxRcvrM8P)
+            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.Gplus &&
+                NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.G2)
             {
                 return;
             }
@@ -85,8 +85,8 @@ namespace Aid.AgriBusNavi
 
         public async Task SendHxgnClearAlarmsMessage(CancellationToken cancellationToken)
         {
-            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official &&
-                NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.NtripAg_UbxRcvrM8P)
+            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.Gplus &&
+                NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.G2)
             {
                 return;
             }
@@ -108,7 +108,7 @@ namespace Aid.AgriBusNavi
             {
                 switch (NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                 {
-                    case GnssSourceEnum.UbxRcvrF9POfficial:
+                    case GnssSourceEnum.GMiniRSeries:
                         // The lock keeps the command fields from changing while the binary data is
                         // rebuilt. The send happens outside the lock, so later field changes can
                         // reach the wire on a later call.
@@ -121,7 +121,8 @@ namespace Aid.AgriBusNavi
                         // メッセージ送信
                         await SendMessageAsync(AutoSteerMotorCommand, cancellationToken);
                         break;
-                    case GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official:
+                    case GnssSourceEnum.Gplus:
+                    case GnssSourceEnum.G2:
                         lock (AutoDriveSteerCommmnd.SyncRoot)
                         {
                             // ステアリングエラー解除指令 設定
@@ -781,7 +782,7 @@ namespace Aid.AgriBusNavi
         {
             // NMEA output is configured only for this GNSS source. Any other source returns false,
             // so the sent flag stays unset.
-            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official)
+            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.G2)
             {
                 return false;
             }
@@ -917,7 +918,7 @@ namespace Aid.AgriBusNavi
                 // ファームウェアバージョン(ESP側)取得
                 await RequestFirmwareVersionEsp(cancellationToken);
             }
-            else if (gnssSource == GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official)
+            else if (gnssSource == GnssSourceEnum.G2)
             {
                 // ファームウェアバージョン(ESP側)取得
                 await RequestFirmwareVersionEsp(cancellationToken);
@@ -933,7 +934,7 @@ namespace Aid.AgriBusNavi
         {
             var gnssSource = NaviService.NaviSettings.CurrentGnssSetting.GnssSource;
 
-            if (gnssSource == GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official)
+            if (gnssSource == GnssSourceEnum.G2)
             {
                 // NMEA出力設定
                 if (FwVersionNxp.Available && _isSentNmeaOutputConfig == false)
@@ -1336,8 +1337,8 @@ namespace Aid.AgriBusNavi
         /// <summary> G+S1.3.B プロトコル/GNSS補正 条件データ送出指令 送信指令 </summary>
         public async Task<bool> SendGnssCorrectionSettings(CancellationToken cancellationToken = default)
         {
-            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official &&
-                NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.NtripAg_UbxRcvrM8P)
+            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.Gplus &&
+                NaviService.NaviSettings.CurrentGnssSetting.GnssSource != GnssSourceEnum.G2)
             {
                 return false;
             }

@@ -103,24 +103,44 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
-        /// Runs <paramref name="job"/> on the guidance screen with the device stand-in reached over
-        /// Bluetooth as the G2, reporting a connected steering controller with its motor every
-        /// 100 ms; the source, the pairing and the safe-use notice are put back after.
+        /// Runs <paramref name="job"/> on the guidance screen with the device stand-in paired over
+        /// Bluetooth as <paramref name="deviceName"/> and reached as <paramref name="gnssSource"/>;
+        /// the source, the pairing and the safe-use notice are put back after.
         /// </summary>
-        private void WithSteeringControllerOverBluetooth(Action<NaviFormActivity, GnssDeviceServer> job)
+        private void WithDeviceOverBluetooth(GnssSourceEnum gnssSource, string deviceName, Action<NaviFormActivity, GnssDeviceServer> job)
         {
             const string address = "00:11:22:33:44:66";
             var gnss = _service.NaviSettings.CurrentGnssSetting;
             var (source, paired, bluetooth) = (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable);
             using var server = new GnssDeviceServer();
-            using var stop = new CancellationTokenSource();
-            BluetoothAdapter.Pair(address, "AgriBus-G2", server.Port);
+            BluetoothAdapter.Pair(address, deviceName, server.Port);
             try
             {
-                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (GnssSourceEnum.G2, address, true);
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (gnssSource, address, true);
                 OnMain(() => _home.StartNaviFormActivity());
                 var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
                 Assert.True(server.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
+                job(navi, server);
+            }
+            finally
+            {
+                _service.StopBluetoothSpp();
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (source, paired, bluetooth);
+                (_service.IsNoticedAutoDriveSafeUse, _service.IsDismissedAutoDriveSafeUse) = (false, false);
+                BluetoothAdapter.Unpair(address);
+            }
+        }
+
+        /// <summary>
+        /// Runs <paramref name="job"/> on the guidance screen with the device stand-in reached over
+        /// Bluetooth as the G2, reporting a connected steering controller with its motor every
+        /// 100 ms.
+        /// </summary>
+        private void WithSteeringControllerOverBluetooth(Action<NaviFormActivity, GnssDeviceServer> job)
+        {
+            using var stop = new CancellationTokenSource();
+            WithDeviceOverBluetooth(GnssSourceEnum.G2, "AgriBus-G2", (navi, server) =>
+            {
                 var steer = new byte[14];
                 steer[0] = (byte)AutoDriveSteerTypeEnum.KubotaRobot;
                 steer[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
@@ -136,15 +156,8 @@ namespace AgriBusNavi.Tests
                 });
                 WaitUntil(() => _service.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected && _service.AgriBusDevice.AutoSteerMotorStatus.Available);
                 job(navi, server);
-            }
-            finally
-            {
                 stop.Cancel();
-                _service.StopBluetoothSpp();
-                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (source, paired, bluetooth);
-                (_service.IsNoticedAutoDriveSafeUse, _service.IsDismissedAutoDriveSafeUse) = (false, false);
-                BluetoothAdapter.Unpair(address);
-            }
+            });
         }
 
         /// <summary>
@@ -185,6 +198,49 @@ namespace AgriBusNavi.Tests
                 var page = WaitFor(() => navi.SupportFragmentManager.Fragments.OfType<AutoSteerStatsDetailFragment>().FirstOrDefault()?.View);
                 WaitUntil(() => page.FindViewById<TextView>(Resource.Id.autosteerconnectiontext).Text == navi.GetString(Resource.String.label_connected));
                 Assert.Equal("AutoSteer/K Robot", OnMain(() => page.FindViewById<TextView>(Resource.Id.autosteertypetext).Text));
+            });
+        }
+
+        /// <summary>
+        /// With the G+ reached over Bluetooth and a Keya controller on it, the correction page's
+        /// send reaches the device, which acks it (one command, no resend); an A-B line from the
+        /// reference-line dialogs and engaged auto-steer then send the device steer commands that
+        /// say so.
+        /// </summary>
+        [Fact]
+        public void GPlusTakesTheCorrectionSettingsAndTheSteerCommandsForItsKeya()
+        {
+            WithDeviceOverBluetooth(GnssSourceEnum.Gplus, "AgriBus-GPlus", (navi, server) =>
+            {
+                using var drive = new FieldDrive(server);
+                var steer = new byte[14];
+                steer[0] = (byte)AutoDriveSteerTypeEnum.KeyaRevA;
+                steer[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
+                drive.Status = GnssDeviceServer.Frame((ushort)MessageTypeEnum.AutoDriveSteerStatus, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, steer);
+                WaitUntil(() => _service.AgriBusDevice.Activated && _service.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected);
+
+                int Sent() => server.ReceivedMessageTypes.ToArray().Count(type => type == (ushort)MessageTypeEnum.GnssCorrectionServiceSettings);
+                int sent = Sent();
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.gnss_correction_icon).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.gnss_correction_completed).PerformClick());
+                WaitUntil(() => Sent() == sent + 1);
+                // Without an ack the settings would be sent again after a second.
+                Thread.Sleep(1500);
+                Assert.Equal(sent + 1, Sent());
+
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton3).PerformClick());
+                Dialog Showing(int viewId) => WaitFor(() => Dialog.Showing.FirstOrDefault(dialog => dialog.FindViewById(viewId) != null));
+                OnMain(() => Showing(Resource.Id.ref_gg_line_page_setting_image).FindViewById(Resource.Id.ref_gg_line_page_setting_image).PerformClick());
+                OnMain(() => Showing(Resource.Id.RefLineSettingDialogRefDirection).FindViewById(Resource.Id.RefLineSettingDialogRefDirection).PerformClick());
+                OnMain(() => ((AndroidX.AppCompat.App.AlertDialog)Showing(Resource.Id.numberPicker_Int)).GetButton((int)DialogButtonType.Positive).PerformClick());
+                var notice = WaitFor(() => navi.SupportFragmentManager.FindFragmentByTag("AutoSteerSafeUse") as AutoSteerSafeUseDialogFragment);
+                OnMain(() => ((AndroidX.AppCompat.App.AlertDialog)notice.Dialog).GetButton((int)DialogButtonType.Positive).PerformClick());
+                // Engaged once the guidance steers by the line.
+                WaitUntil(() => _service.GuidanceController.AutoDriveModule.SteeringAngleTargetValueEnabled);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
+                Assert.Equal(AutoDriveControlCommandEnum.On, _service.AutoDriveSteerControl);
+                WaitUntil(() => GuidanceScreenAppTests.SteerCommandsReceived(server).Contains(AutoDriveControlCommandEnum.On));
             });
         }
 

@@ -241,7 +241,7 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>The control command of each steer command the device has received, read with the app's decoder.</summary>
-        private static List<AutoDriveControlCommandEnum> SteerCommandsReceived(GnssDeviceServer server)
+        internal static List<AutoDriveControlCommandEnum> SteerCommandsReceived(GnssDeviceServer server)
         {
             var decoder = new MessageDecoder();
             decoder.AppendByteArray(server.ReceivedBytes);
