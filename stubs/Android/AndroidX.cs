@@ -128,6 +128,15 @@ namespace AndroidX.Fragment.App
 		}
 
 		public FragmentManager SupportFragmentManager { get; }
+
+		/// <summary>The fragments with an options menu add their items after the activity's, and take the picks it leaves.</summary>
+		internal override void CreateOptionsMenu(IMenu menu)
+		{
+			base.CreateOptionsMenu(menu);
+			foreach (var fragment in SupportFragmentManager.MenuFragments) fragment.OnCreateOptionsMenu(menu, MenuInflater);
+		}
+
+		internal override bool OptionsItemSelected(IMenuItem item) => base.OptionsItemSelected(item) || SupportFragmentManager.MenuFragments.Any(f => f.OnOptionsItemSelected(item));
 	}
 
 	/// <summary>A fragment follows its manager's host: attached, created with its view in its container, started, resumed, and back down.</summary>
@@ -288,6 +297,7 @@ namespace AndroidX.Fragment.App
 
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 		public Fragment FindFragmentByTag(string tag) => _Fragments.LastOrDefault(f => f.Tag == tag);
+		internal List<Fragment> MenuFragments => _Fragments.Where(f => f.IsAdded && !f.IsHidden && f.HasOptionsMenu).ToList();
 
 		internal void MoveTo(FragmentState state)
 		{
@@ -475,5 +485,8 @@ namespace AndroidX.AppCompat.Widget
 		public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
 		public void SetContentInsetsAbsolute(int contentInsetLeft, int contentInsetRight) { }
 		public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+		internal Action NavigationClicked;
+		/// <summary>The user taps the navigation button at the toolbar's start (the drawer toggle's).</summary>
+		public void ClickNavigation() => NavigationClicked?.Invoke();
 	}
 }

@@ -87,7 +87,11 @@ namespace AndroidX.AppCompat.App
 {
 	public class ActionBarDrawerToggle : Java.Lang.Object, AndroidX.DrawerLayout.Widget.DrawerLayout.IDrawerListener
 	{
-		public ActionBarDrawerToggle(Android.App.Activity activity, AndroidX.DrawerLayout.Widget.DrawerLayout drawerLayout, AndroidX.AppCompat.Widget.Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes) { }
+		/// <summary>The toolbar's navigation button opens the drawer, or closes it when open.</summary>
+		public ActionBarDrawerToggle(Android.App.Activity activity, AndroidX.DrawerLayout.Widget.DrawerLayout drawerLayout, AndroidX.AppCompat.Widget.Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes)
+		{
+			if (toolbar != null && drawerLayout != null) toolbar.NavigationClicked = () => { if (drawerLayout.IsOpen) drawerLayout.Close(); else drawerLayout.Open(); };
+		}
 		public void SyncState() { }
 		public virtual void OnDrawerClosed(global::Android.Views.View drawerView) { }
 		public virtual void OnDrawerOpened(global::Android.Views.View drawerView) { }

@@ -1,6 +1,7 @@
 // Stand-in for Android.App: the application, activities with their lifecycle run by a small activity
-// host on the main looper (StartActivity creates the named activity; Finish returns to the one below),
-// services started in the process, dialogs that keep their views, and the manifest attributes.
+// host on the main looper (StartActivity creates the named activity, or for an implicit intent the one
+// whose intent filter takes it; Finish returns to the one below), options menus built and picked as the
+// host does, services started in the process, dialogs that keep their views, and the manifest attributes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -149,6 +150,23 @@ namespace Android.App
 		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+
+		/// <summary>The options menu as the action bar shows it: built anew by OnCreateOptionsMenu with the activity's menu inflater.</summary>
+		public IMenu OptionsMenu
+		{
+			get
+			{
+				var menu = new Menu();
+				CreateOptionsMenu(menu);
+				return menu;
+			}
+		}
+
+		/// <summary>The user picks an item of the options menu: it goes to OnOptionsItemSelected.</summary>
+		public bool PickOptionsItem(int itemId) => OptionsItemSelected(OptionsMenu.FindItem(itemId));
+
+		internal virtual void CreateOptionsMenu(IMenu menu) => OnCreateOptionsMenu(menu);
+		internal virtual bool OptionsItemSelected(IMenuItem item) => OnOptionsItemSelected(item);
 		public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
 		public virtual bool DispatchTouchEvent(MotionEvent ev) => false;
 
@@ -264,7 +282,7 @@ namespace Android.App
 		/// </summary>
 		public static void Start(Intent intent, Activity caller, int requestCode)
 		{
-			Type type = intent.Component?.Type;
+			Type type = intent.Component?.Type ?? Resolve(intent);
 			if (type == null)
 			{
 				Android.Util.Log.Info("ActivityThread", "No activity here for " + intent.Action + " " + intent.DataString);
@@ -272,6 +290,21 @@ namespace Android.App
 				return;
 			}
 			Looper.MainLooper.Post(() => Launch(type, intent, caller, requestCode), 0);
+		}
+
+		/// <summary>
+		/// An implicit intent (a deep link, the sign-in page's callback) goes to the app's activity whose
+		/// [IntentFilter] takes its action, its categories with Default (as for every activity start) and
+		/// its data scheme; one with a type, or for another package, finds none.
+		/// </summary>
+		private static Type Resolve(Intent intent)
+		{
+			var resources = Android.Content.Res.Resources.App;
+			if (intent.Action == null || intent.Type != null || intent.Package != null && intent.Package != resources.PackageName) return null;
+			var categories = intent.Categories.Append(Intent.CategoryDefault).ToList();
+			return resources.Assembly?.GetTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t)
+				&& t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)
+					&& categories.All(c => f.Categories?.Contains(c) == true) && f.DataScheme == intent.Data?.Scheme));
 		}
 
 		private static void Launch(Type type, Intent intent, Activity caller, int requestCode)

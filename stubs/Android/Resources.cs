@@ -81,6 +81,8 @@ namespace Android.Content.Res
 		}
 
 		public string PackageName { get; } = "app";
+		/// <summary>The app's program, which holds its resources and activities.</summary>
+		internal Assembly Assembly => _Assembly;
 		public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
 		public Configuration Configuration { get; } = new Configuration();
 
