@@ -1261,6 +1261,7 @@ namespace Aid.AgriBusNavi {
 			public const int task_record_menu = 2131558406;
 			public const int TaskRecordListMenu = 2131558407;
 			public const int webview_context_menu = 2131558408;
+			public const int drawer_menu = 2131558409;
 		}
 		
 		public partial class Mipmap {

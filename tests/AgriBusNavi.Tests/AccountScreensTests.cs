@@ -293,19 +293,34 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
-        public void DeepLinkReachesHomeAndSettingsSaveTheUnitsToTheServer()
+        public void DeepLinkFromTheBrowserReachesHomeWithItsText()
+        {
+            // The browser hands the link to the app as an implicit intent; the deep-link screen's filter takes it.
+            var link = new Intent(Intent.ActionView, Android.Net.Uri.Parse("agribusnavi://field/north"));
+            link.AddCategory(Intent.CategoryBrowsable);
+            OnMain(() => App.StartActivity(link));
+            Assert.Same(Home, WaitFor(() => ActivityThread.Top as HomeActivity));
+            WaitFor(() => App.HasFinisedStartUpSequence ? "started" : null);
+            OnMain(() => Home.StartFragment(new HomeFragment()));
+            WaitFor(() => Home.HomeFragment?.View?.FindViewById<TextView>(Resource.Id.OfflineBar).Text == "field/north" ? "shown" : null);
+        }
+
+        [Fact]
+        public void SettingsFromTheDrawerSaveTheUnitsToTheServer()
         {
             var account = Server.AddAccount("units@field.example", "right-pass");
             OpenAccountScreen();
             SignInFromTheSignInScreen("units@field.example", "right-pass");
 
-            OnMain(() => App.StartActivity(new Intent(App, typeof(DeepLinkActivity)) { Action = Intent.ActionView, Data = Android.Net.Uri.Parse("agribusnavi://field/north") }));
-            Assert.Same(Home, WaitFor(() => ActivityThread.Top as HomeActivity));
-            WaitFor(() => App.HasFinisedStartUpSequence ? "started" : null);
+            // The home toolbar's button opens the drawer, whose settings item opens the settings screen.
             OnMain(() => Home.StartFragment(new HomeFragment()));
-            WaitFor(() => Home.HomeFragment?.View?.FindViewById<TextView>(Resource.Id.OfflineBar).Text == "field/north" ? "shown" : null);
-
-            OnMain(() => _ = Home.StartSettingsActivity());
+            var toolbar = WaitFor(() => Home.HomeFragment?.View?.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.Toolbar));
+            OnMain(() =>
+            {
+                toolbar.ClickNavigation();
+                Assert.True(Home.DrawerLayout.IsOpen);
+                Home.FindViewById<Google.Android.Material.Navigation.NavigationView>(Resource.Id.navigationView).Pick(Resource.Id.drawermenu_settings);
+            });
             var settings = WaitFor(() => ActivityThread.Top as SettingsActivity);
             Click(settings.FindViewById(Resource.Id.layout_settings_unit));
             OnMain(() =>
