@@ -33,6 +33,17 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public void EmptyLineAfterTheRingOfLinesWrapsIsEmpty()
+        {
+            var converter = new BytesToLineStringConverter(16, 4);
+            converter.AppendByteArray(Encoding.ASCII.GetBytes("$OLD1\r\n$OLD2\r\n$OLD3\r\n"));
+            Assert.Equal(new[] { "$OLD1", "$OLD2", "$OLD3" }, new[] { converter.GetNextLine(), converter.GetNextLine(), converter.GetNextLine() });
+            // The empty line takes the first slot again.
+            converter.AppendByteArray(Encoding.ASCII.GetBytes("$X1\r\n\r\n$X2\r\n"));
+            Assert.Equal(new[] { "$X1", "", "$X2" }, new[] { converter.GetNextLine(), converter.GetNextLine(), converter.GetNextLine() });
+        }
+
+        [Fact]
         public void NestedValuesAreRestoredFromIndentedTsv()
         {
             var text = "Polygon\r\n\tPoints\r\n\t\tLat\tLon\r\n\t\t35.1\t139.2\r\n\tName\r\nNext\r\n\tId\r\n\t\t7\t8\r\n";

@@ -251,6 +251,8 @@ namespace Aid.Utility
         void IncleaseLineWriteCursor()
         {
             LineWriteCursor = (LineWriteCursor + 1) % NumOfBufferLine;
+            // The new line starts empty, not at the length its slot had a round earlier.
+            LineLengthBuffer[LineWriteCursor] = 0;
             // When the writer catches up with the reader, the oldest unread line is dropped so the
             // newest ones are kept.
             if (LineWriteCursor == LineReadCursor)
