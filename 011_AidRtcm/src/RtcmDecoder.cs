@@ -18,11 +18,6 @@ namespace Aid.Rtcm
         private List<byte> StoredRawBytes { get; set; }
         private int MessageLength { get; set; }
         private Queue<RtcmMessage> StoredMessageQueue { get; set; }
-        /// <summary>
-        /// Each message type has one object that is reused. A queued message is overwritten in
-        /// place when a later frame of the same type arrives.
-        /// </summary>
-        private Dictionary<int, RtcmMessage> MessageDictionary { get; } = new Dictionary<int, RtcmMessage>();
 
         public RtcmDecoder()
         {
@@ -86,7 +81,9 @@ namespace Aid.Rtcm
                     {
                         var rawData = StoredRawBytes.ToArray();
                         StoredRawBytes.Clear();
-                        var message = RtcmMessage.CreateFrom(rawData, 0, rawData.Length, MessageDictionary);
+                        // Each frame gets a message of its own (no message is reused from an
+                        // earlier frame of its type), as it may wait in the queue beside them.
+                        var message = RtcmMessage.CreateFrom(rawData, 0, rawData.Length, new Dictionary<int, RtcmMessage>());
                         if (message != null)
                         {
                             QueueMessage(message);

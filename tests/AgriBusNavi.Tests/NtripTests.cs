@@ -19,7 +19,8 @@ namespace AgriBusNavi.Tests
 
         public NtripTests(AppFixture app)
         {
-            File.WriteAllBytes(_rtcmFile, RtcmFrame(1005, 19).Concat(RtcmFrame(1077, 40)).ToArray());
+            // Two stations' 1005 frames and a 1077, sent in one write.
+            File.WriteAllBytes(_rtcmFile, RtcmFrame(1005, 19, 77).Concat(RtcmFrame(1005, 19, 2417)).Concat(RtcmFrame(1077, 40)).ToArray());
             _client = new GnssCorrectionClient();
         }
 
@@ -30,16 +31,18 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
-        /// An RTCM 3 frame: preamble, 10-bit length, the 12-bit message number, zeros, CRC-24Q.
+        /// An RTCM 3 frame: preamble, 10-bit length, the 12-bit message number, the 12-bit station,
+        /// zeros, CRC-24Q.
         /// </summary>
-        private static byte[] RtcmFrame(int messageType, int length)
+        private static byte[] RtcmFrame(int messageType, int length, int station = 0)
         {
             var frame = new byte[3 + length + 3];
             frame[0] = 0xD3;
             frame[1] = (byte)(length >> 8);
             frame[2] = (byte)length;
             frame[3] = (byte)(messageType >> 4);
-            frame[4] = (byte)(messageType << 4);
+            frame[4] = (byte)(messageType << 4 | station >> 8);
+            frame[5] = (byte)station;
             uint crc = GnssDeviceServer.Crc24(frame, 3 + length);
             frame[3 + length] = (byte)(crc >> 16);
             frame[4 + length] = (byte)(crc >> 8);
@@ -66,22 +69,23 @@ namespace AgriBusNavi.Tests
             using var link = new DeviceLink(device.Port);
             await device.WaitConnectedAsync();
 
-            var types = new List<int>();
+            var types = new List<(int, int)>();
             // As the service does for a receiver on a serial link: each message is written on.
             _client.OnReceivedRtcmMessageAsync = async rtcm =>
             {
                 lock (types)
                 {
-                    types.Add(rtcm.MessageType);
+                    types.Add((rtcm.MessageType, (rtcm as StationaryAntennaRefPointNoHeightInfoMessage)?.ReferenceStationID ?? 0));
                 }
                 await link.WriteAsync(rtcm);
             };
             _client.NtripUpdateNmea(Gga);
             StartClient(caster.Port, "secret");
 
-            // The caster sends its data once, in the same write as its reply line.
-            await DeviceTests.WaitUntil(() => types.Count == 2);
-            Assert.Equal(new[] { 1005, 1077 }, types);
+            // The caster sends its data once, in the same write as its reply line: each frame is
+            // forwarded once, in order, the two stations' 1005 each with its own station.
+            await DeviceTests.WaitUntil(() => types.Count == 3);
+            Assert.Equal(new[] { (1005, 77), (1005, 2417), (1077, 0) }, types);
             Assert.Equal(GnssCorrectionClient.ConnectionStatus.Connected, _client.Status);
             Assert.True(_client.IsMpOnline);
             await DeviceTests.WaitUntil(() => device.ReceivedBytes.Length == File.ReadAllBytes(_rtcmFile).Length);

@@ -63,7 +63,7 @@ namespace GnssCorrection.Client {
         }
 
         /// <summary>
-        /// Receives each RTCM message of the stream; the message is reused after the call returns.
+        /// Receives each RTCM message of the stream, in order, each frame in a message of its own.
         /// </summary>
         public Func<RtcmMessage, Task> OnReceivedRtcmMessageAsync {
             get;
