@@ -3858,7 +3858,7 @@ namespace Aid.AgriBusNavi
 				password = AidCryptoUtility.Decrypt(NaviSettings.CurrentGnssCorrectionSetting.NtripPassword);
 			}
 
-			// AgriBusCasterの場合、接続先をオーバーライドする
+			// AgriBusCasterの場合、マウントポイント・ユーザー・パスワードはアカウントから作る（未ログインなら空）。接続先は補正設定のホストが空のときだけ既定のキャスターにする
 			if (agriBusCaster)
 			{
 				var username_ = this.ConnectSession?.CurrentUsername;

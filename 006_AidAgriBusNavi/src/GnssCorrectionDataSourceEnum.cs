@@ -33,7 +33,6 @@ namespace Aid.AgriBusNavi
         EnotechGpsGencho,
         Hokkaido,
         HokurenOnDevice,
-        HokurenOnNaviApp,
         HokurenServer,
         HokurenViaG2,
         ImezAgriBus,
@@ -50,12 +49,10 @@ namespace Aid.AgriBusNavi
         NtripPrivateRefStation,
         NtripSharedRefStation,
         NtripV1OnDevice,
-        NtripV1OnNaviApp,
         NtripViaG2,
         NtripVirtualRefStation,
         OfflineMode,
         TcpRawOnDevice,
-        TcpRawOnNaviApp,
         UbxBizsta,
         UbxCommunity,
         UbxEnotech,
@@ -74,7 +71,6 @@ namespace Aid.AgriBusNavi
         Virtualport,
         VirtualportViaG2,
         VpnV1OnDevice,
-        VpnV1OnNaviApp,
         /// <summary>
         /// The sources for which the app's own client receives the corrections, from RtkLib to
         /// HokurenServerSp, as the service reads them.
@@ -88,5 +84,13 @@ namespace Aid.AgriBusNavi
         Ntrip = AuAgriBus,
         /// <summary>The home screen's Hokuren: the Hokuren server, with the port and user of its dialog.</summary>
         Hokuren = HokurenServerSp,
+        /// <summary>The correction page's raw TCP client in the app, the service's RtkLib.</summary>
+        TcpRawOnNaviApp = RtkLib,
+        /// <summary>The correction page's NTRIP v1 client in the app, at the page's host, port, mount point, user and password.</summary>
+        NtripV1OnNaviApp = Pull,
+        /// <summary>The correction page's caster in the app: the AgriBus caster, as home's NTRIP.</summary>
+        VpnV1OnNaviApp = AuAgriBus,
+        /// <summary>The correction page's Hokuren in the app, as home's Hokuren.</summary>
+        HokurenOnNaviApp = HokurenServerSp,
     }
 }

@@ -1,7 +1,12 @@
+using Aid.AgriBusConnect;
+using Aid.AgriBusNavi;
 using Aid.Rtcm;
+using Android.Bluetooth;
+using Android.Widget;
 using GnssCorrection.Client;
 using Stubs.Servers;
 using Xunit;
+using static AgriBusNavi.Tests.AppFixture;
 
 namespace AgriBusNavi.Tests
 {
@@ -14,11 +19,13 @@ namespace AgriBusNavi.Tests
     {
         private const string Gga = "$GPGGA,092750.000,3600.0000,N,14000.0000,E,1,8,1.03,61.7,M,55.2,M,,*7C";
 
+        private readonly AppFixture _app;
         private readonly string _rtcmFile = Path.GetTempFileName();
         private readonly GnssCorrectionClient _client;
 
         public NtripTests(AppFixture app)
         {
+            _app = app;
             // Two stations' 1005 frames and a 1077, sent in one write.
             File.WriteAllBytes(_rtcmFile, RtcmFrame(1005, 19, 77).Concat(RtcmFrame(1005, 19, 2417)).Concat(RtcmFrame(1077, 40)).ToArray());
             _client = new GnssCorrectionClient();
@@ -108,6 +115,72 @@ namespace AgriBusNavi.Tests
             await DeviceTests.WaitUntil(() => _client.Status == GnssCorrectionClient.ConnectionStatus.AuthError);
             Assert.Equal(1, caster.RefusedLogins);
             Assert.Equal(0, received);
+        }
+
+        /// <summary>
+        /// On the guidance screen's correction page, home's NTRIP stays chosen when the page opens;
+        /// with the caster switched off, NTRIP v1 set to the caster's host, port, mount point, user
+        /// and password, and the app as the client, the app connects for a professional account
+        /// and brings the caster's RTCM to the device over Bluetooth; a wrong password is refused.
+        /// </summary>
+        [Fact]
+        public void CasterSetUpOnTheCorrectionPageBringsItsCorrectionsToTheDevice()
+        {
+            const string address = "00:11:22:33:44:77";
+            var navi = _app.GuidanceScreen();
+            var service = _app.App.NaviService;
+            var correction = service.NaviSettings.CurrentGnssCorrectionSetting;
+            var gnss = service.NaviSettings.CurrentGnssSetting;
+            var before = (correction.DataSource, correction.Host, correction.Port, correction.Path, correction.UserName, correction.NtripPassword, correction.UseSharedMountPoint, correction.SharedMountPoint, gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable);
+            using var caster = new NtripCasterServer("MP01", "farmer", "secret", _rtcmFile) { RepeatInterval = TimeSpan.FromMinutes(1) };
+            using var device = new GnssDeviceServer();
+            BluetoothAdapter.Pair(address, "GNSS receiver", device.Port);
+            try
+            {
+                _app.Server.AddAccount("page@field.example", "page-pass", "Standard").Functionality = "Professional";
+                service.ConnectSession.SignIn("page@field.example", "page-pass");
+                WaitUntil(() => service.AccountManager.MyPlan == PlanEnum.Professional);
+                (correction.DataSource, gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (GnssCorrectionDataSourceEnum.Ntrip, GnssSourceEnum.Bluetooth, address, true);
+                // The device is linked before the caster is set up, so that none of its RTCM is missed.
+                WaitUntil(() => service.BluetoothSppService.IsConnected);
+                void Tap(int id) => OnMain(() => navi.FindViewById(id).PerformClick());
+                void Type(int id, string text) => OnMain(() => navi.FindViewById<EditText>(id).Text = text);
+
+                Tap(Resource.Id.GuidanceFormButton1);
+                Tap(Resource.Id.gnss_correction_icon);
+                Assert.True(OnMain(() => navi.FindViewById<CompoundButton>(Resource.Id.gnss_correction_caster_switch).Checked));
+                Tap(Resource.Id.gnss_correction_caster_switch);
+                Tap(Resource.Id.gnss_correction_ntrip_client_type_device);
+                Tap(Resource.Id.gnss_correction_other_type_tcp_raw);
+                WaitUntil(() => correction.DataSource == GnssCorrectionDataSourceEnum.TcpRawOnDevice);
+                // The app's own client stays stopped while the caster is typed in.
+                WaitUntil(() => service.GnssCorrectionClient == null);
+                Tap(Resource.Id.gnss_correction_other_type_ntrip_v1);
+                Type(Resource.Id.gnss_correction_host, "127.0.0.1");
+                Type(Resource.Id.gnss_correction_port, caster.Port.ToString());
+                Type(Resource.Id.gnss_correction_ntrip_path, "MP01");
+                Type(Resource.Id.gnss_correction_ntrip_user, "farmer");
+                Type(Resource.Id.gnss_correction_ntrip_password, "secret");
+                Tap(Resource.Id.gnss_correction_ntrip_client_type_navi);
+                WaitUntil(() => correction.DataSource == GnssCorrectionDataSourceEnum.NtripV1OnNaviApp);
+
+                var rtcm = File.ReadAllBytes(_rtcmFile);
+                WaitUntil(() => device.ReceivedBytes.Length >= rtcm.Length);
+                Assert.Equal(rtcm, device.ReceivedBytes.Take(rtcm.Length));
+                Assert.Equal(GnssCorrectionClient.ConnectionStatus.Connected, service.GnssCorrectionClient.Status);
+
+                var refused = caster.RefusedLogins;
+                Type(Resource.Id.gnss_correction_ntrip_password, "guess");
+                WaitUntil(() => service.GnssCorrectionClient?.Status == GnssCorrectionClient.ConnectionStatus.Unauthorized && caster.RefusedLogins > refused);
+            }
+            finally
+            {
+                _app.Home();
+                service.StopGnssCorrectionDataStreamClient();
+                (correction.DataSource, correction.Host, correction.Port, correction.Path, correction.UserName, correction.NtripPassword, correction.UseSharedMountPoint, correction.SharedMountPoint, gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = before;
+                service.StopBluetoothSpp();
+                BluetoothAdapter.Unpair(address);
+            }
         }
     }
 }
