@@ -37,6 +37,13 @@ namespace Aid.AgriBusConnect
             Belbefen,
         }
 
+        /// <summary>
+        /// A broker on this machine that stands for the environment's: each Init points its
+        /// instance at this host and port. Null leaves the environment's endpoint and port.
+        /// </summary>
+        public static string BrokerHostOnThisMachine { get; set; }
+        public static int BrokerPortOnThisMachine { get; set; }
+
         private static MQTTConfig singleton;
         private static object lockObject = new object();
 
@@ -188,6 +195,11 @@ namespace Aid.AgriBusConnect
                         config.ClientCertPassword = "YOUR_PRODUCTION_CERT_PASSWORD";
                         config.AwsIotBrokerPort = AWS_IOT_BROKER_PORT;
                         break;
+                }
+                if(BrokerHostOnThisMachine != null)
+                {
+                    config.AwsIotEndpoint = BrokerHostOnThisMachine;
+                    config.AwsIotBrokerPort = BrokerPortOnThisMachine;
                 }
                 singleton = config;
             }

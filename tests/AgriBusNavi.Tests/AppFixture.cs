@@ -1,10 +1,9 @@
-using Aid.AgriBusConnect;
 using Aid.AgriBusNavi;
 using AgriBusConnect.Stubs;
 using Android.App;
-using Android.Content;
 using Android.OS;
 using Android.Views;
+using Launcher;
 using Stubs.Servers;
 using System.Net;
 using System.Net.Sockets;
@@ -19,27 +18,20 @@ namespace AgriBusNavi.Tests
     }
 
     /// <summary>
-    /// The one app instance of the test process, started as the launcher starts it, against the
-    /// loopback account server.
+    /// The one app instance of the test process, started by the launcher's own start, against its
+    /// loopback stand-ins (account server, MQTT broker, help-desk server).
     /// </summary>
     public class AppFixture : IDisposable
     {
-        public readonly AccountServer Server = new AccountServer().Start();
+        public readonly StandIns StandIns = Launcher.Program.Start();
+
+        public AccountServer Server => StandIns.Account;
 
         public AgriBusNaviApplication App => AgriBusNaviApplication.Instance;
 
         public AppFixture()
         {
-            ManagerClient.RegionUrl = Server.BaseUrl + "region";
-            if (AgriBusNaviApplication.Instance == null)
-            {
-                OnMain(() => new AgriBusNaviApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate());
-                var intent = new Intent(AgriBusNaviApplication.Instance, typeof(SplashActivity)) { Action = Intent.ActionMain };
-                intent.AddCategory(Intent.CategoryLauncher);
-                intent.SetFlags(ActivityFlags.NewTask);
-                ActivityThread.Start(intent, null, -1);
-            }
-            WaitFor(() => App.NaviService).ConnectSession.ManagerClient.BaseUrl = Server.BaseUrl;
+            StandIns.Point(WaitFor(() => App.NaviService));
         }
 
         /// <summary>The tests after these find the app signed out.</summary>
@@ -47,7 +39,7 @@ namespace AgriBusNavi.Tests
         {
             PutBackGnssSource();
             App.NaviService.ConnectSession.SignOut();
-            Server.Dispose();
+            StandIns.Dispose();
         }
 
         /// <summary>
@@ -57,8 +49,8 @@ namespace AgriBusNavi.Tests
         /// </summary>
         public HomeActivity Home()
         {
-            ManagerClient.RegionUrl = Server.BaseUrl + "region";
-            App.NaviService.ConnectSession.ManagerClient.BaseUrl = Server.BaseUrl;
+            StandIns.Point();
+            StandIns.Point(App.NaviService);
             App.NaviService.ConnectSession.SignOut();
             PutBackGnssSource();
             var home = WaitFor(() => ActivityThread.Top is TutorialActivity tutorial ? Next(tutorial) : ActivityThread.Top is SplashActivity ? null : App.HomeActivity);
