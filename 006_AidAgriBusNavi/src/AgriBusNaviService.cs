@@ -236,6 +236,7 @@ namespace Aid.AgriBusNavi
 			this.InitNavigationSensor();
 			this.InitGnssCorrectionDataStreamClient();
 			this.InitSpaceAgriFieldImageManager();
+			this.InitMqttClient();
 		}
 
 		public void InitUsbDevices()

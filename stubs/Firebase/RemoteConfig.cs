@@ -1,5 +1,6 @@
-// Stand-in for Firebase Remote Config (Firebase.RemoteConfig): there is no console to fetch from, so a fetch activates
-// nothing and every value is the default the app sets from its XML resource (<defaultsMap><entry><key/><value/></entry>).
+// Stand-in for Firebase Remote Config (Firebase.RemoteConfig): there is no console; only a test's own call publishes a
+// value (Publish), which the app's next fetch activates. Every other value is the default the app sets from its XML
+// resource (<defaultsMap><entry><key/><value/></entry>).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,6 +12,8 @@ namespace Firebase.RemoteConfig
 	public class FirebaseRemoteConfig : Java.Lang.Object
 	{
 		private readonly Dictionary<string, string> Defaults = new Dictionary<string, string>();
+		private readonly Dictionary<string, string> Published = new Dictionary<string, string>();
+		private readonly Dictionary<string, string> Activated = new Dictionary<string, string>();
 
 		public static FirebaseRemoteConfig Instance { get; } = new FirebaseRemoteConfig();
 
@@ -35,12 +38,30 @@ namespace Firebase.RemoteConfig
 			}
 		}
 
-		/// <summary>Completes with false: no fetched values were activated.</summary>
-		public Task FetchAndActivate() => Task.FromResult(new Java.Lang.Boolean(false));
+		/// <summary>A value as the console publishes it (a test's own call); the app's next fetch activates it.</summary>
+		public void Publish(string key, string value)
+		{
+			lock (Defaults) Published[key] = value;
+		}
+
+		/// <summary>Activates the values published since the last fetch; completes with whether there were any.</summary>
+		public Task FetchAndActivate()
+		{
+			lock (Defaults)
+			{
+				bool activated = Published.Count > 0;
+				foreach (var published in Published)
+				{
+					Activated[published.Key] = published.Value;
+				}
+				Published.Clear();
+				return Task.FromResult(new Java.Lang.Boolean(activated));
+			}
+		}
 
 		private string Value(string key)
 		{
-			lock (Defaults) return Defaults.TryGetValue(key, out var value) ? value : null;
+			lock (Defaults) return Activated.TryGetValue(key, out var value) || Defaults.TryGetValue(key, out value) ? value : null;
 		}
 
 		public string GetString(string key) => Value(key) ?? "";

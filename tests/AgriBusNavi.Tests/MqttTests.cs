@@ -1,10 +1,14 @@
 using System.Security.Cryptography.X509Certificates;
 using Aid.AgriBusConnect;
+using Aid.AgriBusNavi;
 using Aid.GeoInfo;
 using AgriBusConnect.Stubs;
+using Android.App;
+using Android.Content;
 using Newtonsoft.Json.Linq;
 using Stubs.Servers;
 using Xunit;
+using static AgriBusNavi.Tests.AppFixture;
 
 namespace AgriBusNavi.Tests
 {
@@ -118,6 +122,59 @@ namespace AgriBusNavi.Tests
             using var broker = StartBroker(MQTTConfig.Instance.AwsIotBrokerPort);
             Assert.True(publisher.Publish(Report()));
             Assert.Single(WaitForMessages(broker, 1));
+        }
+    }
+
+    /// <summary>The running app's vehicle position, published by the service while guidance runs.</summary>
+    [Collection("App")]
+    public class MqttAppTests
+    {
+        private readonly AppFixture _app;
+
+        public MqttAppTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        /// <summary>
+        /// For a user the remote setting now_users names, the position the device stand-in sends
+        /// while guidance runs reaches the broker of the launcher's start under the user's topic.
+        /// </summary>
+        [Fact]
+        public void ANowUsersPositionFromTheDeviceReachesTheBrokerWhileGuidanceRuns()
+        {
+            var service = _app.App.NaviService;
+            // Guidance that earlier tests left running is finished as the driver finishes it, so
+            // the start below is a new one.
+            var navi = _app.GuidanceScreen();
+            OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton0).PerformClick());
+            var finish = WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().FirstOrDefault());
+            OnMain(() => finish.GetButton((int)DialogButtonType.Positive).PerformClick());
+            WaitUntil(() => !service.IsRunning);
+            var home = _app.Home();
+            _app.Server.AddAccount("now@field.example", "now-pass");
+            try
+            {
+                service.ConnectSession.SignIn("now@field.example", "now-pass");
+                Firebase.RemoteConfig.FirebaseRemoteConfig.Instance.Publish("now_users", "[\"" + service.ConnectSession.CurrentUsername + "\"]");
+                _app.App.RemoteConfig.ReFetchAndActivate();
+                OnMain(() => home.StartNaviFormActivity());
+                WaitFor(() => ActivityThread.Top as NaviFormActivity);
+                using var server = new GnssDeviceServer();
+                _app.UseTcpDevice(server);
+                using var drive = new FieldDrive(server);
+
+                var topic = "navi/geo_point/" + service.ConnectSession.CurrentUsername + "/" + service.ConnectSession.DeviceId;
+                var report = JObject.Parse(WaitFor(() => _app.StandIns.Broker.Published.FirstOrDefault(message => message.Key == topic).Value));
+                Assert.Equal(35.0, (double)report["geo_point"]["lat_lon_point"]["lat"], 2);
+                Assert.Equal(141.0, (double)report["geo_point"]["lat_lon_point"]["lon"], 2);
+            }
+            finally
+            {
+                Firebase.RemoteConfig.FirebaseRemoteConfig.Instance.Publish("now_users", "[]");
+                _app.App.RemoteConfig.ReFetchAndActivate();
+                service.ConnectSession.SignOut();
+            }
         }
     }
 }
