@@ -398,7 +398,15 @@ namespace Aid.AgriBusNavi
             };
             NaviService.AccountManager.AccountInfoUpdated += (sender, e) =>
             {
-                StartUpFinished |= StartUpSequence.PlanFixation;
+                // 初回のプラン確定で、端末に保存した圃場・作業記録・参照線をそのプランで読み込む（一度だけ）
+                lock (NaviService.StorageManager)
+                {
+                    if (!StartUpFinished.HasFlag(StartUpSequence.PlanFixation))
+                    {
+                        NaviService.StorageManager.LoadAll(NaviService.AccountManager.MyPlan);
+                    }
+                    StartUpFinished |= StartUpSequence.PlanFixation;
+                }
                 OnStartUpStatusChanged();
 
                 // Firestoreへプランを更新

@@ -54,6 +54,8 @@ namespace Aid.AgriBusNavi
 			this.NaviApplication = naviApplication;
 			this.TextLocalizationTable = LocalizationTable.CreateFrom(NaviApplication.Resources, NaviApplication.PackageName);
 			this.StorageManager = new StorageManager(NaviApplication, NaviApplication.FilesDir.AbsolutePath);
+			// アイテムの追加・保存はデータベースに書くので、最初に開いておく（読み込みはプラン確定後）
+			this.StorageManager.OpenDB();
 			this.FilteredFieldList = this.StorageManager.FieldItemHandler.List.CreateFilteredList();
 			this.StorageManager.StartLogging();
 

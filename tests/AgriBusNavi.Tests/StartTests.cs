@@ -1,5 +1,6 @@
 using Aid.AgriBusConnect;
 using Aid.AgriBusNavi;
+using Aid.GeoInfo;
 using Android.App;
 using Android.Content;
 using Android.Gms.Extensions;
@@ -116,6 +117,31 @@ namespace AgriBusNavi.Tests
             ActivityThread.Start(intent, null, -1);
         }
 
+        /// <summary>
+        /// Leaves the app as the app itself goes on once its task is removed: every screen closed, and
+        /// the foreground service's task removal saves the items and lets go of the service. The
+        /// process's end would take the service's Firebase listener with it.
+        /// </summary>
+        private void LeaveApp()
+        {
+            var service = _app.App.NaviService;
+            AppFixture.OnMain(() => AppScreens().ForEach(activity => activity.Finish()));
+            AppFixture.WaitUntil(() => AppScreens().Count == 0);
+            new AgriBusNaviForegroundService().OnTaskRemoved(null);
+            Assert.Null(_app.App.NaviService);
+            Firebase.Auth.FirebaseAuth.Instance.RemoveAuthStateListener(service.FirestoreService);
+        }
+
+        /// <summary>The start after LeaveApp: the launcher's start makes a new service from the data folder.</summary>
+        private AgriBusNaviService Restart()
+        {
+            LeaveApp();
+            StartFromLauncher();
+            AppFixture.WaitUntil(() => _app.App.HasFinisedStartUpSequence && _app.App.NaviService?.FirestoreService?.CurrentSessionId != null);
+            _app.App.NaviService.ConnectSession.ManagerClient.BaseUrl = _app.Server.BaseUrl;
+            return _app.App.NaviService;
+        }
+
         private static Task<string> StoredSessionId() => FirestoreUtility.GetValueFromSecureStorage(FirestoreService.FirestoreSecureStorageKey.CurrentSessionId);
 
         [Fact]
@@ -146,6 +172,50 @@ namespace AgriBusNavi.Tests
             AppFixture.WaitFor(() => AppTop() as HomeActivity);
             Assert.DoesNotContain(ActivityThread.Activities, activity => activity is TutorialActivity);
             Assert.Equal(sessionId, await StoredSessionId());
+        }
+
+        [Fact]
+        public void FieldTaskRecordAndReferenceLineSavedAreListedOnceEachAfterARestart()
+        {
+            var service = _app.App.NaviService;
+            var session = service.FirestoreService.CurrentSessionId;
+            var zone = new UtmZone(35.2, 139.4);
+            GeoInfoModule Module(Shape shape, string name, params double[] xy)
+            {
+                for (int i = 0; i < xy.Length; i += 2)
+                    shape.AddNew(new UtmPoint(400000 + xy[i], 3900000 + xy[i + 1], 0, zone));
+                return new GeoInfoModule(shape) { Name = name };
+            }
+            // A field imported, a reference line set and a task record ended, as the service keeps them.
+            service.AddFieldsFrom(new List<GeoInfoModule> { Module(new Polygon(), "kept field", 0, 0, 0, 100, 100, 100, 100, 0) }, out _, out _, out _);
+            var line = new RefLineItem(Module(new Polyline(), "kept line", 0, 0, 0, 100), string.Empty, session, "kept-line", 3.0f, false)
+            {
+                RefLineStartIndex = 0,
+                RefLineEndIndex = 1,
+            };
+            service.StorageManager.RefLineItemHandler.Add(line, true);
+            var record = new TaskRecordItem(Module(new Polyline(), "kept work", 0, 0, 0, 50), string.Empty, session, "kept-work", Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.Insert, Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.Insert, false)
+            {
+                DistanceOnEnded = 50,
+            };
+            service.StorageManager.TaskRecordItemHandler.Add(record, false);
+
+            var storage = Restart().StorageManager;
+            try
+            {
+                Assert.NotSame(service.StorageManager, storage);
+                var field = Assert.Single(storage.FieldItemHandler.List.CreateFilteredList().List, item => item.Name == "kept field");
+                Assert.Equal(4, field.Module.Shape.Count);
+                Assert.Equal(100.0, Assert.Single(storage.RefLineItemHandler.List.CreateFilteredList().List, item => item.Name == "kept line").Length, 6);
+                Assert.Equal(50.0, Assert.Single(storage.TaskRecordItemHandler.List.CreateFilteredList().List, item => item.Name == "kept work").Distance);
+            }
+            finally
+            {
+                foreach (var field in storage.FieldItemHandler.List.ItemListArray.Where(item => item.Name == "kept field"))
+                    storage.FieldItemHandler.Remove(field.ModuleKey);
+                storage.RefLineItemHandler.Remove(line.ModuleKey);
+                storage.TaskRecordItemHandler.Remove(record.ModuleKey);
+            }
         }
 
         [Fact]
