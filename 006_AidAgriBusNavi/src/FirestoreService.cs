@@ -37,8 +37,8 @@ namespace Aid.AgriBusNavi
         }
 
         //SharedPreferences をファイルに保存するため
-        private const string SharedPreferencesName = "com.galridor.AgriBusNavi_fire_token";
-        private const string KeyCurrentSessionId = "current_session_id";
+        public const string SharedPreferencesName = "com.galridor.AgriBusNavi_fire_token";
+        public const string KeyCurrentSessionId = "current_session_id";
         private const int NUMBER_OF_LOAD = 10;
         private const int TIMEOUT_OF_SECONDS = 20;
 

@@ -65,9 +65,14 @@ namespace Aid.AgriBusNavi
             //作成したセッションIDで読み込むべきFirestoreのセッションIDを探す
             List<string> sessionIds = new List<string>();
 
-            // One session id per install is kept in secure storage; it is created only when none
-            // is stored or reading failed.
-            string sessionId = await FirestoreUtility.GetValueFromSecureStorage(FirestoreService.FirestoreSecureStorageKey.CurrentSessionId);
+            // One session id per install: FirestoreService keeps it in its preference and moves it
+            // there from secure storage, where it stands only until the service's first start. It is
+            // created only when neither holds one.
+            string sessionId = AgriBusNaviFirestoreUtility.GetStringFromSp(GetSharedPreferences(FirestoreService.SharedPreferencesName, FileCreationMode.Private), FirestoreService.KeyCurrentSessionId, string.Empty);
+            if (String.IsNullOrEmpty(sessionId))
+            {
+                sessionId = await FirestoreUtility.GetValueFromSecureStorage(FirestoreService.FirestoreSecureStorageKey.CurrentSessionId);
+            }
             if (String.IsNullOrEmpty(sessionId))
             {
                 //SecureStorageに保存していない場合，session_id_poolにドキュメントを作成し，そのIDをセッションIDとする

@@ -142,21 +142,24 @@ namespace AgriBusNavi.Tests
             return _app.App.NaviService;
         }
 
-        private static Task<string> StoredSessionId() => FirestoreUtility.GetValueFromSecureStorage(FirestoreService.FirestoreSecureStorageKey.CurrentSessionId);
+        private static async Task<int> PooledSessionIds() => ((QuerySnapshot)await FirebaseFirestore.Instance.Collection("session_id_pool").Get()).Documents.Count;
 
         [Fact]
-        public async Task FirstStartMakesASessionAndShowsTheTutorialASecondStartGoesStraightHome()
+        public async Task FirstStartMakesASessionAndShowsTheTutorialASecondStartGoesStraightHomeAndKeepsIt()
         {
-            // As on a fresh install: no session id kept and the tutorial not passed.
+            // As on a fresh install: no session id kept and the tutorial not passed. The new id that
+            // Home()'s sign-out gives the service is waited for first.
+            var home = _app.Home();
+            var preferences = _app.App.GetSharedPreferences(FirestoreService.SharedPreferencesName, FileCreationMode.Private);
+            AppFixture.WaitUntil(() => preferences.GetString(FirestoreService.KeyCurrentSessionId, "") is { Length: > 0 } kept && kept == _app.App.NaviService.FirestoreService.CurrentSessionId);
+            home.ShownPageOfTutrialPage = 0;
+            LeaveApp();
             FirestoreUtility.RemoveSecureStorageKey(FirestoreService.FirestoreSecureStorageKey.CurrentSessionId);
-            _app.Home().ShownPageOfTutrialPage = 0;
+            AgriBusNaviFirestoreUtility.PutStringToSp(preferences, FirestoreService.KeyCurrentSessionId, string.Empty);
             StartFromLauncher();
 
             var tutorial = AppFixture.WaitFor(() => AppTop() as TutorialActivity);
             AppFixture.WaitFor(() => tutorial.FindViewById(Resource.Id.termfrag_termtext2));
-            var sessionId = await StoredSessionId();
-            var pooled = (DocumentSnapshot)await FirebaseFirestore.Instance.Collection("session_id_pool").Document(sessionId).Get();
-            Assert.True(pooled.Exists());
             // The get-started page follows; with the permissions granted it leads home at once.
             var getStarted = AppFixture.OnMain(() =>
             {
@@ -164,14 +167,22 @@ namespace AgriBusNavi.Tests
                 return tutorial.FindViewById(Resource.Id.allow_permission_button);
             });
             Assert.NotNull(getStarted);
-            var home = AppFixture.WaitFor(() => AppTop() as HomeActivity);
+            home = AppFixture.WaitFor(() => AppTop() as HomeActivity);
             Assert.DoesNotContain(tutorial, ActivityThread.Activities);
             Assert.Equal(1, home.ShownPageOfTutrialPage);
+            // The session made by the splash, which the new service has taken over.
+            AppFixture.WaitUntil(() => _app.App.HasFinisedStartUpSequence && _app.App.NaviService?.FirestoreService?.CurrentSessionId != null);
+            _app.App.NaviService.ConnectSession.ManagerClient.BaseUrl = _app.Server.BaseUrl;
+            var sessionId = _app.App.NaviService.FirestoreService.CurrentSessionId;
+            Assert.Equal(sessionId, preferences.GetString(FirestoreService.KeyCurrentSessionId, null));
+            var pooled = (DocumentSnapshot)await FirebaseFirestore.Instance.Collection("session_id_pool").Document(sessionId).Get();
+            Assert.True(pooled.Exists());
+            int pooledIds = await PooledSessionIds();
 
             StartFromLauncher();
             AppFixture.WaitFor(() => AppTop() as HomeActivity);
             Assert.DoesNotContain(ActivityThread.Activities, activity => activity is TutorialActivity);
-            Assert.Equal(sessionId, await StoredSessionId());
+            Assert.Equal(pooledIds, await PooledSessionIds());
         }
 
         [Fact]
