@@ -28,8 +28,17 @@ namespace Aid.AgriBusNavi
         public float Value
         {
             get => float.TryParse(this.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out float value) ? value : 0f;
-            set => this.Text = value.ToString("F" + this.NumberOfDigitsAfterPoint, CultureInfo.CurrentCulture);
+            set
+            {
+                this.ValueSet = value;
+                this.Text = this.Format(value);
+            }
         }
+
+        /// <summary>The value last set, shown while the text is still its formatting.</summary>
+        private float ValueSet { get; set; }
+
+        private string Format(float value) => value.ToString("F" + this.NumberOfDigitsAfterPoint, CultureInfo.CurrentCulture);
 
         public float MinValue { get; set; }
 
@@ -37,7 +46,22 @@ namespace Aid.AgriBusNavi
 
         public string Unit { get; set; } = "";
 
-        public int NumberOfDigitsAfterPoint { get; set; }
+        /// <summary>A change formats the value shown again, so a value set before the digits keeps its decimals.</summary>
+        public int NumberOfDigitsAfterPoint
+        {
+            get => this._NumberOfDigitsAfterPoint;
+            set
+            {
+                bool shown = this.Text == this.Format(this.ValueSet);
+                this._NumberOfDigitsAfterPoint = value;
+                if (shown)
+                {
+                    this.Text = this.Format(this.ValueSet);
+                }
+            }
+        }
+
+        private int _NumberOfDigitsAfterPoint;
 
         /// <summary>Whether the picker offers the +90 and -90 buttons (for headings).</summary>
         public bool ShowAdd90Button { get; set; }

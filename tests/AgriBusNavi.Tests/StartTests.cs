@@ -230,6 +230,32 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public void WorkWidthInFeetKeepsItsDecimalsOnTheHomeCardAndInItsPicker()
+        {
+            var home = _app.Home();
+            var settings = _app.App.NaviService.NaviSettings;
+            var before = (settings.BasicSettings.Unit, settings.CurrentImplementSetting.WorkWidth);
+            try
+            {
+                settings.BasicSettings.Unit = AgriBusNaviFirestoreSettings.UnitEnum.Imperial;
+                settings.CurrentImplementSetting.WorkWidth = 20.505 * 0.30480000376701355;
+
+                // The card as a start shows it.
+                AppFixture.OnMain(() => home.StartFragment(new HomeFragment()));
+                var width = AppFixture.WaitFor(() => home.HomeFragment?.View?.FindViewById<NumericalEditText>(Resource.Id.WorkWidthEditText) is { Text.Length: > 0 } edit ? edit : null);
+                Assert.Equal("20.505", AppFixture.OnMain(() => width.Text));
+                AppFixture.OnMain(() => width.PerformClick());
+                var picker = Shown(Resource.Id.numberPicker_Int);
+                Choose(picker, () => { });
+                Assert.Equal(20.505, settings.CurrentImplementSetting.WorkWidth / 0.30480000376701355, 3);
+            }
+            finally
+            {
+                (settings.BasicSettings.Unit, settings.CurrentImplementSetting.WorkWidth) = before;
+            }
+        }
+
+        [Fact]
         public void StartGuidanceLeadsThroughTheBeforeStartScreenToTheGuidanceScreen()
         {
             var home = _app.Home();
