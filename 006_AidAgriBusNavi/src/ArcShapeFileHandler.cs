@@ -300,6 +300,15 @@ namespace Aid.AgriBusNavi
                     // name and caption.
                     for(int j = 0; j < partIndexCollection.Count; j++)
                     {
+                        if(0 < j)
+                        {
+                            // Every part after the first is read into a new shape of the same type.
+                            shape = (Shape)System.Activator.CreateInstance(shape.GetType())!;
+                            if(null != measuredValueInfo)
+                            {
+                                measuredValueInfo = shape.AddNumericAttributeInfo("MeasuredValue", string.Empty, "0", "Measured value.");
+                            }
+                        }
                         int beforeFirst = partIndexCollection[j];
                         int first = beforeFirst;
                         if(j + 1 < partIndexCollection.Count)

@@ -95,15 +95,17 @@ namespace AgriBusNavi.Tests
             Assert.Equal(ArcShapeFileHandler.ImportResult.Success, result);
             var modules = ArcShapeFileHandler.ConvertToGeoInfoModuleListFrom(arcShape, 1, -1);
 
-            // One module a ring, on the record's one shape: every corner of both rings, the closing copies left out.
+            // One field a ring, each on its own shape: the ring's four corners, the closing copy left out, and its own area.
             Assert.Equal(2, modules.Count);
             Assert.All(modules, module => Assert.Equal("北の畑", module.Name));
-            var shape = Assert.IsType<Aid.GeoInfo.Polygon>(modules[0].Shape);
-            Assert.Equal(8, shape.Count);
-            Assert.Equal(43.0, shape[0].LatLonPoint.Lat, 6);
-            Assert.Equal(141.0, shape[0].LatLonPoint.Lon, 6);
-            Assert.Equal(43.01, shape[4].LatLonPoint.Lat, 6);
-            Assert.Equal(141.01, shape[4].LatLonPoint.Lon, 6);
+            var shapes = modules.Select(module => Assert.IsType<Aid.GeoInfo.Polygon>(module.Shape)).ToList();
+            Assert.All(shapes, shape => Assert.Equal(4, shape.Count));
+            Assert.Equal(43.0, shapes[0][0].LatLonPoint.Lat, 6);
+            Assert.Equal(141.0, shapes[0][0].LatLonPoint.Lon, 6);
+            Assert.Equal(43.01, shapes[1][0].LatLonPoint.Lat, 6);
+            Assert.Equal(141.01, shapes[1][0].LatLonPoint.Lon, 6);
+            Assert.Equal(100 * 100, System.Math.Abs(shapes[0].AreaXY), 0);
+            Assert.Equal(50 * 50, System.Math.Abs(shapes[1].AreaXY), 0);
             // No field chosen: the fields are numbered.
             Assert.Equal("#0", ArcShapeFileHandler.ConvertToGeoInfoModuleListFrom(arcShape, -1, -1)[0].Name);
             // A missing .prj is told apart from a broken set.
