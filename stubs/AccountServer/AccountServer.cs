@@ -303,7 +303,7 @@ namespace AgriBusConnect.Stubs
             App.MapGet("/v1/user", (HttpRequest request) =>
             {
                 var account = Authorized(request);
-                return account == null ? Error(HttpStatusCode.BadRequest, "NotAuthorizedException", "Access Token is invalid.") : Results.Json(UserInfo(account));
+                return account == null ? Error(HttpStatusCode.Unauthorized, "NotAuthorizedException", "Access Token is invalid.") : Results.Json(UserInfo(account));
             });
             App.MapPut("/v1/user", async (HttpRequest request) =>
             {

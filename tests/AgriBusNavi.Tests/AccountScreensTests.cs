@@ -292,6 +292,35 @@ namespace AgriBusNavi.Tests
             OnMain(() => Assert.Equal(ViewStates.Visible, account.View.FindViewById(Resource.Id.accountFragmentSubscriptionRL2).Visibility));
         }
 
+        /// <summary>
+        /// The account's access token outlives its lifetime while signed in: its plan is read with a
+        /// renewed token, and the sign-out, whose handler on home reads the plan, does not block.
+        /// </summary>
+        [Fact]
+        public void PastItsAccessTokensLifetimeTheAccountReadsItsPlanAndSignsOutWithoutBlocking()
+        {
+            Server.AddAccount("late@field.example", "late-pass", "Standard");
+            var service = App.NaviService;
+            bool Within(System.Func<bool> read) => Task.Run(() => { while (!read()) Thread.Sleep(50); }).Wait(TimeSpan.FromSeconds(30));
+            Server.AccessTokenLifetime = TimeSpan.FromSeconds(3);
+            try
+            {
+                var expired = DateTime.Now.AddSeconds(4);
+                service.ConnectSession.SignIn("late@field.example", "late-pass");
+                Assert.True(Within(() => service.AccountManager.MyPlan == PlanEnum.Standard));
+                Thread.Sleep(expired > DateTime.Now ? expired - DateTime.Now : TimeSpan.Zero);
+            }
+            finally
+            {
+                Server.AccessTokenLifetime = TimeSpan.FromHours(1);
+            }
+
+            // The account read again, as when the network comes back.
+            service.AccountManager.ClearCache();
+            Assert.True(Within(() => service.AccountManager.MyPlan == PlanEnum.Standard), "the plan was not read");
+            Assert.True(Within(() => service.ConnectSession.SignOut() && service.AccountManager.MyPlan == PlanEnum.Free), "the sign-out blocked");
+        }
+
         [Fact]
         public void DeepLinkReachesHomeAndSettingsSaveTheUnitsToTheServer()
         {

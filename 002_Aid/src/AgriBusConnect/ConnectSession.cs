@@ -207,7 +207,12 @@ namespace Aid.AgriBusConnect
             {
                 if (!string.IsNullOrEmpty(AccessTokenCache))
                 {
-                    return AccessTokenCache;
+                    // An expired token is renewed online before it is used, as GetUserAndTokenInfo does.
+                    var cached = LoadUserAndTokenInfo();
+                    if (NetworkStatus != NetworkStatusEnum.Online || cached == null || IsAccessTokenValid(cached))
+                    {
+                        return AccessTokenCache;
+                    }
                 }
 
                 var info = GetUserAndTokenInfo();
