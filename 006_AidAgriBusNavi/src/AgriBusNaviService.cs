@@ -54,6 +54,8 @@ namespace Aid.AgriBusNavi
 			this.NaviApplication = naviApplication;
 			this.TextLocalizationTable = LocalizationTable.CreateFrom(NaviApplication.Resources, NaviApplication.PackageName);
 			this.StorageManager = new StorageManager(NaviApplication, NaviApplication.FilesDir.AbsolutePath);
+			// アイテムの追加・保存はデータベースに書くので、最初に開いておく（読み込みはプラン確定後）
+			this.StorageManager.OpenDB();
 			this.FilteredFieldList = this.StorageManager.FieldItemHandler.List.CreateFilteredList();
 			this.StorageManager.StartLogging();
 
@@ -236,6 +238,7 @@ namespace Aid.AgriBusNavi
 			this.InitNavigationSensor();
 			this.InitGnssCorrectionDataStreamClient();
 			this.InitSpaceAgriFieldImageManager();
+			this.InitMqttClient();
 		}
 
 		public void InitUsbDevices()
@@ -3858,7 +3861,7 @@ namespace Aid.AgriBusNavi
 				password = AidCryptoUtility.Decrypt(NaviSettings.CurrentGnssCorrectionSetting.NtripPassword);
 			}
 
-			// AgriBusCasterの場合、接続先をオーバーライドする
+			// AgriBusCasterの場合、マウントポイント・ユーザー・パスワードはアカウントから作る（未ログインなら空）。接続先は補正設定のホストが空のときだけ既定のキャスターにする
 			if (agriBusCaster)
 			{
 				var username_ = this.ConnectSession?.CurrentUsername;

@@ -292,20 +292,64 @@ namespace AgriBusNavi.Tests
             OnMain(() => Assert.Equal(ViewStates.Visible, account.View.FindViewById(Resource.Id.accountFragmentSubscriptionRL2).Visibility));
         }
 
+        /// <summary>
+        /// The account's access token outlives its lifetime while signed in: its plan is read with a
+        /// renewed token, and the sign-out, whose handler on home reads the plan, does not block.
+        /// </summary>
         [Fact]
-        public void DeepLinkReachesHomeAndSettingsSaveTheUnitsToTheServer()
+        public void PastItsAccessTokensLifetimeTheAccountReadsItsPlanAndSignsOutWithoutBlocking()
+        {
+            Server.AddAccount("late@field.example", "late-pass", "Standard");
+            var service = App.NaviService;
+            bool Within(System.Func<bool> read) => Task.Run(() => { while (!read()) Thread.Sleep(50); }).Wait(TimeSpan.FromSeconds(30));
+            Server.AccessTokenLifetime = TimeSpan.FromSeconds(3);
+            try
+            {
+                var expired = DateTime.Now.AddSeconds(4);
+                service.ConnectSession.SignIn("late@field.example", "late-pass");
+                Assert.True(Within(() => service.AccountManager.MyPlan == PlanEnum.Standard));
+                Thread.Sleep(expired > DateTime.Now ? expired - DateTime.Now : TimeSpan.Zero);
+            }
+            finally
+            {
+                Server.AccessTokenLifetime = TimeSpan.FromHours(1);
+            }
+
+            // The account read again, as when the network comes back.
+            service.AccountManager.ClearCache();
+            Assert.True(Within(() => service.AccountManager.MyPlan == PlanEnum.Standard), "the plan was not read");
+            Assert.True(Within(() => service.ConnectSession.SignOut() && service.AccountManager.MyPlan == PlanEnum.Free), "the sign-out blocked");
+        }
+
+        [Fact]
+        public void DeepLinkFromTheBrowserReachesHomeWithItsText()
+        {
+            // The browser hands the link to the app as an implicit intent; the deep-link screen's filter takes it.
+            var link = new Intent(Intent.ActionView, Android.Net.Uri.Parse("agribusnavi://field/north"));
+            link.AddCategory(Intent.CategoryBrowsable);
+            OnMain(() => App.StartActivity(link));
+            Assert.Same(Home, WaitFor(() => ActivityThread.Top as HomeActivity));
+            WaitFor(() => App.HasFinisedStartUpSequence ? "started" : null);
+            OnMain(() => Home.StartFragment(new HomeFragment()));
+            WaitFor(() => Home.HomeFragment?.View?.FindViewById<TextView>(Resource.Id.OfflineBar).Text == "field/north" ? "shown" : null);
+        }
+
+        [Fact]
+        public void SettingsFromTheDrawerSaveTheUnitsToTheServer()
         {
             var account = Server.AddAccount("units@field.example", "right-pass");
             OpenAccountScreen();
             SignInFromTheSignInScreen("units@field.example", "right-pass");
 
-            OnMain(() => App.StartActivity(new Intent(App, typeof(DeepLinkActivity)) { Action = Intent.ActionView, Data = Android.Net.Uri.Parse("agribusnavi://field/north") }));
-            Assert.Same(Home, WaitFor(() => ActivityThread.Top as HomeActivity));
-            WaitFor(() => App.HasFinisedStartUpSequence ? "started" : null);
+            // The home toolbar's button opens the drawer, whose settings item opens the settings screen.
             OnMain(() => Home.StartFragment(new HomeFragment()));
-            WaitFor(() => Home.HomeFragment?.View?.FindViewById<TextView>(Resource.Id.OfflineBar).Text == "field/north" ? "shown" : null);
-
-            OnMain(() => _ = Home.StartSettingsActivity());
+            var toolbar = WaitFor(() => Home.HomeFragment?.View?.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.Toolbar));
+            OnMain(() =>
+            {
+                toolbar.ClickNavigation();
+                Assert.True(Home.DrawerLayout.IsOpen);
+                Home.FindViewById<Google.Android.Material.Navigation.NavigationView>(Resource.Id.navigationView).Pick(Resource.Id.drawermenu_settings);
+            });
             var settings = WaitFor(() => ActivityThread.Top as SettingsActivity);
             Click(settings.FindViewById(Resource.Id.layout_settings_unit));
             OnMain(() =>
