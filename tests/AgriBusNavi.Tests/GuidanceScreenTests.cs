@@ -62,7 +62,9 @@ namespace AgriBusNavi.Tests
     /// <summary>
     /// A vehicle driving north at 2 m/s (south with North false) on the central meridian of UTM
     /// zone 54, as the device stand-in streams it: GGA (RTK fixed) and RMC ten times a second, East
-    /// metres off the meridian, with the device's own Status frame after each pair.
+    /// metres off the meridian, with the device's own Status frame after each pair. Given a path, it
+    /// drives that instead: its place in metres east and north of the start and its true course after
+    /// each distance driven.
     /// </summary>
     internal sealed class FieldDrive : IDisposable
     {
@@ -74,19 +76,26 @@ namespace AgriBusNavi.Tests
         public bool Moving { get; set; } = true;
         public byte[] Status { get; set; } = new byte[0];
 
-        public FieldDrive(GnssDeviceServer server)
+        public FieldDrive(GnssDeviceServer server, Func<double, (double East, double North, double Course)> path = null)
         {
-            double lat = 35.0;
+            double lat = 35.0, distance = 0;
             _feed = Task.Run(async () =>
             {
                 while (!_stop.IsCancellationRequested)
                 {
                     lat += Moving ? (North ? 0.2 : -0.2) / 110950.0 : 0;
+                    distance += Moving ? 0.2 : 0;
+                    var (east, course) = (East, North ? 0.0 : 180.0);
+                    if (path != null)
+                    {
+                        (double pathEast, double pathNorth, course) = path(distance);
+                        (east, lat) = (East + pathEast, 35.0 + pathNorth / 110950.0);
+                    }
                     string time = DateTime.UtcNow.ToString("HHmmss.ff", CultureInfo.InvariantCulture);
-                    string position = Degrees(lat, "00") + ",N," + Degrees(141.0 + East / 91290.0, "000") + ",E";
+                    string position = Degrees(lat, "00") + ",N," + Degrees(141.0 + east / 91290.0, "000") + ",E";
                     try
                     {
-                        server.Send(Encoding.ASCII.GetBytes(Sentence($"GPGGA,{time},{position},4,12,0.8,10.0,M,30.0,M,1.0,0000") + Sentence($"GPRMC,{time},A,{position},{(Moving ? "3.888" : "0.000")},{(North ? "0.0" : "180.0")},131226,,,A")).Concat(Status).ToArray());
+                        server.Send(Encoding.ASCII.GetBytes(Sentence($"GPGGA,{time},{position},4,12,0.8,10.0,M,30.0,M,1.0,0000") + Sentence($"GPRMC,{time},A,{position},{(Moving ? "3.888" : "0.000")},{course.ToString("0.0", CultureInfo.InvariantCulture)},131226,,,A")).Concat(Status).ToArray());
                     }
                     catch (IOException)
                     {
@@ -254,6 +263,44 @@ namespace AgriBusNavi.Tests
                 }
             }
             return commands;
+        }
+
+        /// <summary>
+        /// Driving exactly along an A-B line 0.59 degrees west of the zone's central meridian (grid
+        /// convergence -0.34 degrees there), the RMC course of 30.0 degrees true is the line's grid
+        /// direction, so the heading offset stays under 0.05 degrees.
+        /// </summary>
+        [Fact]
+        public void DrivingAlongAnABLineOffTheCentralMeridianShowsNoHeadingOffset()
+        {
+            using var server = new GnssDeviceServer();
+            var navi = _app.GuidanceScreen();
+            _app.UseTcpDevice(server);
+            var service = _app.App.NaviService;
+            double course = 30 * Math.PI / 180;
+            var drive = new FieldDrive(server, distance => (distance * Math.Sin(course), distance * Math.Cos(course), 30.0)) { East = -54000 };
+            var autoDrive = service.GuidanceController.AutoDriveModule;
+            try
+            {
+                // Point A once the app's heading has settled on this drive's course.
+                WaitUntil(() => service.CurrentGnssStatus.PositionStatus.IsActive && Math.Abs(autoDrive.MobileStatus.Heading + 30) < 0.5);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton4).PerformLongClick());
+                var pointA = autoDrive.MobileStatus.Position;
+                WaitUntil(() => (autoDrive.MobileStatus.Position - pointA).L > 6);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton5).PerformClick());
+
+                Assert.True(autoDrive.RefLine.RefLineExists);
+                Thread.Sleep(2000);
+                Assert.InRange(service.HeadingError.Value, -0.05, 0.05);
+            }
+            finally
+            {
+                // The tests after find no line (the reference-line dialog offers its direction) and
+                // no fix far from their field.
+                autoDrive.ClearRefLine();
+                drive.Dispose();
+                WaitUntil(() => !service.CurrentGnssStatus.PositionStatus.IsActive);
+            }
         }
     }
 }

@@ -282,10 +282,11 @@ namespace AgriBusNavi.Tests
             Assert.True(properties.PositionStatus.IsActive);
             Assert.True(properties.GxggaMessageRxStatus.IsActive);
 
-            // 3.8877 knots is 2 m/s; a course of 90 (east) is a heading of -90.
+            // 3.8877 knots is 2 m/s; a course of 90 (east) is a heading of -90 from true north,
+            // -91.147 from grid north here, west of zone 54's central meridian.
             Assert.True(Nmea0183Decoder.DecodeMessage(properties, NmeaChecksum.AddChecksum("$GPRMC,012346.00,A,3500.000000,N,13900.000000,E,3.8877,90.0,131226,,,D"), true));
             Assert.Equal(2.0, properties.SingleAntennaVelocity, 3);
-            Assert.Equal(-90, properties.SingleAntennaHeading.Value, 3);
+            Assert.Equal(-91.147, properties.SingleAntennaHeading.Value, 3);
             Assert.Equal(new System.DateTime(2026, 12, 13, 1, 23, 46, System.DateTimeKind.Utc), properties.UtcDateTime);
 
             Assert.False(Nmea0183Decoder.DecodeMessage(properties, "$GPGGA,012345.00,3500.0,N,13900.0,E,4,12,0.8,40.0,M,30.0,M,,*00", true));

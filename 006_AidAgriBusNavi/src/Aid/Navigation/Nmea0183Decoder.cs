@@ -107,13 +107,14 @@ namespace Aid.Navigation
 
         /// <summary>
         /// 対地針路（北から時計回り）は、止まっているときは方位として使いません。
+        /// 真北からの針路を、誘導が比べる UTM の方眼北からの方位にします（子午線収束角）。
         /// </summary>
         private static void SetVelocity(GnssProperties properties, double velocity, string course)
         {
             properties.SingleAntennaVelocity = (float)velocity;
             if (course.Length != 0 && 0 < velocity)
             {
-                properties.SingleAntennaHeading = ToHeading(Parse(course));
+                properties.SingleAntennaHeading = (float)DirectionUtility.CalDirectionUtm((float)Parse(course), properties.UtmPoint);
             }
         }
 
