@@ -103,6 +103,27 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// Back on the setting panel turns the screen back to the guidance form; back there asks
+        /// whether to finish guidance instead of closing the screen.
+        /// </summary>
+        [Fact]
+        public void BackOnTheSettingPanelReturnsToTheGuidanceForm()
+        {
+            OnMain(() => _home.StartNaviFormActivity());
+            var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
+            var flipper = navi.FindViewById<ViewFlipper>(Resource.Id.NaviFormViewFlipper);
+            OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
+            Assert.Equal(navi.SettingsForm, flipper.CurrentView);
+
+            OnMain(() => navi.OnBackPressed());
+            Assert.Equal(Resource.Id.GuidanceForm, flipper.CurrentView.Id);
+            Assert.False(navi.IsFinishing);
+            OnMain(() => navi.OnBackPressed());
+            Assert.False(navi.IsFinishing);
+            Assert.NotEmpty(OnMain(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().ToList()));
+        }
+
+        /// <summary>
         /// Runs <paramref name="job"/> on the guidance screen with the device stand-in reached over
         /// Bluetooth as the G2, reporting a connected steering controller with its motor every
         /// 100 ms; the source, the pairing and the safe-use notice are put back after.
