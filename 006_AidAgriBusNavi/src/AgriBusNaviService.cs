@@ -2319,6 +2319,7 @@ namespace Aid.AgriBusNavi
 			var steerAngleOfTurnGuidance = this.TurnGuidanceController.CalcSteerAngle(
 				this.GuidanceController.AutoDriveModule.EstimatedRefPoint, this.GuidanceController.AutoDriveModule.EstimatedHeading);
 
+			this.GuidanceController.AutoDriveModule.TurnSteeringAngle = steerAngleOfTurnGuidance;
 			this.GuidanceController.AutoDriveModule.IsTurning = this.TurnGuidanceController.IsTurning;
 
 			float targetAngle = 0;

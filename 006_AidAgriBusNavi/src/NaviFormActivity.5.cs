@@ -838,9 +838,9 @@ namespace Aid.AgriBusNavi
         private const double SideTrimStep = 0.05;
 
         /// <summary>
-        /// ガイダンス画面のボタンにアイコンと動作を割り当て、GuidanceFormButton0～13 に結び付けます。
+        /// ガイダンス画面のボタンにアイコンと動作を割り当て、GuidanceFormButton0～13 と転回ボタンに結び付けます。
         /// Click handlers are subscribed before BindTo, which attaches only those present at bind time.
-        /// The turn and overlap balance handlers have no slot and stay unbound.
+        /// The overlap balance handler has no slot and stays unbound.
         /// </summary>
         private void SetButtonIconAndClicks()
         {
@@ -989,14 +989,14 @@ namespace Aid.AgriBusNavi
                 ChangeToHomeButtonHandler, ChangeToSettingsViewButtonHandler, ChangeToInfoTrayButtonHandler, RefLineListButtonHandler,
                 GuidanceSetPointAButtonHandler, GuidanceSetPointBButtonHandler, GuidanceSetPointABButtonHandler, GuidanceAutoSteerButtonHandler,
                 RefLineTrimLeftButtonHandler, RefLineTrimRightButtonHandler, RefLineSetCurrentPositionButtonHandler, RefLineResetErrorButtonHandler,
-                SetSteeringCenterButtonHandler, LocusFillButtonHandler,
+                SetSteeringCenterButtonHandler, LocusFillButtonHandler, TurnLeftButtonHandler, TurnRightButtonHandler,
             };
             int[] slotIds =
             {
                 Resource.Id.GuidanceFormButton0, Resource.Id.GuidanceFormButton1, Resource.Id.GuidanceFormButton2, Resource.Id.GuidanceFormButton3,
                 Resource.Id.GuidanceFormButton4, Resource.Id.GuidanceFormButton5, Resource.Id.GuidanceFormButton6, Resource.Id.GuidanceFormButton7,
                 Resource.Id.GuidanceFormButton8, Resource.Id.GuidanceFormButton9, Resource.Id.GuidanceFormButton10, Resource.Id.GuidanceFormButton11,
-                Resource.Id.GuidanceFormButton12, Resource.Id.GuidanceFormButton13,
+                Resource.Id.GuidanceFormButton12, Resource.Id.GuidanceFormButton13, Resource.Id.TurnLeftButton, Resource.Id.TurnRightButton,
             };
             for (int i = 0; i < slots.Length; i++)
             {

@@ -1057,6 +1057,8 @@ namespace Aid.AgriBusNavi {
 			public const int tr_cell_working = 2131233596;
 			public const int translucent_switch_compat = 2131233597;
 			public const int TriangleMarker = 2131233598;
+			public const int TurnLeftButton = 2131239408;
+			public const int TurnRightButton = 2131239409;
 			public const int TurningLeftView = 2131233599;
 			public const int TurningRightView = 2131233600;
 			public const int tutorial_page = 2131233601;

@@ -236,7 +236,7 @@ namespace AgriBusNavi.Tests
                 OnMain(() => ((AndroidX.AppCompat.App.AlertDialog)notice.Dialog).GetButton((int)DialogButtonType.Positive).PerformClick());
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
                 Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
-                WaitUntil(() => SteerCommandsReceived(server).Contains(AutoDriveControlCommandEnum.On));
+                WaitUntil(() => SteerCommandsReceived(server).Any(command => command.Control == AutoDriveControlCommandEnum.On));
             }
             finally
             {
@@ -249,17 +249,20 @@ namespace AgriBusNavi.Tests
             }
         }
 
-        /// <summary>The control command of each steer command the device has received, read with the app's decoder.</summary>
-        private static List<AutoDriveControlCommandEnum> SteerCommandsReceived(GnssDeviceServer server)
+        /// <summary>
+        /// The control command and the steering angle (degrees, left positive) of each steer command
+        /// the device has received, read with the app's decoder.
+        /// </summary>
+        private static List<(AutoDriveControlCommandEnum Control, double SteerAngle)> SteerCommandsReceived(GnssDeviceServer server)
         {
             var decoder = new MessageDecoder();
             decoder.AppendByteArray(server.ReceivedBytes);
-            var commands = new List<AutoDriveControlCommandEnum>();
+            var commands = new List<(AutoDriveControlCommandEnum, double)>();
             while (decoder.GetNextMessage(out IBinaryMessage message))
             {
                 if (message is AgriBusMessage command && command.MessageType == MessageTypeEnum.AutoDriveSteerCommand)
                 {
-                    commands.Add((AutoDriveControlCommandEnum)command.BinaryData[AgriBusMessage.PayloadStartIndex + 1]);
+                    commands.Add(((AutoDriveControlCommandEnum)command.BinaryData[AgriBusMessage.PayloadStartIndex + 1], BitConverter.ToInt16(command.BinaryData, AgriBusMessage.PayloadStartIndex + 6) / 100.0));
                 }
             }
             return commands;
@@ -300,6 +303,83 @@ namespace AgriBusNavi.Tests
                 autoDrive.ClearRefLine();
                 drive.Dispose();
                 WaitUntil(() => !service.CurrentGnssStatus.PositionStatus.IsActive);
+            }
+        }
+
+        /// <summary>
+        /// On an A-B line heading north, with the device reached over Bluetooth as the G2 and its
+        /// steering controller engaged, the left turn button starts a U-turn. Driving the turn's
+        /// circles and chord the device is steered by the turn's own angle, and the turn ends on the
+        /// line it leads to, heading south, with the auto-steer still engaged.
+        /// </summary>
+        [Fact]
+        public void UTurnFromTheTurnButtonEndsOnTheNextLineWithAutoSteerEngaged()
+        {
+            const string address = "00:11:22:33:44:77";
+            var service = _app.App.NaviService;
+            var home = _app.Home();
+            var gnss = service.NaviSettings.CurrentGnssSetting;
+            var (source, device, bluetooth) = (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable);
+            // The turn's circles have the settings' radius; the line it leads to lies the skipped
+            // intervals to the left. The tractor drives north until it reaches the circles' centres.
+            var steer = service.NaviSettings.CurrentAutoSteerSetting;
+            double r = steer.TurningRadius, width = (steer.TurningSkipPath + 1) * service.NaviSettings.CurrentImplementSetting.GuidanceInterval, turnAt = double.MaxValue;
+            double arc = Math.PI / 2 * r, chord = width - 2 * r;
+            (double, double, double) UTurn(double d)
+            {
+                double start = turnAt, a = (d - start) / r;
+                if (d < start) return (0, d, 0);
+                if (d < start + arc) return (-r + r * Math.Cos(a), start + r * Math.Sin(a), 360 - a * 180 / Math.PI);
+                if (d < start + arc + chord) return (-r - (d - start - arc), start + r, 270);
+                double b = (d - start - chord) / r;
+                if (d < start + 2 * arc + chord) return (r - width + r * Math.Cos(b), start + r * Math.Sin(b), 360 - b * 180 / Math.PI);
+                return (-width, start - (d - start - 2 * arc - chord), 180);
+            }
+            using var server = new GnssDeviceServer();
+            BluetoothAdapter.Pair(address, "AgriBus-G2", server.Port);
+            try
+            {
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (GnssSourceEnum.G2, address, true);
+                OnMain(() => home.StartNaviFormActivity());
+                var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
+                Assert.True(server.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
+                // The fix of an earlier drive lapses first, so point A is set where this tractor is.
+                WaitUntil(() => !service.CurrentGnssStatus.PositionStatus.IsActive);
+                using var drive = new FieldDrive(server, UTurn);
+                var autoDrive = service.GuidanceController.AutoDriveModule;
+                WaitUntil(() => service.CurrentGnssStatus.PositionStatus.IsActive && Math.Abs(autoDrive.MobileStatus.Heading) < 0.5);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton4).PerformLongClick());
+                var pointA = autoDrive.MobileStatus.Position;
+                WaitUntil(() => (autoDrive.MobileStatus.Position - pointA).L > 2);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton5).PerformClick());
+                var steerStatus = new byte[14];
+                steerStatus[0] = (byte)AutoDriveSteerTypeEnum.KubotaRobot;
+                steerStatus[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
+                drive.Status = GnssDeviceServer.Frame((ushort)MessageTypeEnum.AutoDriveSteerStatus, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, steerStatus);
+                var notice = WaitFor(() => navi.SupportFragmentManager.FindFragmentByTag("AutoSteerSafeUse") as AutoSteerSafeUseDialogFragment);
+                OnMain(() => ((AndroidX.AppCompat.App.AlertDialog)notice.Dialog).GetButton((int)DialogButtonType.Positive).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
+                Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
+
+                OnMain(() => navi.FindViewById(Resource.Id.TurnLeftButton).PerformClick());
+                var turn = service.TurnGuidanceController;
+                turnAt = (turn.C1 - new Aid.GeoInfo.LatLonPoint(35.0, 141.0, 0).ToUtmPoint()).Y;
+                WaitUntil(() => turn.IsTurning);
+                WaitUntil(() => !turn.IsTurning && autoDrive.Quadrant == 2 && Math.Abs(autoDrive.CrossTrackErrorActual) < 0.1);
+                Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
+                var engaged = SteerCommandsReceived(server).SkipWhile(command => command.Control != AutoDriveControlCommandEnum.On).ToList();
+                Assert.All(engaged, command => Assert.Equal(AutoDriveControlCommandEnum.On, command.Control));
+                Assert.Contains(engaged, command => command.SteerAngle > 45);
+            }
+            finally
+            {
+                service.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
+                // The fix and the steering controller lapse before the notice is put back, so the
+                // tests after find neither (nor the notice shown again).
+                WaitUntil(() => !service.CurrentGnssStatus.PositionStatus.IsActive && service.AutoDriveSteerConnectionStatus != AutoDriveConnectionStatusEnum.Connected);
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (source, device, bluetooth);
+                (service.IsNoticedAutoDriveSafeUse, service.IsDismissedAutoDriveSafeUse) = (false, false);
+                BluetoothAdapter.Unpair(address);
             }
         }
     }

@@ -117,6 +117,11 @@ namespace Aid.AgriBusNavi.Guidance
         /// </summary>
         public bool IsTurning { get; set; }
 
+        /// <summary>
+        /// 旋回制御が求めた操舵角 [deg]（旋回中でなければ null）
+        /// </summary>
+        public double? TurnSteeringAngle { get; set; }
+
         #endregion
 
         #region 状態
@@ -489,7 +494,13 @@ namespace Aid.AgriBusNavi.Guidance
         /// </summary>
         private void UpdateSteeringAngle(double elapsedSeconds)
         {
-            if (this.IsTurning || !this.Measure(this.EstimatedRefPoint, this.EstimatedHeading, out var crossTrackError, out var headingOffset, out var quadrant, out _))
+            // 旋回中は、旋回制御の操舵角を目標にします。
+            if (this.IsTurning && this.TurnSteeringAngle.HasValue)
+            {
+                this.SteeringAngle.TargetValue = this.TurnSteeringAngle;
+                return;
+            }
+            if (!this.Measure(this.EstimatedRefPoint, this.EstimatedHeading, out var crossTrackError, out var headingOffset, out var quadrant, out _))
             {
                 this.SteeringAngle.TargetValue = null;
                 return;
