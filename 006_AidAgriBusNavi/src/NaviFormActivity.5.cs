@@ -1004,6 +1004,20 @@ namespace Aid.AgriBusNavi
             }
             // The track colour button shows the current colour on its own slot.
             LocusFillCurrentColorButton = FindViewById<ImageView>(Resource.Id.GuidanceFormButton13);
+            // 軌跡の塗り色は作業機の Index の順に、作業記録の地図と同じ色を使います。
+            LocusFillColors = new List<int>
+            {
+                Resources.GetColor(Resource.Color.erasor_line_color_1, Theme),
+                Resources.GetColor(Resource.Color.erasor_line_color_4, Theme),
+                Resources.GetColor(Resource.Color.erasor_line_color_2, Theme),
+                Resources.GetColor(Resource.Color.erasor_line_color_3, Theme),
+            };
+            LocusFillColorFilters = LocusFillColors.Select(color => (ColorFilter)new PorterDuffColorFilter(new Color(color), PorterDuff.Mode.SrcIn)).ToList();
+            LocusFillGrayColorFilter = new PorterDuffColorFilter(Resources.GetColor(Resource.Color.gray, Theme), PorterDuff.Mode.SrcIn);
+            // 現在の色を除く 3 色のボタンと、その枠
+            LocusFillColorButtons = new List<ImageView> { FindViewById<ImageView>(Resource.Id.LocusFillColorButton1), FindViewById<ImageView>(Resource.Id.LocusFillColorButton2), FindViewById<ImageView>(Resource.Id.LocusFillColorButton3) };
+            LocusFillColorFrames = new List<ImageView> { FindViewById<ImageView>(Resource.Id.LocusFillColorFrame1), FindViewById<ImageView>(Resource.Id.LocusFillColorFrame2), FindViewById<ImageView>(Resource.Id.LocusFillColorFrame3) };
+            LocusFillButtonLayoutBackground = FindViewById<ImageView>(Resource.Id.LocusFillButtonLayoutBackground);
         }
 
         /// <summary>

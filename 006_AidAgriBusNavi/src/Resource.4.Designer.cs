@@ -572,6 +572,13 @@ namespace Aid.AgriBusNavi {
 			public const int LL_Empty = 2131233111;
 			public const int LoadingFieldLayout = 2131233112;
 			public const int LoadingFieldStatus = 2131233113;
+			public const int LocusFillButtonLayoutBackground = 2131239401;
+			public const int LocusFillColorButton1 = 2131239402;
+			public const int LocusFillColorButton2 = 2131239403;
+			public const int LocusFillColorButton3 = 2131239404;
+			public const int LocusFillColorFrame1 = 2131239405;
+			public const int LocusFillColorFrame2 = 2131239406;
+			public const int LocusFillColorFrame3 = 2131239407;
 			public const int lonTextView = 2131233114;
 			public const int managementPageLink = 2131233115;
 			public const int managepaymentsButton = 2131233116;

@@ -32,6 +32,7 @@ namespace AndroidX.ConstraintLayout.Widget
 
 		public ConstraintLayout(Context context) : base(context) { }
 		public ConstraintLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+		protected internal override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
 	}
 }
 

@@ -409,6 +409,7 @@ namespace Android.Graphics
 
 	public class PorterDuffColorFilter : ColorFilter
 	{
-		public PorterDuffColorFilter(Color color, PorterDuff.Mode mode) { }
+		public PorterDuffColorFilter(Color color, PorterDuff.Mode mode) { Color = color; }
+		public int Color { get; }
 	}
 }

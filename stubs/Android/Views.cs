@@ -318,6 +318,9 @@ namespace Android.Views
 		public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected ViewGroup(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
+		/// <summary>The layout params a child inflated into this group gets: here with margins; a constraint layout gives its own.</summary>
+		protected internal virtual LayoutParams GenerateDefaultLayoutParams() => new MarginLayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+
 		internal bool IsWindowRoot { get; set; }
 		public int ChildCount => _Children.Count;
 		public View GetChildAt(int index) => index >= 0 && index < _Children.Count ? _Children[index] : null;
@@ -440,8 +443,8 @@ namespace Android.Views
 						break;
 					default:
 						var view = Create(child);
-						// A view inflated into a parent gets the parent's layout params, here with margins.
-						view.LayoutParameters ??= new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+						// A view inflated into a parent gets the parent's layout params.
+						view.LayoutParameters ??= parent.GenerateDefaultLayoutParams();
 						parent.AddView(view);
 						break;
 				}

@@ -331,8 +331,9 @@ namespace Android.Widget
 		public void SetImageResource(int resId) => Drawable = resId == 0 ? null : Resources.GetDrawable(resId, null);
 		public void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new Android.Graphics.Drawables.BitmapDrawable(Resources, bm);
 		public void SetColorFilter(Color color) { }
-		public void SetColorFilter(ColorFilter colorFilter) { }
+		public void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
 		public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
+		public ColorFilter ColorFilter { get; private set; }
 	}
 
 	public class ImageButton : ImageView

@@ -269,6 +269,40 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// While the tractor records, the track colour button shows the implement's colour and the
+        /// three colour buttons the others in their order (so the screen's timer gets through its
+        /// work-state step); a colour index chosen elsewhere (the watch) takes its colour out of them;
+        /// the track colour button opens the colour buttons around it.
+        /// </summary>
+        [Fact]
+        public void TrackColourButtonsShowTheImplementColourAndTheOthers()
+        {
+            using var server = new GnssDeviceServer();
+            var navi = _app.GuidanceScreen();
+            _app.UseTcpDevice(server);
+            var implement = _app.App.NaviService.GuidanceController.ImplementModule;
+            using var drive = new FieldDrive(server);
+            int[] colours = new[] { Resource.Color.erasor_line_color_1, Resource.Color.erasor_line_color_4, Resource.Color.erasor_line_color_2, Resource.Color.erasor_line_color_3 }.Select(id => (int)navi.Resources.GetColor(id)).ToArray();
+            int[] buttons = { Resource.Id.GuidanceFormButton13, Resource.Id.LocusFillColorButton1, Resource.Id.LocusFillColorButton2, Resource.Id.LocusFillColorButton3 };
+            int[] Shown() => buttons.Select(id => (navi.FindViewById<ImageView>(id).ColorFilter as Android.Graphics.PorterDuffColorFilter)?.Color ?? 0).ToArray();
+            try
+            {
+                WaitUntil(() => implement.IsWorking && Shown().SequenceEqual(colours));
+                implement.Index = 2;
+                WaitUntil(() => Shown().SequenceEqual(new[] { colours[2], colours[0], colours[1], colours[3] }));
+
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton13).PerformClick());
+                var open = (int)navi.Resources.GetDimension(Resource.Dimension.locus_fill_button_open_size);
+                Assert.All(buttons.Skip(1), id => Assert.Equal(open, ((AndroidX.ConstraintLayout.Widget.ConstraintLayout.LayoutParams)navi.FindViewById(id).LayoutParameters).CircleRadius));
+                Assert.Equal(1, navi.FindViewById(Resource.Id.LocusFillButtonLayoutBackground).Alpha);
+            }
+            finally
+            {
+                implement.Index = 0;
+            }
+        }
+
+        /// <summary>
         /// Driving exactly along an A-B line 0.59 degrees west of the zone's central meridian (grid
         /// convergence -0.34 degrees there), the RMC course of 30.0 degrees true is the line's grid
         /// direction, so the heading offset stays under 0.05 degrees.
