@@ -838,9 +838,9 @@ namespace Aid.AgriBusNavi
         private const double SideTrimStep = 0.05;
 
         /// <summary>
-        /// ガイダンス画面のボタンにアイコンと動作を割り当て、GuidanceFormButton0～13 に結び付けます。
+        /// ガイダンス画面のボタンにアイコンと動作を割り当て、GuidanceFormButton0～13 と転回ボタンに結び付けます。
         /// Click handlers are subscribed before BindTo, which attaches only those present at bind time.
-        /// The turn and overlap balance handlers have no slot and stay unbound.
+        /// The overlap balance handler has no slot and stays unbound.
         /// </summary>
         private void SetButtonIconAndClicks()
         {
@@ -989,14 +989,14 @@ namespace Aid.AgriBusNavi
                 ChangeToHomeButtonHandler, ChangeToSettingsViewButtonHandler, ChangeToInfoTrayButtonHandler, RefLineListButtonHandler,
                 GuidanceSetPointAButtonHandler, GuidanceSetPointBButtonHandler, GuidanceSetPointABButtonHandler, GuidanceAutoSteerButtonHandler,
                 RefLineTrimLeftButtonHandler, RefLineTrimRightButtonHandler, RefLineSetCurrentPositionButtonHandler, RefLineResetErrorButtonHandler,
-                SetSteeringCenterButtonHandler, LocusFillButtonHandler,
+                SetSteeringCenterButtonHandler, LocusFillButtonHandler, TurnLeftButtonHandler, TurnRightButtonHandler,
             };
             int[] slotIds =
             {
                 Resource.Id.GuidanceFormButton0, Resource.Id.GuidanceFormButton1, Resource.Id.GuidanceFormButton2, Resource.Id.GuidanceFormButton3,
                 Resource.Id.GuidanceFormButton4, Resource.Id.GuidanceFormButton5, Resource.Id.GuidanceFormButton6, Resource.Id.GuidanceFormButton7,
                 Resource.Id.GuidanceFormButton8, Resource.Id.GuidanceFormButton9, Resource.Id.GuidanceFormButton10, Resource.Id.GuidanceFormButton11,
-                Resource.Id.GuidanceFormButton12, Resource.Id.GuidanceFormButton13,
+                Resource.Id.GuidanceFormButton12, Resource.Id.GuidanceFormButton13, Resource.Id.TurnLeftButton, Resource.Id.TurnRightButton,
             };
             for (int i = 0; i < slots.Length; i++)
             {
@@ -1004,6 +1004,20 @@ namespace Aid.AgriBusNavi
             }
             // The track colour button shows the current colour on its own slot.
             LocusFillCurrentColorButton = FindViewById<ImageView>(Resource.Id.GuidanceFormButton13);
+            // 軌跡の塗り色は作業機の Index の順に、作業記録の地図と同じ色を使います。
+            LocusFillColors = new List<int>
+            {
+                Resources.GetColor(Resource.Color.erasor_line_color_1, Theme),
+                Resources.GetColor(Resource.Color.erasor_line_color_4, Theme),
+                Resources.GetColor(Resource.Color.erasor_line_color_2, Theme),
+                Resources.GetColor(Resource.Color.erasor_line_color_3, Theme),
+            };
+            LocusFillColorFilters = LocusFillColors.Select(color => (ColorFilter)new PorterDuffColorFilter(new Color(color), PorterDuff.Mode.SrcIn)).ToList();
+            LocusFillGrayColorFilter = new PorterDuffColorFilter(Resources.GetColor(Resource.Color.gray, Theme), PorterDuff.Mode.SrcIn);
+            // 現在の色を除く 3 色のボタンと、その枠
+            LocusFillColorButtons = new List<ImageView> { FindViewById<ImageView>(Resource.Id.LocusFillColorButton1), FindViewById<ImageView>(Resource.Id.LocusFillColorButton2), FindViewById<ImageView>(Resource.Id.LocusFillColorButton3) };
+            LocusFillColorFrames = new List<ImageView> { FindViewById<ImageView>(Resource.Id.LocusFillColorFrame1), FindViewById<ImageView>(Resource.Id.LocusFillColorFrame2), FindViewById<ImageView>(Resource.Id.LocusFillColorFrame3) };
+            LocusFillButtonLayoutBackground = FindViewById<ImageView>(Resource.Id.LocusFillButtonLayoutBackground);
         }
 
         /// <summary>

@@ -572,6 +572,13 @@ namespace Aid.AgriBusNavi {
 			public const int LL_Empty = 2131233111;
 			public const int LoadingFieldLayout = 2131233112;
 			public const int LoadingFieldStatus = 2131233113;
+			public const int LocusFillButtonLayoutBackground = 2131239401;
+			public const int LocusFillColorButton1 = 2131239402;
+			public const int LocusFillColorButton2 = 2131239403;
+			public const int LocusFillColorButton3 = 2131239404;
+			public const int LocusFillColorFrame1 = 2131239405;
+			public const int LocusFillColorFrame2 = 2131239406;
+			public const int LocusFillColorFrame3 = 2131239407;
 			public const int lonTextView = 2131233114;
 			public const int managementPageLink = 2131233115;
 			public const int managepaymentsButton = 2131233116;
@@ -1057,6 +1064,8 @@ namespace Aid.AgriBusNavi {
 			public const int tr_cell_working = 2131233596;
 			public const int translucent_switch_compat = 2131233597;
 			public const int TriangleMarker = 2131233598;
+			public const int TurnLeftButton = 2131239408;
+			public const int TurnRightButton = 2131239409;
 			public const int TurningLeftView = 2131233599;
 			public const int TurningRightView = 2131233600;
 			public const int tutorial_page = 2131233601;

@@ -103,6 +103,27 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// Back on the setting panel turns the screen back to the guidance form; back there asks
+        /// whether to finish guidance instead of closing the screen.
+        /// </summary>
+        [Fact]
+        public void BackOnTheSettingPanelReturnsToTheGuidanceForm()
+        {
+            OnMain(() => _home.StartNaviFormActivity());
+            var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
+            var flipper = navi.FindViewById<ViewFlipper>(Resource.Id.NaviFormViewFlipper);
+            OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
+            Assert.Equal(navi.SettingsForm, flipper.CurrentView);
+
+            OnMain(() => navi.OnBackPressed());
+            Assert.Equal(Resource.Id.GuidanceForm, flipper.CurrentView.Id);
+            Assert.False(navi.IsFinishing);
+            OnMain(() => navi.OnBackPressed());
+            Assert.False(navi.IsFinishing);
+            Assert.NotEmpty(OnMain(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().ToList()));
+        }
+
+        /// <summary>
         /// Runs <paramref name="job"/> on the guidance screen with the device stand-in paired over
         /// Bluetooth as <paramref name="deviceName"/> and reached as <paramref name="gnssSource"/>;
         /// the source, the pairing and the safe-use notice are put back after.
@@ -240,7 +261,7 @@ namespace AgriBusNavi.Tests
                 WaitUntil(() => _service.GuidanceController.AutoDriveModule.SteeringAngleTargetValueEnabled);
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
                 Assert.Equal(AutoDriveControlCommandEnum.On, _service.AutoDriveSteerControl);
-                WaitUntil(() => GuidanceScreenAppTests.SteerCommandsReceived(server).Contains(AutoDriveControlCommandEnum.On));
+                WaitUntil(() => GuidanceScreenAppTests.SteerCommandsReceived(server).Any(command => command.Control == AutoDriveControlCommandEnum.On));
             });
         }
 

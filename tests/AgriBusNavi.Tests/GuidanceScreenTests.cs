@@ -62,7 +62,9 @@ namespace AgriBusNavi.Tests
     /// <summary>
     /// A vehicle driving north at 2 m/s (south with North false) on the central meridian of UTM
     /// zone 54, as the device stand-in streams it: GGA (RTK fixed) and RMC ten times a second, East
-    /// metres off the meridian, with the device's own Status frame after each pair.
+    /// metres off the meridian, with the device's own Status frame after each pair. Given a path, it
+    /// drives that instead: its place in metres east and north of the start and its true course after
+    /// each distance driven.
     /// </summary>
     internal sealed class FieldDrive : IDisposable
     {
@@ -74,19 +76,26 @@ namespace AgriBusNavi.Tests
         public bool Moving { get; set; } = true;
         public byte[] Status { get; set; } = new byte[0];
 
-        public FieldDrive(GnssDeviceServer server)
+        public FieldDrive(GnssDeviceServer server, Func<double, (double East, double North, double Course)> path = null)
         {
-            double lat = 35.0;
+            double lat = 35.0, distance = 0;
             _feed = Task.Run(async () =>
             {
                 while (!_stop.IsCancellationRequested)
                 {
                     lat += Moving ? (North ? 0.2 : -0.2) / 110950.0 : 0;
+                    distance += Moving ? 0.2 : 0;
+                    var (east, course) = (East, North ? 0.0 : 180.0);
+                    if (path != null)
+                    {
+                        (double pathEast, double pathNorth, course) = path(distance);
+                        (east, lat) = (East + pathEast, 35.0 + pathNorth / 110950.0);
+                    }
                     string time = DateTime.UtcNow.ToString("HHmmss.ff", CultureInfo.InvariantCulture);
-                    string position = Degrees(lat, "00") + ",N," + Degrees(141.0 + East / 91290.0, "000") + ",E";
+                    string position = Degrees(lat, "00") + ",N," + Degrees(141.0 + east / 91290.0, "000") + ",E";
                     try
                     {
-                        server.Send(Encoding.ASCII.GetBytes(Sentence($"GPGGA,{time},{position},4,12,0.8,10.0,M,30.0,M,1.0,0000") + Sentence($"GPRMC,{time},A,{position},{(Moving ? "3.888" : "0.000")},{(North ? "0.0" : "180.0")},131226,,,A")).Concat(Status).ToArray());
+                        server.Send(Encoding.ASCII.GetBytes(Sentence($"GPGGA,{time},{position},4,12,0.8,10.0,M,30.0,M,1.0,0000") + Sentence($"GPRMC,{time},A,{position},{(Moving ? "3.888" : "0.000")},{course.ToString("0.0", CultureInfo.InvariantCulture)},131226,,,A")).Concat(Status).ToArray());
                     }
                     catch (IOException)
                     {
@@ -227,7 +236,7 @@ namespace AgriBusNavi.Tests
                 OnMain(() => ((AndroidX.AppCompat.App.AlertDialog)notice.Dialog).GetButton((int)DialogButtonType.Positive).PerformClick());
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
                 Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
-                WaitUntil(() => SteerCommandsReceived(server).Contains(AutoDriveControlCommandEnum.On));
+                WaitUntil(() => SteerCommandsReceived(server).Any(command => command.Control == AutoDriveControlCommandEnum.On));
             }
             finally
             {
@@ -240,20 +249,172 @@ namespace AgriBusNavi.Tests
             }
         }
 
-        /// <summary>The control command of each steer command the device has received, read with the app's decoder.</summary>
-        internal static List<AutoDriveControlCommandEnum> SteerCommandsReceived(GnssDeviceServer server)
+        /// <summary>
+        /// The control command and the steering angle (degrees, left positive) of each steer command
+        /// the device has received, read with the app's decoder.
+        /// </summary>
+        internal static List<(AutoDriveControlCommandEnum Control, double SteerAngle)> SteerCommandsReceived(GnssDeviceServer server)
         {
             var decoder = new MessageDecoder();
             decoder.AppendByteArray(server.ReceivedBytes);
-            var commands = new List<AutoDriveControlCommandEnum>();
+            var commands = new List<(AutoDriveControlCommandEnum, double)>();
             while (decoder.GetNextMessage(out IBinaryMessage message))
             {
                 if (message is AgriBusMessage command && command.MessageType == MessageTypeEnum.AutoDriveSteerCommand)
                 {
-                    commands.Add((AutoDriveControlCommandEnum)command.BinaryData[AgriBusMessage.PayloadStartIndex + 1]);
+                    commands.Add(((AutoDriveControlCommandEnum)command.BinaryData[AgriBusMessage.PayloadStartIndex + 1], BitConverter.ToInt16(command.BinaryData, AgriBusMessage.PayloadStartIndex + 6) / 100.0));
                 }
             }
             return commands;
+        }
+
+        /// <summary>
+        /// While the tractor records, the track colour button shows the implement's colour and the
+        /// three colour buttons the others in their order (so the screen's timer gets through its
+        /// work-state step); a colour index chosen elsewhere (the watch) takes its colour out of them;
+        /// the track colour button opens the colour buttons around it.
+        /// </summary>
+        [Fact]
+        public void TrackColourButtonsShowTheImplementColourAndTheOthers()
+        {
+            using var server = new GnssDeviceServer();
+            var navi = _app.GuidanceScreen();
+            _app.UseTcpDevice(server);
+            var implement = _app.App.NaviService.GuidanceController.ImplementModule;
+            using var drive = new FieldDrive(server);
+            int[] colours = new[] { Resource.Color.erasor_line_color_1, Resource.Color.erasor_line_color_4, Resource.Color.erasor_line_color_2, Resource.Color.erasor_line_color_3 }.Select(id => (int)navi.Resources.GetColor(id)).ToArray();
+            int[] buttons = { Resource.Id.GuidanceFormButton13, Resource.Id.LocusFillColorButton1, Resource.Id.LocusFillColorButton2, Resource.Id.LocusFillColorButton3 };
+            int[] Shown() => buttons.Select(id => (navi.FindViewById<ImageView>(id).ColorFilter as Android.Graphics.PorterDuffColorFilter)?.Color ?? 0).ToArray();
+            try
+            {
+                WaitUntil(() => implement.IsWorking && Shown().SequenceEqual(colours));
+                implement.Index = 2;
+                WaitUntil(() => Shown().SequenceEqual(new[] { colours[2], colours[0], colours[1], colours[3] }));
+
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton13).PerformClick());
+                var open = (int)navi.Resources.GetDimension(Resource.Dimension.locus_fill_button_open_size);
+                Assert.All(buttons.Skip(1), id => Assert.Equal(open, ((AndroidX.ConstraintLayout.Widget.ConstraintLayout.LayoutParams)navi.FindViewById(id).LayoutParameters).CircleRadius));
+                Assert.Equal(1, navi.FindViewById(Resource.Id.LocusFillButtonLayoutBackground).Alpha);
+            }
+            finally
+            {
+                implement.Index = 0;
+            }
+        }
+
+        /// <summary>
+        /// Driving exactly along an A-B line 0.59 degrees west of the zone's central meridian (grid
+        /// convergence -0.34 degrees there), the RMC course of 30.0 degrees true is the line's grid
+        /// direction, so the heading offset stays under 0.05 degrees.
+        /// </summary>
+        [Fact]
+        public void DrivingAlongAnABLineOffTheCentralMeridianShowsNoHeadingOffset()
+        {
+            using var server = new GnssDeviceServer();
+            var navi = _app.GuidanceScreen();
+            _app.UseTcpDevice(server);
+            var service = _app.App.NaviService;
+            double course = 30 * Math.PI / 180;
+            var drive = new FieldDrive(server, distance => (distance * Math.Sin(course), distance * Math.Cos(course), 30.0)) { East = -54000 };
+            var autoDrive = service.GuidanceController.AutoDriveModule;
+            try
+            {
+                // Point A once the app's heading has settled on this drive's course.
+                WaitUntil(() => service.CurrentGnssStatus.PositionStatus.IsActive && Math.Abs(autoDrive.MobileStatus.Heading + 30) < 0.5);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton4).PerformLongClick());
+                var pointA = autoDrive.MobileStatus.Position;
+                WaitUntil(() => (autoDrive.MobileStatus.Position - pointA).L > 6);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton5).PerformClick());
+
+                Assert.True(autoDrive.RefLine.RefLineExists);
+                Thread.Sleep(2000);
+                Assert.InRange(service.HeadingError.Value, -0.05, 0.05);
+            }
+            finally
+            {
+                // The tests after find no line (the reference-line dialog offers its direction) and
+                // no fix far from their field.
+                autoDrive.ClearRefLine();
+                drive.Dispose();
+                WaitUntil(() => !service.CurrentGnssStatus.PositionStatus.IsActive);
+            }
+        }
+
+        /// <summary>
+        /// On an A-B line heading north, with the device reached over Bluetooth as the G2 and its
+        /// steering controller engaged, the left turn button starts a U-turn. Driving the turn's
+        /// circles and chord the device is steered by the turn's own angle, and the turn ends on the
+        /// line it leads to, heading south, with the auto-steer still engaged.
+        /// </summary>
+        [Fact]
+        public void UTurnFromTheTurnButtonEndsOnTheNextLineWithAutoSteerEngaged()
+        {
+            const string address = "00:11:22:33:44:77";
+            var service = _app.App.NaviService;
+            var home = _app.Home();
+            var gnss = service.NaviSettings.CurrentGnssSetting;
+            var (source, device, bluetooth) = (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable);
+            // The turn's circles have the settings' radius; the line it leads to lies the skipped
+            // intervals to the left. The tractor drives north until it reaches the circles' centres.
+            var steer = service.NaviSettings.CurrentAutoSteerSetting;
+            double r = steer.TurningRadius, width = (steer.TurningSkipPath + 1) * service.NaviSettings.CurrentImplementSetting.GuidanceInterval, turnAt = double.MaxValue;
+            double arc = Math.PI / 2 * r, chord = width - 2 * r;
+            (double, double, double) UTurn(double d)
+            {
+                double start = turnAt, a = (d - start) / r;
+                if (d < start) return (0, d, 0);
+                if (d < start + arc) return (-r + r * Math.Cos(a), start + r * Math.Sin(a), 360 - a * 180 / Math.PI);
+                if (d < start + arc + chord) return (-r - (d - start - arc), start + r, 270);
+                double b = (d - start - chord) / r;
+                if (d < start + 2 * arc + chord) return (r - width + r * Math.Cos(b), start + r * Math.Sin(b), 360 - b * 180 / Math.PI);
+                return (-width, start - (d - start - 2 * arc - chord), 180);
+            }
+            using var server = new GnssDeviceServer();
+            BluetoothAdapter.Pair(address, "AgriBus-G2", server.Port);
+            try
+            {
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (GnssSourceEnum.G2, address, true);
+                OnMain(() => home.StartNaviFormActivity());
+                var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
+                Assert.True(server.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
+                // The fix of an earlier drive lapses first, so point A is set where this tractor is.
+                WaitUntil(() => !service.CurrentGnssStatus.PositionStatus.IsActive);
+                using var drive = new FieldDrive(server, UTurn);
+                var autoDrive = service.GuidanceController.AutoDriveModule;
+                WaitUntil(() => service.CurrentGnssStatus.PositionStatus.IsActive && Math.Abs(autoDrive.MobileStatus.Heading) < 0.5);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton4).PerformLongClick());
+                var pointA = autoDrive.MobileStatus.Position;
+                WaitUntil(() => (autoDrive.MobileStatus.Position - pointA).L > 2);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton5).PerformClick());
+                var steerStatus = new byte[14];
+                steerStatus[0] = (byte)AutoDriveSteerTypeEnum.KubotaRobot;
+                steerStatus[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
+                drive.Status = GnssDeviceServer.Frame((ushort)MessageTypeEnum.AutoDriveSteerStatus, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, steerStatus);
+                var notice = WaitFor(() => navi.SupportFragmentManager.FindFragmentByTag("AutoSteerSafeUse") as AutoSteerSafeUseDialogFragment);
+                OnMain(() => ((AndroidX.AppCompat.App.AlertDialog)notice.Dialog).GetButton((int)DialogButtonType.Positive).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
+                Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
+
+                OnMain(() => navi.FindViewById(Resource.Id.TurnLeftButton).PerformClick());
+                var turn = service.TurnGuidanceController;
+                turnAt = (turn.C1 - new Aid.GeoInfo.LatLonPoint(35.0, 141.0, 0).ToUtmPoint()).Y;
+                WaitUntil(() => turn.IsTurning);
+                WaitUntil(() => !turn.IsTurning && autoDrive.Quadrant == 2 && Math.Abs(autoDrive.CrossTrackErrorActual) < 0.1);
+                Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
+                var engaged = SteerCommandsReceived(server).SkipWhile(command => command.Control != AutoDriveControlCommandEnum.On).ToList();
+                Assert.All(engaged, command => Assert.Equal(AutoDriveControlCommandEnum.On, command.Control));
+                Assert.Contains(engaged, command => command.SteerAngle > 45);
+            }
+            finally
+            {
+                service.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
+                // The fix and the steering controller lapse before the notice is put back, so the
+                // tests after find neither (nor the notice shown again).
+                WaitUntil(() => !service.CurrentGnssStatus.PositionStatus.IsActive && service.AutoDriveSteerConnectionStatus != AutoDriveConnectionStatusEnum.Connected);
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (source, device, bluetooth);
+                (service.IsNoticedAutoDriveSafeUse, service.IsDismissedAutoDriveSafeUse) = (false, false);
+                BluetoothAdapter.Unpair(address);
+            }
         }
     }
 }
