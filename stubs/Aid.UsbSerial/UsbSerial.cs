@@ -8,11 +8,6 @@ using Android.Content;
 
 namespace Android.Hardware.Usb
 {
-    /// <summary>The app names this namespace; the driver below stands in for its use.</summary>
-    public sealed class UsbManager : Java.Lang.Object
-    {
-    }
-
     public sealed class UsbDevice : Java.Lang.Object
     {
         public string ProductName { get; set; }
@@ -57,8 +52,6 @@ namespace Aid.UsbSerial
 
     public class UsbSerialDeviceEventArgs : EventArgs
     {
-        public UsbSerialDeviceEventArgs(UsbSerialDevice device) { Device = device; }
-
         public UsbSerialDevice Device { get; }
     }
 

@@ -20,8 +20,6 @@ namespace Amib.Threading
 
     public interface IWorkItemResult
     {
-        bool IsCompleted { get; }
-
         bool Cancel();
     }
 

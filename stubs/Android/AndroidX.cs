@@ -17,8 +17,6 @@ namespace AndroidX.Core.Content
 		public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => context.CheckSelfPermission(permission);
 		public static Android.Graphics.Color GetColor(Context context, int id) => context.GetColor(id);
 		public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int id) => context.GetColorStateList(id);
-		public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) => context.GetDrawable(id);
-		public static void StartForegroundService(Context context, Intent intent) => context.StartForegroundService(intent);
 	}
 }
 
@@ -27,7 +25,6 @@ namespace AndroidX.Core.App
 	public static class ActivityCompat
 	{
 		public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
-		public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
 	}
 
 	/// <summary>Remembers, in the app's preferences, that an activity was started by the launcher's main intent.</summary>
@@ -83,8 +80,6 @@ namespace AndroidX.AppCompat.App
 		public void SetDisplayShowHomeEnabled(bool showHome) { }
 		public void SetDisplayShowTitleEnabled(bool showTitle) { }
 		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
-		public void Hide() { }
-		public void Show() { }
 		public string Title { get; set; }
 	}
 
@@ -95,7 +90,6 @@ namespace AndroidX.AppCompat.App
 	public class AppCompatDialog : Dialog
 	{
 		public AppCompatDialog(Context context) : base(context) { }
-		public AppCompatDialog(Context context, int theme) : base(context, theme) { }
 	}
 
 	public class AlertDialog : AppCompatDialog
@@ -103,8 +97,6 @@ namespace AndroidX.AppCompat.App
 		protected AlertDialog(Context context) : base(context) { }
 
 		public string Message => Alert.Message;
-		public void SetMessage(string message) => Alert.Message = message;
-		public void SetView(global::Android.Views.View view) => SetContentView(view);
 		public Android.Widget.Button GetButton(int whichButton) => Alert.GetButton(whichButton);
 		public Android.Widget.ListView ListView => Alert.ListView;
 
@@ -150,32 +142,23 @@ namespace AndroidX.Fragment.App
 
 		public Bundle Arguments { get; set; }
 		public string Tag { get; internal set; }
-		public int Id => ContainerId;
 		internal int ContainerId { get; set; }
 		public View View { get; private set; }
 		public FragmentManager ParentFragmentManager { get; internal set; }
-		public FragmentManager FragmentManager => ParentFragmentManager;
 		public FragmentManager ChildFragmentManager => _ChildFragmentManager ??= new FragmentManager(null, this);
 		private FragmentManager _ChildFragmentManager;
 		public FragmentActivity Activity => ParentFragmentManager?.HostActivity;
 		public Context Context => Activity;
 		public Android.Content.Res.Resources Resources => RequireContext().Resources;
 		public string GetText(int resId) => RequireContext().GetString(resId);
-		public Fragment ParentFragment => ParentFragmentManager?.ParentFragment;
 		public bool IsAdded => State >= FragmentState.Attached;
-		public bool IsVisible => IsAdded && !IsHidden && View != null;
 		public bool IsHidden { get; internal set; }
 		public bool IsRemoving { get; internal set; }
 		public bool IsDetached => State == FragmentState.Initial;
-		public LayoutInflater LayoutInflater => new LayoutInflater(Context);
 
 		public Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to a context.");
-		public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to an activity.");
 		public string GetString(int resId) => RequireContext().GetString(resId);
 		public string GetString(int resId, params Java.Lang.Object[] formatArgs) => RequireContext().GetString(resId, formatArgs);
-		public void StartActivity(Intent intent) => RequireContext().StartActivity(intent);
-		public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityForResult(intent, requestCode);
-		public void RequestPermissions(string[] permissions, int requestCode) { }
 
 		public virtual void OnAttach(Context context) { }
 		public virtual void OnCreate(Bundle savedInstanceState) { }
@@ -190,12 +173,8 @@ namespace AndroidX.Fragment.App
 		public virtual void OnDestroy() { }
 		public virtual void OnDetach() { }
 		public virtual void OnSaveInstanceState(Bundle outState) { }
-		public virtual void OnHiddenChanged(bool hidden) { }
-		public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
-		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
 		public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
 		public virtual void OnLowMemory() { }
 
 		/// <summary>Moves this fragment up or down its lifecycle to the given state.</summary>
@@ -293,7 +272,6 @@ namespace AndroidX.Fragment.App
 		private FragmentState HostState => ParentFragment != null ? ParentFragment.State : _State;
 
 		public IList<Fragment> Fragments => _Fragments.ToList();
-		public bool IsDestroyed => _State == FragmentState.Initial && _Activity?.IsDestroyed == true;
 
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 		public Fragment FindFragmentByTag(string tag) => _Fragments.LastOrDefault(f => f.Tag == tag);
@@ -330,14 +308,6 @@ namespace AndroidX.Fragment.App
 			fragment.IsRemoving = true;
 			fragment.MoveTo(FragmentState.Initial, null);
 		}
-
-		internal void SetHidden(Fragment fragment, bool hidden)
-		{
-			if (fragment.IsHidden == hidden) return;
-			fragment.IsHidden = hidden;
-			if (fragment.View != null) fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
-			fragment.OnHiddenChanged(hidden);
-		}
 	}
 
 	/// <summary>A set of fragment operations; committing runs them on the main looper.</summary>
@@ -355,17 +325,13 @@ namespace AndroidX.Fragment.App
 		}
 
 		public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
-		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
 		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Operation(() => _Manager.AddFragment(fragment, containerViewId, tag));
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
 		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => Operation(() =>
 		{
 			foreach (var old in _Manager.Fragments.Where(f => f.ContainerId == containerViewId && f != fragment)) _Manager.RemoveFragment(old);
 			_Manager.AddFragment(fragment, containerViewId, tag);
 		});
 		public FragmentTransaction Remove(Fragment fragment) => Operation(() => _Manager.RemoveFragment(fragment));
-		public FragmentTransaction Show(Fragment fragment) => Operation(() => _Manager.SetHidden(fragment, false));
-		public FragmentTransaction Hide(Fragment fragment) => Operation(() => _Manager.SetHidden(fragment, true));
 
 		private void Run()
 		{
@@ -450,7 +416,6 @@ namespace AndroidX.Lifecycle
 {
 	public abstract class Lifecycle : Java.Lang.Object
 	{
-		public enum State { Destroyed, Initialized, Created, Started, Resumed }
 	}
 }
 
@@ -463,7 +428,6 @@ namespace AndroidX.AppCompat.Widget
 
 	public class SwitchCompat : Android.Widget.CompoundButton
 	{
-		public SwitchCompat(Context context) : base(context) { }
 		public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public SwitchCompat(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
 	}
@@ -472,12 +436,9 @@ namespace AndroidX.AppCompat.Widget
 	{
 		public class MenuItemClickEventArgs : EventArgs
 		{
-			public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
-			public bool Handled { get; set; }
 			public IMenuItem Item { get; }
 		}
 
-		public Toolbar(Context context) : base(context) { }
 		public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs) { Title = TextOf(context, attrs, "title"); }
 		public Toolbar(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
 		public string Title { get; set; }

@@ -13,9 +13,7 @@ namespace AndroidX.CardView.Widget
 {
 	public class CardView : global::Android.Widget.FrameLayout
 	{
-		public CardView(Context context) : base(context) { }
 		public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public float Radius { get; set; }
 	}
 }
 
@@ -26,11 +24,9 @@ namespace AndroidX.ConstraintLayout.Widget
 		public new class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 			public int CircleRadius { get; set; }
 		}
 
-		public ConstraintLayout(Context context) : base(context) { }
 		public ConstraintLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		protected internal override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
 	}
@@ -40,12 +36,7 @@ namespace AndroidX.Core.Widget
 {
 	public class NestedScrollView : global::Android.Widget.FrameLayout
 	{
-		public NestedScrollView(Context context) : base(context) { }
 		public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public int ScrollY { get; private set; }
-		public void ScrollTo(int x, int y) => ScrollY = y;
-		public void SmoothScrollTo(int x, int y) => ScrollY = y;
-		public bool FullScroll(global::Android.Widget.FocusSearchDirection direction) { ScrollY = direction == global::Android.Widget.FocusSearchDirection.Up ? 0 : Height; return true; }
 	}
 }
 
@@ -53,12 +44,9 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 {
 	public class SwipeRefreshLayout : ViewGroup
 	{
-		public SwipeRefreshLayout(Context context) : base(context) { }
 		public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public bool Refreshing { get; set; }
 		public event EventHandler Refresh;
-		/// <summary>The user pulls the list down.</summary>
-		public void Pull() { Refreshing = true; Refresh?.Invoke(this, EventArgs.Empty); }
 	}
 }
 
@@ -70,12 +58,9 @@ namespace AndroidX.DrawerLayout.Widget
 		{
 			void OnDrawerClosed(View drawerView);
 			void OnDrawerOpened(View drawerView);
-			void OnDrawerSlide(View drawerView, float slideOffset);
-			void OnDrawerStateChanged(int newState);
 		}
 
 		private readonly List<IDrawerListener> _Listeners = new List<IDrawerListener>();
-		public DrawerLayout(Context context) : base(context) { }
 		public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public bool IsOpen { get; private set; }
 		public void AddDrawerListener(IDrawerListener listener) => _Listeners.Add(listener);
@@ -130,7 +115,6 @@ namespace AndroidX.ViewPager2.Widget
 		private readonly Dictionary<int, AndroidX.Fragment.App.Fragment> _Pages = new Dictionary<int, AndroidX.Fragment.App.Fragment>();
 		private AndroidX.Fragment.App.Fragment _Shown;
 
-		public ViewPager2(Context context) : base(context) { }
 		public ViewPager2(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		private int _CurrentItem;
@@ -186,12 +170,10 @@ namespace AndroidX.ViewPager2.Widget
 
 namespace AndroidX.ViewPager.Widget
 {
+	// Named by the app's using lines; nothing of it is called.
 	public class ViewPager : ViewGroup
 	{
-		public ViewPager(Context context) : base(context) { }
 		public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public int CurrentItem { get; set; }
-		public void SetCurrentItem(int item, bool smoothScroll) => CurrentItem = item;
 	}
 }
 
@@ -199,7 +181,6 @@ namespace Google.Android.Material.Button
 {
 	public class MaterialButton : global::Android.Widget.Button
 	{
-		public MaterialButton(Context context) : base(context) { }
 		public MaterialButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 }
@@ -208,7 +189,6 @@ namespace Google.Android.Material.CheckBox
 {
 	public class MaterialCheckBox : global::Android.Widget.CheckBox
 	{
-		public MaterialCheckBox(Context context) : base(context) { }
 		public MaterialCheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 }
@@ -217,7 +197,6 @@ namespace Google.Android.Material.FloatingActionButton
 {
 	public class FloatingActionButton : global::Android.Widget.ImageButton
 	{
-		public FloatingActionButton(Context context) : base(context) { }
 		public FloatingActionButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public void Show() => Visibility = ViewStates.Visible;
 		public void Hide() => Visibility = ViewStates.Gone;
@@ -228,17 +207,7 @@ namespace Google.Android.Material.TextField
 {
 	public class TextInputEditText : global::Android.Widget.EditText
 	{
-		public TextInputEditText(Context context) : base(context) { }
 		public TextInputEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
-
-	public class TextInputLayout : global::Android.Widget.LinearLayout
-	{
-		public TextInputLayout(Context context) : base(context) { }
-		public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public string Error { get; set; }
-		public string Hint { get; set; }
-		public global::Android.Widget.EditText EditText { get { for (int i = 0; i < ChildCount; i++) if (GetChildAt(i) is global::Android.Widget.EditText e) return e; return null; } }
 	}
 }
 
@@ -251,7 +220,6 @@ namespace Google.Android.Material.Tabs
 			internal TabLayout Parent;
 			public string Text { get; private set; }
 			public int Position { get; internal set; }
-			public bool IsSelected => Parent?.SelectedTabPosition == Position;
 			public Tab SetText(string text) { Text = text; return this; }
 			public Tab SetText(int resId) { Text = Parent.Context.GetString(resId); return this; }
 			public void Select() => Parent?.SelectTab(this);
@@ -264,7 +232,6 @@ namespace Google.Android.Material.Tabs
 		}
 
 		private readonly List<Tab> _Tabs = new List<Tab>();
-		public TabLayout(Context context) : base(context) { }
 		public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public int SelectedTabPosition { get; private set; } = -1;
 		public event EventHandler<TabSelectedEventArgs> TabSelected;
@@ -292,7 +259,6 @@ namespace Google.Android.Material.Tabs
 		private readonly AndroidX.ViewPager2.Widget.ViewPager2 _Pager;
 		private readonly ITabConfigurationStrategy _Strategy;
 
-		public TabLayoutMediator(TabLayout tabLayout, AndroidX.ViewPager2.Widget.ViewPager2 viewPager, ITabConfigurationStrategy tabConfigurationStrategy) : this(tabLayout, viewPager, true, true, tabConfigurationStrategy) { }
 		public TabLayoutMediator(TabLayout tabLayout, AndroidX.ViewPager2.Widget.ViewPager2 viewPager, bool autoRefresh, bool smoothScroll, ITabConfigurationStrategy tabConfigurationStrategy)
 		{
 			_Tabs = tabLayout;
@@ -326,7 +292,6 @@ namespace Google.Android.Material.Navigation
 			public IMenuItem MenuItem { get; }
 		}
 
-		public NavigationView(Context context) : base(context) { }
 		public NavigationView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			string menu = attrs?.GetAttributeValue("http://schemas.android.com/apk/res-auto", "menu");
@@ -351,10 +316,7 @@ namespace Google.Android.Material.Snackbar
 		public View View { get; }
 		public static Snackbar Make(View view, string text, int duration) => new Snackbar(view, text);
 		public static Snackbar Make(View view, int resId, int duration) => new Snackbar(view, view.Context.GetString(resId));
-		public Snackbar SetAction(string text, Action<View> listener) => this;
-		public Snackbar SetAction(int resId, Action<View> listener) => this;
 		public void Show() => Log.Info("Snackbar", _Text);
-		public void Dismiss() { }
 	}
 }
 
@@ -363,21 +325,19 @@ namespace Google.Android.Material.BottomSheet
 	public class BottomSheetBehavior : Java.Lang.Object
 	{
 		public const int StateCollapsed = 4;
-		public const int StateHidden = 5;
 		public static BottomSheetBehavior From(View view) => new BottomSheetBehavior();
 		public int State { get; set; } = StateCollapsed;
 		public bool Hideable { get; set; }
-		public void SetPeekHeight(int peekHeight) { }
 		public void SetPeekHeight(int peekHeight, bool animate) { }
 	}
 }
 
 namespace Google.Android.Material.Dialog
 {
+	// Named by the app's using lines; nothing of it is called.
 	public class MaterialAlertDialogBuilder : AndroidX.AppCompat.App.AlertDialog.Builder
 	{
 		public MaterialAlertDialogBuilder(Context context) : base(context) { }
-		public MaterialAlertDialogBuilder(Context context, int overrideThemeResId) : base(context) { }
 	}
 }
 
@@ -406,7 +366,6 @@ namespace AndroidX.AppCompat.View.Menu
 		private ICallback _Callback;
 		public MenuBuilder(Context context) { }
 		public void SetCallback(ICallback callback) => _Callback = callback;
-		public bool PerformItemAction(global::Android.Views.IMenuItem item, int flags) => _Callback?.OnMenuItemSelected(this, item) ?? false;
 	}
 
 	/// <summary>Shows a menu by its anchor; showing draws nothing.</summary>

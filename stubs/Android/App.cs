@@ -19,7 +19,6 @@ namespace Android.App
 		public string Label { get; set; }
 		public string Icon { get; set; }
 		public string Theme { get; set; }
-		public string Name { get; set; }
 		public bool MainLauncher { get; set; }
 		public bool NoHistory { get; set; }
 		public bool Exported { get; set; }
@@ -27,7 +26,6 @@ namespace Android.App
 		public bool ClearTaskOnLaunch { get; set; }
 		public Android.Content.PM.LaunchMode LaunchMode { get; set; }
 		public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
-		public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
 		public SoftInput WindowSoftInputMode { get; set; }
 	}
 
@@ -48,7 +46,6 @@ namespace Android.App
 	{
 		public string Name { get; set; }
 		public bool Exported { get; set; }
-		public bool Enabled { get; set; }
 		public Android.Content.PM.ForegroundService ForegroundServiceType { get; set; }
 	}
 
@@ -59,7 +56,6 @@ namespace Android.App
 		public string[] Actions { get; }
 		public string[] Categories { get; set; }
 		public string DataScheme { get; set; }
-		public string Label { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -110,8 +106,6 @@ namespace Android.App
 		public IWindowManager WindowManager => new WindowManagerImpl();
 		public LayoutInflater LayoutInflater => new LayoutInflater(this);
 		public virtual MenuInflater MenuInflater => new MenuInflater(this);
-		public FragmentManager FragmentManager => _FragmentManager ??= new FragmentManager();
-		private FragmentManager _FragmentManager;
 		public bool IsFinishing { get; internal set; }
 		public bool IsDestroyed { get; internal set; }
 		public virtual string Title { get; set; }
@@ -119,8 +113,6 @@ namespace Android.App
 		/// <summary>Window features draw nothing here; the request is granted.</summary>
 		public bool RequestWindowFeature(Android.Views.WindowFeatures featureId) => true;
 		public View CurrentFocus => null;
-		public ActionBar ActionBar => null;
-		public Activity Parent => null;
 		public bool HasWindowFocus { get; internal set; }
 		/// <summary>The class name without the package, as the activity's own name.</summary>
 		public string LocalClassName => GetType().Name;
@@ -147,7 +139,6 @@ namespace Android.App
 		public virtual void OnBackPressed() => Finish();
 		public virtual void OnWindowFocusChanged(bool hasFocus) { }
 		public virtual void OnLowMemory() { }
-		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
@@ -250,18 +241,13 @@ namespace Android.App
 			else Looper.MainLooper.Post(action, 0);
 		}
 
-		public void RunOnUiThread(Java.Lang.IRunnable action) => RunOnUiThread(action.Run);
-
 		public override void StartActivity(Intent intent) => ActivityThread.Start(intent, this, -1);
 		public void StartActivityForResult(Intent intent, int requestCode) => ActivityThread.Start(intent, this, requestCode);
-		public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
 
 		public void SetResult(Result resultCode) { ResultCode = resultCode; ResultData = null; }
 		public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 		public virtual void Finish() => ActivityThread.Finish(this);
-		public void FinishActivity(int requestCode) { }
 		public void RequestPermissions(string[] permissions, int requestCode) => RunOnUiThread(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Android.Content.PM.Permission.Granted).ToArray()));
-		public bool ShouldShowRequestPermissionRationale(string permission) => false;
 	}
 
 	/// <summary>The activity host of the stand-in: a back stack of activities whose lifecycle runs on the main looper.</summary>
@@ -469,17 +455,6 @@ namespace Android.App
 		public bool StopSelfResult(int startId) => ActivityThread.StopService(new Intent(this, GetType()));
 	}
 
-	public class ActionBar : Java.Lang.Object
-	{
-		public void Hide() { }
-		public void Show() { }
-	}
-
-	/// <summary>The fragment manager of Android.App (deprecated in the platform); AndroidX's is the one that attaches fragments.</summary>
-	public class FragmentManager : Java.Lang.Object
-	{
-	}
-
 	/// <summary>A window that holds a content view; showing draws nothing.</summary>
 	public class Dialog : Java.Lang.Object, IDialogInterface
 	{
@@ -512,7 +487,6 @@ namespace Android.App
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
 		protected virtual void OnStart() { }
 		protected virtual void OnStop() { }
-		public virtual void OnBackPressed() { if (Cancelable) Cancel(); }
 
 		public void Create()
 		{
@@ -580,15 +554,10 @@ namespace Android.App
 	{
 		protected AlertDialog(Context context) : base(context) { }
 
-		public string Message => Alert.Message;
 		public void SetMessage(string message) => Alert.Message = message;
-		public void SetView(View view) => SetContentView(view);
-		public Android.Widget.Button GetButton(int whichButton) => Alert.GetButton(whichButton);
-		public Android.Widget.ListView ListView => Alert.ListView;
 
 		public class Builder : AlertBuilder<Builder, AlertDialog>
 		{
-			public Builder(Context context) : base(context) { }
 			public Builder(Context context, int themeResId) : base(context) { }
 			protected override AlertDialog NewDialog() => new AlertDialog(Context);
 		}
@@ -646,23 +615,16 @@ namespace Android.App
 		public TBuilder SetMessage(int messageId) => Step(d => d.Alert.Message = Context.GetString(messageId));
 		public TBuilder SetView(View view) => Step(d => d.SetContentView(view));
 		public TBuilder SetView(int layoutResId) => Step(d => d.SetContentView(layoutResId));
-		public TBuilder SetIcon(int iconId) => (TBuilder)this;
-		public TBuilder SetIcon(Android.Graphics.Drawables.Drawable icon) => (TBuilder)this;
-		public TBuilder SetCancelable(bool cancelable) => Step(d => d.SetCancelable(cancelable));
 		public TBuilder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetButton((int)DialogButtonType.Positive, text, handler));
 		public TBuilder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Context.GetString(textId), handler);
-		public TBuilder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => SetPositiveButton(text, Listen(listener));
 		public TBuilder SetPositiveButton(int textId, IDialogInterfaceOnClickListener listener) => SetPositiveButton(Context.GetString(textId), Listen(listener));
 		public TBuilder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetButton((int)DialogButtonType.Negative, text, handler));
 		public TBuilder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Context.GetString(textId), handler);
-		public TBuilder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => SetNegativeButton(text, Listen(listener));
 		public TBuilder SetNegativeButton(int textId, IDialogInterfaceOnClickListener listener) => SetNegativeButton(Context.GetString(textId), Listen(listener));
 		public TBuilder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetButton((int)DialogButtonType.Neutral, text, handler));
 		public TBuilder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(Context.GetString(textId), handler);
-		public TBuilder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetItems(items, handler));
 		public TBuilder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) => Step(d => d.Alert.SetItems(items, handler, false));
 		public TBuilder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => Step(d => d.SetOnDismissListener(listener));
-		public TBuilder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => Step(d => d.SetOnCancelListener(listener));
 
 		private static EventHandler<DialogClickEventArgs> Listen(IDialogInterfaceOnClickListener listener) =>
 			listener == null ? null : (sender, e) => listener.OnClick((IDialogInterface)sender, e.Which);
@@ -738,10 +700,6 @@ namespace Android
 		public static class Attribute
 		{
 			public const int ListDivider = 0x01010214;
-		}
-
-		public static class Layout
-		{
 		}
 	}
 }

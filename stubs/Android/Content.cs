@@ -41,7 +41,6 @@ namespace Android.Content
 		public virtual Res.Resources Resources => Res.Resources.App;
 		public virtual Res.Resources.Theme Theme => Resources.NewTheme();
 		public virtual string PackageName => Res.Resources.App.PackageName;
-		public virtual Looper MainLooper => Looper.MainLooper;
 		public virtual PM.PackageManager PackageManager => new PM.PackageManager();
 		public virtual PM.ApplicationInfo ApplicationInfo => new PM.ApplicationInfo { PackageName = PackageName, DataDir = DataRoot };
 		public virtual ContentResolver ContentResolver => new ContentResolver();
@@ -52,7 +51,6 @@ namespace Android.Content
 		public string GetText(int resId) => Resources.GetText(resId);
 		public Android.Graphics.Color GetColor(int id) => Resources.GetColor(id, null);
 		public Res.ColorStateList GetColorStateList(int id) => Resources.GetColorStateList(id, null);
-		public Android.Graphics.Drawables.Drawable GetDrawable(int id) => Resources.GetDrawable(id, null);
 		public Res.TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => new Res.TypedArray(set, attrs);
 		public Res.TypedArray ObtainStyledAttributes(int[] attrs) => new Res.TypedArray(null, attrs);
 
@@ -64,7 +62,6 @@ namespace Android.Content
 		}
 
 		public Java.IO.File FilesDir => new Java.IO.File(Folder("files"));
-		public Java.IO.File DataDir => new Java.IO.File(Folder());
 		public Java.IO.File GetExternalFilesDir(string type) => new Java.IO.File(type == null ? Folder("external", "files") : Folder("external", "files", type));
 		public Stream OpenFileOutput(string name, FileCreationMode mode) => new FileStream(Path.Combine(Folder("files"), name), mode == FileCreationMode.Append ? FileMode.Append : FileMode.Create);
 		public Stream OpenFileInput(string name)
@@ -84,7 +81,6 @@ namespace Android.Content
 		public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Open(Path.Combine(Folder("shared_prefs"), name + ".xml"));
 
 		public virtual void StartActivity(Intent intent) => Android.App.ActivityThread.Start(intent, this as Android.App.Activity, -1);
-		public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 		public virtual ComponentName StartService(Intent service) => Android.App.ActivityThread.StartService(service, this);
 		public ComponentName StartForegroundService(Intent service) => StartService(service);
 		public virtual bool StopService(Intent service) => Android.App.ActivityThread.StopService(service);
@@ -125,7 +121,6 @@ namespace Android.Content
 			if (receiver != null) lock (_Receivers) _Receivers.Add((receiver, filter, this));
 			return null;
 		}
-		public Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ReceiverFlags flags) => RegisterReceiver(receiver, filter);
 		public void UnregisterReceiver(BroadcastReceiver receiver) { lock (_Receivers) _Receivers.RemoveAll(r => r.Receiver == receiver); }
 		public void SendBroadcast(Intent intent)
 		{
@@ -139,9 +134,6 @@ namespace Android.Content
 
 		public PM.Permission CheckSelfPermission(string permission) => PM.Permission.Granted;
 	}
-
-	[Flags]
-	public enum ReceiverFlags { Exported = 2, NotExported = 4 }
 
 	public class ContextWrapper : Context
 	{
@@ -158,7 +150,6 @@ namespace Android.Content
 
 	public class IntentFilter : Java.Lang.Object
 	{
-		public IntentFilter() { }
 		public IntentFilter(string action) { AddAction(action); }
 		public List<string> Actions { get; } = new List<string>();
 		public void AddAction(string action) => Actions.Add(action);
@@ -167,7 +158,6 @@ namespace Android.Content
 	public class ComponentName : Java.Lang.Object
 	{
 		public ComponentName(Context context, Type type) { PackageName = context?.PackageName; ClassName = type.FullName; Type = type; }
-		public ComponentName(string packageName, string className) { PackageName = packageName; ClassName = className; }
 		public string PackageName { get; }
 		public string ClassName { get; }
 		internal Type Type { get; }
@@ -209,11 +199,6 @@ namespace Android.Content
 		public Intent(string action) { Action = action; }
 		public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
 		public Intent(Context packageContext, Type type) { Component = new ComponentName(packageContext, type); }
-		public Intent(Intent other)
-		{
-			Action = other.Action; Data = other.Data; Component = other.Component; Flags = other.Flags; Type = other.Type;
-			Extras = other.Extras == null ? null : new Bundle(other.Extras);
-		}
 
 		public string Action { get; set; }
 		public Android.Net.Uri Data { get; set; }
@@ -230,20 +215,14 @@ namespace Android.Content
 		public Intent PutExtra(string name, string value) => Put(b => b.PutString(name, value));
 		public Intent PutExtra(string name, string[] value) => Put(b => b.PutStringArray(name, value));
 		public Intent PutExtra(string name, int value) => Put(b => b.PutInt(name, value));
-		public Intent PutExtra(string name, long value) => Put(b => b.PutLong(name, value));
-		public Intent PutExtra(string name, float value) => Put(b => b.PutFloat(name, value));
-		public Intent PutExtra(string name, double value) => Put(b => b.PutDouble(name, value));
 		public Intent PutExtra(string name, bool value) => Put(b => b.PutBoolean(name, value));
-		public Intent PutExtra(string name, IParcelable value) => Put(b => b.PutParcelable(name, value));
 		public Intent PutExtras(Bundle extras) => Put(b => b.PutAll(extras));
 		public string GetStringExtra(string name) => Extras?.GetString(name);
 		public int GetIntExtra(string name, int defaultValue) => Extras == null ? defaultValue : Extras.GetInt(name, defaultValue);
 		public bool GetBooleanExtra(string name, bool defaultValue) => Extras == null ? defaultValue : Extras.GetBoolean(name, defaultValue);
 		public Java.Lang.Object GetParcelableExtra(string name) => Extras?.GetParcelable(name);
 		public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-		public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 		public Intent SetType(string type) { Type = type; return this; }
-		public Intent SetAction(string action) { Action = action; return this; }
 		public Intent SetPackage(string packageName) { Package = packageName; return this; }
 		public Intent AddCategory(string category) { Categories.Add(category); return this; }
 		/// <summary>Only the app's own activities can be resolved here.</summary>
@@ -253,7 +232,6 @@ namespace Android.Content
 
 	public interface IDialogInterface
 	{
-		void Cancel();
 		void Dismiss();
 	}
 
@@ -261,7 +239,6 @@ namespace Android.Content
 	{
 		public const int ButtonPositive = -1;
 		public const int ButtonNegative = -2;
-		public const int ButtonNeutral = -3;
 	}
 
 	public interface IDialogInterfaceOnClickListener
@@ -289,14 +266,12 @@ namespace Android.Content
 
 	public interface ISharedPreferences
 	{
-		IDictionary<string, object> All { get; }
 		bool Contains(string key);
 		string GetString(string key, string defValue);
 		int GetInt(string key, int defValue);
 		long GetLong(string key, long defValue);
 		float GetFloat(string key, float defValue);
 		bool GetBoolean(string key, bool defValue);
-		ICollection<string> GetStringSet(string key, ICollection<string> defValues);
 		ISharedPreferencesEditor Edit();
 	}
 
@@ -307,7 +282,6 @@ namespace Android.Content
 		ISharedPreferencesEditor PutLong(string key, long value);
 		ISharedPreferencesEditor PutFloat(string key, float value);
 		ISharedPreferencesEditor PutBoolean(string key, bool value);
-		ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values);
 		ISharedPreferencesEditor Remove(string key);
 		ISharedPreferencesEditor Clear();
 		bool Commit();

@@ -14,7 +14,6 @@ namespace Android.Graphics
 		public Color(int argb) { _Argb = unchecked((uint)argb); }
 		public Color(int r, int g, int b) : this(r, g, b, 255) { }
 		public Color(int r, int g, int b, int a) { _Argb = (uint)(((a & 0xFF) << 24) | ((r & 0xFF) << 16) | ((g & 0xFF) << 8) | (b & 0xFF)); }
-		public Color(byte r, byte g, byte b) : this(r, g, b, (byte)255) { }
 		public Color(byte r, byte g, byte b, byte a) : this((int)r, g, b, a) { }
 
 		public byte A { get => (byte)(_Argb >> 24); set => _Argb = (_Argb & 0x00FFFFFF) | ((uint)value << 24); }
@@ -63,14 +62,12 @@ namespace Android.Graphics
 		public static Color Gray => new Color(unchecked((int)0xFF808080));
 		public static Color DimGray => new Color(unchecked((int)0xFF696969));
 		public static Color LightGray => new Color(unchecked((int)0xFFD3D3D3));
-		public static Color LightBlue => new Color(unchecked((int)0xFFADD8E6));
 		public static Color Orange => new Color(unchecked((int)0xFFFFA500));
 		public static Color OrangeRed => new Color(unchecked((int)0xFFFF4500));
 		public static Color DarkOrange => new Color(unchecked((int)0xFFFF8C00));
 		public static Color MediumVioletRed => new Color(unchecked((int)0xFFC71585));
 		public static Color Purple => new Color(unchecked((int)0xFF800080));
 		public static Color DarkCyan => new Color(unchecked((int)0xFF008B8B));
-		public static Color DarkBlue => new Color(unchecked((int)0xFF00008B));
 	}
 
 	public class PointF : Java.Lang.Object
@@ -79,17 +76,13 @@ namespace Android.Graphics
 		public PointF(float x, float y) { X = x; Y = y; }
 		public float X { get; set; }
 		public float Y { get; set; }
-		public void Set(float x, float y) { X = x; Y = y; }
-		public float Length() => (float)Math.Sqrt(X * X + Y * Y);
 	}
 
 	public class Point : Java.Lang.Object
 	{
-		public Point() { }
 		public Point(int x, int y) { X = x; Y = y; }
 		public int X { get; set; }
 		public int Y { get; set; }
-		public void Set(int x, int y) { X = x; Y = y; }
 	}
 
 	public class Rect : Java.Lang.Object
@@ -101,11 +94,7 @@ namespace Android.Graphics
 		public int Right { get; set; }
 		public int Bottom { get; set; }
 		public int Width() => Right - Left;
-		public int Height() => Bottom - Top;
-		public int CenterX() => (Left + Right) / 2;
-		public int CenterY() => (Top + Bottom) / 2;
 		public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-		public bool Contains(int x, int y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
 		public void Offset(int dx, int dy) { Left += dx; Right += dx; Top += dy; Bottom += dy; }
 		public static bool Intersects(Rect a, Rect b) => a.Left < b.Right && b.Left < a.Right && a.Top < b.Bottom && b.Top < a.Bottom;
 	}
@@ -123,8 +112,6 @@ namespace Android.Graphics
 		public float Bottom { get; set; }
 		public float Width() => Right - Left;
 		public float Height() => Bottom - Top;
-		public float CenterX() => (Left + Right) / 2;
-		public float CenterY() => (Top + Bottom) / 2;
 		public void Set(float left, float top, float right, float bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
 		public bool Contains(float x, float y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
 		public void Inset(float dx, float dy) { Left += dx; Top += dy; Right -= dx; Bottom -= dy; }
@@ -153,15 +140,6 @@ namespace Android.Graphics
 			Post(1, 0, px, 0, 1, py);
 			return true;
 		}
-		public void MapPoints(float[] pts)
-		{
-			for (int i = 0; i + 1 < pts.Length; i += 2)
-			{
-				float x = pts[i], y = pts[i + 1];
-				pts[i] = _A * x + _B * y + _C;
-				pts[i + 1] = _D * x + _E * y + _F;
-			}
-		}
 	}
 
 	public class Path : Java.Lang.Object
@@ -187,7 +165,6 @@ namespace Android.Graphics
 		public static Typeface SansSerif { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
 		public static Typeface Monospace { get; } = new Typeface("monospace", TypefaceStyle.Normal);
 		public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family ?? "sans-serif", style);
-		public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
 		public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
 	}
 
@@ -216,7 +193,6 @@ namespace Android.Graphics
 		public enum Style { Fill, Stroke, FillAndStroke }
 		public enum Align { Left, Center, Right }
 		public enum Cap { Butt, Round, Square }
-		public enum Join { Miter, Round, Bevel }
 
 		public class FontMetrics : Java.Lang.Object
 		{
@@ -254,7 +230,6 @@ namespace Android.Graphics
 	public sealed class Bitmap : Java.Lang.Object, Android.OS.IParcelable
 	{
 		public enum Config { Alpha8, Rgb565, Argb4444, Argb8888 }
-		public enum CompressFormat { Jpeg, Png, Webp }
 
 		private readonly int[] _Pixels;
 
@@ -272,9 +247,6 @@ namespace Android.Graphics
 		public Config BitmapConfig { get; }
 		public bool IsRecycled { get; private set; }
 		public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height, config);
-		public static Bitmap CreateBitmap(Bitmap source) => CreateScaledBitmap(source, source.Width, source.Height, false);
-		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height) => new Bitmap(width, height, source.BitmapConfig);
-		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter) => new Bitmap(width, height, source.BitmapConfig);
 		public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight, src.BitmapConfig);
 		public void SetPixel(int x, int y, int color) => _Pixels[y * Width + x] = color;
 		public void GetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height)
@@ -296,7 +268,6 @@ namespace Android.Graphics
 		}
 		public void EraseColor(int color) => Array.Fill(_Pixels, color);
 		public void Recycle() => IsRecycled = true;
-		public bool Compress(CompressFormat format, int quality, Stream stream) => true;
 	}
 
 	/// <summary>Decodes the size of the app's art (a PNG's header; other art is a blank 1x1 placeholder).</summary>
@@ -333,32 +304,23 @@ namespace Android.Graphics
 	public class Canvas : Java.Lang.Object
 	{
 		private int _Saves;
-		public Canvas() { }
 		public Canvas(Bitmap bitmap) { Width = bitmap.Width; Height = bitmap.Height; }
 		public int Width { get; }
 		public int Height { get; }
 		public int Save() => ++_Saves;
 		public void Restore() { if (_Saves > 0) _Saves--; }
 		public void Translate(float dx, float dy) { }
-		public void Rotate(float degrees) { }
-		public void Rotate(float degrees, float px, float py) { }
-		public void Scale(float sx, float sy) { }
-		public bool ClipRect(Rect rect) => true;
-		public bool ClipRect(RectF rect) => true;
 		public void DrawColor(Color color) { }
-		public void DrawColor(Color color, PorterDuff.Mode mode) { }
 		public void DrawARGB(int a, int r, int g, int b) { }
 		public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) { }
 		public void DrawRect(RectF rect, Paint paint) { }
 		public void DrawRect(Rect rect, Paint paint) { }
 		public void DrawRect(float left, float top, float right, float bottom, Paint paint) { }
 		public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint) { }
-		public void DrawRoundRect(float left, float top, float right, float bottom, float rx, float ry, Paint paint) { }
 		public void DrawCircle(float cx, float cy, float radius, Paint paint) { }
 		public void DrawOval(RectF oval, Paint paint) { }
 		public void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint) { }
 		public void DrawPath(Path path, Paint paint) { }
-		public void DrawPoint(float x, float y, Paint paint) { }
 		public void DrawText(string text, float x, float y, Paint paint) { }
 		public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
 		public void DrawBitmap(Bitmap bitmap, Matrix matrix, Paint paint) { }
@@ -374,11 +336,8 @@ namespace Android.Graphics.Drawables
 		public Rect Bounds { get; } = new Rect();
 		public virtual int IntrinsicWidth => -1;
 		public virtual int IntrinsicHeight => -1;
-		public int Alpha { get; set; } = 255;
 		public void SetBounds(int left, int top, int right, int bottom) => Bounds.Set(left, top, right, bottom);
 		public virtual void Draw(Canvas canvas) { }
-		public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
-		public void SetColorFilter(ColorFilter colorFilter) { }
 	}
 
 	public class BitmapDrawable : Drawable
@@ -391,7 +350,6 @@ namespace Android.Graphics.Drawables
 
 	public class ColorDrawable : Drawable
 	{
-		public ColorDrawable() { }
 		public ColorDrawable(Color color) { Color = color; }
 		public Color Color { get; set; }
 	}

@@ -12,18 +12,15 @@ namespace Java.Util
 	{
 		private readonly CultureInfo _Culture;
 		private Locale(CultureInfo culture) { _Culture = culture; }
-		public Locale(string language) : this(new CultureInfo(language)) { }
 		public static Locale Default => new Locale(CultureInfo.CurrentCulture.Name == "" ? new CultureInfo("en-US") : CultureInfo.CurrentCulture);
 		public static Locale English => new Locale(new CultureInfo("en"));
 		public string Language => _Culture.TwoLetterISOLanguageName;
-		public string Country => _Culture.Name.Contains('-') ? _Culture.Name.Substring(_Culture.Name.IndexOf('-') + 1) : "";
 		internal CultureInfo Culture => _Culture;
 		public override string ToString() => _Culture.Name.Replace('-', '_');
 	}
 
 	public class Date : Java.Lang.Object
 	{
-		public Date() : this(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) { }
 		public Date(long milliseconds) { Time = milliseconds; }
 		public long Time { get; set; }
 		internal DateTime ToDateTime() => DateTimeOffset.FromUnixTimeMilliseconds(Time).LocalDateTime;
@@ -33,9 +30,6 @@ namespace Java.Util
 	{
 		private readonly Dictionary<object, object> _Map = new Dictionary<object, object>();
 		public HashMap() { }
-		public HashMap(IDictionary<string, object> map) { foreach (var pair in map) _Map[pair.Key] = pair.Value; }
-		public int Size() => _Map.Count;
-		public bool ContainsKey(object key) => _Map.ContainsKey(key);
 		public Java.Lang.Object Get(object key) => _Map.TryGetValue(key, out var value) ? ToJava(value) : null;
 		public Java.Lang.Object Put(object key, object value)
 		{
@@ -43,13 +37,6 @@ namespace Java.Util
 			_Map[key] = value;
 			return old;
 		}
-		public Java.Lang.Object Remove(object key)
-		{
-			var old = Get(key);
-			_Map.Remove(key);
-			return old;
-		}
-		public ICollection<object> KeySet() => _Map.Keys;
 		public IDictionary<object, object> Entries => _Map;
 		internal static Java.Lang.Object ToJava(object value) => value switch
 		{
@@ -74,8 +61,6 @@ namespace Java.Util
 		public int Size() => _List.Count;
 		public bool Add(object item) { _List.Add(item); return true; }
 		public Java.Lang.Object Get(int index) => HashMap.ToJava(_List[index]);
-		public bool Contains(object item) => _List.Contains(item);
-		public bool IsEmpty => _List.Count == 0;
 		public Java.Lang.Object[] ToArray() => _List.ConvertAll(HashMap.ToJava).ToArray();
 		public System.Collections.IEnumerator GetEnumerator() => _List.GetEnumerator();
 		public int Count => _List.Count;
@@ -145,6 +130,5 @@ namespace Android.OS
 		private readonly Java.Util.Locale[] _Locales;
 		public LocaleList(params Java.Util.Locale[] locales) { _Locales = locales; }
 		public Java.Util.Locale Get(int index) => _Locales[index];
-		public int Size() => _Locales.Length;
 	}
 }

@@ -35,15 +35,6 @@ namespace Android.App
 	{
 		public ProgressDialog(Context context) : base(context) { }
 		public void SetProgressStyle(ProgressDialogStyle style) { }
-		public bool Indeterminate { get; set; }
-		public static ProgressDialog Show(Context context, string title, string message)
-		{
-			var dialog = new ProgressDialog(context);
-			dialog.SetTitle(title);
-			dialog.SetMessage(message);
-			dialog.Show();
-			return dialog;
-		}
 	}
 
 	public enum Importance { Foreground = 100, ForegroundService = 125, Visible = 200, Service = 300, Cached = 400, Gone = 1000 }
@@ -201,11 +192,8 @@ namespace Android.Widget
 		public VideoView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
 		public event EventHandler Completion;
 		public event EventHandler Prepared;
-		public bool IsPlaying { get; private set; }
 		public void SetVideoURI(Android.Net.Uri uri) => Post(() => Prepared?.Invoke(this, EventArgs.Empty));
 		public void Start() => Post(() => Completion?.Invoke(this, EventArgs.Empty));
-		public void Pause() => IsPlaying = false;
-		public void SeekTo(int msec) { }
 		/// <summary>The listener hears the end of the video with a player of its own, which replays nothing.</summary>
 		public void SetOnCompletionListener(Android.Media.MediaPlayer.IOnCompletionListener listener) => Completion += (s, e) => listener.OnCompletion(new Android.Media.MediaPlayer());
 	}
@@ -246,8 +234,6 @@ namespace Android.Media
 		private int _Next;
 		public int Load(Context context, int resId, int priority) => ++_Next;
 		public int Play(int soundID, float leftVolume, float rightVolume, int priority, int loop, float rate) => soundID <= _Next ? soundID : 0;
-		public void Stop(int streamID) { }
-		public void Release() { }
 	}
 }
 
@@ -264,7 +250,6 @@ namespace Java.IO
 	{
 		private protected System.IO.Stream Stream;
 		public void Write(byte[] buffer) => Stream.Write(buffer, 0, buffer.Length);
-		public void Write(byte[] buffer, int offset, int count) => Stream.Write(buffer, offset, count);
 		public void Flush() => Stream.Flush();
 		public void Close() => Stream.Dispose();
 		protected override void Dispose(bool disposing) { if (disposing) Stream.Dispose(); }
@@ -357,10 +342,9 @@ namespace AndroidX.Core.Content.PM
 
 namespace AndroidX.AppCompat.Content.Res
 {
+	// Named by the app's using lines; nothing of it is called.
 	public static class AppCompatResources
 	{
-		public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int resId) => context.GetDrawable(resId);
-		public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int resId) => context.GetColorStateList(resId);
 	}
 }
 

@@ -14,7 +14,6 @@ namespace Android.Net
 		public string Scheme => _Uri != null && _Uri.IsAbsoluteUri ? _Uri.Scheme : null;
 		public string Host => _Uri != null && _Uri.IsAbsoluteUri ? _Uri.Host : null;
 		public string Path => _Uri != null && _Uri.IsAbsoluteUri ? System.Uri.UnescapeDataString(_Uri.AbsolutePath) : _Text;
-		public string Query => _Uri != null && _Uri.IsAbsoluteUri ? _Uri.Query.TrimStart('?') : null;
 		public string LastPathSegment => System.IO.Path.GetFileName(Path);
 		public override string ToString() => _Text;
 	}

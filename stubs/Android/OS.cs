@@ -27,16 +27,10 @@ namespace Android.OS
 		private readonly Dictionary<string, object> _Values = new Dictionary<string, object>();
 
 		public Bundle() { }
-		public Bundle(Bundle other) { foreach (var pair in other._Values) _Values[pair.Key] = pair.Value; }
 		public static Bundle Empty => new Bundle();
-		public bool ContainsKey(string key) => _Values.ContainsKey(key);
-		public ICollection<string> KeySet() => _Values.Keys;
-		public void Remove(string key) => _Values.Remove(key);
-		public object Get(string key) => _Values.TryGetValue(key, out var value) ? value : null;
 		private T Read<T>(string key, T defaultValue) => _Values.TryGetValue(key, out var value) && value is T typed ? typed : defaultValue;
 		public void PutString(string key, string value) => _Values[key] = value;
 		public void PutStringArray(string key, string[] value) => _Values[key] = value;
-		public string[] GetStringArray(string key) => Read<string[]>(key, null);
 		public void PutInt(string key, int value) => _Values[key] = value;
 		public void PutLong(string key, long value) => _Values[key] = value;
 		public void PutFloat(string key, float value) => _Values[key] = value;
@@ -49,26 +43,21 @@ namespace Android.OS
 		public int GetInt(string key, int defaultValue = 0) => Read(key, defaultValue);
 		public long GetLong(string key, long defaultValue = 0) => Read(key, defaultValue);
 		public float GetFloat(string key, float defaultValue = 0) => Read(key, defaultValue);
-		public double GetDouble(string key, double defaultValue = 0) => Read(key, defaultValue);
 		public bool GetBoolean(string key, bool defaultValue = false) => Read(key, defaultValue);
 		public Java.Lang.Object GetParcelable(string key) => Read<Java.Lang.Object>(key, null);
-		public T GetParcelable<T>(string key) where T : class => Get(key) as T;
 	}
 
 	public sealed class Message : Java.Lang.Object
 	{
 		public int What;
-		public Java.Lang.Object Obj;
 		public Handler Target { get; internal set; }
 		public Bundle Data { get; set; } = new Bundle();
-		public static Message Obtain() => new Message();
 	}
 
 	/// <summary>A message loop on one thread. The main looper's thread starts on first use and stands for the UI thread.</summary>
 	public sealed class Looper : Java.Lang.Object
 	{
 		private static readonly Lazy<Looper> _Main = new Lazy<Looper>(() => new Looper("main"));
-		[ThreadStatic] private static Looper _Mine;
 
 		private readonly SortedList<(long, long), Action> _Queue = new SortedList<(long, long), Action>();
 		private long _Sequence;
@@ -80,7 +69,6 @@ namespace Android.OS
 		}
 
 		public static Looper MainLooper => _Main.Value;
-		public static Looper MyLooper() => _Mine;
 		public Thread Thread { get; }
 		public bool IsCurrentThread => Thread.CurrentThread == Thread;
 
@@ -92,17 +80,6 @@ namespace Android.OS
 				_Queue.Add((System.Environment.TickCount64 + Math.Max(0, delayMillis), id), action);
 				Monitor.PulseAll(_Queue);
 				return id;
-			}
-		}
-
-		internal void Remove(Func<Action, bool> match)
-		{
-			lock (_Queue)
-			{
-				for (int i = _Queue.Count - 1; i >= 0; i--)
-				{
-					if (match(_Queue.Values[i])) _Queue.RemoveAt(i);
-				}
 			}
 		}
 
@@ -119,7 +96,6 @@ namespace Android.OS
 
 		private void Loop()
 		{
-			_Mine = this;
 			while (true)
 			{
 				Action next;
@@ -147,24 +123,13 @@ namespace Android.OS
 	public class Handler : Java.Lang.Object
 	{
 		private readonly Looper _Looper;
-		private readonly Action<Message> _Callback;
 
-		public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
 		public Handler(Looper looper) { _Looper = looper; }
-		public Handler(Action<Message> handler) : this() { _Callback = handler; }
-		public Handler(Looper looper, Action<Message> handler) : this(looper) { _Callback = handler; }
 
-		public Looper Looper => _Looper;
-		public virtual void HandleMessage(Message msg) => _Callback?.Invoke(msg);
+		public virtual void HandleMessage(Message msg) { }
 		public bool Post(Action action) => PostDelayed(action, 0);
-		public bool Post(Java.Lang.IRunnable runnable) => PostDelayed(runnable, 0);
 		public bool PostDelayed(Action action, long delayMillis) => Enqueue(new Entry { Owner = this, Action = action }, delayMillis);
-		public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) => Enqueue(new Entry { Owner = this, Runnable = runnable }, delayMillis);
-		public void RemoveCallbacks(Java.Lang.IRunnable runnable) => _Looper.Remove(a => a.Target is Entry e && e.Owner == this && e.Runnable == runnable);
-		public void RemoveCallbacks(Action action) => _Looper.Remove(a => a.Target is Entry e && e.Owner == this && e.Action == action);
-		public Message ObtainMessage() => new Message { Target = this };
 		public Message ObtainMessage(int what) => new Message { Target = this, What = what };
-		public Message ObtainMessage(int what, Java.Lang.Object obj) => new Message { Target = this, What = what, Obj = obj };
 		public bool SendMessage(Message msg) => SendMessageDelayed(msg, 0);
 		public bool SendMessageDelayed(Message msg, long delayMillis)
 		{
@@ -182,12 +147,10 @@ namespace Android.OS
 		{
 			public Handler Owner;
 			public Action Action;
-			public Java.Lang.IRunnable Runnable;
 			public Message Message;
 			public void Run()
 			{
 				if (Message != null) Owner.HandleMessage(Message);
-				else if (Runnable != null) Runnable.Run();
 				else Action();
 			}
 		}

@@ -1,5 +1,5 @@
 // Stand-in for the platform services the app asks for by name: location (the phone's own GNSS, which
-// hears only what the host hands it), sensors (none here), sound and vibration (silent), power, animation
+// reports no fix here), sensors (none here), sound and vibration (silent), power, animation
 // (ends at once), system settings, accounts, preferences, ICU calendar and formats, connectivity of this
 // machine, clipboard, text spans and links.
 using System;
@@ -14,13 +14,9 @@ namespace Android.Locations
 
 	public class Location : Java.Lang.Object
 	{
-		public Location(string provider) { Provider = provider; }
-		public string Provider { get; }
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 		public double Altitude { get; set; }
-		public float Accuracy { get; set; }
-		public float Speed { get; set; }
 		public long Time { get; set; }
 		public Bundle Extras { get; set; }
 
@@ -56,7 +52,7 @@ namespace Android.Locations
 		}
 	}
 
-	/// <summary>The phone's own GNSS: the GPS provider is there and enabled; what it reports is what the host hands it.</summary>
+	/// <summary>The phone's own GNSS: the GPS provider is there and enabled; it reports no fix here.</summary>
 	public class LocationManager : Java.Lang.Object
 	{
 		public const string GpsProvider = "gps";
@@ -72,24 +68,6 @@ namespace Android.Locations
 		public void RemoveUpdates(ILocationListener listener) { lock (_Listeners) _Listeners.Remove(listener); }
 		public bool AddNmeaListener(IOnNmeaMessageListener listener, Handler handler) { lock (_Listeners) _Listeners.Add(listener); return true; }
 		public bool AddNmeaListener(GpsStatus.INmeaListener listener) { lock (_Listeners) _Listeners.Add(listener); return true; }
-
-		/// <summary>Host side: the receiver reports a sentence and, for a position sentence, a fix, on the main looper.</summary>
-		public static void Report(string nmea, Location location)
-		{
-			List<object> listeners;
-			lock (_Listeners) listeners = _Listeners.ToList();
-			long time = Java.Lang.JavaSystem.CurrentTimeMillis();
-			if (location != null) LastFix = location;
-			Looper.MainLooper.Post(() =>
-			{
-				foreach (var listener in listeners)
-				{
-					if (nmea != null && listener is IOnNmeaMessageListener nmeaListener) nmeaListener.OnNmeaMessage(nmea, time);
-					if (nmea != null && listener is GpsStatus.INmeaListener oldListener) oldListener.OnNmeaReceived(time, nmea);
-					if (location != null && listener is ILocationListener locationListener) locationListener.OnLocationChanged(location);
-				}
-			}, 0);
-		}
 	}
 }
 
@@ -104,7 +82,6 @@ namespace Android.Hardware
 	public class Sensor : Java.Lang.Object
 	{
 		public SensorType Type { get; set; }
-		public string Name { get; set; }
 	}
 
 	public class SensorEvent : Java.Lang.Object
@@ -112,7 +89,6 @@ namespace Android.Hardware
 		public Sensor Sensor { get; set; }
 		public IList<float> Values { get; set; }
 		public long Timestamp { get; set; }
-		public SensorStatus Accuracy { get; set; }
 	}
 
 	public interface ISensorEventListener
@@ -132,8 +108,6 @@ namespace Android.Hardware
 
 namespace Android.Media
 {
-	public enum Stream { VoiceCall = 0, System = 1, Ring = 2, Music = 3, Alarm = 4, Notification = 5 }
-
 	/// <summary>Plays nothing; completion is reported at once.</summary>
 	public class MediaPlayer : Java.Lang.Object
 	{
@@ -142,25 +116,16 @@ namespace Android.Media
 			void OnCompletion(MediaPlayer mp);
 		}
 
-		private IOnCompletionListener _Listener;
-		public static MediaPlayer Create(Context context, int resid) => new MediaPlayer();
-		public static MediaPlayer Create(Context context, Android.Net.Uri uri) => new MediaPlayer();
 		public bool IsPlaying { get; private set; }
 		public bool Looping { get; set; }
 		public event EventHandler Completion;
-		public void SetOnCompletionListener(IOnCompletionListener listener) => _Listener = listener;
 		public void Start()
 		{
 			IsPlaying = !Looping;
 			if (Looping) return;
 			IsPlaying = false;
-			_Listener?.OnCompletion(this);
 			Completion?.Invoke(this, EventArgs.Empty);
 		}
-		public void Pause() => IsPlaying = false;
-		public void Stop() => IsPlaying = false;
-		public void Reset() => IsPlaying = false;
-		public void Release() => IsPlaying = false;
 		public void SeekTo(int msec) { }
 	}
 
@@ -181,15 +146,12 @@ namespace Android.OS
 	{
 		public void Vibrate(long milliseconds) { }
 		public void Vibrate(VibrationEffect vibe) { }
-		public void Cancel() { }
 	}
 
 	public class PowerManager : Java.Lang.Object
 	{
 		public class WakeLock : Java.Lang.Object
 		{
-			public bool IsHeld { get; private set; }
-			public void Release() => IsHeld = false;
 		}
 	}
 
@@ -222,9 +184,6 @@ namespace Android.Animation
 	public class Animator : Java.Lang.Object
 	{
 		public virtual void Start() { }
-		public virtual void Cancel() { }
-		public virtual void End() { }
-		public bool IsRunning { get; protected set; }
 	}
 
 	public interface ITimeInterpolator { }
@@ -348,9 +307,9 @@ namespace Android.Provider
 
 namespace Android.Preferences
 {
+	// Named by the app's using lines; nothing of it is called.
 	public static class PreferenceManager
 	{
-		public static ISharedPreferences GetDefaultSharedPreferences(Context context) => context.GetSharedPreferences(context.PackageName + "_preferences", FileCreationMode.Private);
 	}
 }
 
@@ -495,7 +454,6 @@ namespace Android.Net
 	public class NetworkCapabilities : Java.Lang.Object
 	{
 		public bool HasTransport(TransportType transportType) => transportType == TransportType.Wifi;
-		public bool HasCapability(NetCapability capability) => true;
 	}
 
 	public class NetworkInfo : Java.Lang.Object
@@ -546,19 +504,9 @@ namespace Android.Content
 
 namespace Android.Text.Style
 {
-	public class ForegroundColorSpan : Java.Lang.Object
-	{
-		public ForegroundColorSpan(Android.Graphics.Color color) { }
-	}
-
 	public class StyleSpan : Java.Lang.Object
 	{
 		public StyleSpan(Android.Graphics.TypefaceStyle style) { }
-	}
-
-	public class RelativeSizeSpan : Java.Lang.Object
-	{
-		public RelativeSizeSpan(float proportion) { }
 	}
 }
 
@@ -579,16 +527,12 @@ namespace Android.Text
 	public class TextPaint : Android.Graphics.Paint
 	{
 		public TextPaint() { }
-		public TextPaint(Android.Graphics.PaintFlags flags) : base(flags) { }
 		public TextPaint(Android.Graphics.Paint paint) : base(paint) { }
 	}
 }
 
 namespace Android.Text.Util
 {
-	[Flags]
-	public enum MatchOptions { WebUrls = 1, EmailAddresses = 2, PhoneNumbers = 4, All = 15 }
-
 	public static class Linkify
 	{
 		public interface ITransformFilter
@@ -596,7 +540,6 @@ namespace Android.Text.Util
 			string TransformUrl(Java.Util.Regex.Matcher match, string url);
 		}
 
-		public static bool AddLinks(Android.Widget.TextView text, MatchOptions mask) => true;
 		public static void AddLinks(Android.Widget.TextView text, Java.Util.Regex.Pattern pattern, string scheme, Java.Lang.Object matchFilter, ITransformFilter transformFilter) { }
 	}
 }

@@ -24,7 +24,6 @@ namespace AndroidX.RecyclerView.Widget
 			public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
 			public abstract void OnBindViewHolder(ViewHolder holder, int position);
 			public virtual int GetItemViewType(int position) => 0;
-			public virtual long GetItemId(int position) => -1;
 			public void NotifyDataSetChanged() => Changed?.Invoke();
 			public void NotifyItemInserted(int position) => Changed?.Invoke();
 			public void NotifyItemRemoved(int position) => Changed?.Invoke();
@@ -51,10 +50,8 @@ namespace AndroidX.RecyclerView.Widget
 
 		private Adapter _Adapter;
 		private LayoutManager _LayoutManager;
-		private readonly List<ItemDecoration> _Decorations = new List<ItemDecoration>();
 		private readonly List<ViewHolder> _Holders = new List<ViewHolder>();
 
-		public RecyclerView(Context context) : base(context) { }
 		public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public RecyclerView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
 
@@ -104,17 +101,10 @@ namespace AndroidX.RecyclerView.Widget
 
 	public class LinearLayoutManager : RecyclerView.LayoutManager
 	{
-		public const int Horizontal = 0;
 		public const int Vertical = 1;
 		public LinearLayoutManager(Context context) : this(context, Vertical, false) { }
 		public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; }
 		public int Orientation { get; set; }
 		public void ScrollToPositionWithOffset(int position, int offset) { }
-	}
-
-	public class GridLayoutManager : LinearLayoutManager
-	{
-		public GridLayoutManager(Context context, int spanCount) : base(context) { SpanCount = spanCount; }
-		public int SpanCount { get; set; }
 	}
 }

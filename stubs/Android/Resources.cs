@@ -36,8 +36,6 @@ namespace Android.Content.Res
 		}
 		private static Resources _App;
 
-		public static Resources System => App;
-
 		private readonly Assembly _Assembly;
 		private readonly Dictionary<int, (string Type, string Name)> _Names = new Dictionary<int, (string, string)>();
 		private readonly Dictionary<(string Type, string Name), int> _Ids = new Dictionary<(string, string), int>();
@@ -154,8 +152,6 @@ namespace Android.Content.Res
 		public string GetString(int id) => _PlatformStrings.TryGetValue(id, out var text) ? text : Unescape(Resolve(Value(id).Value));
 		public string GetString(int id, params Java.Lang.Object[] formatArgs) => Java.Lang.StringFormat.Format(GetString(id), formatArgs);
 		public string GetText(int id) => GetString(id);
-		public string[] GetStringArray(int id) => Value(id).Elements("item").Select(e => Unescape(Resolve(e.Value))).ToArray();
-		public bool GetBoolean(int id) => bool.Parse(Resolve(Value(id).Value));
 		public Android.Graphics.Color GetColor(int id) => Android.Graphics.Color.ParseColor(Resolve(Value(id).Value));
 		public Android.Graphics.Color GetColor(int id, Theme theme) => GetColor(id);
 		public ColorStateList GetColorStateList(int id, Theme theme) => ColorStateList.ValueOf(GetColor(id));
@@ -228,8 +224,6 @@ namespace Android.Content.PM
 {
 	public enum Permission { Denied = -1, Granted = 0 }
 
-	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4, SensorLandscape = 6, SensorPortrait = 7, Locked = 14, FullSensor = 10, UserLandscape = 11 }
-
 	[Flags]
 	public enum ConfigChanges { Orientation = 0x80, KeyboardHidden = 0x20, Keyboard = 0x10, ScreenSize = 0x400, ScreenLayout = 0x100, UiMode = 0x200, SmallestScreenSize = 0x800, Locale = 0x4, Density = 0x1000 }
 
@@ -251,7 +245,6 @@ namespace Android.Content.PM
 		public string PackageName { get; set; }
 		public string VersionName { get; set; }
 		public long LongVersionCode { get; set; }
-		public int VersionCode => (int)LongVersionCode;
 	}
 
 	/// <summary>Knows only the app itself: its version comes from its manifest.</summary>

@@ -19,19 +19,6 @@ namespace Android.Runtime
 		public static void UpdateIdValues() { }
 	}
 
-	[AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-	public sealed class RegisterAttribute : Attribute
-	{
-		public RegisterAttribute(string name) { Name = name; }
-		public RegisterAttribute(string name, string signature, string connector) { Name = name; }
-		public string Name { get; }
-	}
-
-	[AttributeUsage(AttributeTargets.All)]
-	public sealed class PreserveAttribute : Attribute
-	{
-	}
-
 	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
 	public sealed class GeneratedEnumAttribute : Attribute { }
 
@@ -41,7 +28,6 @@ namespace Android.Runtime
 		internal readonly Dictionary<object, object> Map;
 
 		public JavaDictionary() { Map = new Dictionary<object, object>(); }
-		public JavaDictionary(System.Collections.IDictionary items) : this() { foreach (System.Collections.DictionaryEntry entry in items) Map[entry.Key] = entry.Value; }
 		public JavaDictionary(IntPtr handle, JniHandleOwnership transfer) { Map = Java.Lang.Object.GetObject<JavaDictionary>(handle, transfer)?.Map ?? new Dictionary<object, object>(); }
 
 		public object this[object key] { get => Map.TryGetValue(key, out var value) ? value : null; set => Map[key] = value; }
@@ -64,7 +50,6 @@ namespace Android.Runtime
 	/// <summary>A typed view of a java.util.Map.</summary>
 	public class JavaDictionary<K, V> : JavaDictionary, IDictionary<K, V>
 	{
-		public JavaDictionary() { }
 		public JavaDictionary(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
 		public V this[K key] { get => Map.TryGetValue(key, out var value) ? (V)value : default; set => Map[key] = value; }
@@ -85,11 +70,6 @@ namespace Android.Runtime
 		public bool Remove(KeyValuePair<K, V> item) => Contains(item) && Map.Remove(item.Key);
 		public new IEnumerator<KeyValuePair<K, V>> GetEnumerator() => Map.Select(p => new KeyValuePair<K, V>((K)p.Key, (V)p.Value)).GetEnumerator();
 	}
-
-	public static class Extensions
-	{
-		public static T JavaCast<T>(this IJavaObject instance) where T : class => instance as T;
-	}
 }
 
 namespace Java.Interop
@@ -97,7 +77,6 @@ namespace Java.Interop
 	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class ExportAttribute : Attribute
 	{
-		public ExportAttribute() { }
 		public ExportAttribute(string name) { Name = name; }
 		public string Name { get; set; }
 	}
@@ -155,13 +134,10 @@ namespace Java.Lang
 		public static implicit operator Object(long value) => new Long(value);
 		public static implicit operator Object(double value) => new Double(value);
 		public static implicit operator Object(Object[] value) => value == null ? null : new Android.Runtime.JavaArray<Object>(value);
-		public static explicit operator string(Object value) => value?.ToString();
 	}
 
 	public interface ICharSequence : IEnumerable<char>
 	{
-		int Length();
-		char CharAt(int index);
 	}
 
 	public sealed class String : Object, ICharSequence
@@ -185,7 +161,6 @@ namespace Java.Lang
 		public override string ToString() => _Value ? "true" : "false";
 		public override bool Equals(object obj) => obj is Boolean b && b._Value == _Value;
 		public override int GetHashCode() => _Value.GetHashCode();
-		public static explicit operator bool(Boolean value) => value._Value;
 	}
 
 	public sealed class Integer : Object
@@ -204,7 +179,6 @@ namespace Java.Lang
 		public override string ToString() => _Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		public override bool Equals(object obj) => obj is Integer i && i._Value == _Value;
 		public override int GetHashCode() => _Value;
-		public static explicit operator int(Integer value) => value._Value;
 	}
 
 	public sealed class Long : Object
@@ -216,7 +190,6 @@ namespace Java.Lang
 		public override string ToString() => _Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		public override bool Equals(object obj) => obj is Long l && l._Value == _Value;
 		public override int GetHashCode() => _Value.GetHashCode();
-		public static explicit operator long(Long value) => value._Value;
 	}
 
 	public sealed class Double : Object
@@ -227,7 +200,6 @@ namespace Java.Lang
 		public override string ToString() => _Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		public override bool Equals(object obj) => obj is Double d && d._Value.Equals(_Value);
 		public override int GetHashCode() => _Value.GetHashCode();
-		public static explicit operator double(Double value) => value._Value;
 	}
 
 	public sealed class Void : Object { }
@@ -235,7 +207,6 @@ namespace Java.Lang
 	public static class Math
 	{
 		public static float Min(float a, float b) => System.Math.Min(a, b);
-		public static float Max(float a, float b) => System.Math.Max(a, b);
 	}
 
 	/// <summary>This process's runtime: its memory limit is the GC's.</summary>
@@ -255,50 +226,32 @@ namespace Java.Lang
 
 	public class Throwable : System.Exception
 	{
-		public Throwable() { }
 		public Throwable(string message) : base(message) { }
 		public Throwable(string message, System.Exception inner) : base(message, inner) { }
 		public Throwable(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
 		public void PrintStackTrace() => Console.Error.WriteLine(this);
-		public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e.Message, e);
 	}
 
 	public class Exception : Throwable
 	{
-		public Exception() { }
 		public Exception(string message) : base(message) { }
 		public Exception(string message, System.Exception inner) : base(message, inner) { }
 	}
 
 	public class RuntimeException : Exception
 	{
-		public RuntimeException() { }
 		public RuntimeException(string message) : base(message) { }
 		public RuntimeException(string message, System.Exception inner) : base(message, inner) { }
 	}
 
 	public class IllegalStateException : RuntimeException
 	{
-		public IllegalStateException() { }
 		public IllegalStateException(string message) : base(message) { }
 	}
 
 	public class IllegalArgumentException : RuntimeException
 	{
-		public IllegalArgumentException() { }
 		public IllegalArgumentException(string message) : base(message) { }
-	}
-
-	public interface IRunnable
-	{
-		void Run();
-	}
-
-	public class Runnable : Object, IRunnable
-	{
-		private readonly Action _Action;
-		public Runnable(Action action) { _Action = action; }
-		public void Run() => _Action?.Invoke();
 	}
 
 	public class Thread : Object
@@ -310,23 +263,10 @@ namespace Java.Lang
 
 		private readonly System.Threading.Thread _Thread;
 		[ThreadStatic] private static Thread _Current;
-		public Thread(Action action) { _Thread = new System.Threading.Thread(() => { _Current = this; action(); }) { IsBackground = true }; }
-		public Thread(IRunnable runnable) : this(runnable.Run) { }
 		private Thread(System.Threading.Thread thread) { _Thread = thread; }
-		public void Start() => _Thread.Start();
-		public void Interrupt() => _Thread.Interrupt();
-		public void Join() => _Thread.Join();
-		public bool IsAlive => _Thread.IsAlive;
-		public string Name { get => _Thread.Name; set => _Thread.Name = value; }
 		public static Thread CurrentThread() => _Current ??= new Thread(System.Threading.Thread.CurrentThread);
 		public IUncaughtExceptionHandler UncaughtExceptionHandler { get; set; }
-		public static void Sleep(long millis) => System.Threading.Thread.Sleep((int)millis);
 		public static IUncaughtExceptionHandler DefaultUncaughtExceptionHandler { get; set; }
-	}
-
-	public static class JavaSystem
-	{
-		public static long CurrentTimeMillis() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 	}
 }
 
@@ -334,13 +274,11 @@ namespace Java.IO
 {
 	public class IOException : Java.Lang.Exception
 	{
-		public IOException() { }
 		public IOException(string message) : base(message) { }
 	}
 
 	public class FileNotFoundException : IOException
 	{
-		public FileNotFoundException() { }
 		public FileNotFoundException(string message) : base(message) { }
 	}
 
@@ -348,21 +286,9 @@ namespace Java.IO
 	{
 		public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
 		public File(File parent, string child) : this(System.IO.Path.Combine(parent.AbsolutePath, child)) { }
-		public File(string parent, string child) : this(System.IO.Path.Combine(parent, child)) { }
 		public string AbsolutePath { get; }
 		public string Path => AbsolutePath;
-		public string Name => System.IO.Path.GetFileName(AbsolutePath);
-		public string Parent => System.IO.Path.GetDirectoryName(AbsolutePath);
 		public bool Exists() => System.IO.File.Exists(AbsolutePath) || System.IO.Directory.Exists(AbsolutePath);
-		public bool IsDirectory => System.IO.Directory.Exists(AbsolutePath);
-		public bool IsFile => System.IO.File.Exists(AbsolutePath);
-		public long Length() => IsFile ? new System.IO.FileInfo(AbsolutePath).Length : 0;
-		public bool Delete()
-		{
-			if (IsFile) { System.IO.File.Delete(AbsolutePath); return true; }
-			if (IsDirectory) { System.IO.Directory.Delete(AbsolutePath); return true; }
-			return false;
-		}
 		public override string ToString() => AbsolutePath;
 	}
 }

@@ -26,7 +26,6 @@ namespace Android.Text
 
 	public interface IEditable : Java.Lang.ICharSequence
 	{
-		void Clear();
 	}
 
 	public interface ISpanned : Java.Lang.ICharSequence { }
@@ -102,21 +101,9 @@ namespace Android.Text.Method
 {
 	public interface IMovementMethod { }
 
-	public interface ITransformationMethod { }
-
 	public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
 	{
 		public static IMovementMethod Instance { get; } = new LinkMovementMethod();
-	}
-
-	public class PasswordTransformationMethod : Java.Lang.Object, ITransformationMethod
-	{
-		public static PasswordTransformationMethod Instance { get; } = new PasswordTransformationMethod();
-	}
-
-	public class HideReturnsTransformationMethod : Java.Lang.Object, ITransformationMethod
-	{
-		public static HideReturnsTransformationMethod Instance { get; } = new HideReturnsTransformationMethod();
 	}
 }
 

@@ -22,7 +22,6 @@ namespace Android.Util
 		public static int Verbose(string tag, string format, params object[] args) => WriteLine(LogPriority.Verbose, tag, Format(format, args));
 		public static int Debug(string tag, string format, params object[] args) => WriteLine(LogPriority.Debug, tag, Format(format, args));
 		public static int Info(string tag, string format, params object[] args) => WriteLine(LogPriority.Info, tag, Format(format, args));
-		public static int Warn(string tag, string format, params object[] args) => WriteLine(LogPriority.Warn, tag, Format(format, args));
 		public static int Error(string tag, string format, params object[] args) => WriteLine(LogPriority.Error, tag, Format(format, args));
 	}
 

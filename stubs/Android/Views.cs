@@ -29,9 +29,6 @@ namespace Android.Views
 	[Flags]
 	public enum SoftInput { StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, StateAlwaysVisible = 5, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48 }
 
-	[Flags]
-	public enum WindowManagerFlags { KeepScreenOn = 128, Fullscreen = 1024, NotTouchable = 16, LayoutNoLimits = 512, TranslucentStatus = 67108864, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
-
 	public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4, PointerDown = 5, PointerUp = 6, Mask = 255 }
 
 	public enum Keycode { Back = 4, VolumeUp = 24, VolumeDown = 25, Enter = 66, Headsethook = 79, MediaPlayPause = 85, MediaNext = 87, MediaPrevious = 88, MediaPlay = 126, MediaPause = 127 }
@@ -41,16 +38,13 @@ namespace Android.Views
 	public class ContextThemeWrapper : ContextWrapper
 	{
 		public ContextThemeWrapper(Context baseContext, int themeResId) : base(baseContext) { }
-		protected ContextThemeWrapper() { }
 		public void SetTheme(int resid) { }
 	}
 
 	public class KeyEvent : Java.Lang.Object
 	{
-		public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
 		public KeyEventActions Action { get; }
 		public Keycode KeyCode { get; }
-		public int RepeatCount => 0;
 	}
 
 	public class MotionEvent : Java.Lang.Object
@@ -70,7 +64,6 @@ namespace Android.Views
 		public float GetY(int pointerIndex) => _Y;
 		public float GetHistoricalX(int pointerIndex, int pos) => _X;
 		public float GetHistoricalY(int pointerIndex, int pos) => _Y;
-		public void Recycle() { }
 	}
 
 	public static class MeasureSpec
@@ -102,12 +95,6 @@ namespace Android.Views
 
 		public class ScrollChangeEventArgs : EventArgs
 		{
-			public ScrollChangeEventArgs(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY) { V = v; ScrollX = scrollX; ScrollY = scrollY; OldScrollX = oldScrollX; OldScrollY = oldScrollY; }
-			public View V { get; }
-			public int ScrollX { get; }
-			public int ScrollY { get; }
-			public int OldScrollX { get; }
-			public int OldScrollY { get; }
 		}
 
 		private ViewStates _Visibility;
@@ -129,16 +116,10 @@ namespace Android.Views
 		public virtual bool Enabled { get; set; } = true;
 		public bool Clickable { get; set; }
 		public bool Focusable { get; set; }
-		public bool Activated { get; set; }
 		public bool Pressed { get; set; }
 		public bool KeepScreenOn { get; set; }
 		public float Alpha { get; set; } = 1f;
-		public float Elevation { get; set; }
-		public float Rotation { get; set; }
-		public float TranslationX { get; set; }
-		public float TranslationY { get; set; }
 		public StatusBarVisibility SystemUiVisibility { get; set; }
-		public StatusBarVisibility SystemUiFlags { get; set; }
 		public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
 		public Android.Graphics.Drawables.Drawable Background { get; set; }
 		public Android.OS.IBinder WindowToken => null;
@@ -156,8 +137,6 @@ namespace Android.Views
 		public int PaddingTop { get; private set; }
 		public int PaddingRight { get; private set; }
 		public int PaddingBottom { get; private set; }
-		public float GetX() => _Left + TranslationX;
-		public float GetY() => _Top + TranslationY;
 		public void SetZ(float z) { }
 		public void GetLocationOnScreen(int[] location)
 		{
@@ -221,8 +200,6 @@ namespace Android.Views
 
 		public virtual View FindViewById(int id) => id == Id ? this : null;
 		public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
-		public T FindViewWithTag<T>(Java.Lang.Object tag) where T : View => (T)FindViewWithTag(tag);
-		public virtual View FindViewWithTag(Java.Lang.Object tag) => Equals(Tag, tag) ? this : null;
 
 		/// <summary>Places the view; a new size reaches OnSizeChanged, then OnLayout runs.</summary>
 		public void Layout(int l, int t, int r, int b)
@@ -234,7 +211,6 @@ namespace Android.Views
 			OnLayout(changed, l, t, r, b);
 		}
 
-		public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
 		protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) => SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
 		protected void SetMeasuredDimension(int measuredWidth, int measuredHeight) { MeasuredWidth = measuredWidth; MeasuredHeight = measuredHeight; }
 		protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
@@ -250,15 +226,10 @@ namespace Android.Views
 		public void Invalidate() { }
 		public void PostInvalidate() { }
 		public bool Post(Action action) { Android.OS.Looper.MainLooper.Post(action, 0); return true; }
-		public bool Post(Java.Lang.IRunnable action) => Post(action.Run);
-		public bool PostDelayed(Action action, long delayMillis) { Android.OS.Looper.MainLooper.Post(action, delayMillis); return true; }
-		public bool PostDelayed(Java.Lang.IRunnable action, long delayMillis) => PostDelayed(action.Run, delayMillis);
-		public bool RemoveCallbacks(Java.Lang.IRunnable action) => true;
 
 		public void SetPadding(int left, int top, int right, int bottom) { PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom; }
 		public virtual void SetBackgroundColor(Color color) => Background = new Android.Graphics.Drawables.ColorDrawable(color);
 		public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Resources.GetDrawable(resid, null);
-		public void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable background) => Background = background;
 		public void SetLayerType(LayerType layerType, Paint paint) { }
 		public void StartAnimation(Android.Views.Animations.Animation animation) { animation?.Run(this); }
 
@@ -327,9 +298,6 @@ namespace Android.Views
 		public int IndexOfChild(View child) => _Children.IndexOf(child);
 
 		public virtual void AddView(View child) => AddView(child, -1);
-		public void AddView(View child, LayoutParams @params) { child.LayoutParameters = @params; AddView(child, -1); }
-		public void AddView(View child, int width, int height) => AddView(child, new LayoutParams(width, height));
-		public void AddView(View child, int index, LayoutParams @params) { child.LayoutParameters = @params; AddView(child, index); }
 		public virtual void AddView(View child, int index)
 		{
 			if (child.Parent != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent.");
@@ -363,17 +331,6 @@ namespace Android.Views
 			foreach (var child in _Children)
 			{
 				var found = child.FindViewById(id);
-				if (found != null) return found;
-			}
-			return null;
-		}
-
-		public override View FindViewWithTag(Java.Lang.Object tag)
-		{
-			if (Equals(Tag, tag)) return this;
-			foreach (var child in _Children)
-			{
-				var found = child.FindViewWithTag(tag);
 				if (found != null) return found;
 			}
 			return null;
@@ -509,18 +466,12 @@ namespace Android.Views
 		public View DecorView => _Content;
 		public WindowManagerLayoutParams Attributes { get; set; }
 		public void SetSoftInputMode(SoftInput mode) { }
-		public void AddFlags(WindowManagerFlags flags) { }
-		public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { }
 		public void SetLayout(int width, int height) { }
-		public void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable drawable) { }
-		public void SetGravity(GravityFlags gravity) { }
-		public View FindViewById(int id) => _Content.FindViewById(id);
 	}
 
 	public class WindowManagerLayoutParams : ViewGroup.LayoutParams
 	{
 		public WindowManagerLayoutParams() : base(MatchParent, MatchParent) { }
-		public GravityFlags Gravity { get; set; }
 	}
 
 	public interface IWindowManager
@@ -535,7 +486,6 @@ namespace Android.Views
 
 	public class Display : Java.Lang.Object
 	{
-		public void GetSize(Point outSize) { outSize.X = Android.Content.Res.Resources.App.DisplayMetrics.WidthPixels; outSize.Y = Android.Content.Res.Resources.App.DisplayMetrics.HeightPixels; }
 		public SurfaceOrientation Rotation => SurfaceOrientation.Rotation0;
 		public void GetRealMetrics(Android.Util.DisplayMetrics outMetrics)
 		{
@@ -551,26 +501,16 @@ namespace Android.Views
 	public interface IMenuItem
 	{
 		int ItemId { get; }
-		string TitleFormatted { get; }
 		bool IsVisible { get; }
-		bool IsChecked { get; }
-		bool IsEnabled { get; }
 		IMenuItem SetVisible(bool visible);
-		IMenuItem SetEnabled(bool enabled);
-		IMenuItem SetChecked(bool @checked);
-		IMenuItem SetTitle(string title);
-		IMenuItem SetIcon(int iconRes);
 		IMenuItem SetIcon(Android.Graphics.Drawables.Drawable icon);
 		int GroupId { get; }
 	}
 
 	public interface IMenu
 	{
-		int Size();
-		IMenuItem GetItem(int index);
 		IMenuItem FindItem(int id);
 		IMenuItem Add(int groupId, int itemId, int order, string title);
-		void Clear();
 		void SetGroupVisible(int group, bool visible);
 	}
 
@@ -578,8 +518,6 @@ namespace Android.Views
 	public class Menu : Java.Lang.Object, IMenu
 	{
 		private readonly List<IMenuItem> _Items = new List<IMenuItem>();
-		public int Size() => _Items.Count;
-		public IMenuItem GetItem(int index) => _Items[index];
 		public IMenuItem FindItem(int id) => _Items.FirstOrDefault(i => i.ItemId == id);
 		public IMenuItem Add(int groupId, int itemId, int order, string title)
 		{
@@ -587,7 +525,6 @@ namespace Android.Views
 			_Items.Add(item);
 			return item;
 		}
-		public void Clear() => _Items.Clear();
 		public void SetGroupVisible(int group, bool visible) { foreach (var item in _Items.Where(i => i.GroupId == group)) item.SetVisible(visible); }
 
 		private sealed class MenuItem : Java.Lang.Object, IMenuItem
@@ -597,13 +534,7 @@ namespace Android.Views
 			public int ItemId { get; }
 			public string TitleFormatted { get; private set; }
 			public bool IsVisible { get; private set; } = true;
-			public bool IsChecked { get; private set; }
-			public bool IsEnabled { get; private set; } = true;
 			public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
-			public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
-			public IMenuItem SetChecked(bool @checked) { IsChecked = @checked; return this; }
-			public IMenuItem SetTitle(string title) { TitleFormatted = title; return this; }
-			public IMenuItem SetIcon(int iconRes) => this;
 			public IMenuItem SetIcon(Android.Graphics.Drawables.Drawable icon) => this;
 		}
 	}
@@ -648,8 +579,6 @@ namespace Android.Views.Animations
 			public Animation Animation { get; }
 		}
 
-		public long Duration { get; set; }
-		public int RepeatCount { get; set; }
 		public event EventHandler<AnimationStartEventArgs> AnimationStart;
 		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
 		public void Cancel() { }

@@ -23,7 +23,6 @@ namespace Android.Gms.Wearable
 	public interface IMessageEvent
 	{
 		string Path { get; }
-		byte[] GetData();
 	}
 
 	public interface IDataItem
@@ -40,7 +39,6 @@ namespace Android.Gms.Wearable
 	public static class DataEvent
 	{
 		public const int TypeChanged = 1;
-		public const int TypeDeleted = 2;
 	}
 
 	public interface IDataApiDataListener { }

@@ -14,12 +14,10 @@ namespace Android.Webkit
 	public interface IWebResourceRequest
 	{
 		Android.Net.Uri Url { get; }
-		bool IsForMainFrame { get; }
 	}
 
 	public class WebResourceError : Java.Lang.Object
 	{
-		public int ErrorCode { get; set; }
 		public Java.Lang.ICharSequence DescriptionFormatted { get; set; }
 		public string Description => DescriptionFormatted?.ToString();
 	}
@@ -61,7 +59,6 @@ namespace Android.Webkit
 		private WebChromeClient _ChromeClient = new WebChromeClient();
 		private readonly System.Collections.Generic.List<string> _History = new System.Collections.Generic.List<string>();
 
-		public WebView(Context context) : base(context) { }
 		public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public WebSettings Settings { get; } = new WebSettings();
@@ -86,7 +83,6 @@ namespace Android.Webkit
 			Show(baseUrl ?? "about:blank", true);
 		}
 		public void EvaluateJavascript(string script, IValueCallback resultCallback) => Post(() => resultCallback?.OnReceiveValue(new Java.Lang.String("null")));
-		public void Destroy() { }
 
 		private void Show(string url, bool addToHistory)
 		{
@@ -109,11 +105,5 @@ namespace Android.Webkit
 			public Android.Net.Uri Url { get; }
 			public bool IsForMainFrame => true;
 		}
-	}
-
-	public class CookieManager : Java.Lang.Object
-	{
-		public static CookieManager Instance { get; } = new CookieManager();
-		public void Flush() { }
 	}
 }

@@ -22,21 +22,12 @@ namespace Android.Widget
 		private Toast(string text) { _Text = text; }
 		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
 		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.GetString(resId));
-		public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => new Toast(text?.ToString());
-		public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
 		public void Show() => Log.Info("Toast", _Text);
 		public void Cancel() { }
 	}
 
 	public class FrameLayout : ViewGroup
 	{
-		public new class LayoutParams : MarginLayoutParams
-		{
-			public LayoutParams(int width, int height) : base(width, height) { }
-			public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
-			public GravityFlags Gravity { get; set; }
-		}
-
 		public FrameLayout(Context context) : base(context) { }
 		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
@@ -48,65 +39,31 @@ namespace Android.Widget
 		public new class LayoutParams : MarginLayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height) { }
-			public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-			public float Weight { get; set; }
-			public GravityFlags Gravity { get; set; }
 		}
 
-		public LinearLayout(Context context) : base(context) { }
 		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { Orientation = attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "orientation") == "vertical" ? Orientation.Vertical : Orientation.Horizontal; }
 		public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
 		protected LinearLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 		public Orientation Orientation { get; set; }
-		public void SetGravity(GravityFlags gravity) { }
 	}
 
 	public class RelativeLayout : ViewGroup
 	{
-		public new class LayoutParams : MarginLayoutParams
-		{
-			private readonly Dictionary<LayoutRules, int> _Rules = new Dictionary<LayoutRules, int>();
-			public LayoutParams(int width, int height) : base(width, height) { }
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-			public void AddRule(LayoutRules verb) => _Rules[verb] = -1;
-			public void AddRule(LayoutRules verb, int subject) => _Rules[verb] = subject;
-		}
-
-		public RelativeLayout(Context context) : base(context) { }
 		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected RelativeLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-		public void SetGravity(GravityFlags gravity) { }
 	}
-
-	public enum LayoutRules { LeftOf = 0, RightOf = 1, Above = 2, Below = 3, AlignParentLeft = 9, AlignParentTop = 10, AlignParentRight = 11, AlignParentBottom = 12, CenterInParent = 13, CenterHorizontal = 14, CenterVertical = 15, AlignParentStart = 20, AlignParentEnd = 21 }
 
 	public class ScrollView : FrameLayout
 	{
-		public ScrollView(Context context) : base(context) { }
 		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-		public int ScrollX { get; private set; }
-		public int ScrollY { get; private set; }
-		public event EventHandler<View.ScrollChangeEventArgs> ScrollChange;
-		public void ScrollTo(int x, int y)
-		{
-			int oldX = ScrollX, oldY = ScrollY;
-			ScrollX = x; ScrollY = y;
-			if (oldX != x || oldY != y) ScrollChange?.Invoke(this, new View.ScrollChangeEventArgs(this, x, y, oldX, oldY));
-		}
-		public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
-		public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Up ? 0 : Height); return true; }
 	}
 
 	public class HorizontalScrollView : ScrollView
 	{
-		public HorizontalScrollView(Context context) : base(context) { }
 		public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
-
-	public enum FocusSearchDirection { Up = 33, Down = 130, Left = 17, Right = 66 }
 
 	public class TextView : View
 	{
@@ -141,16 +98,13 @@ namespace Android.Widget
 			}
 		}
 
-		public int Length() => Text.Length;
 		public void SetText(string text, BufferType type) => Text = text;
 		public void SetText(int resid) => Text = Context.GetString(resid);
 		public void SetText(Java.Lang.ICharSequence text, BufferType type) => Text = text?.ToString();
-		public void Append(string text) => Text += text;
 		public string Hint { get; set; }
 		private Java.Lang.ICharSequence _Error;
 		public string Error { get => _Error?.ToString(); set => SetError(value == null ? null : new Java.Lang.String(value), null); }
 		public virtual void SetError(Java.Lang.ICharSequence error, Android.Graphics.Drawables.Drawable icon) => _Error = error;
-		public void SetError(string error, Android.Graphics.Drawables.Drawable icon) => SetError(error == null ? null : new Java.Lang.String(error), icon);
 		public float TextSize { get; set; } = 14f;
 		public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
 		public Color CurrentTextColor { get; private set; } = Color.Black;
@@ -158,15 +112,12 @@ namespace Android.Widget
 		public void SetTextColor(Android.Content.Res.ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
 		public Typeface Typeface { get; set; } = Typeface.Default;
 		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
-		public GravityFlags Gravity { get; set; }
 		public InputTypes InputType { get; set; }
 		public PaintFlags PaintFlags { get; set; }
-		public Paint Paint { get; } = new Paint();
 		public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
 		public Android.Content.Res.ColorStateList BackgroundTintList { get; set; }
 		public virtual void SetCompoundDrawables(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom) { }
 		public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
-		public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom) { }
 
 		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
 		public event EventHandler<TextChangedEventArgs> TextChanged;
@@ -182,17 +133,13 @@ namespace Android.Widget
 		public int SelectionStart { get; private set; }
 		public int SelectionEnd { get; private set; }
 		public void SetSelection(int index) { SelectionStart = SelectionEnd = Math.Min(index, Text.Length); }
-		public void SetSelection(int start, int stop) { SelectionStart = start; SelectionEnd = stop; }
-		public void SelectAll() { SelectionStart = 0; SelectionEnd = Text.Length; }
 		public Android.Text.IInputFilter[] Filters { get; private set; } = new Android.Text.IInputFilter[0];
 		public void SetFilters(Android.Text.IInputFilter[] filters) => Filters = filters;
 	}
 
 	public class AutoCompleteTextView : EditText
 	{
-		public AutoCompleteTextView(Context context) : base(context) { }
 		public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-		public IListAdapter Adapter { get; set; }
 	}
 
 	public class Button : TextView
@@ -241,22 +188,9 @@ namespace Android.Widget
 
 	public class CheckBox : CompoundButton
 	{
-		public CheckBox(Context context) : base(context) { }
 		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected CheckBox(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-	}
-
-	public class Switch : CompoundButton
-	{
-		public Switch(Context context) : base(context) { }
-		public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-	}
-
-	public class ToggleButton : CompoundButton
-	{
-		public ToggleButton(Context context) : base(context) { }
-		public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	/// <summary>A radio button is checked by a click, never unchecked by one; its group unchecks the others.</summary>
@@ -278,7 +212,6 @@ namespace Android.Widget
 			public int CheckedId { get; }
 		}
 
-		public RadioGroup(Context context) : base(context) { }
 		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		public int CheckedRadioButtonId { get; private set; } = -1;
@@ -330,15 +263,12 @@ namespace Android.Widget
 		public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
 		public void SetImageResource(int resId) => Drawable = resId == 0 ? null : Resources.GetDrawable(resId, null);
 		public void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new Android.Graphics.Drawables.BitmapDrawable(Resources, bm);
-		public void SetColorFilter(Color color) { }
 		public void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
-		public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
 		public ColorFilter ColorFilter { get; private set; }
 	}
 
 	public class ImageButton : ImageView
 	{
-		public ImageButton(Context context) : base(context) { }
 		public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected ImageButton(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -350,7 +280,6 @@ namespace Android.Widget
 		private int _Min;
 		private int _Max = 100;
 
-		public ProgressBar(Context context) : base(context) { }
 		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			if (int.TryParse(attrs?.GetAttributeValue(LayoutInflater.AndroidNamespace, "max"), out int max)) _Max = max;
@@ -362,9 +291,6 @@ namespace Android.Widget
 
 		/// <summary>The progress, kept within Min and Max.</summary>
 		public virtual int Progress { get => _Progress; set => SetProgress(value, false); }
-		public int Min { get => _Min; set { _Min = value; if (_Max < value) _Max = value; if (_Progress < value) Progress = value; } }
-		public int Max { get => _Max; set { _Max = Math.Max(value, _Min); if (_Progress > _Max) Progress = _Max; } }
-		public bool Indeterminate { get; set; }
 		public void SetProgress(int progress, bool animate) => SetProgressInternal(progress, false);
 
 		private protected virtual void SetProgressInternal(int progress, bool fromUser)
@@ -380,7 +306,6 @@ namespace Android.Widget
 
 	public class AbsSeekBar : ProgressBar
 	{
-		public AbsSeekBar(Context context) : base(context) { }
 		public AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		protected AbsSeekBar(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 	}
@@ -397,24 +322,14 @@ namespace Android.Widget
 
 		public class StopTrackingTouchEventArgs : EventArgs
 		{
-			public StopTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
-			public SeekBar SeekBar { get; }
 		}
 
-		public SeekBar(Context context) : base(context) { }
 		public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public SeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
 		protected SeekBar(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
 		public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
-
-		/// <summary>The user drags the thumb to a progress: the progress changes from the user, then tracking stops.</summary>
-		public void Drag(int progress)
-		{
-			SetProgressInternal(progress, true);
-			StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
-		}
 
 		private protected override void ProgressRefresh(int progress, bool fromUser)
 		{
@@ -435,7 +350,6 @@ namespace Android.Widget
 		private int _MinValue;
 		private int _MaxValue;
 
-		public NumberPicker(Context context) : base(context) { }
 		public NumberPicker(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public NumberPicker(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
 
@@ -448,7 +362,6 @@ namespace Android.Widget
 		public int MinValue { get => _MinValue; set { _MinValue = value; if (_MaxValue < value) _MaxValue = value; if (_Value < value) _Value = value; } }
 		public int MaxValue { get => _MaxValue; set { _MaxValue = value; if (_MinValue > value) _MinValue = value; if (_Value > value) _Value = value; } }
 		public bool WrapSelectorWheel { get; set; } = true;
-		public DescendantFocusability DescendantFocusability { get; set; }
 		/// <summary>The texts shown for the values; the platform rejects fewer texts than values in the range.</summary>
 		public string[] DisplayedValues
 		{
@@ -472,14 +385,9 @@ namespace Android.Widget
 		}
 	}
 
-	public enum DescendantFocusability { BeforeDescendants = 131072, AfterDescendants = 262144, BlockDescendants = 393216 }
-
 	public interface IAdapter
 	{
 		int Count { get; }
-		Java.Lang.Object GetItem(int position);
-		long GetItemId(int position);
-		View GetView(int position, View convertView, ViewGroup parent);
 	}
 
 	public interface IListAdapter : IAdapter { }
@@ -516,21 +424,12 @@ namespace Android.Widget
 		public override T this[int position] => _Items[position];
 		public override long GetItemId(int position) => position;
 		public void Add(T item) { _Items.Add(item); NotifyDataSetChanged(); }
-		public void Clear() { _Items.Clear(); NotifyDataSetChanged(); }
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
 			var view = convertView as TextView ?? new TextView(_Context);
 			view.Text = Convert.ToString(_Items[position]);
 			return view;
 		}
-	}
-
-	public class ArrayAdapter : ArrayAdapter<Java.Lang.Object>
-	{
-		public ArrayAdapter(Context context, int textViewResourceId) : base(context, textViewResourceId) { }
-		public ArrayAdapter(Context context, int textViewResourceId, IList<Java.Lang.Object> objects) : base(context, textViewResourceId, objects) { }
-		public static ArrayAdapter<Java.Lang.ICharSequence> CreateFromResource(Context context, int textArrayResId, int textViewResId) =>
-			new ArrayAdapter<Java.Lang.ICharSequence>(context, textViewResId, context.Resources.GetStringArray(textArrayResId).Select(s => (Java.Lang.ICharSequence)new Java.Lang.String(s)).ToList());
 	}
 
 	public abstract class AdapterView : ViewGroup
@@ -555,7 +454,6 @@ namespace Android.Widget
 		public event EventHandler<ItemClickEventArgs> ItemClick;
 		public int SelectedItemPosition { get; private set; } = -1;
 		internal abstract IAdapter RawAdapter { get; }
-		public int Count => RawAdapter?.Count ?? 0;
 
 		/// <summary>Selects an item; a new selection reaches the ItemSelected event.</summary>
 		public void SetSelection(int position)
@@ -564,8 +462,6 @@ namespace Android.Widget
 			SelectedItemPosition = position;
 			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, position, position));
 		}
-
-		public void SetSelection(int position, bool animate) => SetSelection(position);
 
 		internal void AdapterChanged()
 		{
@@ -584,7 +480,6 @@ namespace Android.Widget
 	public class AbsSpinner : AdapterView
 	{
 		private ISpinnerAdapter _Adapter;
-		public AbsSpinner(Context context) : base(context) { }
 		public AbsSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public ISpinnerAdapter Adapter { get => _Adapter; set { _Adapter = value; AdapterChanged(); } }
 		internal override IAdapter RawAdapter => _Adapter;
@@ -592,7 +487,6 @@ namespace Android.Widget
 
 	public class Spinner : AbsSpinner
 	{
-		public Spinner(Context context) : base(context) { }
 		public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public Spinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
 		public long SelectedItemId => SelectedItemPosition;
@@ -605,14 +499,10 @@ namespace Android.Widget
 		public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public IListAdapter Adapter { get => _Adapter; set { _Adapter = value; AdapterChanged(); } }
 		internal override IAdapter RawAdapter => _Adapter;
-		public ChoiceMode ChoiceMode { get; set; }
 	}
-
-	public enum ChoiceMode { None = 0, Single = 1, Multiple = 2 }
 
 	public class ViewFlipper : FrameLayout
 	{
-		public ViewFlipper(Context context) : base(context) { }
 		public ViewFlipper(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public int DisplayedChild { get; set; }
 		public View CurrentView => GetChildAt(DisplayedChild);
@@ -623,8 +513,6 @@ namespace Android.Widget
 	{
 		public class MenuItemClickEventArgs : EventArgs
 		{
-			public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
-			public bool Handled { get; set; }
 			public IMenuItem Item { get; }
 		}
 
@@ -632,11 +520,7 @@ namespace Android.Widget
 		public PopupMenu(Context context, View anchor) { _Context = context; }
 		public IMenu Menu { get; } = new Android.Views.Menu();
 		public MenuInflater MenuInflater => new MenuInflater(_Context);
-		public void Inflate(int menuRes) => MenuInflater.Inflate(menuRes, Menu);
 		public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
 		public void Show() { }
-		public void Dismiss() { }
-		/// <summary>The user picks an item of the shown menu.</summary>
-		public void Pick(int itemId) => MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(true, Menu.FindItem(itemId)));
 	}
 }

@@ -350,7 +350,6 @@ namespace Firebase.Firestore
 		private Query Where(FieldPath field, string op, object value) => With(q => q.Filters.Add(new Filter { Field = field, Operator = op, Value = value }));
 
 		public Query WhereEqualTo(FieldPath field, Java.Lang.Object value) => Where(field, "==", value);
-		public Query WhereEqualTo(string field, Java.Lang.Object value) => Where(FieldPath.FromDotted(field), "==", value);
 		public Query WhereIn(FieldPath field, IList<Java.Lang.Object> values) => Where(field, "in", values);
 		public Query WhereArrayContains(string field, Java.Lang.Object value) => Where(FieldPath.FromDotted(field), "array-contains", value);
 		public Query WhereLessThan(string field, Java.Lang.Object value) => Where(FieldPath.FromDotted(field), "<", value);
@@ -359,7 +358,6 @@ namespace Firebase.Firestore
 		public Query WhereGreaterThanOrEqualTo(FieldPath field, Java.Lang.Object value) => Where(field, ">=", value);
 
 		public Query OrderBy(FieldPath field, Direction direction) => With(q => q.Orders.Add((field, direction)));
-		public Query OrderBy(string field, Direction direction) => OrderBy(FieldPath.FromDotted(field), direction);
 
 		public Query Limit(long limit) => With(q => q.LimitCount = limit);
 
@@ -452,8 +450,6 @@ namespace Firebase.Firestore
 
 		public string Path => CollectionPath;
 
-		public string Id => CollectionPath.Substring(CollectionPath.LastIndexOf('/') + 1);
-
 		public DocumentReference Document(string documentPath) => new DocumentReference(Firestore, FirebaseFirestore.Child(CollectionPath, documentPath));
 	}
 
@@ -534,8 +530,6 @@ namespace Firebase.Firestore
 		internal QuerySnapshot(List<DocumentSnapshot> documents) { Documents = documents; }
 
 		public IList<DocumentSnapshot> Documents { get; }
-
-		public bool IsEmpty => Documents.Count == 0;
 	}
 
 	public class WriteBatch : Java.Lang.Object

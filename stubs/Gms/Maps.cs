@@ -32,7 +32,6 @@ namespace Android.Gms.Maps
 		private float _DownX, _DownY, _LastX, _LastY;
 		private bool _Dragged;
 
-		public MapView(Context context) : base(context) { }
 		public MapView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
 		private GoogleMap Map => _Map ??= new GoogleMap(this);
@@ -100,7 +99,6 @@ namespace Android.Gms.Maps
 		public bool ZoomControlsEnabled { get; set; }
 		public bool CompassEnabled { get; set; } = true;
 		public bool MapToolbarEnabled { get; set; } = true;
-		public bool MyLocationButtonEnabled { get; set; } = true;
 		public bool ScrollGesturesEnabled { get; set; } = true;
 		public bool ZoomGesturesEnabled { get; set; } = true;
 		public bool TiltGesturesEnabled { get; set; } = true;
@@ -124,10 +122,6 @@ namespace Android.Gms.Maps
 		public static CameraUpdate NewCameraPosition(CameraPosition cameraPosition) => new CameraUpdate(map => cameraPosition);
 
 		public static CameraUpdate NewLatLng(LatLng latLng) => new CameraUpdate(map => new CameraPosition(latLng, map.CameraPosition.Zoom, map.CameraPosition.Tilt, map.CameraPosition.Bearing));
-
-		public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate(map => new CameraPosition(latLng, zoom, map.CameraPosition.Tilt, map.CameraPosition.Bearing));
-
-		public static CameraUpdate ZoomTo(float zoom) => new CameraUpdate(map => new CameraPosition(map.CameraPosition.Target, zoom, map.CameraPosition.Tilt, map.CameraPosition.Bearing));
 
 		/// <summary>The highest zoom at which the bounds fit in the map less the padding on each side, centred on them.</summary>
 		public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate(map =>
@@ -163,11 +157,8 @@ namespace Android.Gms.Maps
 	/// <summary>The map: keeps what the app adds and its camera, and tells its listeners of taps and camera moves.</summary>
 	public sealed class GoogleMap : Java.Lang.Object
 	{
-		public const int MapTypeNone = 0;
 		public const int MapTypeNormal = 1;
 		public const int MapTypeSatellite = 2;
-		public const int MapTypeTerrain = 3;
-		public const int MapTypeHybrid = 4;
 
 		public interface IOnMapLoadedCallback
 		{
@@ -222,7 +213,6 @@ namespace Android.Gms.Maps
 		public IReadOnlyList<Marker> Markers => _Markers;
 		public IReadOnlyList<Polyline> Polylines => _Polylines;
 		public IReadOnlyList<Polygon> Polygons => _Polygons;
-		public IReadOnlyList<Circle> Circles => _Circles;
 
 		public event EventHandler<MarkerClickEventArgs> MarkerClick;
 		public event EventHandler<MapClickEventArgs> MapClick;
@@ -408,10 +398,6 @@ namespace Android.Gms.Maps.Model
 		public LatLng Northeast { get; }
 		public LatLng Center => new LatLng((Southwest.Latitude + Northeast.Latitude) / 2, (Southwest.Longitude + Northeast.Longitude) / 2);
 
-		public bool Contains(LatLng point) =>
-			Southwest.Latitude <= point.Latitude && point.Latitude <= Northeast.Latitude &&
-			Southwest.Longitude <= point.Longitude && point.Longitude <= Northeast.Longitude;
-
 		public sealed class Builder : Java.Lang.Object
 		{
 			private double _South = double.PositiveInfinity, _West = double.PositiveInfinity;
@@ -455,13 +441,11 @@ namespace Android.Gms.Maps.Model
 		public sealed class Builder : Java.Lang.Object
 		{
 			private LatLng _Target = new LatLng(0, 0);
-			private float _Zoom, _Tilt, _Bearing;
+			private float _Zoom;
 
 			public Builder Target(LatLng target) { _Target = target; return this; }
 			public Builder Zoom(float zoom) { _Zoom = zoom; return this; }
-			public Builder Tilt(float tilt) { _Tilt = tilt; return this; }
-			public Builder Bearing(float bearing) { _Bearing = bearing; return this; }
-			public CameraPosition Build() => new CameraPosition(_Target, _Zoom, _Tilt, _Bearing);
+			public CameraPosition Build() => new CameraPosition(_Target, _Zoom, 0, 0);
 		}
 	}
 
@@ -475,16 +459,7 @@ namespace Android.Gms.Maps.Model
 
 	public static class BitmapDescriptorFactory
 	{
-		public const float HueRed = 0f;
-		public const float HueOrange = 30f;
-		public const float HueYellow = 60f;
 		public const float HueGreen = 120f;
-		public const float HueCyan = 180f;
-		public const float HueAzure = 210f;
-		public const float HueBlue = 240f;
-		public const float HueViolet = 270f;
-		public const float HueMagenta = 300f;
-		public const float HueRose = 330f;
 
 		public static BitmapDescriptor DefaultMarker() => new BitmapDescriptor("default");
 		public static BitmapDescriptor DefaultMarker(float hue) => new BitmapDescriptor(FormattableString.Invariant($"default hue {hue}"));
@@ -520,7 +495,6 @@ namespace Android.Gms.Maps.Model
 		public MarkerOptions SetTitle(string title) { TitleValue = title; return this; }
 		public MarkerOptions SetIcon(BitmapDescriptor icon) { IconValue = icon; return this; }
 		public MarkerOptions Anchor(float u, float v) { AnchorU = u; AnchorV = v; return this; }
-		public MarkerOptions Visible(bool visible) { VisibleValue = visible; return this; }
 	}
 
 	public sealed class PolylineOptions : Java.Lang.Object
@@ -551,7 +525,6 @@ namespace Android.Gms.Maps.Model
 		public PolygonOptions InvokeFillColor(int color) { FillColorValue = color; return this; }
 		public PolygonOptions InvokeStrokeColor(int color) { StrokeColorValue = color; return this; }
 		public PolygonOptions InvokeStrokeWidth(float width) { StrokeWidthValue = width; return this; }
-		public PolygonOptions Visible(bool visible) { VisibleValue = visible; return this; }
 	}
 
 	public sealed class CircleOptions : Java.Lang.Object

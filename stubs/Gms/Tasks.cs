@@ -10,11 +10,6 @@ namespace Android.Gms.Tasks
 		void OnComplete(Task task);
 	}
 
-	public interface IOnSuccessListener
-	{
-		void OnSuccess(Java.Lang.Object result);
-	}
-
 	public interface IOnFailureListener
 	{
 		void OnFailure(Java.Lang.Exception e);
@@ -36,7 +31,6 @@ namespace Android.Gms.Tasks
 
 		internal static Task FromException(System.Exception e) => new Task(System.Threading.Tasks.Task.FromException<Java.Lang.Object>(e));
 
-		public bool IsComplete => Inner.IsCompleted;
 		public bool IsCanceled => Inner.IsCanceled;
 		public bool IsSuccessful => Inner.Status == System.Threading.Tasks.TaskStatus.RanToCompletion;
 		public Java.Lang.Object Result => IsSuccessful ? Inner.Result : throw new Java.Lang.IllegalStateException("Task is not yet complete or failed");
@@ -58,7 +52,6 @@ namespace Android.Gms.Tasks
 		}
 
 		public Task AddOnCompleteListener(IOnCompleteListener listener) => Then(() => listener.OnComplete(this));
-		public Task AddOnSuccessListener(IOnSuccessListener listener) => Then(() => { if (IsSuccessful) listener.OnSuccess(Inner.Result); });
 		public Task AddOnFailureListener(IOnFailureListener listener) => Then(() => { if (Inner.IsFaulted) listener.OnFailure(Exception); });
 		public Task AddOnCanceledListener(IOnCanceledListener listener) => Then(() => { if (IsCanceled) listener.OnCanceled(); });
 	}

@@ -11,7 +11,6 @@ namespace OpenTK
 	public class GraphicsException : Exception
 	{
 		public GraphicsException() { }
-		public GraphicsException(string message) : base(message) { }
 	}
 
 	public struct Vector3
@@ -130,7 +129,6 @@ namespace OpenTK.Graphics.ES11
 		public static void Clear(ClearBufferMask mask) { }
 		public static void ClearColor(float red, float green, float blue, float alpha) { }
 		public static void ClearDepth(float depth) { }
-		public static void Color4(float red, float green, float blue, float alpha) { }
 		public static void CullFace(CullFaceMode mode) { }
 		public static void DepthFunc(DepthFunction func) { }
 		public static void ShadeModel(ShadingModel mode) { }
@@ -206,16 +204,6 @@ namespace OpenTK.Platform.Android
 
 		public void Pause() => _Paused = true;
 		public void Resume() => _Paused = false;
-
-		public void Stop()
-		{
-			_Timer?.Dispose();
-			_Timer = null;
-			if (!_Loaded) return;
-			_Loaded = false;
-			OnUnload(EventArgs.Empty);
-			OnClosed(EventArgs.Empty);
-		}
 
 		private void Frame()
 		{

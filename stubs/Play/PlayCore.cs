@@ -18,7 +18,6 @@ namespace Com.Google.Android.Play.Core.Tasks
 		public Task(Java.Lang.Object result, bool successful) { _Result = result; IsSuccessful = successful; }
 
 		public bool IsSuccessful { get; }
-		public bool IsComplete => true;
 		public Java.Lang.Object GetResult(object type) => _Result;
 
 		public Task AddOnSuccessListener(IOnSuccessListener listener)
@@ -39,7 +38,6 @@ namespace Com.Google.Android.Play.Core.Install.Model
 {
 	public static class UpdateAvailability
 	{
-		public const int Unknown = 0;
 		public const int UpdateNotAvailable = 1;
 		public const int UpdateAvailable = 2;
 		public const int DeveloperTriggeredUpdateInProgress = 3;
@@ -47,7 +45,6 @@ namespace Com.Google.Android.Play.Core.Install.Model
 
 	public static class AppUpdateType
 	{
-		public const int Flexible = 0;
 		public const int Immediate = 1;
 	}
 }

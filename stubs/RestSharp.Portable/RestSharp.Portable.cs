@@ -67,11 +67,8 @@ namespace RestSharp.Portable
 
     public interface IRestResponse
     {
-        IRestRequest Request { get; }
         HttpStatusCode StatusCode { get; }
-        string StatusDescription { get; }
         string Content { get; }
-        byte[] RawBytes { get; }
         IDictionary<string, string> Headers { get; }
     }
 

@@ -8,16 +8,10 @@ namespace Com.Tomergoldst.Tooltips
 {
 	public class ToolTip : Java.Lang.Object
 	{
-		public const int PositionAbove = 0;
-		public const int PositionBelow = 1;
 		public const int PositionLeftTo = 3;
-		public const int PositionRightTo = 4;
 		public const int AlignCenter = 0;
-		public const int AlignLeft = 1;
 		public const int AlignRight = 2;
 		public const int GravityCenter = 0;
-		public const int GravityLeft = 1;
-		public const int GravityRight = 2;
 
 		public View AnchorView { get; private set; }
 		public string Message { get; private set; }

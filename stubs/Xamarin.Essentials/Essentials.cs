@@ -2,8 +2,8 @@
 // packages only throw NotImplementedInReferenceAssemblyException for them on net10.0 (Preferences,
 // SecureStorage, Connectivity, Geolocation), so here: preferences and secure storage are kept in files
 // of the app's data folder (Xamarin.Essentials' secure storage encrypted as its Android key store does, in
-// "{package}.xamarinessentials", where the app's legacy secure storage reads it back), connectivity is Microsoft.Maui.Networking's (stubs/Maui), the location is the last fix the phone's
-// GNSS stand-in reported, the web authenticator follows the sign-in page's redirects to the
+// "{package}.xamarinessentials", where the app's legacy secure storage reads it back), connectivity is Microsoft.Maui.Networking's (stubs/Maui), no location is known (the phone's
+// GNSS stand-in reports no fix), the web authenticator follows the sign-in page's redirects to the
 // callback URI over HTTP, and no browser opens.
 using System;
 using System.Collections.Generic;
@@ -16,13 +16,6 @@ using Android.Content;
 
 namespace Xamarin.Essentials
 {
-	public enum NetworkAccess { Unknown = 0, None = 1, Local = 2, ConstrainedInternet = 3, Internet = 4 }
-
-	public static class Connectivity
-	{
-		public static NetworkAccess NetworkAccess => Microsoft.Maui.Networking.Connectivity.NetworkAccess == Microsoft.Maui.Networking.NetworkAccess.Internet ? NetworkAccess.Internet : NetworkAccess.None;
-	}
-
 	/// <summary>
 	/// Each value is encrypted with AES-GCM (12-byte nonce, cipher text, 16-byte tag, in base64) under the
 	/// key that the device key store keeps for the alias, here in the preferences "{alias}.keystore".
@@ -72,14 +65,6 @@ namespace Xamarin.Essentials
 		}
 	}
 
-	public static class Preferences
-	{
-		public static string Get(string key, string defaultValue) => Microsoft.Maui.Storage.Preferences.Get(key, defaultValue, null);
-		public static void Set(string key, string value) => Microsoft.Maui.Storage.Preferences.Set(key, value, null);
-		public static void Remove(string key) => Microsoft.Maui.Storage.Preferences.Remove(key, null);
-		public static void Clear() => Microsoft.Maui.Storage.Preferences.Clear(null);
-	}
-
 	public class WebAuthenticatorResult : Microsoft.Maui.Authentication.WebAuthenticatorResult
 	{
 		internal WebAuthenticatorResult(IDictionary<string, string> properties) : base(properties) { }
@@ -89,12 +74,6 @@ namespace Xamarin.Essentials
 	{
 		public static async Task<WebAuthenticatorResult> AuthenticateAsync(Uri url, Uri callbackUrl) =>
 			new WebAuthenticatorResult((await Microsoft.Maui.Authentication.WebAuthenticator.AuthenticateAsync(url, callbackUrl)).Properties);
-	}
-
-	public static class Platform
-	{
-		public static void Init(global::Android.App.Activity activity, global::Android.OS.Bundle bundle) { }
-		public static void OnRequestPermissionsResult(int requestCode, string[] permissions, global::Android.Content.PM.Permission[] grantResults) { }
 	}
 }
 
@@ -106,31 +85,8 @@ namespace Microsoft.Maui.Storage
 		private static ISharedPreferences Of(string sharedName) =>
 			((Context)Android.App.Application.Context).GetSharedPreferences(sharedName ?? ((Context)Android.App.Application.Context).PackageName + ".microsoft.maui.essentials.preferences", FileCreationMode.Private);
 		public static string Get(string key, string defaultValue, string sharedName) => Of(sharedName).GetString(key, defaultValue);
-		public static string Get(string key, string defaultValue) => Get(key, defaultValue, null);
-		public static void Set(string key, string value, string sharedName) => Of(sharedName).Edit().PutString(key, value).Commit();
 		public static void Remove(string key, string sharedName) => Of(sharedName).Edit().Remove(key).Commit();
-		public static void Remove(string key) => Remove(key, null);
 		public static void Clear(string sharedName) => Of(sharedName).Edit().Clear().Commit();
-		public static void Clear() => Clear(null);
-	}
-
-	/// <summary>Secure storage kept in a preferences file of the app's data folder.</summary>
-	public static class SecureStorage
-	{
-		private const string SharedName = "xamarinessentials.securestorage";
-		public static Task<string> GetAsync(string key) => Task.FromResult(Preferences.Get(key, null, SharedName));
-		public static Task SetAsync(string key, string value)
-		{
-			Preferences.Set(key, value, SharedName);
-			return Task.CompletedTask;
-		}
-		public static bool Remove(string key)
-		{
-			bool had = Preferences.Get(key, null, SharedName) != null;
-			Preferences.Remove(key, SharedName);
-			return had;
-		}
-		public static void RemoveAll() => Preferences.Clear(SharedName);
 	}
 }
 
@@ -141,7 +97,6 @@ namespace Microsoft.Maui.ApplicationModel
 		public static Context AppContext => Android.App.Application.Context;
 		public static void Init(global::Android.App.Activity activity, global::Android.OS.Bundle bundle) { }
 		public static void OnResume() { }
-		public static void OnResume(Android.App.Activity activity) { }
 		public static void OnRequestPermissionsResult(int requestCode, string[] permissions, global::Android.Content.PM.Permission[] grantResults) { }
 	}
 
@@ -164,17 +119,14 @@ namespace Microsoft.Maui.ApplicationModel
 
 	public class FeatureNotEnabledException : InvalidOperationException
 	{
-		public FeatureNotEnabledException(string message) : base(message) { }
 	}
 
 	public class FeatureNotSupportedException : NotSupportedException
 	{
-		public FeatureNotSupportedException(string message) : base(message) { }
 	}
 
 	public class PermissionException : UnauthorizedAccessException
 	{
-		public PermissionException(string message) : base(message) { }
 	}
 }
 
@@ -217,7 +169,6 @@ namespace Microsoft.Maui.Devices.Sensors
 			return fix == null ? null : new Location(fix.Latitude, fix.Longitude) { Altitude = fix.Altitude, Timestamp = DateTimeOffset.FromUnixTimeMilliseconds(fix.Time) };
 		}
 		public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(Last());
-		public static Task<Location> GetLocationAsync() => Task.FromResult(Last());
 		public static Task<Location> GetLocationAsync(GeolocationRequest request) => Task.FromResult(Last());
 	}
 }
@@ -229,7 +180,6 @@ namespace Microsoft.Maui.Authentication
 		public WebAuthenticatorResult(IDictionary<string, string> properties) { Properties = properties; }
 		public IDictionary<string, string> Properties { get; }
 		public string AccessToken => Properties.TryGetValue("access_token", out var value) ? value : null;
-		public string Get(string key) => Properties.TryGetValue(key, out var value) ? value : null;
 	}
 
 	/// <summary>The activity the sign-in page's redirect opens; the redirect is followed over HTTP here, so it only finishes.</summary>
