@@ -90,8 +90,6 @@ namespace Aid.AgriBusNavi {
 			public const int check_blank = 2131165776;
 			public const int check_mark = 2131165777;
 			public const int compass = 2131165778;
-			public const int CompassFrame = 2131165779;
-			public const int CompassFrameVector = 2131165780;
 			public const int directionenemy = 2131165781;
 			public const int disable_button = 2131165782;
 			public const int gnss_correct_fail_icon = 2131165783;
@@ -200,7 +198,6 @@ namespace Aid.AgriBusNavi {
 			public const int antennaPositionXEditText = 2131232739;
 			public const int antennaPositionYEditText = 2131232740;
 			public const int antennaPositionZEditText = 2131232741;
-			public const int ApplyTaskRecordImageView = 2131232742;
 			public const int AreaUnitView = 2131232743;
 			public const int AreaView = 2131232744;
 			public const int auto_drive = 2131232745;
@@ -381,7 +378,6 @@ namespace Aid.AgriBusNavi {
 			public const int etMail = 2131232920;
 			public const int etName = 2131232921;
 			public const int export_task_record = 2131232922;
-			public const int ExportTaskRecordImageView = 2131232923;
 			public const int FieldRegistrationModeView = 2131232924;
 			public const int fill_start_switch_compat = 2131232925;
 			public const int firmwareText1 = 2131232926;
@@ -620,7 +616,6 @@ namespace Aid.AgriBusNavi {
 			public const int merge_switch_compat = 2131233152;
 			public const int message_dialog_switchCompat = 2131233153;
 			public const int message_dialog_text = 2131233154;
-			public const int MessageTextView = 2131233155;
 			public const int mountpointText1 = 2131233156;
 			public const int mountpointText2 = 2131233157;
 			public const int mountpointText3 = 2131233158;
@@ -977,7 +972,6 @@ namespace Aid.AgriBusNavi {
 			public const int StrokeLine = 2131233509;
 			public const int Sub90Button = 2131233510;
 			public const int sum_sections = 2131233511;
-			public const int SummaryTextView = 2131233512;
 			public const int supportmapview = 2131233513;
 			public const int suspend_work = 2131233514;
 			public const int suspendRefLine = 2131233515;
@@ -988,29 +982,6 @@ namespace Aid.AgriBusNavi {
 			public const int task_record_map = 2131233520;
 			public const int task_record_recycle_view = 2131233521;
 			public const int task_record_toolbar = 2131233522;
-			public const int TaskRecordGnssStateTextView = 2131233523;
-			public const int TaskRecordInfoTrayView = 2131233524;
-			public const int TaskRecordListDialogItemArea = 2131233525;
-			public const int TaskRecordListDialogItemCaption = 2131233526;
-			public const int TaskRecordListDialogItemDate = 2131233527;
-			public const int TaskRecordListDialogItemDistance = 2131233528;
-			public const int TaskRecordListDialogItemField = 2131233529;
-			public const int TaskRecordListDialogItemName = 2131233530;
-			public const int TaskRecordListDialogItemSlash = 2131233531;
-			public const int TaskRecordListDialogItemTime = 2131233532;
-			public const int TaskRecordListDialogItemWorking = 2131233533;
-			public const int TaskRecordListMapView = 2131233534;
-			public const int TaskRecordListMenuClearSelection = 2131233535;
-			public const int TaskRecordListMenuDeleteSelection = 2131233536;
-			public const int TaskRecordListMenuExport = 2131233537;
-			public const int TaskRecordListMenuMergeSelection = 2131233538;
-			public const int TaskRecordListMenuOrganize = 2131233539;
-			public const int TaskRecordListMenuSelectAll = 2131233540;
-			public const int TaskRecordListToolbar = 2131233541;
-			public const int TaskRecordMapView = 2131233542;
-			public const int TaskRecordMapViewCompassView = 2131233543;
-			public const int TaskRecordTaskRecordListEmptyImage = 2131233544;
-			public const int TaskRecordTaskRecordListEmptyText = 2131233545;
 			public const int TaskRecordTextView = 2131233546;
 			public const int tcp_port = 2131233547;
 			public const int tcpDataReceivingText1 = 2131233548;
@@ -1215,7 +1186,6 @@ namespace Aid.AgriBusNavi {
 			public const int layout_work_report_daily_picker = 2131427377;
 			public const int layout_work_report_monthly_picker = 2131427378;
 			public const int layout_work_report_weekly_picker = 2131427379;
-			public const int ListView_TaskRecordListDialog_Item = 2131427380;
 			public const int mapedit_fragment = 2131427381;
 			public const int navi_form_activity = 2131427382;
 			public const int NtripAllSettingsLayout = 2131427383;
@@ -1231,7 +1201,6 @@ namespace Aid.AgriBusNavi {
 			public const int RefLineLayout = 2131427393;
 			public const int RemoveAccountDialog = 2131427394;
 			public const int ResetPasswordDialog = 2131427395;
-			public const int RowOfCustomAlertDialog = 2131427396;
 			public const int setting_bluetooth_device_layout = 2131427397;
 			public const int setting_configuration_management_card_layout = 2131427398;
 			public const int setting_implement_section_width_layout = 2131427399;
@@ -1245,7 +1214,6 @@ namespace Aid.AgriBusNavi {
 			public const int status_item = 2131427407;
 			public const int support_simple_spinner_dropdown_item = 2131427408;
 			public const int task_record_item = 2131427409;
-			public const int TaskRecordListDialog = 2131427410;
 			public const int Terms = 2131427411;
 			public const int text_input_layout = 2131427412;
 			public const int tutorial_page = 2131427413;
@@ -1268,7 +1236,6 @@ namespace Aid.AgriBusNavi {
 			public const int setting_configuration_menu = 2131558404;
 			public const int short_menu = 2131558405;
 			public const int task_record_menu = 2131558406;
-			public const int TaskRecordListMenu = 2131558407;
 			public const int webview_context_menu = 2131558408;
 			public const int drawer_menu = 2131558409;
 		}
@@ -1339,7 +1306,6 @@ namespace Aid.AgriBusNavi {
 			public const int caption = 2131756302;
 			public const int CardText = 2131756303;
 			public const int ChangeOperation = 2131756304;
-			public const int close = 2131756305;
 			public const int CLOSED = 2131756306;
 			public const int CoachModeABButtonMessage = 2131756307;
 			public const int CoachModeDriveMessage = 2131756308;
@@ -1408,15 +1374,12 @@ namespace Aid.AgriBusNavi {
 			public const int ConfigurationIMU = 2131756371;
 			public const int ConfigurationOthers = 2131756372;
 			public const int ConfigurationVehicle = 2131756373;
-			public const int confirm_delete_task_records = 2131756374;
-			public const int confirm_merge_task_records = 2131756375;
 			public const int ConfirmTextHideFromHelp = 2131756376;
 			public const int CONNECTED = 2131756377;
 			public const int CONNECTING = 2131756378;
 			public const int create = 2131756379;
 			public const int created_at = 2131756380;
 			public const int degree_symbol = 2131756381;
-			public const int delete = 2131756382;
 			public const int description_firmware_update_generic_connection_error = 2131756383;
 			public const int description_firmware_update_generic_no_response_error = 2131756384;
 			public const int description_firmware_update_generic_unknown_error = 2131756385;
@@ -1435,13 +1398,11 @@ namespace Aid.AgriBusNavi {
 			public const int DOptGuidanceSettingCurrentRefLine = 2131756398;
 			public const int DOptGuidanceSettingRefLineTypeCurved = 2131756399;
 			public const int DOptGuidanceSettingRefLineTypeStraight = 2131756400;
-			public const int download_runs = 2131756401;
 			public const int empty_state_free_plan = 2131756402;
 			public const int empty_state_task_record = 2131756403;
 			public const int error_invalid_format = 2131756404;
 			public const int error_required = 2131756405;
 			public const int Error_Validation_RequiredField = 2131756406;
-			public const int failed_to_downloaded = 2131756407;
 			public const int FALSE = 2131756408;
 			public const int FieldRegisteredDateFormat = 2131756409;
 			public const int finished_month = 2131756410;
@@ -1489,7 +1450,6 @@ namespace Aid.AgriBusNavi {
 			public const int i_gnss_no_fix = 2131756452;
 			public const int i_gnss_signal_lost = 2131756453;
 			public const int iap_replace_purchase_s2_message = 2131756454;
-			public const int implement_setting = 2131756455;
 			public const int implement_setting_dialog_layout_implement_name_is_not_set = 2131756456;
 			public const int implement_setting_dialog_layout_input_message_error_required = 2131756457;
 			public const int implement_setting_dialog_layout_s_unit = 2131756458;
@@ -1500,7 +1460,6 @@ namespace Aid.AgriBusNavi {
 			public const int INTERNET = 2131756463;
 			public const int INTERNET2 = 2131756464;
 			public const int INVALID = 2131756465;
-			public const int invalid_task_record_list = 2131756466;
 			public const int known_issue_Do_you_want_to_overwrite_it = 2131756467;
 			public const int label_alarm_anglesensorerror = 2131756468;
 			public const int label_alarm_clear = 2131756469;
@@ -1547,7 +1506,6 @@ namespace Aid.AgriBusNavi {
 			public const int MENU_CAPTION_WORK_REPORT_DATE_DAILY = 2131756510;
 			public const int MENU_CAPTION_WORK_REPORT_DATE_MONTHLY = 2131756511;
 			public const int MENU_CAPTION_WORK_REPORT_DATE_WEEKLY = 2131756512;
-			public const int merge_task_records = 2131756513;
 			public const int mes_File_Import_Started_Format = 2131756514;
 			public const int mes_FileType_Not_Supported = 2131756515;
 			public const int mes_FileType_Not_Supported_On_GDrive = 2131756516;
@@ -1555,7 +1513,6 @@ namespace Aid.AgriBusNavi {
 			public const int mes_Import_Complete_Format = 2131756518;
 			public const int mes_Load_Error = 2131756519;
 			public const int mes_Shape_File_Missing = 2131756520;
-			public const int message_as_free_plan = 2131756521;
 			public const int message_cant_delete_current_settings = 2131756522;
 			public const int message_firmware_update_canceled = 2131756523;
 			public const int message_firmware_update_completed = 2131756524;
@@ -1669,8 +1626,6 @@ namespace Aid.AgriBusNavi {
 			public const int Save_Break = 2131756632;
 			public const int scanningMessage = 2131756633;
 			public const int select_device = 2131756634;
-			public const int selected_tasks_not_found = 2131756635;
-			public const int selection_two_only = 2131756636;
 			public const int sent_complete = 2131756637;
 			public const int sent_failure = 2131756638;
 			public const int setting_agribus_bluetooth_disconnected_message = 2131756639;
@@ -1737,9 +1692,6 @@ namespace Aid.AgriBusNavi {
 			public const int str_select_align_to_delete = 2131756700;
 			public const int sum_of_section = 2131756701;
 			public const int task_distance = 2131756702;
-			public const int task_record_no_area = 2131756703;
-			public const int task_record_not_deletable = 2131756704;
-			public const int task_record_working = 2131756705;
 			public const int TaskAreaView_AreaTitle = 2131756706;
 			public const int termCredit = 2131756707;
 			public const int text_application_settings = 2131756708;
@@ -1821,9 +1773,6 @@ namespace Aid.AgriBusNavi {
 			public const int AlertDialogStyle_Blue = 2131820550;
 			public const int AlertDialogStyle_Wider = 2131820551;
 			public const int AlertDialogTheme = 2131820552;
-			public const int AlertDialogTheme_Delete = 2131820553;
-			public const int AlertDialogTheme_DeleteList = 2131820554;
-			public const int AlertDialogTheme_Normal = 2131820555;
 			public const int AppCompat_Light_Dialog_MinWidth = 2131820556;
 			public const int DialogCenteredTheme = 2131820557;
 			public const int DialogTheme = 2131820558;
