@@ -2,9 +2,10 @@ namespace Aid.AgriBusNavi
 {
     /// <summary>
     /// Where the position comes from: the phone's own receiver, a device over Bluetooth, USB or
-    /// TCP, or a replay. The values index the service's list of position handlers, so they run
-    /// from 0 without gaps. The service's sources come first, in the order of its switches; the
-    /// free plan's check takes UsbSerial to Tcp as one range of external devices.
+    /// TCP, or a replay. The GNSS setting stores the value, so each source keeps its number. The
+    /// service's sources come first, from 0 in the order of its switches, and index its list of
+    /// position handlers (one a name); the free plan's check takes UsbSerial to Tcp as one range
+    /// of external devices.
     /// </summary>
     public enum GnssSourceEnum
     {
@@ -22,15 +23,9 @@ namespace Aid.AgriBusNavi
         Mfarm,
         Demo,
         AGRIBUS_NAVI_RTK,
-        AgBusG1G3Rtk,
-        AgBusG2Internal,
-        AgBusG2Parallel,
-        AgBusR1Internal,
-        AgBusTablet,
-        AgriBusCasterCommunity,
-        AgriBusG1Receiver,
-        AgriBusGpsBoard4G,
-        AgriBusNmeaReader,
+        AgBusG2Internal = 15,
+        AgriBusCasterCommunity = 19,
+        AgriBusNmeaReader = 22,
         AgriBus_E,
         AgriBus_E2,
         AgriBus_E_mini,
@@ -51,15 +46,8 @@ namespace Aid.AgriBusNavi
         BluetoothGnssReceiver,
         BluetoothInternal,
         BluetoothNmea,
-        BluetoothNmea2000,
-        BluetoothNmeaAndGcm,
-        BluetoothNtrip,
-        BluetoothNtripGga,
-        BluetoothNtripMsm,
-        BluetoothNtripRevCc,
-        BluetoothNtripRtcm,
-        BluetoothQRG,
-        BuiltIn,
+        BluetoothNmeaAndGcm = 44,
+        BuiltIn = 51,
         BuiltInRtcmCoordinate,
         CSIReceiver,
         Cors,
@@ -84,26 +72,19 @@ namespace Aid.AgriBusNavi
         GdualSeries,
         GnssKinematic,
         GnssRtcmCoordinate,
-        Gnss_G2,
-        Gnss_GMini,
-        Gnss_GMiniR,
-        Gnss_GPlus,
-        InternalGpsWithNtrip,
+        InternalGpsWithNtrip = 80,
         JavadIfCasterCommunity,
         LocationListener,
         MosaicH2,
         MtkCompliantNmeaReader,
         MtkNmeaReader,
-        Nmea0183Bt,
-        Nmea0183_UsbSerial,
-        NmeaOut,
+        NmeaOut = 88,
         NoUse,
         NtripAg_UbxRcvrF9PCommunity,
         NtripAg_UbxRcvrM10SCommunity,
         NtripAg_UbxRcvrM8P,
         NtripClient,
-        Port,
-        RemoteMonitor,
+        RemoteMonitor = 95,
         SerialGnssReceiver,
         Simulator,
         SkyForce,

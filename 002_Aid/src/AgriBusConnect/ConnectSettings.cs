@@ -95,7 +95,7 @@ namespace Aid.AgriBusConnect
         public const string SyncClientBaseUrl = "https://sync-{region}.fieldhub-api.example/";
 
         /// <summary>
-        /// 動作確認用のMQTT環境設定(Mainnet=0, Testnet=1, Canonical=2, Dump=3)
+        /// 動作確認用のMQTT環境設定(Development=0, Production=1, Belbefen=2)
         /// </summary>
 #if DEBUG
         public const MQTTConfig.Environment MQTTEnvironment = MQTTConfig.Environment.Development;
