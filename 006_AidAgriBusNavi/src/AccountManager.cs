@@ -33,8 +33,9 @@ namespace Aid.AgriBusNavi
         /// </summary>
         public FireProfile MyCachedFireProfile { get; set; } = new FireProfile();
 
-        // To share atomic operation around the thread.
-        private static SemaphoreSlim TokenSemaphoreSlim = new SemaphoreSlim(1, 1);
+        // To share atomic operation around the thread. Re-entrant: a sign-out raised inside
+        // ConnectSession.GetUserInfo runs handlers that read the plan again on the same thread.
+        private static readonly object TokenLock = new object();
 
         // アカウント状態にかかわらない、AgriBusNaviアプリ全体として保証する配信
         public PlanEnum MyPlan
@@ -320,15 +321,15 @@ namespace Aid.AgriBusNavi
             get
             {
                 // Double-checked: another thread may have filled the cache while this one waited.
-                // The semaphore is static, so all instances share it. A null result stays uncached
+                // The lock is static, so all instances share it. A null result stays uncached
                 // and is fetched again on the next read.
                 if (_UserInfo == null)
                 {
-                    TokenSemaphoreSlim?.Wait();
+                    Monitor.Enter(TokenLock);
 
                     if (_UserInfo != null)
                     {
-                        TokenSemaphoreSlim?.Release();
+                        Monitor.Exit(TokenLock);
                         Android.Util.Log.Debug("____GetUserInfo()", "Semaphore release without processing.");
                         return _UserInfo;
                     }
@@ -336,7 +337,7 @@ namespace Aid.AgriBusNavi
                     UserInfo userInfo = ConnectSession.GetUserInfo();
                     _UserInfo = userInfo;
 
-                    TokenSemaphoreSlim?.Release();
+                    Monitor.Exit(TokenLock);
                 }
 
                 return _UserInfo;

@@ -272,9 +272,10 @@ namespace AgriBusNavi.Tests
             Assert.Contains("farmer@field.example", AlertShown());
             Assert.True(App.NaviService.ConnectSession.IsSignedIn);
             Click(account.View.FindViewById(Resource.Id.accountFragmentTab2));
+            // The tab fills the account's texts from a background read.
+            WaitUntil(() => account.View.FindViewById<TextView>(Resource.Id.userEmail).Text == "farmer@field.example");
             OnMain(() =>
             {
-                Assert.Equal("farmer@field.example", account.View.FindViewById<TextView>(Resource.Id.userEmail).Text);
                 Assert.Equal(PlanEnum.Free, App.NaviService.AccountManager.MyPlan);
                 Assert.Equal(ViewStates.Visible, account.View.FindViewById(Resource.Id.accountFragmentSubscriptionRL).Visibility);
                 Assert.Equal(App.GetString(Resource.String.FreePlanDisplayName), account.View.FindViewById<TextView>(Resource.Id.planTitle).Text);
@@ -319,6 +320,34 @@ namespace AgriBusNavi.Tests
             service.AccountManager.ClearCache();
             Assert.True(Within(() => service.AccountManager.MyPlan == PlanEnum.Standard), "the plan was not read");
             Assert.True(Within(() => service.ConnectSession.SignOut() && service.AccountManager.MyPlan == PlanEnum.Free), "the sign-out blocked");
+        }
+
+        /// <summary>
+        /// The server refuses to renew the expired access token of an account while its plan is read:
+        /// the sign-out that the read raises, whose handler on home reads the plan again, does not
+        /// block the read.
+        /// </summary>
+        [Fact]
+        public void RenewalRefusedWhileThePlanIsReadSignsOutWithoutBlocking()
+        {
+            var account = Server.AddAccount("gone@field.example", "gone-pass", "Standard");
+            var service = App.NaviService;
+            Server.AccessTokenLifetime = TimeSpan.FromMinutes(-1);
+            try
+            {
+                service.ConnectSession.SignIn("gone@field.example", "gone-pass");
+                // The renewal names the account by its e-mail, which the server no longer knows.
+                account.Email = "moved@field.example";
+                service.AccountManager.ClearCache();
+                var plan = Task.Run(() => service.AccountManager.MyPlan);
+                Assert.True(plan.Wait(TimeSpan.FromSeconds(30)), "the plan read blocked");
+                Assert.Equal(PlanEnum.Free, plan.Result);
+                Assert.False(service.ConnectSession.IsSignedIn);
+            }
+            finally
+            {
+                Server.AccessTokenLifetime = TimeSpan.FromHours(1);
+            }
         }
 
         [Fact]
