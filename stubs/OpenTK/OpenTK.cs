@@ -155,7 +155,10 @@ namespace OpenTK.Platform.Android
 		public AndroidGraphicsMode(int color, int depth, int stencil, int samples, int buffers, bool stereo) { }
 	}
 
-	/// <summary>A GL view whose frames run on a timer at the rate Run is given, while it is not paused.</summary>
+	/// <summary>
+	/// A GL view whose frames run on a timer at the rate Run is given, while it is not paused; once its
+	/// activity is destroyed, its surface is gone with the window, and the view stops as Stop stops it.
+	/// </summary>
 	public class AndroidGameView : global::Android.Views.View
 	{
 		private Timer _Timer;
@@ -222,6 +225,11 @@ namespace OpenTK.Platform.Android
 			if (_Paused || Interlocked.Exchange(ref _Rendering, 1) == 1) return;
 			try
 			{
+				if (Context is global::Android.App.Activity { IsDestroyed: true })
+				{
+					Stop();
+					return;
+				}
 				var now = DateTime.UtcNow;
 				OnRenderFrame(new OpenTK.FrameEventArgs((now - _Last).TotalSeconds));
 				_Last = now;
