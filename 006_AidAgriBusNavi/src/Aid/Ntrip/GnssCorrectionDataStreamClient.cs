@@ -209,7 +209,7 @@ namespace Aid.Ntrip {
                     int state = 0;
                     var start = DateTime.Now;
                     // If the server keeps the socket open without sending ENDSOURCETABLE, this
-                    // polls without sleeping until the timeout and then returns false.
+                    // polls every 100 ms until the timeout and then returns false.
                     while((DateTime.Now - start).TotalSeconds < this.ConnectionTimeoutSecond) {
                         // The converter is cleared on every pass of the outer loop, so a line
                         // split across two passes is lost. Within one pass, lines build up across
@@ -257,6 +257,7 @@ namespace Aid.Ntrip {
                         if(successful) {
                             break;
                         }
+                        Thread.Sleep(100);
                     }
                     socket.Disconnect(false);
                     return successful;
@@ -419,6 +420,7 @@ namespace Aid.Ntrip {
                                 }
                             }
                         }
+                        Thread.Sleep(100);
                     }
                     // Each exit from the wait loop counts as one failed attempt, including a
                     // stream that ended in a timeout after ICY, since the reset happens before
