@@ -1,3 +1,4 @@
+using Aid.AgriBusCore;
 using Aid.AgriBusNavi;
 using AgriBusConnect.Stubs;
 using Android.App;
@@ -44,8 +45,8 @@ namespace AgriBusNavi.Tests
 
         /// <summary>
         /// The home screen once the start is done (the tutorial's pages passed on the first start),
-        /// signed out, with every screen above it finished and every dialog dismissed, as with the
-        /// back button.
+        /// signed out, auto-steer on standby, with every screen above it finished and every dialog
+        /// dismissed, as with the back button.
         /// </summary>
         public HomeActivity Home()
         {
@@ -53,6 +54,7 @@ namespace AgriBusNavi.Tests
             StandIns.Point(App.NaviService);
             App.NaviService.ConnectSession.SignOut();
             PutBackGnssSource();
+            App.NaviService.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
             var home = WaitFor(() => ActivityThread.Top is TutorialActivity tutorial ? Next(tutorial) : ActivityThread.Top is SplashActivity ? null : App.HomeActivity);
             WaitUntil(() => App.HasFinisedStartUpSequence && AgriBusNaviService.Instance?.FirestoreService?.CurrentSessionId != null);
             OnMain(() => { foreach (var dialog in Dialog.Showing.ToList()) dialog.Dismiss(); });

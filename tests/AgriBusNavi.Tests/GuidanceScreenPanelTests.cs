@@ -27,6 +27,9 @@ namespace AgriBusNavi.Tests
         /// <summary>An RTK fixed position of 8 satellites as the device sends it.</summary>
         private const string Gga = "$GPGGA,092750.000,5321.6802,N,00630.3372,W,4,8,1.03,61.7,M,55.2,M,,*73\r\n";
 
+        /// <summary>Its speed and course: standing still.</summary>
+        private const string Rmc = "$GPRMC,092750.000,A,5321.6802,N,00630.3372,W,0.00,0.0,131226,,,A*49\r\n";
+
         public GuidanceScreenPanelTests(AppFixture app)
         {
             _app = app;
@@ -154,8 +157,9 @@ namespace AgriBusNavi.Tests
 
         /// <summary>
         /// Runs <paramref name="job"/> on the guidance screen with the device stand-in reached over
-        /// Bluetooth as the G2, reporting a connected steering controller with its motor every
-        /// 100 ms.
+        /// Bluetooth as the G2, reporting a connected steering controller with its motor and a
+        /// tractor standing still every 100 ms (a speed left by an earlier drive would start the
+        /// automatic steering centre).
         /// </summary>
         private void WithSteeringControllerOverBluetooth(Action<NaviFormActivity, GnssDeviceServer> job)
         {
@@ -166,7 +170,7 @@ namespace AgriBusNavi.Tests
                 steer[0] = (byte)AutoDriveSteerTypeEnum.KubotaRobot;
                 steer[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
                 byte[] Status(MessageTypeEnum type, byte[] payload) => GnssDeviceServer.Frame((ushort)type, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, payload);
-                var status = Status(MessageTypeEnum.AutoDriveSteerStatus, steer).Concat(Status(MessageTypeEnum.AutoSteerMotorStatus, new byte[16])).Concat(Encoding.ASCII.GetBytes(Gga)).ToArray();
+                var status = Status(MessageTypeEnum.AutoDriveSteerStatus, steer).Concat(Status(MessageTypeEnum.AutoSteerMotorStatus, new byte[16])).Concat(Encoding.ASCII.GetBytes(Gga + Rmc)).ToArray();
                 Task.Run(async () =>
                 {
                     while (!stop.IsCancellationRequested)
@@ -238,7 +242,7 @@ namespace AgriBusNavi.Tests
                 steer[0] = (byte)AutoDriveSteerTypeEnum.KeyaRevA;
                 steer[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
                 drive.Status = GnssDeviceServer.Frame((ushort)MessageTypeEnum.AutoDriveSteerStatus, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, steer);
-                WaitUntil(() => _service.AgriBusDevice.Activated && _service.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected);
+                WaitUntil(() => _service.AgriBusDevice.Activated && _service.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected && _service.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KeyaRevA);
 
                 int Sent() => server.ReceivedMessageTypes.ToArray().Count(type => type == (ushort)MessageTypeEnum.GnssCorrectionServiceSettings);
                 int sent = Sent();

@@ -205,6 +205,10 @@ namespace AgriBusNavi.Tests
                 OnMain(() => home.StartNaviFormActivity());
                 var navi = WaitFor(() => ActivityThread.Top as NaviFormActivity);
                 Assert.True(server.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
+                // Where an earlier drive left the guidance: its implement's jump from there to this
+                // drive counts as worked area, so point A and the area it starts from wait for this
+                // drive's position.
+                var earlier = service.GuidanceController.AutoDriveModule.MobileStatus.Position;
                 using var drive = new FieldDrive(server);
 
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
@@ -216,7 +220,7 @@ namespace AgriBusNavi.Tests
                 OnMain(() => picker.GetButton((int)DialogButtonType.Positive).PerformClick());
                 var control = service.GuidanceController.SectionGuidanceManager;
                 // An A-B line along the first strip, by the A and B buttons.
-                WaitUntil(() => service.CurrentGnssStatus.PositionStatus.IsActive);
+                WaitUntil(() => service.CurrentGnssStatus.PositionStatus.IsActive && (service.GuidanceController.AutoDriveModule.MobileStatus.Position - earlier).L > 0);
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton4).PerformLongClick());
                 double workedArea = service.GuidanceController.ImplementModule.WorkedArea;
                 WaitUntil(() => implement.UseSectionControl && control.CurrentSectionControlData.NumOfSections == 4 && service.GuidanceController.ImplementModule.WorkedArea > workedArea + 100);
@@ -251,18 +255,22 @@ namespace AgriBusNavi.Tests
 
         /// <summary>
         /// The control command and the steering angle (degrees, left positive) of each steer command
-        /// the device has received, read with the app's decoder.
+        /// the device has received, read with the app's decoder. The decoder keeps only its newest
+        /// few dozen frames, so the bytes are fed to it a few frames at a time.
         /// </summary>
         internal static List<(AutoDriveControlCommandEnum Control, double SteerAngle)> SteerCommandsReceived(GnssDeviceServer server)
         {
             var decoder = new MessageDecoder();
-            decoder.AppendByteArray(server.ReceivedBytes);
             var commands = new List<(AutoDriveControlCommandEnum, double)>();
-            while (decoder.GetNextMessage(out IBinaryMessage message))
+            foreach (var bytes in server.ReceivedBytes.Chunk(64))
             {
-                if (message is AgriBusMessage command && command.MessageType == MessageTypeEnum.AutoDriveSteerCommand)
+                decoder.AppendByteArray(bytes);
+                while (decoder.GetNextMessage(out IBinaryMessage message))
                 {
-                    commands.Add(((AutoDriveControlCommandEnum)command.BinaryData[AgriBusMessage.PayloadStartIndex + 1], BitConverter.ToInt16(command.BinaryData, AgriBusMessage.PayloadStartIndex + 6) / 100.0));
+                    if (message is AgriBusMessage command && command.MessageType == MessageTypeEnum.AutoDriveSteerCommand)
+                    {
+                        commands.Add(((AutoDriveControlCommandEnum)command.BinaryData[AgriBusMessage.PayloadStartIndex + 1], BitConverter.ToInt16(command.BinaryData, AgriBusMessage.PayloadStartIndex + 6) / 100.0));
+                    }
                 }
             }
             return commands;
