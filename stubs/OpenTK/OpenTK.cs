@@ -208,6 +208,16 @@ namespace OpenTK.Platform.Android
 		public void Pause() => _Paused = true;
 		public void Resume() => _Paused = false;
 
+		public void Stop()
+		{
+			_Timer?.Dispose();
+			_Timer = null;
+			if (!_Loaded) return;
+			_Loaded = false;
+			OnUnload(EventArgs.Empty);
+			OnClosed(EventArgs.Empty);
+		}
+
 		private void Frame()
 		{
 			if (_Paused || Interlocked.Exchange(ref _Rendering, 1) == 1) return;
