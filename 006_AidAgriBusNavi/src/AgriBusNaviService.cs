@@ -122,12 +122,17 @@ namespace Aid.AgriBusNavi
 
 		public void FirestoreInitialSettings(AgriBusConnect.ConnectSession connectSession)
 		{
-			this.FirestoreService = new FirestoreService(connectSession, NaviApplication.AndroidID);
-			NaviApplication.SetFirestoreServiceEventListeners();
-			this.FirestoreService.ReadyToAccessFirestoreEventHandler += this.ReadyToAccessFirestoreEventHandler;
+			// The new FirestoreService's start waits on the session until its events have their
+			// handlers, so that a quick start does not announce its readiness to no one.
+			lock (connectSession)
+			{
+				this.FirestoreService = new FirestoreService(connectSession, NaviApplication.AndroidID);
+				NaviApplication.SetFirestoreServiceEventListeners();
+				this.FirestoreService.ReadyToAccessFirestoreEventHandler += this.ReadyToAccessFirestoreEventHandler;
 
-			//ユーザー番号が変更になった際は、設定値を再読込する
-			this.FirestoreService.NeedReloadAfterFirebaseSignInEventHandler += this.NeedReloadAfterFirebaseSignInEventHandler;
+				//ユーザー番号が変更になった際は、設定値を再読込する
+				this.FirestoreService.NeedReloadAfterFirebaseSignInEventHandler += this.NeedReloadAfterFirebaseSignInEventHandler;
+			}
 		}
 
 		private void NeedReloadAfterFirebaseSignInEventHandler(object sender, EventArgs e)

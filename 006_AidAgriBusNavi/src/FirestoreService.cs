@@ -110,6 +110,8 @@ namespace Aid.AgriBusNavi
             MigrationRefLineItems = new List<MigrationItem>();
             DeviceId = deviceId;
             Task.Run(async () => {
+                // Waits until the service that made this instance has subscribed to its events.
+                lock (ConnectSession) { }
                 // CurrentSessionIdを取得
                 // SharedPreferencesに無い時はSecureStorageから読み込みを試行する
                 var sessionId = AgriBusNaviFirestoreUtility.GetStringFromSp(Prefs, KeyCurrentSessionId, string.Empty);

@@ -75,6 +75,8 @@ namespace AgriBusNavi.Tests
         /// <summary>While false, the tractor stands where it is.</summary>
         public bool Moving { get; set; } = true;
         public byte[] Status { get; set; } = new byte[0];
+        /// <summary>Where the device last said the tractor is.</summary>
+        public Aid.GeoInfo.LatLonPoint Sent { get; private set; }
 
         public FieldDrive(GnssDeviceServer server, Func<double, (double East, double North, double Course)> path = null)
         {
@@ -92,7 +94,8 @@ namespace AgriBusNavi.Tests
                         (east, lat) = (East + pathEast, 35.0 + pathNorth / 110950.0);
                     }
                     string time = DateTime.UtcNow.ToString("HHmmss.ff", CultureInfo.InvariantCulture);
-                    string position = Degrees(lat, "00") + ",N," + Degrees(141.0 + east / 91290.0, "000") + ",E";
+                    Sent = new Aid.GeoInfo.LatLonPoint(lat, 141.0 + east / 91290.0);
+                    string position = Degrees(lat, "00") + ",N," + Degrees(Sent.Lon, "000") + ",E";
                     try
                     {
                         server.Send(Encoding.ASCII.GetBytes(Sentence($"GPGGA,{time},{position},4,12,0.8,10.0,M,30.0,M,1.0,0000") + Sentence($"GPRMC,{time},A,{position},{(Moving ? "3.888" : "0.000")},{course.ToString("0.0", CultureInfo.InvariantCulture)},131226,,,A")).Concat(Status).ToArray());
@@ -325,10 +328,12 @@ namespace AgriBusNavi.Tests
             double course = 30 * Math.PI / 180;
             var drive = new FieldDrive(server, distance => (distance * Math.Sin(course), distance * Math.Cos(course), 30.0)) { East = -54000 };
             var autoDrive = service.GuidanceController.AutoDriveModule;
+            Aid.Geometry.Vector3 Off() => autoDrive.MobileStatus.Position - drive.Sent.ToUtmPoint();
             try
             {
-                // Point A once the app's heading has settled on this drive's course.
-                WaitUntil(() => service.CurrentGnssStatus.PositionStatus.IsActive && Math.Abs(autoDrive.MobileStatus.Heading + 30) < 0.5);
+                // Point A once the app's heading has settled on this drive's course and its position,
+                // held back while the heading turned, has come from the earlier drive's to this one's.
+                WaitUntil(() => service.CurrentGnssStatus.PositionStatus.IsActive && Math.Abs(autoDrive.MobileStatus.Heading + 30) < 0.5 && Off().X * Off().X + Off().Y * Off().Y < 25);
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton4).PerformLongClick());
                 var pointA = autoDrive.MobileStatus.Position;
                 WaitUntil(() => (autoDrive.MobileStatus.Position - pointA).L > 6);

@@ -350,6 +350,9 @@ namespace AgriBusNavi.Tests
             Choose(options, () => options.FindViewById<EditText>(Resource.Id.TcpPortPortEditText).Text = port.ToString());
             Assert.Equal(("localhost", port), (_gnss.TcpHost, _gnss.TcpPortNum));
             AppFixture.WaitUntil(() => Text(Resource.Id.GnssSourceText2).Text == $"localhost:{port}");
+            // A server that the card's timer started on the earlier port, before this one was set,
+            // listens there until it ends; the timer starts it again on this port.
+            _app.App.NaviService.StopTcpServer();
 
             using var device = new GnssDeviceServer();
             var until = DateTime.Now.AddSeconds(30);
