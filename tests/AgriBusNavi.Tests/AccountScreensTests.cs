@@ -303,10 +303,10 @@ namespace AgriBusNavi.Tests
             Server.AddAccount("late@field.example", "late-pass", "Standard");
             var service = App.NaviService;
             bool Within(System.Func<bool> read) => Task.Run(() => { while (!read()) Thread.Sleep(50); }).Wait(TimeSpan.FromSeconds(30));
-            Server.AccessTokenLifetime = TimeSpan.FromSeconds(3);
+            Server.AccessTokenLifetime = TimeSpan.FromSeconds(10);
             try
             {
-                var expired = DateTime.Now.AddSeconds(4);
+                var expired = DateTime.Now.AddSeconds(11);
                 service.ConnectSession.SignIn("late@field.example", "late-pass");
                 Assert.True(Within(() => service.AccountManager.MyPlan == PlanEnum.Standard));
                 Thread.Sleep(expired > DateTime.Now ? expired - DateTime.Now : TimeSpan.Zero);
