@@ -3663,13 +3663,14 @@ namespace Aid.AgriBusNavi
 			if (ipAddress == null)
 				return;
 
+			TcpListener listener = null;
 			try
 			{
 				var addressList = Dns.GetHostEntry(ipAddress).AddressList;
 				if (addressList == null || addressList.Length == 0)
 					return;
 
-				this._TcpServerListener = new TcpListener(addressList[0], NaviSettings.CurrentGnssSetting.TcpPortNum);
+				this._TcpServerListener = listener = new TcpListener(addressList[0], NaviSettings.CurrentGnssSetting.TcpPortNum);
 				using (this._TcpServerListener)
 				{
 					var localEndPoint = (IPEndPoint)this._TcpServerListener.LocalEndpoint;
@@ -3692,7 +3693,7 @@ namespace Aid.AgriBusNavi
 						}
 					}
 
-					this._TcpServerListener.Stop();
+					listener.Stop();
 				}
 			}
 			catch (Exception e)
@@ -3701,10 +3702,14 @@ namespace Aid.AgriBusNavi
 			}
 			finally
 			{
-				this._TcpServerListener = null;
-				this.TcpServerRunning = false;
-				this.TcpServerIpAddress = null;
-				this.IsTcpServerReceivingData = false;
+				// A server started after this one was stopped keeps its state.
+				if (this._TcpServerListener == listener)
+				{
+					this._TcpServerListener = null;
+					this.TcpServerRunning = false;
+					this.TcpServerIpAddress = null;
+					this.IsTcpServerReceivingData = false;
+				}
 			}
 		}
 

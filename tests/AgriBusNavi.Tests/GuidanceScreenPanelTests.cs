@@ -287,12 +287,12 @@ namespace AgriBusNavi.Tests
             OnMain(() => navi.FindViewById(Resource.Id.StatusTapArea).PerformClick());
             var page = WaitFor(() => navi.SupportFragmentManager.Fragments.OfType<GnssStatsDetailFragment>().FirstOrDefault()?.View);
             string Row(int id) => page.FindViewById<TextView>(id).Text;
-            // The page is refreshed with the screen's timer.
-            WaitUntil(() => Row(Resource.Id.gnssStatusText) == "FIX");
+            // The page is refreshed with the screen's timer; the link's packet flag is set once the
+            // device's bytes are handled, just after the fix that they carry.
+            WaitUntil(() => Row(Resource.Id.gnssStatusText) == "FIX" && Row(Resource.Id.tcpDataReceivingText2) == navi.GetString(Resource.String.PACKET));
             Assert.Equal("8", Row(Resource.Id.numOfSatsText));
             Assert.Contains("1.03", Row(Resource.Id.hdopAccText));
             Assert.StartsWith(navi.GetString(Resource.String.RECEIVING), Row(Resource.Id.tcpRunningText2));
-            Assert.Equal(navi.GetString(Resource.String.PACKET), Row(Resource.Id.tcpDataReceivingText2));
 
             using var helpDesk = new HelpDeskServer("").Start();
             var ticketsUrl = StatusDialogFragment.HelpDeskTicketsUrl;
