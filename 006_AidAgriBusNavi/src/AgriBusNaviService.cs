@@ -3671,13 +3671,13 @@ namespace Aid.AgriBusNavi
 					return;
 
 				this._TcpServerListener = listener = new TcpListener(addressList[0], NaviSettings.CurrentGnssSetting.TcpPortNum);
-				using (this._TcpServerListener)
+				using (listener)
 				{
-					var localEndPoint = (IPEndPoint)this._TcpServerListener.LocalEndpoint;
+					var localEndPoint = (IPEndPoint)listener.LocalEndpoint;
 					this.TcpServerIpAddress = localEndPoint.Address.ToString() + ":" + localEndPoint.Port.ToString();
-					this._TcpServerListener.Start();
+					listener.Start();
 
-					using (var tcpClient = this._TcpServerListener.AcceptTcpClient())
+					using (var tcpClient = listener.AcceptTcpClient())
 					using (var stream = tcpClient.GetStream())
 					{
 						var buffer = new Memory<byte>(new byte[256]);
