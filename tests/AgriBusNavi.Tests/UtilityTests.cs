@@ -44,6 +44,17 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public void EmptyLineRightAfterClearIsEmpty()
+        {
+            var converter = new BytesToLineStringConverter();
+            converter.AppendByteArray(Encoding.ASCII.GetBytes("SOURCETABLE 200 OK\r\n"));
+            Assert.Equal("SOURCETABLE 200 OK", converter.GetNextLine());
+            converter.Clear();
+            converter.AppendByteArray(Encoding.ASCII.GetBytes("\r\nSTR;MP01\r\n"));
+            Assert.Equal(new[] { "", "STR;MP01" }, new[] { converter.GetNextLine(), converter.GetNextLine() });
+        }
+
+        [Fact]
         public void NestedValuesAreRestoredFromIndentedTsv()
         {
             var text = "Polygon\r\n\tPoints\r\n\t\tLat\tLon\r\n\t\t35.1\t139.2\r\n\tName\r\nNext\r\n\tId\r\n\t\t7\t8\r\n";

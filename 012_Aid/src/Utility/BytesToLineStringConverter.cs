@@ -237,12 +237,13 @@ namespace Aid.Utility
         /// </summary>
         public void Clear()
         {
-            // Stored bytes are not zeroed, but lengths are rewritten as new bytes arrive.
+            // Stored bytes are not zeroed; the first line starts empty, as a new line does.
             // LastCharIsDelimiter is not reset, so a delimiter right after Clear may be treated as
             // the second half of a pair.
             LineReadCursor = 0;
             LineWriteCursor = 0;
             LineByteWriteCursor = 0;
+            LineLengthBuffer[0] = 0;
         }
 
         /// <summary>
