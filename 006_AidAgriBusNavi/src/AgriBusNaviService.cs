@@ -468,6 +468,9 @@ namespace Aid.AgriBusNavi
 
 		private void InitMqttClient()
 		{
+			// 呼ばれるたびにその時のユーザーで決め直す。発信しない時は軌跡点を溜めない。
+			MqttPublish = false;
+			this.GuidanceController.TaskRecorderModule.TrackPointHandler = null;
 			var nowUsers =
 				Newtonsoft.Json.JsonConvert.DeserializeObject<string[]>(
 					NaviApplication.RemoteConfig.GetString(

@@ -138,36 +138,50 @@ namespace AgriBusNavi.Tests
 
         /// <summary>
         /// For a user the remote setting now_users names, the position the device stand-in sends
-        /// while guidance runs reaches the broker of the launcher's start under the user's topic.
+        /// while guidance runs reaches the broker of the launcher's start under the user's topic;
+        /// for a user it does not name, signed in after, none does.
         /// </summary>
         [Fact]
-        public void ANowUsersPositionFromTheDeviceReachesTheBrokerWhileGuidanceRuns()
+        public void OnlyANowUsersPositionFromTheDeviceReachesTheBrokerWhileGuidanceRuns()
         {
             var service = _app.App.NaviService;
-            // Guidance that earlier tests left running is finished as the driver finishes it, so
-            // the start below is a new one.
-            var navi = _app.GuidanceScreen();
-            OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton0).PerformClick());
-            var finish = WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().FirstOrDefault());
-            OnMain(() => finish.GetButton((int)DialogButtonType.Positive).PerformClick());
-            WaitUntil(() => !service.IsRunning);
-            var home = _app.Home();
-            _app.Server.AddAccount("now@field.example", "now-pass");
-            try
+            // Guidance that runs is finished as the driver finishes it, so the start is a new one;
+            // the user signs in, starts guidance with the device sending, and waits for what is sent.
+            T Guide<T>(string email, bool listed, Func<string, T> wait)
             {
-                service.ConnectSession.SignIn("now@field.example", "now-pass");
-                Firebase.RemoteConfig.FirebaseRemoteConfig.Instance.Publish("now_users", "[\"" + service.ConnectSession.CurrentUsername + "\"]");
-                _app.App.RemoteConfig.ReFetchAndActivate();
+                var navi = _app.GuidanceScreen();
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton0).PerformClick());
+                var finish = WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().FirstOrDefault());
+                OnMain(() => finish.GetButton((int)DialogButtonType.Positive).PerformClick());
+                WaitUntil(() => !service.IsRunning);
+                var home = _app.Home();
+                _app.Server.AddAccount(email, "pass");
+                service.ConnectSession.SignIn(email, "pass");
+                if (listed)
+                {
+                    Firebase.RemoteConfig.FirebaseRemoteConfig.Instance.Publish("now_users", "[\"" + service.ConnectSession.CurrentUsername + "\"]");
+                    _app.App.RemoteConfig.ReFetchAndActivate();
+                }
                 OnMain(() => home.StartNaviFormActivity());
                 WaitFor(() => ActivityThread.Top as NaviFormActivity);
                 using var server = new GnssDeviceServer();
                 _app.UseTcpDevice(server);
                 using var drive = new FieldDrive(server);
-
-                var topic = "navi/geo_point/" + service.ConnectSession.CurrentUsername + "/" + service.ConnectSession.DeviceId;
-                var report = JObject.Parse(WaitFor(() => _app.StandIns.Broker.Published.FirstOrDefault(message => message.Key == topic).Value));
+                return wait("navi/geo_point/" + service.ConnectSession.CurrentUsername + "/" + service.ConnectSession.DeviceId);
+            }
+            try
+            {
+                var report = JObject.Parse(Guide("now@field.example", true, topic => WaitFor(() => _app.StandIns.Broker.Published.FirstOrDefault(message => message.Key == topic).Value)));
                 Assert.Equal(35.0, (double)report["geo_point"]["lat_lon_point"]["lat"], 2);
                 Assert.Equal(141.0, (double)report["geo_point"]["lat_lon_point"]["lon"], 2);
+
+                var other = Guide("other@field.example", false, topic =>
+                {
+                    WaitUntil(() => service.CurrentTrackModule?.Shape.Count >= 16);
+                    Thread.Sleep(1000);
+                    return topic;
+                });
+                Assert.DoesNotContain(_app.StandIns.Broker.Published, message => message.Key == other);
             }
             finally
             {
