@@ -408,10 +408,18 @@ namespace AgriBusNavi.Tests
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
                 Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
 
+                // Pressed 0.2 m right of the line, the turn's first circle lies a radius left of the
+                // tractor, and the line it leads to lies the skipped intervals left of the A-B line.
+                drive.East = 0.2;
+                WaitUntil(() => Math.Abs(autoDrive.CrossTrackErrorActual) > 0.15);
                 OnMain(() => navi.FindViewById(Resource.Id.TurnLeftButton).PerformClick());
                 var turn = service.TurnGuidanceController;
-                turnAt = (turn.C1 - new Aid.GeoInfo.LatLonPoint(35.0, 141.0, 0).ToUtmPoint()).Y;
+                var start = new Aid.GeoInfo.LatLonPoint(35.0, 141.0, 0).ToUtmPoint();
+                turnAt = (turn.C1 - start).Y;
+                Assert.Equal(0.2 - r, (turn.C1 - start).X, 1);
+                Assert.Equal(-width, (turn.TargetRefLine - start).X, 1);
                 WaitUntil(() => turn.IsTurning);
+                drive.East = 0;
                 WaitUntil(() => !turn.IsTurning && autoDrive.Quadrant == 2 && Math.Abs(autoDrive.CrossTrackErrorActual) < 0.1);
                 Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
                 var engaged = SteerCommandsReceived(server).SkipWhile(command => command.Control != AutoDriveControlCommandEnum.On).ToList();

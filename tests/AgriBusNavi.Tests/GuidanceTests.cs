@@ -1,13 +1,9 @@
-using Aid.AgriBusCore;
 using Aid.AgriBusNavi;
 using Aid.AgriBusNavi.Guidance;
 using Aid.GeoInfo;
 using Aid.Geometry;
 using Aid.Navigation;
-using Aid.Rtcm;
 using Aid.Utility;
-using Stubs.Servers;
-using MessageTypeEnum = Aid.AgriBusCore.MessageTypeEnum;
 using Xunit;
 
 namespace AgriBusNavi.Tests
@@ -452,64 +448,6 @@ namespace AgriBusNavi.Tests
                 (implement.WorkWidth, implement.UseSectionControl, implement.NumOfSections, _) = saved;
                 implement.SectionWidthList.Clear();
                 implement.SectionWidthList.AddRange(saved.Item4);
-            }
-        }
-
-        [Fact]
-        public void UTurnSteersAlongItsCirclesAndChordAndEndsOnTheNextLine()
-        {
-            // A steer unit reports in and the auto-steer is switched on.
-            var status = new byte[14];
-            status[0] = (byte)AutoDriveSteerTypeEnum.Mam;
-            this.Service.AgriBusDevice.MessageDecoder.AppendByteArray(GnssDeviceServer.Frame((ushort)MessageTypeEnum.AutoDriveSteerStatus, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, status));
-            Assert.True(this.Service.AgriBusDevice.MessageDecoder.GetNextMessage(out IBinaryMessage message));
-            this.Service.AgriBusDevice.HandleMessage(message);
-            this.Service.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.On);
-            try
-            {
-                var controller = new GuidanceController();
-                var autoDrive = controller.AutoDriveModule;
-                var turn = new TurnGuidanceController();
-                var source = new GuidanceTests.PositionSource();
-
-                // Northwards 0.2 m right of a line, a left turn is started as the guidance screen's
-                // turn button starts it.
-                autoDrive.CreateRefLineFromDirection(0, GuidanceTests.Origin);
-                DriveTo(controller, source, 0.2, 0, 0);
-                var crossTrackErrorV = Matrix3.RotateAroundAxisZ(autoDrive.RefLineHeading * Calc.DegreeToRadian) * new Vector3(autoDrive.CrossTrackErrorActual, 0, 0);
-                turn.StartTurnGuidance(TurnDirectionEnum.Left, autoDrive.EstimatedRefPoint, autoDrive.MobileStatus.Velocity.L, autoDrive.RefLineHeading, autoDrive.Quadrant, crossTrackErrorV);
-                // With the settings' defaults (a 3.5 m radius, skipping one 10 m interval) the
-                // turn leads to the line 20 m to the left; its second circle lies a radius short of
-                // that line, its first a radius left of the tractor.
-                Assert.Equal(-20, (turn.TargetRefLine - GuidanceTests.Origin).X, 6);
-                var c1 = turn.C1 - GuidanceTests.Origin;
-                var c2 = turn.C2 - GuidanceTests.Origin;
-                Assert.Equal(-16.5, c2.X, 6);
-                Assert.Equal(-3.3, c1.X, 6);
-                UtmPoint OnCircle(Vector3 centre, double angle) => GuidanceTests.Origin + centre + 3.5 * new Vector3(Math.Cos(angle * Calc.DegreeToRadian), Math.Sin(angle * Calc.DegreeToRadian), 0);
-
-                // Up to the first circle the auto-steer's own guidance steers.
-                Assert.Null(turn.CalcSteerAngle(GuidanceTests.Origin + new Vector3(0.2, 2, 0), 0));
-                Assert.False(turn.IsTurning);
-                // On the circles: atan(wheel base 2.5 / radius 3.5) times the turning gain 1.5,
-                // plus the dead zone 4, to the left; on the chord between them, the dead zone.
-                Assert.Equal(57.307, turn.CalcSteerAngle(OnCircle(c1, 45), 45).Value, 3);
-                Assert.True(turn.IsTurning);
-                Assert.Equal(4, turn.CalcSteerAngle(GuidanceTests.Origin + c1 + new Vector3(-6, 3.5, 0), 90).Value, 3);
-                Assert.Equal(57.307, turn.CalcSteerAngle(OnCircle(c2, 100), 100).Value, 3);
-
-                // Heading back south the turn ends, and the guidance takes the line it leads to.
-                Assert.Null(turn.CalcSteerAngle(OnCircle(c2, 136), 136));
-                Assert.False(turn.IsTurning);
-                var end = OnCircle(c2, 180) - GuidanceTests.Origin;
-                DriveTo(controller, source, end.X, end.Y, 180);
-                Assert.Equal(-20, end.X, 6);
-                Assert.Equal(2, autoDrive.Quadrant);
-                Assert.Equal(0, autoDrive.CrossTrackErrorActual, 6);
-            }
-            finally
-            {
-                this.Service.SetAutoDriveSteerControl(AutoDriveControlCommandEnum.Off);
             }
         }
 

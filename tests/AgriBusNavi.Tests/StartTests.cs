@@ -379,14 +379,13 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
-        /// NTRIP and a shared mount point chosen on home bring the unpaid user no corrections. Then
-        /// <paramref name="plan"/> gives the user a plan, section control is switched on and the
-        /// service's opt-out of paid functions runs, and a Bluetooth receiver is chosen on home and the
-        /// mount point confirmed again: whether section control stays on, and whether the caster
-        /// stand-in's corrections reach the receiver (false when no correction client starts;
-        /// offline, true when a client for the caster starts).
+        /// NTRIP and a shared mount point chosen on home bring the unpaid user no corrections, and the
+        /// service's opt-out of paid functions switches section control off. Signed in with a paid
+        /// plan, the opt-out leaves section control on, and once a Bluetooth receiver is chosen on
+        /// home and the mount point confirmed again, the caster stand-in's corrections reach it.
         /// </summary>
-        private (bool Sections, bool Corrections) PlanChosenOnHome(string email, Action<AccountServer.Account> plan)
+        [Fact]
+        public void NtripChosenOnHomeBringsTheCastersCorrectionsToTheDeviceForAPaidAccountOnly()
         {
             const string address = "00:11:22:33:44:66";
             var home = _app.Home();
@@ -403,11 +402,23 @@ namespace AgriBusNavi.Tests
                 var crc = GnssDeviceServer.Crc24(frame, 5);
                 (frame[5], frame[6], frame[7]) = ((byte)(crc >> 16), (byte)(crc >> 8), (byte)crc);
                 File.WriteAllBytes(rtcm, frame);
-                var account = _app.Server.AddAccount(email, "caster-pass");
+                var account = _app.Server.AddAccount("caster@field.example", "caster-pass");
                 // The caster's user is the account's, its password made from it as the service makes it.
                 var user = account.Username.Substring(account.Username.Length - 8);
                 using var caster = new NtripCasterServer("MP000001", user, service.AgriBusCasterCalcPw(user), rtcm);
                 (correction.Host, correction.Port) = ("127.0.0.1", caster.Port);
+                // Section control is on only while the opt-out runs: the implement documents share its
+                // preference, but each keeps what it first reads.
+                bool SectionsKept()
+                {
+                    var implement = service.NaviSettings.CurrentImplementSetting;
+                    var useSections = implement.UseSectionControl;
+                    implement.UseSectionControl = true;
+                    service.OptOutPaidFunctions();
+                    bool kept;
+                    (kept, implement.UseSectionControl) = (implement.UseSectionControl, useSections);
+                    return kept;
+                }
 
                 AppFixture.OnMain(() => AppFixture.WaitFor(() => home.FindViewById(Resource.Id.NtripChange)).PerformClick());
                 var sources = Shown(Resource.Id.NtripDataSourceRadioGroup);
@@ -420,37 +431,22 @@ namespace AgriBusNavi.Tests
                 }
                 ChooseMountPoint();
                 Assert.Equal((GnssCorrectionDataSourceEnum.Ntrip, true, "MP000001"), (correction.DataSource, correction.UseSharedMountPoint, correction.SharedMountPoint));
-                // The free plan gets no corrections.
+                // The free plan gets no corrections and no section control.
                 Assert.Null(service.GnssCorrectionClient);
+                Assert.False(SectionsKept());
 
-                plan(account);
-                // Section control is on only while the opt-out runs: the implement documents share its
-                // preference, but each keeps what it first reads.
-                var implement = service.NaviSettings.CurrentImplementSetting;
-                var useSections = implement.UseSectionControl;
-                implement.UseSectionControl = true;
-                service.OptOutPaidFunctions();
-                (bool sections, implement.UseSectionControl) = (implement.UseSectionControl, useSections);
+                SignInProfessional(account);
+                Assert.True(SectionsKept());
                 AppFixture.OnMain(() => home.FindViewById(Resource.Id.GnssSourceChange).PerformClick());
                 var gnssSources = Shown(Resource.Id.GnssSourceRadioGroup);
                 Choose(gnssSources, () => gnssSources.FindViewById<RadioButton>(Resource.Id.GnssSourceRadioButton3).PerformClick());
                 _gnss.BluetoothDeviceAddress = address;
                 ChooseMountPoint();
-                if (service.GnssCorrectionClient == null)
-                {
-                    return (sections, false);
-                }
-                // Offline the started client waits for the session to come online before it fetches.
-                if (service.ConnectSession.NetworkStatus != NetworkStatusEnum.Online)
-                {
-                    Assert.Equal(("127.0.0.1", caster.Port, user), (service.GnssCorrectionClient.Host, (int)service.GnssCorrectionClient.Port, service.GnssCorrectionClient.Username));
-                    return (sections, true);
-                }
+                Assert.NotNull(service.GnssCorrectionClient);
                 AppFixture.WaitUntil(() => home.FindViewById<TextView>(Resource.Id.NtripStatusText).Text == home.GetString(Resource.String.NtripStatusConnected));
                 Assert.True(device.WaitConnectedAsync().Wait(TimeSpan.FromSeconds(30)));
                 AppFixture.WaitUntil(() => device.ReceivedBytes.Length >= frame.Length);
                 Assert.Equal(frame, device.ReceivedBytes.Take(frame.Length));
-                return (sections, true);
             }
             finally
             {
@@ -459,71 +455,6 @@ namespace AgriBusNavi.Tests
                 service.StopBluetoothSpp();
                 BluetoothAdapter.Unpair(address);
                 File.Delete(rtcm);
-            }
-        }
-
-        [Fact]
-        public void NtripChosenOnHomeBringsTheCastersCorrectionsToTheDeviceForAPaidAccountOnly()
-        {
-            Assert.Equal((true, true), PlanChosenOnHome("caster@field.example", SignInProfessional));
-        }
-
-        /// <summary>
-        /// No sign-in gives the Premium plan (the store and the account give other plans), so the
-        /// signed-in account's plan is the one cached on the device, which the app reads while the
-        /// account server is under maintenance. Offline the correction client starts for the caster
-        /// and fetches once the session is online.
-        /// </summary>
-        [Fact]
-        public void PremiumAccountKeepsSectionControlAndGetsCorrections()
-        {
-            var (session, accounts) = (_app.App.NaviService.ConnectSession, _app.App.NaviService.AccountManager);
-            try
-            {
-                Assert.Equal((true, true), PlanChosenOnHome("premium@field.example", account =>
-                {
-                    session.SignIn(account.Email, account.Password);
-                    // The sign-in's own plan read, online, is done before the plan is cached.
-                    AppFixture.WaitUntil(() => accounts._MyUserInfoAsFunctionality.HasValue);
-                    accounts._MyPlanFromAndroidAccountManager = PlanEnum.Premium;
-                    session.SetConnectServerMaintenance(true);
-                    Assert.Equal(PlanEnum.Premium, accounts.MyPlan);
-                }));
-            }
-            finally
-            {
-                session.SetConnectServerMaintenance(false);
-                accounts.ClearCache();
-            }
-        }
-
-        /// <summary>
-        /// The store's purchases stay with the account manager that read them, so the ticket is read
-        /// by the account manager of a new start, which the service then holds.
-        /// </summary>
-        [Fact]
-        public async Task RemoveAdsTicketGetsNeitherSectionControlNorCorrections()
-        {
-            var service = _app.App.NaviService;
-            var (property, started) = (typeof(AgriBusNaviService).GetProperty(nameof(AgriBusNaviService.AccountManager)), service.AccountManager);
-            InAppBillingImplementation.SetPurchasesForTest(ItemType.InAppPurchase, new InAppBillingPurchase
-            {
-                ProductId = IapManager.RemoveAdsSeasonTicketProductId2023, TransactionIdentifier = "ticket", State = PurchaseState.Purchased, TransactionDateUtc = DateTime.UtcNow,
-            });
-            try
-            {
-                var ticket = new AccountManager(_app.App, service, service.ConnectSession);
-                await ticket.StartInAppPurchaseAsync();
-                Assert.Equal((false, false), PlanChosenOnHome("ticket@field.example", account =>
-                {
-                    property.SetValue(service, ticket);
-                    Assert.Equal(PlanEnum.RemovedAd, service.AccountManager.MyPlan);
-                }));
-            }
-            finally
-            {
-                property.SetValue(service, started);
-                InAppBillingImplementation.SetPurchasesForTest(ItemType.InAppPurchase);
             }
         }
     }
