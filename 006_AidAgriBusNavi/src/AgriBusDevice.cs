@@ -913,7 +913,7 @@ namespace Aid.AgriBusNavi
         {
             var gnssSource = NaviService.NaviSettings.CurrentGnssSetting.GnssSource;
 
-            if (gnssSource == GnssSourceEnum.UbxRcvrF9POfficial)
+            if (gnssSource == GnssSourceEnum.GMiniRSeries)
             {
                 // ファームウェアバージョン(ESP側)取得
                 await RequestFirmwareVersionEsp(cancellationToken);
@@ -1015,7 +1015,7 @@ namespace Aid.AgriBusNavi
             var gmini = NaviService.NaviSettings.CurrentGuidanceMode == AgriBusNaviFirestoreSettings.GuidanceModeEnum.GMini;
             if (gmini)
             {
-                if (gnssSource == GnssSourceEnum.NtripAg_UbxRcvrM8P || gnssSource == GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official)
+                if (gnssSource == GnssSourceEnum.Gplus || gnssSource == GnssSourceEnum.G2)
                 {
                     if (IsConnected && Activated)
                     {
@@ -1037,8 +1037,8 @@ namespace Aid.AgriBusNavi
             var gmini = NaviService.NaviSettings.CurrentGuidanceMode == AgriBusNaviFirestoreSettings.GuidanceModeEnum.GMini;
             if (gmini)
             {
-                if (gnssSource == GnssSourceEnum.NtripAg_UbxRcvrM8P ||
-                    gnssSource == GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official)
+                if (gnssSource == GnssSourceEnum.Gplus ||
+                    gnssSource == GnssSourceEnum.G2)
                 {
                     if (IsConnected && Activated)
                     {
@@ -1118,13 +1118,13 @@ namespace Aid.AgriBusNavi
             {
                 switch(NaviService.NaviSettings.CurrentGnssSetting.GnssSource)
                 {
-                    case GnssSourceEnum.NtripAg_UbxRcvrM8P:
+                    case GnssSourceEnum.Gplus:
                     case GnssSourceEnum.NtripAg_UbxRcvrM10SCommunity:
                     case GnssSourceEnum.NtripAg_UbxRcvrF9PCommunity:
                     case GnssSourceEnum.JavadIfCasterCommunity:
                     case GnssSourceEnum.AgriBusCasterCommunity:
-                    case GnssSourceEnum.UbxRcvrM8TUbxCasterD401Official:
-                    case GnssSourceEnum.UbxRcvrF9POfficial:
+                    case GnssSourceEnum.G2:
+                    case GnssSourceEnum.GMiniRSeries:
                     case GnssSourceEnum.UbxRcvrM10SOfficial:
                     case GnssSourceEnum.UbxCaster_CORE_CommunityMode:
                         // メッセージ読込み
@@ -1261,7 +1261,7 @@ namespace Aid.AgriBusNavi
         #region メッセージハンドリング
         private async Task AgriBusMessageRxEvent(AgriBusMessage msg)
         {
-            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.UbxRcvrF9POfficial)
+            if (NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.GMiniRSeries)
             {
                 // The unit's authentication request is answered by resending DeviceAuthentication
                 // with fresh binary data.

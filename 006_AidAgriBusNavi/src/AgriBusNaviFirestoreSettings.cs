@@ -26,8 +26,8 @@ namespace Aid.AgriBusNavi
         public enum HeadsetHookButtonUsageEnum { None, ToggleWorkState, TurnWorkStateOnWhilePushing, TurnWorkStateOffWhilePushing, AutoSteerOnOffLinkedWorkState, AutoSteerOnOffNotLinkedWorkState }
         public enum GeodeticSystemEnum { utm, wgs84 }
         public enum GuidanceLineColorStyleEnum { Red, RedBlue, Black, BlackWhite }
-        /// <summary>AutoDrive is the mode the screen names for driving with the device: Normal.</summary>
-        public enum GuidanceModeEnum { Normal, DemoReplay, DemoVirtual, GMini, AutoDrive = Normal }
+        /// <summary>AutoDrive and GMini are the modes the screen and the device name for driving with the device: Normal, the one mode in which the service links a device.</summary>
+        public enum GuidanceModeEnum { Normal, DemoReplay, DemoVirtual, GMini = Normal, AutoDrive = Normal }
         #endregion
         #region Variables
         /// <summary>

@@ -32,7 +32,6 @@ namespace Aid.AgriBusNavi
         EnotechGpsCoreNagano,
         EnotechGpsGencho,
         Hokkaido,
-        HokurenOnDevice,
         HokurenServer,
         HokurenViaG2,
         ImezAgriBus,
@@ -70,7 +69,6 @@ namespace Aid.AgriBusNavi
         VeldatraMountpoint,
         Virtualport,
         VirtualportViaG2,
-        VpnV1OnDevice,
         /// <summary>
         /// The sources for which the app's own client receives the corrections, from RtkLib to
         /// HokurenServerSp, as the service reads them.
@@ -92,5 +90,9 @@ namespace Aid.AgriBusNavi
         VpnV1OnNaviApp = AuAgriBus,
         /// <summary>The correction page's Hokuren in the app, as home's Hokuren.</summary>
         HokurenOnNaviApp = HokurenServerSp,
+        /// <summary>The correction page's caster on the receiver: the AgriBus caster, with the account's mount point, as the device's switch names it.</summary>
+        VpnV1OnDevice = AgriBusCaster,
+        /// <summary>The correction page's Hokuren on the receiver, with the page's Hokuren port, user and password, as the device's switch names it.</summary>
+        HokurenOnDevice = Hokkaido,
     }
 }

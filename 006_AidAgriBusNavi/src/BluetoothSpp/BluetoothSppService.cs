@@ -103,6 +103,10 @@ namespace Bluetooth.Classic.SPP
 
         public void Stop()
         {
+            if (IsConnected)
+            {
+                (RxDataHandler as AgriBusDevice)?.OnBluetoothDisconnected();
+            }
             CancelAcceptThreadTask();
             CancelConnectThreadTask();
             CancelConnectedThreadTask();
@@ -162,6 +166,8 @@ namespace Bluetooth.Classic.SPP
 
             CancelConnectedThreadTask();
             ConnectedThreadResult = ThreadPool.QueueWorkItem(() => ConnectedThreadRun(socket, device), WorkItemPriority.Normal);
+
+            (RxDataHandler as AgriBusDevice)?.OnBluetoothConnected(device.Name);
         }
 
         private void ConnectFailed(BluetoothDevice device)
@@ -184,6 +190,8 @@ namespace Bluetooth.Classic.SPP
             bundle.PutString(DEVICE_NAME, device.Name);
             message.Data = bundle;
             Handler.SendMessage(message);
+
+            (RxDataHandler as AgriBusDevice)?.OnBluetoothDisconnected();
         }
 
         private void AcceptThreadRun()
