@@ -1,17 +1,10 @@
-using System.Globalization;
 using System.Net.Sockets;
 using System.Text;
 using Aid.AgriBusCore;
-using Aid.AgriBusNavi;
 using Aid.Rtcm;
-using Android.Bluetooth;
-using Android.Widget;
 using MessageTypeEnum = Aid.AgriBusCore.MessageTypeEnum;
 using Stubs.Servers;
 using Xunit;
-using static AgriBusNavi.Tests.AppFixture;
-using AgriBusCore = Aid.AgriBusCore.AgriBusCore;
-using Resource = Aid.AgriBusNavi.Resource;
 
 namespace AgriBusNavi.Tests
 {
@@ -376,92 +369,6 @@ namespace AgriBusNavi.Tests
                 types.Add(((AgriBusMessage)msg).MessageType);
             }
             Assert.Equal(new[] { MessageTypeEnum.AutoDriveSteerStatus, MessageTypeEnum.SerialData }, types);
-        }
-    }
-
-    /// <summary>The maker's receivers linked over Bluetooth, as the service links them.</summary>
-    [Collection("App")]
-    public class DeviceOverBluetoothTests
-    {
-        private readonly AppFixture _app;
-
-        public DeviceOverBluetoothTests(AppFixture app) => _app = app;
-
-        /// <summary>
-        /// On a phone in Japanese, with Hokuren on the receiver chosen on the correction page, a G2
-        /// linked over Bluetooth takes the correction settings with that source and the Hokuren
-        /// credentials, asks for its firmware by itself and, after the reply, gets the NMEA output
-        /// settings; a G mini R linked after it asks for its firmware and gets the reply to its
-        /// authentication request.
-        /// </summary>
-        [Fact]
-        public void LinkedReceiverGetsTheRequestsAndSettingsOfItsKind()
-        {
-            var navi = _app.GuidanceScreen();
-            var app = _app.App;
-            var service = app.NaviService;
-            var correction = service.NaviSettings.CurrentGnssCorrectionSetting;
-            var gnss = service.NaviSettings.CurrentGnssSetting;
-            var before = (correction.DataSource, correction.HokurenPort, correction.HokurenUserName, correction.HokurenPassword, gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable);
-            var culture = CultureInfo.CurrentCulture;
-            using var g2 = new GnssDeviceServer();
-            using var gMiniR = new GnssDeviceServer();
-            BluetoothAdapter.Pair("00:11:22:33:44:88", "AgriBus-G2", g2.Port);
-            BluetoothAdapter.Pair("00:11:22:33:44:99", "AgriBus-GMiniR", gMiniR.Port);
-            bool Received(GnssDeviceServer server, MessageTypeEnum type) => server.ReceivedMessageTypes.ToArray().Contains((ushort)type);
-            byte[] Frame(MessageTypeEnum type, MessageFunctionEnum function, AddressEnum source, byte[] payload) => GnssDeviceServer.Frame((ushort)type, (byte)function, (byte)AddressEnum.Navi, (byte)source, payload);
-            try
-            {
-                CultureInfo.CurrentCulture = new CultureInfo("ja-JP");
-                app.Resources.Configuration.Locale = Java.Util.Locale.Default;
-                app.CheckLocale();
-                correction.DataSource = GnssCorrectionDataSourceEnum.NtripV1OnDevice;
-                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
-                OnMain(() => navi.FindViewById(Resource.Id.gnss_correction_icon).PerformClick());
-                OnMain(() => navi.FindViewById(Resource.Id.gnss_correction_hokuren_switch).PerformClick());
-                OnMain(() => navi.FindViewById<EditText>(Resource.Id.gnss_correction_hokuren_port).Text = "2102");
-                OnMain(() => navi.FindViewById<EditText>(Resource.Id.gnss_correction_hokuren_password).Text = "secret");
-                OnMain(() => navi.FindViewById<EditText>(Resource.Id.gnss_correction_hokuren_user).Text = "hokuren");
-                WaitUntil(() => correction.DataSource == GnssCorrectionDataSourceEnum.HokurenOnDevice && correction.HokurenUserName == "hokuren");
-
-                (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (GnssSourceEnum.G2, "00:11:22:33:44:88", true);
-                WaitUntil(() => Received(g2, MessageTypeEnum.GnssCorrectionServiceSettings) && Received(g2, MessageTypeEnum.DeviceFwVersion));
-                // The decoder keeps only its newest frames, so the bytes are fed a few at a time.
-                var decoder = new MessageDecoder();
-                var settings = new GnssCorrectionSettingsMessage(MessageFunctionEnum.Command);
-                foreach (var bytes in g2.ReceivedBytes.Chunk(64))
-                {
-                    decoder.AppendByteArray(bytes);
-                    while (decoder.GetNextMessage(out IBinaryMessage msg))
-                    {
-                        if (msg is AgriBusMessage frame && frame.MessageType == MessageTypeEnum.GnssCorrectionServiceSettings)
-                        {
-                            settings.OverWriteWith(frame);
-                        }
-                    }
-                }
-                Assert.Equal((GnssCorrectionDataSourceEnum.Hokkaido, (ushort)2102, "hokuren", "secret"), (settings.DataSource, settings.Port, settings.UserName, settings.Password));
-                Assert.False(Received(g2, MessageTypeEnum.SerialSetting));
-                g2.Send(Frame(MessageTypeEnum.DeviceFwVersion, MessageFunctionEnum.Value, AddressEnum.MCU1, new byte[] { 2, 4, 1, 0, 0, 0, 0, 0 })
-                    .Concat(Frame(MessageTypeEnum.DeviceFwVersion, MessageFunctionEnum.Value, AddressEnum.MCU2, new byte[] { 2, 4, 1, 0, 0, 0, 0, 0 })).ToArray());
-                WaitUntil(() => Received(g2, MessageTypeEnum.SerialSetting));
-
-                (gnss.GnssSource, gnss.BluetoothDeviceAddress) = (GnssSourceEnum.GMiniRSeries, "00:11:22:33:44:99");
-                WaitUntil(() => Received(gMiniR, MessageTypeEnum.DeviceFwVersion));
-                gMiniR.Send(Frame(MessageTypeEnum.DeviceAuthentication, MessageFunctionEnum.Request, AddressEnum.GPlus, new byte[16]));
-                WaitUntil(() => Received(gMiniR, MessageTypeEnum.DeviceAuthentication));
-            }
-            finally
-            {
-                _app.Home();
-                service.StopBluetoothSpp();
-                (correction.DataSource, correction.HokurenPort, correction.HokurenUserName, correction.HokurenPassword, gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = before;
-                CultureInfo.CurrentCulture = culture;
-                app.Resources.Configuration.Locale = Java.Util.Locale.Default;
-                app.CheckLocale();
-                BluetoothAdapter.Unpair("00:11:22:33:44:88");
-                BluetoothAdapter.Unpair("00:11:22:33:44:99");
-            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using Aid.AgriBusCore;
 using Aid.AgriBusNavi;
@@ -267,6 +268,82 @@ namespace AgriBusNavi.Tests
                 Assert.Equal(AutoDriveControlCommandEnum.On, _service.AutoDriveSteerControl);
                 WaitUntil(() => GuidanceScreenAppTests.SteerCommandsReceived(server).Any(command => command.Control == AutoDriveControlCommandEnum.On));
             });
+        }
+
+        /// <summary>
+        /// On a phone in Japanese, with Hokuren on the receiver chosen on the correction page, a G2
+        /// linked over Bluetooth takes the correction settings with that source and the Hokuren
+        /// credentials, asks for its firmware by itself and, after the reply, gets the NMEA output
+        /// settings; a G mini R linked after it asks for its firmware and gets the reply to its
+        /// authentication request.
+        /// </summary>
+        [Fact]
+        public void LinkedReceiverGetsTheRequestsAndSettingsOfItsKind()
+        {
+            var navi = _app.GuidanceScreen();
+            var app = _app.App;
+            var correction = _service.NaviSettings.CurrentGnssCorrectionSetting;
+            var gnss = _service.NaviSettings.CurrentGnssSetting;
+            var before = (correction.DataSource, correction.HokurenPort, correction.HokurenUserName, correction.HokurenPassword, gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable);
+            var culture = CultureInfo.CurrentCulture;
+            using var g2 = new GnssDeviceServer();
+            using var gMiniR = new GnssDeviceServer();
+            BluetoothAdapter.Pair("00:11:22:33:44:88", "AgriBus-G2", g2.Port);
+            BluetoothAdapter.Pair("00:11:22:33:44:99", "AgriBus-GMiniR", gMiniR.Port);
+            bool Received(GnssDeviceServer server, MessageTypeEnum type) => server.ReceivedMessageTypes.ToArray().Contains((ushort)type);
+            byte[] Frame(MessageTypeEnum type, MessageFunctionEnum function, AddressEnum source, byte[] payload) => GnssDeviceServer.Frame((ushort)type, (byte)function, (byte)AddressEnum.Navi, (byte)source, payload);
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("ja-JP");
+                app.Resources.Configuration.Locale = Java.Util.Locale.Default;
+                app.CheckLocale();
+                correction.DataSource = GnssCorrectionDataSourceEnum.NtripV1OnDevice;
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.gnss_correction_icon).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.gnss_correction_hokuren_switch).PerformClick());
+                OnMain(() => navi.FindViewById<EditText>(Resource.Id.gnss_correction_hokuren_port).Text = "2102");
+                OnMain(() => navi.FindViewById<EditText>(Resource.Id.gnss_correction_hokuren_password).Text = "secret");
+                OnMain(() => navi.FindViewById<EditText>(Resource.Id.gnss_correction_hokuren_user).Text = "hokuren");
+                WaitUntil(() => correction.DataSource == GnssCorrectionDataSourceEnum.HokurenOnDevice && correction.HokurenUserName == "hokuren");
+
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (GnssSourceEnum.G2, "00:11:22:33:44:88", true);
+                WaitUntil(() => Received(g2, MessageTypeEnum.GnssCorrectionServiceSettings) && Received(g2, MessageTypeEnum.DeviceFwVersion));
+                // The decoder keeps only its newest frames, so the bytes are fed a few at a time.
+                var decoder = new MessageDecoder();
+                var settings = new GnssCorrectionSettingsMessage(MessageFunctionEnum.Command);
+                foreach (var bytes in g2.ReceivedBytes.Chunk(64))
+                {
+                    decoder.AppendByteArray(bytes);
+                    while (decoder.GetNextMessage(out var msg))
+                    {
+                        if (msg is AgriBusMessage frame && frame.MessageType == MessageTypeEnum.GnssCorrectionServiceSettings)
+                        {
+                            settings.OverWriteWith(frame);
+                        }
+                    }
+                }
+                Assert.Equal((GnssCorrectionDataSourceEnum.Hokkaido, (ushort)2102, "hokuren", "secret"), (settings.DataSource, settings.Port, settings.UserName, settings.Password));
+                Assert.False(Received(g2, MessageTypeEnum.SerialSetting));
+                g2.Send(Frame(MessageTypeEnum.DeviceFwVersion, MessageFunctionEnum.Value, AddressEnum.MCU1, new byte[] { 2, 4, 1, 0, 0, 0, 0, 0 })
+                    .Concat(Frame(MessageTypeEnum.DeviceFwVersion, MessageFunctionEnum.Value, AddressEnum.MCU2, new byte[] { 2, 4, 1, 0, 0, 0, 0, 0 })).ToArray());
+                WaitUntil(() => Received(g2, MessageTypeEnum.SerialSetting));
+
+                (gnss.GnssSource, gnss.BluetoothDeviceAddress) = (GnssSourceEnum.GMiniRSeries, "00:11:22:33:44:99");
+                WaitUntil(() => Received(gMiniR, MessageTypeEnum.DeviceFwVersion));
+                gMiniR.Send(Frame(MessageTypeEnum.DeviceAuthentication, MessageFunctionEnum.Request, AddressEnum.GPlus, new byte[16]));
+                WaitUntil(() => Received(gMiniR, MessageTypeEnum.DeviceAuthentication));
+            }
+            finally
+            {
+                _app.Home();
+                _service.StopBluetoothSpp();
+                (correction.DataSource, correction.HokurenPort, correction.HokurenUserName, correction.HokurenPassword, gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = before;
+                CultureInfo.CurrentCulture = culture;
+                app.Resources.Configuration.Locale = Java.Util.Locale.Default;
+                app.CheckLocale();
+                BluetoothAdapter.Unpair("00:11:22:33:44:88");
+                BluetoothAdapter.Unpair("00:11:22:33:44:99");
+            }
         }
 
         /// <summary>
