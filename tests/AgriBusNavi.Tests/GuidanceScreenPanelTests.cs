@@ -246,6 +246,9 @@ namespace AgriBusNavi.Tests
                 WaitUntil(() => _service.AgriBusDevice.Activated && _service.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected && _service.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.KeyaRevA);
 
                 int Sent() => server.ReceivedMessageTypes.ToArray().Count(type => type == (ushort)MessageTypeEnum.GnssCorrectionServiceSettings);
+                // The link's connect sends them first (resent after a second when the link's stream
+                // was not yet open).
+                WaitUntil(() => Sent() > 0);
                 int sent = Sent();
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
                 OnMain(() => navi.FindViewById(Resource.Id.gnss_correction_icon).PerformClick());
