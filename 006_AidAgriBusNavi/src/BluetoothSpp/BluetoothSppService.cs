@@ -103,10 +103,6 @@ namespace Bluetooth.Classic.SPP
 
         public void Stop()
         {
-            if (IsConnected)
-            {
-                (RxDataHandler as AgriBusDevice)?.OnBluetoothDisconnected();
-            }
             CancelAcceptThreadTask();
             CancelConnectThreadTask();
             CancelConnectedThreadTask();
