@@ -311,20 +311,8 @@ namespace AgriBusNavi.Tests
 
                 (gnss.GnssSource, gnss.BluetoothDeviceAddress, _service.IsBluetoothAvailable) = (GnssSourceEnum.G2, "00:11:22:33:44:88", true);
                 WaitUntil(() => Received(g2, MessageTypeEnum.GnssCorrectionServiceSettings) && Received(g2, MessageTypeEnum.DeviceFwVersion));
-                // The decoder keeps only its newest frames, so the bytes are fed a few at a time.
-                var decoder = new MessageDecoder();
                 var settings = new GnssCorrectionSettingsMessage(MessageFunctionEnum.Command);
-                foreach (var bytes in g2.ReceivedBytes.Chunk(64))
-                {
-                    decoder.AppendByteArray(bytes);
-                    while (decoder.GetNextMessage(out var msg))
-                    {
-                        if (msg is AgriBusMessage frame && frame.MessageType == MessageTypeEnum.GnssCorrectionServiceSettings)
-                        {
-                            settings.OverWriteWith(frame);
-                        }
-                    }
-                }
+                settings.OverWriteWith(GuidanceScreenAppTests.FramesReceived(g2, MessageTypeEnum.GnssCorrectionServiceSettings).Last());
                 Assert.Equal((GnssCorrectionDataSourceEnum.Hokkaido, (ushort)2102, "hokuren", "secret"), (settings.DataSource, settings.Port, settings.UserName, settings.Password));
                 Assert.False(Received(g2, MessageTypeEnum.SerialSetting));
                 g2.Send(Frame(MessageTypeEnum.DeviceFwVersion, MessageFunctionEnum.Value, AddressEnum.MCU1, new byte[] { 2, 4, 1, 0, 0, 0, 0, 0 })

@@ -257,27 +257,35 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
-        /// The control command and the steering angle (degrees, left positive) of each steer command
-        /// the device has received, read with the app's decoder. The decoder keeps only its newest
-        /// few dozen frames, so the bytes are fed to it a few frames at a time.
+        /// The frames of <paramref name="type"/> the device has received, read with the app's
+        /// decoder. The decoder keeps only its newest few dozen frames, so the bytes are fed to it a
+        /// few frames at a time.
         /// </summary>
-        internal static List<(AutoDriveControlCommandEnum Control, double SteerAngle)> SteerCommandsReceived(GnssDeviceServer server)
+        internal static List<AgriBusMessage> FramesReceived(GnssDeviceServer server, MessageTypeEnum type)
         {
             var decoder = new MessageDecoder();
-            var commands = new List<(AutoDriveControlCommandEnum, double)>();
+            var frames = new List<AgriBusMessage>();
             foreach (var bytes in server.ReceivedBytes.Chunk(64))
             {
                 decoder.AppendByteArray(bytes);
                 while (decoder.GetNextMessage(out IBinaryMessage message))
                 {
-                    if (message is AgriBusMessage command && command.MessageType == MessageTypeEnum.AutoDriveSteerCommand)
+                    if (message is AgriBusMessage frame && frame.MessageType == type)
                     {
-                        commands.Add(((AutoDriveControlCommandEnum)command.BinaryData[AgriBusMessage.PayloadStartIndex + 1], BitConverter.ToInt16(command.BinaryData, AgriBusMessage.PayloadStartIndex + 6) / 100.0));
+                        frames.Add(frame);
                     }
                 }
             }
-            return commands;
+            return frames;
         }
+
+        /// <summary>
+        /// The control command and the steering angle (degrees, left positive) of each steer command
+        /// the device has received.
+        /// </summary>
+        internal static List<(AutoDriveControlCommandEnum Control, double SteerAngle)> SteerCommandsReceived(GnssDeviceServer server) =>
+            FramesReceived(server, MessageTypeEnum.AutoDriveSteerCommand)
+                .Select(command => ((AutoDriveControlCommandEnum)command.BinaryData[AgriBusMessage.PayloadStartIndex + 1], BitConverter.ToInt16(command.BinaryData, AgriBusMessage.PayloadStartIndex + 6) / 100.0)).ToList();
 
         /// <summary>
         /// While the tractor records, the track colour button shows the implement's colour and the
