@@ -31,7 +31,7 @@ namespace Aid.AgriBusCore
         }
 
 		public FWUpdateStatusMessage(MessageFunctionEnum messageFunction, AddressEnum dstAddress, AddressEnum srcAddress)
-			: base(FWUpdateStatusMessage.BinarySize, MessageTypeEnum.FWUpdate, messageFunction, dstAddress, srcAddress)
+			: base(FWUpdateStatusMessage.BinarySize, MessageTypeEnum.FWUpdateStatus, messageFunction, dstAddress, srcAddress)
 		{
 			PayloadLength = FWUpdateStatusPayloadLength;
 		}
