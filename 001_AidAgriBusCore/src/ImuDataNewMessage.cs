@@ -26,7 +26,7 @@ namespace Aid.AgriBusCore
         {
         }
         public ImuDataNewMessage(MessageFunctionEnum messageFunction, AddressEnum dstAddress, AddressEnum srcAddress)
-            : base(BinarySize, MessageTypeEnum.ImuData, messageFunction, dstAddress, srcAddress)
+            : base(BinarySize, MessageTypeEnum.ImuDataNew, messageFunction, dstAddress, srcAddress)
         {
             this.PayloadLength = ImuMessagePayloadLength;
         }
