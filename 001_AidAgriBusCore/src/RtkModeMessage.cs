@@ -27,12 +27,14 @@ namespace Aid.AgriBusCore
         public RtkModeMessage(AddressEnum dstAddress, AddressEnum srcAddress) : 
             base(BinarySize, MessageTypeEnum.DeviceRtkMode, MessageFunctionEnum.Value, dstAddress, srcAddress)
         {
+            PayloadLength = RtkModeMessagePayloadLength;
             TimeoutTimeMs = 5000;
         }
 
         public override void UpdateBinaryData()
         {
             base.UpdateBinaryData();
+            BinaryData[12] = Mode;
             UpdateCrc24();
         }
 
