@@ -78,9 +78,10 @@ namespace Aid.AgriBusConnect
                     {
                         string errorContent = apiException.ErrorContent?.ToString();
                         // A body that is not JSON, or is missing, throws and falls through to the
-                        // unknown-error case. A JSON "null" body yields null here, which callers
-                        // must allow for. Exception stays unset on successfully parsed errors.
+                        // unknown-error case. An empty or JSON "null" body yields null here and is
+                        // sent to the same case. Exception stays unset on successfully parsed errors.
                         apiError = JsonConvert.DeserializeObject<ApiError>(errorContent);
+                        if (apiError == null) throw new JsonSerializationException();
                     }
                     catch (Exception)
                     {
