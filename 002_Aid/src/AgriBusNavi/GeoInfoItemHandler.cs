@@ -285,7 +285,12 @@ namespace Aid.AgriBusNavi
 			// The module file is rewritten only when the module changed, which avoids rewriting
 			// every file on unload.
 			if (gMod != null && ((Module)gMod).IsModified)
+			{
 				SaveGeoInfoModule(item.Module);
+				// A failed write leaves the module marked modified, so it stays loaded in memory.
+				if (((Module)gMod).IsModified)
+					return;
+			}
 
 			// Set status to SyncInfo
 			item.UnloadModuleAs(status);
