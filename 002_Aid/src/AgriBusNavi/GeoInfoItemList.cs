@@ -604,13 +604,10 @@ namespace Aid.AgriBusNavi
                             switch (SortType)
                             {
                                 case SortTypeEnum.Ascendant:
-                                    // Equal creation times never return 0. The result depends on
-                                    // which side is t1.
-                                    if ((t1.CreatedDateTime - t2.CreatedDateTime).TotalDays > 0) return 1;
-                                    else return -1;
+                                    // Equal creation times compare as equal.
+                                    return t1.CreatedDateTime.CompareTo(t2.CreatedDateTime);
                                 case SortTypeEnum.Descendant:
-                                    if ((t1.CreatedDateTime - t2.CreatedDateTime).TotalDays > 0) return -1;
-                                    else return 1;
+                                    return t2.CreatedDateTime.CompareTo(t1.CreatedDateTime);
                             }
                             break;
                         case SortByEnum.Name:
