@@ -138,8 +138,8 @@ namespace Aid.AgriBusNavi
         {
             lock (SyncRoot)
             {
-                // Returns null when no connection is set, and ConvertFromList then throws.
-                var itemObjectList = DB?.Query(new TableMapping(typeof(T)), query);
+                // Returns an empty list when no connection is set.
+                var itemObjectList = DB?.Query(new TableMapping(typeof(T)), query) ?? new List<object>();
                 return itemObjectList;
             }
         }
