@@ -465,12 +465,20 @@ namespace Aid.AgriBusNavi
                                         this.ResetElapsedTime("DeleteRemote");
                                         ++this.NumInvokeApi;
                                         // The pending delete is cleared and the module file
-                                        // removed whatever DeleteRemote returns.
+                                        // removed only when DeleteRemote returns null, or when
+                                        // the server has no such item (never uploaded).
                                         var ret = this.DeleteRemote(localItem);
-                                        localItem.BehaviorOnSyncConnect = Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.None;
-                                        this.UpdateLocalMetaData(localItem, Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.None);
+                                        if (ret == null || ret.ApiException?.ErrorCode == (int)HttpStatusCode.NotFound)
+                                        {
+                                            localItem.BehaviorOnSyncConnect = Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.None;
+                                            this.UpdateLocalMetaData(localItem, Aid.AgriBusNavi.Sync.BehaviorOnSyncEnum.None);
 
-                                        this.ItemHandler.RemoveModuleFile(localItem.ModuleKey);
+                                            this.ItemHandler.RemoveModuleFile(localItem.ModuleKey);
+                                        }
+                                        else if (ret.Exception?.Message != null)
+                                        {
+                                            errorList.Add(ret.Exception.Message);
+                                        }
                                         this.OutputElapesdTime("DeleteRemote");
                                     }
                                     break;
