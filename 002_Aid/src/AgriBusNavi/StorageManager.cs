@@ -550,6 +550,7 @@ namespace Aid.AgriBusNavi
 				{
 					Task task = Task.Run(() =>
 					{
+						bool settingsSyncFailed = false;
 						try
 						{
 							SaveAllSettings();
@@ -591,14 +592,19 @@ namespace Aid.AgriBusNavi
 						}
 						catch (Exception ex)
 						{
+							settingsSyncFailed = true;
 							Crashes.TrackError(ex);
 							Log.Info("", ex.Message);
+							SyncErrorForSettings?.Invoke(this, new MessagingEventArgs(string.Format(SyncConnectErrorMessageFormatBase, ex.Message)));
 						}
                         finally
                         {
-                            // The completion event is raised even after an exception, because the
-                            // catch here raises no error event of its own.
-                            SyncCompletedForSettings?.Invoke(this, new MessagingEventArgs(SyncConnectCompletedMessage));
+                            // The completion event is raised only when no exception occurred; the
+                            // catch raises the error event instead.
+                            if (!settingsSyncFailed)
+                            {
+                                SyncCompletedForSettings?.Invoke(this, new MessagingEventArgs(SyncConnectCompletedMessage));
+                            }
                         }
                     });
 				}
