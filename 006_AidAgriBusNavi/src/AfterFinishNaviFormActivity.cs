@@ -219,9 +219,12 @@ namespace Aid.AgriBusNavi
         }
         protected override void OnDestroy()
         {
-            // Accessed without null checks, so this throws if the handler chain was null when
-            // OnCreate ran.
-            this.NaviApplication.NaviService.StorageManager.TaskRecordItemHandler.BatchCommitEnded -= OnBatchCommitEnded;
+            // The handler chain may have been null when OnCreate ran, so it is checked first.
+            var taskRecordItemHandler = this.NaviApplication?.NaviService?.StorageManager?.TaskRecordItemHandler;
+            if (taskRecordItemHandler != null)
+            {
+                taskRecordItemHandler.BatchCommitEnded -= OnBatchCommitEnded;
+            }
 
             if (this.GoogleMapController != null)
             {
@@ -377,13 +380,18 @@ namespace Aid.AgriBusNavi
             Task.Run(async () =>
             {
                 await TokenSemaphoreSlim.WaitAsync();
-                // The ref-line list comes from the cache only, and it is read before the
-                // task-record load refreshes that cache.
-                GetPeriodicalRefLineFromDate();
-                await GetPeriodicalTaskRecordsFromDate();
-                // Release is skipped if either load throws, and later reloads would then wait
-                // forever on the semaphore.
-                TokenSemaphoreSlim?.Release();
+                try
+                {
+                    // The ref-line list comes from the cache only, and it is read before the
+                    // task-record load refreshes that cache.
+                    GetPeriodicalRefLineFromDate();
+                    await GetPeriodicalTaskRecordsFromDate();
+                }
+                finally
+                {
+                    // Released even if either load throws, so later reloads do not wait forever.
+                    TokenSemaphoreSlim?.Release();
+                }
                 RunOnUiThread(() =>
                 {
                     ShowTaskRecordAndRefLineOnMapView();
@@ -568,10 +576,9 @@ namespace Aid.AgriBusNavi
 
                     this.RunOnUiThread(new Action(() =>
                     {
-                        // Clearing also removes the ref lines, which the loop below draws again,
-                        // so the two parts race and the ref lines may be wiped.
+                        // Only the task records are cleared here; the ref lines are cleared where
+                        // they are drawn.
                         GoogleMapController?.ClearAllTaskRecord();
-                        GoogleMapController?.ClearAllRefLine();
 
                         foreach (var geoPointList in geoPointListList)
                         {
@@ -581,7 +588,8 @@ namespace Aid.AgriBusNavi
                 });
             }
 
-            if (this.RefLineItemDocumentList.Count > 0)
+            GoogleMapController?.ClearAllRefLine();
+            if (this.RefLineItemDocumentList?.Count > 0)
             {
                 foreach (var refline in this.RefLineItemDocumentList)
                 {
