@@ -230,9 +230,8 @@ namespace Aid.AgriBusNavi
             if (angleOffset != null)
             {
                 // The offset is scaled by 100/20 to get encoder counts. For example, an offset of
-                // 1.0 adds 5 counts. The result is cast to ushort, so a negative offset wraps.
-                // Unchecked addition to the center can also wrap past 65535.
-                centerPosition += (ushort)(angleOffset.Value * 100 / 20);
+                // 1.0 adds 5 counts. The shifted center is kept within 0..65535.
+                centerPosition = (ushort)Calc.TrimValue<int>(centerPosition + (int)(angleOffset.Value * 100 / 20), 0, 65535);
             }
 
             // Gガード
@@ -259,10 +258,10 @@ namespace Aid.AgriBusNavi
 
                 // 操舵角度情報
                 ushort angle = (ushort)((Math.Abs(angleSettings) * 100) / 20);
-                // The ushort cast wraps before TrimValue runs, so the 0..65535 trim never clamps
-                // anything. For example, a center of 10 with an angle of 150 gives 65396, not 0.
-                message.EncoderPositionMin = Calc.TrimValue<ushort>((ushort)(centerPosition - angle), 0, 65535);
-                message.EncoderPositionMax = Calc.TrimValue<ushort>((ushort)(centerPosition + angle), 0, 65535);
+                // The limits are computed as int and trimmed to 0..65535. For example, a center
+                // of 10 with an angle of 150 gives 0.
+                message.EncoderPositionMin = (ushort)Calc.TrimValue<int>(centerPosition - angle, 0, 65535);
+                message.EncoderPositionMax = (ushort)Calc.TrimValue<int>(centerPosition + angle, 0, 65535);
 
                 // バイナリデータ更新
                 message.UpdateBinaryData();
@@ -1437,10 +1436,9 @@ namespace Aid.AgriBusNavi
                         // ユーザー名末尾8文字を取得
                         int partLength = 8;
                         // Takes the last 8 characters of the user name. A name shorter than 8
-                        // characters gives a negative start, and Substring throws
-                        // ArgumentOutOfRangeException.
-                        int start = username.Length - partLength;
-                        string userNameSubstring = username.Substring(start, partLength);
+                        // characters is used whole.
+                        int start = Math.Max(0, username.Length - partLength);
+                        string userNameSubstring = username.Substring(start);
 
                         // AgriBusCasterアカウント生成アカウントを用いる
                         string agriBusCasterPassword = NaviService.AgriBusCasterCalcPw(userNameSubstring);
