@@ -30,10 +30,16 @@ namespace Aid.AgriBusNavi
             {
                 case MessageTypeEnum.DeviceAuthentication:
                     DeviceAuthentication.UpdateBinaryData();
-                    // The authentication reply is written without taking
-                    // BluetoothSppWriteSyncRoot, and it is sent even if the connection state is
+                    // The authentication reply is written under BluetoothSppWriteSyncRoot when the
+                    // link service is present, and it is sent even if the connection state is
                     // not checked first.
-                    BluetoothSppService!.Write(DeviceAuthentication.BinaryData);
+                    if (BluetoothSppService != null)
+                    {
+                        lock (BluetoothSppWriteSyncRoot)
+                        {
+                            BluetoothSppService.Write(DeviceAuthentication.BinaryData);
+                        }
+                    }
                     break;
 
                 default:
@@ -51,9 +57,8 @@ namespace Aid.AgriBusNavi
 
         void IBluetoothSppRxDataHandler.OnReceived(byte[] buffer, int startIndex, int length)
         {
-            // Decoding always starts at index 0 of the buffer, whatever startIndex is, and reads
-            // length bytes, so the handler only ever sees a buffer whose data begins at offset 0.
-            MessageDecoder.AppendByteArray(buffer, 0, length);
+            // Decoding starts at startIndex of the buffer and reads length bytes.
+            MessageDecoder.AppendByteArray(buffer, startIndex, length);
         }
 
         public void HookBluetoothRxDataHandler()
