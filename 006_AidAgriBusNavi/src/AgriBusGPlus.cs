@@ -59,9 +59,8 @@ namespace Aid.AgriBusNavi
 
         void IBluetoothSppRxDataHandler.OnReceived(byte[] buffer, int startIndex, int length)
         {
-            // The decoder always reads from index 0; startIndex is ignored, so callers must pass
-            // data starting at the beginning of the buffer.
-            this.MessageDecoder.AppendByteArray(buffer, 0, length);
+            // Decoding starts at startIndex of the buffer and reads length bytes.
+            this.MessageDecoder.AppendByteArray(buffer, startIndex, length);
         }
 
         public void HookBluetoothRxDataHandler()
@@ -396,10 +395,10 @@ namespace Aid.AgriBusNavi
                     if (!string.IsNullOrEmpty(username))
                     {
                         int fixedLength = 8;
-                        // Uses the last 8 characters of the user name; a name shorter than 8 gives
-                        // a negative start index and Substring throws.
-                        int startIndex = username.Length - fixedLength;
-                        string fixedName = username.Substring(startIndex, fixedLength);
+                        // Uses the last 8 characters of the user name; a name shorter than 8 is
+                        // used whole.
+                        int startIndex = Math.Max(0, username.Length - fixedLength);
+                        string fixedName = username.Substring(startIndex);
                         string password = this.NaviService.AgriBusCasterCalcPw(fixedName);
 
                         string mountName = null;
@@ -411,7 +410,7 @@ namespace Aid.AgriBusNavi
                         message.Host = "caster.gnss-service.example";
                         message.Port = 2101;
                         // The shared mount point is only used when enabled and non-null; otherwise
-                        // the 8-character name is also the mount path.
+                        // the fixed name is also the mount path.
                         message.Path = (mountName != null) ? mountName : fixedName;
                         message.UserName = fixedName;
                         message.SendGga = false;
@@ -670,13 +669,12 @@ namespace Aid.AgriBusNavi
                 // gain is |maxSteerAngle| * 100 / 20, truncated to ushort; e.g. 30.0 gives 3000 /
                 // 20 = 150 encoder steps each side of the center.
                 ushort gain = (ushort)(Math.Abs(maxSteerAngle) * 100 / 20d);
-                // The subtraction wraps in ushort arithmetic before TrimValue sees it, so the trim
-                // cannot pull the result back into range; e.g. center 100 with gain 150 yields
-                // 65486.
-                message.EncoderPositionMin = Calc.TrimValue<ushort>((ushort)(encoderCenter - (ushort)gain), ushort.MinValue, ushort.MaxValue);
-                // Same as the minimum: the sum wraps before trimming, so center 65500 with gain
-                // 150 yields 114.
-                message.EncoderPositionMax = Calc.TrimValue<ushort>((ushort)(encoderCenter + (ushort)gain), ushort.MinValue, ushort.MaxValue);
+                // The subtraction is done in int and trimmed to the ushort range; e.g. center 100
+                // with gain 150 yields 0.
+                message.EncoderPositionMin = (ushort)Calc.TrimValue<int>(encoderCenter - gain, ushort.MinValue, ushort.MaxValue);
+                // Same as the minimum: the sum is trimmed, so center 65500 with gain 150 yields
+                // 65535.
+                message.EncoderPositionMax = (ushort)Calc.TrimValue<int>(encoderCenter + gain, ushort.MinValue, ushort.MaxValue);
                 message.UpdateBinaryData();
                 return this.TrySendMessage(message);
             }
