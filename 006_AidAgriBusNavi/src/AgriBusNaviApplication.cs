@@ -861,14 +861,19 @@ namespace Aid.AgriBusNavi
         public class Ueh : Java.Lang.Object, Java.Lang.Thread.IUncaughtExceptionHandler
         {
             public AgriBusNaviApplication App { get; private set; }
+            private readonly Java.Lang.Thread.IUncaughtExceptionHandler _previousHandler;
             public Ueh(AgriBusNaviApplication app)
             {
                 App = app;
+                // A handler set on one thread passes on past the application's own, so an error is
+                // tracked once.
+                var previousHandler = Java.Lang.Thread.DefaultUncaughtExceptionHandler;
+                _previousHandler = previousHandler is Ueh ueh ? ueh._previousHandler : previousHandler;
             }
 
             /// <summary>
-            /// Only TrackError is called here; the process's default crash handling is not passed
-            /// on to.
+            /// TrackError is called here, and then the previous default handler is called, or the
+            /// process is ended if there was none.
             /// </summary>
             public void UncaughtException(Java.Lang.Thread t, Java.Lang.Throwable e)
             {
@@ -882,6 +887,14 @@ namespace Aid.AgriBusNavi
                     { "stackTrace", e.StackTrace.ToString() },
                     { "naviformactivity", naviFormActivityParts.Length > 1 ? naviFormActivityParts[1] : "" },
                 });
+                if (_previousHandler != null)
+                {
+                    _previousHandler.UncaughtException(t, e);
+                }
+                else
+                {
+                    Android.OS.Process.KillProcess(Android.OS.Process.MyPid());
+                }
             }
         }
     }
