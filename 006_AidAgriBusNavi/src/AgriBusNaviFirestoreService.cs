@@ -117,7 +117,9 @@ namespace Aid.AgriBusNavi
                 // behind a refresh see the new expiry and return without asking Firebase a second
                 // time.
                 await TokenSemaphoreSlim.WaitAsync();
-                DateTime dtExpiredAt = DateTimeOffset.FromUnixTimeSeconds((long)FirestoreService.FirebaseAccessTokenExpiredAt).LocalDateTime;
+                var expiredAt = FirestoreService.FirebaseAccessTokenExpiredAt;
+                // With no expiry recorded (signed out) nothing is refreshed.
+                DateTime dtExpiredAt = expiredAt == null ? DateTime.MaxValue : DateTimeOffset.FromUnixTimeSeconds((long)expiredAt).LocalDateTime;
                 if (DateTime.Now < dtExpiredAt)
                 {
                     // The early return has to release here, because it is outside the try/finally
