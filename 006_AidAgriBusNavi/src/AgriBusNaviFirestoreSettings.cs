@@ -1023,8 +1023,8 @@ namespace Aid.AgriBusNavi
                     {
                         var kmPerHour = (float)meterPerSecond * 3.6f;
                         Math.Floor(kmPerHour);
-                        // The value formatted is the unrounded product, not kmPerHour.
-                        return $"{meterPerSecond * 3.6}";
+                        // Shown with one decimal, cut rather than rounded, as the speed panel reads it.
+                        return $"{Math.Floor(kmPerHour * 10) / 10:0.0}";
                     }
                     return $"{InvalidSpeed}";
                 case UnitEnum.Imperial:
@@ -1063,7 +1063,7 @@ namespace Aid.AgriBusNavi
         #region 高度
         /// <summary>
         /// Returns HTML markup with a "高度" label and an enlarged value. Example: 100 m shows as
-        /// 100.0 m, or 328.1 ft using 3.2808 ft per metre, though the label reads "in". A null
+        /// 100.0 m, or 328.1 ft using 3.2808 ft per metre. A null
         /// altitude shows "-.-".
         /// </summary>
         public string GetAltitudeTextFrom(float? altitude)
@@ -1082,9 +1082,9 @@ namespace Aid.AgriBusNavi
                     if (altitude != null)
                     {
                         var altitudeValue = (float)altitude * 3.2808f;
-                        return $"<strong>高度 <big><big><big><big>{altitudeValue:0.0}</big></big></big></big> {ImperialSizeAndPositionUnit}</strong>";
+                        return $"<strong>高度 <big><big><big><big>{altitudeValue:0.0}</big></big></big></big> {ImperialWidthAndIntervalUnit}</strong>";
                     }
-                    return $"<strong>高度 <big><big><big><big>{InvalidSpeed}</big></big></big></big> {ImperialSizeAndPositionUnit}</strong>";
+                    return $"<strong>高度 <big><big><big><big>{InvalidSpeed}</big></big></big></big> {ImperialWidthAndIntervalUnit}</strong>";
                 default:
                     return string.Empty;
             }
