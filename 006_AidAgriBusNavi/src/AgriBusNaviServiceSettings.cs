@@ -79,10 +79,9 @@ namespace Aid.AgriBusNavi
                     {
                         float kmPerHour = (float)meterPerSecond * 3.6f;
                         float kmPerHourExBy0_5 = Convert.ToSingle(Math.Floor(kmPerHour));
-                        // Only the raw product meterPerSecond * 3.6 is formatted, with no fixed
-                        // decimals. For example, 2.5 m/s gives "9". The two locals above it never
-                        // reach the result.
-                        return string.Format("{0}", meterPerSecond * 3.6);
+                        // The km/h value is formatted with one decimal. For example, 2.5 m/s
+                        // gives "9.0". The floored copy above it goes unused.
+                        return string.Format(MetricSpeedFormat, kmPerHour);
                     }
                     else
                     {
@@ -144,10 +143,10 @@ namespace Aid.AgriBusNavi
                 case UnitEnum.Imperial:
                     if (altitude != null)
                     {
-                        // 3.2808 is feet per metre, but the unit label appended below is
-                        // ImperialSizeAndPositionUnit ("in").
+                        // 3.2808 is feet per metre, and the unit label appended below is
+                        // ImperialWidthAndIntervalUnit ("ft").
                         float feet = (float)altitude * 3.2808f;
-                        return string.Format("<strong>高度 <big><big><big><big>{0:0.0}</big></big></big></big> {1}</strong>", feet, ImperialSizeAndPositionUnit);
+                        return string.Format("<strong>高度 <big><big><big><big>{0:0.0}</big></big></big></big> {1}</strong>", feet, ImperialWidthAndIntervalUnit);
                     }
                     else
                     {
