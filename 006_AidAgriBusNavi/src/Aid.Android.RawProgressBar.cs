@@ -111,7 +111,7 @@ namespace Aid.AgriBusNavi
             this.UpdatingTimer.Elapsed += (sender, e) =>
             {
                 this.MarqueePositionPercentage = (this.MarqueePositionPercentage + 2) % 100;
-                this.Invalidate();
+                this.PostInvalidate();
             };
         }
 
