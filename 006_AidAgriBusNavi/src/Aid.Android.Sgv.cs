@@ -100,29 +100,29 @@ namespace Aid.AgriBusNavi
                         case ButtonState.Normal:
                             this.Activity.RunOnUiThread(() =>
                             {
-                                this.ImageButton.SetImageBitmap(this.ButtonFaceNormal);
-                                this.ImageButton.Invalidate();
+                                this.ImageButton?.SetImageBitmap(this.ButtonFaceNormal);
+                                this.ImageButton?.Invalidate();
                             });
                             break;
                         case ButtonState.HighLight:
                             this.Activity.RunOnUiThread(() =>
                             {
-                                this.ImageButton.SetImageBitmap(this.ButtonFaceHighLight);
-                                this.ImageButton.Invalidate();
+                                this.ImageButton?.SetImageBitmap(this.ButtonFaceHighLight);
+                                this.ImageButton?.Invalidate();
                             });
                             break;
                         case ButtonState.LowLight:
                             this.Activity.RunOnUiThread(() =>
                             {
-                                this.ImageButton.SetImageBitmap(this.ButtonFaceLowLight);
-                                this.ImageButton.Invalidate();
+                                this.ImageButton?.SetImageBitmap(this.ButtonFaceLowLight);
+                                this.ImageButton?.Invalidate();
                             });
                             break;
                         case ButtonState.Notify:
                             this.Activity.RunOnUiThread(() =>
                             {
-                                this.ImageButton.SetImageBitmap(this.ButtonFaceNotify);
-                                this.ImageButton.Invalidate();
+                                this.ImageButton?.SetImageBitmap(this.ButtonFaceNotify);
+                                this.ImageButton?.Invalidate();
                             });
                             break;
                     }
@@ -278,6 +278,7 @@ namespace Aid.AgriBusNavi
 
             this.ImageButton = button;
             this.ImageButton.SetImageBitmap(this.ButtonFaceNormal);
+            this._ViewState = ButtonState.UnInitialized;
 
             // Only the handlers subscribed at bind time are attached. Subscribing to Click after
             // BindTo has no effect on the view until it is bound again.
