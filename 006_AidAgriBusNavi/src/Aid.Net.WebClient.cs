@@ -181,7 +181,7 @@ namespace Aid.AgriBusNavi
         private static bool IsHostInDomain(string host, string domain)
         {
             return string.Equals(host, domain, System.StringComparison.OrdinalIgnoreCase) ||
-                host.EndsWith("." + domain, System.StringComparison.OrdinalIgnoreCase);
+                (host != null && host.EndsWith("." + domain, System.StringComparison.OrdinalIgnoreCase));
         }
 
 
