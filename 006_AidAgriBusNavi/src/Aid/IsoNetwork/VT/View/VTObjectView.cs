@@ -82,7 +82,7 @@ namespace Aid.IsoNetwork.VT.View
 				using (var destCanvas = new Canvas(RenderingBitmap[0]))
 				{
 					Color color = VTObjectViewRenderer.GetColorFrom(VTObjectPool.WorkingSetObject.BackgroundColour);
-					canvas.DrawARGB(color.A, color.R, color.G, color.B);
+					destCanvas.DrawARGB(color.A, color.R, color.G, color.B);
 					// The object is drawn at the origin of the offscreen bitmap; the matrix
 					// centres it afterwards.
 					vtObjectPoolRenderer.RenderObject(VTObject, Point.Zero, BaseZoom, destCanvas);
