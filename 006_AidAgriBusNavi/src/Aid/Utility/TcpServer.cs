@@ -40,14 +40,14 @@ namespace Aid.Utility
         /// </summary>
         public void DoTasks()
         {
-            // リスナー生成
-            TcpListener = new TcpListener(this.IPAddress, this.Port);
-            TcpListener.Start();   // Listen開始
-
             _CurrentClient = null;
 
             try
             {
+                // リスナー生成
+                TcpListener = new TcpListener(this.IPAddress, this.Port);
+                TcpListener.Start();   // Listen開始
+
                 while (_ContinueTasks)
                 {
                     // 受信
@@ -58,7 +58,16 @@ namespace Aid.Utility
                     var ns = _CurrentClient.GetStream();
                     while (receive && _ContinueTasks)
                     {
-                        var read = ns.Read(_ReceiveBuffer, 0, _ReceiveBuffer.Length);
+                        int read;
+                        try
+                        {
+                            read = ns.Read(_ReceiveBuffer, 0, _ReceiveBuffer.Length);
+                        }
+                        catch (System.IO.IOException)
+                        {
+                            // 接続が中断された場合も切断と判断する
+                            read = 0;
+                        }
                         if (read == 0)
                         {
                             // 全部読み込んだら切断と判断する
