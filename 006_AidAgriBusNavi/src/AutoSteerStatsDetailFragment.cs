@@ -256,11 +256,16 @@ namespace Aid.AgriBusNavi
             {
                 if (NaviService.AgriBusDevice?.HxgnSafetyFeedbackMessage.AlarmCode != (uint)HxgnSafetyFeedbackMessage.AlarmCodeEnum.None)
                 {
-                    // Only the angle sensor bit sets the text; a nonzero code without that bit
-                    // leaves the previous text in place.
+                    // The angle sensor bit shows its own label; a nonzero code without that bit
+                    // shows "---" in the alarm colour.
                     if ((NaviService.AgriBusDevice!.HxgnSafetyFeedbackMessage.AlarmCode & (uint)HxgnSafetyFeedbackMessage.AlarmCodeEnum.NotGettingReadingFromPwmEncoder) != 0)
                     {
 						AlarmText.Text = NaviApplication.NaviFormActivity?.GetString(Resource.String.label_alarm_anglesensorerror);
+						AlarmText.SetTextColor(NegaColor);
+                    }
+                    else
+                    {
+						AlarmText.Text = "---";
 						AlarmText.SetTextColor(NegaColor);
                     }
                 }
