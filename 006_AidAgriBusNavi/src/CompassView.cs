@@ -84,6 +84,11 @@ namespace Aid.AgriBusNavi
 		{
 			base.Draw(canvas);
 
+			if (this.RenderingBitmap == null)
+			{
+				return;
+			}
+
 			_Matrix.Reset();
 			// The pivot is the centre of the cached bitmap. That bitmap has the view's size, so
 			// the compass turns about the view centre.
