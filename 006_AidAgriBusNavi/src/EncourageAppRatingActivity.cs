@@ -161,7 +161,7 @@ namespace Aid.AgriBusNavi
         public async System.Threading.Tasks.Task RequestReview(bool testMode)
         {
             // A second tap while a request is still pending cancels the earlier await. That await
-            // then throws TaskCanceledException inside its async click handler.
+            // then throws TaskCanceledException, which is caught below.
             Tcs?.TrySetCanceled();
             Tcs = new TaskCompletionSource<bool>();
 
@@ -182,7 +182,14 @@ namespace Aid.AgriBusNavi
             request.AddOnCompleteListener(this);
             // This resumes when StopTcs is called or the source is cancelled. Disposal below
             // happens only after a normal completion.
-            await Tcs.Task;
+            try
+            {
+                await Tcs.Task;
+            }
+            catch (TaskCanceledException)
+            {
+                return;
+            }
 
             ReviewManager.Dispose();
             request.Dispose();
