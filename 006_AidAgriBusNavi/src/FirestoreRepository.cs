@@ -19,11 +19,11 @@ namespace Aid.AgriBusNavi
         /// With fromCache false, the cache is still used when no internet is detected; a document
         /// missing from the cache then fails rather than going to the server.
         /// </summary>
-        public Task<T> Get(string documentPath, bool fromCache = false)
+        public async Task<T> Get(string documentPath, bool fromCache = false)
         {
-            // Blocks on UseCache with .Result, including any token refresh, before the read
+            // Awaits UseCache, including any token refresh, before the read
             // starts.
-            var source = fromCache || UseCache().Result ?
+            var source = fromCache || await UseCache() ?
                 Firebase.Firestore.Source.Cache : Firebase.Firestore.Source.Default;
 
             var tcs = new TaskCompletionSource<T>();
@@ -32,12 +32,12 @@ namespace Aid.AgriBusNavi
                     .Get(source)
                     .AddOnCompleteListener(new OnDocumentCompleteListener<T>(tcs, documentPath));
 
-            return tcs.Task;
+            return await tcs.Task;
         }
 
-        public Task<IList<T>> GetByQuery(Firebase.Firestore.Query query, bool fromCache = false)
+        public async Task<IList<T>> GetByQuery(Firebase.Firestore.Query query, bool fromCache = false)
         {
-            var source = fromCache || UseCache().Result ?
+            var source = fromCache || await UseCache() ?
                 Firebase.Firestore.Source.Cache : Firebase.Firestore.Source.Default;
 
             // Used as the label for the result listener, since a query has no path to report.
@@ -50,12 +50,12 @@ namespace Aid.AgriBusNavi
                 .AddOnCanceledListener(new OnCollectionCanceledListener<T>())
                 .AddOnCompleteListener(new OnCollectionCompleteListener<T>(tcs, tag));
 
-            return tcs.Task;
+            return await tcs.Task;
         }
 
-        public Task<IList<T>> GetByCollectionReference(CollectionReference collectionRef, bool fromCache = false)
+        public async Task<IList<T>> GetByCollectionReference(CollectionReference collectionRef, bool fromCache = false)
         {
-            var source = fromCache || UseCache().Result ?
+            var source = fromCache || await UseCache() ?
                 Firebase.Firestore.Source.Cache : Firebase.Firestore.Source.Default;
 
             var tcs = new TaskCompletionSource<IList<T>>();
@@ -63,7 +63,7 @@ namespace Aid.AgriBusNavi
             collectionRef.Get(source)
                 .AddOnCompleteListener(new OnCollectionCompleteListener<T>(tcs, collectionRef.Path));
 
-            return tcs.Task;
+            return await tcs.Task;
         }
 
         public Task<IList<T>> GetByCollectionReferenceFromServer(CollectionReference collectionRef)
@@ -80,9 +80,9 @@ namespace Aid.AgriBusNavi
             return tcs.Task;
         }
 
-        public Task<IList<T>> GetByDocumentIds(CollectionReference collectionRef, IList<Java.Lang.Object> documentIds, bool fromCache = false)
+        public async Task<IList<T>> GetByDocumentIds(CollectionReference collectionRef, IList<Java.Lang.Object> documentIds, bool fromCache = false)
         {
-            var source = fromCache || UseCache().Result ?
+            var source = fromCache || await UseCache() ?
                 Firebase.Firestore.Source.Cache : Firebase.Firestore.Source.Default;
 
             var tcs = new TaskCompletionSource<IList<T>>();
@@ -93,7 +93,7 @@ namespace Aid.AgriBusNavi
                 .Get(source)
                 .AddOnCompleteListener(new OnCollectionCompleteListener<T>(tcs, collectionRef.Path));
 
-            return tcs.Task;
+            return await tcs.Task;
         }
 
         /// <summary>
