@@ -1377,7 +1377,7 @@ namespace Aid.AgriBusNavi
 
             var srcRefLineProps = new List<RefLineItemPropsDocument>();
             //ここで新しいref_line_itemsのリストが作られる、
-            var refLineItemProps = results.SelectMany(result => result).OrderByDescending(props => props.UpdatedAt).Take(limit).ToList();
+            var refLineItemProps = results.SelectMany(result => result).OrderByDescending(props => props.CreatedAt).Take(limit).ToList();
             refLineItemProps.ForEach(props =>
             {
                 if (!CachedRefLineItemDocuments.Select(documents => documents.Props.Id).Contains(props.Id))
@@ -1644,7 +1644,7 @@ namespace Aid.AgriBusNavi
                     propsTasks.Add(GetDocumentByDocumentPath<FieldItemPropsDocument>(path));
                 });
 
-            var propsResults = await Task.WhenAll(propsTasks);
+            var propsResults = (await Task.WhenAll(propsTasks)).Where(props => props != null).ToArray();
             var geoTasks = new List<Task<FieldItemGeoDocument>>();
             if (propsResults.Length > 0)
             {
@@ -1654,7 +1654,7 @@ namespace Aid.AgriBusNavi
                     geoTasks.Add(GetDocumentByDocumentPath<FieldItemGeoDocument>(geoPath));
                 }
             }
-            var geoResults = await Task.WhenAll(geoTasks);
+            var geoResults = (await Task.WhenAll(geoTasks)).Where(geo => geo != null).ToArray();
             propsResults.ToList().ForEach(props =>
             {
                 var cachedData = CachedFieldItemDocuments.Where(documents => documents.Props.Id == props.Id).FirstOrDefault();
