@@ -595,7 +595,6 @@ public class GoogleMapController : Java.Lang.Object, IOnMapReadyCallback,
 
         // The trim is applied in UTM metres, in the zone of the start point.
         var utmPoint = latLonPoint.ToUtmPoint(utmZone) +
-                       props.RefPointTrim +
                        props.RefPointTrim;
         // This rotates the unit Y (north) vector by the direction in degrees. The result is
         // extended DrawRefLineLength metres each way, for a 200 m line centred on the trimmed
@@ -804,6 +803,10 @@ public class GoogleMapController : Java.Lang.Object, IOnMapReadyCallback,
 
         //*** Current Point
         await GetLocationAsync();
+        if (CurrentLocation == null)
+        {
+            return false;
+        }
 
         var current = new LatLonPoint(CurrentLocation.Latitude, CurrentLocation.Longitude, 0).ToUtmPoint();
         Android.Util.Log.Debug("____" + nameof(NearByFromHereAsync),
