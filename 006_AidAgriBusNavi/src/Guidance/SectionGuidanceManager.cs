@@ -221,8 +221,9 @@ namespace Aid.AgriBusNavi.Guidance
 
                     /// 作業中でない場合はスキップします。
                     if(trackShape.GetNumericAttributeValue(trackPoint, this.GuidanceController.IsWorkingInfo) == 0) {
-                        // A point recorded while not working closes nothing; the open boundary
-                        // stays open and the next working point extends it.
+                        // A point recorded while not working ends the current strip, so strips
+                        // never bridge across non-working points.
+                        this.SkipPoint();
                         continue;
                     } // if
 
