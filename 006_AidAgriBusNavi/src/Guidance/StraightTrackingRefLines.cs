@@ -24,14 +24,14 @@ namespace Aid.AgriBusNavi.Guidance
 
         /// <summary>
         /// The channel order is Argb(alpha, red, green, blue), so the property named Red holds a
-        /// blue-dominant colour. The on-screen colours follow these values, not the names.
+        /// red-dominant colour. The on-screen colours follow these values.
         /// </summary>
-        public Color LineColorRed { get; set; } = Color.Argb(160, 50, 50, 255);
+        public Color LineColorRed { get; set; } = Color.Argb(160, 255, 50, 50);
 
         /// <summary>
-        /// The green and blue channels are 50, so this "Blue" property holds a red-dominant colour.
+        /// The red and green channels are 50, so this "Blue" property holds a blue-dominant colour.
         /// </summary>
-        public Color LineColorBlue { get; set; } = Color.Argb(160, 255, 50, 50);
+        public Color LineColorBlue { get; set; } = Color.Argb(160, 50, 50, 255);
 
         public Color LineColorBlack { get; set; } = Color.Argb(160, 0, 0, 0);
 
