@@ -311,9 +311,12 @@ namespace Aid.AgriBusNavi.Home
                                     Dictionary<string, NumericAttributeInfo> attributeInfoMap = new Dictionary<string, NumericAttributeInfo>();
                                     foreach(var info in attributeInfos)
                                     {
-                                        // Dictionary.Add throws if two lookups share a
-                                        // description, and that aborts the whole import.
-                                        attributeInfoMap.Add(info.Name, info);
+                                        // When two lookups share a description, only the
+                                        // first one is kept in the map.
+                                        if (!attributeInfoMap.ContainsKey(info.Name))
+                                        {
+                                            attributeInfoMap.Add(info.Name, info);
+                                        }
                                     }
                                     var refPoint = ConvertFrom(grid.Origin);
                                     var utmRefPoint = refPoint.UtmPoint;
