@@ -208,6 +208,11 @@ namespace Aid.AgriBusNavi
             this.HomeActivity.HomeFragment = null;
 
             this.SavedInstanceState = null;
+            if (this.BtBroadcastReceiver != null)
+            {
+                this.HomeActivity?.UnregisterReceiver(this.BtBroadcastReceiver);
+                this.BtBroadcastReceiver = null;
+            }
             // The event handlers are detached before MapView.OnDestroy so that late map callbacks
             // do not reach a destroyed fragment.
             if (this.GoogleMapController != null)
