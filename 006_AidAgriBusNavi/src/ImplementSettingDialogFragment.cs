@@ -181,8 +181,9 @@ namespace Aid.AgriBusNavi
             // sections. Any custom widths typed per section are overwritten.
             SectionGuidanceNumOfSections.AfterTextChanged += (sender, e) =>
             {
+                if (!_HandleTextChangedEvent) return;
                 NumOfSections = (int)SectionGuidanceNumOfSections.Value;
-                SectionWidthAdapter.UpdateSectionWidth(NumberOfSections, WEditText.Value);
+                SectionWidthAdapter.UpdateSectionWidth(NumberOfSections, NaviService.NaviSettings.GetMetricWidthAndIntervalFrom(WEditText.Value));
             };
             // The range 1 to 64 matches the fixed 64-entry section width array and the 64 values
             // written on save.
@@ -190,10 +191,11 @@ namespace Aid.AgriBusNavi
             SectionGuidanceNumOfSections.MaxValue = 64;
 
             // Editing the working width redistributes it evenly over the current section count,
-            // using the value in display units.
+            // using the value converted to metric units.
             WEditText.AfterTextChanged += (sender, e) =>
             {
-                SectionWidthAdapter.UpdateSectionWidth(NumOfSections, WEditText.Value);
+                if (!_HandleTextChangedEvent) return;
+                SectionWidthAdapter.UpdateSectionWidth(NumOfSections, NaviService.NaviSettings.GetMetricWidthAndIntervalFrom(WEditText.Value));
             };
 
             SUnit = view.FindViewById<TextView>(Resource.Id.implement_setting_dialog_layout_s_caption_text_view);
@@ -275,6 +277,7 @@ namespace Aid.AgriBusNavi
                 // NumOfSections is set before the edit text value. Section width rows are sized
                 // from it through INumberOfSections.
                 NumOfSections = NaviService.NaviSettings.CurrentImplementSetting.NumOfSections;
+                SectionWidthAdapter.NotifyDataSetChanged();
 
                 SectionGuidanceNumOfSections.Value = NaviService.NaviSettings.CurrentImplementSetting.NumOfSections;
 
@@ -788,6 +791,7 @@ namespace Aid.AgriBusNavi
                                            .Collection("settings")
                                            .Document(uuidString)
                                            .Set(map);
+                    await NaviService.NaviSettings.LoadImplementSettings(NaviService.FirestoreService.SessionIds, false);
                     
                     // viewを再生成する
                     NotifyDataSetChanged();
