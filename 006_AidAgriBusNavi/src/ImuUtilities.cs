@@ -38,9 +38,9 @@ namespace Aid.AgriBusNavi
             var ygx = (zy * zy) + (zz * zz);
             if (ygx < zxx)
             {
-                double _bx = System.Math.Sqrt((zz * zz) / zxx);
+                double _bx = zz / System.Math.Sqrt(zxx);
                 double _by = 0;
-                double _bz = System.Math.Sqrt((zx * zx)/ zxx);
+                double _bz = -zx / System.Math.Sqrt(zxx);
                 Vector3 _b = new Vector3(_bx, _by, _bz);
                 Vector3 _c = Vector3.OuterProduct(zaxis, _b);
 				return new Matrix3(_bx, _c.X, zx, _by, _c.Y, zy, _bz, _c.Z, zz);
@@ -48,8 +48,8 @@ namespace Aid.AgriBusNavi
             else
             {
                 double _cy = 0;
-                double _cz = System.Math.Sqrt((zz * zz) / zxx);
-                double _cx = System.Math.Sqrt((zy * zy) / zxx);
+                double _cz = zz / System.Math.Sqrt(ygx);
+                double _cx = -zy / System.Math.Sqrt(ygx);
                 Vector3 _c = new Vector3(_cy, _cz, _cx);
 				Vector3 _b = Vector3.OuterProduct(_c, zaxis);
 				return new Matrix3(_b.X, _cy, zx, _b.Y, _cz, zy, _b.Z, _cx, zz);
