@@ -145,9 +145,9 @@ namespace Aid.AgriBusNavi
                     break;
                 case SensorType.Gyroscope:
                     {
-                        // Event timestamps are in nanoseconds; integer division truncates to whole
-                        // milliseconds, e.g. 20,999,999 ns gives 20 ms.
-                        long elapsedTimeMillisec = ( e.Timestamp - LastTimeStamp ) / 1000000;
+                        // Event timestamps are in nanoseconds; the interval keeps fractional
+                        // milliseconds, e.g. 20,999,999 ns gives 20.999999 ms.
+                        double elapsedTimeMillisec = ( e.Timestamp - LastTimeStamp ) / 1000000d;
                         // Radians per second are converted to degrees per second, e.g. 0.1 rad/s
                         // becomes about 5.73 deg/s.
                         double x = e.Values![ 0 ] * 180d / Math.PI;
