@@ -84,8 +84,8 @@ namespace Aid.AgriBusNavi
 			}
 			else if (value is Long)
 			{
-				// Java Long is narrowed to int, so values beyond the int range wrap.
-				obj = (value as Long).IntValue();
+				// Java Long is kept as a 64-bit long.
+				obj = (value as Long).LongValue();
 			}
 			else if (value is Integer)
 			{
