@@ -95,12 +95,11 @@ namespace Aid.AgriBusNavi
             this.EditingMarkerIcon = BitmapDescriptorFactory.DefaultMarker(270);
             this.DefaultMarkerIcon = BitmapDescriptorFactory.DefaultMarker(120);
             this.PreparePoints();
-            this.PushAnnotation();
         }
 
         /// <summary>
-        /// Runs as async void from the constructor, so PushAnnotation may draw before the points
-        /// have loaded, and exceptions here are not returned to the caller.
+        /// Runs as async void from the constructor and calls PushAnnotation once the points
+        /// have loaded; exceptions here are not returned to the caller.
         /// </summary>
         public async void PreparePoints()
         {
@@ -111,8 +110,8 @@ namespace Aid.AgriBusNavi
             this.FieldShapeForCalcArea.SuspendUpdating();
 
             // MapPoints and the area shape are already cleared here, so a missing id leaves an
-            // empty outline, and updating on the area shape stays suspended.
-            if ((this.EditingItemWrapper.FieldItemDocuments.Props == null) || (this.EditingItemWrapper.FieldItemDocuments.Props.Id == null)) { return; }
+            // empty outline; updating on the area shape is resumed before returning.
+            if ((this.EditingItemWrapper.FieldItemDocuments.Props == null) || (this.EditingItemWrapper.FieldItemDocuments.Props.Id == null)) { this.FieldShapeForCalcArea.ResumeUpdating(); this.PushAnnotation(); return; }
             List<GeoPointForFieldItem> geoPoints = await this.EditingItemWrapper.FieldItemDocuments.GeoPoints();
             if (geoPoints != null && 0 < geoPoints.Count)
             {
@@ -132,6 +131,7 @@ namespace Aid.AgriBusNavi
             }
 
             this.FieldShapeForCalcArea.ResumeUpdating();
+            this.PushAnnotation();
         }
 
         private void RefrectModification(PointModification modification)
@@ -320,6 +320,10 @@ namespace Aid.AgriBusNavi
                             this.PopAnnotation();
                         }
                     });
+            }
+            else
+            {
+                this.PopAnnotation();
             }
         }
 
