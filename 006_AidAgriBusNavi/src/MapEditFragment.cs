@@ -446,6 +446,7 @@ namespace Aid.AgriBusNavi
 				this.Activity?.RunOnUiThread(() =>
 				{
 					GoogleMap.Clear();
+					this.GnssMarker = null;
 					this.DrawAllItems();
 					this.FieldAdapter.NotifyDataSetChanged();
 				});
@@ -497,6 +498,10 @@ namespace Aid.AgriBusNavi
 							double longestDiff = 0;      // Used to determine the longest edge for direction
 							var geopoints = (await NaviService.FirestoreService.GetDocumentByDocumentPath<Aid.AgriBusNavi.FieldItemGeoDocument>
 								(wrapper.FieldItemDocuments.Props.GeoReference)).GeoPoints;
+							if (geopoints == null || geopoints.Count < 4)
+							{
+								return;
+							}
 							for (int i = 0; i < geopoints.Count; i++)
 							{
 								int prevIndex = (i - 1 + geopoints.Count) % geopoints.Count;
@@ -604,6 +609,8 @@ namespace Aid.AgriBusNavi
 
 			Task.Run(async () =>
 			{
+				try
+				{
 				await NaviService.FirestoreService.LoadFieldItemDocuments(preload, limit: limit);
 				List<FirestoreService.FieldItemDocuments> fieldItemList = NaviService.FirestoreService.CachedFieldItemDocuments.OrderBy(item => item.Props.Name).ToList();
 				FieldAdapter.Set(fieldItemList);
@@ -645,7 +652,13 @@ namespace Aid.AgriBusNavi
 					}
 					nowLoading = false;
 				});
-
+				}
+				catch (Exception ex)
+				{
+					Log.Debug("LoadData", ex.Message);
+					nowLoading = false;
+					this.Activity?.RunOnUiThread(() => ProgressBar.Visibility = ViewStates.Gone);
+				}
 			});
 		}
 
@@ -854,6 +867,7 @@ namespace Aid.AgriBusNavi
 		{
 			base.OnResume();
 			this.MapView?.OnResume();
+			this.EnableGnssMarkerTimer();
 			IsCalledOnResume = true;
 
 			if (this.FieldAdapter != null)
@@ -1468,6 +1482,7 @@ namespace Aid.AgriBusNavi
 				this.AddFieldButton.Show();
 				this.EmptyState.Visibility = ViewStates.Gone;
 				this.GoogleMap.Clear();
+				this.GnssMarker = null;
 				this.DrawAllItems();
 			}
 			else
@@ -1475,6 +1490,7 @@ namespace Aid.AgriBusNavi
 				this.AddFieldButton.Hide();
 				this.EmptyState.Visibility = ViewStates.Visible;
 				this.GoogleMap.Clear();
+				this.GnssMarker = null;
 			}
 
 
