@@ -71,17 +71,26 @@ namespace Aid.AgriBusNavi.Maps
             // Bitmap pixels are ARGB ints, which are uploaded as RGBA bytes.
             int[] pixels = new int[this.Bitmap.Width * this.Bitmap.Height];
             this.Bitmap.GetPixels(pixels, 0, this.Bitmap.Width, 0, 0, this.Bitmap.Width, this.Bitmap.Height);
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                pixels[i] = this.ArgbToRgba(pixels[i]);
+            }
             OpenTK.Graphics.ES11.GL.TexImage2D(All.Texture2D, 0, (int)All.Rgba, this.Bitmap.Width, this.Bitmap.Height, 0, All.Rgba, All.UnsignedByte, pixels);
         }
 
         /// <summary>
-        /// Rotates ARGB to RGBA: 0x80112233 becomes 0x11223380.
+        /// Reorders ARGB so the int's bytes in memory read R, G, B, A: on little-endian hosts
+        /// 0x80112233 becomes 0x80332211, on big-endian hosts it becomes 0x11223380.
         /// </summary>
         private int ArgbToRgba(int argbColor)
         {
             uint color = (uint)argbColor;
-            return (int)(color << 8 & 0xFFFFFF00) |
-                (int)(color >> 24 & 0x000000FF);
+            if (!System.BitConverter.IsLittleEndian)
+            {
+                return (int)(color << 8 & 0xFFFFFF00) |
+                    (int)(color >> 24 & 0x000000FF);
+            }
+            return (int)(color & 0xFF00FF00 | color >> 16 & 0x000000FF | color << 16 & 0x00FF0000);
         }
 
 
