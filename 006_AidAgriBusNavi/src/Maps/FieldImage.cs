@@ -34,6 +34,8 @@ namespace Aid.AgriBusNavi.Maps
         /// </summary>
         readonly int EXPIRATION_DAYS = 30;
 
+        private readonly object fieldImagesLock = new object();
+
         #region Properties
 
         public Dictionary<UtmPoint, FieldImage> FieldImages { get; set; } =
@@ -55,7 +57,10 @@ namespace Aid.AgriBusNavi.Maps
                 }
                 else
                 {
-                    return new List<UtmPoint>(FieldImages.Keys);
+                    lock (fieldImagesLock)
+                    {
+                        return new List<UtmPoint>(FieldImages.Keys);
+                    }
                 }
             }
         }
@@ -69,9 +74,12 @@ namespace Aid.AgriBusNavi.Maps
             UtmPoint gridPoint = GridPoint(point);
 
             // メモリキャッシュ上に存在する場合
-            if (FieldImages.ContainsKey(gridPoint))
+            lock (fieldImagesLock)
             {
-                return FieldImages[gridPoint];
+                if (FieldImages.ContainsKey(gridPoint))
+                {
+                    return FieldImages[gridPoint];
+                }
             }
 
             // 有効なキャッシュファイル名が存在し、かつ期限が切れていない場合はファイルから読み込み
@@ -97,7 +105,10 @@ namespace Aid.AgriBusNavi.Maps
                             FieldImageConst.FIELD_IMAGE_SIZE);
                         // Add throws on a duplicate key; if a download for the same cell finishes
                         // first, the exception lands in the catch and only gets logged.
-                        FieldImages.Add(gridPoint, fieldImage);
+                        lock (fieldImagesLock)
+                        {
+                            FieldImages.Add(gridPoint, fieldImage);
+                        }
                         return fieldImage;
                     }
                 }
@@ -242,7 +253,10 @@ namespace Aid.AgriBusNavi.Maps
                             FieldImageConst.FIELD_IMAGE_SIZE);
 
                         // キャッシュに追加
-                        FieldImages.Add(gridPoint, fieldImage);
+                        lock (fieldImagesLock)
+                        {
+                            FieldImages.Add(gridPoint, fieldImage);
+                        }
                     }
                 }
             }
@@ -359,6 +373,7 @@ namespace Aid.AgriBusNavi.Maps
     {
         private static string TAG = "SpaceAgriFieldImageManager";
         private static string IMAGE_DIR = "SpaceAgriFieldImage";
+        private readonly object fieldImagesLock = new object();
         #region Properties
 
         public bool Initialized { get; set; }
@@ -419,7 +434,10 @@ namespace Aid.AgriBusNavi.Maps
                         var fieldImageSize = GetFieldImageSize(field);
                         var gridPoint = GetGridPoint(field);
                         var fieldImage = new FieldImage(gridPoint, bitmap, fieldImageSize);
-                        FieldImages.Add(gridPoint, fieldImage);
+                        lock (fieldImagesLock)
+                        {
+                            FieldImages.Add(gridPoint, fieldImage);
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -430,7 +448,7 @@ namespace Aid.AgriBusNavi.Maps
             else {
 
                 // The download runs on a worker thread, and its result is added to FieldImages
-                // later with no lock against readers.
+                // later under the lock shared with readers.
                 Task.Run(() =>
                 {
                     // 未ダウンロードの場合はＵＲＬからダウンロードする
@@ -450,7 +468,10 @@ namespace Aid.AgriBusNavi.Maps
                 }
                 else
                 {
-                    return new List<UtmPoint>(FieldImages.Keys);
+                    lock (fieldImagesLock)
+                    {
+                        return new List<UtmPoint>(FieldImages.Keys);
+                    }
                 }
             }
         }
@@ -499,9 +520,12 @@ namespace Aid.AgriBusNavi.Maps
         {
             // Matches exact keys only, i.e. field box centres; NewPoint does nothing because all
             // images come from Init.
-            if (FieldImages.ContainsKey(point))
+            lock (fieldImagesLock)
             {
-                return FieldImages[point];
+                if (FieldImages.ContainsKey(point))
+                {
+                    return FieldImages[point];
+                }
             }
             return null;
         }
@@ -630,7 +654,10 @@ namespace Aid.AgriBusNavi.Maps
 
 
                         // キャッシュに追加
-                        FieldImages.Add(gridPoint, fieldImage);
+                        lock (fieldImagesLock)
+                        {
+                            FieldImages.Add(gridPoint, fieldImage);
+                        }
                     }
                 }
             }
