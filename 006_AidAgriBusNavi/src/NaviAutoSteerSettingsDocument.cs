@@ -377,7 +377,7 @@ namespace Aid.AgriBusNavi
             }
         }
         public bool? FrontHitchControlEnabledCache { get; set; } = null;
-        [JsonProperty("rear_hitch_control_enable")] public bool RearHitchControlEnabled
+        [JsonProperty("rear_hitch_control_enabled")] public bool RearHitchControlEnabled
         {
             get => RearHitchControlEnabledCache ??= AgriBusNaviFirestoreUtility.GetBoolFromSp(Prefs, "rear_hitch_control_enable", false);
             set
@@ -447,7 +447,7 @@ namespace Aid.AgriBusNavi
             }
         }
         public double? VehicleSpeedRatioOnBackwardCache { get; set; } = null;
-        [JsonProperty("front_hitch_pos_on_working")] public double FrontHitchPosOnWorking
+        [JsonProperty("front_hitch_pos_on_worknig")] public double FrontHitchPosOnWorking
         {
             get => FrontHitchPosOnWorkingCache ??= AgriBusNaviFirestoreUtility.GetDoubleFromSp(Prefs, "front_hitch_pos_on_working", 0.0);
             set
@@ -547,7 +547,7 @@ namespace Aid.AgriBusNavi
             }
         }
         public int? FrontPtoEcoModeCommandOnMovingCache { get; set; } = null;
-        [JsonProperty("rear_p_to_engagement_command_on_worknig")] private int rearPtoEngagementCommandOnWorking
+        [JsonProperty("rear_p_to_engagement_command_on_working")] private int rearPtoEngagementCommandOnWorking
         {
             get => rearPtoEngagementCommandOnWorkingCache ??= AgriBusNaviFirestoreUtility.GetIntFromSp(Prefs, "rear_p_to_engagement_command_on_worknig", 0);
             set
@@ -875,6 +875,7 @@ namespace Aid.AgriBusNavi
             }
             catch
             {
+                throw;
             }
         }
 
