@@ -843,6 +843,7 @@ namespace Aid.AgriBusNavi
 			if ((NaviApplication.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Usb) || (NaviApplication.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.SkyForce) || (NaviApplication.NaviService.NaviSettings.CurrentGnssSetting.GnssSource == GnssSourceEnum.Bluetooth && accCm != null))
 			{
 				LightBarView.GnssAccuracyType = LightBarView.AccuracyTypeEnum.Accuracy;
+				StatusView.GnssAccuracyType = StatusView.AccuracyTypeEnum.Accuracy;
 				if (accCm != null)
 				{
 					LightBarView.GnssAccuracy = (float)accCm;
