@@ -833,11 +833,14 @@ namespace Aid.AgriBusNavi
             // 作業の引き継ぎ
             if ( !(string.IsNullOrEmpty ( NaviService.RestartingTaskGroupDocumentId ) ) )
             {
-                // FirstOrDefault may return null when the id is not in the cache, and the next
-                // line dereferences the result.
+                // FirstOrDefault may return null when the id is not in the cache, and then the
+                // start time is not carried over.
                 var taskRecordItem = NaviService.FirestoreService.CachedTaskRecordItemDocuments.Where ( item => item.PropsDocumentId == NaviService.RestartingTaskGroupDocumentId ).FirstOrDefault ( );
                 // 開始時刻のみ引き継ぐ
-                NaviService.GuidanceStartedTime = taskRecordItem.StartDatetime;
+                if ( taskRecordItem != null )
+                {
+                    NaviService.GuidanceStartedTime = taskRecordItem.StartDatetime;
+                }
 
             }
 
@@ -852,12 +855,15 @@ namespace Aid.AgriBusNavi
                 var refLineItem = NaviService.FirestoreService.CachedRefLineItemDocuments.Where ( item => item.Props.Id == NaviService.RestartingRefLineDocumentId ).FirstOrDefault ( );
                 // The line's updated_at is written now, both remotely and in the cached item, so
                 // it ranks as the latest line in OptimalRefLineExists.
-                var propDocRef = refLineItem!.GetPropsDocumentReference ( "v1" );
-                Dictionary<string, Java.Lang.Object> data = new ( );
-                data.Add ( "updated_at", FirestoreUtility.GetJavaDate ( DateTime.Now ) );
-                NaviService.FirestoreService.UpdateDocument ( propDocRef!, data, true );
+                if ( refLineItem != null )
+                {
+                    var propDocRef = refLineItem.GetPropsDocumentReference ( "v1" );
+                    Dictionary<string, Java.Lang.Object> data = new ( );
+                    data.Add ( "updated_at", FirestoreUtility.GetJavaDate ( DateTime.Now ) );
+                    NaviService.FirestoreService.UpdateDocument ( propDocRef!, data, true );
 
-                refLineItem.Props.UpdatedAt = DateTime.Now;
+                    refLineItem.Props.UpdatedAt = DateTime.Now;
+                }
 
             }
         }
