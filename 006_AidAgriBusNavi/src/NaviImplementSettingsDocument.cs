@@ -323,12 +323,14 @@ namespace Aid.AgriBusNavi
         {
             SectionWidthList = AgriBusNaviFirestoreUtility.GetListDoubleFromSp(Prefs, "section_width_list");
             // A missing list gets 64 entries of 0.0. Any other count than 64 keeps the stored
-            // entries and appends 64 more after them.
+            // entries up to 64 and pads with 0.0 to exactly 64.
             if (SectionWidthList == null || SectionWidthList.Count != 64)
             {
                 if (SectionWidthList == null)
                     SectionWidthList = new List<double>(64);
-                for (int i = 0; i < 64; i++)
+                if (SectionWidthList.Count > 64)
+                    SectionWidthList.RemoveRange(64, SectionWidthList.Count - 64);
+                for (int i = SectionWidthList.Count; i < 64; i++)
                     SectionWidthList.Add(0.0);
             }
         }
@@ -456,11 +458,10 @@ namespace Aid.AgriBusNavi
             }
             try
             {
-                // Any exception from SetDocument is caught here, so callers cannot tell whether
-                // the upload succeeded.
+                // Any exception from SetDocument is passed on to the caller.
                 await firestoreService.SetDocument(docRef, hmImplement);
             }
-            catch { }
+            catch { throw; }
         }
     }
 }
