@@ -18,6 +18,7 @@ namespace Aid.AgriBusNavi
         private float _MaxValue = 0f;
         private string _MinusSign;
         private string _PlusSign;
+        private bool _ButtonHandlersAttached = false;
 
         //interface
 
@@ -129,6 +130,7 @@ namespace Aid.AgriBusNavi
 
             //ダイアログ作成
             var Dialog = Builder.Create();// Create Dialog
+            _ButtonHandlersAttached = false;
             // The dialog closes only through OK or Cancel, so the listener always receives one of
             // the two callbacks.
             Dialog.SetCanceledOnTouchOutside(false);//外部タッチ無効
@@ -213,19 +215,24 @@ namespace Aid.AgriBusNavi
             //符号値にリスナを設定
             SignPicker.ValueChanged += ((sender, e) => { UpdatePickerRange(); });
 
-            Add90Button.Click += ((sender, e) =>
+            if (!_ButtonHandlersAttached)
             {
-                float addValue = GetPickerValue();
-                addValue = fitValue(addValue + 90f);
-                UpdatePickerValue(addValue);
-            });
+                _ButtonHandlersAttached = true;
 
-            Sub90Button.Click += ((sender, e) =>
-            {
-                float subValue = GetPickerValue();
-                subValue = fitValue(subValue - 90f);
-                UpdatePickerValue(subValue);
-            });
+                Add90Button.Click += ((sender, e) =>
+                {
+                    float addValue = GetPickerValue();
+                    addValue = fitValue(addValue + 90f);
+                    UpdatePickerValue(addValue);
+                });
+
+                Sub90Button.Click += ((sender, e) =>
+                {
+                    float subValue = GetPickerValue();
+                    subValue = fitValue(subValue - 90f);
+                    UpdatePickerValue(subValue);
+                });
+            }
             Add90Button.Visibility = ShowAdd90Button ? ViewStates.Visible : ViewStates.Gone;
             Sub90Button.Visibility = ShowAdd90Button ? ViewStates.Visible : ViewStates.Gone;
 
