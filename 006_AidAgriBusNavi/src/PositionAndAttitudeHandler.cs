@@ -282,9 +282,12 @@ namespace Aid.AgriBusNavi
 
             #endregion
 
-            // Drift is set to 10% of the difference between the filtered rate and the previous
-            // drift.
-            ImuGyroDrift = ( ImuGyro - ImuGyroDrift ) * 0.1d;
+            // While the vehicle stands still the filtered rate is the gyro's bias alone, and the
+            // drift moves 10% of the way from the previous drift toward it.
+            if ( Math.Abs ( GnssPropertiesSource.SingleAntennaVelocity ) < 0.1d )
+            {
+                ImuGyroDrift += ( ImuGyro - ImuGyroDrift ) * 0.1d;
+            }
 
             #region Heading Weight
 
@@ -350,9 +353,10 @@ namespace Aid.AgriBusNavi
                 headingMobileStatus = headingToCompare;
                 if ( GnssPropertiesSource.SingleAntennaHeading != null )
                 {
-                    // This difference is not wrapped, so headings near ±180 can give a large value
-                    // and be classed as Backward.
+                    // This difference is wrapped into (-180, 180], so the shorter angle is compared.
                     double headingDeviation = headingToCompare - GnssPropertiesSource.SingleAntennaHeading.Value;
+                    headingDeviation = ( headingDeviation % 360d + 360d ) % 360d;
+                    headingDeviation = 180d < headingDeviation ? headingDeviation - 360d : headingDeviation;
                     // Bands: less than 70 degrees is Forward, 70 to 110 degrees is Right, anything
                     // else is Backward.
                     if ( Math.Abs ( headingDeviation ) < 70.0 ) // 前進方向
