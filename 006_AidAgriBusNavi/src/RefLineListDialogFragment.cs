@@ -166,7 +166,7 @@ namespace Aid.AgriBusNavi
             // カスタムされたアダプターの使用で、一覧から地図が移動する対象を選択している状態
             Adapter.Click += (sender, e) =>
             {
-                // The adapter raises Click from a background task, so this handler runs off the UI
+                // The adapter builds the line in a background task and raises Click on the UI
                 // thread.
                 DisplayedRefLine = (RefLineItem)e.Item;
 
@@ -766,7 +766,7 @@ namespace Aid.AgriBusNavi
                                         // CurrentRefLine is replaced with the rebuilt line before
                                         // the event is raised.
                                         this.CurrentRefLine = refLine;
-                                        Click(this, new GeoInfoItemEventArgs(CurrentRefLine, -1)); // cell clickedボタンで末尾ドキュメントのIDが飛ぶ
+                                        NaviFormActivity.RunOnUiThread(() => Click?.Invoke(this, new GeoInfoItemEventArgs(refLine, -1))); // cell clickedボタンで末尾ドキュメントのIDが飛ぶ
                                     }
                                 });
 
@@ -873,9 +873,9 @@ namespace Aid.AgriBusNavi
             {
                 foreach (var item in CashedRefLineItems)
                 {
-                    // The match is made on OldGeoInfoKey, not on the document id. If nothing
+                    // The match is made on the document id or on OldGeoInfoKey. If nothing
                     // matches, position 0 is returned.
-                    if (item.Props.OldGeoInfoKey == key)
+                    if (item.PropsDocumentId == key || item.Props.OldGeoInfoKey == key)
                     {
                         return CashedRefLineItems.IndexOf(item);
                     }
