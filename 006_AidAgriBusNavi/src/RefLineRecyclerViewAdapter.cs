@@ -194,13 +194,14 @@ namespace Aid.AgriBusNavi
 
 				// The format string from resources must take six placeholders in this order:
 				// interval value and unit, length value and unit, heading, and a sixth argument.
-				// Only five are passed, so a resource that uses {5} throws FormatException.
+				// The sixth argument is passed empty so a resource that uses {5} still formats.
 				guidanceSetingsFormat = String.Format(GuidanceSetingsFormatBase,
 					guidanceIntervalFormat,
 					guidanceIntervalUnit,
 					refLineLengthFormat,
 					refLineLengthUnit,
-					refLineDirectionFormat);
+					refLineDirectionFormat,
+					string.Empty);
 
 
 				captionFormat = (item.Caption != null) ? item.Caption : string.Empty;
@@ -237,12 +238,12 @@ namespace Aid.AgriBusNavi
 					{
 						// The stored item is swapped for CurrentRefLine when the keys match, so
 						// the handler gets the live instance in use. If the key is not found,
-						// refLine is null and reading ModuleKey throws.
+						// refLine stays null.
 						RefLineItem refLine = this.NaviService.StorageManager.RefLineItemHandler.List.GetItem(refLineHolder.BoundString);
 
 						if (NaviService.CurrentRefLine != null)
 						{
-							if (refLine.ModuleKey == NaviService.CurrentRefLine.ModuleKey)
+							if (refLine != null && refLine.ModuleKey == NaviService.CurrentRefLine.ModuleKey)
 							{
 								refLine = NaviService.CurrentRefLine;
 							}
