@@ -114,7 +114,7 @@ namespace Aid.AgriBusNavi
             // NumOfSections is refreshed before the adapter runs, because the adapter's ItemCount
             // and SumValue read it back through INumberOfSections.
             NumOfSections = (int)SectionGuidanceNumOfSections.Value;
-            SectionWidthAdapter.UpdateSectionWidth(NumOfSections, WEditText.Value);
+            SectionWidthAdapter.UpdateSectionWidth(NumOfSections, NaviService.NaviSettings.GetMetricWidthAndIntervalFrom(WEditText.Value));
             // Totals are recalculated from the new even split before saving, so the warning colour
             // matches what is stored.
             UpdateSectionWidthTotals();
@@ -147,7 +147,7 @@ namespace Aid.AgriBusNavi
         private void SectionGuidanceNumOfSections_ValueChange(object sender, EventArgs e)
         {
             NumOfSections = (int)SectionGuidanceNumOfSections.Value;
-            SectionWidthAdapter.UpdateSectionWidth(NumOfSections, WEditText.Value);
+            SectionWidthAdapter.UpdateSectionWidth(NumOfSections, NaviService.NaviSettings.GetMetricWidthAndIntervalFrom(WEditText.Value));
             UpdateSectionWidthTotals();
             SaveWorkWidthGuidaneIntervalValue();
         }
@@ -176,7 +176,7 @@ namespace Aid.AgriBusNavi
         /// </summary>
         private void UpdateSectionWidthTotals()
         {
-            float total = SectionWidthAdapter.SumValue();
+            float total = (float)NaviService.NaviSettings.GetWidthAndIntervalFrom(SectionWidthAdapter.SumValue());
             // The sum_of_section resource string must take two format arguments: the total and the
             // unit text.
             string text = string.Format(this.NaviFormActivity.GetString(Resource.String.sum_of_section), total, NaviService.NaviSettings.WidthAndIntervalUnitText);
