@@ -120,6 +120,11 @@ namespace Aid.AgriBusNavi
                     break;
             }
 
+            if (string.IsNullOrEmpty(path))
+            {
+                return;
+            }
+
             var reference = FirebaseFirestore.Instance.Document(path);
             await NaviService.FirestoreService.DeleteDocument(reference, false);
 
