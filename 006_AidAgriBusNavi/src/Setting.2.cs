@@ -225,7 +225,7 @@ namespace Aid.AgriBusNavi
         /// </summary>
         private async void AgriBusNow_Switch_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            bool recAgriBusNowEnabled = false;
+            bool recAgriBusNowEnabled = this.NaviService.NaviSettings.BasicSettings.AgriBusNowEnabled;
 
             // Only an off-to-on transition shows a toast. Signed-in users are asked to reload the
             // app, and others are asked to sign in. In both cases the flag is still saved as
