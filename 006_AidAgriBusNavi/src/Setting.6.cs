@@ -370,6 +370,8 @@ namespace Aid.AgriBusNavi
 
                     SetProgressBarVisivility(ViewStates.Gone);
 
+                    NaviFormActivity.RunOnUiThread(() =>
+                    {
                     ConfigurationSettings.AddRange(gnssSettings != null ? gnssSettings : new List<NaviGnssSettingsDocument>());
 
                     ConfigurationSettings.AddRange(gnssCorrectionSettings != null ? gnssCorrectionSettings : new List<NaviGnssCorrectionSettingsDocument>());
@@ -390,6 +392,7 @@ namespace Aid.AgriBusNavi
 
                     _ConfigurationRecyclerViewAdapter.NotifyDataSetChanged();
                     ShowEmptyStateIfNeeded();
+                    });
                     NaviFormActivity.RunOnUiThread(() => { ConfigurationRecyclerView.RefreshDrawableState(); });
                     return;
                 }
