@@ -327,7 +327,7 @@ namespace Aid.AgriBusNavi
         /// <summary>
         /// ジャイロ補正値を保存
         /// </summary>
-        private async void SaveAgriBusGyroCalibrationValue()
+        private void SaveAgriBusGyroCalibrationValue()
         {
             // ジャイロ補正
             float yaw = AgriBusGyroCalibrationYawEditText.Value;
