@@ -466,13 +466,13 @@ namespace Aid.AgriBusNavi
 				switch (CurrentConfigurationType)
 				{
 					case ConfigurationTypeEnum.Gnss:
-						// Target is reassigned to the first list entry before the chosen entry is
-						// removed. The first entry can therefore be the one about to be removed.
+						// Target is reassigned to the first list entry other than the chosen one
+						// before the chosen entry is removed.
 						// These comparisons dereference Current and Target directly, with no null
 						// check.
 						if (NaviService.NaviSettings.CurrentGnssSetting.Id == NaviService.NaviSettings.TargetGnssSetting.Id)
 						{
-							NaviService.NaviSettings.TargetGnssSetting = NaviService.NaviSettings.GnssSettings.FirstOrDefault();
+							NaviService.NaviSettings.TargetGnssSetting = NaviService.NaviSettings.GnssSettings.FirstOrDefault(item => item.Id != key);
 						}
 
 						var gnssDocuments = NaviService.NaviSettings.GnssSettings.Where(item => item.Id == key);
@@ -490,7 +490,7 @@ namespace Aid.AgriBusNavi
 					case ConfigurationTypeEnum.GnssCorrection:
 						if (NaviService.NaviSettings.CurrentGnssCorrectionSetting.Id == NaviService.NaviSettings.TargetGnssCorrectionSetting.Id)
 						{
-							NaviService.NaviSettings.TargetGnssCorrectionSetting = NaviService.NaviSettings.GnssCorrectionSettings.FirstOrDefault();
+							NaviService.NaviSettings.TargetGnssCorrectionSetting = NaviService.NaviSettings.GnssCorrectionSettings.FirstOrDefault(item => item.Id != key);
 						}
 
 						var gnssCorrectionDocuments = NaviService.NaviSettings.GnssCorrectionSettings.Where(item => item.Id == key);
@@ -503,7 +503,7 @@ namespace Aid.AgriBusNavi
 					case ConfigurationTypeEnum.Imu:
 						if (NaviService.NaviSettings.CurrentImuSetting.Id == NaviService.NaviSettings.TargetImuSetting.Id)
 						{
-							NaviService.NaviSettings.TargetImuSetting = NaviService.NaviSettings.ImuSettings.FirstOrDefault();
+							NaviService.NaviSettings.TargetImuSetting = NaviService.NaviSettings.ImuSettings.FirstOrDefault(item => item.Id != key);
 						}
 
 						var imuDocuments = NaviService.NaviSettings.ImuSettings.Where(item => item.Id == key);
@@ -516,7 +516,7 @@ namespace Aid.AgriBusNavi
 					case ConfigurationTypeEnum.Vehicle:
 						if (NaviService.NaviSettings.CurrentVehicleSetting.Id == NaviService.NaviSettings.TargetVehicleSetting.Id)
 						{
-							NaviService.NaviSettings.TargetVehicleSetting = NaviService.NaviSettings.VehicleSettings.FirstOrDefault();
+							NaviService.NaviSettings.TargetVehicleSetting = NaviService.NaviSettings.VehicleSettings.FirstOrDefault(item => item.Id != key);
 						}
 
 						var vehicleDocuments = NaviService.NaviSettings.VehicleSettings.Where(item => item.Id == key);
@@ -529,7 +529,7 @@ namespace Aid.AgriBusNavi
 					case ConfigurationTypeEnum.AutoSteer:
 						if (NaviService.NaviSettings.CurrentAutoSteerSetting.Id == NaviService.NaviSettings.TargetAutoSteerSetting.Id)
 						{
-							NaviService.NaviSettings.TargetAutoSteerSetting = NaviService.NaviSettings.AutoSteerSettings.FirstOrDefault();
+							NaviService.NaviSettings.TargetAutoSteerSetting = NaviService.NaviSettings.AutoSteerSettings.FirstOrDefault(item => item.Id != key);
 						}
 
 						var autoSteerDocuments = NaviService.NaviSettings.AutoSteerSettings.Where(item => item.Id == key);
@@ -542,7 +542,7 @@ namespace Aid.AgriBusNavi
 					case ConfigurationTypeEnum.Implement:
 						if (NaviService.NaviSettings.CurrentImplementSetting.Id == NaviService.NaviSettings.TargetImplementSetting.Id)
 						{
-							NaviService.NaviSettings.TargetImplementSetting = NaviService.NaviSettings.ImplementSettings.FirstOrDefault();
+							NaviService.NaviSettings.TargetImplementSetting = NaviService.NaviSettings.ImplementSettings.FirstOrDefault(item => item.Id != key);
 						}
 
 						var implementDocuments = NaviService.NaviSettings.ImplementSettings.Where(item => item.Id == key);
