@@ -21,6 +21,9 @@ namespace Aid.AgriBusNavi
     {
         public const string EXTRA_SESSION_IDS = "sessionIds";
 
+        // True while a startup run is in progress, shared across recreated instances.
+        private static volatile bool startupRunning;
+
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -29,8 +32,13 @@ namespace Aid.AgriBusNavi
         protected override void OnResume()
         {
             base.OnResume();
-            // Runs startup off the UI thread; since it is started from OnResume, each resume
-            // starts another run.
+            // Runs startup off the UI thread; a resume while a run is in progress starts no
+            // other run.
+            if (startupRunning)
+            {
+                return;
+            }
+            startupRunning = true;
             new Task(() => { SimulateStartup(); }).Start();
         }
 
@@ -42,17 +50,24 @@ namespace Aid.AgriBusNavi
         //スプラッシュ画面表示の偽装
         async void SimulateStartup()
         {
-            //初回起動時にセッションIDのルールを判定し，次の起動アクティビィに引き継ぐ
-            var task = PreLoadFirestoreSessionInfomation();
-            // A failure here ends the async void method without starting HomeActivity.
-            var sessionIDs = await task;
+            try
+            {
+                //初回起動時にセッションIDのルールを判定し，次の起動アクティビィに引き継ぐ
+                var task = PreLoadFirestoreSessionInfomation();
+                // A failure here ends the async void method without starting HomeActivity.
+                var sessionIDs = await task;
 
-            //ホームアクティビィを起動
-            Intent intent = new Intent(Android.App.Application.Context, typeof(HomeActivity));
-            // HomeActivity always receives at least one session id: the new one, the stored one,
-            // or the ids of the one matching relation document.
-            intent.PutExtra(EXTRA_SESSION_IDS, sessionIDs.ToArray());
-            this.StartActivity(intent);
+                //ホームアクティビィを起動
+                Intent intent = new Intent(Android.App.Application.Context, typeof(HomeActivity));
+                // HomeActivity always receives at least one session id: the new one, the stored one,
+                // or the ids of the one matching relation document.
+                intent.PutExtra(EXTRA_SESSION_IDS, sessionIDs.ToArray());
+                this.StartActivity(intent);
+            }
+            finally
+            {
+                startupRunning = false;
+            }
         }
 
         //FirestoreにExec再起動・IOT通信再起動をするために，起動時にsession_id_relationの判定を行うメソッド
