@@ -325,7 +325,7 @@ namespace Aid.AgriBusNavi
 			textSize = (float)(26);
 			_Paint.TextSize = textSize;
 			_Paint.SetTypeface(this.BoldTypeface);
-			_Paint.TextAlign = Paint.Align.Center;
+			_Paint.TextAlign = Paint.Align.Left;
 			_Color.R = 255;
 			_Color.G = 255;
 			_Color.B = 255;
