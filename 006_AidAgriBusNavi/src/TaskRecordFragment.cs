@@ -367,6 +367,10 @@ namespace Aid.AgriBusNavi
 
         private async void ShowTaskRecord(FirestoreService.TaskRecordItemDocuments taskRecordItemDocuments)
         {
+            this.HomeActivity.RunOnUiThread(() =>
+            {
+                this.SwitchViewBtn.Visibility = ViewStates.Visible;
+            });
             // Both kinds of drawing are cleared, so only one task record appears at a time.
             // ShowRefLine clears only reference lines.
             ClearDrawingTaskRecordItems();
@@ -737,7 +741,7 @@ namespace Aid.AgriBusNavi
             LatLonPoint latLonRefPoint = new LatLonPoint(refPoint.Lat, refPoint.Lon, refPoint.Z);
             UtmZone utmZone = new UtmZone(refPoint.Lat, refPoint.Lon);
             UtmPoint utmRefPoint = latLonRefPoint.ToUtmPoint(utmZone);
-            UtmPoint guidanceStartPoint = utmRefPoint + props.RefPointTrim + props.RefPointTrim;
+            UtmPoint guidanceStartPoint = utmRefPoint + props.RefPointTrim;
             // TrimmedRefDirection is in degrees and is turned into radians. The backward direction
             // is the same heading plus 180°.
             Matrix3 forwardRotationMatrix = Matrix3.RotateAroundAxisZ(props.TrimmedRefDirection * (Math.PI / 180.0));
