@@ -999,7 +999,7 @@ namespace Aid.AgriBusNavi
                     Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(NaviFormActivity, Resource.Style.AlertDialogTheme_Normal);
                     alert.SetTitle("Export");
                     alert.SetMessage("Export this task record?");
-                    alert.SetPositiveButton(global::Android.Resource.String.Ok, (dsender, de) =>
+                    alert.SetPositiveButton(global::Android.Resource.String.Ok, (dsender, de) => System.Threading.Tasks.Task.Run(() =>
                     {
                         // Each selected key is matched against the filtered view, so keys hidden
                         // by the filter are skipped. A break only leaves the inner scan, and the
@@ -1014,7 +1014,7 @@ namespace Aid.AgriBusNavi
                                 {
                                     if (item.ItemStatus == ItemStatusEnum.NotExists || item.ItemStatus == ItemStatusEnum.Listed)
                                     {
-                                        // The load runs on the dialog callback thread. A failure
+                                        // The load runs on a background thread. A failure
                                         // shows a message and skips this key.
                                         if (NaviService.StorageManager.TaskRecordItemHandler.Load(item) == null)
                                         {
@@ -1118,7 +1118,7 @@ namespace Aid.AgriBusNavi
                         // Reports the number of reference lines created, which can be lower than
                         // the number selected.
                         NaviService.SendSnackBarMessage("Export is done. (" + count + ")", TaskRecordListDialogLayout);
-                    });
+                    }));
                     alert.SetNegativeButton(global::Android.Resource.String.Cancel, (dsender, de) =>
                     {
                     });
