@@ -100,6 +100,10 @@ namespace Aid.AgriBusNavi {
 			// Example: sessions ending 12:00 and 10:00 with a line at 11:00 give 12:00, line,
 			// 10:00.
 			for (int j = FilteredRefLineItems.Count - 1; j >= 0; j--) {
+				if (FilteredTaskRecordItems.Count == 0) {
+					TaskAndRefList.Insert(0, FilteredRefLineItems[j]);
+					continue;
+				}
 				for (int i = FilteredTaskRecordItems.Count - 1; i >= 0; i--) {
 					//=> TaskItem is newer than RefLineItem
 					if (FilteredRefLineItems[j].DateTimeForSorting < FilteredTaskRecordItems[i].EndDatetime) {
@@ -204,8 +208,9 @@ namespace Aid.AgriBusNavi {
 		}
 
 		/// <summary>
-		/// async void: the field name is filled in after an await, so the holder may by then show
-		/// another item, and exceptions after the try block cannot be awaited by callers.
+		/// async void: the field name is filled in after an await, and a holder that by then shows
+		/// another item is left to that item's binding; exceptions after the try block cannot be
+		/// awaited by callers.
 		/// </summary>
 		private async void SetTaskRecordViewHolder(TaskRecordDetailViewHolder vh, TaskRecordItemDocuments taskRecord, int position) {
 
@@ -235,6 +240,9 @@ namespace Aid.AgriBusNavi {
 			if (!string.IsNullOrEmpty(taskRecord.FieldItemPropsRef)){
 				try {
 					var fieldItemDocument = await NaviService.FirestoreService.GetFieldItemDocuments(taskRecord.FieldItemPropsRef);
+					if (vh.BoundString != taskRecord.PropsDocumentId) {
+						return;
+					}
 					if (fieldItemDocument != null && fieldItemDocument.Props != null && !string.IsNullOrEmpty(fieldItemDocument.Props.Name)) {
 						vh.Field.Text = fieldItemDocument.Props.Name;
 					}
@@ -293,6 +301,9 @@ namespace Aid.AgriBusNavi {
 			if (!string.IsNullOrEmpty(props.FieldItemPropsRef)) {
 				try {
 					var fieldItemDocument = await NaviService.FirestoreService.GetFieldItemDocuments(props.FieldItemPropsRef);
+					if (vh.BoundString != props.Id) {
+						return;
+					}
 					if (fieldItemDocument.Props != null && !string.IsNullOrEmpty(fieldItemDocument.Props.Name)) {
 						vh.Field.Text = fieldItemDocument.Props.Name;
 					}
