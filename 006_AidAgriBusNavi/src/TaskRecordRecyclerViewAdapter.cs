@@ -368,7 +368,7 @@ namespace Aid.AgriBusNavi
                         // replaces it when the keys match, so listeners see its latest state.
                         var i = NaviService.StorageManager.TaskRecordItemHandler.List.GetItem(h.BoundString);
 
-                        if (NaviService.CurrentTaskRecord != null && i.ModuleKey == NaviService.CurrentTaskRecord.ModuleKey)
+                        if (NaviService.CurrentTaskRecord != null && i != null && i.ModuleKey == NaviService.CurrentTaskRecord.ModuleKey)
                         {
                             i = NaviService.CurrentTaskRecord;
                         }
