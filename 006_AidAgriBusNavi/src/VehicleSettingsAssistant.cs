@@ -670,10 +670,11 @@ namespace Aid.AgriBusNavi
 					else
 					{
 						this.Cancel();
+						return;
 					}
 				}
-				// Runs after either branch, so the state always ends at MakeUTurn even if
-				// SetPointB failed and Cancel ran.
+				// Runs after either branch unless SetPointB failed and Cancel ran, so the state
+				// then ends at MakeUTurn.
 				this.Paused = true;
 				this.UpdateContinueAvailable(false);
 				this.ChangeStatus(VehicleSettingsStatusEnum.MakeUTurn);
@@ -714,6 +715,9 @@ namespace Aid.AgriBusNavi
 						// of error gives X = 0.2 m.
 						this.VehicleSettingsItem.SetGnssAntennaPosition(new Vector3(offset / 2, this.InitialGnssAntennaPosition.Y, this.InitialGnssAntennaPosition.Z)); // アンテナ位置設定
 						this.VehicleSettingsItem.MultiAntennaGnssHeadingOffset = this.MultiAntennaOffset; // マルチアンテナオフセット設定
+						// ロール・ピッチ角度平均
+						this.RollAverageBackward = this.AgriBusDevice.ImuRoll;
+						this.PitchAverageBackward = this.AgriBusDevice.ImuPitch;
 					}
 
 					this.MeasuringTimer.Reset();
@@ -733,9 +737,9 @@ namespace Aid.AgriBusNavi
 				// ジャイロ値平均
 				this.GyroAverage += (this.AgriBusDevice.ImuGyro - this.GyroAverage) / TripLength;
 				// ロール・ピッチ角度平均
-				this.RollAverageBackward += (this.AgriBusDevice.ImuRoll - this.RollAverageOutward) / TripLength;
+				this.RollAverageBackward += (this.AgriBusDevice.ImuRoll - this.RollAverageBackward) / TripLength;
 				// Smoothed like the outward averages, with weight 1/TripLength per sample.
-				this.PitchAverageBackward += (this.AgriBusDevice.ImuPitch - this.PitchAverageOutward) / TripLength;
+				this.PitchAverageBackward += (this.AgriBusDevice.ImuPitch - this.PitchAverageBackward) / TripLength;
 			}
 			else // 計測完了
 			{
