@@ -523,13 +523,21 @@ namespace Aid.AgriBusNavi.Views
                     // The delay comes first, so the first update runs one interval after start
                     // (1500 ms by default). Cancelling during the delay throws, and the outer
                     // catch ends the loop.
-                    await Task.Delay(MapUpdatingInterval, cancellationToken);
+                    await Task.Delay(MapUpdatingInterval, cancellationToken).ConfigureAwait(false);
 
                     // 地図情報を更新する
                     MapViewUpdating();
 
                     // 表示範囲外のアイテムをMapViewControllerから削除する
-                    MapClipping();
+                    try
+                    {
+                        MapClipping();
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Debug("MapClipping", "Exception : {0}", ex.ToString());
+                        Crashes.TrackError(ex);
+                    }
                 }
             }
             catch (Exception)
