@@ -470,7 +470,8 @@ namespace Aid.AgriBusNavi.Views
                         _mapUpdatingTaskCts.Dispose();
                         _mapUpdatingTaskCts = new CancellationTokenSource();
                     }
-                    _mapUpdatingTask = RunTaskMapUpdating(_mapUpdatingTaskCts.Token);
+                    var token = _mapUpdatingTaskCts.Token;
+                    _mapUpdatingTask = Task.Run(() => RunTaskMapUpdating(token));
                 }
             }
             catch (Exception e)
