@@ -279,7 +279,7 @@ namespace Aid.AgriBusNavi.Views
             int refPointY = bitmapRefPoint.Y + TextureSize * YIndex;
 
             // Near the right or bottom edge, the copy is clipped to what is left of the bitmap;
-            // pixels outside that area keep their data from the previous transfer.
+            // pixels outside that area are set to the fill color.
             int width = bitmap.Width - refPointX;
             int height = bitmap.Height - refPointY;
 
@@ -287,8 +287,15 @@ namespace Aid.AgriBusNavi.Views
             bitmap.GetPixels(BitmapPixelBuffer, 0, TextureSize, refPointX, refPointY, (TextureSize < width ? TextureSize : width), (TextureSize < height ? TextureSize : height));
 
             // Argb 表現と RGBA 表現で並び順が異なるのか。
-            ArgbToRgba(FillColor.ToArgb());
-            BitmapPixelBuffer[0] = -1;
+            int fillColor = ArgbToRgba(FillColor.ToArgb());
+            for (int y = 0; y < TextureSize; y++)
+            {
+                for (int x = 0; x < TextureSize; x++)
+                {
+                    if (x >= width || y >= height)
+                        BitmapPixelBuffer[y * TextureSize + x] = fillColor;
+                }
+            }
 
             // Created once and reused on every call, so each transfer enqueues the same object
             // with the same buffer.
