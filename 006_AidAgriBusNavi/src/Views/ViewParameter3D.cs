@@ -272,12 +272,12 @@ namespace Aid.AgriBusNavi.Views
 
             // カメラの回転行列を用いて、targetPoint を中心に回転する
             Vector3 tmp = mat * cameraPosition;
-            // tmp is in render units, yet it is added to the UTM target as-is. CameraUtmPoint
-            // therefore matches metres only when PixelPerMeter is 1.
+            // tmp is in render units, so it is scaled back to metres before it is added to the
+            // UTM target.
             cameraPosition = targetPoint + tmp;
 
             //ターゲットのUtmPointからカメラ座標のオフセット
-            CameraUtmPoint = TargetUtmPoint + tmp;
+            CameraUtmPoint = TargetUtmPoint + tmp * (1d / param.PixelPerMeter);
 
             // カメラアップベクトルのベースを指定、その後、カメラの回転行列を用いて変換
             cameraUp = mat * cameraUp;
@@ -308,7 +308,7 @@ namespace Aid.AgriBusNavi.Views
             targetPoint = cameraPosition + tmp;
 
             //TargetUtmPointの更新。
-            TargetUtmPoint = CameraUtmPoint + tmp;
+            TargetUtmPoint = CameraUtmPoint + tmp * (1d / param.PixelPerMeter);
 
             // カメラアップベクトルのベースを指定、その後、カメラの回転行列を用いて校正
             cameraUp = mat * cameraUp;
