@@ -18,6 +18,7 @@ namespace Aid.AgriBusNavi
 	public partial class WorkReportActivity
 	{
         private List<AidPolyline> TaskRecordLines = new List<AidPolyline>();
+        private int drawGeneration = 0;
 
 
         struct AidPolyline
@@ -48,6 +49,8 @@ namespace Aid.AgriBusNavi
         /// </summary>
         public void DrawTaskRecordItems(List<TaskRecordItemDocuments> taskRecordItemDocuments, bool onlyClear = false, List<TaskRecordItemDocuments> targetItems = null)
         {
+            drawGeneration++;
+            var generation = drawGeneration;
 
             RemoveProgressIndicator();
 
@@ -87,6 +90,7 @@ namespace Aid.AgriBusNavi
                     progress++;
 
                     var geoPointLists = await taskRecordItem.GeoPoints();
+                    if (generation != drawGeneration) { return; }
 
                     int preIndex = -1;
                     int nowIndex = -1;
@@ -110,7 +114,7 @@ namespace Aid.AgriBusNavi
                             {
                                 // The first point of a list has no predecessor, so width 1 is
                                 // assumed. A zero width is also drawn as 1.
-                                var preWorkWidth = i == 0 ? 1.0f : (float)geoPoints[i-1].WorkWidth;
+                                var preWorkWidth = (i == 0 || geoPoints[i-1].WorkWidth == 0.0f) ? 1.0f : (float)geoPoints[i-1].WorkWidth;
                                 var nowWorkWidth = geoPoint.WorkWidth == 0.0f ? 1.0f : (float)geoPoint.WorkWidth;
 
                                 if (preWorkWidth != nowWorkWidth || i == geoPoints.Count - 1 || nowIndex != preIndex)
@@ -141,6 +145,7 @@ namespace Aid.AgriBusNavi
 
                 }
 
+                RemoveProgressIndicator();
                 WorkReportDailyView.Invalidate();
             });
         }
