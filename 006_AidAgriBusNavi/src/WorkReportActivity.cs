@@ -321,14 +321,13 @@ namespace Aid.AgriBusNavi
                     break;
                 case Tabs.Weekly:
                     FromDate = fromDate;
-                    // ToDate is the start time of the seventh day and not its end, so with the
-                    // inclusive filter below, records ending later on that last day fall outside
-                    // the week.
-                    ToDate = fromDate.AddDays(6);
+                    // Ends one minute before the midnight after the seventh day, so records
+                    // ending during that last day stay inside the week.
+                    ToDate = fromDate.AddDays(7).AddMinutes(-1);
                     break;
                 case Tabs.Monthly:
                     FromDate = firstDayOfMonth;
-                    ToDate = lastDayOfMonth;
+                    ToDate = lastDayOfMonth.AddDays(1).AddMinutes(-1);
                     break;
             }
 
@@ -747,9 +746,10 @@ namespace Aid.AgriBusNavi
                         var syncEvents = cur.GetInt(CALENDAR_PROJECTION_IDX_SYNC_EVENTS);
                         var ownerAccount = cur.GetString(CALENDAR_PROJECTION_IDX_OWNER_ACCOUNT);
                         
-                        // The table is keyed by display name, so two calendars with the same name
-                        // make Hashtable.Add throw inside the background task.
-                        calendars.Add(displayName, (calendarID, calendarTimeZone));
+                        // The table is keyed by display name; a repeated name gets the calendar id
+                        // appended so that each calendar keeps its own entry.
+                        var calendarKey = calendars.ContainsKey(displayName) ? $"{displayName} ({calendarID})" : displayName;
+                        calendars[calendarKey] = (calendarID, calendarTimeZone);
                         Android.Util.Log.Debug(
                                 WorkReportActivity.TAG,
                                 $"id: {calendarID} name:{displayName} accountName:{accountName} accountType:{accountType} calendarColor:{calendarColor} calendarDisplayName:{calendarDisplayName} calendarAccessLevel:{calendarAccessLevel} calendarTimeZone:{calendarTimeZone} visible:{visible} syncEvents:{syncEvents} ownerAccount:{ownerAccount}"
