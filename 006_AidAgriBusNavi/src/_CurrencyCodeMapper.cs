@@ -29,7 +29,7 @@ namespace Aid.AgriBusNavi
             TwoLetterCountryNameByCurrencyCode = new Dictionary<string, string>();
             // Several cultures share one region and one currency, so duplicates are expected here
             // and the first one seen wins.
-            var regions = CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(x => new RegionInfo(x.LCID));
+            var regions = CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(x => new RegionInfo(x.Name));
             foreach (RegionInfo info in regions)
             {
                 if (!TwoLetterCountryNameByCurrencyCode.ContainsKey(info.ISOCurrencySymbol))
