@@ -35,7 +35,7 @@ namespace Aid.GeoInfo.ArcShape
 			// Atan(y / x) would divide by zero here, so a quarter turn is used directly.
 			if (x == 0)
 			{
-				f = Math.PI / 2;
+				f = y > 0 ? Math.PI / 2 : -Math.PI / 2;
 			}
 			else
 			{
@@ -87,7 +87,7 @@ namespace Aid.GeoInfo.ArcShape
 
 			if (X == 0)
 			{
-				ALrad = Math.PI / 2;
+				ALrad = Y > 0 ? Math.PI / 2 : -Math.PI / 2;
 			}
 			else
 			{
@@ -160,8 +160,8 @@ namespace Aid.GeoInfo.ArcShape
 			// matching spheroid.
 			sourcePoint = GeogcsToGeogcs(sourcePoint, sourceCoordinateSystem, destinationCoordinateSystem.GeographicCoordinateSystem);
 
-			double B = destinationCoordinateSystem.GeographicCoordinateSystem.AngularUnit.ConvertTo(AngularUnit.Radian, sourcePoint.Y);
-			double L = destinationCoordinateSystem.GeographicCoordinateSystem.AngularUnit.ConvertTo(AngularUnit.Radian, sourcePoint.X);
+			double B = sourceCoordinateSystem.AngularUnit.ConvertTo(AngularUnit.Radian, sourcePoint.Y);
+			double L = sourceCoordinateSystem.AngularUnit.ConvertTo(AngularUnit.Radian, sourcePoint.X);
 
 			//≥ 以下3个参数为我们指定 
 			double? latitudeOfOrigin = destinationCoordinateSystem.LatitudeOfOrigin;
@@ -290,8 +290,8 @@ namespace Aid.GeoInfo.ArcShape
 			double sourceCentralMeridian = AngularUnit.DecimalDegree.ConvertTo(AngularUnit.Radian, centralMeridian.Value);
 			double sourceScaleFactor = scaleFactor.Value;
 
-			// Uses the destination spheroid for the series, not the source system's own spheroid.
-			Spheroid spheroid = destinationCoordinateSystem.Datum.Spheroid;
+			// Uses the source system's own spheroid for the series.
+			Spheroid spheroid = sourceCoordinateSystem.GeographicCoordinateSystem.Datum.Spheroid;
 
 			double X2 = spheroid.SquaredEccentricity;
 			double X2_2 = X2 * X2;
@@ -400,12 +400,14 @@ namespace Aid.GeoInfo.ArcShape
 			L = L + sourceCentralMeridian;
 
 			// Result is built in the source system's geographic unit, then shifted to the
-			// destination datum.
+			// destination datum and expressed in the destination's unit.
 			ArcPointZ geographicPoint = GeogcsToGeogcs(new ArcPointZ(sourcePoint)
 			{
 				X = AngularUnit.Radian.ConvertTo(sourceCoordinateSystem.GeographicCoordinateSystem.AngularUnit, L),
 				Y = AngularUnit.Radian.ConvertTo(sourceCoordinateSystem.GeographicCoordinateSystem.AngularUnit, B)
 			}, sourceCoordinateSystem.GeographicCoordinateSystem, destinationCoordinateSystem);
+			geographicPoint.X = sourceCoordinateSystem.GeographicCoordinateSystem.AngularUnit.ConvertTo(destinationCoordinateSystem.AngularUnit, geographicPoint.X);
+			geographicPoint.Y = sourceCoordinateSystem.GeographicCoordinateSystem.AngularUnit.ConvertTo(destinationCoordinateSystem.AngularUnit, geographicPoint.Y);
 
 			return geographicPoint;
 		}
