@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Aid.GeoInfo.ArcShape
 {
@@ -250,7 +251,7 @@ namespace Aid.GeoInfo.ArcShape
 
 			try
 			{
-				this.m_ConversionFactor = Convert.ToDouble(parameters[1]);
+				this.m_ConversionFactor = Convert.ToDouble(parameters[1], CultureInfo.InvariantCulture);
 			}
 			catch (FormatException)
 			{
@@ -285,9 +286,9 @@ namespace Aid.GeoInfo.ArcShape
 
 		public override string ToString()
 		{
-			// Double.ToString uses the current culture, so reading the text back depends on the
-			// same culture.
-			return string.Format("UNIT[\"{0}\",{1}]", this.m_Name, this.m_ConversionFactor.ToString());
+			// The factor is written with the invariant culture, so reading the text back does not
+			// depend on the current culture.
+			return string.Format("UNIT[\"{0}\",{1}]", this.m_Name, this.m_ConversionFactor.ToString(CultureInfo.InvariantCulture));
 		}
 
 		#endregion
