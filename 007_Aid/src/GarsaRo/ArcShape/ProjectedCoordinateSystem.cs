@@ -76,9 +76,9 @@ namespace Aid.GeoInfo.ArcShape
 			var arrParams = new List<Parameter>();
 			// Standard UTM values: a 500 km false easting keeps eastings positive across the zone,
 			// and the 0.9996 scale factor applies at the central meridian. False northing is 0
-			// even for southern bands.
+			// in the north and 10,000,000 m for southern bands.
 			arrParams.Add(new Parameter("False_Easting", 500000.0));
-			arrParams.Add(new Parameter("False_Northing", 0.0));
+			arrParams.Add(new Parameter("False_Northing", lat < 0.0 ? 10000000.0 : 0.0));
 			arrParams.Add(new Parameter("Central_Meridian", longOrigin));
 			arrParams.Add(new Parameter("Scale_Factor", 0.9996));
 			arrParams.Add(new Parameter("Latitude_of_Origin", 0.0));
