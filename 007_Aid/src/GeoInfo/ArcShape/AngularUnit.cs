@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Aid.GeoInfo.ArcShape
 {
@@ -91,7 +92,7 @@ namespace Aid.GeoInfo.ArcShape
 			m_Radian = new AngularUnit("Radian", 1.0);
 			m_DecimalDegree = new AngularUnit("Decimal_Degree", 0.017453292519943295);
 			m_DecimalMinute = new AngularUnit("Decimal_Minute", 0.00029088820866572159);
-			m_DecimalSecond = new AngularUnit("Decimal_Second", 62.831853071795862);
+			m_DecimalSecond = new AngularUnit("Decimal_Second", 0.0000048481368110953599);
 			m_Gon = new AngularUnit("Gon", 0.015707963267948967);
 			m_Grad = new AngularUnit("Grad", 0.015707963267948967);
 
@@ -119,7 +120,7 @@ namespace Aid.GeoInfo.ArcShape
 			m_Name = parameters[0].Trim().Trim('"');
 			try
 			{
-				m_ConversionFactor = Convert.ToDouble(parameters[1]);
+				m_ConversionFactor = Convert.ToDouble(parameters[1], CultureInfo.InvariantCulture);
 			}
 			catch (FormatException)
 			{
@@ -142,7 +143,7 @@ namespace Aid.GeoInfo.ArcShape
 		public override string ToString()
 		{
 			// Writes the same UNIT form that the parser reads back.
-			return string.Format("UNIT[\"{0}\",{1}]", m_Name, m_ConversionFactor.ToString());
+			return string.Format("UNIT[\"{0}\",{1}]", m_Name, m_ConversionFactor.ToString(CultureInfo.InvariantCulture));
 		}
 
 		#endregion
