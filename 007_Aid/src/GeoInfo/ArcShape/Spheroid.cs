@@ -505,8 +505,8 @@ namespace Aid.GeoInfo.ArcShape
       m_Osu86F = new Spheroid("OSU_86F", 6378136.200, 298.2572200);
       m_Osu91A = new Spheroid("OSU_91A", 6378136.300, 298.2572200);
       m_Plessis1817 = new Spheroid("Plessis_1817", 6376523.000, 308.64000);
-      // An inverse flattening of zero marks a sphere; Flattening then evaluates 1.0 / 0.0 as
-      // positive infinity, so only Name and SemiMajorAxis are meaningful here.
+      // An inverse flattening of zero marks a sphere; Flattening and SquaredEccentricity then
+      // return zero.
       m_Sphere = new Spheroid("Sphere", 6371000.000, 0.000000000);
       m_SphereArcInfo = new Spheroid("Sphere_(ArcInfo)", 6370997.000, 0.000000000);
       m_Struve1860 = new Spheroid("Struve_1860", 6378298.300, 294.730000000);
@@ -622,7 +622,7 @@ namespace Aid.GeoInfo.ArcShape
     {
       // Flattening is derived on each call, not stored. Example: 1 / 298.257223563 is about
       // 0.0033528.
-      get { return 1.0 / m_InverseFlattening; }
+      get { return m_InverseFlattening == 0.0 ? 0.0 : 1.0 / m_InverseFlattening; }
     }
 
     /// <summary>
@@ -670,13 +670,13 @@ namespace Aid.GeoInfo.ArcShape
       m_Name = parameters[0].Trim().Trim(new char[] { '"' });
       try
       {
-        m_SemiMajorAxis = System.Convert.ToDouble(parameters[1]);
+        m_SemiMajorAxis = System.Convert.ToDouble(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
       }
       catch (FormatException)
       { }
       try
       {
-        m_InverseFlattening = System.Convert.ToDouble(parameters[2]);
+        m_InverseFlattening = System.Convert.ToDouble(parameters[2], System.Globalization.CultureInfo.InvariantCulture);
       }
       catch (FormatException)
       { }
@@ -688,9 +688,8 @@ namespace Aid.GeoInfo.ArcShape
     /// <returns></returns>
     public override string ToString()
     {
-      // Numbers are formatted with the current culture, so the text matches the usual WKT form
-      // only where the decimal separator is a period.
-      return string.Format("SPHEROID[\"{0}\",{1},{2}]",
+      // Numbers are formatted with the invariant culture, so the text keeps the usual WKT form.
+      return string.Format(System.Globalization.CultureInfo.InvariantCulture, "SPHEROID[\"{0}\",{1},{2}]",
                            m_Name,
                            m_SemiMajorAxis,
                            m_InverseFlattening);
