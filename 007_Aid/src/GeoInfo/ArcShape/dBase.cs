@@ -58,7 +58,14 @@ namespace Aid.GeoInfo.ArcShape
     public dBase()
     {
       // Shift_JIS is preferred over the UTF-8 default when the platform can supply it.
-      var sjisEncoding = System.Text.Encoding.GetEncoding("shift_jis");
+      System.Text.Encoding sjisEncoding = null;
+      try
+      {
+        sjisEncoding = System.Text.Encoding.GetEncoding("shift_jis");
+      }
+      catch (ArgumentException)
+      {
+      }
       if (sjisEncoding != null)
       {
         this.Encoding = sjisEncoding;
@@ -173,10 +180,11 @@ namespace Aid.GeoInfo.ArcShape
         ByteBufferHandler.WriteByte(headerBuffer, ref bufferCursor, Year);
         ByteBufferHandler.WriteByte(headerBuffer, ref bufferCursor, Month);
         ByteBufferHandler.WriteByte(headerBuffer, ref bufferCursor, Day);
+        Record_Number = m_Records.Count;
         ByteBufferHandler.WriteInt32(headerBuffer, ref bufferCursor, Record_Number);
         // The header size is recomputed from the current descriptor count each time the file is
         // saved.
-        Header_Bytes = (short)(headerBuffer.Length + (m_FieldDescriptor.Length * dBaseFieldDescriptor.Size));
+        Header_Bytes = (short)(headerBuffer.Length + (m_FieldDescriptor.Length * dBaseFieldDescriptor.Size) + 1);
         ByteBufferHandler.WriteInt16(headerBuffer, ref bufferCursor, Header_Bytes);
         ByteBufferHandler.WriteInt16(headerBuffer, ref bufferCursor, Record_Bytes);
         // The writer is flushed before raw bytes go to BaseStream, so text already buffered in the
@@ -191,7 +199,7 @@ namespace Aid.GeoInfo.ArcShape
         }
         // The two characters written here match the two bytes the reader skips before the first
         // record.
-        writer.Write('\0');
+        writer.Write('\r');
         writer.Write('\0');
 
         foreach (dBaseRecord record in this.m_Records)
