@@ -111,7 +111,7 @@ namespace Aid.GeoInfo.ArcShape
       {
         try
         {
-          result = System.Convert.ToDecimal(text);
+          result = System.Convert.ToDecimal(text, System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (FormatException)
         {
@@ -126,16 +126,21 @@ namespace Aid.GeoInfo.ArcShape
     private byte WriteString(System.IO.StreamWriter writer, System.Text.Encoder encoder, string val)
     {
       char[] chars = val.ToCharArray();
-      int length = encoder.GetByteCount(chars, 0, chars.Length, false);
+      int count = chars.Length;
+      while (encoder.GetByteCount(chars, 0, count, false) > 255)
+      {
+        count--;
+      }
+      int length = encoder.GetByteCount(chars, 0, count, false);
       byte[] bytes = new byte[length];
-      encoder.GetBytes(chars, 0, System.Math.Min(255, chars.Length), bytes, 0, true);
-      writer.Write(chars);
+      encoder.GetBytes(chars, 0, count, bytes, 0, true);
+      writer.Write(chars, 0, count);
       return (byte)length;
     }
 
     private byte WriteDecimal(System.IO.StreamWriter writer, System.Text.Encoder encoder, decimal val)
     {
-      return WriteString(writer, encoder, val.ToString());
+      return WriteString(writer, encoder, val.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 
     internal void Write(System.IO.StreamWriter writer, dBaseFieldDescriptor[] fieldDescriptor, System.Text.Encoder encoder)
