@@ -230,6 +230,9 @@ namespace Aid.GeoInfo
             var moveX = 0.0;
             var moveY = 0.0;
             var moveZ = 0.0;
+            // Columns that are missing keep the current dates.
+            restoredCreatedDateTime = _CreatedDateTime.ToBinary();
+            restoredModifiedDateTime = _ModifiedDateTime.ToBinary();
 
             for (Int32 i = 0; i < Math.Min(names.Length, vals.Length); i++)
             {
