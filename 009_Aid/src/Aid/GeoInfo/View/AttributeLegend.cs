@@ -119,7 +119,7 @@ namespace Aid.GeoInfo.View {
 					for (int y = (int)barStartY; y < (int)barEndY; y++) {
 						// Since y >= barStartY, this gives 1 at the top row and falls toward 0 at
 						// the bottom.
-						double ratio = 1.0 - (double)(barStartY - y) / barHeight;
+						double ratio = 1.0 - (double)(y - barStartY) / barHeight;
 						//*** Color
 						AhsbColor ahsbColor = AhsbColor.Zero;
 						double amari = 0;
