@@ -238,7 +238,7 @@ namespace Aid.GeoInfo.View
 		private PaintMesh _PaintMesh = new PaintMesh();
 
 		/// <summary>
-		/// Add and clear do not take this lock; only removal and painting do.
+		/// Add, clear, removal and painting of items take this lock.
 		/// </summary>
 		private object ItemRemoveSyncRoot { get; } = new object();
 		private List<ModuleMapViewItem> ItemList { get; set; } = new List<ModuleMapViewItem>();
@@ -277,10 +277,13 @@ namespace Aid.GeoInfo.View
 			if (item == null) throw new ArgumentNullException(nameof(item));
 
 			// Keys are unique: a second module with the same Key is ignored, not replaced.
-			if (!this.ItemDictionary.ContainsKey(item.Module.Key))
+			lock (this.ItemRemoveSyncRoot)
 			{
-				this.ItemList.Add(item);
-				this.ItemDictionary.Add(item.Module.Key, item);
+				if (!this.ItemDictionary.ContainsKey(item.Module.Key))
+				{
+					this.ItemList.Add(item);
+					this.ItemDictionary.Add(item.Module.Key, item);
+				}
 			}
 		}
 
@@ -308,8 +311,11 @@ namespace Aid.GeoInfo.View
 		/// </summary>
 		public void ClearItems()
 		{
-			this.ItemList.Clear();
-			this.ItemDictionary.Clear();
+			lock (this.ItemRemoveSyncRoot)
+			{
+				this.ItemList.Clear();
+				this.ItemDictionary.Clear();
+			}
 		}
 
 		/// <summary>
@@ -331,10 +337,13 @@ namespace Aid.GeoInfo.View
 		{
 			if (item == null) throw new ArgumentNullException(nameof(item));
 
-			if (!this.OverlayItemDictionary.ContainsKey(item.Module.Key))
+			lock (this.OverlayItemRemoveSyncRoot)
 			{
-				this.OverlayItemList.Add(item);
-				this.OverlayItemDictionary.Add(item.Module.Key, item);
+				if (!this.OverlayItemDictionary.ContainsKey(item.Module.Key))
+				{
+					this.OverlayItemList.Add(item);
+					this.OverlayItemDictionary.Add(item.Module.Key, item);
+				}
 			}
 		}
 
@@ -360,8 +369,11 @@ namespace Aid.GeoInfo.View
 		/// </summary>
 		public void ClearOverlayItems()
 		{
-			this.OverlayItemList.Clear();
-			this.OverlayItemDictionary.Clear();
+			lock (this.OverlayItemRemoveSyncRoot)
+			{
+				this.OverlayItemList.Clear();
+				this.OverlayItemDictionary.Clear();
+			}
 		}
 
 		/// <summary>
@@ -614,7 +626,7 @@ namespace Aid.GeoInfo.View
 			bool paintShape = (boundary != shape && shape != null);
 			bool fillAttr = this.FillAttribute;
 			bool hasContainsAttrInfo = false;
-			if (this.NumericAttributeInfo != null)
+			if (this.NumericAttributeInfo != null && shape != null)
 			{
 				string attrName = this.NumericAttributeInfo.Name;
 				// Reads the attribute table of shape, which is null when only a boundary is set.
