@@ -122,13 +122,13 @@ namespace Aid.GeoInfo.View
 			// images.
 			if (param.RefUtmPoint == UtmPoint.Zero)
 			{
-				refUtmPoint = fieldImageHandler.FirstLocation;
+				refUtmPoint = fieldImageHandler?.FirstLocation ?? refUtmPoint;
 			}
 			else if (param.RefUtmPoint.X == 0 &&
 				param.RefUtmPoint.Y == 0 &&
 				string.IsNullOrEmpty(param.RefUtmPoint.Zone.ZoneString))
 			{
-				refUtmPoint = fieldImageHandler.FirstLocation;
+				refUtmPoint = fieldImageHandler?.FirstLocation ?? refUtmPoint;
 			}
 			UtmPoint leftDown = param.RenderingArea[3].UtmPoint;
 			// Positions are counted in mesh cells rounded down to an even cell, so the stripes
