@@ -83,7 +83,7 @@ namespace Aid.GeoInfo.View {
                     pen.SetStyle(Paint.Style.Stroke);
                     pen.StrokeWidth = pwidth;
                     try {
-                        if (points.Length == 1) {
+                        if (numOfPoints == 1) {
                             canvas.DrawCircle(points[0].X, points[0].Y, pwidth / 2, pen);
                         } else {
                             // The path is left open (false), so a track is never joined back to
