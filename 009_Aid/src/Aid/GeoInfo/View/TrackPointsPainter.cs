@@ -194,10 +194,9 @@ namespace Aid.GeoInfo.View
             lock (shape.GeoPointRemovingSyncRoot)
             {//パス、表示範囲は、非同期的にアクセスされる可能性がある。
                 int endIndex = shape.Count;
-                // Resumes from the number of segments the state has recorded. DrawPoint adds one
-                // for each drawn segment or dot, but not when a zero-width segment falls back to a
-                // circle, and not for segments skipped off screen. So this count need not match a
-                // point index exactly.
+                // Resumes from the number of segments the state has recorded. One is added for
+                // every segment, whether drawn, drawn as a fallback circle or skipped off screen,
+                // so this count matches the next point index.
                 int startIndex = ((LastShapePainterState)state).NumOfPoints;
                 // Incremental draws always use full alpha and no offset, whatever the full draw
                 // used.
@@ -294,7 +293,10 @@ namespace Aid.GeoInfo.View
 				// Height is dropped so the range check is a horizontal distance.
 				v.Z = 0;
 				if (valid_distance < v.L)
+				{
+					state.NumOfPoints++;
 					continue;
+				}
 
 				/// ポイントの作業状態の取得
 				bool isWorking = (isWorkingInfo != null) ? (shape.GetNumericAttributeValue(geoPoint, isWorkingInfo) != 0) : true;
@@ -376,7 +378,10 @@ namespace Aid.GeoInfo.View
 				Vector3 v = geoPoint.UtmPoint - viewParameter.RefUtmPoint;
 				v.Z = 0;
 				if (valid_distance < v.L)
+				{
+					state.NumOfPoints++;
 					continue;
+				}
 
 				/// ペンの色の取得
 				bool isWorking = (shape.GetNumericAttributeValue(geoPoint, isWorkingInfo) != 0);
@@ -491,11 +496,12 @@ namespace Aid.GeoInfo.View
                     float p2_p2x = p2.X - (float)uv4.X;
                     float p2_p2y = p2.Y - (float)uv4.Y;
                     // A zero total width falls back to a dot of the pen diameter, and the state is
-                    // not advanced.
+                    // still advanced.
                     if (width <= 0 && (leftWidth + rightWidth) <= 0)
                     {
                         _Paint.SetStyle(Android.Graphics.Paint.Style.Fill);
                         graphics.DrawCircle(p1.X, p1.Y, pwidth / 2f, _Paint);
+                        state.NumOfPoints++;
                     }
                     else
                     {
