@@ -174,9 +174,8 @@ namespace Aid.GeoInfo.View
                 // minimum so the range stays valid.
                 m_MinPixelPerMeter = System.Math.Max(v, DefaultMinPixelPerMeter);
                 m_MaxPixelPerMeter = System.Math.Max(m_MinPixelPerMeter, m_MaxPixelPerMeter);
-                // Sets the current scale to the new minimum value itself, clamped, rather than
-                // keeping the previous scale.
-                m_PixelPerMeter = Aid.Utility.Calc.TrimValue(v, m_MinPixelPerMeter, m_MaxPixelPerMeter);
+                // Keeps the current scale, clamped into the new range.
+                m_PixelPerMeter = Aid.Utility.Calc.TrimValue(m_PixelPerMeter, m_MinPixelPerMeter, m_MaxPixelPerMeter);
 				m_MustUpdateTransMatrixToGetScreenPoint = true;
 				m_MustUpdateTransMatrixToGetUtmPoint = true;
 			}
@@ -196,9 +195,8 @@ namespace Aid.GeoInfo.View
                 // min ≤ max holds.
                 m_MaxPixelPerMeter = System.Math.Min(v, DefaultMaxPixelPerMeter);
                 m_MinPixelPerMeter = System.Math.Min(m_MinPixelPerMeter, m_MaxPixelPerMeter);
-                // Sets the current scale to the new maximum value, clamped, rather than keeping
-                // the previous scale.
-                m_PixelPerMeter = Aid.Utility.Calc.TrimValue(v, m_MinPixelPerMeter, m_MaxPixelPerMeter);
+                // Keeps the current scale, clamped into the new range.
+                m_PixelPerMeter = Aid.Utility.Calc.TrimValue(m_PixelPerMeter, m_MinPixelPerMeter, m_MaxPixelPerMeter);
 				m_MustUpdateTransMatrixToGetScreenPoint = true;
 				m_MustUpdateTransMatrixToGetUtmPoint = true;
 			}
@@ -331,10 +329,10 @@ namespace Aid.GeoInfo.View
 
 
 			// クリッピングレンダリング領域 の 相対座標 -> UTM座標（絶対座標）に変換
-			RenderingArea[0].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((RefDirection) * 0.017453292519943295) * a;
-			RenderingArea[1].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((RefDirection) * 0.017453292519943295) * b;
-			RenderingArea[2].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((RefDirection) * 0.017453292519943295) * d;
-			RenderingArea[3].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((RefDirection) * 0.017453292519943295) * c;
+			RenderingArea[0].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * a;
+			RenderingArea[1].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * b;
+			RenderingArea[2].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * d;
+			RenderingArea[3].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * c;
 
 			RenderingArea.Update();
 		}
