@@ -2,7 +2,6 @@ namespace Aid.IsoNetwork {
 	using System;
 	using System.Collections.Generic;
 	using System.IO;
-	using System.Runtime.InteropServices;
 
 	public class IsoNetworkProxy {
 		private const int SizeOfEcuMessageByteArray = 1024;
@@ -211,7 +210,7 @@ namespace Aid.IsoNetwork {
 			byte hash = 0;
 			int byteLength = elements[ 0 ].Length;
 			byte[] bytes = new byte[ byteLength ];
-			Marshal.Copy( Marshal.StringToBSTR( elements[ 0 ] ), bytes, 0, byteLength );
+			System.Text.Encoding.ASCII.GetBytes( elements[ 0 ], 0, byteLength, bytes, 0 );
 			for( int index = 0; index < bytes.Length; index++ ) {
 				hash ^= bytes[ index ];
 			}
