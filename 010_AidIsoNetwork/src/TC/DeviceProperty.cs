@@ -35,6 +35,7 @@ namespace Aid.IsoNetwork.TC
 		{
 			//default value;
 			DeviceValuePresentationObjectID = 0xFFFF;
+			Designator = string.Empty;
 		}
 
 		/// <summary>
@@ -46,6 +47,7 @@ namespace Aid.IsoNetwork.TC
 		{
 			//default value;
 			DeviceValuePresentationObjectID = 0xFFFF;
+			Designator = string.Empty;
 
 			var idAttr = elem.Attribute("A");
 			var ddiAttr = elem.Attribute("B");
