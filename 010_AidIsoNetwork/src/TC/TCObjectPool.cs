@@ -260,11 +260,11 @@ namespace Aid.IsoNetwork.TC
             if (t != null)
             {
                 this.AddDescriptions(t);
-                // Descendants covers all nested levels, not just direct children, so a grandchild
-                // is decoded here and again through its own parent and gets two keys.
-                if (elem.Descendants() != null)
+                // Elements covers only direct children, so a grandchild is decoded once, through
+                // its own parent.
+                if (elem.Elements() != null)
                 {
-                    foreach (XElement elem1 in elem.Descendants())
+                    foreach (XElement elem1 in elem.Elements())
                     {
                         TCObject c = this.DecodeNodeList(elem1);
                         if (c != null)
