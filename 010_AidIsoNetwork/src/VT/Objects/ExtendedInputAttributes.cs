@@ -100,11 +100,11 @@ namespace Aid.IsoNetwork.VT.Objects {
             /// <summary>
             /// The size of the data contained in the serialized content without the header.
             /// </summary>
-            public byte BinarySize {
+            public int BinarySize {
                 get {
                     // A plane number (1) and range count (1), then 4 bytes per range. For example,
                     // 3 ranges give 2 + 12 = 14.
-                    return (byte)(2 + NumberOfCharacterRanges * 4);
+                    return 2 + NumberOfCharacterRanges * 4;
                 }
             }
 
@@ -256,7 +256,7 @@ namespace Aid.IsoNetwork.VT.Objects {
         public override int BinarySize {
             get {
                 // Code plane sizes are variable, so the total is summed over every plane.
-                byte codePlanesLength = 0;
+                int codePlanesLength = 0;
                 for (int i = 0; i < NumOfCodePlanesToFollow; ++i) {
                     codePlanesLength += CodePlanes[i].BinarySize;
                 }
