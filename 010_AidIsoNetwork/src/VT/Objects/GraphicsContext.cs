@@ -236,7 +236,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                     ViewPortY = VTObjectPool.GetShortFrom(binaryData, startIndex + 9, 2),
                     CanvasWidth = VTObjectPool.GetShortFrom(binaryData, startIndex + 11, 2),
                     CanvasHeight = VTObjectPool.GetShortFrom(binaryData, startIndex + 13, 2),
-                    ViewPortZoom = VTObjectPool.GetFloatFrom(binaryData, startIndex + 15, 2),
+                    ViewPortZoom = VTObjectPool.GetFloatFrom(binaryData, startIndex + 15, 4),
                     GraphicsCursorX = VTObjectPool.GetShortFrom(binaryData, startIndex + 19, 2),
                     GraphicsCursorY = VTObjectPool.GetShortFrom(binaryData, startIndex + 21, 2),
                     ForegroundColour = binaryData[startIndex + 23],
