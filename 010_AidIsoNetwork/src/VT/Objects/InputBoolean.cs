@@ -62,11 +62,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 return foregroundColour;
             }
             set {
-                // 0xFFFF is rejected outright. The import clamps to 0..0xFFFE, so reading data
-                // cannot trigger this exception.
-                if (value == 0xFFFF) {
-                    throw new ArgumentOutOfRangeException();
-                }
+                // Every value is valid: 0xFFFF means transparent and 0xFFFE means null.
                 foregroundColour = value;
             }
         }
@@ -186,13 +182,12 @@ namespace Aid.IsoNetwork.VT.Objects {
                 InputBoolean obj = new InputBoolean();
                 obj.BackgroundColour = binaryData[startIndex + 3];
                 obj.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 4, 2);
-                // Allowed range is 0..0xFFFE with default 0xFFFE, which keeps the value away from
-                // the 0xFFFF that the setter rejects.
+                // Allowed range is 0..0xFFFF with default 0xFFFE; 0xFFFF means transparent.
                 obj.ForegroundColour = VTObjectPool.GetUshortFrom(binaryData,
                                                                   startIndex + 6,
                                                                   2,
                                                                   (ushort)0x0,
-                                                                  (ushort)0xFFFE,
+                                                                  (ushort)0xFFFF,
                                                                   (ushort)0xFFFE,
                                                                   obj,
                                                                   $"{InputBoolean.ObjectTypeName}.ForegroundColour",
