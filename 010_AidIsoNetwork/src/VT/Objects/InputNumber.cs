@@ -266,8 +266,8 @@ namespace Aid.IsoNetwork.VT.Objects
                 // replaced them with the default.
                 if (MaxNumOfDecimals < value) { throw new System.InvalidOperationException(); }
                 numOfDecimals = value;
-                // The format string depends on both Format and NumOfDecimals, but it is rebuilt
-                // only here, so setting Format after NumOfDecimals leaves a stale format string.
+                // The format string depends on both Format and NumOfDecimals; it is rebuilt here
+                // and, when reading from binary, again once Format is read.
                 UpdateFormat();
             }
         }
@@ -422,6 +422,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 obj.Scale = VTObjectPool.GetFloatFrom(binaryData, startIndex + 29, 4);
                 obj.NumOfDecimals = VTObjectPool.GetByteFrom(binaryData, startIndex + 33, MinNumOfDecimals, MaxNumOfDecimals, DefaultNumOfDecimals, obj, "InputNumber.NumOfDecimals", validationResultList);
                 obj.Format = (InputNumberFormat)VTObjectPool.GetByteFrom(binaryData, startIndex + 34, MinFormat, MaxFormat, DefaultFormat, obj, "InputNumber.Format", validationResultList);
+                obj.UpdateFormat();
                 obj.Justification.Value = VTObjectPool.GetByteFrom(binaryData, startIndex + 35, MinJustification, MaxJustification, DefaultJustification, obj, "InputNumber.Justification", validationResultList);
                 obj.Options2 = (InputNumberOptions2)VTObjectPool.GetByteFrom(binaryData, startIndex + 36, MinOptions2, MaxOptions2, DefaultOptions2, obj, "InputNumber.Options2", validationResultList);
                 int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
