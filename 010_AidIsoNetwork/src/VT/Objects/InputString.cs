@@ -174,7 +174,7 @@ namespace Aid.IsoNetwork.VT.Objects
         /// </summary>
         public override int BinarySize
         {
-            get { return (BinarySizeOfFixedArea + Length + MacroList.BinarySize); }
+            get { return (BinarySizeOfFixedArea + Math.Min((int)Length, byte.MaxValue) + MacroList.BinarySize); }
         }
 
         /// <summary>
@@ -192,12 +192,12 @@ namespace Aid.IsoNetwork.VT.Objects
             VTObjectPool.AppendBinaryData(binaryData, (byte)Options, 1);
             VTObjectPool.AppendBinaryData(binaryData, VariableReference, 2);
             VTObjectPool.AppendBinaryData(binaryData, Justification.Value, 1);
-            // The length is written as one byte, while Value can encode to up to 65535 bytes; the
-            // byte cast on the next line truncates the same way, so the length and the content
-            // stay consistent only below 256 bytes.
-            VTObjectPool.AppendBinaryData(binaryData, Length, 1);
+            // The length is written as one byte, while Value can encode to up to 65535 bytes; only
+            // the first 255 encoded bytes are written, so the length and the content stay consistent.
             var buffer = VTObjectPool.Encoding.GetBytes(Value);
-            VTObjectPool.AppendBinaryData(binaryData, buffer, 0, (byte)buffer.Length);// Length
+            byte writtenLength = (byte)Math.Min(buffer.Length, byte.MaxValue);
+            VTObjectPool.AppendBinaryData(binaryData, writtenLength, 1);
+            VTObjectPool.AppendBinaryData(binaryData, buffer, 0, writtenLength);// Length
             VTObjectPool.AppendBinaryData(binaryData, Enabled);
             VTObjectPool.AppendBinaryData(binaryData, NumberOfMacrosToFollow, 1);
             MacroList.AppendBinaryData(binaryData);
