@@ -169,7 +169,8 @@ namespace Aid.IsoNetwork.VT.Objects
 
             // The size check comes before any field read. A truncated object gives an error object
             // covering the rest of the buffer.
-            if (OutputLine.GetBinarySizeFrom(binaryData, startIndex) > (binaryData.Length - startIndex))
+            if (((binaryData.Length - startIndex) < OutputLine.BinarySizeOfFixedArea)
+                || (OutputLine.GetBinarySizeFrom(binaryData, startIndex) > (binaryData.Length - startIndex)))
             {
                 return new VTErrorObject(binaryData.Length - startIndex, VTErrorObjectErrorType.ObjectSizeError, OutputLine.ObjectTypeName, startIndex, validationResultList);
             }
