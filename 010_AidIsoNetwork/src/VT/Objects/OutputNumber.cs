@@ -50,6 +50,8 @@ namespace Aid.IsoNetwork.VT.Objects
 
 		private byte numOfDecimals = DefaultNumOfDecimals;
 
+		private OutputNumberFormat format;
+
 		/// <summary>
 		/// 65535 is refused by the setter, so the default must differ from it.
 		/// </summary>
@@ -63,7 +65,7 @@ namespace Aid.IsoNetwork.VT.Objects
 		/// The 'Offset' attribute shall contain a zero-relative variable integer value indicating the relationship between
 		/// the 'Value' attribute and the zero value against which the relationship shall be calculated.
 		/// </summary>
-		public int Offset { get; set; } = int.MinValue + 1;
+		public int Offset { get; set; } = 0;
 
 		/// <summary>
 		/// The 'Scale' attribute shall contain a zero-relative variable float number value indicating the size of units of
@@ -137,7 +139,18 @@ namespace Aid.IsoNetwork.VT.Objects
 
 		public UInt32 Value { get; set; }
 
-		public OutputNumberFormat Format { get; set; }
+		public OutputNumberFormat Format
+		{
+			get
+			{
+				return format;
+			}
+			set
+			{
+				format = value;
+				UpdateFormat();
+			}
+		}
 
 		/// <summary>
 		/// The 'NumOfDecimals' attribute shall contain an unsigned integer value indicating the number of digits
@@ -160,8 +173,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				numOfDecimals = value;
 
 				// The format string depends on NumOfDecimals, so it is rebuilt on every change.
-				// Format has no setter logic, so a later change of Format alone does not rebuild
-				// it.
+				// The Format setter rebuilds it as well.
 				UpdateFormat();
 			}
 		}
@@ -338,7 +350,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			outputNumber.Offset = VTObjectPool.GetIntFrom(binaryData, startIndex + 17, 4);
 			outputNumber.Scale = VTObjectPool.GetFloatFrom(binaryData, startIndex + 21, 4);
 			// NumOfDecimals is set before Format, so UpdateFormat runs while Format still holds
-			// its default. The format string is therefore based on the default format.
+			// its default. Setting Format then rebuilds the format string for the read format.
 			outputNumber.NumOfDecimals = VTObjectPool.GetByteFrom(binaryData, startIndex + 25, 0, 7, 0, outputNumber, "OutputNumber.NumOfDecimals", validationResultList);
 			outputNumber.Format = (OutputNumberFormat)VTObjectPool.GetByteFrom(binaryData, startIndex + 26, MinFormat, MaxFormat, DefaultFormat, outputNumber, "OutputNumber.Format", validationResultList);
 			outputNumber.Justification.Value = VTObjectPool.GetByteFrom(binaryData, startIndex + 27, MinJustification, MaxJustification, DefaultJustification, outputNumber, "OutputNumber.Justification", validationResultList);
