@@ -100,9 +100,8 @@ namespace Aid.IsoNetwork.VT.Objects
 		public UInt16 VariableReference { get; set; }
 
 		/// <summary>
-		/// Length is set only by the reader. BinarySize uses it, while AppendBinaryData writes the
-		/// encoded length of Value, so the two agree only when Length matches the encoding of
-		/// Value.
+		/// The encoded length of Value, kept by the Value setter; the reader then sets the length
+		/// read from the data, so BinarySize steps over the bytes actually read.
 		/// </summary>
 		public UInt16 Length { get; set; }
 
@@ -131,6 +130,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				}
 
 				stringValue = stringToBeSet;
+				Length = (UInt16)VTObjectPool.Encoding.GetByteCount(stringToBeSet);
 			}
 		}
 
@@ -239,12 +239,12 @@ namespace Aid.IsoNetwork.VT.Objects
 
 			UInt16 lengthOfValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + DataPositionOfLengthOfValue, 2);
 
-			outputString.Length = lengthOfValue;
 			// Reads lengthOfValue bytes after the core area using the pool encoding.
 			string stringValue = VTObjectPool.Encoding.GetString(binaryData, startIndex + BinarySizeOfCoreFixedArea, lengthOfValue);
 
 			// The setter may shorten the string, but Length keeps the wire value.
 			outputString.Value = stringValue;
+			outputString.Length = lengthOfValue;
 
 			int numberOfMacrosToFollow = binaryData[startIndex + BinarySizeOfCoreFixedArea + lengthOfValue];
 
