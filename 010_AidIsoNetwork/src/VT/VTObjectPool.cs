@@ -72,9 +72,12 @@ namespace Aid.IsoNetwork.VT
 		/// <param name="obj">追加するオブジェクト</param>
 		public void Add(VTObject obj)
 		{
-			// Adds to the list only; the ID dictionary is not updated, so GetObjectFrom does not
-			// find objects added this way.
+			// Adds to the list and, if the ID is not yet registered, to the ID dictionary.
 			objectPool.Add(obj);
+			if (!objectPoolDictionary.ContainsKey(obj.ObjectID))
+			{
+				objectPoolDictionary.Add(obj.ObjectID, obj);
+			}
 		}
 
 		#endregion
@@ -163,7 +166,7 @@ namespace Aid.IsoNetwork.VT
 		/// <returns>VTオブジェクト (該当しない場合は null)</returns>
 		public VTObject GetObjectFrom(int objectID)
 		{
-			// Lookups see only objects registered during DeserializeFrom.
+			// Lookups see objects registered during DeserializeFrom or Add.
 			if (objectPoolDictionary.ContainsKey(objectID))
 			{
 				return objectPoolDictionary[objectID];
