@@ -172,18 +172,21 @@ namespace Aid.Rtcm
 
             // The top 6 bits of bytes 1 and 2 are kept as VersionInfo, and the low 10 bits are the
             // payload length.
-            var v2 = rawData[1] << 8 | rawData[2];
+            var v2 = rawData[startIndex + 1] << 8 | rawData[startIndex + 2];
             var messageLength = (ushort)(v2 & 0x3ff);
             var versionInfo = (byte)((v2 >> 10) & 0x3f);
 
             // The type is the first 12 payload bits, from byte 3 and the high nibble of byte 4.
-            var messageType = (ushort)((rawData[3] << 4 & 0xff0) | ((rawData[4] >> 4) & 0x0f));
+            var messageType = (ushort)((rawData[startIndex + 3] << 4 & 0xff0) | ((rawData[startIndex + 4] >> 4) & 0x0f));
 
             // The checksum is taken from the last 3 bytes given, not from the length field. The
             // equality check below ties the two together.
-            var expectedCrc = (uint)(rawData[rawDataLength - 3] << 16 | rawData[rawDataLength - 2] << 8 |
-                                     rawData[rawDataLength - 1]);
-            var actualCrc = Crc24.CalcFrom(rawData, MessageHeaderSize + messageLength);
+            var expectedCrc = (uint)(rawData[startIndex + rawDataLength - 3] << 16 | rawData[startIndex + rawDataLength - 2] << 8 |
+                                     rawData[startIndex + rawDataLength - 1]);
+            var crcLength = Math.Min(MessageHeaderSize + messageLength, rawDataLength);
+            var crcData = new byte[crcLength];
+            Array.Copy(rawData, startIndex, crcData, 0, crcLength);
+            var actualCrc = Crc24.CalcFrom(crcData, crcLength);
 
             if (rawDataLength == (MessageHeaderSize + messageLength + CrcSize) && expectedCrc == actualCrc)
             {
