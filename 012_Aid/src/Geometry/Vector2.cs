@@ -83,10 +83,15 @@ namespace Aid.Geometry
             double x, y;
             try
             {
-                // TryParse returns false and leaves the value at 0 when a field cannot be parsed,
-                // so "abc\t2" yields (0, 2) without an exception.
-                double.TryParse(terms[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
-                double.TryParse(terms[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                // A field that cannot be parsed throws ArgumentException, so "abc\t2" is rejected.
+                if (!double.TryParse(terms[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x))
+                {
+                    throw new ArgumentException();
+                }
+                if (!double.TryParse(terms[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+                {
+                    throw new ArgumentException();
+                }
             }
             catch (Exception e)
             {
