@@ -202,8 +202,11 @@ namespace Aid.Utility
                 {
                     LastCharIsDelimiter = false;
                     // 行末でない時は文字を記録する
-                    LineBuffer[LineWriteCursor][LineByteWriteCursor] = data;
-                    IncreaseLineByteWriteCursor();
+                    if (LineByteWriteCursor < LineStringLength)
+                    {
+                        LineBuffer[LineWriteCursor][LineByteWriteCursor] = data;
+                        IncreaseLineByteWriteCursor();
+                    }
                 }
             }
         }
@@ -213,11 +216,11 @@ namespace Aid.Utility
         /// </summary>
         void IncreaseLineByteWriteCursor()
         {
-            // When a line reaches LineStringLength bytes the cursor wraps to 0 and later bytes
-            // overwrite the start of the same line; the stored length also drops back.
-            LineByteWriteCursor = (LineByteWriteCursor + 1) % LineStringLength;
+            // When a line reaches LineStringLength bytes the cursor stops there and later bytes
+            // of the same line are discarded.
+            LineByteWriteCursor = LineByteWriteCursor + 1;
             LineLengthBuffer[LineWriteCursor] = LineByteWriteCursor;
-            if (LineByteWriteCursor == 0 && LineBufferOverflow != null)
+            if (LineByteWriteCursor == LineStringLength && LineBufferOverflow != null)
             {
                 LineBufferOverflow(this, new EventArgs());
             }
