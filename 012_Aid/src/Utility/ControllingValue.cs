@@ -195,9 +195,10 @@ namespace Aid.Utility
         public void OverwriteWith(ControllingValue<T> source)
         {
             // Each bound goes through its own setter, which can swap the bounds while the other
-            // still holds its old value, so the final range may differ from the source's.
+            // still holds its old value, so the minimum is set again once the maximum is in place.
             this.MinTargetValue = source.MinTargetValue;
             this.MaxTargetValue = source.MaxTargetValue;
+            this.MinTargetValue = source.MinTargetValue;
             this.MeasuredValue = source.MeasuredValue;
             // The target is copied after both bounds, so it is clamped to the new range rather
             // than the old one.
