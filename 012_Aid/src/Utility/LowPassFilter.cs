@@ -36,7 +36,7 @@ namespace Aid.Utility
             get; private set;
         }
 
-        public double Valiance => Average * Average - SquaredAverage;
+        public double Valiance => SquaredAverage - Average * Average;
 
         /// <summary>
         /// With clearValue false the last filtered value is kept as the seed for the averages;
@@ -76,10 +76,10 @@ namespace Aid.Utility
             }
             else
             {
-                // Note this blends the old average by (1 - Ratio) and then adds (val - Average) *
-                // Ratio, so with Ratio 0.5, Average 10 and val 20 the result is 10.
-                this.Average = this.Average * (1.0d - this.Ratio) + (val - this.Average) * this.Ratio;
-                this.SquaredAverage = this.SquaredAverage * (1.0d - this.Ratio) + (val * val - this.SquaredAverage) * this.Ratio;
+                // Note this blends the old average by (1 - Ratio) and the new value by
+                // Ratio, so with Ratio 0.5, Average 10 and val 20 the result is 15.
+                this.Average = this.Average * (1.0d - this.Ratio) + val * this.Ratio;
+                this.SquaredAverage = this.SquaredAverage * (1.0d - this.Ratio) + (val * val) * this.Ratio;
             }
 
             // After a Reset the difference is zero, so the first sample is returned unchanged.
