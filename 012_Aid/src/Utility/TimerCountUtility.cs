@@ -6,9 +6,14 @@ namespace Aid.Utility
     {
         /// <summary>
         /// Converts stopwatch ticks to milliseconds (TimerCount) and to 100 ns units
-        /// (TimerCountTicks); the multiply happens before the divide, in long.
+        /// (TimerCountTicks); whole seconds and the remainder are scaled separately, in long.
         /// </summary>
-        public static ulong TimerCount => (ulong)(Stopwatch.GetTimestamp() * 1000) / (ulong)Stopwatch.Frequency;
-        public static ulong TimerCountTicks => (ulong)(Stopwatch.GetTimestamp() * 10000) / (ulong)Stopwatch.Frequency;
+        public static ulong TimerCount => Scale(Stopwatch.GetTimestamp(), Stopwatch.Frequency, 1000);
+        public static ulong TimerCountTicks => Scale(Stopwatch.GetTimestamp(), Stopwatch.Frequency, 10000);
+
+        private static ulong Scale(long timestamp, long frequency, long factor)
+        {
+            return (ulong)(timestamp / frequency * factor + timestamp % frequency * factor / frequency);
+        }
     }
 }
