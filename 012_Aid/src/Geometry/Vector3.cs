@@ -102,11 +102,13 @@ namespace Aid.Geometry
             double x, y, z;
             try
             {
-                // A field that fails to parse becomes 0 silently because the TryParse result is
-                // ignored.
-                double.TryParse(terms[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
-                double.TryParse(terms[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
-                double.TryParse(terms[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
+                // A field that cannot be parsed throws ArgumentException, so "abc\t2\t3" is rejected.
+                if (!double.TryParse(terms[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                    || !double.TryParse(terms[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)
+                    || !double.TryParse(terms[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z))
+                {
+                    throw new ArgumentException();
+                }
             }
             catch (Exception e)
             {
