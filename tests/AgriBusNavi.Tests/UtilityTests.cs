@@ -30,6 +30,10 @@ namespace AgriBusNavi.Tests
             Assert.Equal("$GPGSA,A*00", converter.GetNextLine());
             Assert.Equal("$GPRMC,123*11", converter.GetNextLine());
             Assert.Equal(string.Empty, converter.GetNextLine());
+            // A line of the full line length is kept whole.
+            var longLine = "STR;" + new string('M', BytesToLineStringConverter.DefaultLineStringLength - 4);
+            converter.AppendByteArray(Encoding.ASCII.GetBytes(longLine + "\r\n"));
+            Assert.Equal(longLine, converter.GetNextLine());
         }
 
         [Fact]
