@@ -360,14 +360,9 @@ namespace Aid.AgriBusNavi
                             switch (SortType)
                             {
                                 case SortTypeEnum.Ascendant:
-                                    // Never returns 0, even for equal creation times, so the order
-                                    // of items with the same time is unstable and the comparison
-                                    // is not consistent.
-                                    if ((t1.CreatedDateTime - t2.CreatedDateTime).TotalDays > 0) return 1;
-                                    return -1;
+                                    return t1.CreatedDateTime.CompareTo(t2.CreatedDateTime);
                                 case SortTypeEnum.Descendant:
-                                    if ((t1.CreatedDateTime - t2.CreatedDateTime).TotalDays > 0) return -1;
-                                    return 1;
+                                    return t2.CreatedDateTime.CompareTo(t1.CreatedDateTime);
                             }
                             break;
                         case SortByEnum.Name:
