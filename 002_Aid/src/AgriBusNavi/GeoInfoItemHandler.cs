@@ -831,12 +831,8 @@ namespace Aid.AgriBusNavi
 				{
 					TaskRecordItem srcItem = ((TaskRecordItem)(object)src);
 					TaskRecordItem destItem = ((TaskRecordItem)(object)dest);
-					// Equal StartTimes return 1 both ways, so the order of ties is not defined.
 					// Non-task items compare as equal.
-					if (destItem.StartTime.Ticks <= srcItem.StartTime.Ticks)
-						return 1;
-					else
-						return -1;
+					return srcItem.StartTime.CompareTo(destItem.StartTime);
 				}
 				return 0;
 			}
