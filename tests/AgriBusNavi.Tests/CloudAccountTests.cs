@@ -231,6 +231,17 @@ namespace AgriBusNavi.Tests
             Assert.Contains(storage.TaskRecordItemHandler.List.ItemListArray, i => i.ModuleKey == remote["taskRecordItems"]);
             Assert.Contains(storage.RefLineItemHandler.List.ItemListArray, i => i.ModuleKey == remote["refLineItems"]);
 
+            // A field removed while the server cannot be reached is deleted there by the next sync
+            storage.FieldItemHandler.Remove(local[0].ModuleKey);
+            foreach (var baseUrl in new[] { "http://127.0.0.1:1/", Server.BaseUrl })
+            {
+                storage.FieldItemHandler.Sync.BaseUrl = baseUrl;
+                done.Reset();
+                storage.SyncConnect(PlanEnum.Standard, Session, StorageManager.SyncMode.Sync, StorageManager.DoSync.Field);
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
+            }
+            Assert.True((bool)Server.ItemsOf(user, "fieldItems")[local[0].ModuleKey]["deleted"]);
+
             // Settings
             var localSetting = new VehicleSettingsItem(false) { WheelBase = 2.5 };
             storage.VehicleSettingsItemHandler.Add(localSetting);
