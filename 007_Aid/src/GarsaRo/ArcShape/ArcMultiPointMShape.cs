@@ -27,7 +27,6 @@ namespace Aid.GeoInfo.ArcShape
 		{
 			ArcPointM item = new ArcPointM();
 			item.LoadXYFromBuffer(buffer, bufferCursor);
-			item.LoadMFromBuffer(buffer, bufferCursor + ArcShapeElement.DoubleSize * 2);
 			return item;
 		}
 
