@@ -39,7 +39,7 @@ namespace Aid.GeoInfo.ArcShape
 
 			try
 			{
-				this.m_Value = Convert.ToDouble(parameters[1]);
+				this.m_Value = Convert.ToDouble(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			catch (FormatException)
 			{
@@ -64,7 +64,7 @@ namespace Aid.GeoInfo.ArcShape
 
 		public override string ToString()
 		{
-			return string.Format("PARAMETER[\"{0}\",{1}]", this.m_Name, this.m_Value);
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "PARAMETER[\"{0}\",{1}]", this.m_Name, this.m_Value);
 		}
 	}
 }
