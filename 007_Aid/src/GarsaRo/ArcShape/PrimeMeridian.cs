@@ -53,7 +53,7 @@ namespace Aid.GeoInfo.ArcShape
 
 			try
 			{
-				this.m_Longitude = Convert.ToDouble(parameters[1]);
+				this.m_Longitude = Convert.ToDouble(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			catch (FormatException)
 			{
@@ -87,7 +87,7 @@ namespace Aid.GeoInfo.ArcShape
 
 		public override string ToString()
 		{
-			return string.Format("PRIMEM[\"{0}\",{1}]", this.m_Name, this.m_Longitude);
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "PRIMEM[\"{0}\",{1}]", this.m_Name, this.m_Longitude);
 		}
 	}
 }
