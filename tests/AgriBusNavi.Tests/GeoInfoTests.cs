@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Text;
 using Aid.GeoInfo;
@@ -289,6 +290,34 @@ namespace AgriBusNavi.Tests
             Near(388435.687, projected.X, 0.01);
             Near(3949293.978, projected.Y, 0.01);
             Assert.IsType<ProjectedCoordinateSystem>(ArcShapeCoordinateSystem.From(JgdPrj));
+
+            // A track with the optional M block left out ends the file.
+            var track = new ArcShape();
+            track.LoadShapesFrom(ShapeFile(23, Record(w =>
+            {
+                w.Write(23); w.Write(0.0); w.Write(0.0); w.Write(10.0); w.Write(10.0);
+                w.Write(1); w.Write(2); w.Write(0);
+                w.Write(0.0); w.Write(0.0); w.Write(10.0); w.Write(10.0);
+            })));
+            Assert.Equal(2, Assert.IsType<ArcPolyLineMShape>(Assert.Single(track.ShapeCollection)).PointCollection.Count);
+
+            // The same set read on a phone whose culture writes decimals with a comma.
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var german = (ProjectedCoordinateSystem)ArcShapeCoordinateSystem.From(JgdPrj);
+                var germanLatLon = CoordinateSystemConverter.ProjcsToGeogcs(point, german, german.GeographicCoordinateSystem);
+                Near(latLon.Y, germanLatLon.Y, 1e-7);
+                Near(latLon.X, germanLatLon.X, 1e-7);
+                var attribute = new dBase();
+                attribute.LoadFrom(ShiftJisDbf("北の圃場"));
+                Assert.Equal(123.4m, attribute.Records[0].Fields[1]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
