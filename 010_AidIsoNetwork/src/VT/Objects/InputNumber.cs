@@ -98,7 +98,7 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 数値オフセット
         /// </summary>
-        private int numberOffset = int.MinValue + 1;
+        private int numberOffset = 0;
 
         /// <summary>
         /// 文字列スケールの基になるスケール（デフォルト1.0）
