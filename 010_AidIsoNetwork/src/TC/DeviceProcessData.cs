@@ -81,6 +81,7 @@ namespace Aid.IsoNetwork.TC
 		{
 			//default value;
 			DeviceValuePresentationObjectID = 0xFFFF;
+			Designator = string.Empty;
 
 			var idAttr = elem.Attribute("A");
 			var ddiAttr = elem.Attribute("B");
