@@ -44,6 +44,8 @@ namespace Aid.IsoNetwork.TC
 		public DeviceValuePresentation(int key, XElement elem)
 			: base(key, "DVP")
 		{
+			Designator = string.Empty;
+
 			var idAttr = elem.Attribute("A");
 			var offsetAttr = elem.Attribute("B");
 			var scaleAttr = elem.Attribute("C");
