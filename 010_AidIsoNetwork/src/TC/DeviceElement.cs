@@ -40,6 +40,7 @@ namespace Aid.IsoNetwork.TC
     public DeviceElement(int key, XElement elem)
         : base(key, "DET")
     {
+      this.Designator = string.Empty;
       XAttribute xattribute1 = elem.Attribute((XName)"A");
       XAttribute xattribute2 = elem.Attribute((XName)"B");
       XAttribute xattribute3 = elem.Attribute((XName)"C");
