@@ -98,9 +98,8 @@ namespace Aid.IsoNetwork.TC
       // Descendants never returns null, so this early return never happens.
       if (elem.Descendants() == null)
         return;
-      // Because Descendants searches every nested level, DOR elements of child DETs are collected
-      // into this element too.
-      foreach (XElement xelement in elem.Descendants())
+      // Only direct children are read, so DOR elements of a child DET stay with that child.
+      foreach (XElement xelement in elem.Elements())
       {
         if (xelement.Name == (XName)"DOR")
         {
