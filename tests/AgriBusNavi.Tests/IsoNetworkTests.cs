@@ -76,6 +76,12 @@ namespace AgriBusNavi.Tests
             Assert.Equal(8, ((Macro)read.GetObjectFrom(50)).NumOfBytes);
             Assert.Equal("0123456789", ((InputAttributes)read.GetObjectFrom(12000)).ValidationString);
             Assert.Equal(30, ((OutputArchedBarGraph)read.GetObjectFrom(11000)).Value);
+
+            // A number read in exponential format is shown in that format.
+            var number = new VTObjectPool();
+            number.Add(new InputNumber { ObjectID = 1, Width = 80, Height = 20, MaxValue = 100000, Value = 20000, NumOfDecimals = 1, Format = InputNumberFormat.UseExponentialFormat });
+            read.DeserializeFrom(number.Serialize(), false);
+            Assert.Equal("2E+04", ((InputNumber)read.GetObjectFrom(1)).ScaledValueString);
         }
 
         /// <summary>
@@ -171,6 +177,7 @@ namespace AgriBusNavi.Tests
             "<DET A=\"DET-1\" B=\"1\" C=\"1\" D=\"Boom\" E=\"0\" F=\"0\"><DOR A=\"2\"/></DET>" +
             "<DPD A=\"2\" B=\"0074\" C=\"1\" D=\"8\" E=\"Area\" F=\"3\"/>" +
             "<DVP A=\"3\" B=\"0\" C=\"0.5\" D=\"1\" E=\"m2\"/>" +
+            "<DPT A=\"4\" B=\"0043\" C=\"1\"/>" +
             "</DVC>";
 
         static byte[] Concat(params object[] parts) => parts.SelectMany(p => p switch
@@ -195,7 +202,8 @@ namespace AgriBusNavi.Tests
                     new byte[] { 1, 2, 3, 4, 5, 6, 7 }, new byte[] { 0x65, 0x6E, 0x50, 0x00, 0xFF, 0x00 }, (byte)0xFF,
                     "DET", new byte[] { 1, 0 }, (byte)1, (byte)4, "Boom", new byte[] { 0, 0, 0, 0, 1, 0, 2, 0 },
                     "DPD", new byte[] { 2, 0, 0x74, 0, 1, 8 }, (byte)4, "Area", new byte[] { 3, 0 },
-                    "DVP", new byte[] { 3, 0 }, BitConverter.GetBytes(0), BitConverter.GetBytes(0.5f), (byte)1, (byte)2, "m2");
+                    "DVP", new byte[] { 3, 0 }, BitConverter.GetBytes(0), BitConverter.GetBytes(0.5f), (byte)1, (byte)2, "m2",
+                    "DPT", new byte[] { 4, 0, 0x43, 0 }, BitConverter.GetBytes(1), (byte)0, new byte[] { 0xFF, 0xFF });
                 Assert.Equal(expected, pool.CreateBinaryData());
 
                 var taskData = new TCObjectPool();
