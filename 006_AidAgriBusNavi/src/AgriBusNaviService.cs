@@ -3882,9 +3882,9 @@ namespace Aid.AgriBusNavi
 				if (!string.IsNullOrEmpty(username_))
 				{
 					var cnt = 8;
-					var cas_len = username_.Length - cnt;
+					var cas_len = Math.Max(0, username_.Length - cnt);
 
-					var cas_username = username_.Substring(cas_len, cnt);
+					var cas_username = username_.Substring(cas_len);
 					var cas_password = this.AgriBusCasterCalcPw(cas_username);
 					string sharedMountPoint = null;
 					if (NaviSettings.CurrentGnssCorrectionSetting.UseSharedMountPoint)
