@@ -209,6 +209,50 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// With a Hexagon steering controller whose encoder stands at 10, the centre button sends
+        /// the steering limits trimmed to the encoder's range: 0 and 110 for the default 20
+        /// degrees, not a lower limit wrapped round past 65535.
+        /// </summary>
+        [Fact]
+        public void AutoSteerPageSendsHexagonSteeringLimitsWithinTheEncoderRange()
+        {
+            using var stop = new CancellationTokenSource();
+            WithDeviceOverBluetooth(GnssSourceEnum.G2, "AgriBus-G2", (navi, server) =>
+            {
+                var steer = new byte[14];
+                steer[0] = (byte)AutoDriveSteerTypeEnum.Hexagon;
+                steer[2] = (byte)AutoDriveConnectionStatusEnum.Connected;
+                var hxgn = new byte[22];
+                hxgn[2] = 10;    // encoder position
+                hxgn[18] = 0x05; // encoder settings acceptable and enabled
+                byte[] Status(MessageTypeEnum type, byte[] payload) => GnssDeviceServer.Frame((ushort)type, (byte)MessageFunctionEnum.Value, (byte)AddressEnum.Navi, (byte)AddressEnum.AutoDrive, payload);
+                var status = Status(MessageTypeEnum.AutoDriveSteerStatus, steer).Concat(Status(MessageTypeEnum.HxgnSteerStatus, hxgn)).Concat(Encoding.ASCII.GetBytes(Gga + Rmc)).ToArray();
+                Task.Run(async () =>
+                {
+                    while (!stop.IsCancellationRequested)
+                    {
+                        server.Send(status);
+                        await Task.Delay(100);
+                    }
+                });
+                WaitUntil(() => _service.AutoDriveSteerConnectionStatus == AutoDriveConnectionStatusEnum.Connected && _service.AgriBusDevice.HxgnSteerStatus.Available);
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.auto_steer_icon).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.AutoSteerCenterCalButton).PerformClick());
+                var confirm = WaitFor(() => Dialog.Showing.OfType<AndroidX.AppCompat.App.AlertDialog>().LastOrDefault());
+                OnMain(() => confirm.GetButton((int)DialogButtonType.Positive).PerformClick());
+
+                WaitUntil(() => server.ReceivedMessageTypes.Contains((ushort)MessageTypeEnum.HxgnSteerSettingsCommand));
+                stop.Cancel();
+                var sent = server.ReceivedBytes;
+                int at = Enumerable.Range(0, sent.Length - 26).First(i => sent[i + 1] == 24 && BitConverter.ToUInt16(sent, i + 3) == (ushort)MessageTypeEnum.HxgnSteerSettingsCommand);
+                Assert.Equal((10, 0, 110), (BitConverter.ToUInt16(sent, at + 16), BitConverter.ToUInt16(sent, at + 20), BitConverter.ToUInt16(sent, at + 24)));
+                // The controller's status runs out before the next test's device speaks.
+                WaitUntil(() => !_service.AgriBusDevice.HxgnSteerStatus.Available);
+            });
+        }
+
+        /// <summary>
         /// For the G2, the status dialog has the auto-steer page, which shows the steering
         /// controller the device reports.
         /// </summary>
