@@ -452,6 +452,43 @@ namespace AgriBusNavi.Tests
         }
 
         [Fact]
+        public void GroundCrossedWithTheImplementLiftedLeavesTheSectionsOn()
+        {
+            var implement = this.Service.NaviSettings.CurrentImplementSetting;
+            var saved = (implement.WorkWidth, implement.UseSectionControl, implement.NumOfSections, implement.SectionWidthList.ToArray());
+            try
+            {
+                implement.WorkWidth = 4;
+                implement.UseSectionControl = true;
+                implement.NumOfSections = 4;
+                implement.SectionWidthList.RemoveRange(0, 4);
+                implement.SectionWidthList.InsertRange(0, new double[] { 1, 1, 1, 1 });
+                var controller = new GuidanceController();
+                var source = new GuidanceTests.PositionSource();
+                controller.TaskRecorderModule.CreateAndSetNewTrack();
+
+                // A strip worked northwards with the implement lifted from 3 m to 8 m, then back
+                // southwards 3 m to the east of it: beside the lifted part nothing was worked.
+                for (int y = 0; y <= 10; y++)
+                {
+                    controller.ImplementModule.IsWorking = y < 3 || 8 <= y;
+                    DriveTo(controller, source, 0, y, 0);
+                }
+                DriveTo(controller, source, 3, 10, 180);
+                controller.SectionGuidanceManager.UpdateTrackPointCache(controller.ImplementModule.WorkWidth * 1.3 + controller.ImplementModule.MobileStatus.Velocity.L * 2.0);
+                DriveTo(controller, source, 3, 5.5, 180);
+                var on = SectionGuidanceManager.SectionStatusEnum.On;
+                Assert.Equal(new[] { on, on, on, on }, controller.SectionGuidanceManager.CurrentSectionControlData.SectionStatus[0..4]);
+            }
+            finally
+            {
+                (implement.WorkWidth, implement.UseSectionControl, implement.NumOfSections, _) = saved;
+                implement.SectionWidthList.Clear();
+                implement.SectionWidthList.AddRange(saved.Item4);
+            }
+        }
+
+        [Fact]
         public void VehicleSetupWizardStepsOnOnlyWhenContinueIsOffered()
         {
             var vehicle = this.Service.NaviSettings.CurrentVehicleSetting;
