@@ -257,6 +257,38 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// In feet, a 6 m implement given four sections on the setting panel gets 1.5 m sections.
+        /// </summary>
+        [Fact]
+        public void SectionCountInFeetSplitsTheWorkWidthInMetres()
+        {
+            _app.Home();
+            var settings = _app.App.NaviService.NaviSettings;
+            var implement = settings.CurrentImplementSetting;
+            var before = (settings.BasicSettings.Unit, implement.WorkWidth, implement.UseSectionControl, implement.NumOfSections, implement.SectionWidthList.ToList());
+            try
+            {
+                (settings.BasicSettings.Unit, implement.WorkWidth) = (AgriBusNaviFirestoreSettings.UnitEnum.Imperial, 6);
+                var navi = _app.GuidanceScreen();
+                OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton1).PerformClick());
+                OnMain(() => navi.FindViewById(Resource.Id.implement_icon).PerformClick());
+                OnMain(() => navi.FindViewById<CompoundButton>(Resource.Id.use_section_guidance_switch_compat).Checked = true);
+                OnMain(() => navi.FindViewById(Resource.Id.section_guidance_num_of_sections).PerformClick());
+                var picker = Showing<AndroidX.AppCompat.App.AlertDialog>(Resource.Id.numberPicker_Int);
+                OnMain(() => picker.FindViewById<NumberPicker>(Resource.Id.numberPicker_Int).Value = 4);
+                OnMain(() => picker.GetButton((int)DialogButtonType.Positive).PerformClick());
+                Assert.Equal(4, implement.NumOfSections);
+                Assert.Equal(1.5, implement.SectionWidthList[0], 2);
+                Assert.NotEqual(Android.Graphics.Color.Red, navi.FindViewById<TextView>(Resource.Id.sum_sections).CurrentTextColor);
+            }
+            finally
+            {
+                (settings.BasicSettings.Unit, implement.WorkWidth, implement.UseSectionControl, implement.NumOfSections, implement.SectionWidthList) = before;
+                implement.SetSectionWidthListToPrefs();
+            }
+        }
+
+        /// <summary>
         /// The frames of <paramref name="type"/> the device has received, read with the app's
         /// decoder. The decoder keeps only its newest few dozen frames, so the bytes are fed to it a
         /// few frames at a time.
