@@ -202,6 +202,18 @@ namespace AgriBusNavi.Tests
             Assert.Equal(Area(20000, 10000, 5000, 5000), Text(Resource.Id.totalWorkedAreaText));
             OnMain(() => report.FindViewById(Resource.Id.showWorkReportButton).PerformClick());
             Until(() => OnMain(() => ready.Map.Polylines.Count > 0));
+
+            // Records on the last day of a week (Saturday 15th) and of the month count in them.
+            await Record(session, "e", new DateTime(2025, 3, 15, 9, 0, 0), TimeSpan.FromHours(1), 5000, 1000);
+            await Record(session, "f", new DateTime(2025, 3, 31, 9, 0, 0), TimeSpan.FromHours(1), 5000, 1000);
+            Pick(report, 0);
+            Until(() => Text(Resource.Id.displayPeriodText) == new DateTime(2025, 3, 1).ToShortDateString());
+            Pick(report, 0, new DateTime(2025, 3, 15));
+            Until(() => Text(Resource.Id.totalWorksText) == "1");
+            Pick(report, 1);
+            Until(() => Text(Resource.Id.totalWorksText) == "4");
+            Pick(report, 2);
+            Until(() => Text(Resource.Id.totalWorksText) == "6");
             OnMain(() => { report.Finish(); return 0; });
         }
     }
