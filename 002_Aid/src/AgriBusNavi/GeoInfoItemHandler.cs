@@ -285,7 +285,12 @@ namespace Aid.AgriBusNavi
 			// The module file is rewritten only when the module changed, which avoids rewriting
 			// every file on unload.
 			if (gMod != null && ((Module)gMod).IsModified)
+			{
 				SaveGeoInfoModule(item.Module);
+				// A failed write leaves the module marked modified, so it stays loaded in memory.
+				if (((Module)gMod).IsModified)
+					return;
+			}
 
 			// Set status to SyncInfo
 			item.UnloadModuleAs(status);
@@ -826,12 +831,8 @@ namespace Aid.AgriBusNavi
 				{
 					TaskRecordItem srcItem = ((TaskRecordItem)(object)src);
 					TaskRecordItem destItem = ((TaskRecordItem)(object)dest);
-					// Equal StartTimes return 1 both ways, so the order of ties is not defined.
 					// Non-task items compare as equal.
-					if (destItem.StartTime.Ticks <= srcItem.StartTime.Ticks)
-						return 1;
-					else
-						return -1;
+					return srcItem.StartTime.CompareTo(destItem.StartTime);
 				}
 				return 0;
 			}

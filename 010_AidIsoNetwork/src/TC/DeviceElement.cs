@@ -40,6 +40,7 @@ namespace Aid.IsoNetwork.TC
     public DeviceElement(int key, XElement elem)
         : base(key, "DET")
     {
+      this.Designator = string.Empty;
       XAttribute xattribute1 = elem.Attribute((XName)"A");
       XAttribute xattribute2 = elem.Attribute((XName)"B");
       XAttribute xattribute3 = elem.Attribute((XName)"C");
@@ -97,9 +98,8 @@ namespace Aid.IsoNetwork.TC
       // Descendants never returns null, so this early return never happens.
       if (elem.Descendants() == null)
         return;
-      // Because Descendants searches every nested level, DOR elements of child DETs are collected
-      // into this element too.
-      foreach (XElement xelement in elem.Descendants())
+      // Only direct children are read, so DOR elements of a child DET stay with that child.
+      foreach (XElement xelement in elem.Elements())
       {
         if (xelement.Name == (XName)"DOR")
         {
