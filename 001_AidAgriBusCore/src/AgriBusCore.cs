@@ -441,8 +441,8 @@ namespace Aid.AgriBusCore
             var gyroRatio = (double)elapsedTime / Math.Max(ImuGyroLowPassFilterRatio * GyroLowPassFilterBaseTime, elapsedTime);
             ImuGyroLowPass += gyroRatio * (ImuGyro - ImuGyroLowPass);
 
-            ImuRoll = (float)(Math.Atan2(-ImuAccel.X, ImuAccel.Z) * (180d / Math.PI) - MountingAttitude.Y);
-            ImuPitch = (float)(Math.Atan2(ImuAccel.Y, ImuAccel.Z) * (180d / Math.PI) - MountingAttitude.X);
+            ImuRoll = (float)(Math.Atan2(-ImuAccel.X, ImuAccel.Z) * GnssConst.RadiansToDegree - MountingAttitude.Y);
+            ImuPitch = (float)(Math.Atan2(ImuAccel.Y, ImuAccel.Z) * GnssConst.RadiansToDegree - MountingAttitude.X);
 
             // The course over ground is filtered along the shorter turn.
             double currentHeading = CalculatedGnssProperties.SingleAntennaHeading ?? 0d;
