@@ -16,7 +16,7 @@ namespace Aid.AgriBusCore
         /// <summary>
         /// 12 header bytes, plus the payload, plus 3 trailing bytes, gives 39 in total.
         /// </summary>
-        public const int BinarySize = 12 + HxgnSteerSettingsCommandMessagePayloadLength + 3;
+        public const int BinarySize = HeaderLength + HxgnSteerSettingsCommandMessagePayloadLength + CrcLength;
 
         // 現状600wheel angele→120deg
         public const float EncoderToSteeringAngleRatio = 0.2f; // 0.2deg/pulse

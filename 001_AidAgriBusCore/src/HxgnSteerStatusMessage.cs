@@ -15,7 +15,7 @@ namespace Aid.AgriBusCore
         /// <summary>
         /// 12 header bytes, plus 22, plus 3, gives 37 in total.
         /// </summary>
-        public const int BinarySize = 12 + HxgnSteerStatusMessagePayloadLength + 3;
+        public const int BinarySize = HeaderLength + HxgnSteerStatusMessagePayloadLength + CrcLength;
 
         // 現状600wheel angele→120deg
         public const float EncoderToSteeringAngleRatio = 0.2f; // 0.2deg/pulse

@@ -15,7 +15,7 @@ namespace Aid.AgriBusCore
         /// <summary>
         /// 12 + 52 + 3 = 67 bytes. The last float, at offset 60, ends at 63.
         /// </summary>
-        public const int BinarySize = 12 + ImuMessagePayloadLength + 3;
+        public const int BinarySize = HeaderLength + ImuMessagePayloadLength + CrcLength;
 
         #endregion Constants
 

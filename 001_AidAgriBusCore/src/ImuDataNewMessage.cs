@@ -15,7 +15,7 @@ namespace Aid.AgriBusCore
         /// <summary>
         /// 12 + 65 + 3 = 80 bytes. The counter at offset 76 is the last payload byte.
         /// </summary>
-        public const int BinarySize = 12 + ImuMessagePayloadLength + 3;
+        public const int BinarySize = HeaderLength + ImuMessagePayloadLength + CrcLength;
 
         #endregion Constants
 

@@ -13,7 +13,7 @@ namespace Aid.AgriBusCore
         public const int IsoWSDataFragmentInfoLength = 36;
         public const int IsoWSDataFragmentRawDataLength = 224;
         public const int IsoWSDataFragmentPayloadLength = IsoWSDataFragmentInfoLength + IsoWSDataFragmentRawDataLength; //260
-        public const int BinarySize = 12 + IsoWSDataFragmentPayloadLength + 3; //275
+        public const int BinarySize = HeaderLength + IsoWSDataFragmentPayloadLength + CrcLength; //275
 
         #endregion Constansts
 

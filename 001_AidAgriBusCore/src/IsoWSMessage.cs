@@ -13,7 +13,7 @@ namespace Aid.AgriBusCore
         public const int IsoWSDataInfoLength = 12;
         public const int IsoWSDataRawDataLength = 224;
         public const int IsoWSDataPayloadLength = IsoWSDataInfoLength + IsoWSDataRawDataLength; //236
-        public const int BinarySize = 12 + IsoWSDataPayloadLength + 3; //251
+        public const int BinarySize = HeaderLength + IsoWSDataPayloadLength + CrcLength; //251
 
         #endregion Constants
 

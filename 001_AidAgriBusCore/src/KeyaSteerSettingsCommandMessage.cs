@@ -16,7 +16,7 @@ namespace Aid.AgriBusCore
         /// <summary>
         /// 12 + 24 + 3 = 39 bytes.
         /// </summary>
-        public const int BinarySize = 12 + KeyaSteerSettingsCommandMessagePayloadLength + 3;
+        public const int BinarySize = HeaderLength + KeyaSteerSettingsCommandMessagePayloadLength + CrcLength;
 
         #endregion Constants
 

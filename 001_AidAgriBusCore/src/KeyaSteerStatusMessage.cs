@@ -36,7 +36,7 @@ namespace Aid.AgriBusCore
         /// <summary>
         /// 12 + 48 + 3 = 63 bytes.
         /// </summary>
-        public const int BinarySize = 12 + KeyaSteerStatusMessagePayloadLength + 3;
+        public const int BinarySize = HeaderLength + KeyaSteerStatusMessagePayloadLength + CrcLength;
 
         /// <summary>
         /// Degrees per encoder count. 1000 counts from center gives 2.4 degrees.
