@@ -56,7 +56,7 @@ namespace Aid.AgriBusCore
             {
                 throw new System.ArgumentException();
             }
-            if (msg.PayloadLength != 14)
+            if (msg.PayloadLength != CanPayloadLength)
             {
                 throw new System.ArgumentException();
             }

@@ -52,9 +52,9 @@ namespace Aid.AgriBusCore
             base.UpdateBinaryData();
 
             // The whole payload is filled with 0xFF first, so any gap between fields is 0xFF.
-            for (int i = 0; i < 24; i++)
+            for (int i = 0; i < HxgnSteerSettingsCommandMessagePayloadLength; i++)
             {
-                this.BinaryData[(12) + i] = 0xFF;
+                this.BinaryData[PayloadStartIndex + i] = 0xFF;
             }
 
             // Each value fills 2 bytes (little-endian on the usual platforms) at offsets 16, 20

@@ -36,7 +36,7 @@ namespace Aid.AgriBusCore
         public int DataStartIndex
         {
             get;
-        } = 12 + IsoWSDataFragmentInfoLength;
+        } = PayloadStartIndex + IsoWSDataFragmentInfoLength;
         public byte Address { get; set; }
         public byte Identifier { get; set; }
         public uint Pgn { get; set; }
@@ -96,7 +96,7 @@ namespace Aid.AgriBusCore
             // their earlier contents.
             for (var i = 0; i < this.TransferActualDataSize; i++)
             {
-                this.WsMessage.BinaryData[i] = this.BinaryData[12 + IsoWSFragmentMessage.IsoWSDataFragmentInfoLength + i];
+                this.WsMessage.BinaryData[i] = this.BinaryData[PayloadStartIndex + IsoWSFragmentMessage.IsoWSDataFragmentInfoLength + i];
             }
         }
 

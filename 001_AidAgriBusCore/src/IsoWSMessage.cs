@@ -36,7 +36,7 @@ namespace Aid.AgriBusCore
         public int BinaryDataStartIndex
         {
             get;
-        } = 12 + IsoWSDataInfoLength;
+        } = PayloadStartIndex + IsoWSDataInfoLength;
         public byte Address { get; set; }
         public byte Identifier { get; set; }
         public uint Pgn { get; set; }
@@ -90,7 +90,7 @@ namespace Aid.AgriBusCore
 
             for (var i = 0; i < this.DataSize; i++)
             {
-                this.WsMessage.BinaryData[i] = this.BinaryData[12 + IsoWSMessage.IsoWSDataInfoLength + i];
+                this.WsMessage.BinaryData[i] = this.BinaryData[PayloadStartIndex + IsoWSMessage.IsoWSDataInfoLength + i];
             }
         }
 

@@ -48,9 +48,9 @@ namespace Aid.AgriBusCore
             base.UpdateBinaryData();
 
             // The payload is filled with 0xFF first, so bytes 12–15 and 28–35 stay 0xFF.
-            for (int i = 0; i < 24; i++)
+            for (int i = 0; i < KeyaSteerSettingsCommandMessagePayloadLength; i++)
             {
-                this.BinaryData[(12) + i] = 0xFF;
+                this.BinaryData[PayloadStartIndex + i] = 0xFF;
             }
             // Each int fills 4 bytes at offsets 16, 20 and 24, in the host's byte order.
             Array.Copy(BitConverter.GetBytes(this.EncoderRawCountCenter), 0, this.BinaryData, 16, 4);
