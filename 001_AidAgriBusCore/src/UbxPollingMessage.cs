@@ -26,8 +26,8 @@ namespace Aid.AgriBusCore
             base.UpdateBinaryData();
 
             int index = PayloadStartIndex;
-            BinaryData[index + 0] = 0xB5;
-            BinaryData[index + 1] = 0x62;
+            BinaryData[index + 0] = MessageDecoder.UbxSync1;
+            BinaryData[index + 1] = MessageDecoder.UbxSync2;
             BinaryData[index + 2] = UbloxMessage.UbxClassNav;
             BinaryData[index + 3] = (byte)MessageId;
             BinaryData[index + 4] = 0;
