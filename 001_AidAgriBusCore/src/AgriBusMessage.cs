@@ -121,7 +121,7 @@ namespace Aid.AgriBusCore
             // Records the local receive time that the timeout checks use.
             TimeStamp = TimerCountUtility.TimerCount;
             PayloadLength = (ushort)((BinaryData[1] | (ushort)(BinaryData[2] << 8)));
-            DeviceTimeStamp = (UInt32)(BinaryData[8] | (UInt32)(BinaryData[9] << 8) | (UInt32)(BinaryData[10] << 16) | (UInt32)(BinaryData[11] << 24));
+            DeviceTimeStamp = BinaryData[8] | (UInt32)(BinaryData[9] << 8) | (UInt32)(BinaryData[10] << 16) | (UInt32)(BinaryData[11] << 24);
             try
             {
                 MessageType = (MessageTypeEnum)(BinaryData[3] | (ushort)(BinaryData[4] << 8));
@@ -185,7 +185,7 @@ namespace Aid.AgriBusCore
                 MessageFunctionEnum mfunction = (MessageFunctionEnum)binaryData[5];
                 Byte dstAddress = binaryData[6];
                 Byte srcAddress = binaryData[7];
-                UInt32 deviceTimeStamp = (UInt32)(binaryData[8] | (UInt32)(binaryData[9] << 8) | (UInt32)(binaryData[10] << 16) | (UInt32)(binaryData[11] << 24));
+                UInt32 deviceTimeStamp = binaryData[8] | (UInt32)(binaryData[9] << 8) | (UInt32)(binaryData[10] << 16) | (UInt32)(binaryData[11] << 24);
                 // The received CRC is read from the last three bytes, high byte first, to match
                 // what UpdateCrc24 writes.
                 UInt32 receivedCrc24 = (UInt32)((binaryData[rawDataLength - 3] << 16) | (binaryData[rawDataLength - 2] << 8) | (binaryData[rawDataLength - 1]));

@@ -54,8 +54,8 @@ namespace Aid.AgriBusCore
             ushort frontPtoSpeed = Calc.TrimValue((ushort)((Math.Abs(FrontPtoSpeed)) * 8.0f), (ushort)0, (ushort)64255);
             ushort rearPtoSpeed = Calc.TrimValue((ushort)((Math.Abs(RearPtoSpeed)) * 8.0f), (ushort)0, (ushort)64255);
 
-            BinaryData[12] = (byte)frontHitch;
-            BinaryData[13] = (byte)rearHitch;
+            BinaryData[12] = frontHitch;
+            BinaryData[13] = rearHitch;
 
             BinaryData[14] = 0xFF;
             BinaryData[15] = 0xFF;
