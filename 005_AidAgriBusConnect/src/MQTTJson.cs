@@ -96,8 +96,7 @@ namespace Aid.AgriBusConnect
                 {
                     for (int i = 0; i < attrInfo.Count; i++)
                     {
-                        var p = attrInfo[i];
-                        var attrInfo2 = p.Value;
+                        var attrInfo2 = attrInfo[i].Value;
                         string name = attrInfo2.Name;
                         string unit = attrInfo2.Unit;
                         // Values are looked up by AttributeIndex, not by loop position, so the

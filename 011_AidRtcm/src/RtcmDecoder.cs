@@ -44,8 +44,7 @@ namespace Aid.Rtcm
 
             for (var i = 0; i < count; i++)
             {
-                var b = byteArray[i];
-                AppendBinaryData(b);
+                AppendBinaryData(byteArray[i]);
             }
         }
 

@@ -6,8 +6,7 @@ namespace Aid.Utility
     {
         public static DateTime ToMilliSecondsPrecision(DateTime dt)
         {
-            var result = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, dt.Millisecond, dt.Kind);
-            return result;
+            return new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, dt.Millisecond, dt.Kind);
         }
     }
 

@@ -181,8 +181,7 @@ namespace Aid.Geometry
         {
             // No culture is passed here, so the current culture decides the decimal mark and the
             // result may not round-trip through FromString.
-            var text = string.Format("{0:" + numericFormat + "}\t{1:" + numericFormat + "}", this._X, this._Y);
-            return text;
+            return string.Format("{0:" + numericFormat + "}\t{1:" + numericFormat + "}", this._X, this._Y);
         }
 
         /// <summary>

@@ -213,8 +213,7 @@ namespace Aid.Geometry
         {
             // This overload uses the current culture, so the output may use ',' as the decimal
             // mark and may not round-trip through FromString.
-            var text = string.Format("{0:" + numericFormat + "}\t{1:" + numericFormat + "}\t{2:" + numericFormat + "}", this._X, this._Y, this._Z);
-            return text;
+            return string.Format("{0:" + numericFormat + "}\t{1:" + numericFormat + "}\t{2:" + numericFormat + "}", this._X, this._Y, this._Z);
         }
 
         /// <summary>

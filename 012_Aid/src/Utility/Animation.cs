@@ -202,8 +202,7 @@ namespace Aid.Utility
         /// <param name="index">インデックス</param>
         public void RemoveAt(int index)
         {
-            var element = _AnimationElements[index];
-            this.Remove(element);
+            this.Remove(_AnimationElements[index]);
         }
 
         private void AnimationElement_TimeChanged(object sender, EventArgs e)
