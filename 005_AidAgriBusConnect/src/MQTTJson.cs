@@ -96,12 +96,12 @@ namespace Aid.AgriBusConnect
                 {
                     for (int i = 0; i < attrInfo.Count; i++)
                     {
-                        var attrInfo2 = attrInfo[i].Value;
-                        string name = attrInfo2.Name;
-                        string unit = attrInfo2.Unit;
+                        var numericAttrInfo = attrInfo[i].Value;
+                        string name = numericAttrInfo.Name;
+                        string unit = numericAttrInfo.Unit;
                         // Values are looked up by AttributeIndex, not by loop position, so the
                         // index must be valid within attrElems.
-                        float value = attrElems[attrInfo2.AttributeIndex];
+                        float value = attrElems[numericAttrInfo.AttributeIndex];
                         if (!this.IsSignIn)
                         {
                             // Heading is sent as 0 for anonymous users so the direction of travel
