@@ -172,9 +172,9 @@ namespace Aid.Rtcm
 
             // The top 6 bits of bytes 1 and 2 are kept as VersionInfo, and the low 10 bits are the
             // payload length.
-            var v2 = rawData[startIndex + 1] << 8 | rawData[startIndex + 2];
-            var messageLength = (ushort)(v2 & 0x3ff);
-            var versionInfo = (byte)((v2 >> 10) & 0x3f);
+            var versionAndLength = rawData[startIndex + 1] << 8 | rawData[startIndex + 2];
+            var messageLength = (ushort)(versionAndLength & 0x3ff);
+            var versionInfo = (byte)((versionAndLength >> 10) & 0x3f);
 
             // The type is the first 12 payload bits, from byte 3 and the high nibble of byte 4.
             var messageType = (ushort)((rawData[startIndex + 3] << 4 & 0xff0) | ((rawData[startIndex + 4] >> 4) & 0x0f));
