@@ -135,10 +135,10 @@ namespace Aid.AgriBusCore
             double relPosEdec = relPosE / 100.0d + relPosHpE / 10000.0d;
             double relPosDdec = relPosD / 100.0d + relPosHpD / 10000.0d;
 
-            var meanvec = new Vector3(relPosEdec, relPosNdec, -relPosDdec);
+            var relativePosition = new Vector3(relPosEdec, relPosNdec, -relPosDdec);
             // The heading is measured from north, with positive values counter-clockwise. For
             // example, pure north gives 0 and pure east gives -90 degrees.
-            double heading = Math.Atan2(meanvec.Y, meanvec.X) - Math.PI / 2.0;
+            double heading = Math.Atan2(relativePosition.Y, relativePosition.X) - Math.PI / 2.0;
             if (HeadingStatus == GnssMblStatusEnum.Fixed)
             {
                 MultiAntennaHeading = (float)(heading * GnssConst.RadiansToDegree);
@@ -148,7 +148,7 @@ namespace Aid.AgriBusCore
                 MultiAntennaHeading = null;
             }
 
-            RelativePosition = meanvec;
+            RelativePosition = relativePosition;
             // This is read at offset 52 whatever the version. For version 0 that lies in bus
             // trailer bytes past the payload.
             AccHeading = BitConverter.ToUInt32(BinaryData, offset + 52);
