@@ -38,15 +38,15 @@ namespace Aid.AgriBusCore
 
         private void WriteStringData(string s, int startIndex, int length)
         {
-            var temp = System.Text.Encoding.ASCII.GetBytes(s.TrimEnd(TrimChars));
+            var asciiBytes = System.Text.Encoding.ASCII.GetBytes(s.TrimEnd(TrimChars));
 
             for (int i = 0; i < length; i++)
             {
-                if (temp.Length <= i)
+                if (asciiBytes.Length <= i)
                 {
                     break;
                 }
-                BinaryData[startIndex + i] = temp[i];
+                BinaryData[startIndex + i] = asciiBytes[i];
             }
         }
 

@@ -74,7 +74,7 @@ namespace Aid.AgriBusCore
                 return;
             }
 
-            var temp = System.Text.Encoding.ASCII.GetBytes(s.TrimEnd(TrimChars));
+            var asciiBytes = System.Text.Encoding.ASCII.GetBytes(s.TrimEnd(TrimChars));
 
             for (int i = 0; i < length; i++)
             {
@@ -83,9 +83,9 @@ namespace Aid.AgriBusCore
                     break;
                 }
 
-                if (i < temp.Length)
+                if (i < asciiBytes.Length)
                 {
-                    BinaryData[startIndex + i] = temp[i];
+                    BinaryData[startIndex + i] = asciiBytes[i];
                 }
                 else
                 {
