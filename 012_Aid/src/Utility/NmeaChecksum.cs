@@ -25,22 +25,22 @@ namespace Aid.Utility
             if (len < 2)
                 return false;
 
-            int sum1 = 0;
+            int calculatedSum = 0;
 
             // チェックサム計算
             byte[] buf = System.Text.Encoding.UTF8.GetBytes(text);
             // Skips the first byte and the last three bytes ("*" plus two hex digits).
             for (int i = 1; i <= buf.Length - 3 - 1; i++)
-                sum1 ^= buf[i];
+                calculatedSum ^= buf[i];
 
             // チェックサムの取得
             var valText = text.Substring(len - 2, 2);
-            int sum2;
+            int receivedSum;
 
             // Hex parsing accepts either letter case, so "*2a" and "*2A" match the same sum.
-            if (int.TryParse(valText, NumberStyles.HexNumber, null, out sum2))
+            if (int.TryParse(valText, NumberStyles.HexNumber, null, out receivedSum))
             {
-                if (sum2 == sum1)
+                if (receivedSum == calculatedSum)
                     return true;
             }
 
