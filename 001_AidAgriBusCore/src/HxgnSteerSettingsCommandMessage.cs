@@ -16,7 +16,7 @@ namespace Aid.AgriBusCore
         /// <summary>
         /// 12 header bytes, plus the payload, plus 3 trailing bytes, gives 39 in total.
         /// </summary>
-        public const int BinarySize = 12 + HxgnSteerSettingsCommandMessagePayloadLength + 3;
+        public const int BinarySize = HeaderLength + HxgnSteerSettingsCommandMessagePayloadLength + CrcLength;
 
         // 現状600wheel angele→120deg
         public const float EncoderToSteeringAngleRatio = 0.2f; // 0.2deg/pulse
@@ -52,9 +52,9 @@ namespace Aid.AgriBusCore
             base.UpdateBinaryData();
 
             // The whole payload is filled with 0xFF first, so any gap between fields is 0xFF.
-            for (int i = 0; i < 24; i++)
+            for (int i = 0; i < HxgnSteerSettingsCommandMessagePayloadLength; i++)
             {
-                this.BinaryData[(12) + i] = 0xFF;
+                this.BinaryData[PayloadStartIndex + i] = 0xFF;
             }
 
             // Each value fills 2 bytes (little-endian on the usual platforms) at offsets 16, 20

@@ -13,7 +13,7 @@ namespace Aid.AgriBusCore
         public const int IsoWSDataFragmentInfoLength = 36;
         public const int IsoWSDataFragmentRawDataLength = 224;
         public const int IsoWSDataFragmentPayloadLength = IsoWSDataFragmentInfoLength + IsoWSDataFragmentRawDataLength; //260
-        public const int BinarySize = 12 + IsoWSDataFragmentPayloadLength + 3; //275
+        public const int BinarySize = HeaderLength + IsoWSDataFragmentPayloadLength + CrcLength; //275
 
         #endregion Constansts
 
@@ -36,7 +36,7 @@ namespace Aid.AgriBusCore
         public int DataStartIndex
         {
             get;
-        } = 12 + IsoWSDataFragmentInfoLength;
+        } = PayloadStartIndex + IsoWSDataFragmentInfoLength;
         public byte Address { get; set; }
         public byte Identifier { get; set; }
         public uint Pgn { get; set; }
@@ -96,7 +96,7 @@ namespace Aid.AgriBusCore
             // their earlier contents.
             for (var i = 0; i < this.TransferActualDataSize; i++)
             {
-                this.WsMessage.BinaryData[i] = this.BinaryData[12 + IsoWSFragmentMessage.IsoWSDataFragmentInfoLength + i];
+                this.WsMessage.BinaryData[i] = this.BinaryData[PayloadStartIndex + IsoWSFragmentMessage.IsoWSDataFragmentInfoLength + i];
             }
         }
 
