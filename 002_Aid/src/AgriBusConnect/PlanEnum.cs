@@ -1,15 +1,3 @@
-namespace Aid.AgriBusNavi
-{
-    /// <summary>
-    /// Zero, so a default value deletes without the geo info file.
-    /// </summary>
-    public enum DeleteMode
-    {
-        WithoutGeoInfoFile = 0,
-        WithGeoInfoFile
-    }
-}
-
 namespace Aid.AgriBusConnect
 {
     /// <summary>
