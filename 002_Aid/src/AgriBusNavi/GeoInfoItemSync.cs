@@ -620,7 +620,6 @@ namespace Aid.AgriBusNavi
 
         protected string ReadGzipFromUrl(string url)
         {
-            //[ATSK-1789]
             //AndroidClientHandlerを使うようにした
             var body = GeoInfoItemSync<T>.HttpClient.GetStringAsync(url).Result;
 
@@ -684,7 +683,6 @@ namespace Aid.AgriBusNavi
             public string ConnectUsername { get; set; }
         }
 
-        //[ATSK-1789]
         //AndroidClientHandlerを使うようにしたため、もう要らない中の人
         private class GZipWebClient : WebClient
         {
