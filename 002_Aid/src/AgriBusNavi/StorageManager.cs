@@ -805,7 +805,7 @@ namespace Aid.AgriBusNavi
 				{
 					// Task records take the middle third of the overall bar: a handler value of 50
 					// reports 33 + 16 = 49, and 100 reports 66.
-					ProgressEventArgs progressEventArgs = new ProgressEventArgs(33 + (int)(e.ProgressPercentage / 3));
+					ProgressEventArgs progressEventArgs = new ProgressEventArgs(33 + e.ProgressPercentage / 3);
 					SyncProgress.Invoke(this, progressEventArgs);
 				}
 			};
@@ -815,7 +815,7 @@ namespace Aid.AgriBusNavi
 				{
                     // Fields take the first third of the overall bar: 0 reports 0, 100 reports 33.
                     // Integer division drops the fraction, so 50 reports 16.
-                    ProgressEventArgs progressEventArgs = new ProgressEventArgs((int)(e.ProgressPercentage / 3));
+                    ProgressEventArgs progressEventArgs = new ProgressEventArgs(e.ProgressPercentage / 3);
 					SyncProgress.Invoke(this, progressEventArgs);
                 }
 
@@ -826,7 +826,7 @@ namespace Aid.AgriBusNavi
 				{
                     // Reference lines take the last third: 0 reports 67 and 100 reports 67 + 33 =
                     // 100, so the bar ends exactly at 100.
-                    ProgressEventArgs progressEventArgs = new ProgressEventArgs(67 + (int)(e.ProgressPercentage / 3));
+                    ProgressEventArgs progressEventArgs = new ProgressEventArgs(67 + e.ProgressPercentage / 3);
                     SyncProgress.Invoke(this, progressEventArgs);
                 }
             };
