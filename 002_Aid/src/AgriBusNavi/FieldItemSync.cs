@@ -42,12 +42,12 @@ namespace Aid.AgriBusNavi
                 Log.Error(GetType().Name, "Receiveing list failed", ex.StackTrace);
                 Crashes.TrackError(ex);
             }
-            var remoteTaskItems = new List<RemoteSyncItem>();
+            var remoteSyncItems = new List<RemoteSyncItem>();
             if (remoteFieldItems != null)
             {
                 foreach (var remoteItem in remoteFieldItems)
                 {
-                    var i = new RemoteSyncItem
+                    var syncItem = new RemoteSyncItem
                     {
                         Item = remoteItem,
                         GeoInfoKey = remoteItem.GeoInfoKey,
@@ -57,10 +57,10 @@ namespace Aid.AgriBusNavi
                         ConnectUsername = remoteItem.Username,
                     };
 
-                    remoteTaskItems.Add(i);
+                    remoteSyncItems.Add(syncItem);
                 }
             }
-            return remoteTaskItems;
+            return remoteSyncItems;
         }
         /// <summary>
         /// Field items never expire and are never ineligible, so none are skipped for that reason.

@@ -469,8 +469,8 @@ namespace Aid.AgriBusNavi
 									// built; a throwing getter marks the line as broken.
 									try
 									{
-										var tmp1 = ((RefLineItem)(object)item).RefLineStart;
-										var tmp2 = ((RefLineItem)(object)item).RefLineEnd;
+										var refLineStart = ((RefLineItem)(object)item).RefLineStart;
+										var refLineEnd = ((RefLineItem)(object)item).RefLineEnd;
 									}
 									catch
 									{

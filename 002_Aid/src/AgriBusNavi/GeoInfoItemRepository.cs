@@ -148,11 +148,11 @@ namespace Aid.AgriBusNavi
             List<T> t = new List<T>(itemObjectList.Count);
             for (int i = 0; i < itemObjectList.Count; i++)
             {
-                T hd = (T)itemObjectList[i];
+                T item = (T)itemObjectList[i];
                 // Loaded rows start unlocked so that later edits update their sync behaviour
                 // normally.
-                hd.LockBehavior = false;
-                t.Add(hd);
+                item.LockBehavior = false;
+                t.Add(item);
             }
             return t;
         }
