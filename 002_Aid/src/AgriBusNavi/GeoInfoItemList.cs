@@ -311,9 +311,7 @@ namespace Aid.AgriBusNavi
         /// <returns>フィルタリングされたアイテムリスト</returns>
         public FilteredList CreateFilteredList()
         {
-            FilteredList filteredList = new FilteredList(this);
-
-            return filteredList;
+            return new FilteredList(this);
         }
 
         /// <summary>
@@ -678,8 +676,7 @@ namespace Aid.AgriBusNavi
             {
                 // A new list is returned, so callers may change it without affecting the
                 // dictionary.
-                List<string> temp = new List<string>(this.ItemDictionary.Keys);
-                return temp;
+                return new List<string>(this.ItemDictionary.Keys);
             }
         }
     }

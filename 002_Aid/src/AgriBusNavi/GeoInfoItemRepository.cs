@@ -101,8 +101,7 @@ namespace Aid.AgriBusNavi
             // stand, so the FetchOrder attribute must hold valid SQL.
             string query = string.Format("SELECT * FROM {0} {1}", tableName, fetchOrder);
             List<object> itemObjectList = GetItemObjectList(query);
-            List<T> t = ConvertFromList(itemObjectList);
-            return t;
+            return ConvertFromList(itemObjectList);
         }
         /// <summary>
         /// The type must carry a TableAttribute, otherwise an ApplicationException is thrown.
@@ -115,9 +114,7 @@ namespace Aid.AgriBusNavi
 
             var tableAttribute = (TableAttribute)attrs[0];
 
-            string tableName;
-            tableName = tableAttribute.Name;
-            return tableName;
+            return tableAttribute.Name;
         }
         /// <summary>
         /// The type must carry a FetchOrderAttribute, otherwise an ApplicationException is thrown.
@@ -130,17 +127,14 @@ namespace Aid.AgriBusNavi
 
             var fetchOrderAttribute = (FetchOrderAttribute)attrs[0];
 
-            string tableName;
-            tableName = fetchOrderAttribute.Order;
-            return tableName;
+            return fetchOrderAttribute.Order;
         }
         private List<object> GetItemObjectList(string query)
         {
             lock (SyncRoot)
             {
                 // Returns an empty list when no connection is set.
-                var itemObjectList = DB?.Query(new TableMapping(typeof(T)), query) ?? new List<object>();
-                return itemObjectList;
+                return DB?.Query(new TableMapping(typeof(T)), query) ?? new List<object>();
             }
         }
         private List<T> ConvertFromList(List<object> itemObjectList)

@@ -98,8 +98,7 @@ namespace Aid.AgriBusNavi
 			// and behavior arguments are not used.
 			var src = client.Get(cn, key);
 			
-			var ret = JsonConvert.DeserializeObject<T>(src.Json);
-			return ret;
+			return JsonConvert.DeserializeObject<T>(src.Json);
 		}
 
 		/// <summary>
@@ -130,8 +129,7 @@ namespace Aid.AgriBusNavi
 			}
 			catch (Exception excpt)
 			{
-				var remoteAccessResult = new RemoteAccessResult(excpt);
-				return remoteAccessResult;
+				return new RemoteAccessResult(excpt);
 			}
 			return null;
 		}
