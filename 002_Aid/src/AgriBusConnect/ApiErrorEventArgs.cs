@@ -14,8 +14,7 @@ namespace Aid.AgriBusConnect
         /// </summary>
         public static ApiErrorEventArgs Create(Exception e)
         {
-            ApiError apiError = ApiError.FromException(e);
-            return new ApiErrorEventArgs(apiError);
+            return new ApiErrorEventArgs(ApiError.FromException(e));
         }
 
         public ApiErrorEventArgs(ApiError apiError)

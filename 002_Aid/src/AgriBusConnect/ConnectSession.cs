@@ -511,8 +511,7 @@ namespace Aid.AgriBusConnect
         public Account[] GetAccountFromAccountManager()
         {
             var accountManager = AccountManager.Get(Context);
-            var accounts = accountManager.GetAccountsByType(AccountType);
-            return accounts;
+            return accountManager.GetAccountsByType(AccountType);
         }
 
         public ConnectSession(Context context)
@@ -1114,8 +1113,7 @@ namespace Aid.AgriBusConnect
         {
             try
             {
-                string accessToken = AccessToken;
-                SetUpYouCorsResponse response = ManagerClient.SetUpYouCORS(accessToken);
+                SetUpYouCorsResponse response = ManagerClient.SetUpYouCORS(AccessToken);
                 Log.WriteLine(LogPriority.Info, "", response.ToJson());
                 return response;
             }
@@ -1130,8 +1128,7 @@ namespace Aid.AgriBusConnect
         {
             try
             {
-                string accessToken = AccessToken;
-                CreateClientResponse response = ManagerClient.CreateCasterClient(accessToken);
+                CreateClientResponse response = ManagerClient.CreateCasterClient(AccessToken);
                 Log.WriteLine(LogPriority.Info, "", response.ToJson());
                 return response;
             }
@@ -1146,8 +1143,7 @@ namespace Aid.AgriBusConnect
         {
             try
             {
-                string accessToken = AccessToken;
-                CreateClientResponse response = ManagerClient.CreateCasterClientByName(accessToken, clientName, password);
+                CreateClientResponse response = ManagerClient.CreateCasterClientByName(AccessToken, clientName, password);
                 Log.WriteLine(LogPriority.Info, "", response.ToJson());
                 return response;
             }
@@ -1162,8 +1158,7 @@ namespace Aid.AgriBusConnect
         {
             try
             {
-                string accessToken = AccessToken;
-                ManagerClient.SaveSystemOfUnits(accessToken, unit);
+                ManagerClient.SaveSystemOfUnits(AccessToken, unit);
             }
             catch (Exception e)
             {
@@ -1175,8 +1170,7 @@ namespace Aid.AgriBusConnect
         {
             try
             {
-                string accessToken = AccessToken;
-                FirebaseCustomTokenResponse firebaseCustomTokenResponse = ManagerClient.GetFirebaseCustomToken(accessToken);
+                FirebaseCustomTokenResponse firebaseCustomTokenResponse = ManagerClient.GetFirebaseCustomToken(AccessToken);
                 return firebaseCustomTokenResponse.CustomToken;
             }
             catch (Exception e)

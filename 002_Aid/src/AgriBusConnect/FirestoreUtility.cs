@@ -70,8 +70,7 @@ namespace Aid.AgriBusConnect
             var timestampMs = dto.ToUnixTimeMilliseconds();
             // Java.Util.Date takes milliseconds since the Unix epoch, the same unit
             // ToUnixTimeMilliseconds returns, so no scaling is needed.
-            var date = new Java.Util.Date(timestampMs);
-            return date;
+            return new Java.Util.Date(timestampMs);
         }
 
 
@@ -94,9 +93,7 @@ namespace Aid.AgriBusConnect
             // Formatting.None leaves out whitespace so the compressed blob stays small; an empty
             // input list still gives the JSON "[]" and a valid blob.
             var json = JsonConvert.SerializeObject(data, Formatting.None);
-            var blob = DataOperationUtility.CompressFromString(json);
-
-            return blob;
+            return DataOperationUtility.CompressFromString(json);
         }
 
 
@@ -258,9 +255,7 @@ namespace Aid.AgriBusConnect
             // Field names in the JSON come from the property names of the saved type, so renaming
             // a property changes the stored format for any reader.
             var json = JsonConvert.SerializeObject(data, Formatting.None);
-            var blob = DataOperationUtility.CompressFromString(json);
-
-            return blob;
+            return DataOperationUtility.CompressFromString(json);
         }
 
 
@@ -335,9 +330,7 @@ namespace Aid.AgriBusConnect
             var json = JsonConvert.SerializeObject(data, Formatting.None);
             // The output carries the five guidance attributes in addition to the coordinates,
             // unlike the field blob.
-            var blob = DataOperationUtility.CompressFromString(json);
-
-            return blob;
+            return DataOperationUtility.CompressFromString(json);
         }
 
     }

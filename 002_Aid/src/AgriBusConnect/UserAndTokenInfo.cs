@@ -197,8 +197,7 @@ namespace Aid.AgriBusConnect
         {
             try
             {
-                var value = await SecureStorage.GetAsync(key);
-                return value;
+                return await SecureStorage.GetAsync(key);
             }
             catch (System.Exception)
             {
