@@ -1021,7 +1021,7 @@ namespace Aid.AgriBusNavi
                 string email = editEmail.Text;
                 string password = editPassword.Text;
                 bool emailOK = ConnectUtils.ValidateAsEmailEditText(editEmail);
-                bool passwordOK = ConnectUtils.ValidateAsPasswordEditText2(editPassword);
+                bool passwordOK = ConnectUtils.ValidateAsStrongPasswordEditText(editPassword);
 
                 // The non-short-circuit | makes both validators run, so both fields show their own
                 // errors at once.

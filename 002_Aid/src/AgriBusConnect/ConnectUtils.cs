@@ -70,7 +70,7 @@ namespace Aid.AgriBusConnect
             return result;
         }
 
-        public static bool ValidateAsPasswordEditText2(EditText passwordEditText)
+        public static bool ValidateAsStrongPasswordEditText(EditText passwordEditText)
         {
             bool result = true;
             string text = passwordEditText.Text;
