@@ -160,16 +160,16 @@ namespace Aid.GeoInfo.ArcShape
       bufferCursor += 4;
 
       // Byte[16] データ長さ
-      buffer[bufferCursor++] = (byte)m_Length;
+      buffer[bufferCursor++] = m_Length;
 
       // Byte[17] 小数部桁数
-      buffer[bufferCursor++] = (byte)m_DecimalCount;
+      buffer[bufferCursor++] = m_DecimalCount;
 
       // Byte[18..19] （予約）
       bufferCursor += 2;
 
       // Byte[20] 予約領域WorkAreaID
-      buffer[bufferCursor++] = (byte)m_WorkAreaID;
+      buffer[bufferCursor++] = m_WorkAreaID;
 
       // Byte[21..30] （予約）
       bufferCursor += 10;
