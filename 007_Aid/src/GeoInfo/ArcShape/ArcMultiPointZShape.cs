@@ -37,7 +37,7 @@ namespace Aid.GeoInfo.ArcShape
 
 			int numOfPoints = this.PointCollection.Count;
 			int totalLength = ArcMultiPointShape.HeaderSize
-				+ (ArcShapeElement.DoubleSize * 2 + 8) * numOfPoints
+				+ (ArcShapeElement.DoubleSize * 2 + ArcShapeElement.DoubleSize) * numOfPoints
 				+ ArcShapeElement.ZMinMaxSize;
 			if (totalLength > contentsLength)
 				return;

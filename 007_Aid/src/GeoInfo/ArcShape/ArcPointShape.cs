@@ -47,7 +47,7 @@ namespace Aid.GeoInfo.ArcShape
 			if (contentsLength < ArcPointShape.HeaderSize)
 				return;
 
-			ByteBufferHandler.WriteInt32(buffer, ref bufferCursor, 1);
+			ByteBufferHandler.WriteInt32(buffer, ref bufferCursor, (int)ArcShapeType.Point);
 
 			if (ArcPointShape.HeaderSize + ArcShapeElement.DoubleSize * 2 > contentsLength)
 				return;
