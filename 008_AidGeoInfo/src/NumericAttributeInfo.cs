@@ -32,7 +32,7 @@ namespace Aid.GeoInfo
 
         private Int32 _AttributeIndex;
         private String _Name;
-        private String _Order;
+        private String _Unit;
         private String _Format;
         private String _Caption;
         private Int32 _SortIndex;
@@ -81,10 +81,10 @@ namespace Aid.GeoInfo
         [DataMember]
         public String Name { get { return _Name; } set { _Name = value; this.IsModified = true; } }
         /// <summary>
-        /// Unit is stored in _Order, so Restore accepts both "Unit" and "Order" columns for it.
+        /// Restore accepts both "Unit" and "Order" columns for it.
         /// </summary>
         [DataMember]
-        public String Unit { get { return _Order; } set { _Order = value; this.IsModified = true; } }
+        public String Unit { get { return _Unit; } set { _Unit = value; this.IsModified = true; } }
         [DataMember]
         public String Format { get { return _Format; } set { _Format = value; this.IsModified = true; } }
         [DataMember]
