@@ -52,9 +52,9 @@ namespace Aid.GeoInfo
             }
             set
             {
-                string w1n, w1l;
-                DecodeUtmZoneString(value, out w1n, out w1l);
-                if (string.IsNullOrEmpty(w1n) || string.IsNullOrEmpty(w1l))
+                string zoneNumberString, zoneLetterString;
+                DecodeUtmZoneString(value, out zoneNumberString, out zoneLetterString);
+                if (string.IsNullOrEmpty(zoneNumberString) || string.IsNullOrEmpty(zoneLetterString))
                 {
                     _ZoneNumber = 31;
                     _ZoneLetter = 'N';
@@ -66,8 +66,8 @@ namespace Aid.GeoInfo
                 }
                 else
                 {
-                    _ZoneNumber = int.Parse(w1n);
-                    _ZoneLetter = w1l.ToCharArray()[0];
+                    _ZoneNumber = int.Parse(zoneNumberString);
+                    _ZoneLetter = zoneLetterString.ToCharArray()[0];
                     // Numbers are stored padded to two digits, so "5T" and "05T" both become "05T"
                     // and compare equal.
                     _ZoneString = _ZoneNumber.ToString().PadLeft(2, '0') + _ZoneLetter.ToString();
@@ -118,9 +118,9 @@ namespace Aid.GeoInfo
 
         public UtmZone(string zone)
         {
-            string w1n, w1l;
-            DecodeUtmZoneString(zone, out w1n, out w1l);
-            if (string.IsNullOrEmpty(w1n) || string.IsNullOrEmpty(w1l))
+            string zoneNumberString, zoneLetterString;
+            DecodeUtmZoneString(zone, out zoneNumberString, out zoneLetterString);
+            if (string.IsNullOrEmpty(zoneNumberString) || string.IsNullOrEmpty(zoneLetterString))
             {
                 _ZoneNumber = 31;
                 _ZoneLetter = 'N';
@@ -131,8 +131,8 @@ namespace Aid.GeoInfo
             }
             else
             {
-                _ZoneNumber = int.Parse(w1n);
-                _ZoneLetter = w1l.ToCharArray()[0];
+                _ZoneNumber = int.Parse(zoneNumberString);
+                _ZoneLetter = zoneLetterString.ToCharArray()[0];
                 _ZoneString = _ZoneNumber.ToString().PadLeft(2, '0') + _ZoneLetter.ToString();
                 _RefLat = 0;
                 _RefLon = (_ZoneNumber - 1) * 6 - 180 + 3;  // +3 puts origin in middle of zone
@@ -151,59 +151,59 @@ namespace Aid.GeoInfo
             lon = lon + 180 - (int)((lon + 180) / 360) * 360 - 180; // make sure the longitude is between -180.00 .. 179.9
 
             // Zones are 6 degrees wide starting at -180: longitude 2 gives (182 / 6) + 1 = 31.
-            int w1zn = (int)((lon + 180) / 6) + 1;
+            int zoneNumber = (int)((lon + 180) / 6) + 1;
             // The widened zone 32 band is checked before the Svalbard rules; the two ranges never
             // overlap in latitude.
             if (lat >= 56.0 && lat < 64.0 && lon >= 3.0 && lon < 12.0)
             {
-                w1zn = 32;
+                zoneNumber = 32;
             }
             // Special zones for Svalbard
             if (lat >= 72.0 && lat < 84.0)
             {
                 if (lon >= 0.0 && lon < 9.0)
                 {
-                    w1zn = 31;
+                    zoneNumber = 31;
                 }
                 else if (lon >= 9.0 && lon < 21.0)
                 {
-                    w1zn = 33;
+                    zoneNumber = 33;
                 }
                 else if (lon >= 21.0 && lon < 33.0)
                 {
-                    w1zn = 35;
+                    zoneNumber = 35;
                 }
                 else if (lon >= 33.0 && lon < 42.0)
                 {
-                    w1zn = 37;
+                    zoneNumber = 37;
                 }
             }
-            char w1l;
+            char zoneLetter;
             // The top band X runs from 72 up to and including 84, and everything below -80 or
             // above 84 falls to 'Z', which the zone parser would not accept.
-            if (84.0 >= lat && lat >= 72.0) w1l = 'X';
-            else if (72.0 > lat && lat >= 64.0) w1l = 'W';
-            else if (64.0 > lat && lat >= 56.0) w1l = 'V';
-            else if (56.0 > lat && lat >= 48.0) w1l = 'U';
-            else if (48.0 > lat && lat >= 40.0) w1l = 'T';
-            else if (40.0 > lat && lat >= 32.0) w1l = 'S';
-            else if (32.0 > lat && lat >= 24.0) w1l = 'R';
-            else if (24.0 > lat && lat >= 16.0) w1l = 'Q';
-            else if (16.0 > lat && lat >= 8.0) w1l = 'P';
-            else if (8.0 > lat && lat >= 0.0) w1l = 'N';
-            else if (0.0 > lat && lat >= -8.0) w1l = 'M';
-            else if (-8.0 > lat && lat >= -16.0) w1l = 'L';
-            else if (-16.0 > lat && lat >= -24.0) w1l = 'K';
-            else if (-24.0 > lat && lat >= -32.0) w1l = 'J';
-            else if (-32.0 > lat && lat >= -40.0) w1l = 'H';
-            else if (-40.0 > lat && lat >= -48.0) w1l = 'G';
-            else if (-48.0 > lat && lat >= -56.0) w1l = 'F';
-            else if (-56.0 > lat && lat >= -64.0) w1l = 'E';
-            else if (-64.0 > lat && lat >= -72.0) w1l = 'D';
-            else if (-72.0 > lat && lat >= -80.0) w1l = 'C';
-            else w1l = 'Z'; // outside UTM limits
-            _ZoneNumber = w1zn;
-            _ZoneLetter = w1l;
+            if (84.0 >= lat && lat >= 72.0) zoneLetter = 'X';
+            else if (72.0 > lat && lat >= 64.0) zoneLetter = 'W';
+            else if (64.0 > lat && lat >= 56.0) zoneLetter = 'V';
+            else if (56.0 > lat && lat >= 48.0) zoneLetter = 'U';
+            else if (48.0 > lat && lat >= 40.0) zoneLetter = 'T';
+            else if (40.0 > lat && lat >= 32.0) zoneLetter = 'S';
+            else if (32.0 > lat && lat >= 24.0) zoneLetter = 'R';
+            else if (24.0 > lat && lat >= 16.0) zoneLetter = 'Q';
+            else if (16.0 > lat && lat >= 8.0) zoneLetter = 'P';
+            else if (8.0 > lat && lat >= 0.0) zoneLetter = 'N';
+            else if (0.0 > lat && lat >= -8.0) zoneLetter = 'M';
+            else if (-8.0 > lat && lat >= -16.0) zoneLetter = 'L';
+            else if (-16.0 > lat && lat >= -24.0) zoneLetter = 'K';
+            else if (-24.0 > lat && lat >= -32.0) zoneLetter = 'J';
+            else if (-32.0 > lat && lat >= -40.0) zoneLetter = 'H';
+            else if (-40.0 > lat && lat >= -48.0) zoneLetter = 'G';
+            else if (-48.0 > lat && lat >= -56.0) zoneLetter = 'F';
+            else if (-56.0 > lat && lat >= -64.0) zoneLetter = 'E';
+            else if (-64.0 > lat && lat >= -72.0) zoneLetter = 'D';
+            else if (-72.0 > lat && lat >= -80.0) zoneLetter = 'C';
+            else zoneLetter = 'Z'; // outside UTM limits
+            _ZoneNumber = zoneNumber;
+            _ZoneLetter = zoneLetter;
             _ZoneString = _ZoneNumber.ToString().PadLeft(2, '0') + _ZoneLetter.ToString();
             _RefLat = 0;
             _RefLon = (_ZoneNumber - 1) * 6 - 180 + 3;  // +3 puts origin in middle of zone
@@ -233,27 +233,27 @@ namespace Aid.GeoInfo
                 return false;
             }
 
-            UtmZone w1z = (UtmZone)obj;
+            UtmZone other = (UtmZone)obj;
 
-            bool w1r = false;
-            if (GetHashCode() == w1z.GetHashCode())
+            bool result = false;
+            if (GetHashCode() == other.GetHashCode())
             {
-                w1r = true;
+                result = true;
             }
             else
             {
-                w1r = false;
+                result = false;
             }
 
-            return w1r;
+            return result;
         }
 
         private static void DecodeUtmZoneString(string zone, out string zoneNumberString, out string zoneLetterString)
         {
-            Regex w1r = new Regex("^(?<ZoneNumber>(0?[1-9]|[1-5]?\\d|60))(?<ZoneLetter>[CDEFGHJKLMNPQRSTUVWX])$");
-            Match w1m = w1r.Match(zone.ToUpper());
-            zoneNumberString = w1m.Groups["ZoneNumber"].Value;
-            zoneLetterString = w1m.Groups["ZoneLetter"].Value;
+            Regex regex = new Regex("^(?<ZoneNumber>(0?[1-9]|[1-5]?\\d|60))(?<ZoneLetter>[CDEFGHJKLMNPQRSTUVWX])$");
+            Match match = regex.Match(zone.ToUpper());
+            zoneNumberString = match.Groups["ZoneNumber"].Value;
+            zoneLetterString = match.Groups["ZoneLetter"].Value;
         }
 
         #region == op
