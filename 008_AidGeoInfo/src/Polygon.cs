@@ -108,11 +108,11 @@ namespace Aid.GeoInfo {
                     GeoPoint gp1 = this[ind];
                     // The modulo includes the closing edge from the last vertex back to vertex 0.
                     GeoPoint gp2 = this[(ind + 1) % Count];
-                    Vector3 work = gp2.UtmPoint - gp1.UtmPoint;
-                    if (work.L > maxLengthVector.L) {
+                    Vector3 edge = gp2.UtmPoint - gp1.UtmPoint;
+                    if (edge.L > maxLengthVector.L) {
                         Vector3 dist1 = gp1.UtmPoint - RefPoint.UtmPoint;   // 参照点から点1までのベクトル
                         maxPoint = gp2;
-                        maxLengthVector = work;
+                        maxLengthVector = edge;
                         Vector3 dist2 = maxPoint.UtmPoint - RefPoint.UtmPoint;  // 参照点から点2までのベクトル
                         // The edge is flipped so that it points away from the reference point.
                         // This makes the chosen direction independent of vertex order.

@@ -375,10 +375,10 @@ namespace Aid.GeoInfo
 
 			double lt2 = Math.Tan(mu) * Math.Tan(mu);
 			double ee1 = ee * Math.Cos(mu) * Math.Cos(mu);
-			double temp = a * (1 - e) / Math.Pow(1 - e * Math.Sin(mu) * Math.Sin(mu), 1.5);
+			double rho = a * (1 - e) / Math.Pow(1 - e * Math.Sin(mu) * Math.Sin(mu), 1.5);
 			double d = x / (r * k0);
 
-			double lat = (mu - r * Math.Tan(mu) / temp *
+			double lat = (mu - r * Math.Tan(mu) / rho *
 			   (d * d / 2 - (5 + 3 * lt2 + 10 * ee1 - 4 * ee1 * ee1 - 9 * ee) * d * d * d * d / 24 +
 				   (61 + 90 * lt2 + 298 * ee1 + 45 * lt2 * lt2 - 252 * ee - 3 * ee1 * ee1) *
 				   d * d * d * d * d * d / 720)) * 180 / Math.PI;
