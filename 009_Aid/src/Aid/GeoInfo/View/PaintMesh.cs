@@ -216,16 +216,16 @@ namespace Aid.GeoInfo.View
 						// pixels per image pixel.
 						double meterPerPixelX = fi.Size.Width / bmp.Width;
 						double meterPerPixelY = fi.Size.Height / bmp.Height;
-						double pixelPerKilometerX = param.PixelPerMeter * meterPerPixelX;
-						double pixelPerKilometerY = param.PixelPerMeter * meterPerPixelY;
+						double screenPixelPerImagePixelX = param.PixelPerMeter * meterPerPixelX;
+						double screenPixelPerImagePixelY = param.PixelPerMeter * meterPerPixelY;
 
 						// The image is centred on the canvas, then moved by its offset from the
 						// reference point.
 						Rect r = new Rect(
-							(int)(canvas.Width / 2 - bmp.Width * pixelPerKilometerX / 2),
-							(int)(canvas.Height / 2 - bmp.Height * pixelPerKilometerY / 2),
-							(int)(canvas.Width / 2 + bmp.Width * pixelPerKilometerX / 2),
-							(int)(canvas.Height / 2 + bmp.Height * pixelPerKilometerY / 2));
+							(int)(canvas.Width / 2 - bmp.Width * screenPixelPerImagePixelX / 2),
+							(int)(canvas.Height / 2 - bmp.Height * screenPixelPerImagePixelY / 2),
+							(int)(canvas.Width / 2 + bmp.Width * screenPixelPerImagePixelX / 2),
+							(int)(canvas.Height / 2 + bmp.Height * screenPixelPerImagePixelY / 2));
 						r.Offset(-diffPx.X, diffPx.Y);
 
 						// Images wholly off screen are skipped.
