@@ -629,9 +629,7 @@ namespace Aid.GeoInfo {
             // GtoP
             Vector3 moveVector = _GridToPointMatrix * gridVector;
 
-            UtmPoint p = RefPoint.UtmPoint + moveVector;
-
-            return p;
+            return RefPoint.UtmPoint + moveVector;
         }
 
         /// <summary>
@@ -645,9 +643,7 @@ namespace Aid.GeoInfo {
 
             // The result is in cell units with the origin at the cell corner, not the centre.
             // Floor gives the cell index.
-            Vector3 gridVector = _PointToGridMatrix * moveVector;
-
-            return gridVector;
+            return _PointToGridMatrix * moveVector;
         }
 
         /// <summary>

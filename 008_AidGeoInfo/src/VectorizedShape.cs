@@ -371,8 +371,7 @@ namespace Aid.GeoInfo
 		public Vector3 GetVectoredPointOf(UtmPoint utmPoint)
 		{
 			Vector3 dt = utmPoint - RefUtmPoint;
-			Vector3 rotated = TransformingMatrix * dt;
-			return rotated;
+			return TransformingMatrix * dt;
 		}
 
 		/// <summary>

@@ -151,10 +151,9 @@ namespace Aid.GeoInfo.View
 			get { return m_PixelPerMeter; }
 			set
 			{
-                double v = value;
 				// Scale is clamped to the current min/max; for example 500 becomes 100 with the
 				// default limits.
-				m_PixelPerMeter = Aid.Utility.Calc.TrimValue(v, m_MinPixelPerMeter, m_MaxPixelPerMeter);
+				m_PixelPerMeter = Aid.Utility.Calc.TrimValue(value, m_MinPixelPerMeter, m_MaxPixelPerMeter);
 				m_MustUpdateTransMatrixToGetScreenPoint = true;
 				m_MustUpdateTransMatrixToGetUtmPoint = true;
 			}
@@ -169,10 +168,9 @@ namespace Aid.GeoInfo.View
             get { return m_MinPixelPerMeter; }
 			set
 			{
-                double v = value;
                 // The minimum never drops below 0.00001, and the maximum is raised to at least the
                 // minimum so the range stays valid.
-                m_MinPixelPerMeter = System.Math.Max(v, DefaultMinPixelPerMeter);
+                m_MinPixelPerMeter = System.Math.Max(value, DefaultMinPixelPerMeter);
                 m_MaxPixelPerMeter = System.Math.Max(m_MinPixelPerMeter, m_MaxPixelPerMeter);
                 // Keeps the current scale, clamped into the new range.
                 m_PixelPerMeter = Aid.Utility.Calc.TrimValue(m_PixelPerMeter, m_MinPixelPerMeter, m_MaxPixelPerMeter);
@@ -190,10 +188,9 @@ namespace Aid.GeoInfo.View
 			get { return m_MaxPixelPerMeter; }
 			set
 			{
-                double v = value;
                 // The maximum is capped at 100 px/m, and the minimum is lowered if needed so that
                 // min ≤ max holds.
-                m_MaxPixelPerMeter = System.Math.Min(v, DefaultMaxPixelPerMeter);
+                m_MaxPixelPerMeter = System.Math.Min(value, DefaultMaxPixelPerMeter);
                 m_MinPixelPerMeter = System.Math.Min(m_MinPixelPerMeter, m_MaxPixelPerMeter);
                 // Keeps the current scale, clamped into the new range.
                 m_PixelPerMeter = Aid.Utility.Calc.TrimValue(m_PixelPerMeter, m_MinPixelPerMeter, m_MaxPixelPerMeter);
@@ -273,9 +270,7 @@ namespace Aid.GeoInfo.View
 			Vector3 v = utmPoint - m_RefUtmPoint;
 			v = m_TransMatrixToGetScreenPoint * v;
 
-			PointF p = new PointF((float)v.X + m_RefScreenPoint.X, (float)v.Y + m_RefScreenPoint.Y);
-
-			return p;
+			return new PointF((float)v.X + m_RefScreenPoint.X, (float)v.Y + m_RefScreenPoint.Y);
 		}
 		/// <summary>
 		/// UTM座標からスクリーン座標に座標変換を行います。
@@ -307,8 +302,7 @@ namespace Aid.GeoInfo.View
 		
 
 			v = m_TransMatrixToGetUtmPoint * v;
-			UtmPoint p = m_RefUtmPoint + v;
-			return p;
+			return m_RefUtmPoint + v;
 		}
 
 		#region CheckClipping
