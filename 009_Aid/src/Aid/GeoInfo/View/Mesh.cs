@@ -180,7 +180,7 @@ namespace Aid.GeoInfo.View {
 			principalAnglesOutputByUser = Math.Abs(principalAnglesOutputByUser) > 90
 				? principalAnglesOutputByUser - 180 * Math.Sign(principalAnglesOutputByUser)
 				: principalAnglesOutputByUser;
-			double principalAngles = principalAnglesOutputByUser * 0.017453292519943295;
+			double principalAngles = principalAnglesOutputByUser * Aid.Utility.Calc.DegreeToRadian;
 			double lengthX;
 			double lengthY;
 			Color colorX;

@@ -104,10 +104,10 @@ namespace Aid.GeoInfo.View
 				SetColor(Color.FromArgb(160, 255, 255, 192), geoPoint.IsWorking, alphaRatio);
 				// Idle stretches are drawn 1 m wide, as DrawPoint does.
 				double halfWidth = (geoPoint.IsWorking ? geoPoint.Width : 1) / 2 * viewParameter.PixelPerMeter;
-				PointF p1 = viewParameter.ToScreenPoint(geoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(geoPoint.Heading * 0.017453292519943295) * offsetV);
-				PointF p2 = viewParameter.ToScreenPoint(nextGeoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(nextGeoPoint.Heading * 0.017453292519943295) * offsetV);
-				Vector3 uv1 = Matrix3.RotateAroundAxisZ(-1.0 * (geoPoint.Heading - (viewParameter.Direction + viewParameter.RefDirection)) * 0.017453292519943295) * new Vector3(1, 0, 0) * halfWidth;
-				Vector3 uv2 = Matrix3.RotateAroundAxisZ(-1.0 * (nextGeoPoint.Heading - (viewParameter.Direction + viewParameter.RefDirection)) * 0.017453292519943295) * new Vector3(1, 0, 0) * halfWidth;
+				PointF p1 = viewParameter.ToScreenPoint(geoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(geoPoint.Heading * Calc.DegreeToRadian) * offsetV);
+				PointF p2 = viewParameter.ToScreenPoint(nextGeoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(nextGeoPoint.Heading * Calc.DegreeToRadian) * offsetV);
+				Vector3 uv1 = Matrix3.RotateAroundAxisZ(-1.0 * (geoPoint.Heading - (viewParameter.Direction + viewParameter.RefDirection)) * Calc.DegreeToRadian) * new Vector3(1, 0, 0) * halfWidth;
+				Vector3 uv2 = Matrix3.RotateAroundAxisZ(-1.0 * (nextGeoPoint.Heading - (viewParameter.Direction + viewParameter.RefDirection)) * Calc.DegreeToRadian) * new Vector3(1, 0, 0) * halfWidth;
 				_Path.Rewind();
 				_Path.MoveTo(p1.X + (float)uv1.X, p1.Y + (float)uv1.Y);
 				_Path.LineTo(p1.X - (float)uv1.X, p1.Y - (float)uv1.Y);
@@ -438,8 +438,8 @@ namespace Aid.GeoInfo.View
 
 			// The offset vector is turned by each point's heading in degrees, so it stays fixed
 			// relative to the vehicle; 0.0174532925... converts degrees to radians.
-			PointF p1 = viewParameter.ToScreenPoint(geoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(heading * 0.017453292519943295) * offsetV);
-			PointF p2 = viewParameter.ToScreenPoint(nextGeoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(nextHeading * 0.017453292519943295) * offsetV);
+			PointF p1 = viewParameter.ToScreenPoint(geoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(heading * Calc.DegreeToRadian) * offsetV);
+			PointF p2 = viewParameter.ToScreenPoint(nextGeoPoint.UtmPoint + Matrix3.RotateAroundAxisZ(nextHeading * Calc.DegreeToRadian) * offsetV);
 
             try
             {
@@ -451,13 +451,13 @@ namespace Aid.GeoInfo.View
 
                     // The unit x-axis is turned by the heading relative to the current view
                     // rotation, giving the screen direction across the track at each end.
-                    Matrix3 mat1 = Matrix3.RotateAroundAxisZ(-1.0 * (heading - (viewParameter.Direction + viewParameter.RefDirection)) * 0.017453292519943295);
+                    Matrix3 mat1 = Matrix3.RotateAroundAxisZ(-1.0 * (heading - (viewParameter.Direction + viewParameter.RefDirection)) * Calc.DegreeToRadian);
 
                     Vector3 ans1 = mat1 * new Vector3(1, 0, 0);
                     Vector3 uv1;
                     Vector3 uv2;
 
-                    Matrix3 mat2 = Matrix3.RotateAroundAxisZ(-1.0 * (nextHeading - (viewParameter.Direction + viewParameter.RefDirection)) * 0.017453292519943295);
+                    Matrix3 mat2 = Matrix3.RotateAroundAxisZ(-1.0 * (nextHeading - (viewParameter.Direction + viewParameter.RefDirection)) * Calc.DegreeToRadian);
                      
                     Vector3 ans2 = mat2 * new Vector3(1, 0, 0);
                     Vector3 uv3;

@@ -239,7 +239,7 @@ namespace Aid.GeoInfo.View
                             0, -m_PixelPerMeter, 0,
                             0, 0, -m_PixelPerMeter)
                             *
-                Matrix3.RotateAroundAxisZ(-1.0 * (m_Direction + m_RefDirection) * 0.017453292519943295);
+                Matrix3.RotateAroundAxisZ(-1.0 * (m_Direction + m_RefDirection) * Calc.DegreeToRadian);
             m_MustUpdateTransMatrixToGetScreenPoint = false;
         }
 		/// <summary>
@@ -251,7 +251,7 @@ namespace Aid.GeoInfo.View
 			// opposite rotation. PixelPerMeter is clamped positive, so there is no division by
 			// zero.
 			m_TransMatrixToGetUtmPoint =
-				Matrix3.RotateAroundAxisZ((+1.0 * (m_Direction + m_RefDirection)) * 0.017453292519943295)
+				Matrix3.RotateAroundAxisZ((+1.0 * (m_Direction + m_RefDirection)) * Calc.DegreeToRadian)
 				*
 				new Matrix3(1.0 / m_PixelPerMeter, 0, 0,
 							0, -1.0 / m_PixelPerMeter, 0,
@@ -323,10 +323,10 @@ namespace Aid.GeoInfo.View
 
 
 			// クリッピングレンダリング領域 の 相対座標 -> UTM座標（絶対座標）に変換
-			RenderingArea[0].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * a;
-			RenderingArea[1].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * b;
-			RenderingArea[2].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * d;
-			RenderingArea[3].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * c;
+			RenderingArea[0].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * Calc.DegreeToRadian) * a;
+			RenderingArea[1].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * Calc.DegreeToRadian) * b;
+			RenderingArea[2].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * Calc.DegreeToRadian) * d;
+			RenderingArea[3].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * Calc.DegreeToRadian) * c;
 
 			RenderingArea.Update();
 		}
