@@ -207,7 +207,7 @@ namespace Aid.GeoInfo.View
 		{
 			get { return this._PaintTileSize; }
 			// Example: 0 becomes 1 and 100 becomes 40.
-			set { this._PaintTileSize = Calc.TrimValue(value, 1, 40); }
+			set { this._PaintTileSize = Calc.TrimValue(value, ViewParameter.MinPaintTileSize, ViewParameter.MaxPaintTileSize); }
 		}
 
 		/// <summary>
@@ -469,10 +469,10 @@ namespace Aid.GeoInfo.View
 			// Indices are advanced before the lock; only the buffer references are swapped under
 			// it.
 			this._FrontBufferIndex++;
-			this._FrontBufferIndex %= 2;
+			this._FrontBufferIndex %= NumOfBuffers;
 
 			this._BackBufferIndex++;
-			this._BackBufferIndex %= 2;
+			this._BackBufferIndex %= NumOfBuffers;
 
 			lock (this._BufferFlippingSyncObject)
 			{
