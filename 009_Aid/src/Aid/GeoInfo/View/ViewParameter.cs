@@ -151,10 +151,9 @@ namespace Aid.GeoInfo.View
 			get { return m_PixelPerMeter; }
 			set
 			{
-                double v = value;
 				// Scale is clamped to the current min/max; for example 500 becomes 100 with the
 				// default limits.
-				m_PixelPerMeter = Aid.Utility.Calc.TrimValue(v, m_MinPixelPerMeter, m_MaxPixelPerMeter);
+				m_PixelPerMeter = Aid.Utility.Calc.TrimValue(value, m_MinPixelPerMeter, m_MaxPixelPerMeter);
 				m_MustUpdateTransMatrixToGetScreenPoint = true;
 				m_MustUpdateTransMatrixToGetUtmPoint = true;
 			}
@@ -169,10 +168,9 @@ namespace Aid.GeoInfo.View
             get { return m_MinPixelPerMeter; }
 			set
 			{
-                double v = value;
                 // The minimum never drops below 0.00001, and the maximum is raised to at least the
                 // minimum so the range stays valid.
-                m_MinPixelPerMeter = System.Math.Max(v, DefaultMinPixelPerMeter);
+                m_MinPixelPerMeter = System.Math.Max(value, DefaultMinPixelPerMeter);
                 m_MaxPixelPerMeter = System.Math.Max(m_MinPixelPerMeter, m_MaxPixelPerMeter);
                 // Keeps the current scale, clamped into the new range.
                 m_PixelPerMeter = Aid.Utility.Calc.TrimValue(m_PixelPerMeter, m_MinPixelPerMeter, m_MaxPixelPerMeter);
@@ -190,10 +188,9 @@ namespace Aid.GeoInfo.View
 			get { return m_MaxPixelPerMeter; }
 			set
 			{
-                double v = value;
                 // The maximum is capped at 100 px/m, and the minimum is lowered if needed so that
                 // min ≤ max holds.
-                m_MaxPixelPerMeter = System.Math.Min(v, DefaultMaxPixelPerMeter);
+                m_MaxPixelPerMeter = System.Math.Min(value, DefaultMaxPixelPerMeter);
                 m_MinPixelPerMeter = System.Math.Min(m_MinPixelPerMeter, m_MaxPixelPerMeter);
                 // Keeps the current scale, clamped into the new range.
                 m_PixelPerMeter = Aid.Utility.Calc.TrimValue(m_PixelPerMeter, m_MinPixelPerMeter, m_MaxPixelPerMeter);
@@ -242,7 +239,7 @@ namespace Aid.GeoInfo.View
                             0, -m_PixelPerMeter, 0,
                             0, 0, -m_PixelPerMeter)
                             *
-                Matrix3.RotateAroundAxisZ(-1.0 * (m_Direction + m_RefDirection) * 0.017453292519943295);
+                Matrix3.RotateAroundAxisZ(-1.0 * (m_Direction + m_RefDirection) * Calc.DegreeToRadian);
             m_MustUpdateTransMatrixToGetScreenPoint = false;
         }
 		/// <summary>
@@ -254,7 +251,7 @@ namespace Aid.GeoInfo.View
 			// opposite rotation. PixelPerMeter is clamped positive, so there is no division by
 			// zero.
 			m_TransMatrixToGetUtmPoint =
-				Matrix3.RotateAroundAxisZ((+1.0 * (m_Direction + m_RefDirection)) * 0.017453292519943295)
+				Matrix3.RotateAroundAxisZ((+1.0 * (m_Direction + m_RefDirection)) * Calc.DegreeToRadian)
 				*
 				new Matrix3(1.0 / m_PixelPerMeter, 0, 0,
 							0, -1.0 / m_PixelPerMeter, 0,
@@ -273,9 +270,7 @@ namespace Aid.GeoInfo.View
 			Vector3 v = utmPoint - m_RefUtmPoint;
 			v = m_TransMatrixToGetScreenPoint * v;
 
-			PointF p = new PointF((float)v.X + m_RefScreenPoint.X, (float)v.Y + m_RefScreenPoint.Y);
-
-			return p;
+			return new PointF((float)v.X + m_RefScreenPoint.X, (float)v.Y + m_RefScreenPoint.Y);
 		}
 		/// <summary>
 		/// UTM座標からスクリーン座標に座標変換を行います。
@@ -307,8 +302,7 @@ namespace Aid.GeoInfo.View
 		
 
 			v = m_TransMatrixToGetUtmPoint * v;
-			UtmPoint p = m_RefUtmPoint + v;
-			return p;
+			return m_RefUtmPoint + v;
 		}
 
 		#region CheckClipping
@@ -329,10 +323,10 @@ namespace Aid.GeoInfo.View
 
 
 			// クリッピングレンダリング領域 の 相対座標 -> UTM座標（絶対座標）に変換
-			RenderingArea[0].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * a;
-			RenderingArea[1].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * b;
-			RenderingArea[2].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * d;
-			RenderingArea[3].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * 0.017453292519943295) * c;
+			RenderingArea[0].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * Calc.DegreeToRadian) * a;
+			RenderingArea[1].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * Calc.DegreeToRadian) * b;
+			RenderingArea[2].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * Calc.DegreeToRadian) * d;
+			RenderingArea[3].UtmPoint = RefUtmPoint + Matrix3.RotateAroundAxisZ((Direction + RefDirection) * Calc.DegreeToRadian) * c;
 
 			RenderingArea.Update();
 		}
