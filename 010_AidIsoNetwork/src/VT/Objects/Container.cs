@@ -169,7 +169,7 @@ namespace Aid.IsoNetwork.VT.Objects {
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex)) {
                 // The type is checked only after the size check, so a truncated buffer gives an
                 // error object rather than ArgumentException.
-                if (binaryData[startIndex + 2] != (int)VTObjectType.Container) {
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (int)VTObjectType.Container) {
                     throw new ArgumentException();
                 }
 

@@ -156,7 +156,7 @@ namespace Aid.IsoNetwork.VT.Objects {
             // instead of a partial mask.
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex)) {
                 // The type byte is checked only once the size is known to fit.
-                if (binaryData[startIndex + 2] != (int)VTObjectType.DataMask) {
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (int)VTObjectType.DataMask) {
                     throw new ArgumentException();
                 }
 

@@ -323,7 +323,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 throw new ArgumentOutOfRangeException();
             }
 
-            if (binaryData[startIndex + 2] != (int)VTObjectType.ExtendedInputAttributes) {
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (int)VTObjectType.ExtendedInputAttributes) {
                 throw new ArgumentException();
             }
 

@@ -143,7 +143,7 @@ namespace Aid.IsoNetwork.VT.Objects {
             // A macro list that runs past the end of the buffer yields an error object instead of
             // a partial object.
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex)) {
-                if (binaryData[startIndex + 2] != (int)VTObjectType.FillAttributes) {
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (int)VTObjectType.FillAttributes) {
                     throw new ArgumentException();
                 }
 

@@ -149,7 +149,7 @@ namespace Aid.IsoNetwork.VT.Objects {
 
             // A macro list extending beyond the buffer yields an error object.
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex)) {
-                if (binaryData[startIndex + 2] != (int)VTObjectType.FontAttributes) {
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (int)VTObjectType.FontAttributes) {
                     throw new ArgumentException();
                 }
 

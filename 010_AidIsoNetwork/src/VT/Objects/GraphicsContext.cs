@@ -223,7 +223,7 @@ namespace Aid.IsoNetwork.VT.Objects {
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex)) {
                 // The type is checked only after the 34 bytes are known to be present, so every
                 // offset read below is within bounds.
-                if (binaryData[startIndex + 2] != (int)VTObjectType.GraphicsContext) {
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (int)VTObjectType.GraphicsContext) {
                     throw new ArgumentException();
                 }
 

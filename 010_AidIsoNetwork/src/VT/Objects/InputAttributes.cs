@@ -201,7 +201,7 @@ namespace Aid.IsoNetwork.VT.Objects {
             }
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex)) {
-                if (binaryData[startIndex + 2] != (int)VTObjectType.InputAttributes) {
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (int)VTObjectType.InputAttributes) {
                     throw new ArgumentException();
                 }
 

@@ -175,7 +175,7 @@ namespace Aid.IsoNetwork.VT.Objects {
 
             // A macro list running past the end of the buffer yields an error object.
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex)) {
-                if (binaryData[startIndex + 2] != (int)VTObjectType.InputBoolean) {
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (int)VTObjectType.InputBoolean) {
                     throw new ArgumentException();
                 }
 

@@ -162,7 +162,7 @@ namespace Aid.IsoNetwork.VT.Objects
             {
                 // Byte 2 holds the object type; a mismatch means the caller dispatched on the
                 // wrong type, so it throws rather than reporting a validation result.
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.InputList) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.InputList) { throw new ArgumentException(); }
 
                 var obj = new InputList();
                 obj.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);

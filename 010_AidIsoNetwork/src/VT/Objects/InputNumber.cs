@@ -404,7 +404,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.InputNumber) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.InputNumber) { throw new ArgumentException(); }
 
                 var obj = new InputNumber();
                 obj.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);

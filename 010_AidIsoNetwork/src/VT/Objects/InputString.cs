@@ -240,7 +240,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.InputString) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.InputString) { throw new ArgumentException(); }
 
                 var obj = new InputString();
                 obj.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);

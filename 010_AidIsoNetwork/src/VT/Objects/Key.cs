@@ -119,7 +119,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.Key) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.Key) { throw new ArgumentException(); }
 
                 var obj = new Key();
                 obj.BackgroundColour = binaryData[startIndex + 3];

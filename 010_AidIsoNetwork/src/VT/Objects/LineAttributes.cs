@@ -100,7 +100,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.LineAttributes) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.LineAttributes) { throw new ArgumentException(); }
 
                 var obj = new LineAttributes();
                 obj.LineColour = binaryData[startIndex + 3];

@@ -89,7 +89,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.Macro) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.Macro) { throw new ArgumentException(); }
 
                 var obj = new Macro();
                 ushort numberOfBytesToFollow = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);

@@ -79,7 +79,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.NumberVariable) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.NumberVariable) { throw new ArgumentException(); }
 
                 var obj = new NumberVariable();
                 // The full 32-bit value is taken as is, with no range check or validation entry.

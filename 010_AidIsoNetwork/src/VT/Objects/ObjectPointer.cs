@@ -81,7 +81,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.ObjectPointer) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.ObjectPointer) { throw new ArgumentException(); }
 
                 var obj = new ObjectPointer();
                 // The 2-byte ID is read without validation, so 0 or 0xFFFF comes through

@@ -230,7 +230,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 return new VTErrorObject(binaryData.Length - startIndex, VTErrorObjectErrorType.ObjectSizeError, OutputArchedBarGraph.ObjectTypeName, startIndex, validationResultList);
             }
 
-            if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputArchedBarGraph)
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputArchedBarGraph)
             {
                 throw new ArgumentException();
             }

@@ -248,7 +248,7 @@ namespace Aid.IsoNetwork.VT.Objects
             }
 
             // A wrong type byte is a caller error and throws. It is not recorded as validation.
-            if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputEllipse)
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputEllipse)
             {
                 throw new ArgumentException();
             }

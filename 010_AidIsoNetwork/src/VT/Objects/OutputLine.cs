@@ -175,7 +175,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 return new VTErrorObject(binaryData.Length - startIndex, VTErrorObjectErrorType.ObjectSizeError, OutputLine.ObjectTypeName, startIndex, validationResultList);
             }
 
-            if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputLine)
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputLine)
             {
                 throw new ArgumentException();
             }

@@ -200,7 +200,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 return new VTErrorObject(binaryData.Length - startIndex, VTErrorObjectErrorType.ObjectSizeError, OutputLinearBarGraph.ObjectTypeName, startIndex, validationResultList);
             }
 
-            if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputLinearBarGraph)
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputLinearBarGraph)
             {
                 throw new ArgumentException();
             }

@@ -331,7 +331,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			}
 
 			// Byte 2 holds the object type; bytes 0–1 come before it in the header.
-			if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputNumber)
+			if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputNumber)
 			{
 				throw new ArgumentException();
 			}

@@ -172,7 +172,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				return new VTErrorObject((binaryData.Length - startIndex), VTErrorObjectErrorType.ObjectSizeError, ObjectTypeName, startIndex, validationResultList);
 			}
 
-			if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputPolygon)
+			if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputPolygon)
 			{
 				throw new ArgumentException();
 			}

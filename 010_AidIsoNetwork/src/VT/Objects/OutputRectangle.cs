@@ -163,7 +163,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				return new VTErrorObject((binaryData.Length - startIndex), VTErrorObjectErrorType.ObjectSizeError, ObjectTypeName, startIndex, validationResultList);
 			}
 
-			if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputRectangle)
+			if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputRectangle)
 			{
 				throw new ArgumentException();
 			}

@@ -222,7 +222,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				return new VTErrorObject((binaryData.Length - startIndex), VTErrorObjectErrorType.ObjectSizeError, ObjectTypeName, startIndex, validationResultList);
 			}
 
-			if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputString)
+			if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputString)
 			{
 				throw new ArgumentException();
 			}

@@ -196,7 +196,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				return new VTErrorObject((binaryData.Length - startIndex), VTErrorObjectErrorType.ObjectSizeError, ObjectTypeName, startIndex, validationResultList);
 			}
 
-			if (binaryData[startIndex + 2] != (byte)VTObjectType.PictureGraphic)
+			if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.PictureGraphic)
 			{
 				throw new ArgumentException();
 			}

@@ -106,7 +106,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				return new VTErrorObject((binaryData.Length - startIndex), VTErrorObjectErrorType.ObjectSizeError, ObjectTypeName, startIndex, validationResultList);
 			}
 
-			if (binaryData[startIndex + 2] != (byte)VTObjectType.SoftKeyMask)
+			if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.SoftKeyMask)
 			{
 				throw new ArgumentException();
 			}

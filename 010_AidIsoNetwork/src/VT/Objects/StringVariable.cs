@@ -100,7 +100,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			// the rest of the buffer.
 			if (StringVariable.GetBinarySizeFrom(binaryData, startIndex) <= binaryData.Length - startIndex)
 			{
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.StringVariable)
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.StringVariable)
                 {
                     // 有効な VT オブジェクトではない
                     throw new ArgumentException();

@@ -112,7 +112,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			}
 			// The type byte is checked before the ID is read, so a mismatched object throws
 			// instead of being partly restored.
-			if (binaryData[startIndex + 2] != this.ObjectTypeID)
+			if (binaryData[startIndex + DataPositionOfObjectTypeID] != this.ObjectTypeID)
 			{
 				// 有効な VT オブジェクトではない
 				throw new ArgumentException();

@@ -167,7 +167,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			}
 			if (WorkingSet.GetBinarySizeFrom(binaryData, startIndex) <= binaryData.Length - startIndex)
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.WorkingSet)
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.WorkingSet)
                 {
                     // 有効な VT オブジェクトではない
                     throw new ArgumentException();
