@@ -35,7 +35,7 @@ namespace Aid.IsoNetwork.VT
             set {
                 // 65535 is refused both here and on deserialization, so the largest storable ID is
                 // 65534.
-                if (value == 65535)
+                if (value == VTObjectPool.NullObjectID)
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -75,7 +75,7 @@ namespace Aid.IsoNetwork.VT
 
                 return new ObjectLink() {
                     ObjectID = VTObjectPool.GetUshortFrom(
-                        binaryData, startIndex, ObjectLink.BinarySize, 0, 65534, 65534,
+                        binaryData, startIndex, ObjectLink.BinarySize, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID,
                         vtObject, "VTObjectLink.ObjectID", validationResultList
                     )
                 };

@@ -37,7 +37,7 @@ namespace Aid.IsoNetwork.VT
 
             set {
                 // 65535 is refused both here and on deserialization.
-                if (value == 65535)
+                if (value == VTObjectPool.NullObjectID)
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -85,7 +85,7 @@ namespace Aid.IsoNetwork.VT
                 // ID is read with a 0 to 65534 range, and problems are reported under the given
                 // property name for vtObject.
                 placedObjectLink.ObjectID = VTObjectPool.GetUshortFrom(
-                    binaryData, startIndex, 2, 0, 65534, 65534,
+                    binaryData, startIndex, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID,
                     vtObject, "VTPlacedObjectLink.ObjectID", validationResultList
                 );
 

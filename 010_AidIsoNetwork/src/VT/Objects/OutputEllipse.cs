@@ -48,12 +48,12 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 線描画属性オブジェクトへの参照のデフォルト値
         /// </summary>
-        private UInt16 lineAttributes = 0xFFFE;
+        private UInt16 lineAttributes = VTObjectPool.DefaultObjectID;
 
         /// <summary>
         /// 塗りつぶし属性オブジェクトへの参照
         /// </summary>
-        public UInt16 FillAttributes { get; set; } = 0xFFFF;
+        public UInt16 FillAttributes { get; set; } = VTObjectPool.NullObjectID;
 
         /// <summary>
         /// 開始角度のフィールド
@@ -87,7 +87,7 @@ namespace Aid.IsoNetwork.VT.Objects
             {
                 // 0xFFFF is refused for the line attribute reference. FillAttributes has no such
                 // rule and starts at 0xFFFF.
-                if (value == 0xFFFF)
+                if (value == VTObjectPool.NullObjectID)
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -257,7 +257,7 @@ namespace Aid.IsoNetwork.VT.Objects
             // The accepted range stops at 0xFFFE, and out-of-range input falls back to 0xFFFE. A
             // raw 0xFFFF from the wire therefore never reaches the setter, which would throw on
             // it.
-            outbject.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, 0, 0xFFFE, 0xFFFE, outbject, "Ellipse.LineAttributes", validationResultList);
+            outbject.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outbject, "Ellipse.LineAttributes", validationResultList);
             outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
             outbject.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
             outbject.EllipseType = (OutputEllipseType)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputEllipse.MinEllipseType, OutputEllipse.MaxEllipseType

@@ -39,7 +39,7 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 線描画属性オブジェクトへの参照のデフォルト値
         /// </summary>
-        private UInt16 lineAttributes = 0xFFFE;
+        private UInt16 lineAttributes = VTObjectPool.DefaultObjectID;
 
         /// <summary>
         /// デフォルトエンストラクタ
@@ -63,7 +63,7 @@ namespace Aid.IsoNetwork.VT.Objects
             {
                 // Setting 0xFFFF throws. The reader keeps its range below this value so that
                 // parsing does not throw.
-                if (value == 0xFFFF)
+                if (value == VTObjectPool.NullObjectID)
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -183,7 +183,7 @@ namespace Aid.IsoNetwork.VT.Objects
             OutputLine outbject = new OutputLine();
             // The range is 0 to 0xFFFE with a fallback of 0xFFFE, so the setter's ban on 0xFFFF
             // cannot trigger while parsing.
-            outbject.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, 0, 0xFFFE, 0xFFFE, outbject, "Line.LineAttributes", validationResultList);
+            outbject.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outbject, "Line.LineAttributes", validationResultList);
             outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
             outbject.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
             // A direction byte other than 0 or 1 is recorded under "Line.Direction" and replaced

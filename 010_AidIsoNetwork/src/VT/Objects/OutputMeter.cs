@@ -58,7 +58,7 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 接続した変数への参照のデフォルト値
         /// </summary>
-        public UInt16 VariableReference { get; set; } = 0xFFFF;
+        public UInt16 VariableReference { get; set; } = VTObjectPool.NullObjectID;
 
         /// <summary>
         /// デフォルトエンストラクタ

@@ -55,7 +55,7 @@ namespace Aid.IsoNetwork.VT.Objects
 		/// <summary>
 		/// 65535 is refused by the setter, so the default must differ from it.
 		/// </summary>
-		private UInt16 fontAttributes = 65534;
+		private UInt16 fontAttributes = VTObjectPool.DefaultObjectID;
 
 		#endregion
 
@@ -124,7 +124,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			{
 				// 65535 is rejected here, so the reader replaces out-of-range values with 65534
 				// before assigning.
-				if (65535 == value)
+				if (VTObjectPool.NullObjectID == value)
 				{
 					throw new ArgumentOutOfRangeException();
 				}
@@ -343,7 +343,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			outputNumber.BackgroundColour = binaryData[startIndex + 7];
 			// Out-of-range values fall back to 65534 and are recorded in validationResultList, so
 			// the setter never sees 65535.
-			outputNumber.FontAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 8, 2, 0, 65534, 65534, outputNumber, "OutputNumber.FontAttributes", validationResultList);
+			outputNumber.FontAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 8, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outputNumber, "OutputNumber.FontAttributes", validationResultList);
 			outputNumber.Options = (OutputNumberOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 10, MinOptions, MaxOptions, DefaultOptions, outputNumber, "OutputNumber.Options", validationResultList);
 			outputNumber.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 11, 2);
 			outputNumber.Value = VTObjectPool.GetUintFrom(binaryData, startIndex + 13, 4);

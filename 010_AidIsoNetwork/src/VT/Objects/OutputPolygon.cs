@@ -33,7 +33,7 @@ namespace Aid.IsoNetwork.VT.Objects
 		/// <summary>
 		/// 65535 is refused by the setter, so the default must differ from it.
 		/// </summary>
-		private UInt16 lineAttributes = 65534;
+		private UInt16 lineAttributes = VTObjectPool.DefaultObjectID;
 
 		#endregion
 
@@ -42,7 +42,7 @@ namespace Aid.IsoNetwork.VT.Objects
 		/// <summary>
 		/// Unlike LineAttributes, FillAttributes accepts 65535.
 		/// </summary>
-		public UInt16 FillAttributes { get; set; } = 65535;
+		public UInt16 FillAttributes { get; set; } = VTObjectPool.NullObjectID;
 
 		#endregion
 
@@ -83,7 +83,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			}
 			set
 			{
-				if (65535 == value)
+				if (VTObjectPool.NullObjectID == value)
 				{
 					throw new ArgumentOutOfRangeException();
 				}
@@ -181,7 +181,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
 			outputPolygon.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
 			outputPolygon.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
-			outputPolygon.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2, 0, 65534, 65534, outputPolygon, "Polygon.LineAttributes", validationResultList);
+			outputPolygon.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outputPolygon, "Polygon.LineAttributes", validationResultList);
 			outputPolygon.FillAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 9, 2);
 			outputPolygon.PolygonType = (OutputPolygonType)VTObjectPool.GetByteFrom(binaryData, startIndex + 11, MinPolygonType, MaxPolygonType, DefaultPolygonType, outputPolygon, "Polygon.PolygonType", validationResultList);
 

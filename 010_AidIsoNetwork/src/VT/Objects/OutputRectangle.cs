@@ -29,7 +29,7 @@ namespace Aid.IsoNetwork.VT.Objects
 		/// <summary>
 		/// 65535 is refused by the setter, so the default must differ from it.
 		/// </summary>
-		private UInt16 lineAttributes = 65534;
+		private UInt16 lineAttributes = VTObjectPool.DefaultObjectID;
 
 		#endregion
 
@@ -38,7 +38,7 @@ namespace Aid.IsoNetwork.VT.Objects
 		/// <summary>
 		/// Unlike LineAttributes, FillAttributes accepts 65535.
 		/// </summary>
-		public UInt16 FillAttributes { get; set; } = 65535;
+		public UInt16 FillAttributes { get; set; } = VTObjectPool.NullObjectID;
 
 		#endregion
 
@@ -63,7 +63,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			}
 			set
 			{
-				if (65535 == value)
+				if (VTObjectPool.NullObjectID == value)
 				{
 					throw new ArgumentOutOfRangeException();
 				}
@@ -172,7 +172,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
 			// Out-of-range values fall back to 65534 and are recorded, so the setter never throws
 			// on read.
-			outputRectangle.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, 0, 65534, 65534, outputRectangle, "Rectangle.LineAttributes", validationResultList);
+			outputRectangle.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outputRectangle, "Rectangle.LineAttributes", validationResultList);
 			outputRectangle.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
 			outputRectangle.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
 			outputRectangle.LineSuppression = (OutputRectangleLineSuppressions)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, MinLineSuppression, MaxLineSuppression, DefaultLineSuppression, outputRectangle, "Rectangle.LineSuppression", validationResultList);

@@ -40,7 +40,7 @@ namespace Aid.IsoNetwork.VT.Objects
 		/// <summary>
 		/// 65535 is refused by the setter, so the default must differ from it.
 		/// </summary>
-		private UInt16 fontAttributes = 65534;
+		private UInt16 fontAttributes = VTObjectPool.DefaultObjectID;
 		private string stringValue = string.Empty;
 
 		#endregion
@@ -86,7 +86,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			}
 			set
 			{
-				if (65535 == value)
+				if (VTObjectPool.NullObjectID == value)
 				{
 					throw new ArgumentOutOfRangeException();
 				}
@@ -232,7 +232,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			outputString.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
 			outputString.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
 			outputString.BackgroundColour = binaryData[startIndex + 7];
-			outputString.FontAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 8, 2, 0, 65534, 65534, outputString, "OutputString.FontAttributes", validationResultList);
+			outputString.FontAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 8, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outputString, "OutputString.FontAttributes", validationResultList);
 			outputString.Options = (OutputStringOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 10, MinOptions, MaxOptions, DefaultOptions, outputString, "OutputString.Options", validationResultList);
 			outputString.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 11, 2);
 			outputString.Justification.Value = VTObjectPool.GetByteFrom(binaryData, startIndex + 13, MinJustification, MaxJustification, DefaultJustification, outputString, "OutputString.Justification", validationResultList);

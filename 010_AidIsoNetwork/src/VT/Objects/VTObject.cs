@@ -26,7 +26,7 @@ namespace Aid.IsoNetwork.VT.Objects
             {
                 // 65535 is rejected because IDs must stay at 65534 or below; negative IDs are
                 // allowed only for VTErrorObject.
-                if (value == 65535)
+                if (value == VTObjectPool.NullObjectID)
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -66,7 +66,7 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// オブジェクト自身の ID．最大 65534．デフォルトは 65534．
         /// </summary>
-        private int objectID = 65534;
+        private int objectID = VTObjectPool.DefaultObjectID;
 
         /// <summary>
         /// コンストラクタ．
@@ -118,7 +118,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				throw new ArgumentException();
 			}
             // 指定されたオブジェクト ID を復元する
-            this.ObjectID = VTObjectPool.GetUshortFrom(binaryData, startIndex, 2, 0, 65534, 65534, this, ObjectTypeName, validationResultList);
+            this.ObjectID = VTObjectPool.GetUshortFrom(binaryData, startIndex, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, this, ObjectTypeName, validationResultList);
         }
 	}
 }

@@ -87,7 +87,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			get { return this.activeMask; }
 			set
 			{
-				if (value == 65535)
+				if (value == VTObjectPool.NullObjectID)
 				{
 					throw new ArgumentOutOfRangeException();
 				}
@@ -178,7 +178,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 obj.Selectable = VTObjectPool.GetBoolFrom(binaryData, startIndex + 4, false, obj, "WorkingSet.Selectable", validationResultList);
                 // An active mask outside 0 to 65534 becomes 65534, and the problem is added to
                 // validationResultList.
-                obj.ActiveMask = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2, 0, 65534, 65534, obj, "WorkingSet.ActiveMask", validationResultList);
+                obj.ActiveMask = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, obj, "WorkingSet.ActiveMask", validationResultList);
                 int numberOfObjectsToFollow = binaryData[startIndex + WorkingSet.DataPositionOfNumberOfObjectsToFollow];
                 int numberOfMacrosToFollow = binaryData[startIndex + WorkingSet.DataPositionOfNumberOfMacrosToFollow];
                 int numberOfLanguageCodesToFollow = binaryData[startIndex + WorkingSet.DataPositionOfNumberOfLanguageCodesToFollow];
