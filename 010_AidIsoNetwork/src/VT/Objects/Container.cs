@@ -140,7 +140,7 @@ namespace Aid.IsoNetwork.VT.Objects {
             int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
             // Each placed object entry takes 6 bytes. For example, 2 objects and 1 macro give 10 +
             // 12 + MacroReference.BinarySize.
-            return BinarySizeOfFixedArea + (numberOfObjects * 6) + (numberOfMacros * MacroReference.BinarySize);
+            return BinarySizeOfFixedArea + (numberOfObjects * PlacedObjectLink.BinarySize) + (numberOfMacros * MacroReference.BinarySize);
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 // The object list starts right after the fixed area, and the macro list starts
                 // after numberOfObjects six-byte entries.
                 obj.OverwriteWith(binaryData, startIndex, numberOfObjects, BinarySizeOfFixedArea,
-                                  numberOfMacros, BinarySizeOfFixedArea + numberOfObjects * 6,
+                                  numberOfMacros, BinarySizeOfFixedArea + numberOfObjects * PlacedObjectLink.BinarySize,
                                   validationResultList);
                 return obj;
             }

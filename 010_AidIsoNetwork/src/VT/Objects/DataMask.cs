@@ -129,7 +129,7 @@ namespace Aid.IsoNetwork.VT.Objects {
             int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
             // Each placed object entry takes 6 bytes. For example, 3 objects and no macros give 8
             // + 18 = 26.
-            return BinarySizeOfFixedArea + (numberOfObjects * 6) + (numberOfMacros * MacroReference.BinarySize);
+            return BinarySizeOfFixedArea + (numberOfObjects * PlacedObjectLink.BinarySize) + (numberOfMacros * MacroReference.BinarySize);
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 // The object list begins at offset 8, and the macro list begins after all object
                 // entries.
                 obj.OverwriteWith(binaryData, startIndex, numberOfObjects, BinarySizeOfFixedArea,
-                                  numberOfMacros, BinarySizeOfFixedArea + numberOfObjects * 6,
+                                  numberOfMacros, BinarySizeOfFixedArea + numberOfObjects * PlacedObjectLink.BinarySize,
                                   validationResultList);
                 return obj;
             }

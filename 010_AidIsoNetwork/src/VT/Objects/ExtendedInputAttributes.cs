@@ -104,7 +104,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 get {
                     // A plane number (1) and range count (1), then 4 bytes per range. For example,
                     // 3 ranges give 2 + 12 = 14.
-                    return 2 + NumberOfCharacterRanges * 4;
+                    return 2 + NumberOfCharacterRanges * CharacterRange.BinarySize;
                 }
             }
 
@@ -141,7 +141,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                     throw new ArgumentOutOfRangeException();
                 }
                 byte numberOfCharacterRanges = binaryData[startIndex + 1];
-                return 2 + (numberOfCharacterRanges * 4);
+                return 2 + (numberOfCharacterRanges * CharacterRange.BinarySize);
             }
 
             /// <summary>
@@ -175,7 +175,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 // Ranges are packed back to back, 4 bytes each, starting 2 bytes after the plane
                 // start.
                 for (int i = 0; i < numberOfCharacterRanges; ++i) {
-                    obj.CharacterRanges.Add(CharacterRange.DeserializeFrom(binaryData, startIndex + 2 + (i * 4), validationResultList));
+                    obj.CharacterRanges.Add(CharacterRange.DeserializeFrom(binaryData, startIndex + 2 + (i * CharacterRange.BinarySize), validationResultList));
                 }
                 return obj;
             }

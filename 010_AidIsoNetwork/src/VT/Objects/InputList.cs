@@ -141,7 +141,7 @@ namespace Aid.IsoNetwork.VT.Objects
             // macros in the binary form.
             int numberOfListItems = binaryData[startIndex + DataPositionOfNumberOfObjectsToFollow];
             int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
-            return (BinarySizeOfFixedArea + (numberOfListItems * 2) + (numberOfMacros * MacroReference.BinarySize));
+            return (BinarySizeOfFixedArea + (numberOfListItems * ObjectLink.BinarySize) + (numberOfMacros * MacroReference.BinarySize));
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 // Object links start right after the fixed area, and macros start after the
                 // 2-byte-per-item links; for example, with 4 items the macros begin at offset 13 +
                 // 8 = 21.
-                obj.OverwriteWith(binaryData, startIndex, numberOfListItems, BinarySizeOfFixedArea, numberOfMacros, BinarySizeOfFixedArea + (numberOfListItems * 2), validationResultList);
+                obj.OverwriteWith(binaryData, startIndex, numberOfListItems, BinarySizeOfFixedArea, numberOfMacros, BinarySizeOfFixedArea + (numberOfListItems * ObjectLink.BinarySize), validationResultList);
                 return obj;
             }
             else

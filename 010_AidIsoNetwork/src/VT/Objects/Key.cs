@@ -102,7 +102,7 @@ namespace Aid.IsoNetwork.VT.Objects
             int numberOfObjects = binaryData[startIndex + DataPositionOfNumberOfObjectsToFollow];
             int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
             // For example, 2 placed objects and 1 macro give 7 + 12 + MacroReference.BinarySize.
-            return (BinarySizeOfFixedArea + (numberOfObjects * 6) + (numberOfMacros * MacroReference.BinarySize));
+            return (BinarySizeOfFixedArea + (numberOfObjects * PlacedObjectLink.BinarySize) + (numberOfMacros * MacroReference.BinarySize));
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
 
                 // Placed object links start at byte 7, and macros start after 6 bytes per object.
-                obj.OverwriteWith(binaryData, startIndex, numberOfObjects, BinarySizeOfFixedArea, numberOfMacros, BinarySizeOfFixedArea + (numberOfObjects * 6), validationResultList);
+                obj.OverwriteWith(binaryData, startIndex, numberOfObjects, BinarySizeOfFixedArea, numberOfMacros, BinarySizeOfFixedArea + (numberOfObjects * PlacedObjectLink.BinarySize), validationResultList);
                 return obj;
             }
             else

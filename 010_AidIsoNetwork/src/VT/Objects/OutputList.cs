@@ -120,7 +120,7 @@ namespace Aid.IsoNetwork.VT.Objects
             int numberOfMacrosToFollow = binaryData[startIndex + OutputList.DataPositionOfNumberOfMacrosToFollow];
 
             // Each link takes 2 bytes. Example: 3 links and 0 macros give 12 + 6 = 18.
-            return OutputList.BinarySizeOfFixedArea + (numberOfObjectLinksToFollow * 2) + (numberOfMacrosToFollow * MacroReference.BinarySize);
+            return OutputList.BinarySizeOfFixedArea + (numberOfObjectLinksToFollow * ObjectLink.BinarySize) + (numberOfMacrosToFollow * MacroReference.BinarySize);
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace Aid.IsoNetwork.VT.Objects
             outbject.OverwriteWith(
                 binaryData, startIndex,
                 numberOfObjectLinksToFollow, OutputList.BinarySizeOfFixedArea,
-                numberOfMacrosToFollow, OutputList.BinarySizeOfFixedArea + (numberOfObjectLinksToFollow * 2), validationResultList);
+                numberOfMacrosToFollow, OutputList.BinarySizeOfFixedArea + (numberOfObjectLinksToFollow * ObjectLink.BinarySize), validationResultList);
 
             return outbject;
         }

@@ -150,7 +150,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
 			// Each point takes 4 bytes: 3 points and 1 macro give 14 + 12 +
 			// MacroReference.BinarySize.
-			return BinarySizeOfFixedArea + numberOfPointsToFollow * 4 + numberOfMacrosToFollow * MacroReference.BinarySize;
+			return BinarySizeOfFixedArea + numberOfPointsToFollow * Point.BinarySize + numberOfMacrosToFollow * MacroReference.BinarySize;
 		}
 
 		public static new VTObject DeserializeFrom(byte[] binaryData, int startIndex, List<ValidationResult> validationResultList)
@@ -198,7 +198,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
 			// The macro list starts after the points, at 14 + 4 * points.
 			outputPolygon.OverwriteWith(binaryData, startIndex, numberOfPointsToFollow, BinarySizeOfFixedArea, numberOfMacrosToFollow,
-				BinarySizeOfFixedArea + numberOfPointsToFollow * 4, validationResultList);
+				BinarySizeOfFixedArea + numberOfPointsToFollow * Point.BinarySize, validationResultList);
 
 			return outputPolygon;
 		}

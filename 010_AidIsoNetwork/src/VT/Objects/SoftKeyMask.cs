@@ -84,7 +84,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
 			// Each object reference takes 2 bytes: 3 objects and 1 macro give 6 + 6 +
 			// MacroReference.BinarySize.
-			return BinarySizeOfFixedArea + (numberOfObjectsToFollow * 2) + (numberOfMacrosToFollow * MacroReference.BinarySize);
+			return BinarySizeOfFixedArea + (numberOfObjectsToFollow * ObjectLink.BinarySize) + (numberOfMacrosToFollow * MacroReference.BinarySize);
 		}
 
 		public static new VTObject DeserializeFrom(byte[] binaryData, int startIndex, List<ValidationResult> validationResultList)
@@ -121,7 +121,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
 			// Object references start at offset 6, and the macros start after them at 6 + 2 *
 			// objects.
-			softKeyMask.OverwriteWith(binaryData, startIndex, numberOfObjectsToFollow, BinarySizeOfFixedArea, numberOfMacrosToFollow, BinarySizeOfFixedArea + (numberOfObjectsToFollow * 2), validationResultList);
+			softKeyMask.OverwriteWith(binaryData, startIndex, numberOfObjectsToFollow, BinarySizeOfFixedArea, numberOfMacrosToFollow, BinarySizeOfFixedArea + (numberOfObjectsToFollow * ObjectLink.BinarySize), validationResultList);
 
 			return softKeyMask;
 		}

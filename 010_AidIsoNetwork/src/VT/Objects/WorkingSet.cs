@@ -152,7 +152,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			byte numberOfLanguageCodesToFollow = binaryData[startIndex + WorkingSet.DataPositionOfNumberOfLanguageCodesToFollow];
 			// Each placed object link is 6 bytes. For example, 2 objects, 1 macro and 1 language
 			// code give 10 + 12 + MacroReference.BinarySize + LanguageCode.BinarySize.
-			return BinarySizeOfFixedArea + (numberOfObjectsToFollow * 6) + (numberOfMacrosToFollow * MacroReference.BinarySize) + (numberOfLanguageCodesToFollow * LanguageCode.BinarySize);
+			return BinarySizeOfFixedArea + (numberOfObjectsToFollow * PlacedObjectLink.BinarySize) + (numberOfMacrosToFollow * MacroReference.BinarySize) + (numberOfLanguageCodesToFollow * LanguageCode.BinarySize);
 		}
 
 		public static VTObject DeserializeFrom(byte[] binaryData, int startIndex, List<ValidationResult> validationResultList)
@@ -184,7 +184,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 int numberOfLanguageCodesToFollow = binaryData[startIndex + WorkingSet.DataPositionOfNumberOfLanguageCodesToFollow];
                 // The object links start right after the fixed area, and the macros start after 6
                 // bytes for each link.
-                obj.OverwriteWith(binaryData, startIndex, numberOfObjectsToFollow, BinarySizeOfFixedArea, numberOfMacrosToFollow, BinarySizeOfFixedArea + (numberOfObjectsToFollow * 6), validationResultList);
+                obj.OverwriteWith(binaryData, startIndex, numberOfObjectsToFollow, BinarySizeOfFixedArea, numberOfMacrosToFollow, BinarySizeOfFixedArea + (numberOfObjectsToFollow * PlacedObjectLink.BinarySize), validationResultList);
 				// startIndex is moved here, so any later use of it means the language code list
 				// and not the object.
 				startIndex += BinarySizeOfFixedArea + obj.ObjectList.BinarySize + obj.MacroList.BinarySize;
