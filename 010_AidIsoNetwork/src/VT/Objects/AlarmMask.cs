@@ -219,8 +219,8 @@ namespace Aid.IsoNetwork.VT.Objects
 				// 以下は可変長領域。
 				AlarmMask.OverwriteWith(
 					binaryData, startIndex,
-					objectCount, 10,
-					macroCount, 10 + (objectCount * PlacedObjectLink.BinarySize),
+					objectCount, BinarySizeOfFixedArea,
+					macroCount, BinarySizeOfFixedArea + (objectCount * PlacedObjectLink.BinarySize),
 					validationResultList);
 
 				return AlarmMask;

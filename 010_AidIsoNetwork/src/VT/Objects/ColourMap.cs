@@ -148,7 +148,7 @@ namespace Aid.IsoNetwork.VT.Objects
 				colourMap.Map.Clear();
 				for (int i = 0; i < numOfColourIndexes; i++)
 				{
-					colourMap.Map.Add(binaryData[startIndex + 5 + i]);
+					colourMap.Map.Add(binaryData[startIndex + BinarySizeOfFixedArea + i]);
 				}
 
 				// オブジェクトの基底データをセットした共通データを読み込む

@@ -340,7 +340,7 @@ namespace Aid.IsoNetwork.VT.Objects {
 
             // Reads the single count byte at offset 4.
             byte numOfCodePlanesToFollow = (byte)VTObjectPool.GetUshortFrom(binaryData, startIndex + 4, 1);
-            int dataPosCurrent = startIndex + 5;
+            int dataPosCurrent = startIndex + BinarySizeOfFixedArea;
             for (int i = 0; i < numOfCodePlanesToFollow; ++i) {
                 // The range count of the next plane can only be read if 2 bytes remain, so this is
                 // checked before asking for the plane size. A plane that runs past the buffer

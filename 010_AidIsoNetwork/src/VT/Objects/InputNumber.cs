@@ -428,7 +428,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
 
                 // Macros follow directly after the fixed area, which is 38 bytes.
-                obj.OverwriteWith(binaryData, startIndex, numberOfMacros, 38, validationResultList);
+                obj.OverwriteWith(binaryData, startIndex, numberOfMacros, BinarySizeOfFixedArea, validationResultList);
                 return obj;
             }
             else

@@ -251,7 +251,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 obj.Options = (InputStringOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 12, MinOptions, MaxOptions, DefaultOptions, obj, "InputString.Options", validationResultList);
                 obj.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 13, 2);
                 obj.Justification.Value = VTObjectPool.GetByteFrom(binaryData, startIndex + 15, MinJustification, MaxJustification, DefaultJustification, obj, "InputString.Justification", validationResultList);
-                byte valueLength = binaryData[startIndex + 16];
+                byte valueLength = binaryData[startIndex + DataPositionOfLengthOfValue];
                 var value = VTObjectPool.Encoding.GetString(binaryData, startIndex + BinarySizeOfCoreFixedArea, valueLength);
                 obj.Value = value;
                 // The enabled flag sits immediately after the string bytes; an invalid value falls

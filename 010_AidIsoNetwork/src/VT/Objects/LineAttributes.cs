@@ -57,9 +57,9 @@ namespace Aid.IsoNetwork.VT.Objects
         /// </summary>
         public override int BinarySize
         {
-            // The literal 8 equals BinarySizeOfFixedArea: 3 header bytes, colour, width, the
+            // BinarySizeOfFixedArea is 8 bytes: 3 header bytes, colour, width, the
             // 2-byte line art and the macro count.
-            get { return (8 + MacroList.BinarySize); }
+            get { return (BinarySizeOfFixedArea + MacroList.BinarySize); }
         }
 
         /// <summary>
@@ -88,8 +88,7 @@ namespace Aid.IsoNetwork.VT.Objects
             if (startIndex < 0 || binaryData.Length <= startIndex) { throw new ArgumentOutOfRangeException(); }
             if (binaryData.Length - startIndex < BinarySizeOfFixedArea) { throw new ArgumentOutOfRangeException(); }
 
-            // Offset 7 is the macro count, the same as DataPositionOfNumberOfMacrosToFollow.
-            int numberOfMacros = binaryData[startIndex + 7];
+            int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
             return (BinarySizeOfFixedArea + (numberOfMacros * MacroReference.BinarySize));
         }
 
@@ -109,7 +108,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
 
                 // Macros follow directly after the 8-byte fixed area.
-                obj.OverwriteWith(binaryData, startIndex, numberOfMacros, 8, validationResultList);
+                obj.OverwriteWith(binaryData, startIndex, numberOfMacros, BinarySizeOfFixedArea, validationResultList);
                 return obj;
             }
             else

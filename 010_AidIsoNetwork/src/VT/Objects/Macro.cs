@@ -98,7 +98,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 obj.Command.Clear();
                 for (int i = 0; i < numberOfBytesToFollow; i++)
                 {
-                    obj.Command.Add(binaryData[startIndex + 5 + i]);
+                    obj.Command.Add(binaryData[startIndex + BinarySizeOfFixedArea + i]);
                 }
                 obj.OverwriteWith(binaryData, startIndex, validationResultList);
                 return obj;

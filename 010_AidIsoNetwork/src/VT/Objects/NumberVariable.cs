@@ -35,7 +35,7 @@ namespace Aid.IsoNetwork.VT.Objects
         public override int BinarySize
         {
             // The size is always 7: the 3-byte header plus a 4-byte unsigned value.
-            get { return 7; }
+            get { return BinarySizeOfFixedArea; }
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Aid.IsoNetwork.VT.Objects
         public override int BinarySize
         {
             // The size is always 5: the 3-byte header plus the 2-byte object ID.
-            get { return 5; }
+            get { return BinarySizeOfFixedArea; }
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 終了角度のフィールド
         /// </summary>
-        private byte endAngle = 180;
+        private byte endAngle = MaxAngle;
 
         /// <summary>
         /// デフォルトエンストラクタ
@@ -123,7 +123,7 @@ namespace Aid.IsoNetwork.VT.Objects
             set
             {
                 // value < 0 can never hold for a byte. In effect only values above 180 throw.
-                if ((value < 0) || (180 < value))
+                if ((value < 0) || (MaxAngle < value))
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -146,7 +146,7 @@ namespace Aid.IsoNetwork.VT.Objects
             set
             {
                 // As with StartAngle, only values above 180 are rejected.
-                if ((value < 0) || (180 < value))
+                if ((value < 0) || (MaxAngle < value))
                 {
                     throw new ArgumentOutOfRangeException();
                 }

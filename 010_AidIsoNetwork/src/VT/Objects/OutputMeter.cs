@@ -53,7 +53,7 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 終了角度のフィールド
         /// </summary>
-        private byte endAngle = 180;
+        private byte endAngle = MaxAngle;
 
         /// <summary>
         /// 接続した変数への参照のデフォルト値
@@ -111,7 +111,7 @@ namespace Aid.IsoNetwork.VT.Objects
             set
             {
                 // The check on value < 0 never holds for a byte, so only values above 180 throw.
-                if ((value < 0) || (180 < value))
+                if ((value < 0) || (MaxAngle < value))
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -132,7 +132,7 @@ namespace Aid.IsoNetwork.VT.Objects
             set
             {
                 // Only values above 180 throw.
-                if ((value < 0) || (180 < value))
+                if ((value < 0) || (MaxAngle < value))
                 {
                     throw new ArgumentOutOfRangeException();
                 }

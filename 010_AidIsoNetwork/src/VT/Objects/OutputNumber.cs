@@ -351,7 +351,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			outputNumber.Scale = VTObjectPool.GetFloatFrom(binaryData, startIndex + 21, 4);
 			// NumOfDecimals is set before Format, so UpdateFormat runs while Format still holds
 			// its default. Setting Format then rebuilds the format string for the read format.
-			outputNumber.NumOfDecimals = VTObjectPool.GetByteFrom(binaryData, startIndex + 25, 0, 7, 0, outputNumber, "OutputNumber.NumOfDecimals", validationResultList);
+			outputNumber.NumOfDecimals = VTObjectPool.GetByteFrom(binaryData, startIndex + 25, MinNumOfDecimals, MaxNumOfDecimals, DefaultNumOfDecimals, outputNumber, "OutputNumber.NumOfDecimals", validationResultList);
 			outputNumber.Format = (OutputNumberFormat)VTObjectPool.GetByteFrom(binaryData, startIndex + 26, MinFormat, MaxFormat, DefaultFormat, outputNumber, "OutputNumber.Format", validationResultList);
 			outputNumber.Justification.Value = VTObjectPool.GetByteFrom(binaryData, startIndex + 27, MinJustification, MaxJustification, DefaultJustification, outputNumber, "OutputNumber.Justification", validationResultList);
 

@@ -209,7 +209,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			// Values 0–7 are accepted here. Failures are recorded under the name
 			// "PictureGraphicObject.Options".
 			pictureGraphicObject.Format = (GraphicsObjectFormat)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, 0, 7, 0, pictureGraphicObject, "PictureGraphicObject.Options", validationResultList);
-			pictureGraphicObject.Options = (PictureGraphicObjectOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 10, 0, 7, 0, pictureGraphicObject, "PictureGraphicObject.Options", validationResultList);
+			pictureGraphicObject.Options = (PictureGraphicObjectOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 10, MinOptions, MaxOptions, DefaultOptions, pictureGraphicObject, "PictureGraphicObject.Options", validationResultList);
 			pictureGraphicObject.TransparencyColour = binaryData[startIndex + 11];
 
 			UInt32 rawDataLength = VTObjectPool.GetUintFrom(binaryData, startIndex + DataPositionOfLengthOfRawData, 4);

@@ -109,7 +109,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 // String この文字の長さ．スペース文字であってもこの領域(文字数)に数える．
                 ushort length = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
                 // StringSize で示すサイズまでの文字列．文字列の最後にヌル文字は挿入しない．
-                string s = VTObjectPool.Encoding.GetString(binaryData, startIndex + 5, length);
+                string s = VTObjectPool.Encoding.GetString(binaryData, startIndex + BinarySizeOfFixedArea, length);
                 // The length is applied before OverwriteWith, which only restores the object ID
                 // from the header.
                 obj.Value = s;
