@@ -31,7 +31,7 @@ namespace Aid.IsoNetwork {
 				else {
 					// Groups at 0xF000 and above have no destination byte, so the global address
 					// is assumed.
-					DestinationAddress = 0xFF;
+					DestinationAddress = IsoNetworkProxy.IsoAddressGlobal;
 					Pgn = pdu;
 				}
 			}
