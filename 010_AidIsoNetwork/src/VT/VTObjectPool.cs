@@ -311,8 +311,7 @@ namespace Aid.IsoNetwork.VT
 
 			// BitConverter uses the machine byte order, so this is little-endian only on a
 			// little-endian host.
-			byte[] arr = BitConverter.GetBytes(value);
-			binaryData.AddRange(arr);
+			binaryData.AddRange(BitConverter.GetBytes(value));
 		}
 
 		/// <summary>
@@ -439,8 +438,7 @@ namespace Aid.IsoNetwork.VT
 
 			// ToSingle always reads 4 bytes from startIndex whatever length is, so a length under
 			// 4 still needs 4 bytes available or ToSingle throws.
-			float retData = BitConverter.ToSingle(binaryData, startIndex);
-			return retData;
+			return BitConverter.ToSingle(binaryData, startIndex);
 		}
 
 		/// <summary>
@@ -602,7 +600,7 @@ namespace Aid.IsoNetwork.VT
 							startIndex, minValue, maxValue, defaultValue)));
 				}
 			}
-			return (byte)value;
+			return value;
 		}
 
 		/// <summary>
@@ -847,8 +845,7 @@ namespace Aid.IsoNetwork.VT
 			List<byte> bytesList = new List<byte>();
 			// Objects are written in pool order, so a deserialized pool is written back in the
 			// order it was read.
-			VTObject[] objArray = ObjectPoolArray;
-			foreach (VTObject obj in objArray)
+			foreach (VTObject obj in ObjectPoolArray)
 			{
 				obj.AppendBinaryData(bytesList);
 			}

@@ -219,8 +219,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 byte validationStringLength = (byte)VTObjectPool.GetUshortFrom(binaryData, startIndex + 4, 1);
                 // The string is decoded with the same pool encoding used on export, so the byte
                 // length round-trips.
-                string validationString = VTObjectPool.Encoding.GetString(binaryData, startIndex + 5, validationStringLength);
-                obj.ValidationString = validationString;
+                obj.ValidationString = VTObjectPool.Encoding.GetString(binaryData, startIndex + 5, validationStringLength);
 
                 // The macro count sits directly after the string bytes.
                 int numberOfMacros = binaryData[startIndex + 5 + validationStringLength];

@@ -252,8 +252,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 obj.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 13, 2);
                 obj.Justification.Value = VTObjectPool.GetByteFrom(binaryData, startIndex + 15, MinJustification, MaxJustification, DefaultJustification, obj, "InputString.Justification", validationResultList);
                 byte valueLength = binaryData[startIndex + DataPositionOfLengthOfValue];
-                var value = VTObjectPool.Encoding.GetString(binaryData, startIndex + BinarySizeOfCoreFixedArea, valueLength);
-                obj.Value = value;
+                obj.Value = VTObjectPool.Encoding.GetString(binaryData, startIndex + BinarySizeOfCoreFixedArea, valueLength);
                 // The enabled flag sits immediately after the string bytes; an invalid value falls
                 // back to false and is reported in validationResultList.
                 obj.Enabled = VTObjectPool.GetBoolFrom(binaryData, startIndex + BinarySizeOfCoreFixedArea + valueLength, false, obj, "InputString.Enabled", validationResultList);
