@@ -89,13 +89,13 @@ namespace Aid.IsoNetwork.TC
         {
             this.Designator = "Implement";
             this.ObjectID = (ushort)0;
-            XAttribute xattribute1 = elem.Attribute((XName)"A");
-            XAttribute xattribute2 = elem.Attribute((XName)"B");
-            XAttribute xattribute3 = elem.Attribute((XName)"C");
-            XAttribute xattribute4 = elem.Attribute((XName)"D");
-            XAttribute xattribute5 = elem.Attribute((XName)"E");
-            XAttribute xattribute6 = elem.Attribute((XName)"F");
-            XAttribute xattribute7 = elem.Attribute((XName)"G");
+            XAttribute xattribute1 = elem.Attribute("A");
+            XAttribute xattribute2 = elem.Attribute("B");
+            XAttribute xattribute3 = elem.Attribute("C");
+            XAttribute xattribute4 = elem.Attribute("D");
+            XAttribute xattribute5 = elem.Attribute("E");
+            XAttribute xattribute6 = elem.Attribute("F");
+            XAttribute xattribute7 = elem.Attribute("G");
             if (xattribute1 != null)
                 this.DeviceID = xattribute1.Value;
             if (xattribute2 != null)
@@ -129,15 +129,15 @@ namespace Aid.IsoNetwork.TC
         {
             base.AppendBinaryData(binaryData, ref objectId);
             binaryData.Add(this.NumberOfDesignatorBytes);
-            binaryData.AddRange((IEnumerable<byte>)Encoding.UTF8.GetBytes(this.Designator));
+            binaryData.AddRange(Encoding.UTF8.GetBytes(this.Designator));
             binaryData.Add(this.NumberOfSoftwareVersionBytes);
             // Null strings are written as no bytes, which matches the zero counts above.
-            binaryData.AddRange((IEnumerable<byte>)Encoding.UTF8.GetBytes(this.DeviceSoftwareVersion ?? string.Empty));
+            binaryData.AddRange(Encoding.UTF8.GetBytes(this.DeviceSoftwareVersion ?? string.Empty));
             // BitConverter uses the byte order of the host, so this output is little-endian only
             // on little-endian machines.
-            binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(this.WSMasterName));
+            binaryData.AddRange(BitConverter.GetBytes(this.WSMasterName));
             binaryData.Add(this.NumberOfDeviceSerialNumberBytes);
-            binaryData.AddRange((IEnumerable<byte>)Encoding.UTF8.GetBytes(this.DeviceSerialNumber ?? string.Empty));
+            binaryData.AddRange(Encoding.UTF8.GetBytes(this.DeviceSerialNumber ?? string.Empty));
 
             byte[] bytes1 = new byte[7];
             // The structure label is hex text in ISO-XML and always takes exactly 7 bytes; a
@@ -145,14 +145,14 @@ namespace Aid.IsoNetwork.TC
             byte[] numArray = !string.IsNullOrEmpty(this.DeviceStrucureLabel) ? Convert.FromHexString(this.DeviceStrucureLabel) : new byte[7] { (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255 };
             for (int index = 0; index < bytes1.Length; ++index)
                 bytes1[index] = index >= numArray.Length ? (byte)255 : numArray[index];
-            binaryData.AddRange((IEnumerable<byte>)bytes1);
+            binaryData.AddRange(bytes1);
             byte[] bytes2 = new byte[6];
             // The localization label is hex text too and always takes exactly 6 bytes, padded
             // with 0x00 where the structure label uses 0xFF.
             byte[] numArray1 = !string.IsNullOrEmpty(this.DeviceLocalizationLabel) ? Convert.FromHexString(this.DeviceLocalizationLabel) : new byte[6];
             for (int index = 0; index < bytes2.Length; ++index)
                 bytes2[index] = index >= numArray1.Length ? (byte)0 : numArray1[index];
-            binaryData.AddRange((IEnumerable<byte>)bytes2);
+            binaryData.AddRange(bytes2);
             // The Device record always ends with one extra 0xFF byte after the labels.
             binaryData.Add((byte)255);
         }

@@ -41,12 +41,12 @@ namespace Aid.IsoNetwork.TC
         : base(key, "DET")
     {
       this.Designator = string.Empty;
-      XAttribute xattribute1 = elem.Attribute((XName)"A");
-      XAttribute xattribute2 = elem.Attribute((XName)"B");
-      XAttribute xattribute3 = elem.Attribute((XName)"C");
-      XAttribute xattribute4 = elem.Attribute((XName)"D");
-      XAttribute xattribute5 = elem.Attribute((XName)"E");
-      XAttribute xattribute6 = elem.Attribute((XName)"F");
+      XAttribute xattribute1 = elem.Attribute("A");
+      XAttribute xattribute2 = elem.Attribute("B");
+      XAttribute xattribute3 = elem.Attribute("C");
+      XAttribute xattribute4 = elem.Attribute("D");
+      XAttribute xattribute5 = elem.Attribute("E");
+      XAttribute xattribute6 = elem.Attribute("F");
       if (xattribute1 != null)
         this.DeviceID = xattribute1.Value;
       if (xattribute2 != null)
@@ -101,15 +101,14 @@ namespace Aid.IsoNetwork.TC
       // Only direct children are read, so DOR elements of a child DET stay with that child.
       foreach (XElement xelement in elem.Elements())
       {
-        if (xelement.Name == (XName)"DOR")
+        if (xelement.Name == "DOR")
         {
-          XAttribute xattribute7 = xelement.Attribute((XName)"A");
+          XAttribute xattribute7 = xelement.Attribute("A");
           if (xattribute7 != null)
           {
             try
             {
-              ushort num = Convert.ToUInt16(xattribute7.Value, 10);
-              this.DOR.Add(num);
+              this.DOR.Add(Convert.ToUInt16(xattribute7.Value, 10));
             }
             catch (FormatException ex)
             {
@@ -125,14 +124,14 @@ namespace Aid.IsoNetwork.TC
       // The type is cast to one byte, so values above 255 lose their high bits.
       binaryData.Add((byte)this.DeviceElementType);
       binaryData.Add(this.NumberOfDesignatorBytes);
-      binaryData.AddRange((IEnumerable<byte>)Encoding.UTF8.GetBytes(this.Designator));
-      binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(this.DeviceElementNumber));
-      binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(this.ParentObjectID));
+      binaryData.AddRange(Encoding.UTF8.GetBytes(this.Designator));
+      binaryData.AddRange(BitConverter.GetBytes(this.DeviceElementNumber));
+      binaryData.AddRange(BitConverter.GetBytes(this.ParentObjectID));
       // The count is written as 2 bytes and each reference after it as 2 bytes, in host byte
       // order.
-      binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes((ushort)this.DOR.Count));
+      binaryData.AddRange(BitConverter.GetBytes((ushort)this.DOR.Count));
       foreach (ushort dor in this.DOR)
-        binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(dor));
+        binaryData.AddRange(BitConverter.GetBytes(dor));
     }
   }
 }

@@ -60,10 +60,10 @@ namespace Aid.IsoNetwork.TC
         {
             // Every new pool starts with a bare Device under key 0, so DeviceDescriptionRoot is
             // never null until a load clears it.
-            TCObject comp = (TCObject)new Device(_Key);
+            TCObject comp = new Device(_Key);
             this.AddDescriptions(comp);
-            comp.Parent = (TCObject)null;
-            comp.ParentForDisplay = (TCObject)null;
+            comp.Parent = null;
+            comp.ParentForDisplay = null;
             this._DeviceDescription = comp;
         }
 
@@ -142,7 +142,7 @@ namespace Aid.IsoNetwork.TC
             this._Key = 0;
             this._DeviceDescriptionList.Clear();
             this._DeviceDescription_PoolObjects.Clear();
-            this._DeviceDescription = (TCObject)null;
+            this._DeviceDescription = null;
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace Aid.IsoNetwork.TC
             // The DVC element is the root, or the first one under an ISO11783_TaskData root;
             // without one the pool keeps what it had, the nodes are not cleared, and nothing is
             // reported.
-            XElement element = document.Element((XName)"DVC") ?? document.Root?.Element((XName)"DVC");
+            XElement element = document.Element("DVC") ?? document.Root?.Element("DVC");
             if (element == null)
                 return;
             this.ClearDescriptions();
