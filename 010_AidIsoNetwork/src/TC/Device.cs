@@ -89,40 +89,40 @@ namespace Aid.IsoNetwork.TC
         {
             this.Designator = "Implement";
             this.ObjectID = (ushort)0;
-            XAttribute xattribute1 = elem.Attribute("A");
-            XAttribute xattribute2 = elem.Attribute("B");
-            XAttribute xattribute3 = elem.Attribute("C");
-            XAttribute xattribute4 = elem.Attribute("D");
-            XAttribute xattribute5 = elem.Attribute("E");
-            XAttribute xattribute6 = elem.Attribute("F");
-            XAttribute xattribute7 = elem.Attribute("G");
-            if (xattribute1 != null)
-                this.DeviceID = xattribute1.Value;
-            if (xattribute2 != null)
-                this.Designator = xattribute2.Value;
-            if (xattribute3 != null)
-                this.DeviceSoftwareVersion = xattribute3.Value;
-            if (xattribute4 != null)
+            XAttribute deviceIdAttr = elem.Attribute("A");
+            XAttribute desigAttr = elem.Attribute("B");
+            XAttribute softwareVersionAttr = elem.Attribute("C");
+            XAttribute wsMasterNameAttr = elem.Attribute("D");
+            XAttribute serialNumberAttr = elem.Attribute("E");
+            XAttribute structureLabelAttr = elem.Attribute("F");
+            XAttribute localizationLabelAttr = elem.Attribute("G");
+            if (deviceIdAttr != null)
+                this.DeviceID = deviceIdAttr.Value;
+            if (desigAttr != null)
+                this.Designator = desigAttr.Value;
+            if (softwareVersionAttr != null)
+                this.DeviceSoftwareVersion = softwareVersionAttr.Value;
+            if (wsMasterNameAttr != null)
             {
                 try
                 {
                     // Hex text that is not valid leaves the name at 0, but a value that overflows
                     // a ulong throws OverflowException, which this does not catch.
-                    this.WSMasterName = Convert.ToUInt64(xattribute4.Value, 16);
+                    this.WSMasterName = Convert.ToUInt64(wsMasterNameAttr.Value, 16);
                 }
                 catch (FormatException ex)
                 {
                 }
             }
-            if (xattribute5 != null)
-                this.DeviceSerialNumber = xattribute5.Value;
-            if (xattribute6 != null)
-                this.DeviceStrucureLabel = xattribute6.Value;
+            if (serialNumberAttr != null)
+                this.DeviceSerialNumber = serialNumberAttr.Value;
+            if (structureLabelAttr != null)
+                this.DeviceStrucureLabel = structureLabelAttr.Value;
             // When attribute G is missing, the constructor returns early and the localization
             // label stays null.
-            if (xattribute7 == null)
+            if (localizationLabelAttr == null)
                 return;
-            this.DeviceLocalizationLabel = xattribute7.Value;
+            this.DeviceLocalizationLabel = localizationLabelAttr.Value;
         }
 
         public override void AppendBinaryData(List<byte> binaryData, ref int objectId)
@@ -139,20 +139,20 @@ namespace Aid.IsoNetwork.TC
             binaryData.Add(this.NumberOfDeviceSerialNumberBytes);
             binaryData.AddRange(Encoding.UTF8.GetBytes(this.DeviceSerialNumber ?? string.Empty));
 
-            byte[] bytes1 = new byte[7];
+            byte[] structureLabelBytes = new byte[7];
             // The structure label is hex text in ISO-XML and always takes exactly 7 bytes; a
             // longer one is cut off and a shorter one is padded with 0xFF.
-            byte[] numArray = !string.IsNullOrEmpty(this.DeviceStrucureLabel) ? Convert.FromHexString(this.DeviceStrucureLabel) : new byte[7] { (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255 };
-            for (int index = 0; index < bytes1.Length; ++index)
-                bytes1[index] = index >= numArray.Length ? (byte)255 : numArray[index];
-            binaryData.AddRange(bytes1);
-            byte[] bytes2 = new byte[6];
+            byte[] parsedStructureLabel = !string.IsNullOrEmpty(this.DeviceStrucureLabel) ? Convert.FromHexString(this.DeviceStrucureLabel) : new byte[7] { (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255, (byte)255 };
+            for (int index = 0; index < structureLabelBytes.Length; ++index)
+                structureLabelBytes[index] = index >= parsedStructureLabel.Length ? (byte)255 : parsedStructureLabel[index];
+            binaryData.AddRange(structureLabelBytes);
+            byte[] localizationLabelBytes = new byte[6];
             // The localization label is hex text too and always takes exactly 6 bytes, padded
             // with 0x00 where the structure label uses 0xFF.
-            byte[] numArray1 = !string.IsNullOrEmpty(this.DeviceLocalizationLabel) ? Convert.FromHexString(this.DeviceLocalizationLabel) : new byte[6];
-            for (int index = 0; index < bytes2.Length; ++index)
-                bytes2[index] = index >= numArray1.Length ? (byte)0 : numArray1[index];
-            binaryData.AddRange(bytes2);
+            byte[] parsedLocalizationLabel = !string.IsNullOrEmpty(this.DeviceLocalizationLabel) ? Convert.FromHexString(this.DeviceLocalizationLabel) : new byte[6];
+            for (int index = 0; index < localizationLabelBytes.Length; ++index)
+                localizationLabelBytes[index] = index >= parsedLocalizationLabel.Length ? (byte)0 : parsedLocalizationLabel[index];
+            binaryData.AddRange(localizationLabelBytes);
             // The Device record always ends with one extra 0xFF byte after the labels.
             binaryData.Add((byte)255);
         }

@@ -41,55 +41,55 @@ namespace Aid.IsoNetwork.TC
         : base(key, "DET")
     {
       this.Designator = string.Empty;
-      XAttribute xattribute1 = elem.Attribute("A");
-      XAttribute xattribute2 = elem.Attribute("B");
-      XAttribute xattribute3 = elem.Attribute("C");
-      XAttribute xattribute4 = elem.Attribute("D");
-      XAttribute xattribute5 = elem.Attribute("E");
-      XAttribute xattribute6 = elem.Attribute("F");
-      if (xattribute1 != null)
-        this.DeviceID = xattribute1.Value;
-      if (xattribute2 != null)
+      XAttribute deviceIdAttr = elem.Attribute("A");
+      XAttribute idAttr = elem.Attribute("B");
+      XAttribute typeAttr = elem.Attribute("C");
+      XAttribute desigAttr = elem.Attribute("D");
+      XAttribute numberAttr = elem.Attribute("E");
+      XAttribute parentAttr = elem.Attribute("F");
+      if (deviceIdAttr != null)
+        this.DeviceID = deviceIdAttr.Value;
+      if (idAttr != null)
       {
         try
         {
           // Text that is not a number leaves the value at its default, and a value above 65535
           // throws OverflowException, which this does not catch.
-          this.ObjectID = Convert.ToUInt16(xattribute2.Value, 10);
+          this.ObjectID = Convert.ToUInt16(idAttr.Value, 10);
         }
         catch (FormatException ex)
         {
         }
       }
-      if (xattribute3 != null)
+      if (typeAttr != null)
       {
         try
         {
           // Any number from 0 to 65535 is cast to the enum without checking that it is a defined
           // value.
-          this.DeviceElementType = (DeviceElementTypes)Convert.ToUInt16(xattribute3.Value, 10);
+          this.DeviceElementType = (DeviceElementTypes)Convert.ToUInt16(typeAttr.Value, 10);
         }
         catch (FormatException ex)
         {
         }
       }
-      if (xattribute4 != null)
-        this.Designator = xattribute4.Value;
-      if (xattribute5 != null)
+      if (desigAttr != null)
+        this.Designator = desigAttr.Value;
+      if (numberAttr != null)
       {
         try
         {
-          this.DeviceElementNumber = Convert.ToUInt16(xattribute5.Value, 10);
+          this.DeviceElementNumber = Convert.ToUInt16(numberAttr.Value, 10);
         }
         catch (FormatException ex)
         {
         }
       }
-      if (xattribute6 != null)
+      if (parentAttr != null)
       {
         try
         {
-          this.ParentObjectID = Convert.ToUInt16(xattribute6.Value, 10);
+          this.ParentObjectID = Convert.ToUInt16(parentAttr.Value, 10);
         }
         catch (FormatException ex)
         {
@@ -103,12 +103,12 @@ namespace Aid.IsoNetwork.TC
       {
         if (xelement.Name == "DOR")
         {
-          XAttribute xattribute7 = xelement.Attribute("A");
-          if (xattribute7 != null)
+          XAttribute refIdAttr = xelement.Attribute("A");
+          if (refIdAttr != null)
           {
             try
             {
-              this.DOR.Add(Convert.ToUInt16(xattribute7.Value, 10));
+              this.DOR.Add(Convert.ToUInt16(refIdAttr.Value, 10));
             }
             catch (FormatException ex)
             {
