@@ -195,32 +195,32 @@ namespace Aid.IsoNetwork.TC
                         ushort parentObjectId = ((DeviceElement)desc).ParentObjectID;
                         // A missing parent is skipped silently; when more than one object shares
                         // an ObjectID, the first in the list wins.
-                        TCObject objectByObjectId1 = this.GetDescriptionByObjectID(parentObjectId);
-                        if (objectByObjectId1 != null)
-                            objectByObjectId1.ChildrenForDisplay.Add(desc);
+                        TCObject parent = this.GetDescriptionByObjectID(parentObjectId);
+                        if (parent != null)
+                            parent.ChildrenForDisplay.Add(desc);
                         foreach (ushort key in ((DeviceElement)desc).DOR)
                         {
-                            TCObject objectByObjectId2 = this.GetDescriptionByObjectID(key);
-                            if (objectByObjectId2 != null)
-                                desc.ChildrenForDisplay.Add(objectByObjectId2);
+                            TCObject child = this.GetDescriptionByObjectID(key);
+                            if (child != null)
+                                desc.ChildrenForDisplay.Add(child);
                         }
                         break;
                     case "DPD":
-                        ushort presentationObjectId1 = ((DeviceProcessData)desc).DeviceValuePresentationObjectID;
-                        TCObject objectByObjectId3 = this.GetDescriptionByObjectID(presentationObjectId1);
+                        ushort processDataPresentationId = ((DeviceProcessData)desc).DeviceValuePresentationObjectID;
+                        TCObject processDataPresentation = this.GetDescriptionByObjectID(processDataPresentationId);
                         // A reference to an object that is not a DVP is ignored.
-                        if (objectByObjectId3 != null && objectByObjectId3 is DeviceValuePresentation)
+                        if (processDataPresentation != null && processDataPresentation is DeviceValuePresentation)
                         {
-                            desc.ChildrenForDisplay.Add(objectByObjectId3);
+                            desc.ChildrenForDisplay.Add(processDataPresentation);
                             break;
                         }
                         break;
                     case "DPT":
-                        ushort presentationObjectId2 = ((DeviceProperty)desc).DeviceValuePresentationObjectID;
-                        TCObject objectByObjectId4 = this.GetDescriptionByObjectID(presentationObjectId2);
-                        if (objectByObjectId4 != null && objectByObjectId4 is DeviceValuePresentation)
+                        ushort propertyPresentationId = ((DeviceProperty)desc).DeviceValuePresentationObjectID;
+                        TCObject propertyPresentation = this.GetDescriptionByObjectID(propertyPresentationId);
+                        if (propertyPresentation != null && propertyPresentation is DeviceValuePresentation)
                         {
-                            desc.ChildrenForDisplay.Add(objectByObjectId4);
+                            desc.ChildrenForDisplay.Add(propertyPresentation);
                             break;
                         }
                         break;
@@ -264,9 +264,9 @@ namespace Aid.IsoNetwork.TC
                 // its own parent.
                 if (elem.Elements() != null)
                 {
-                    foreach (XElement elem1 in elem.Elements())
+                    foreach (XElement childElem in elem.Elements())
                     {
-                        TCObject c = this.DecodeNodeList(elem1);
+                        TCObject c = this.DecodeNodeList(childElem);
                         if (c != null)
                         {
                             c.Parent = t;
