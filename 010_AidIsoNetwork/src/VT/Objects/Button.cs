@@ -198,31 +198,31 @@ namespace Aid.IsoNetwork.VT.Objects
 					throw new ArgumentException();
 				}
 
-				Button softKeyMask = new Button();
+				Button button = new Button();
 
 				//Width;	// 2byte.
-				softKeyMask.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
+				button.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
 				//Height;	// 2byte.
-				softKeyMask.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
+				button.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
 				//BackgroundColour;	// 1byte.
-				softKeyMask.BackgroundColour = binaryData[startIndex + 7];
+				button.BackgroundColour = binaryData[startIndex + 7];
 				//BorderColour ;	// 1byte.
-				softKeyMask.BorderColour = binaryData[startIndex + 8];
+				button.BorderColour = binaryData[startIndex + 8];
 				//KeyCode ;	// 1byte.
-				softKeyMask.KeyCode = binaryData[startIndex + 9];
+				button.KeyCode = binaryData[startIndex + 9];
 				//Options;						// 1byte.
-				softKeyMask.Options = (ButtonOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 10, MinOptionsValue, MaxOptionsValue, DefaultOptionsValue, softKeyMask, "Button.Options", validationResultList);
+				button.Options = (ButtonOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 10, MinOptionsValue, MaxOptionsValue, DefaultOptionsValue, button, "Button.Options", validationResultList);
 				int objectCount = binaryData[startIndex + DataPositionOfNumberOfObjectsToFollow];
 				int macroCount = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
 
 				// 以下は可変長領域。
-				softKeyMask.OverwriteWith(
+				button.OverwriteWith(
 					binaryData, startIndex,
 					objectCount, BinarySizeOfFixedArea,
 					macroCount, BinarySizeOfFixedArea + (objectCount * PlacedObjectLink.BinarySize),
 					validationResultList);
 
-				return softKeyMask;
+				return button;
 			}
 			return new VTErrorObject(binaryData.Length - startIndex, VTErrorObjectErrorType.ObjectSizeError, ObjectTypeName, startIndex, validationResultList);
 		}
