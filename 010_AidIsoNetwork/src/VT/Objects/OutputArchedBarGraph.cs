@@ -237,36 +237,36 @@ namespace Aid.IsoNetwork.VT.Objects
 
             // Field offsets follow AppendBinaryData: 3 Width, 5 Height, 7 and 8 colours, 9
             // Options, 10 and 11 angles, then six 2-byte values from 12 to 25.
-            OutputArchedBarGraph outbject = new OutputArchedBarGraph();
-            outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
-            outbject.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
-            outbject.Colour = binaryData[startIndex + 7];
-            outbject.TargetLineColour = binaryData[startIndex + 8];
+            OutputArchedBarGraph outputArchedBarGraph = new OutputArchedBarGraph();
+            outputArchedBarGraph.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
+            outputArchedBarGraph.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
+            outputArchedBarGraph.Colour = binaryData[startIndex + 7];
+            outputArchedBarGraph.TargetLineColour = binaryData[startIndex + 8];
             // An Options byte outside 0x00 to 0x1F is recorded in validationResultList under
             // "ArchedBarGraph.Options", and DefaultOptions is used in its place.
-            outbject.Options = (OutputArchedBarGraphOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputArchedBarGraph.MinOptions, OutputArchedBarGraph.MaxOptions
-                , OutputArchedBarGraph.DefaultOptions, outbject, "ArchedBarGraph.Options", validationResultList);
+            outputArchedBarGraph.Options = (OutputArchedBarGraphOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputArchedBarGraph.MinOptions, OutputArchedBarGraph.MaxOptions
+                , OutputArchedBarGraph.DefaultOptions, outputArchedBarGraph, "ArchedBarGraph.Options", validationResultList);
             // The angles are taken as raw bytes with no range validation. Values above 180 pass
             // through unchanged.
-            outbject.StartAngle = binaryData[startIndex + 10];
-            outbject.EndAngle = binaryData[startIndex + 11];
-            outbject.BarGraphWidth = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
-            outbject.MinValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 14, 2);
-            outbject.MaxValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 16, 2);
-            outbject.ValiableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 18, 2);
-            outbject.Value = VTObjectPool.GetUshortFrom(binaryData, startIndex + 20, 2);
-            outbject.TargetValueReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 22, 2);
-            outbject.TargetValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 24, 2);
+            outputArchedBarGraph.StartAngle = binaryData[startIndex + 10];
+            outputArchedBarGraph.EndAngle = binaryData[startIndex + 11];
+            outputArchedBarGraph.BarGraphWidth = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
+            outputArchedBarGraph.MinValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 14, 2);
+            outputArchedBarGraph.MaxValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 16, 2);
+            outputArchedBarGraph.ValiableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 18, 2);
+            outputArchedBarGraph.Value = VTObjectPool.GetUshortFrom(binaryData, startIndex + 20, 2);
+            outputArchedBarGraph.TargetValueReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 22, 2);
+            outputArchedBarGraph.TargetValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 24, 2);
 
             // This is the same count byte that GetBinarySizeFrom already checked against the
             // buffer length. So the macros read at offset 27 are known to fit.
             int numberOfMacrosToFollow = binaryData[startIndex + OutputArchedBarGraph.DataPositionOfNumberOfMacrosToFollow];
 
             // Macro references start right after the fixed area, at offset 27 from startIndex.
-            outbject.OverwriteWith(binaryData, startIndex,
+            outputArchedBarGraph.OverwriteWith(binaryData, startIndex,
                 numberOfMacrosToFollow, OutputArchedBarGraph.BinarySizeOfFixedArea, validationResultList);
 
-            return outbject;
+            return outputArchedBarGraph;
         }
     }
 }

@@ -253,32 +253,32 @@ namespace Aid.IsoNetwork.VT.Objects
                 throw new ArgumentException();
             }
 
-            OutputEllipse outbject = new OutputEllipse();
+            OutputEllipse outputEllipse = new OutputEllipse();
             // The accepted range stops at 0xFFFE, and out-of-range input falls back to 0xFFFE. A
             // raw 0xFFFF from the wire therefore never reaches the setter, which would throw on
             // it.
-            outbject.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outbject, "Ellipse.LineAttributes", validationResultList);
-            outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
-            outbject.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
-            outbject.EllipseType = (OutputEllipseType)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputEllipse.MinEllipseType, OutputEllipse.MaxEllipseType
-                , OutputEllipse.DefaultEllipseType, outbject, "Ellipse.EllipseType", validationResultList);
+            outputEllipse.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outputEllipse, "Ellipse.LineAttributes", validationResultList);
+            outputEllipse.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
+            outputEllipse.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
+            outputEllipse.EllipseType = (OutputEllipseType)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputEllipse.MinEllipseType, OutputEllipse.MaxEllipseType
+                , OutputEllipse.DefaultEllipseType, outputEllipse, "Ellipse.EllipseType", validationResultList);
             // The start angle falls back to 0 and the end angle to 180, the same as the field
             // defaults. Both stay within the setter limit, so a bad byte is recorded and not
             // thrown.
-            outbject.StartAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 10, OutputEllipse.MinAngle, OutputEllipse.MaxAngle
-                , OutputEllipse.MinAngle, outbject, "Ellipse.StartAngle", validationResultList);
-            outbject.EndAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 11, OutputEllipse.MinAngle, OutputEllipse.MaxAngle
-                , OutputEllipse.MaxAngle, outbject, "Ellipse.EndAngle", validationResultList);
+            outputEllipse.StartAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 10, OutputEllipse.MinAngle, OutputEllipse.MaxAngle
+                , OutputEllipse.MinAngle, outputEllipse, "Ellipse.StartAngle", validationResultList);
+            outputEllipse.EndAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 11, OutputEllipse.MinAngle, OutputEllipse.MaxAngle
+                , OutputEllipse.MaxAngle, outputEllipse, "Ellipse.EndAngle", validationResultList);
             // FillAttributes is taken as read, with no range check, so 0xFFFF is allowed here.
-            outbject.FillAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
+            outputEllipse.FillAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
 
             int numberOfMacrosToFollow = binaryData[startIndex + OutputEllipse.DataPositionOfNumberOfMacrosToFollow];
 
             // Macros begin at offset 15, directly after the fixed area.
-            outbject.OverwriteWith(binaryData, startIndex,
+            outputEllipse.OverwriteWith(binaryData, startIndex,
                 numberOfMacrosToFollow, OutputEllipse.BinarySizeOfFixedArea, validationResultList);
 
-            return outbject;
+            return outputEllipse;
         }
     }
 }

@@ -180,24 +180,24 @@ namespace Aid.IsoNetwork.VT.Objects
                 throw new ArgumentException();
             }
 
-            OutputLine outbject = new OutputLine();
+            OutputLine outputLine = new OutputLine();
             // The range is 0 to 0xFFFE with a fallback of 0xFFFE, so the setter's ban on 0xFFFF
             // cannot trigger while parsing.
-            outbject.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outbject, "Line.LineAttributes", validationResultList);
-            outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
-            outbject.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
+            outputLine.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outputLine, "Line.LineAttributes", validationResultList);
+            outputLine.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
+            outputLine.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
             // A direction byte other than 0 or 1 is recorded under "Line.Direction" and replaced
             // by 0.
-            outbject.Direction = (OutputLineDirection)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputLine.MinLineDirection, OutputLine.MaxLineDirection
-                , OutputLine.DefaultLineDirection, outbject, "Line.Direction", validationResultList);
+            outputLine.Direction = (OutputLineDirection)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputLine.MinLineDirection, OutputLine.MaxLineDirection
+                , OutputLine.DefaultLineDirection, outputLine, "Line.Direction", validationResultList);
 
             int numberOfMacrosToFollow = binaryData[startIndex + OutputLine.DataPositionOfNumberOfMacrosToFollow];
 
             // Macros start at offset 11.
-            outbject.OverwriteWith(binaryData, startIndex,
+            outputLine.OverwriteWith(binaryData, startIndex,
                 numberOfMacrosToFollow, OutputLine.BinarySizeOfFixedArea, validationResultList);
 
-            return outbject;
+            return outputLine;
         }
     }
 }

@@ -205,31 +205,31 @@ namespace Aid.IsoNetwork.VT.Objects
                 throw new ArgumentException();
             }
 
-            OutputLinearBarGraph outbject = new OutputLinearBarGraph();
-            outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
-            outbject.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
-            outbject.Colour = binaryData[startIndex + 7];
-            outbject.TargetLineColour = binaryData[startIndex + 8];
+            OutputLinearBarGraph outputLinearBarGraph = new OutputLinearBarGraph();
+            outputLinearBarGraph.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
+            outputLinearBarGraph.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
+            outputLinearBarGraph.Colour = binaryData[startIndex + 7];
+            outputLinearBarGraph.TargetLineColour = binaryData[startIndex + 8];
             // An Options byte above 0x3F is recorded under "LinearBarGraph.Options" and replaced
             // by 0x00.
-            outbject.Options = (OutputLinearBarGraphOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputLinearBarGraph.MinOptions, OutputLinearBarGraph.MaxOptions
-                , OutputLinearBarGraph.DefaultOptions, outbject, "LinearBarGraph.Options", validationResultList);
+            outputLinearBarGraph.Options = (OutputLinearBarGraphOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputLinearBarGraph.MinOptions, OutputLinearBarGraph.MaxOptions
+                , OutputLinearBarGraph.DefaultOptions, outputLinearBarGraph, "LinearBarGraph.Options", validationResultList);
             // NumOfTicks and the values that follow are taken unchecked.
-            outbject.NumOfTicks = binaryData[startIndex + 10];
-            outbject.MinValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 11, 2);
-            outbject.MaxValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 13, 2);
-            outbject.ValiableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 15, 2);
-            outbject.Value = VTObjectPool.GetUshortFrom(binaryData, startIndex + 17, 2);
-            outbject.TargetValueReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 19, 2);
-            outbject.TargetValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 21, 2);
+            outputLinearBarGraph.NumOfTicks = binaryData[startIndex + 10];
+            outputLinearBarGraph.MinValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 11, 2);
+            outputLinearBarGraph.MaxValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 13, 2);
+            outputLinearBarGraph.ValiableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 15, 2);
+            outputLinearBarGraph.Value = VTObjectPool.GetUshortFrom(binaryData, startIndex + 17, 2);
+            outputLinearBarGraph.TargetValueReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 19, 2);
+            outputLinearBarGraph.TargetValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 21, 2);
 
             int numberOfMacrosToFollow = binaryData[startIndex + OutputLinearBarGraph.DataPositionOfNumberOfMacrosToFollow];
 
             // Macros start at offset 24.
-            outbject.OverwriteWith(binaryData, startIndex,
+            outputLinearBarGraph.OverwriteWith(binaryData, startIndex,
                 numberOfMacrosToFollow, OutputLinearBarGraph.BinarySizeOfFixedArea, validationResultList);
 
-            return outbject;
+            return outputLinearBarGraph;
         }
     }
 }

@@ -156,7 +156,7 @@ namespace Aid.IsoNetwork.VT.Objects
             }
 
             // Value is filled from the single byte at offset 9.
-            OutputList outbject = new OutputList()
+            OutputList outputList = new OutputList()
             {
                 Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2),
                 Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2),
@@ -169,12 +169,12 @@ namespace Aid.IsoNetwork.VT.Objects
 
             // Links start at offset 12. Macros start after the links, at 12 + 2 * linkCount; for
             // example, 3 links put the macros at offset 18.
-            outbject.OverwriteWith(
+            outputList.OverwriteWith(
                 binaryData, startIndex,
                 numberOfObjectLinksToFollow, OutputList.BinarySizeOfFixedArea,
                 numberOfMacrosToFollow, OutputList.BinarySizeOfFixedArea + (numberOfObjectLinksToFollow * ObjectLink.BinarySize), validationResultList);
 
-            return outbject;
+            return outputList;
         }
     }
 }

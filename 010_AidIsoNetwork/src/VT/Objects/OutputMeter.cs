@@ -256,34 +256,34 @@ namespace Aid.IsoNetwork.VT.Objects
                 throw new ArgumentException();
             }
 
-            OutputMeter outbject = new OutputMeter();
-            outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
-            outbject.NeedleColour = binaryData[startIndex + 5];
-            outbject.BorderColour = binaryData[startIndex + 6];
-            outbject.ArcAndTickColour = binaryData[startIndex + 7];
+            OutputMeter outputMeter = new OutputMeter();
+            outputMeter.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
+            outputMeter.NeedleColour = binaryData[startIndex + 5];
+            outputMeter.BorderColour = binaryData[startIndex + 6];
+            outputMeter.ArcAndTickColour = binaryData[startIndex + 7];
             // An Options byte above 0x0F is recorded under "Meter.Options" and replaced by 0x00.
-            outbject.Options = (OutputMeterOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 8, OutputMeter.MinOptions, OutputMeter.MaxOptions
-                , OutputMeter.DefaultOptions, outbject, "Meter.Options", validationResultList);
-            outbject.NumberOfTicks = binaryData[startIndex + 9];
+            outputMeter.Options = (OutputMeterOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 8, OutputMeter.MinOptions, OutputMeter.MaxOptions
+                , OutputMeter.DefaultOptions, outputMeter, "Meter.Options", validationResultList);
+            outputMeter.NumberOfTicks = binaryData[startIndex + 9];
             // Out-of-range angles fall back to 0 for the start and 180 for the end. These stay
             // within the setter limit, so parsing records the problem and does not throw.
-            outbject.StartAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 10, OutputMeter.MinAngle, OutputMeter.MaxAngle
-                , OutputMeter.MinAngle, outbject, "Meter.StartAngle", validationResultList);
-            outbject.EndAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 11, OutputMeter.MinAngle, OutputMeter.MaxAngle
-                , OutputMeter.MaxAngle, outbject, "Meter.EndAngle", validationResultList);
-            outbject.MinValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
-            outbject.MaxValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 14, 2);
+            outputMeter.StartAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 10, OutputMeter.MinAngle, OutputMeter.MaxAngle
+                , OutputMeter.MinAngle, outputMeter, "Meter.StartAngle", validationResultList);
+            outputMeter.EndAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 11, OutputMeter.MinAngle, OutputMeter.MaxAngle
+                , OutputMeter.MaxAngle, outputMeter, "Meter.EndAngle", validationResultList);
+            outputMeter.MinValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
+            outputMeter.MaxValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 14, 2);
             // This value replaces the 0xFFFF default on every parse.
-            outbject.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 16, 2);
-            outbject.Value = VTObjectPool.GetUshortFrom(binaryData, startIndex + 18, 2);
+            outputMeter.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 16, 2);
+            outputMeter.Value = VTObjectPool.GetUshortFrom(binaryData, startIndex + 18, 2);
 
             int numberOfMacrosToFollow = binaryData[startIndex + OutputMeter.DataPositionOfNumberOfMacrosToFollow];
 
             // Macros start at offset 21.
-            outbject.OverwriteWith(binaryData, startIndex,
+            outputMeter.OverwriteWith(binaryData, startIndex,
                 numberOfMacrosToFollow, OutputMeter.BinarySizeOfFixedArea, validationResultList);
 
-            return outbject;
+            return outputMeter;
         }
     }
 }
