@@ -42,9 +42,9 @@ namespace Aid.IsoNetwork.VT
                 languageCode = languageCode.ToLower();
                 // Only the first two encoded bytes are kept, so a character that encodes to more
                 // than one byte keeps just part of the code.
-                byte[] temp = VTObjectPool.Encoding.GetBytes(languageCode);
-                this.languageCode[0] = temp[0];
-                this.languageCode[1] = temp[1];
+                byte[] encoded = VTObjectPool.Encoding.GetBytes(languageCode);
+                this.languageCode[0] = encoded[0];
+                this.languageCode[1] = encoded[1];
             }
         }
 
@@ -94,11 +94,11 @@ namespace Aid.IsoNetwork.VT
             {
                 // ok enough binary data left for deserialization
 
-                LanguageCode temp = new LanguageCode();
-                temp.Value[0] = binaryData[startIndex];
-                temp.Value[1] = binaryData[startIndex + 1];
+                LanguageCode code = new LanguageCode();
+                code.Value[0] = binaryData[startIndex];
+                code.Value[1] = binaryData[startIndex + 1];
 
-                return temp;
+                return code;
             }
             else
             {

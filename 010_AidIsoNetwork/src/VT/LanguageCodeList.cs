@@ -66,7 +66,7 @@ namespace Aid.IsoNetwork.VT
                 }
                 else
                 {
-                    LanguageCodeList temp = new LanguageCodeList();
+                    LanguageCodeList list = new LanguageCodeList();
 
                     for (int i=0; i<size; i++)
                     {
@@ -80,11 +80,11 @@ namespace Aid.IsoNetwork.VT
                         }
                         else
                         {
-                            temp.Contents.Add(languageCode);
+                            list.Contents.Add(languageCode);
                         }
                     }
 
-                    return temp;
+                    return list;
                 }
             }
         }

@@ -66,7 +66,7 @@ namespace Aid.IsoNetwork.VT
                 }
                 else
                 {
-                    MacroReferenceList temp = new MacroReferenceList();
+                    MacroReferenceList list = new MacroReferenceList();
 
                     for (int i=0; i<size; i++)
                     {
@@ -80,11 +80,11 @@ namespace Aid.IsoNetwork.VT
                         }
                         else
                         {
-                            temp.Contents.Add(macroReference);
+                            list.Contents.Add(macroReference);
                         }
                     }
 
-                    return temp;
+                    return list;
                 }
             }
         }

@@ -58,7 +58,7 @@ namespace Aid.IsoNetwork.VT
                 }
                 else
                 {
-                    ObjectLinkList temp = new ObjectLinkList();
+                    ObjectLinkList list = new ObjectLinkList();
 
                     for (int i=0; i<size; i++)
                     {
@@ -71,11 +71,11 @@ namespace Aid.IsoNetwork.VT
                         }
                         else
                         {
-                            temp.Contents.Add(objectLink);
+                            list.Contents.Add(objectLink);
                         }
                     }
 
-                    return temp;
+                    return list;
                 }
             }
         }

@@ -57,7 +57,7 @@ namespace Aid.IsoNetwork.VT
                 }
                 else
                 {
-                    PlacedObjectLinkList temp = new PlacedObjectLinkList();
+                    PlacedObjectLinkList list = new PlacedObjectLinkList();
 
                     for (int i=0; i<size; i++)
                     {
@@ -71,11 +71,11 @@ namespace Aid.IsoNetwork.VT
                         }
                         else
                         {
-                            temp.Contents.Add(placedObjectLink);
+                            list.Contents.Add(placedObjectLink);
                         }
                     }
 
-                    return temp;
+                    return list;
                 }
             }
         }

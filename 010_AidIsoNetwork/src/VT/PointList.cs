@@ -57,7 +57,7 @@ namespace Aid.IsoNetwork.VT
                 }
                 else
                 {
-                    PointList temp = new PointList();
+                    PointList list = new PointList();
 
                     for (int i=0; i<size; i++)
                     {
@@ -70,11 +70,11 @@ namespace Aid.IsoNetwork.VT
                         }
                         else
                         {
-                            temp.Contents.Add(point);
+                            list.Contents.Add(point);
                         }
                     }
 
-                    return temp;
+                    return list;
                 }
             }
         }
