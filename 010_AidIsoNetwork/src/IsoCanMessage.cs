@@ -13,7 +13,7 @@ namespace Aid.IsoNetwork {
 		public byte sa;
 		public byte dlc;
 		public long longdata;
-		public byte[] bytedata = new byte[8];
+		public byte[] bytedata = new byte[ImplementMessage.SingleCanDataBufferSize];
 		#endregion // public things
 	}
 }
