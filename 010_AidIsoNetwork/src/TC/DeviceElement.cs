@@ -41,55 +41,55 @@ namespace Aid.IsoNetwork.TC
         : base(key, "DET")
     {
       this.Designator = string.Empty;
-      XAttribute xattribute1 = elem.Attribute((XName)"A");
-      XAttribute xattribute2 = elem.Attribute((XName)"B");
-      XAttribute xattribute3 = elem.Attribute((XName)"C");
-      XAttribute xattribute4 = elem.Attribute((XName)"D");
-      XAttribute xattribute5 = elem.Attribute((XName)"E");
-      XAttribute xattribute6 = elem.Attribute((XName)"F");
-      if (xattribute1 != null)
-        this.DeviceID = xattribute1.Value;
-      if (xattribute2 != null)
+      XAttribute deviceIdAttr = elem.Attribute("A");
+      XAttribute idAttr = elem.Attribute("B");
+      XAttribute typeAttr = elem.Attribute("C");
+      XAttribute desigAttr = elem.Attribute("D");
+      XAttribute numberAttr = elem.Attribute("E");
+      XAttribute parentAttr = elem.Attribute("F");
+      if (deviceIdAttr != null)
+        this.DeviceID = deviceIdAttr.Value;
+      if (idAttr != null)
       {
         try
         {
           // Text that is not a number leaves the value at its default, and a value above 65535
           // throws OverflowException, which this does not catch.
-          this.ObjectID = Convert.ToUInt16(xattribute2.Value, 10);
+          this.ObjectID = Convert.ToUInt16(idAttr.Value, 10);
         }
         catch (FormatException ex)
         {
         }
       }
-      if (xattribute3 != null)
+      if (typeAttr != null)
       {
         try
         {
           // Any number from 0 to 65535 is cast to the enum without checking that it is a defined
           // value.
-          this.DeviceElementType = (DeviceElementTypes)Convert.ToUInt16(xattribute3.Value, 10);
+          this.DeviceElementType = (DeviceElementTypes)Convert.ToUInt16(typeAttr.Value, 10);
         }
         catch (FormatException ex)
         {
         }
       }
-      if (xattribute4 != null)
-        this.Designator = xattribute4.Value;
-      if (xattribute5 != null)
+      if (desigAttr != null)
+        this.Designator = desigAttr.Value;
+      if (numberAttr != null)
       {
         try
         {
-          this.DeviceElementNumber = Convert.ToUInt16(xattribute5.Value, 10);
+          this.DeviceElementNumber = Convert.ToUInt16(numberAttr.Value, 10);
         }
         catch (FormatException ex)
         {
         }
       }
-      if (xattribute6 != null)
+      if (parentAttr != null)
       {
         try
         {
-          this.ParentObjectID = Convert.ToUInt16(xattribute6.Value, 10);
+          this.ParentObjectID = Convert.ToUInt16(parentAttr.Value, 10);
         }
         catch (FormatException ex)
         {
@@ -101,15 +101,14 @@ namespace Aid.IsoNetwork.TC
       // Only direct children are read, so DOR elements of a child DET stay with that child.
       foreach (XElement xelement in elem.Elements())
       {
-        if (xelement.Name == (XName)"DOR")
+        if (xelement.Name == "DOR")
         {
-          XAttribute xattribute7 = xelement.Attribute((XName)"A");
-          if (xattribute7 != null)
+          XAttribute refIdAttr = xelement.Attribute("A");
+          if (refIdAttr != null)
           {
             try
             {
-              ushort num = Convert.ToUInt16(xattribute7.Value, 10);
-              this.DOR.Add(num);
+              this.DOR.Add(Convert.ToUInt16(refIdAttr.Value, 10));
             }
             catch (FormatException ex)
             {
@@ -125,14 +124,14 @@ namespace Aid.IsoNetwork.TC
       // The type is cast to one byte, so values above 255 lose their high bits.
       binaryData.Add((byte)this.DeviceElementType);
       binaryData.Add(this.NumberOfDesignatorBytes);
-      binaryData.AddRange((IEnumerable<byte>)Encoding.UTF8.GetBytes(this.Designator));
-      binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(this.DeviceElementNumber));
-      binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(this.ParentObjectID));
+      binaryData.AddRange(Encoding.UTF8.GetBytes(this.Designator));
+      binaryData.AddRange(BitConverter.GetBytes(this.DeviceElementNumber));
+      binaryData.AddRange(BitConverter.GetBytes(this.ParentObjectID));
       // The count is written as 2 bytes and each reference after it as 2 bytes, in host byte
       // order.
-      binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes((ushort)this.DOR.Count));
+      binaryData.AddRange(BitConverter.GetBytes((ushort)this.DOR.Count));
       foreach (ushort dor in this.DOR)
-        binaryData.AddRange((IEnumerable<byte>)BitConverter.GetBytes(dor));
+        binaryData.AddRange(BitConverter.GetBytes(dor));
     }
   }
 }

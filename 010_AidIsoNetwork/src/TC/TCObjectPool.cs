@@ -60,10 +60,10 @@ namespace Aid.IsoNetwork.TC
         {
             // Every new pool starts with a bare Device under key 0, so DeviceDescriptionRoot is
             // never null until a load clears it.
-            TCObject comp = (TCObject)new Device(_Key);
+            TCObject comp = new Device(_Key);
             this.AddDescriptions(comp);
-            comp.Parent = (TCObject)null;
-            comp.ParentForDisplay = (TCObject)null;
+            comp.Parent = null;
+            comp.ParentForDisplay = null;
             this._DeviceDescription = comp;
         }
 
@@ -142,7 +142,7 @@ namespace Aid.IsoNetwork.TC
             this._Key = 0;
             this._DeviceDescriptionList.Clear();
             this._DeviceDescription_PoolObjects.Clear();
-            this._DeviceDescription = (TCObject)null;
+            this._DeviceDescription = null;
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace Aid.IsoNetwork.TC
             // The DVC element is the root, or the first one under an ISO11783_TaskData root;
             // without one the pool keeps what it had, the nodes are not cleared, and nothing is
             // reported.
-            XElement element = document.Element((XName)"DVC") ?? document.Root?.Element((XName)"DVC");
+            XElement element = document.Element("DVC") ?? document.Root?.Element("DVC");
             if (element == null)
                 return;
             this.ClearDescriptions();
@@ -195,32 +195,32 @@ namespace Aid.IsoNetwork.TC
                         ushort parentObjectId = ((DeviceElement)desc).ParentObjectID;
                         // A missing parent is skipped silently; when more than one object shares
                         // an ObjectID, the first in the list wins.
-                        TCObject objectByObjectId1 = this.GetDescriptionByObjectID(parentObjectId);
-                        if (objectByObjectId1 != null)
-                            objectByObjectId1.ChildrenForDisplay.Add(desc);
+                        TCObject parent = this.GetDescriptionByObjectID(parentObjectId);
+                        if (parent != null)
+                            parent.ChildrenForDisplay.Add(desc);
                         foreach (ushort key in ((DeviceElement)desc).DOR)
                         {
-                            TCObject objectByObjectId2 = this.GetDescriptionByObjectID(key);
-                            if (objectByObjectId2 != null)
-                                desc.ChildrenForDisplay.Add(objectByObjectId2);
+                            TCObject child = this.GetDescriptionByObjectID(key);
+                            if (child != null)
+                                desc.ChildrenForDisplay.Add(child);
                         }
                         break;
                     case "DPD":
-                        ushort presentationObjectId1 = ((DeviceProcessData)desc).DeviceValuePresentationObjectID;
-                        TCObject objectByObjectId3 = this.GetDescriptionByObjectID(presentationObjectId1);
+                        ushort processDataPresentationId = ((DeviceProcessData)desc).DeviceValuePresentationObjectID;
+                        TCObject processDataPresentation = this.GetDescriptionByObjectID(processDataPresentationId);
                         // A reference to an object that is not a DVP is ignored.
-                        if (objectByObjectId3 != null && objectByObjectId3 is DeviceValuePresentation)
+                        if (processDataPresentation != null && processDataPresentation is DeviceValuePresentation)
                         {
-                            desc.ChildrenForDisplay.Add(objectByObjectId3);
+                            desc.ChildrenForDisplay.Add(processDataPresentation);
                             break;
                         }
                         break;
                     case "DPT":
-                        ushort presentationObjectId2 = ((DeviceProperty)desc).DeviceValuePresentationObjectID;
-                        TCObject objectByObjectId4 = this.GetDescriptionByObjectID(presentationObjectId2);
-                        if (objectByObjectId4 != null && objectByObjectId4 is DeviceValuePresentation)
+                        ushort propertyPresentationId = ((DeviceProperty)desc).DeviceValuePresentationObjectID;
+                        TCObject propertyPresentation = this.GetDescriptionByObjectID(propertyPresentationId);
+                        if (propertyPresentation != null && propertyPresentation is DeviceValuePresentation)
                         {
-                            desc.ChildrenForDisplay.Add(objectByObjectId4);
+                            desc.ChildrenForDisplay.Add(propertyPresentation);
                             break;
                         }
                         break;
@@ -264,9 +264,9 @@ namespace Aid.IsoNetwork.TC
                 // its own parent.
                 if (elem.Elements() != null)
                 {
-                    foreach (XElement elem1 in elem.Elements())
+                    foreach (XElement childElem in elem.Elements())
                     {
-                        TCObject c = this.DecodeNodeList(elem1);
+                        TCObject c = this.DecodeNodeList(childElem);
                         if (c != null)
                         {
                             c.Parent = t;

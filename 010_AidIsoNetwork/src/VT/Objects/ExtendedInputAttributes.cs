@@ -104,7 +104,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 get {
                     // A plane number (1) and range count (1), then 4 bytes per range. For example,
                     // 3 ranges give 2 + 12 = 14.
-                    return 2 + NumberOfCharacterRanges * 4;
+                    return 2 + NumberOfCharacterRanges * CharacterRange.BinarySize;
                 }
             }
 
@@ -141,7 +141,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                     throw new ArgumentOutOfRangeException();
                 }
                 byte numberOfCharacterRanges = binaryData[startIndex + 1];
-                return 2 + (numberOfCharacterRanges * 4);
+                return 2 + (numberOfCharacterRanges * CharacterRange.BinarySize);
             }
 
             /// <summary>
@@ -175,7 +175,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 // Ranges are packed back to back, 4 bytes each, starting 2 bytes after the plane
                 // start.
                 for (int i = 0; i < numberOfCharacterRanges; ++i) {
-                    obj.CharacterRanges.Add(CharacterRange.DeserializeFrom(binaryData, startIndex + 2 + (i * 4), validationResultList));
+                    obj.CharacterRanges.Add(CharacterRange.DeserializeFrom(binaryData, startIndex + 2 + (i * CharacterRange.BinarySize), validationResultList));
                 }
                 return obj;
             }
@@ -323,7 +323,7 @@ namespace Aid.IsoNetwork.VT.Objects {
                 throw new ArgumentOutOfRangeException();
             }
 
-            if (binaryData[startIndex + 2] != (int)VTObjectType.ExtendedInputAttributes) {
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (int)VTObjectType.ExtendedInputAttributes) {
                 throw new ArgumentException();
             }
 
@@ -340,7 +340,7 @@ namespace Aid.IsoNetwork.VT.Objects {
 
             // Reads the single count byte at offset 4.
             byte numOfCodePlanesToFollow = (byte)VTObjectPool.GetUshortFrom(binaryData, startIndex + 4, 1);
-            int dataPosCurrent = startIndex + 5;
+            int dataPosCurrent = startIndex + BinarySizeOfFixedArea;
             for (int i = 0; i < numOfCodePlanesToFollow; ++i) {
                 // The range count of the next plane can only be read if 2 bytes remain, so this is
                 // checked before asking for the plane size. A plane that runs past the buffer

@@ -240,7 +240,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.InputString) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.InputString) { throw new ArgumentException(); }
 
                 var obj = new InputString();
                 obj.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
@@ -251,9 +251,8 @@ namespace Aid.IsoNetwork.VT.Objects
                 obj.Options = (InputStringOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 12, MinOptions, MaxOptions, DefaultOptions, obj, "InputString.Options", validationResultList);
                 obj.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 13, 2);
                 obj.Justification.Value = VTObjectPool.GetByteFrom(binaryData, startIndex + 15, MinJustification, MaxJustification, DefaultJustification, obj, "InputString.Justification", validationResultList);
-                byte valueLength = binaryData[startIndex + 16];
-                var value = VTObjectPool.Encoding.GetString(binaryData, startIndex + BinarySizeOfCoreFixedArea, valueLength);
-                obj.Value = value;
+                byte valueLength = binaryData[startIndex + DataPositionOfLengthOfValue];
+                obj.Value = VTObjectPool.Encoding.GetString(binaryData, startIndex + BinarySizeOfCoreFixedArea, valueLength);
                 // The enabled flag sits immediately after the string bytes; an invalid value falls
                 // back to false and is reported in validationResultList.
                 obj.Enabled = VTObjectPool.GetBoolFrom(binaryData, startIndex + BinarySizeOfCoreFixedArea + valueLength, false, obj, "InputString.Enabled", validationResultList);

@@ -102,7 +102,7 @@ namespace Aid.IsoNetwork.VT.Objects
             int numberOfObjects = binaryData[startIndex + DataPositionOfNumberOfObjectsToFollow];
             int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
             // For example, 2 placed objects and 1 macro give 7 + 12 + MacroReference.BinarySize.
-            return (BinarySizeOfFixedArea + (numberOfObjects * 6) + (numberOfMacros * MacroReference.BinarySize));
+            return (BinarySizeOfFixedArea + (numberOfObjects * PlacedObjectLink.BinarySize) + (numberOfMacros * MacroReference.BinarySize));
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.Key) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.Key) { throw new ArgumentException(); }
 
                 var obj = new Key();
                 obj.BackgroundColour = binaryData[startIndex + 3];
@@ -128,7 +128,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
 
                 // Placed object links start at byte 7, and macros start after 6 bytes per object.
-                obj.OverwriteWith(binaryData, startIndex, numberOfObjects, BinarySizeOfFixedArea, numberOfMacros, BinarySizeOfFixedArea + (numberOfObjects * 6), validationResultList);
+                obj.OverwriteWith(binaryData, startIndex, numberOfObjects, BinarySizeOfFixedArea, numberOfMacros, BinarySizeOfFixedArea + (numberOfObjects * PlacedObjectLink.BinarySize), validationResultList);
                 return obj;
             }
             else

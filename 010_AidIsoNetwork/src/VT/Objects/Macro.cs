@@ -89,7 +89,7 @@ namespace Aid.IsoNetwork.VT.Objects
 
             if (GetBinarySizeFrom(binaryData, startIndex) <= (binaryData.Length - startIndex))
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.Macro) { throw new ArgumentException(); }
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.Macro) { throw new ArgumentException(); }
 
                 var obj = new Macro();
                 ushort numberOfBytesToFollow = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
@@ -98,7 +98,7 @@ namespace Aid.IsoNetwork.VT.Objects
                 obj.Command.Clear();
                 for (int i = 0; i < numberOfBytesToFollow; i++)
                 {
-                    obj.Command.Add(binaryData[startIndex + 5 + i]);
+                    obj.Command.Add(binaryData[startIndex + BinarySizeOfFixedArea + i]);
                 }
                 obj.OverwriteWith(binaryData, startIndex, validationResultList);
                 return obj;

@@ -48,12 +48,12 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 線描画属性オブジェクトへの参照のデフォルト値
         /// </summary>
-        private UInt16 lineAttributes = 0xFFFE;
+        private UInt16 lineAttributes = VTObjectPool.DefaultObjectID;
 
         /// <summary>
         /// 塗りつぶし属性オブジェクトへの参照
         /// </summary>
-        public UInt16 FillAttributes { get; set; } = 0xFFFF;
+        public UInt16 FillAttributes { get; set; } = VTObjectPool.NullObjectID;
 
         /// <summary>
         /// 開始角度のフィールド
@@ -63,7 +63,7 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 終了角度のフィールド
         /// </summary>
-        private byte endAngle = 180;
+        private byte endAngle = MaxAngle;
 
         /// <summary>
         /// デフォルトエンストラクタ
@@ -87,7 +87,7 @@ namespace Aid.IsoNetwork.VT.Objects
             {
                 // 0xFFFF is refused for the line attribute reference. FillAttributes has no such
                 // rule and starts at 0xFFFF.
-                if (value == 0xFFFF)
+                if (value == VTObjectPool.NullObjectID)
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -123,7 +123,7 @@ namespace Aid.IsoNetwork.VT.Objects
             set
             {
                 // value < 0 can never hold for a byte. In effect only values above 180 throw.
-                if ((value < 0) || (180 < value))
+                if ((value < 0) || (MaxAngle < value))
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -146,7 +146,7 @@ namespace Aid.IsoNetwork.VT.Objects
             set
             {
                 // As with StartAngle, only values above 180 are rejected.
-                if ((value < 0) || (180 < value))
+                if ((value < 0) || (MaxAngle < value))
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -248,37 +248,37 @@ namespace Aid.IsoNetwork.VT.Objects
             }
 
             // A wrong type byte is a caller error and throws. It is not recorded as validation.
-            if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputEllipse)
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputEllipse)
             {
                 throw new ArgumentException();
             }
 
-            OutputEllipse outbject = new OutputEllipse();
+            OutputEllipse outputEllipse = new OutputEllipse();
             // The accepted range stops at 0xFFFE, and out-of-range input falls back to 0xFFFE. A
             // raw 0xFFFF from the wire therefore never reaches the setter, which would throw on
             // it.
-            outbject.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, 0, 0xFFFE, 0xFFFE, outbject, "Ellipse.LineAttributes", validationResultList);
-            outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
-            outbject.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
-            outbject.EllipseType = (OutputEllipseType)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputEllipse.MinEllipseType, OutputEllipse.MaxEllipseType
-                , OutputEllipse.DefaultEllipseType, outbject, "Ellipse.EllipseType", validationResultList);
+            outputEllipse.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outputEllipse, "Ellipse.LineAttributes", validationResultList);
+            outputEllipse.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
+            outputEllipse.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
+            outputEllipse.EllipseType = (OutputEllipseType)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputEllipse.MinEllipseType, OutputEllipse.MaxEllipseType
+                , OutputEllipse.DefaultEllipseType, outputEllipse, "Ellipse.EllipseType", validationResultList);
             // The start angle falls back to 0 and the end angle to 180, the same as the field
             // defaults. Both stay within the setter limit, so a bad byte is recorded and not
             // thrown.
-            outbject.StartAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 10, OutputEllipse.MinAngle, OutputEllipse.MaxAngle
-                , OutputEllipse.MinAngle, outbject, "Ellipse.StartAngle", validationResultList);
-            outbject.EndAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 11, OutputEllipse.MinAngle, OutputEllipse.MaxAngle
-                , OutputEllipse.MaxAngle, outbject, "Ellipse.EndAngle", validationResultList);
+            outputEllipse.StartAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 10, OutputEllipse.MinAngle, OutputEllipse.MaxAngle
+                , OutputEllipse.MinAngle, outputEllipse, "Ellipse.StartAngle", validationResultList);
+            outputEllipse.EndAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 11, OutputEllipse.MinAngle, OutputEllipse.MaxAngle
+                , OutputEllipse.MaxAngle, outputEllipse, "Ellipse.EndAngle", validationResultList);
             // FillAttributes is taken as read, with no range check, so 0xFFFF is allowed here.
-            outbject.FillAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
+            outputEllipse.FillAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
 
             int numberOfMacrosToFollow = binaryData[startIndex + OutputEllipse.DataPositionOfNumberOfMacrosToFollow];
 
             // Macros begin at offset 15, directly after the fixed area.
-            outbject.OverwriteWith(binaryData, startIndex,
+            outputEllipse.OverwriteWith(binaryData, startIndex,
                 numberOfMacrosToFollow, OutputEllipse.BinarySizeOfFixedArea, validationResultList);
 
-            return outbject;
+            return outputEllipse;
         }
     }
 }

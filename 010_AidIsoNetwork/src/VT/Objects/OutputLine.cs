@@ -39,7 +39,7 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 線描画属性オブジェクトへの参照のデフォルト値
         /// </summary>
-        private UInt16 lineAttributes = 0xFFFE;
+        private UInt16 lineAttributes = VTObjectPool.DefaultObjectID;
 
         /// <summary>
         /// デフォルトエンストラクタ
@@ -63,7 +63,7 @@ namespace Aid.IsoNetwork.VT.Objects
             {
                 // Setting 0xFFFF throws. The reader keeps its range below this value so that
                 // parsing does not throw.
-                if (value == 0xFFFF)
+                if (value == VTObjectPool.NullObjectID)
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -175,29 +175,29 @@ namespace Aid.IsoNetwork.VT.Objects
                 return new VTErrorObject(binaryData.Length - startIndex, VTErrorObjectErrorType.ObjectSizeError, OutputLine.ObjectTypeName, startIndex, validationResultList);
             }
 
-            if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputLine)
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputLine)
             {
                 throw new ArgumentException();
             }
 
-            OutputLine outbject = new OutputLine();
+            OutputLine outputLine = new OutputLine();
             // The range is 0 to 0xFFFE with a fallback of 0xFFFE, so the setter's ban on 0xFFFF
             // cannot trigger while parsing.
-            outbject.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, 0, 0xFFFE, 0xFFFE, outbject, "Line.LineAttributes", validationResultList);
-            outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
-            outbject.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
+            outputLine.LineAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outputLine, "Line.LineAttributes", validationResultList);
+            outputLine.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2);
+            outputLine.Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 7, 2);
             // A direction byte other than 0 or 1 is recorded under "Line.Direction" and replaced
             // by 0.
-            outbject.Direction = (OutputLineDirection)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputLine.MinLineDirection, OutputLine.MaxLineDirection
-                , OutputLine.DefaultLineDirection, outbject, "Line.Direction", validationResultList);
+            outputLine.Direction = (OutputLineDirection)VTObjectPool.GetByteFrom(binaryData, startIndex + 9, OutputLine.MinLineDirection, OutputLine.MaxLineDirection
+                , OutputLine.DefaultLineDirection, outputLine, "Line.Direction", validationResultList);
 
             int numberOfMacrosToFollow = binaryData[startIndex + OutputLine.DataPositionOfNumberOfMacrosToFollow];
 
             // Macros start at offset 11.
-            outbject.OverwriteWith(binaryData, startIndex,
+            outputLine.OverwriteWith(binaryData, startIndex,
                 numberOfMacrosToFollow, OutputLine.BinarySizeOfFixedArea, validationResultList);
 
-            return outbject;
+            return outputLine;
         }
     }
 }

@@ -120,7 +120,7 @@ namespace Aid.IsoNetwork.VT.Objects
             int numberOfMacrosToFollow = binaryData[startIndex + OutputList.DataPositionOfNumberOfMacrosToFollow];
 
             // Each link takes 2 bytes. Example: 3 links and 0 macros give 12 + 6 = 18.
-            return OutputList.BinarySizeOfFixedArea + (numberOfObjectLinksToFollow * 2) + (numberOfMacrosToFollow * MacroReference.BinarySize);
+            return OutputList.BinarySizeOfFixedArea + (numberOfObjectLinksToFollow * ObjectLink.BinarySize) + (numberOfMacrosToFollow * MacroReference.BinarySize);
         }
 
         /// <summary>
@@ -150,13 +150,13 @@ namespace Aid.IsoNetwork.VT.Objects
                 return new VTErrorObject(binaryData.Length - startIndex, VTErrorObjectErrorType.ObjectSizeError, OutputList.ObjectTypeName, startIndex, validationResultList);
             }
 
-            if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputList)
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputList)
             {
                 throw new ArgumentException();
             }
 
             // Value is filled from the single byte at offset 9.
-            OutputList outbject = new OutputList()
+            OutputList outputList = new OutputList()
             {
                 Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2),
                 Height = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2),
@@ -169,12 +169,12 @@ namespace Aid.IsoNetwork.VT.Objects
 
             // Links start at offset 12. Macros start after the links, at 12 + 2 * linkCount; for
             // example, 3 links put the macros at offset 18.
-            outbject.OverwriteWith(
+            outputList.OverwriteWith(
                 binaryData, startIndex,
                 numberOfObjectLinksToFollow, OutputList.BinarySizeOfFixedArea,
-                numberOfMacrosToFollow, OutputList.BinarySizeOfFixedArea + (numberOfObjectLinksToFollow * 2), validationResultList);
+                numberOfMacrosToFollow, OutputList.BinarySizeOfFixedArea + (numberOfObjectLinksToFollow * ObjectLink.BinarySize), validationResultList);
 
-            return outbject;
+            return outputList;
         }
     }
 }

@@ -53,12 +53,12 @@ namespace Aid.IsoNetwork.VT.Objects
         /// <summary>
         /// 終了角度のフィールド
         /// </summary>
-        private byte endAngle = 180;
+        private byte endAngle = MaxAngle;
 
         /// <summary>
         /// 接続した変数への参照のデフォルト値
         /// </summary>
-        public UInt16 VariableReference { get; set; } = 0xFFFF;
+        public UInt16 VariableReference { get; set; } = VTObjectPool.NullObjectID;
 
         /// <summary>
         /// デフォルトエンストラクタ
@@ -111,7 +111,7 @@ namespace Aid.IsoNetwork.VT.Objects
             set
             {
                 // The check on value < 0 never holds for a byte, so only values above 180 throw.
-                if ((value < 0) || (180 < value))
+                if ((value < 0) || (MaxAngle < value))
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -132,7 +132,7 @@ namespace Aid.IsoNetwork.VT.Objects
             set
             {
                 // Only values above 180 throw.
-                if ((value < 0) || (180 < value))
+                if ((value < 0) || (MaxAngle < value))
                 {
                     throw new ArgumentOutOfRangeException();
                 }
@@ -251,39 +251,39 @@ namespace Aid.IsoNetwork.VT.Objects
                 return new VTErrorObject(binaryData.Length - startIndex, VTErrorObjectErrorType.ObjectSizeError, OutputMeter.ObjectTypeName, startIndex, validationResultList);
             }
 
-            if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputMeter)
+            if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputMeter)
             {
                 throw new ArgumentException();
             }
 
-            OutputMeter outbject = new OutputMeter();
-            outbject.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
-            outbject.NeedleColour = binaryData[startIndex + 5];
-            outbject.BorderColour = binaryData[startIndex + 6];
-            outbject.ArcAndTickColour = binaryData[startIndex + 7];
+            OutputMeter outputMeter = new OutputMeter();
+            outputMeter.Width = VTObjectPool.GetUshortFrom(binaryData, startIndex + 3, 2);
+            outputMeter.NeedleColour = binaryData[startIndex + 5];
+            outputMeter.BorderColour = binaryData[startIndex + 6];
+            outputMeter.ArcAndTickColour = binaryData[startIndex + 7];
             // An Options byte above 0x0F is recorded under "Meter.Options" and replaced by 0x00.
-            outbject.Options = (OutputMeterOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 8, OutputMeter.MinOptions, OutputMeter.MaxOptions
-                , OutputMeter.DefaultOptions, outbject, "Meter.Options", validationResultList);
-            outbject.NumberOfTicks = binaryData[startIndex + 9];
+            outputMeter.Options = (OutputMeterOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 8, OutputMeter.MinOptions, OutputMeter.MaxOptions
+                , OutputMeter.DefaultOptions, outputMeter, "Meter.Options", validationResultList);
+            outputMeter.NumberOfTicks = binaryData[startIndex + 9];
             // Out-of-range angles fall back to 0 for the start and 180 for the end. These stay
             // within the setter limit, so parsing records the problem and does not throw.
-            outbject.StartAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 10, OutputMeter.MinAngle, OutputMeter.MaxAngle
-                , OutputMeter.MinAngle, outbject, "Meter.StartAngle", validationResultList);
-            outbject.EndAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 11, OutputMeter.MinAngle, OutputMeter.MaxAngle
-                , OutputMeter.MaxAngle, outbject, "Meter.EndAngle", validationResultList);
-            outbject.MinValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
-            outbject.MaxValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 14, 2);
+            outputMeter.StartAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 10, OutputMeter.MinAngle, OutputMeter.MaxAngle
+                , OutputMeter.MinAngle, outputMeter, "Meter.StartAngle", validationResultList);
+            outputMeter.EndAngle = VTObjectPool.GetByteFrom(binaryData, startIndex + 11, OutputMeter.MinAngle, OutputMeter.MaxAngle
+                , OutputMeter.MaxAngle, outputMeter, "Meter.EndAngle", validationResultList);
+            outputMeter.MinValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 12, 2);
+            outputMeter.MaxValue = VTObjectPool.GetUshortFrom(binaryData, startIndex + 14, 2);
             // This value replaces the 0xFFFF default on every parse.
-            outbject.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 16, 2);
-            outbject.Value = VTObjectPool.GetUshortFrom(binaryData, startIndex + 18, 2);
+            outputMeter.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 16, 2);
+            outputMeter.Value = VTObjectPool.GetUshortFrom(binaryData, startIndex + 18, 2);
 
             int numberOfMacrosToFollow = binaryData[startIndex + OutputMeter.DataPositionOfNumberOfMacrosToFollow];
 
             // Macros start at offset 21.
-            outbject.OverwriteWith(binaryData, startIndex,
+            outputMeter.OverwriteWith(binaryData, startIndex,
                 numberOfMacrosToFollow, OutputMeter.BinarySizeOfFixedArea, validationResultList);
 
-            return outbject;
+            return outputMeter;
         }
     }
 }

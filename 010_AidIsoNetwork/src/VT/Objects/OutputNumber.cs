@@ -55,7 +55,7 @@ namespace Aid.IsoNetwork.VT.Objects
 		/// <summary>
 		/// 65535 is refused by the setter, so the default must differ from it.
 		/// </summary>
-		private UInt16 fontAttributes = 65534;
+		private UInt16 fontAttributes = VTObjectPool.DefaultObjectID;
 
 		#endregion
 
@@ -124,7 +124,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			{
 				// 65535 is rejected here, so the reader replaces out-of-range values with 65534
 				// before assigning.
-				if (65535 == value)
+				if (VTObjectPool.NullObjectID == value)
 				{
 					throw new ArgumentOutOfRangeException();
 				}
@@ -331,7 +331,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			}
 
 			// Byte 2 holds the object type; bytes 0–1 come before it in the header.
-			if (binaryData[startIndex + 2] != (byte)VTObjectType.OutputNumber)
+			if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.OutputNumber)
 			{
 				throw new ArgumentException();
 			}
@@ -343,7 +343,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			outputNumber.BackgroundColour = binaryData[startIndex + 7];
 			// Out-of-range values fall back to 65534 and are recorded in validationResultList, so
 			// the setter never sees 65535.
-			outputNumber.FontAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 8, 2, 0, 65534, 65534, outputNumber, "OutputNumber.FontAttributes", validationResultList);
+			outputNumber.FontAttributes = VTObjectPool.GetUshortFrom(binaryData, startIndex + 8, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, outputNumber, "OutputNumber.FontAttributes", validationResultList);
 			outputNumber.Options = (OutputNumberOptions)VTObjectPool.GetByteFrom(binaryData, startIndex + 10, MinOptions, MaxOptions, DefaultOptions, outputNumber, "OutputNumber.Options", validationResultList);
 			outputNumber.VariableReference = VTObjectPool.GetUshortFrom(binaryData, startIndex + 11, 2);
 			outputNumber.Value = VTObjectPool.GetUintFrom(binaryData, startIndex + 13, 4);
@@ -351,7 +351,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			outputNumber.Scale = VTObjectPool.GetFloatFrom(binaryData, startIndex + 21, 4);
 			// NumOfDecimals is set before Format, so UpdateFormat runs while Format still holds
 			// its default. Setting Format then rebuilds the format string for the read format.
-			outputNumber.NumOfDecimals = VTObjectPool.GetByteFrom(binaryData, startIndex + 25, 0, 7, 0, outputNumber, "OutputNumber.NumOfDecimals", validationResultList);
+			outputNumber.NumOfDecimals = VTObjectPool.GetByteFrom(binaryData, startIndex + 25, MinNumOfDecimals, MaxNumOfDecimals, DefaultNumOfDecimals, outputNumber, "OutputNumber.NumOfDecimals", validationResultList);
 			outputNumber.Format = (OutputNumberFormat)VTObjectPool.GetByteFrom(binaryData, startIndex + 26, MinFormat, MaxFormat, DefaultFormat, outputNumber, "OutputNumber.Format", validationResultList);
 			outputNumber.Justification.Value = VTObjectPool.GetByteFrom(binaryData, startIndex + 27, MinJustification, MaxJustification, DefaultJustification, outputNumber, "OutputNumber.Justification", validationResultList);
 

@@ -87,7 +87,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			get { return this.activeMask; }
 			set
 			{
-				if (value == 65535)
+				if (value == VTObjectPool.NullObjectID)
 				{
 					throw new ArgumentOutOfRangeException();
 				}
@@ -152,7 +152,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			byte numberOfLanguageCodesToFollow = binaryData[startIndex + WorkingSet.DataPositionOfNumberOfLanguageCodesToFollow];
 			// Each placed object link is 6 bytes. For example, 2 objects, 1 macro and 1 language
 			// code give 10 + 12 + MacroReference.BinarySize + LanguageCode.BinarySize.
-			return BinarySizeOfFixedArea + (numberOfObjectsToFollow * 6) + (numberOfMacrosToFollow * MacroReference.BinarySize) + (numberOfLanguageCodesToFollow * LanguageCode.BinarySize);
+			return BinarySizeOfFixedArea + (numberOfObjectsToFollow * PlacedObjectLink.BinarySize) + (numberOfMacrosToFollow * MacroReference.BinarySize) + (numberOfLanguageCodesToFollow * LanguageCode.BinarySize);
 		}
 
 		public static VTObject DeserializeFrom(byte[] binaryData, int startIndex, List<ValidationResult> validationResultList)
@@ -167,7 +167,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			}
 			if (WorkingSet.GetBinarySizeFrom(binaryData, startIndex) <= binaryData.Length - startIndex)
             {
-                if (binaryData[startIndex + 2] != (byte)VTObjectType.WorkingSet)
+                if (binaryData[startIndex + VTObject.DataPositionOfObjectTypeID] != (byte)VTObjectType.WorkingSet)
                 {
                     // 有効な VT オブジェクトではない
                     throw new ArgumentException();
@@ -178,13 +178,13 @@ namespace Aid.IsoNetwork.VT.Objects
                 obj.Selectable = VTObjectPool.GetBoolFrom(binaryData, startIndex + 4, false, obj, "WorkingSet.Selectable", validationResultList);
                 // An active mask outside 0 to 65534 becomes 65534, and the problem is added to
                 // validationResultList.
-                obj.ActiveMask = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2, 0, 65534, 65534, obj, "WorkingSet.ActiveMask", validationResultList);
+                obj.ActiveMask = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5, 2, VTObjectPool.MinObjectID, VTObjectPool.MaxObjectID, VTObjectPool.DefaultObjectID, obj, "WorkingSet.ActiveMask", validationResultList);
                 int numberOfObjectsToFollow = binaryData[startIndex + WorkingSet.DataPositionOfNumberOfObjectsToFollow];
                 int numberOfMacrosToFollow = binaryData[startIndex + WorkingSet.DataPositionOfNumberOfMacrosToFollow];
                 int numberOfLanguageCodesToFollow = binaryData[startIndex + WorkingSet.DataPositionOfNumberOfLanguageCodesToFollow];
                 // The object links start right after the fixed area, and the macros start after 6
                 // bytes for each link.
-                obj.OverwriteWith(binaryData, startIndex, numberOfObjectsToFollow, BinarySizeOfFixedArea, numberOfMacrosToFollow, BinarySizeOfFixedArea + (numberOfObjectsToFollow * 6), validationResultList);
+                obj.OverwriteWith(binaryData, startIndex, numberOfObjectsToFollow, BinarySizeOfFixedArea, numberOfMacrosToFollow, BinarySizeOfFixedArea + (numberOfObjectsToFollow * PlacedObjectLink.BinarySize), validationResultList);
 				// startIndex is moved here, so any later use of it means the language code list
 				// and not the object.
 				startIndex += BinarySizeOfFixedArea + obj.ObjectList.BinarySize + obj.MacroList.BinarySize;
