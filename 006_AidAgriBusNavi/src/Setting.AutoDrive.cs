@@ -377,21 +377,21 @@ namespace Aid.AgriBusNavi
 
                         if (editText == this.AutoDriveVehicleSpeedRatioOnTurningEditText)
                         {
-                            this.AutoDriveVehicleSpeedRatioOnTurningSeekBar.Progress = (int)progress;
+                            this.AutoDriveVehicleSpeedRatioOnTurningSeekBar.Progress = progress;
                         }
                         else if (editText == this.AutoDriveVehicleSpeedRatioOnBackwardEditText)
                         {
-                            this.AutoDriveVehicleSpeedRatioOnBackwardSeekBar.Progress = (int)progress;
+                            this.AutoDriveVehicleSpeedRatioOnBackwardSeekBar.Progress = progress;
 
                         }
                         else if (editText == this.AutoDriveRearHitchPosOnWorkingEditText)
                         {
-                            this.AutoDriveRearHitchPosOnWorkingSeekBar.Progress = (int)progress;
+                            this.AutoDriveRearHitchPosOnWorkingSeekBar.Progress = progress;
 
                         }
                         else if (editText == this.AutoDriveRearHitchPosOnMovingEditText)
                         {
-                            this.AutoDriveRearHitchPosOnMovingSeekBar.Progress = (int)progress;
+                            this.AutoDriveRearHitchPosOnMovingSeekBar.Progress = progress;
                         }
 
                         SaveAutoDriveValue();
@@ -529,7 +529,7 @@ namespace Aid.AgriBusNavi
         {
             // Position is stored as the checked index, while SaveAutoDriveValue reads
             // SelectedItemId from the spinner.
-            this.AutoDriveRearPtoCommandOnWorkingSpinnerCheckedItemId = (int)e.Position;
+            this.AutoDriveRearPtoCommandOnWorkingSpinnerCheckedItemId = e.Position;
             SaveAutoDriveValue();
         }
 
@@ -540,7 +540,7 @@ namespace Aid.AgriBusNavi
         /// <param name="e">ItemSelectedEventArgs.</param>
         private void AutoDrive_RearPtoCommandOnMovingSpinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            this.AutoDriveRearPtoCommandOnMovingSpinnerCheckedItemId = (int)e.Position;
+            this.AutoDriveRearPtoCommandOnMovingSpinnerCheckedItemId = e.Position;
             SaveAutoDriveValue();
         }
 
