@@ -450,8 +450,7 @@ namespace Aid.AgriBusNavi
         private float AgriBusGyroCalibrationRoundMinMax(float val, ExtendedEditText editText)
         {
             // The value is returned unchanged, without any range adjustment.
-            float validatedVal = val;
-            return validatedVal;
+            return val;
         }
         /// <summary>
         /// エラーメッセージをクリア。
