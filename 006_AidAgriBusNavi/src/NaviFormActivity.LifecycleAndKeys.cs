@@ -72,7 +72,7 @@ namespace Aid.AgriBusNavi
                 {
                     DoTimerProcessing();
 
-                    await Task.Delay(NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate ? 20 : 100);
+                    await Task.Delay(NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate ? ProcessingTimerIntervalHigh : ProcessingTimerIntervalNormal);
                 }
             });
 

@@ -105,7 +105,7 @@ namespace Aid.AgriBusNavi
 		{
 			// 1. AndroidGameViewの10msタイマーと同期させるために3回に1回実行させる。本処理は30msタイマー。-->AndroidGameViewの更新レートUpdateHighRate=FalseなのでAndroidGameViewの更新レートを20msタイマーに制限する
 			// 2. TimerProcessingCountは30msタイマーによる計数
-			int updateRate = (NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate == true) ? 20 : 100;
+			int updateRate = (NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate == true) ? ProcessingTimerIntervalHigh : ProcessingTimerIntervalNormal;
 
 			TimerProcessingCount++;
 
@@ -116,7 +116,7 @@ namespace Aid.AgriBusNavi
 				// is 20, so 1000/20 = 50 calls; otherwise it is 100, so 1000/100 = 10 calls. Each
 				// interval must be at least updateRate, because a quotient of 0 makes the modulo
 				// throw and that step never runs.
-				if ((TimerProcessingCount % (1000 / updateRate)) == 0)
+				if ((TimerProcessingCount % (ReplayManagementUpdatingInterval / updateRate)) == 0)
 				{
 					UpdateReplaying();
 				}
@@ -127,7 +127,7 @@ namespace Aid.AgriBusNavi
 			}
 
 			// 10Hz
-			int compassUpdateRate = (NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate == true) ? 40 : 100;
+			int compassUpdateRate = (NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate == true) ? CompassViewUpdatingIntervalHigh : CompassViewUpdatingIntervalNormal;
 
 			try
 			{
@@ -163,7 +163,7 @@ namespace Aid.AgriBusNavi
 			{
 				// With the high rate this runs every 100/20 = 5 calls. Otherwise it runs on every
 				// call.
-				if ((TimerProcessingCount % (100 / updateRate)) == 0)
+				if ((TimerProcessingCount % (SectionGuidanceViewUpdatingInterval / updateRate)) == 0)
 				{
 					UpdateSectionGuidanceView();
 				}
@@ -175,7 +175,7 @@ namespace Aid.AgriBusNavi
 			// 2Hz
 			try
 			{
-				if ((TimerProcessingCount % (500 / updateRate)) == 0)
+				if ((TimerProcessingCount % (GuidanceInfoViewUpdatingInterval / updateRate)) == 0)
 				{
 					this.RunOnUiThread(() =>
 					{
@@ -191,7 +191,7 @@ namespace Aid.AgriBusNavi
 			// 2Hz
 			try
 			{
-				if ((TimerProcessingCount % (500 / updateRate)) == 0)
+				if ((TimerProcessingCount % (CoachModeViewUpdatingInterval / updateRate)) == 0)
 				{
 					UpdateCoachModeView();
 				}
@@ -204,7 +204,7 @@ namespace Aid.AgriBusNavi
 			// 2Hz
 			try
 			{
-				if ((TimerProcessingCount % (500 / updateRate)) == 0)
+				if ((TimerProcessingCount % (AutoSteerConnectedViewUpdatingInterval / updateRate)) == 0)
 				{
 					UpdateAutoSteerConnectedView();
 				}
@@ -217,7 +217,7 @@ namespace Aid.AgriBusNavi
 			// 2Hz
 			try
 			{
-				if ((TimerProcessingCount % (500 / updateRate)) == 0)
+				if ((TimerProcessingCount % (FieldRegistrationModeViewUpdatingInterval / updateRate)) == 0)
 				{
 					UpdateFieldRegistrationModeView();
 				}
@@ -230,7 +230,7 @@ namespace Aid.AgriBusNavi
 			// 1Hz
 			try
 			{
-				if ((TimerProcessingCount % (1000 / updateRate)) == 0)
+				if ((TimerProcessingCount % (CheckAutoSteerStatusInterval / updateRate)) == 0)
 				{
 					CheckAutoSteerCenterCal();
 				}
@@ -257,7 +257,7 @@ namespace Aid.AgriBusNavi
 			}
 
 			// 10Hz
-			int viewUpdateRate = (NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate == true) ? 40 : 100;
+			int viewUpdateRate = (NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate == true) ? WorkStateUpdatingIntervalHigh : WorkStateUpdatingIntervalNormal;
 
 			try
 			{
@@ -275,7 +275,7 @@ namespace Aid.AgriBusNavi
 			}
 
 			// 20Hz
-			int guidanceUpdateRate = (NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate == true) ? 20 : 100;
+			int guidanceUpdateRate = (NaviService.NaviSettings.BasicSettings.AndroidGameViewUpdateHighRate == true) ? ViewStateUpdatingIntervalHigh : ViewStateUpdatingIntervalNormal;
 
 			try
 			{
@@ -315,7 +315,7 @@ namespace Aid.AgriBusNavi
 			{
 				// With the high rate this runs every 2000/20 = 100 calls. Otherwise it runs every
 				// 2000/100 = 20 calls.
-				if ((TimerProcessingCount % (2000 / updateRate)) == 0)
+				if ((TimerProcessingCount % (GnssStatsDetailUpdatingInterval / updateRate)) == 0)
 				{
 					UpdateGnssStatsDetailView();
 					UpdateOpenSkyDialog();
@@ -329,7 +329,7 @@ namespace Aid.AgriBusNavi
 			// 0.5Hz
 			try
 			{
-				if ((TimerProcessingCount % (2000 / updateRate)) == 0)
+				if ((TimerProcessingCount % (AutoSteerDriveAgreeInterval / updateRate)) == 0)
 				{
 					ShowAutoDriveAgreeDialog();
 				}
