@@ -97,9 +97,8 @@ namespace Aid.AgriBusNavi
 
         public override bool OnOptionsItemSelected(AndroidMenuItem item)
         {
-            // 16908332 is the numeric value of Android's home/up action id (android.R.id.home),
-            // raised by the toolbar's up button.
-            if (item.ItemId == 16908332)
+            // Android's home/up action id, raised by the toolbar's up button.
+            if (item.ItemId == Android.Resource.Id.Home)
             {
                 // マスターメニューを表示します。
                 Vibrate();
