@@ -25,17 +25,17 @@ namespace Aid.AgriBusNavi
             // The stored ratio is clamped to 0..1 and scaled to a whole percentage for the seekbar
             // and edit text, and the cast truncates. For example 0.257 becomes 25, and a stored
             // 1.4 becomes 100.
-            int temp = (int)(Calc.TrimValue(NaviService.NaviSettings.CurrentGnssSetting.SingleAntennaHeadingLowPassFilterRatio, 0, 1) * 100);
-            SmoothingHeadingLowPassRatioSeekbar.Progress = temp;
-            SmoothingHeadingLowPassRatioEditText.Value = temp;
+            int percent = (int)(Calc.TrimValue(NaviService.NaviSettings.CurrentGnssSetting.SingleAntennaHeadingLowPassFilterRatio, 0, 1) * 100);
+            SmoothingHeadingLowPassRatioSeekbar.Progress = percent;
+            SmoothingHeadingLowPassRatioEditText.Value = percent;
 
-            temp = (int)(Calc.TrimValue(NaviService.NaviSettings.CurrentImuSetting.AccelLowPassFilterRatio, 0, 1) * 100);
-            SmoothingAccelLowPassRatioSeekbar.Progress = temp;
-            SmoothingAccelLowPassRatioEditText.Value = temp;
+            percent = (int)(Calc.TrimValue(NaviService.NaviSettings.CurrentImuSetting.AccelLowPassFilterRatio, 0, 1) * 100);
+            SmoothingAccelLowPassRatioSeekbar.Progress = percent;
+            SmoothingAccelLowPassRatioEditText.Value = percent;
 
-            temp = (int)(Calc.TrimValue(NaviService.NaviSettings.CurrentImuSetting.GyroLowPassFilterRatio, 0, 1) * 100);
-            SmoothingGyroLowPassRatioSeekbar.Progress = temp;
-            SmoothingGyroLowPassRatioEditText.Value = temp;
+            percent = (int)(Calc.TrimValue(NaviService.NaviSettings.CurrentImuSetting.GyroLowPassFilterRatio, 0, 1) * 100);
+            SmoothingGyroLowPassRatioSeekbar.Progress = percent;
+            SmoothingGyroLowPassRatioEditText.Value = percent;
 
             // The accelerometer and gyro smoothing rows are shown only for these GNSS sources, or
             // when position interpolation is on. Otherwise only the heading row stays visible.

@@ -34,29 +34,29 @@ public partial class Setting : Setting.INumberOfSections, Setting.ISectionWidthC
         VehicleSymbolSeekbarPreventFeedback = false;
 
         // 自機クラス形状の倍率
-        int _temp = (int)(Aid.Utility.Calc.TrimValue(NaviService.NaviSettings.BasicSettings.VehicleSymbolZoomRatio, 0d, 2d) / 2.0d * 100.0d);
+        int percent = (int)(Aid.Utility.Calc.TrimValue(NaviService.NaviSettings.BasicSettings.VehicleSymbolZoomRatio, 0d, 2d) / 2.0d * 100.0d);
         // Zoom is trimmed to 0..2 and mapped to 0..100 with truncation, e.g. a ratio of 1.0 gives
         // 1.0 / 2 * 100 = 50.
-        VehicleSymbolZoomRatioSeekbar.Progress = _temp;
-        VehicleSymbolZoomRatioEditText.Value = _temp;
+        VehicleSymbolZoomRatioSeekbar.Progress = percent;
+        VehicleSymbolZoomRatioEditText.Value = percent;
 
         // 自機クラス形状の透過度
-        _temp = (int)Math.Ceiling(Aid.Utility.Calc.TrimValue(NaviService.NaviSettings.BasicSettings.VehicleSymbolAlphaRatio, 0d, 255d) / 255.0d * 100.0d);
+        percent = (int)Math.Ceiling(Aid.Utility.Calc.TrimValue(NaviService.NaviSettings.BasicSettings.VehicleSymbolAlphaRatio, 0d, 255d) / 255.0d * 100.0d);
         // Alpha is trimmed to 0..255 and mapped to 0..100, rounding up, e.g. 128 gives 128 / 255 *
         // 100 = 50.196, shown as 51. Saving 51 back gives 51 / 100 * 255 = 130.05, so a stored
         // value need not survive a load and save unchanged.
-        VehicleSymbolAlphaRatioSeekbar.Progress = _temp;
-        VehicleSymbolAlphaRatioEditText.Value = _temp;
+        VehicleSymbolAlphaRatioSeekbar.Progress = percent;
+        VehicleSymbolAlphaRatioEditText.Value = percent;
 
         // 特定ポイントの倍率
-        _temp = (int)(Aid.Utility.Calc.TrimValue(NaviService.NaviSettings.BasicSettings.SpecificPointZoomRatio, 0d, 2d) / 2.0d * 100.0d);
-        SpecificPointZoomRatioSeekbar.Progress = _temp;
-        SpecificPointZoomRatioEditText.Value = _temp;
+        percent = (int)(Aid.Utility.Calc.TrimValue(NaviService.NaviSettings.BasicSettings.SpecificPointZoomRatio, 0d, 2d) / 2.0d * 100.0d);
+        SpecificPointZoomRatioSeekbar.Progress = percent;
+        SpecificPointZoomRatioEditText.Value = percent;
 
         // 特定ポイントの透過度
-        _temp = (int)Math.Ceiling(Aid.Utility.Calc.TrimValue(NaviService.NaviSettings.BasicSettings.SpecificPointAlphaRatio, 0d, 255d) / 255.0d * 100.0d);
-        SpecificPointAlphaRatioSeekbar.Progress = _temp;
-        SpecificPointAlphaRatioEditText.Value = _temp;
+        percent = (int)Math.Ceiling(Aid.Utility.Calc.TrimValue(NaviService.NaviSettings.BasicSettings.SpecificPointAlphaRatio, 0d, 255d) / 255.0d * 100.0d);
+        SpecificPointAlphaRatioSeekbar.Progress = percent;
+        SpecificPointAlphaRatioEditText.Value = percent;
 
         // 備考欄
         SpecificPointCaption.Visibility = Android.Views.ViewStates.Gone;
