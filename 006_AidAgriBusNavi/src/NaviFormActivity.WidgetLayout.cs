@@ -239,8 +239,7 @@ namespace Aid.AgriBusNavi
                     0, 1
                 );
 
-            var igt = FindViewById<ViewGroup>(Resource.Id.GuidanceFormInfoTrayLayout);
-            InfoTrayLayoutHandler = new InfoTrayLayoutHandler(igt);
+            InfoTrayLayoutHandler = new InfoTrayLayoutHandler(FindViewById<ViewGroup>(Resource.Id.GuidanceFormInfoTrayLayout));
 
             GuidanceFormSectionGuidanceView = FindViewById<SectionGuidanceView>(Resource.Id.GuidanceSectionView);
             // The section bar container is 1320 by 160 pixels, with 96 * 10 = 960 as its third
