@@ -284,7 +284,7 @@ namespace Aid.AgriBusNavi {
 			float speedValue = (float)naviService.CurrentGnssStatus.SingleAntennaVelocity;
 			string speed;
 			// A GNSS status of -1 sends the placeholder speed text instead of a stale velocity.
-			if((int)naviService.CurrentGnssStatus.GnssStatus == -1)
+			if(naviService.CurrentGnssStatus.GnssStatus == Navigation.GnssProperties.GnssStatusEnum.NoConnection)
 				speed = naviService.NaviSettings.GetSpeedTextFrom(default(float?));
 			else
 				speed = naviService.NaviSettings.GetSpeedTextFrom(speedValue);
