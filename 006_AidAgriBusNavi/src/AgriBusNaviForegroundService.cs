@@ -293,8 +293,7 @@ namespace Aid.AgriBusNavi {
 			request.DataMap.PutString("speed", speed);
 			request.DataMap.PutString("speedUnit", speedUnit);
 
-			var request2 = request.AsPutDataRequest();
-			WearableClass.GetDataClient(this).PutDataItem(request2);
+			WearableClass.GetDataClient(this).PutDataItem(request.AsPutDataRequest());
 		}
 
 
