@@ -249,7 +249,7 @@ namespace Aid.AgriBusNavi
             });
             // If no document matches the current session, NaviRecordItems keeps its previous
             // value. That may be null, which CreateInitialSettingIfNeed handles.
-            if (naviRecordResults != null && (IEnumerable<NaviRecordItemsDocument>)naviRecordResults != null && naviRecordResults.Count() > 0)
+            if (naviRecordResults != null && naviRecordResults.Count() > 0)
             {
                 // The first matching document is reused, and its three totals are overwritten in
                 // place with sums across all loaded sessions. Example: per-session TotalDistance
@@ -514,7 +514,7 @@ namespace Aid.AgriBusNavi
             {
                 return setting.Id == currentAutoSteerSettingDocumentId;
             });
-            if (autoSteerSearchResults != null && (IEnumerable<NaviAutoSteerSettingsDocument>)autoSteerSearchResults != null && autoSteerSearchResults.Count() > 0)
+            if (autoSteerSearchResults != null && autoSteerSearchResults.Count() > 0)
             {
                 CurrentAutoSteerSetting = autoSteerSearchResults.First();
                 // The setters rerun for the drive, control, steering and PTO command values.
@@ -540,7 +540,7 @@ namespace Aid.AgriBusNavi
             {
                 return setting.Id == currentImplementSettingDocumentId;
             });
-            if (implementSearchResults != null && (IEnumerable<NaviImplementSettingsDocument>)implementSearchResults != null && implementSearchResults.Count() > 0)
+            if (implementSearchResults != null && implementSearchResults.Count() > 0)
             {
                 CurrentImplementSetting = implementSearchResults.First();
                 // The position is set through the setter methods, which have to run for the stored
@@ -558,7 +558,7 @@ namespace Aid.AgriBusNavi
             {
                 return setting.Id == currentImplementSettingDocumentId;
             });
-            if (vehicleSearchResults != null && (IEnumerable<NaviVehicleSettingsDocument>)vehicleSearchResults != null && vehicleSearchResults.Count() > 0)
+            if (vehicleSearchResults != null && vehicleSearchResults.Count() > 0)
             {
                 CurrentVehicleSetting = vehicleSearchResults.First();
                 // The antenna and rear hitch positions are applied through their setter methods.
@@ -578,7 +578,7 @@ namespace Aid.AgriBusNavi
                 return setting.Id == currentImplementSettingDocumentId;
             });
             //設定グループ適用
-            if (settingGroupSearchResults != null && (IEnumerable<NaviSettingGroupsDocument>)settingGroupSearchResults != null && settingGroupSearchResults.Count() > 0)
+            if (settingGroupSearchResults != null && settingGroupSearchResults.Count() > 0)
             {
                 // The group stores the Ids of its GNSS, correction and IMU documents. Each one is
                 // applied only if that Id is in the loaded list.
@@ -588,7 +588,7 @@ namespace Aid.AgriBusNavi
                 {
                     return setting.Id == currentGnssCorrectionSettingDocumentId;
                 });
-                if (gnssCorrectionSearchResults != null && (IEnumerable<NaviGnssCorrectionSettingsDocument>)gnssCorrectionSearchResults != null && gnssCorrectionSearchResults.Count() > 0)
+                if (gnssCorrectionSearchResults != null && gnssCorrectionSearchResults.Count() > 0)
                 {
                     CurrentGnssCorrectionSetting = gnssCorrectionSearchResults.First();
                     CurrentGnssCorrectionSetting.DataSource = CurrentGnssCorrectionSetting.DataSource;
@@ -600,7 +600,7 @@ namespace Aid.AgriBusNavi
                 {
                     return setting.Id == currentGnssSettingDocumentId;
                 });
-                if (gnssSearchResults != null && (IEnumerable<NaviGnssSettingsDocument>)gnssSearchResults != null && gnssSearchResults.Count() > 0)
+                if (gnssSearchResults != null && gnssSearchResults.Count() > 0)
                 {
                     CurrentGnssSetting = gnssSearchResults.First();
                     CurrentGnssSetting.GnssSource = CurrentGnssSetting.GnssSource;
@@ -612,7 +612,7 @@ namespace Aid.AgriBusNavi
                 {
                     return setting.Id == currentImuSettingDocumentId;
                 });
-                if (imuSearchResults != null && (IEnumerable<NaviImuSettingsDocument>)imuSearchResults != null && imuSearchResults.Count() > 0)
+                if (imuSearchResults != null && imuSearchResults.Count() > 0)
                 {
                     CurrentImuSetting = imuSearchResults.First();
                     CurrentImuSetting.ImuSource = CurrentImuSetting.ImuSource;
