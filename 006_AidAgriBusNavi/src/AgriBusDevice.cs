@@ -1477,7 +1477,7 @@ namespace Aid.AgriBusNavi
                 if (enabledHokkaido)
                 {
                     message.Port = (ushort)NaviService.NaviSettings.CurrentGnssCorrectionSetting.HokurenPort;
-                    message.UserName = (string)NaviService.NaviSettings.CurrentGnssCorrectionSetting.HokurenUserName;
+                    message.UserName = NaviService.NaviSettings.CurrentGnssCorrectionSetting.HokurenUserName;
                     if (string.IsNullOrEmpty(NaviService.NaviSettings.CurrentGnssCorrectionSetting.HokurenPassword) == false)
                     {
                         message.Password = AidCryptoUtility.Decrypt(NaviService.NaviSettings.CurrentGnssCorrectionSetting.HokurenPassword);

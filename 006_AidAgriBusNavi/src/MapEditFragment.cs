@@ -492,7 +492,7 @@ namespace Aid.AgriBusNavi
 						AlertDialog.Builder alert = new AlertDialog.Builder(this.Activity);
 						alert.SetTitle("Create Path");
 						alert.SetMessage("Create Path?");
-						alert.SetPositiveButton((int)global::Android.Resource.String.Ok, async (dsender, de) =>
+						alert.SetPositiveButton(global::Android.Resource.String.Ok, async (dsender, de) =>
 						{
 							double refDir = 0;           // Reference direction for shape
 							double longestDiff = 0;      // Used to determine the longest edge for direction
@@ -566,7 +566,7 @@ namespace Aid.AgriBusNavi
 								NaviService.OnRefLineCreated(refLine, infoModule, false);
 							}
 						});
-						alert.SetNegativeButton((int)global::Android.Resource.String.Cancel, delegate { return; });
+						alert.SetNegativeButton(global::Android.Resource.String.Cancel, delegate { return; });
 						alert.Show();
 						return;
 					}
