@@ -967,7 +967,7 @@ namespace Aid.AgriBusNavi
             var results = new List<List<FieldItemPropsDocument>>();
 
             // 20秒後にタイムアウトするTask
-            var timeout = Task.Delay(TimeSpan.FromSeconds(20));
+            var timeout = Task.Delay(TimeSpan.FromSeconds(TIMEOUT_OF_SECONDS));
 
             // Waits for every session query or 20 seconds, whichever comes first; queries still
             // running afterwards are reported as timeouts and their items are left out of this
@@ -1032,7 +1032,7 @@ namespace Aid.AgriBusNavi
             var results = new List<List<RefLineItemPropsDocument>>();
 
             // 20秒後にタイムアウトするTask
-            var timeout = Task.Delay(TimeSpan.FromSeconds(20));
+            var timeout = Task.Delay(TimeSpan.FromSeconds(TIMEOUT_OF_SECONDS));
 
             // Same 20 second cap as the field props load: slow sessions are dropped from the
             // result rather than holding up the whole list.
@@ -1179,7 +1179,7 @@ namespace Aid.AgriBusNavi
             var results = new List<List<FieldItemPropsDocument>>();
 
             // 20秒後にタイムアウトするTask
-            var timeout = Task.Delay(TimeSpan.FromSeconds(20));
+            var timeout = Task.Delay(TimeSpan.FromSeconds(TIMEOUT_OF_SECONDS));
 
             // Sessions that miss the 20 second window contribute nothing to this page, so the page
             // can contain fewer than limit items.
@@ -1267,7 +1267,7 @@ namespace Aid.AgriBusNavi
             var results = new List<List<FieldItemPropsDocument>>();
 
             // 20秒後にタイムアウトするTask
-            var timeout = Task.Delay(TimeSpan.FromSeconds(20));
+            var timeout = Task.Delay(TimeSpan.FromSeconds(TIMEOUT_OF_SECONDS));
 
             await Task.WhenAny(Task.WhenAll(fieldPropsTasks), timeout);
             // Results are indexed by position, so SessionIds must not change between building the
@@ -1351,7 +1351,7 @@ namespace Aid.AgriBusNavi
             var results = new List<List<RefLineItemPropsDocument>>();
 
             // 20秒後にタイムアウトするTask
-            var timeout = Task.Delay(TimeSpan.FromSeconds(20));
+            var timeout = Task.Delay(TimeSpan.FromSeconds(TIMEOUT_OF_SECONDS));
 
             await Task.WhenAny(Task.WhenAll(refLinePropsTasks), timeout);
 
@@ -1414,7 +1414,7 @@ namespace Aid.AgriBusNavi
             var results = new List<List<TaskGroupDocument>>();
 
             // 20秒後にタイムアウトするTask
-            var timeout = Task.Delay(TimeSpan.FromSeconds(20));
+            var timeout = Task.Delay(TimeSpan.FromSeconds(TIMEOUT_OF_SECONDS));
 
             await Task.WhenAny(Task.WhenAll(taskGroupTasks), timeout);
 
@@ -1499,7 +1499,7 @@ namespace Aid.AgriBusNavi
             var propsResults = new List<TaskRecordItemPropsDocument>();
 
             // 20秒後にタイムアウトするTask
-            var timeoutTask = Task.Delay(TimeSpan.FromSeconds(20));
+            var timeoutTask = Task.Delay(TimeSpan.FromSeconds(TIMEOUT_OF_SECONDS));
 
             // The result of WhenAny tells whether the 20 second delay finished first; only then is
             // a single timeout reported for the whole load.
@@ -1830,7 +1830,7 @@ namespace Aid.AgriBusNavi
             var results = new List<List<FieldItemPropsDocument>>();
 
             // 20秒後にタイムアウトするTask
-            var timeout = Task.Delay(TimeSpan.FromSeconds(20));
+            var timeout = Task.Delay(TimeSpan.FromSeconds(TIMEOUT_OF_SECONDS));
 
             await Task.WhenAny(Task.WhenAll(tasks), timeout);
 
@@ -1937,7 +1937,7 @@ namespace Aid.AgriBusNavi
             var results = new List<List<RefLineItemPropsDocument>>();
 
             // 20秒後にタイムアウトするTask
-            var timeout = Task.Delay(TimeSpan.FromSeconds(20));
+            var timeout = Task.Delay(TimeSpan.FromSeconds(TIMEOUT_OF_SECONDS));
 
             await Task.WhenAny(Task.WhenAll(tasks), timeout);
 
