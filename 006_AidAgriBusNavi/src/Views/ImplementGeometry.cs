@@ -288,10 +288,10 @@ namespace Aid.AgriBusNavi.Views
             // The stride is 4 floats per vertex, the same as SizeOfVertexColor. Each byte channel
             // 0..255 is mapped to the 0..1 range GL expects. For example, alpha 80 becomes about
             // 0.31, which is why the non-working colour is translucent.
-            vertexColorBuffer[vertexIndex * 4 + 0] = color.R / 255.0f;
-            vertexColorBuffer[vertexIndex * 4 + 1] = color.G / 255.0f;
-            vertexColorBuffer[vertexIndex * 4 + 2] = color.B / 255.0f;
-            vertexColorBuffer[vertexIndex * 4 + 3] = color.A / 255.0f;
+            vertexColorBuffer[vertexIndex * SizeOfVertexColor + 0] = color.R / 255.0f;
+            vertexColorBuffer[vertexIndex * SizeOfVertexColor + 1] = color.G / 255.0f;
+            vertexColorBuffer[vertexIndex * SizeOfVertexColor + 2] = color.B / 255.0f;
+            vertexColorBuffer[vertexIndex * SizeOfVertexColor + 3] = color.A / 255.0f;
         }
 
         /// <summary>
