@@ -85,7 +85,7 @@ namespace Aid.AgriBusNavi.Views
 
         protected bool IsInExplorerMode { get; set; } = false;
 
-        public float PerspectiveFieldOfView { get; set; } = 45f;
+        public float PerspectiveFieldOfView { get; set; } = DefaultPerspectiveFieldOfView;
 
         public AgriBusNaviService NaviService { get; set; }
 
