@@ -151,8 +151,7 @@ namespace Aid.AgriBusNavi
         {
             return Task.Run<UserInfo>(() =>
             {
-                var siteInfo = NaviApplication.NaviService.AccountManager.UserInfo;
-                return siteInfo;
+                return NaviApplication.NaviService.AccountManager.UserInfo;
             });
         }
     }

@@ -351,8 +351,7 @@ namespace Aid.AgriBusNavi.Home
         public static GeoPoint ConvertFrom(Point adaptPoint)
         {
             // A missing Z becomes 0, so 2-D ADAPT points map to GeoPoints at zero height.
-            var p = new GeoPoint(adaptPoint.X, adaptPoint.Y, adaptPoint.Z.HasValue ? adaptPoint.Z.Value : 0);
-            return p;
+            return new GeoPoint(adaptPoint.X, adaptPoint.Y, adaptPoint.Z.HasValue ? adaptPoint.Z.Value : 0);
         }
         public void ShowAlartDialog(string title, string message)
         {

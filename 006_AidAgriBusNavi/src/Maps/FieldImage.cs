@@ -299,8 +299,7 @@ namespace Aid.AgriBusNavi.Maps
             string dirName = Path.Combine(((Android.Content.Context)AgriBusNaviApplication.Instance).FilesDir.AbsolutePath, "FieldImage");
             // The name is "fi<hash>_<yyyyMMdd>.png". IsExpired reads the date back as the second
             // '_'/'.' fragment, and FindPNGPathName matches on the "fi<hash>" prefix.
-            string ret = Path.Combine(dirName, $"fi{utmPoint.GetHashCode()}_{dateString}.png");
-            return ret;
+            return Path.Combine(dirName, $"fi{utmPoint.GetHashCode()}_{dateString}.png");
         }
 
         private string FindPNGPathName(UtmPoint utmPoint)
@@ -539,8 +538,7 @@ namespace Aid.AgriBusNavi.Maps
 
         private string GetImageFilePath(RemoteSpaceAgriField field)
         {
-            string dirName = Path.Combine(((Android.Content.Context)AgriBusNaviApplication.Instance).FilesDir.AbsolutePath, IMAGE_DIR + "/" + GetImageFileName(field));
-            return dirName;
+            return Path.Combine(((Android.Content.Context)AgriBusNaviApplication.Instance).FilesDir.AbsolutePath, IMAGE_DIR + "/" + GetImageFileName(field));
         }
 
         private bool IsExistsPNGFile(string filepath)
@@ -559,14 +557,12 @@ namespace Aid.AgriBusNavi.Maps
         {
             // Area, farm, field and scene ids together form the cache key, so a new scene id for
             // the same field downloads a new file.
-            string ret = $"safi_{field.AreaId}_{field.FarmId}_{field.FieldId}_{field.SceneId}.png";
-            return ret;
+            return $"safi_{field.AreaId}_{field.FarmId}_{field.FieldId}_{field.SceneId}.png";
         }
 
         private string CreatePNGPathName(RemoteSpaceAgriField field)
         {
-            string dirName = Path.Combine(((Android.Content.Context)AgriBusNaviApplication.Instance).FilesDir.AbsolutePath, IMAGE_DIR + "/" + GetImageFileName(field));
-            return dirName;
+            return Path.Combine(((Android.Content.Context)AgriBusNaviApplication.Instance).FilesDir.AbsolutePath, IMAGE_DIR + "/" + GetImageFileName(field));
         }
 
         private FieldImageSize GetFieldImageSize(RemoteSpaceAgriField field)
