@@ -23,23 +23,23 @@ namespace Aid.Utility
                 return false;
             // The expected form is Name-Version or Name-Version-Option.fw, so a name that itself
             // contains a dash is rejected.
-            var temp = filename.Split('-');
-            if (temp.Length != 2 && temp.Length != 3)
+            var nameParts = filename.Split('-');
+            if (nameParts.Length != 2 && nameParts.Length != 3)
             {
                 this.Name = String.Empty;
                 this.Version = Aid.Utility.Version.NotValid();
                 this.Option = String.Empty;
                 return false;
             }
-            this.Name = temp[0];
+            this.Name = nameParts[0];
             // With two parts the version text still carries the extension, and the Option keeps
             // its previous value.
-            this.Version = new Version(temp[1]);
-            if (temp.Length == 3)
+            this.Version = new Version(nameParts[1]);
+            if (nameParts.Length == 3)
             {
-                var temp2 = temp[2].Split('.');
+                var optionParts = nameParts[2].Split('.');
                 // Only the text before the first dot is kept, which drops the extension.
-                this.Option = temp2[0];
+                this.Option = optionParts[0];
             }
             return true;
         }
