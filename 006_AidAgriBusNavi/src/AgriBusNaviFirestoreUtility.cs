@@ -1,340 +1,566 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
 using Android.Content;
 using Android.Gms.Extensions;
-using Android.Gms.Tasks;
-using Android.OS;
 using Android.Util;
 using Aid.AgriBusConnect;
+using Aid.GeoInfo;
+using Firebase.Auth;
 using Firebase.Firestore;
-using Microsoft.AppCenter.Crashes;
-using Microsoft.Maui.ApplicationModel;
+using Java.Util;
+using AndroidX.AppCompat.App;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json;
-using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
+using Microsoft.AppCenter.Crashes;
+using System.IO;
+using Aid.AgriBusNavi.Guidance;
+using GeoPoint = Aid.GeoInfo.GeoPoint;
 
 namespace Aid.AgriBusNavi
 {
-    /// <summary>
-    /// Bridges a Firestore document read to an awaitable TaskCompletionSource. Every path ends in
-    /// TrySetResult, so awaiting callers never fault: failures and non-snapshot results resolve to
-    /// default(T).
-    /// </summary>
-    public class OnDocumentCompleteListener<T> : Java.Lang.Object, IOnCompleteListener
-       where T : IIdentifiable
+    public class AgriBusNaviFirestoreUtility
     {
-        TaskCompletionSource<T> TaskCompletionSource;
-        String Path;
+        private static SemaphoreSlim TokenSemaphoreSlim = new SemaphoreSlim(1, 1);
+        public static bool BlockAccessToPrefs { get; set; } = false;
 
-        public OnDocumentCompleteListener(TaskCompletionSource<T> taskCompletionSource, string path)
+        public static async Task<FirestoreService.FieldItemDocuments> GetFieldItemFromPointAsync(LatLonPoint targetPoint, List<FirestoreService.FieldItemDocuments> fieldItems)
         {
-            TaskCompletionSource = taskCompletionSource;
-            Path = path;
+            try
+            {
+                // The test ray runs from the target east to one degree of longitude further; each
+                // polygon edge it strictly crosses toggles inside/outside.
+                DoublePoint TimpPoint1 = new DoublePoint(targetPoint.Lat, targetPoint.Lon);
+                DoublePoint TimpPoint2 = new DoublePoint(targetPoint.Lat, targetPoint.Lon + 1);
+
+                // Fields are tested in list order and the first one that contains the point wins,
+                // so overlapping fields resolve to the earlier entry.
+                for (int i = 0; i < fieldItems.Count; i++)
+                {
+                    if (fieldItems[i] == null)
+                    {
+                        continue;
+                    }
+                    // An odd number of crossings means the point is inside. For example, a ray
+                    // that enters and leaves a square crosses twice (outside), and a ray starting
+                    // inside crosses once.
+                    int crossCount = 0;
+                    List<GeoPointForFieldItem> geoPoints = await fieldItems[i].GeoPoints();
+
+                    for (int j = 0; j < geoPoints.Count; j++)
+                    {
+                        DoublePoint p1, p2;
+                        // The last vertex is joined back to the first, so the stored outline need
+                        // not repeat its first point to be closed.
+                        if (j < geoPoints.Count - 1)
+                        {
+                            p1 = new DoublePoint(geoPoints[j].Lat, geoPoints[j].Lon);
+                            p2 = new DoublePoint(geoPoints[j + 1].Lat, geoPoints[j + 1].Lon);
+                        }
+                        else
+                        {
+                            p1 = new DoublePoint(geoPoints[j].Lat, geoPoints[j].Lon);
+                            p2 = new DoublePoint(geoPoints[0].Lat, geoPoints[0].Lon);
+                        }
+
+                        // The crossing test uses strict inequalities, so an edge that only touches
+                        // the ray at a vertex, or lies along it, is not counted.
+                        if (IsLineIentersected(TimpPoint1, TimpPoint2, p1, p2))
+                        {
+                            crossCount++;
+                        }
+                    }
+                    if ((crossCount % 2) != 0)
+                    {
+                        return fieldItems[i];
+                    }
+
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            return null;
         }
 
-        public void OnComplete(Android.Gms.Tasks.Task task)
+        public static string GetSessionIdRelationsDocumentPath(string connectUserName)
         {
-            if (task.IsSuccessful)
+            // For example, "user1" gives session_id_relations/user1.
+            return @"session_id_relations/" + connectUserName;
+        }
+
+        public static async Task RefreshFirebaseAccessTokenIfNeed()
+        {
+            // A refresh runs only when the token has expired and the network is reachable;
+            // otherwise the call does nothing.
+            if (AccessTokenExpirationCheck() && NetworkUtility.CheckInternetIsAvailable())
             {
-                if (task.Result is DocumentSnapshot result)
+                await RefreshFirebaseAccessToken();
+            }
+        }
+
+        /// <summary>
+        /// TokenSemaphoreSlim object needs to be released when an exception is detected.
+        /// </summary>
+        /// <returns></returns>
+        private static async Task RefreshFirebaseAccessToken()
+        {
+            FirebaseUser firebaseUser = FirebaseAuth.Instance.CurrentUser;
+            if (firebaseUser != null)
+            {
+                // The expiry is checked again after the semaphore is taken, so callers that queued
+                // behind a refresh see the new expiry and return without asking Firebase a second
+                // time.
+                await TokenSemaphoreSlim.WaitAsync();
+                var expiredAt = FirestoreService.FirebaseAccessTokenExpiredAt;
+                // With no expiry recorded (signed out) nothing is refreshed.
+                DateTime dtExpiredAt = expiredAt == null ? DateTime.MaxValue : DateTimeOffset.FromUnixTimeSeconds((long)expiredAt).LocalDateTime;
+                if (DateTime.Now < dtExpiredAt)
                 {
-                    TaskCompletionSource.TrySetResult(result.Convert<T>());
+                    // The early return has to release here, because it is outside the try/finally
+                    // below.
+                    TokenSemaphoreSlim?.Release();
+                    Log.Debug("____", "Semaphore release without processing.");
                     return;
                 }
+                try
+                {
+                    try
+                    {
+                        // Passing true forces a new token from Firebase even if the cached one
+                        // still looks valid.
+                        GetTokenResult token = (GetTokenResult)await firebaseUser.GetIdToken(true);
+                        // The stored expiry is only replaced after a successful refresh; on
+                        // failure the old expiry stays, so a later call tries again.
+                        FirestoreService.FirebaseAccessTokenExpiredAt = token.ExpirationTimestamp;
+                        Log.Debug("____", "Firebase Access Token Refreshed: " + DateTimeOffset.FromUnixTimeSeconds((long)FirestoreService.FirebaseAccessTokenExpiredAt).LocalDateTime.ToString());
+                    }
+                    catch (Exception e)
+                    {
+                        // Errors are reported and swallowed so the finally block always releases
+                        // the semaphore and callers never see the exception.
+                        Crashes.TrackError(e);
+                    }
+                }
+                finally
+                {
+                    TokenSemaphoreSlim?.Release();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The identity information in FirebaseAuth is cleared.
+        /// </summary>
+        public static void SignOutFirebase()
+        {
+            FirebaseAuth.Instance.SignOut();
+            // Clearing the expiry makes AccessTokenExpirationCheck return false, so no refresh is
+            // attempted after sign-out.
+            FirestoreService.FirebaseAccessTokenExpiredAt = null;
+        }
+
+        private static bool AccessTokenExpirationCheck()
+        {
+            // With no expiry recorded the token is treated as not expired and no refresh happens.
+            if (FirestoreService.FirebaseAccessTokenExpiredAt == null)
+            {
+                return false;
+            }
+            DateTime dtExpiredAt = DateTimeOffset.FromUnixTimeSeconds((long)FirestoreService.FirebaseAccessTokenExpiredAt).LocalDateTime;
+            // Expiry is Unix seconds converted to local time and compared with local time; at
+            // exactly the expiry instant the token still counts as valid.
+            if (DateTime.Now > dtExpiredAt)
+            {
+                Android.Util.Log.Debug("___AccessTokenExpirationCheck", "Firebase access token expired, or No internet connection.");
+                return true;
             }
             else
             {
-                if (task.Exception != null)
-                {
-                    // A cache-only read that finds no cached copy fails with this message; it is
-                    // treated as "no document" and resolves to default without being reported as
-                    // an error.
-                    if (task.Exception.Message.Contains("Failed to get document from cache"))
-                    {
-                        TaskCompletionSource.TrySetResult(default);
-                        return;
-                    }
-                    else
-                    {
-                        Console.WriteLine("____OnDocumentCompleteListener_Task.IsNotSuccess " + task.Exception.ToString());
-                        // Session details are attached so the error report can be tied to the
-                        // user, auth uid and session active at failure time; each value falls back
-                        // to "null" or "0" so building the dictionary cannot throw.
-                        Dictionary<string, string> properties = new Dictionary<string, string>
-                        {
-                            { "Path:", Path ?? "null" },
-                            { "ConnectUsername:",  AgriBusNaviService.Instance.ConnectSession?.CurrentUsername ?? "null" },
-                            { "FirebaseAuth.Uid" , (Firebase.Auth.FirebaseAuth.Instance.CurrentUser?.Uid ?? "null") },
-                            { "FirestoreService.CurrentSessionId" , AgriBusNaviService.Instance.FirestoreService?.CurrentSessionId ?? "null" },
-                            { "FirestoreService.SessionIds_Count" , AgriBusNaviService.Instance.FirestoreService?.SessionIds?.Count.ToString() ?? "0" },
-                        };
-
-                        Crashes.TrackError(task.Exception, properties);
-                    }
-                }
-
-                // Reached for both reported failures and failures with no exception; the caller
-                // sees default either way.
-                TaskCompletionSource.TrySetResult(default);
-                return;
-            }
-
-            // A successful task whose result is not a DocumentSnapshot also resolves to default
-            // rather than throwing.
-            TaskCompletionSource.TrySetResult(default);
-        }
-    }
-
-    /// <summary>
-    /// Only reports a failed write; it completes no task, so the awaiting side must learn the
-    /// outcome some other way.
-    /// </summary>
-    public class OnDocumentFailureListener : Java.Lang.Object, IOnFailureListener
-    {
-        String Path;
-
-        public OnDocumentFailureListener(string path)
-        {
-            Path = path;
-        }
-
-        public void OnFailure(Java.Lang.Exception e)
-        {
-            Log.Debug("____SetDocument OnFailure", Path);
-
-            Dictionary<string, string> properties = new Dictionary<string, string>
-            {
-                { "Path:", Path ?? "null" },
-                { "ConnectUsername:",  AgriBusNaviService.Instance.ConnectSession?.CurrentUsername ?? "null" },
-                { "FirebaseAuth.Uid" , (Firebase.Auth.FirebaseAuth.Instance.CurrentUser?.Uid ?? "null") },
-                { "FirestoreService.CurrentSessionId" , AgriBusNaviService.Instance.FirestoreService?.CurrentSessionId ?? "null" },
-                { "FirestoreService.SessionIds_Count" , AgriBusNaviService.Instance.FirestoreService?.SessionIds?.Count.ToString() ?? "0" },
-            };
-
-            Crashes.TrackError(e, properties);
-        }
-    }
-
-    /// <summary>
-    /// Resolves to true or false from the task outcome and never faults, so callers must check the
-    /// returned bool.
-    /// </summary>
-    public class OnUpdateCompleteListener : Java.Lang.Object, IOnCompleteListener
-    {
-        TaskCompletionSource<Boolean> TaskCompletionSource;
-
-        public OnUpdateCompleteListener(TaskCompletionSource<bool> taskCompletionSource)
-        {
-            TaskCompletionSource = taskCompletionSource;
-        }        
-
-        public void OnComplete(Android.Gms.Tasks.Task task)
-        {
-            // TrySetResult is used so a second completion callback is ignored instead of throwing.
-            TaskCompletionSource.TrySetResult(task.IsSuccessful);
-        }
-    }
-
-    public class ConnectUserDocument : Aid.AgriBusConnect.IIdentifiable
-    {
-        [JsonProperty("id")]
-        public String Id { get; set; }
-
-        [JsonIgnore]
-        public String? DocumentPath { get; set; }
-
-        [JsonProperty("follows")]
-        public List<String>? Follows { get; set; }
-
-        public Java.Util.HashMap ConvertToHashMap()
-        {
-            var data = new Java.Util.HashMap();
-            data.Put("follows", Follows?.ToArray());
-            return data;
-        }
-    }
-
-    /// <summary>
-    /// Six counters mirrored in SharedPreferences so they survive restarts; each property reads the
-    /// preference once, then serves the in-memory cache.
-    /// </summary>
-    [JsonObject("navi_record_items")]
-    public class NaviRecordItemsDocument : FirestoreDocumentBase, IIdentifiable
-    {
-        public const String SharedPreferencesName = "com.galridor.AgriBusNavi_settings_v3_record_items";
-        public ISharedPreferences? Prefs { get; set; }
-
-        [JsonProperty("total_worked_area")]
-        public Double TotalWorkedArea
-        {
-            get
-            {
-                // The first read loads from preferences, defaulting to 0.0 when the key is absent;
-                // later reads use the cache, so preference changes made elsewhere are not seen by
-                // this instance.
-                return TotalWorkedAreaCache ??= AgriBusNaviFirestoreUtility.GetDoubleFromSp(Prefs!, "total_worked_area", 0.0);
-            }
-            set
-            {
-                // The preference is written before the cache so the stored value and cached value
-                // stay equal after a successful set.
-                AgriBusNaviFirestoreUtility.PutDoubleToSp(Prefs!, "total_worked_area", value);
-                TotalWorkedAreaCache = value;
+                return false;
             }
         }
-        Double? TotalWorkedAreaCache { get; set; }
 
-        [JsonProperty("total_distance")]
-        public Double TotalDistance
+        public static CollectionReference GetCollectionReference(string rootCollectionKey, string targetCollectionKey, string sessionId, string version = "v1")
         {
-            get
-            {
-                return TotalDistanceCache ??= AgriBusNaviFirestoreUtility.GetDoubleFromSp(Prefs!, "total_distance", 0.0);
-            }
-            set
-            {
-                AgriBusNaviFirestoreUtility.PutDoubleToSp(Prefs!, "total_distance", value);
-                TotalDistanceCache = value;
-            }
-        }
-        Double? TotalDistanceCache { get; set; }
-
-        [JsonProperty("total_overlapped_area")]
-        public Double TotalOverlappedArea
-        {
-            get
-            {
-                return TotalOverlappedAreaCache ??= AgriBusNaviFirestoreUtility.GetDoubleFromSp(Prefs!, "total_overlapped_area", 0.0);
-            }
-            set
-            {
-                AgriBusNaviFirestoreUtility.PutDoubleToSp(Prefs!, "total_overlapped_area", value);
-                TotalOverlappedAreaCache = value;
-            }
-        }
-        Double? TotalOverlappedAreaCache { get; set; }
-
-        [JsonProperty("worked_area")]
-        public Double WorkedArea
-        {
-            get
-            {
-                return WorkedAreaCache ??= AgriBusNaviFirestoreUtility.GetDoubleFromSp(Prefs!, "worked_area", 0.0);
-            }
-            set
-            {
-                AgriBusNaviFirestoreUtility.PutDoubleToSp(Prefs!, "worked_area", value);
-                WorkedAreaCache = value;
-            }
-        }
-        Double? WorkedAreaCache { get; set; }
-
-        [JsonProperty("distance")]
-        public Double Distance
-        {
-            get
-            {
-                return DistanceCache ??= AgriBusNaviFirestoreUtility.GetDoubleFromSp(Prefs!, "distance", 0.0);
-            }
-            set
-            {
-                AgriBusNaviFirestoreUtility.PutDoubleToSp(Prefs!, "distance", value);
-                DistanceCache = value;
-            }
-        }
-        Double? DistanceCache { get; set; }
-
-        [JsonProperty("overlapped_area")]
-        public Double OverlappedArea
-        {
-            get
-            {
-                return OverlappedAreaCache ??= AgriBusNaviFirestoreUtility.GetDoubleFromSp(Prefs!, "overlapped_area", 0.0);
-            }
-            set
-            {
-                AgriBusNaviFirestoreUtility.PutDoubleToSp(Prefs!, "overlapped_area", value);
-                OverlappedAreaCache = value;
-            }
-        }
-        Double? OverlappedAreaCache { get; set; }
-
-        /// <summary>
-        /// Prefs is assigned here, which the properties depend on through the null-forgiving reads;
-        /// an instance whose Prefs is later set to null would throw on first access.
-        /// </summary>
-        public NaviRecordItemsDocument() : base()
-        {
-            Prefs = AgriBusNaviApplication.Instance.GetSharedPreferences(SharedPreferencesName, FileCreationMode.Private);
+            // Builds root/version/sessions/sessionId/target. For example, ("fields", "items",
+            // "abc") gives fields/v1/sessions/abc/items.
+            return Firebase.Firestore.FirebaseFirestore.Instance.Collection(rootCollectionKey).Document(version).Collection("sessions").Document(sessionId).Collection(targetCollectionKey);
         }
 
         /// <summary>
-        /// Resets both the running totals and the per-run values to zero, writing each to
-        /// preferences.
+        /// Each point becomes a Java map with lat, lon and z keys, in input order, for Firestore to
+        /// store as an array of maps.
         /// </summary>
-        public void Init()
+        public static Java.Util.ArrayList GetFieldItemsGeometriesArrayList(List<GeoPoint> geoPoints)
         {
-            TotalWorkedArea = 0.0;
-            TotalDistance = 0.0;
-            TotalOverlappedArea = 0.0;
+            HashMap hashMap;
+            Java.Util.ArrayList arrayResult = new Java.Util.ArrayList();
+            foreach (GeoPoint geoPoint in geoPoints)
+            {
+                hashMap = new HashMap();
+                hashMap.Put("lat", geoPoint.LatLonPoint.Lat);
+                hashMap.Put("lon", geoPoint.LatLonPoint.Lon);
+                hashMap.Put("z", geoPoint.LatLonPoint.Z);
+                arrayResult.Add(hashMap);
+            }
+            return arrayResult;
+        }
 
-            WorkedArea = 0.0;
-            Distance = 0.0;
-            OverlappedArea = 0.0;
+        public static byte[] GetFieldItemsGeometriesBlob(List<GeoPoint> geoPoints)
+        {
+            List<GeoPointForFieldItem> geoPointForFieldItems = new List<GeoPointForFieldItem>();
+            foreach (GeoPoint geoPoint in geoPoints)
+            {
+                GeoPointForFieldItem geoPointForFieldItem = new GeoPointForFieldItem(geoPoint.LatLonPoint.Lat, geoPoint.LatLonPoint.Lon, geoPoint.LatLonPoint.Z);
+                geoPointForFieldItems.Add(geoPointForFieldItem);
+            }
+            // The points are written as compact JSON and then compressed, so whatever reads the
+            // blob must decompress before parsing the JSON.
+            return DataOperationUtility.CompressFromString(JsonConvert.SerializeObject(geoPointForFieldItems, Formatting.None));
         }
 
         /// <summary>
-        /// Builds the map written to Firestore; keys match the JsonProperty names above.
+        /// Unlike the field blob, each point here also carries its guidance attributes taken from
+        /// the shape, keyed by the attribute names below.
         /// </summary>
-        public Java.Util.HashMap ConvertToHashMap()
+        public static byte[] GetRefLineItemsGeometriesBlob(List<GeoPoint> geoPoints, Shape shape)
         {
-            var result = new Java.Util.HashMap();
-            result.Put("total_worked_area", TotalWorkedArea);
-            result.Put("total_distance", TotalDistance);
-            result.Put("total_overlapped_area", TotalOverlappedArea);
-
-            result.Put("worked_area", WorkedArea);
-            result.Put("distance", Distance);
-            result.Put("overlapped_area", OverlappedArea);
-
-            // created_at and updated_at take the same instant, and every upload writes both.
-            var now = DateTime.Now;
-            result.Put("created_at", FirestoreUtility.GetJavaDate(now));
-            result.Put("updated_at", FirestoreUtility.GetJavaDate(now));
-
-            result.Put("version_code", AgriBusNaviApplication.Instance.VersionCode);
-            // An empty string is stored when the model is unknown, so the field is always present.
-            result.Put("device_model", !String.IsNullOrEmpty(Build.Model) ? Build.Model : "");
-
-            return result;
+            List<GeoPointForRefLineItem> geoPointForFieldItems = new List<GeoPointForRefLineItem>();
+            // The attribute infos are looked up once by name and reused for every point in the
+            // loop.
+            NumericAttributeInfo numericAttributeInfoHeading = shape.GetNumericAttributeInfo("Heading");
+            NumericAttributeInfo numericAttributeInfoSideOffsetOfCurve = shape.GetNumericAttributeInfo("SideOffsetOfCurve");
+            NumericAttributeInfo numericAttributeInfoNextSideOffsetOfCurve = shape.GetNumericAttributeInfo("NextSideOffsetOfCurve");
+            NumericAttributeInfo numericAttributeInfoDistanceTotalInPath = shape.GetNumericAttributeInfo("DistanceTotalInPath");
+            NumericAttributeInfo numericAttributeInfoNextDistanceTotalInPath = shape.GetNumericAttributeInfo("NextDistanceTotalInPath");
+            foreach (GeoPoint geoPoint in geoPoints)
+            {
+                GeoPointForRefLineItem geoPointForRefLineItem = new GeoPointForRefLineItem(geoPoint.LatLonPoint.Lat, geoPoint.LatLonPoint.Lon, geoPoint.LatLonPoint.Z);
+                double heading = shape.GetNumericAttributeValue(geoPoint, numericAttributeInfoHeading);
+                double sideOffsetOfCurve = shape.GetNumericAttributeValue(geoPoint, numericAttributeInfoSideOffsetOfCurve);
+                double nextSideOffsetOfCurve = shape.GetNumericAttributeValue(geoPoint, numericAttributeInfoNextSideOffsetOfCurve);
+                double distanceTotalInPath = shape.GetNumericAttributeValue(geoPoint, numericAttributeInfoDistanceTotalInPath);
+                double NextdistanceTotalInPath = shape.GetNumericAttributeValue(geoPoint, numericAttributeInfoNextDistanceTotalInPath);
+                geoPointForRefLineItem.Heading = heading;
+                geoPointForRefLineItem.SideOffsetOfCurve = sideOffsetOfCurve;
+                geoPointForRefLineItem.NextSideOffsetOfCurve = nextSideOffsetOfCurve;
+                geoPointForRefLineItem.DistanceTotalInPath = distanceTotalInPath;
+                geoPointForRefLineItem.NextDistanceTotalInPath = NextdistanceTotalInPath;
+                geoPointForFieldItems.Add(geoPointForRefLineItem);
+            }
+            // The output is the same compressed compact JSON form as the field blob, with the
+            // extra per-point values.
+            string json = JsonConvert.SerializeObject(geoPointForFieldItems, Formatting.None);
+            return DataOperationUtility.CompressFromString(json);
         }
 
         /// <summary>
-        /// async void: callers cannot await this or observe failures, and any exception from
-        /// SetDocument is swallowed below.
+        /// A null document returns null. Any error while loading points also returns null, without
+        /// being reported.
         /// </summary>
-        public async void UploadToFireStore(FirestoreService firestoreService)
+        public static async Task<GeoInfoModule> ConvertToGeoInfoModuleFromFieldItemDocuments(FirestoreService.FieldItemDocuments fieldItemDocuments)
         {
-            Java.Util.HashMap data = ConvertToHashMap();
-
-            // The document sits under the current session; CurrentSessionId must be non-null here,
-            // since the null-forgiving operator only silences the warning.
-            var docRef = FirebaseFirestore.Instance
-                    .Collection("navi_settings_current_selection")
-                    .Document("v2")
-                    .Collection("sessions")
-                    .Document(firestoreService.CurrentSessionId!)
-                    .Collection("settings")
-                    .Document("navi_record_items");
+            if (fieldItemDocuments == null)
+            {
+                return null;
+            }
 
             try
             {
-                await firestoreService.SetDocument(docRef, data);
+                Polygon polygon = new Polygon();
+
+                var geoPointForRefLineItems = await fieldItemDocuments.GeoPoints();
+                geoPointForRefLineItems.ForEach(point =>
+                {
+                    // Vertices keep the stored order, which the polygon outline relies on.
+                    polygon.Add(new GeoPoint(point.Lat, point.Lon, point.Z));
+                });
+                GeoInfoModule geoInfoModule = new GeoInfoModule(shape: polygon);
+                geoInfoModule.Name = fieldItemDocuments.Props.Name;
+                geoInfoModule.Caption = fieldItemDocuments.Props.Caption;
+                // The document's Id becomes the module key, so a module can be matched back to its
+                // cloud record.
+                geoInfoModule.Key = fieldItemDocuments.Props.Id;
+                return geoInfoModule;
             }
-            catch
+            catch (Exception)
             {
+                return null;
             }
         }
+
+        public static async Task<GeoInfoModule> ConvertToGeoInfoModuleFromRefLinteItemDocuments(FirestoreService.RefLineItemDocuments refLineItemDocuments)
+        {
+            if (refLineItemDocuments == null)
+            {
+                return null;
+            }
+
+            try
+            {
+                // The polyline is created with the guidance attribute settings before any point is
+                // added, so added points have slots for those values.
+                Polyline polyline = new Polyline(AutoDrivePathNumericAttributeInfo.NumericAttriuteSettings);
+                GeoInfoModule geoInfoModule = new GeoInfoModule(shape: polyline);
+                var geoPointForRefLineItems = await refLineItemDocuments.GeoPoints();
+                // A null point list leaves an empty polyline rather than failing.
+                geoPointForRefLineItems?.ForEach(point =>
+                {
+                    geoInfoModule.Shape.AddNew(new LatLonPoint(point.Lat, point.Lon, point.Z));
+                });
+                geoInfoModule.Name = refLineItemDocuments.Props.Name;
+                geoInfoModule.Caption = refLineItemDocuments.Props.Caption;
+                geoInfoModule.Key = refLineItemDocuments.Props.Id;
+                return geoInfoModule;
+            }
+            catch (Exception e)
+            {
+                // Unlike the field conversion, failures here are reported before null is returned.
+                Crashes.TrackError(e);
+                return null;
+            }
+        }
+
+        struct DoublePoint
+        {
+            public double X, Y;
+            public DoublePoint(double x, double y)
+            {
+                X = x;
+                Y = y;
+            }
+        }
+
+        // 線分の交差チェック
+        private static bool IsLineIentersected(DoublePoint p1, DoublePoint p2, DoublePoint p3, DoublePoint p4)
+        {
+            double f(DoublePoint a, DoublePoint b, DoublePoint c)
+            {
+                // Cross product of a→b and a→c. It is positive when c lies left of a→b, negative
+                // when right, and zero when collinear.
+                return (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
+            }
+            double tc1 = f(p1, p2, p3);
+            double tc2 = f(p1, p2, p4);
+            double td1 = f(p3, p4, p1);
+            double td2 = f(p3, p4, p2);
+            // Each segment's ends must lie strictly on opposite sides of the other segment;
+            // touching or collinear cases give false.
+            return tc1 * tc2 < 0 && td1 * td2 < 0;
+        }
+
+        public static string GetStringFromSp(ISharedPreferences prefs, string key, string defaultValue = "")
+        {
+            return prefs.GetString(key, defaultValue);
+        }
+
+        public static void PutStringToSp(ISharedPreferences prefs, string key, string value)
+        {
+            // While BlockAccessToPrefs is set, every Put method drops the write silently; reads
+            // still return stored or default values.
+            if (BlockAccessToPrefs == true)
+            {
+                return;
+            }
+
+            ISharedPreferencesEditor editor = prefs.Edit();
+            editor.PutString(key, value);
+            // Apply saves asynchronously and reports no failure to the caller.
+            editor.Apply();
+        }
+
+        public static int GetIntFromSp(ISharedPreferences prefs, string key, int defaultValue = 0)
+        {
+            return prefs.GetInt(key, defaultValue);
+        }
+
+        public static void PutIntToSp(ISharedPreferences prefs, string key, int value)
+        {
+            if (BlockAccessToPrefs == true)
+            {
+                return;
+            }
+
+            ISharedPreferencesEditor editor = prefs.Edit();
+            editor.PutInt(key, value);
+            editor.Apply();
+        }
+
+        public static float GetFloatFromSp(ISharedPreferences prefs, string key, float defaultValue = 0)
+        {
+            return prefs.GetFloat(key, defaultValue);
+        }
+
+        public static void PutFloatToSp(ISharedPreferences prefs, string key, float value)
+        {
+            if (BlockAccessToPrefs == true)
+            {
+                return;
+            }
+
+            ISharedPreferencesEditor editor = prefs.Edit();
+            editor.PutFloat(key, value);
+            editor.Apply();
+        }
+
+        public static bool GetBoolFromSp(ISharedPreferences prefs, string key, bool defaultValue = false)
+        {
+            return prefs.GetBoolean(key, defaultValue);
+        }
+
+        public static void PutBoolToSp(ISharedPreferences prefs, string key, bool value)
+        {
+            if (BlockAccessToPrefs == true)
+            {
+                return;
+            }
+
+            ISharedPreferencesEditor editor = prefs.Edit();
+            editor.PutBoolean(key, value);
+            editor.Apply();
+        }
+
+        // DOUBLE精度を保ったまま保存する
+        public static void PutDoubleToSp(ISharedPreferences prefs, string key, double value)
+        {
+            if (BlockAccessToPrefs == true)
+            {
+                return;
+            }
+
+            ISharedPreferencesEditor editor = prefs.Edit();
+            // Stored as text because SharedPreferences has no double type and PutFloat would lose
+            // precision; the value must be read back by parsing the string.
+            editor.PutString(key, string.Format("{0}", value));
+            editor.Apply();
+        }
+
+        // PutDoubleToSpで文字列として保存したdoubleの値を読み込む
+        public static double GetDoubleFromSp(ISharedPreferences prefs, string key, double defaultValue = 0)
+        {
+            return double.TryParse(prefs.GetString(key, null), out double value) ? value : defaultValue;
+        }
+
+        // PutListDoubleToSpで"|"区切りで保存したリストを読み込む（保存されていなければnull）
+        public static List<double> GetListDoubleFromSp(ISharedPreferences prefs, string key)
+        {
+            string doubleString = prefs.GetString(key, null);
+            if (doubleString == null)
+            {
+                return null;
+            }
+            return doubleString.Length == 0 ? new List<double>() : new List<string>(doubleString.Split('|')).ConvertAll(double.Parse);
+        }
+
+        // 指定keyに対するリストdoubleの値を格納する
+        public static void PutListDoubleToSp(ISharedPreferences prefs, string key, List<double> value)
+        {
+            if (BlockAccessToPrefs == true)
+            {
+                return;
+            }
+
+            double[] doubleArray = value.ToArray();
+            // Values are joined with "|". For example, [1.5, 2] is stored as "1.5|2", and an empty
+            // list is stored as an empty string.
+            string doubleString = string.Join("|", doubleArray);
+            ISharedPreferencesEditor editor = prefs.Edit();
+            editor.PutString(key, doubleString);
+            editor.Apply();
+        }
     }
+
+    [Activity(Label = "AgriBus-NAVI"
+        , Theme = "@style/Aid.Theme.Home"
+        , Icon = "@mipmap/icon"
+        , LaunchMode = Android.Content.PM.LaunchMode.SingleTask
+        , HardwareAccelerated = true
+        , ConfigurationChanges = Android.Content.PM.ConfigChanges.KeyboardHidden)]
+    public class AboutThisSoftwareActivity : AppCompatActivity
+    {
+        protected override void OnCreate(Android.OS.Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            SetContentView(Resource.Layout.AboutThisSoftware);
+            AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.search_reflinesearch_toolbar);
+            toolbar.SetContentInsetsAbsolute(0, 0);
+            SetSupportActionBar(toolbar);
+            SupportActionBar.SetDisplayShowTitleEnabled(false);
+            SupportActionBar.SetDisplayShowHomeEnabled(false);
+            FindViewById<Android.Widget.TextView>(Resource.Id.textView2).Typeface = Android.Graphics.Typeface.CreateFromAsset(Assets, "Fonts/Montserrat-Regular.ttf");
+            // The version shown is the installed package's VersionName.
+            String versionName = this.PackageManager.GetPackageInfo(this.PackageName, Android.Content.PM.PackageInfoFlags.Activities).VersionName;
+            String content = string.Format("Version {0}\n(C) Example Soft, Ltd. and Example Institute\nProgrammed by Developer A, Developer B and Developer C.\nTested by Tester A and Tester B.\n\n", versionName);
+            Android.Widget.TextView textView = FindViewById<Android.Widget.TextView>(Resource.Id.textHistoryAndExplanation);
+            textView.Text = content;
+            // The asset text is appended after the version and credit lines, not in place of them.
+            using (var stream = Assets.Open("AboutThisSoftware.txt"))
+            using (var reader = new StreamReader(stream))
+            {
+                string line = reader.ReadToEnd();
+                textView.Text += line;
+            }
+        }
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+        }
+
+        protected override void OnRestart()
+        {
+            base.OnRestart();
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+        }
+
+        protected override void OnPause()
+        {
+            base.OnPause();
+        }
+
+        protected override void OnStop()
+        {
+            base.OnStop();
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+        }
+
+        protected override void OnSaveInstanceState(Android.OS.Bundle outState)
+        {
+            base.OnSaveInstanceState(outState);
+        }
+
+        public override void OnBackPressed()
+        {
+            base.OnBackPressed();
+        }
+
+        public override bool OnOptionsItemSelected(Android.Views.IMenuItem item)
+        {
+            switch (item.ItemId)
+            {
+                // Respond to the action bar's Up/Home button
+                case Android.Resource.Id.Home:
+                    // Home closes this screen, and the item is still passed on to the base
+                    // handler.
+                    Finish();
+                    break;
+            }
+            return base.OnOptionsItemSelected(item);
+        }
+    }
+
 }
