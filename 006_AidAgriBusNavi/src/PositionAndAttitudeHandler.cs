@@ -166,7 +166,7 @@ namespace Aid.AgriBusNavi
             // When the device lies flat, or an out-state is present, gravity stays zero and the
             // roll and pitch from it become atan2(0,0) = 0.
             if ( !isLayingFlat &&
-                NaviApplication.NaviFormActivity?.OutState == null ) // NastRovFormActivityに移動したときはNaviServiceが動的に値を設定する
+                NaviApplication.NaviFormActivity?.OutState == null ) // NaviFormActivityに移動したときはNaviServiceが動的に値を設定する
             {
                 // Remaps device axes to screen-fixed axes for each display rotation, so the roll
                 // and pitch stay the same whichever way the screen faces.
@@ -237,7 +237,7 @@ namespace Aid.AgriBusNavi
 
             var angularVelocity = new Attitude ( 0, 0, 0 );
             if ( !isLayingFlat &&
-                 NaviApplication.NaviFormActivity?.OutState == null ) // NastRovFormActivityに移動したときはNaviServiceが動的に値を設定する
+                 NaviApplication.NaviFormActivity?.OutState == null ) // NaviFormActivityに移動したときはNaviServiceが動的に値を設定する
             {
                 switch ( currentSurfaceOrientation ) // 現在の端末の向きをRotationに合わせて座標軸を考慮する。次のような回転を行要がある
                 {
