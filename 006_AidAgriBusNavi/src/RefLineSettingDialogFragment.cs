@@ -397,7 +397,7 @@ namespace Aid.AgriBusNavi
                     break;
             }
 
-            // A direction is prefilled only for a LineA reference line. A curved line leaves the
+            // A direction is prefilled only for a Straight reference line. A curved line leaves the
             // field untouched, and only the no-line case sets it to 0.
             if (NaviService.CurrentRefLine != null && NaviService.CurrentRefLine.Module != null)
             {

@@ -682,7 +682,7 @@ namespace Aid.AgriBusNavi
                         break;
                 }
 
-                // An inactive position is reported as InValid whatever the stored status is.
+                // An inactive position is reported as NoConnection whatever the stored status is.
                 GnssStatusEnum? status = NaviService.CurrentGnssStatus.PositionStatus.IsActive ? NaviService?.CurrentGnssStatus.GnssStatus : GnssStatusEnum.NoConnection;
                 string gnssStatus = "";
                 if (status != null)
@@ -858,7 +858,7 @@ namespace Aid.AgriBusNavi
 
                     string steerAlarm = "---";
 
-                    // The alarm is read only for the HexagonK type and only once its safety
+                    // The alarm is read only for the Hexagon type and only once its safety
                     // feedback message is available. Bit 0x4000 is the only alarm code decoded
                     // here, and every other code stays "---".
                     if (NaviService.AgriBusDevice.AutoDriveSteerType == AutoDriveSteerTypeEnum.Hexagon && NaviService.AgriBusDevice.HxgnSafetyFeedbackMessage.Available)

@@ -358,7 +358,7 @@ namespace Aid.AgriBusNavi
 		{
 			string format;
 
-			// Only HeadingNoPosition adds an "H / " prefix; every other heading status leaves the
+			// Only Fixed adds an "H / " prefix; every other heading status leaves the
 			// text unchanged.
 			switch (GPlusHeadingStatus)
 			{

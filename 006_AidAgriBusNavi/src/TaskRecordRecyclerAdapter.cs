@@ -317,7 +317,7 @@ namespace Aid.AgriBusNavi {
 			// A missing UTM point gives an empty zone string.
 			var maxUtmZone = new Aid.GeoInfo.UtmZone(props.ShapeMaxUtmPoint?.UtmZone ?? string.Empty);
 
-			// JGD2000 shows the stored direction as is; WGS84 recomputes it from the trimmed
+			// UTM shows the stored direction as is; WGS84 recomputes it from the trimmed
 			// direction and the shape's minimum UTM point, with missing coordinates taken as 0.
 			switch (NaviService.NaviSettings.BasicSettings.GeodeticSystem) {
 				case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.utm:
