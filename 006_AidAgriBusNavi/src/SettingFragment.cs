@@ -84,7 +84,7 @@ namespace Aid.AgriBusNavi
 		/// </summary>
 		public void InitLayout(View v)
 		{
-			View view = v as View;
+			View view = v;
 			RootRelativeLayout = view.FindViewById<RelativeLayout>(Resource.Id.RootRelativeLayout);
 			Toolbar = view.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
 			ToolbarTitle = view.FindViewById<TextView>(Resource.Id.toolbar_title);

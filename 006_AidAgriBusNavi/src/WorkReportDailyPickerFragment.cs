@@ -24,7 +24,7 @@ namespace Aid.AgriBusNavi
 			MonthPicker = view.FindViewById<NumberPicker>(Resource.Id.work_report_date_picker_month);
 			YearPicker = view.FindViewById<NumberPicker>(Resource.Id.work_report_date_picker_year);
 			// The date is read from KEY_DATE ticks set by the dialog before the page is shown.
-			DateTime date = new DateTime((long)Arguments.GetLong(WorkReportDatePickerDialog.KEY_DATE));
+			DateTime date = new DateTime(Arguments.GetLong(WorkReportDatePickerDialog.KEY_DATE));
 
 			DayPicker.MinValue = 1;
 			DayPicker.MaxValue = 31;

@@ -71,7 +71,7 @@ namespace Aid.AgriBusNavi
 			base.OnStart();
 			// Arguments must carry KEY_DATE as DateTime ticks and KEY_TAB as 0 to 2; missing
 			// Arguments throws.
-			CurDate = new DateTime((long)Arguments.GetLong(KEY_DATE));
+			CurDate = new DateTime(Arguments.GetLong(KEY_DATE));
 
 			TabLayout = Dialog.FindViewById<TabLayout>(Resource.Id.work_report_pager_tab);
 			ViewPager = Dialog.FindViewById<ViewPager2>(Resource.Id.work_report_pager);

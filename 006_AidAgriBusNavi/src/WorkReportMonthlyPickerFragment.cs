@@ -23,7 +23,7 @@ namespace Aid.AgriBusNavi
 			View view = inflater.Inflate(Resource.Layout.layout_work_report_monthly_picker, null);
 			MonthPicker = view.FindViewById<NumberPicker>(Resource.Id.work_report_date_picker_month);
 			YearPicker = view.FindViewById<NumberPicker>(Resource.Id.work_report_date_picker_year);
-			DateTime date = new DateTime((long)Arguments.GetLong(WorkReportDatePickerDialog.KEY_DATE));
+			DateTime date = new DateTime(Arguments.GetLong(WorkReportDatePickerDialog.KEY_DATE));
 
 			MonthPicker.MinValue = 1;
 			MonthPicker.MaxValue = 12;

@@ -30,7 +30,7 @@ namespace Aid.AgriBusNavi
 			View view = inflater.Inflate(Resource.Layout.layout_work_report_weekly_picker, null);
 			WeekPicker = view.FindViewById<NumberPicker>(Resource.Id.week_number_picker);
 			YearPicker = view.FindViewById<NumberPicker>(Resource.Id.week_year_picker);
-			DateTime date = new DateTime((long)Arguments.GetLong(WorkReportDatePickerDialog.KEY_DATE));
+			DateTime date = new DateTime(Arguments.GetLong(WorkReportDatePickerDialog.KEY_DATE));
 
 			YearPicker.MinValue = 2010;
 			YearPicker.MaxValue = DateTime.Now.Year;

@@ -153,7 +153,7 @@ namespace Aid.Utility
             {
                 for (int j = 0; j < this.Dimension; j++)
                 {
-                    this.Result.X[j] = this.Result.X[j] + (double)this.Particles[i].X[j] * this.Particles[i].Weight;
+                    this.Result.X[j] = this.Result.X[j] + this.Particles[i].X[j] * this.Particles[i].Weight;
                 }
             }
             return this.Result;
