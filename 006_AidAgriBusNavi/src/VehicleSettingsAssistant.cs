@@ -497,7 +497,7 @@ namespace Aid.AgriBusNavi
 						// 開始位置セット
 						if (this.NaviService.GuidanceController.AutoDriveModule.SetPointA())
 						{
-							((GeoInfoItem)this.NaviService.GuidanceController.AutoDriveModule.RefLine).ForDemo = true;
+							this.NaviService.GuidanceController.AutoDriveModule.RefLine.ForDemo = true;
 
 							this.ChangeStatus(VehicleSettingsStatusEnum.OutwardTrip);
 						}
@@ -663,7 +663,7 @@ namespace Aid.AgriBusNavi
 					// 終了位置セット
 					if (this.NaviService.GuidanceController.AutoDriveModule.SetPointB())
 					{
-						((GeoInfoItem)this.NaviService.GuidanceController.AutoDriveModule.RefLine).ForDemo = true;
+						this.NaviService.GuidanceController.AutoDriveModule.RefLine.ForDemo = true;
 
 						this.ChangeStatus(VehicleSettingsStatusEnum.OutwardTrip);
 					}

@@ -66,7 +66,7 @@ namespace Aid.AgriBusNavi.Views
                     return null;
                 }
 
-                return ((GeoInfoItem)Item).Module;
+                return Item.Module;
             }
         }
 
@@ -88,7 +88,7 @@ namespace Aid.AgriBusNavi.Views
                 FieldItem fieldItem = NaviService.StorageManager.FieldItemHandler.List.GetItem(fieldKey);
                 if (fieldItem != null)
                 {
-                    return ((GeoInfoItem)fieldItem).Module;
+                    return fieldItem.Module;
                 }
 
                 return null;
@@ -180,9 +180,9 @@ namespace Aid.AgriBusNavi.Views
                 {
                     // With no module loaded, the item's stored bounding box is used for centre and
                     // extent.
-                    Aid.Geometry.Vector3 size = ((GeoInfoItem)Item).ShapeMaxUtmPoint - ((GeoInfoItem)Item).ShapeMinUtmPoint;
+                    Aid.Geometry.Vector3 size = Item.ShapeMaxUtmPoint - Item.ShapeMinUtmPoint;
                     max = size.L;
-                    ViewParameter.RefUtmPoint = ((GeoInfoItem)Item).ShapeMinUtmPoint + size / 2;
+                    ViewParameter.RefUtmPoint = Item.ShapeMinUtmPoint + size / 2;
                     ViewParameter.RefDirection = 0;
                 }
 
@@ -269,8 +269,8 @@ namespace Aid.AgriBusNavi.Views
                     // as an unloaded area.
                     Canvas canvas = e.NavigatorMapBuffer.Canvas;
                     ViewParameter viewParameter = e.NavigatorMapBuffer.ViewParameter;
-                    System.Drawing.PointF screenMin = viewParameter.ToScreenPoint(((GeoInfoItem)Item).ShapeMinUtmPoint);
-                    System.Drawing.PointF screenMax = viewParameter.ToScreenPoint(((GeoInfoItem)Item).ShapeMaxUtmPoint);
+                    System.Drawing.PointF screenMin = viewParameter.ToScreenPoint(Item.ShapeMinUtmPoint);
+                    System.Drawing.PointF screenMax = viewParameter.ToScreenPoint(Item.ShapeMaxUtmPoint);
                     DrawUnloadedArea(canvas, viewParameter, screenMin, screenMax);
                 }
             }
