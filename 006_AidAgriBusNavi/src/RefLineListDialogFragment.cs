@@ -800,8 +800,7 @@ namespace Aid.AgriBusNavi
                                 edittext1.Text = string.IsNullOrEmpty(refLineItem.Props.Name) ? string.Empty : refLineItem.Props.Name;
                                 edittext2.Text = string.IsNullOrEmpty(refLineItem.Props.Caption) ? string.Empty : refLineItem.Props.Caption;
 
-                                string title = vh.Date.Text;
-                                builder.SetTitle(title);
+                                builder.SetTitle(vh.Date.Text);
                                 builder.SetView(view);
 
                                 // okボタンの記述

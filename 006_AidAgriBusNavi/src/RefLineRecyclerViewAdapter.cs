@@ -116,8 +116,7 @@ namespace Aid.AgriBusNavi
 		{
 			View itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.RefLineLayout, parent, false);
 			itemView.SetBackgroundResource(this.BackgroundResourceId);
-			var vh = new RefLineRecyclerViewHolder(itemView);
-			return vh;
+			return new RefLineRecyclerViewHolder(itemView);
 		}
 
 		public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

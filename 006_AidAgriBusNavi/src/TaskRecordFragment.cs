@@ -394,8 +394,7 @@ namespace Aid.AgriBusNavi
 
             // ここから作図
             var geoPoints = await refLineItemDocuments.GeoPoints();
-            var props = refLineItemDocuments.Props;
-            DrawRefLineItem(props, geoPoints);
+            DrawRefLineItem(refLineItemDocuments.Props, geoPoints);
         }
 
         private void UpdateOverFlowMenu()

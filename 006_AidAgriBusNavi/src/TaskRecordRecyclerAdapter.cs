@@ -257,14 +257,11 @@ namespace Aid.AgriBusNavi {
 			sb.Append(taskRecord.EndDatetime.ToShortTimeString());
 			vh.Time.Text = sb.ToString();
 
-			double workedArea = taskRecord.WorkedArea;
-			vh.Area.Text = NaviService.NaviSettings.GetAreaTextFrom(workedArea);
+			vh.Area.Text = NaviService.NaviSettings.GetAreaTextFrom(taskRecord.WorkedArea);
 
-			double overlappedArea = taskRecord.OverlappedArea;
-			vh.OverlappedArea.Text = NaviService.NaviSettings.GetAreaTextFrom(overlappedArea);
+			vh.OverlappedArea.Text = NaviService.NaviSettings.GetAreaTextFrom(taskRecord.OverlappedArea);
 
-			double distance = taskRecord.Distance;
-			vh.Distance.Text = NaviService.NaviSettings.GetDistanceTextFrom(distance);
+			vh.Distance.Text = NaviService.NaviSettings.GetDistanceTextFrom(taskRecord.Distance);
 
 			vh.NameEdit.Visibility = ViewStates.Gone;
 			vh.CaptionEdit.Visibility = ViewStates.Gone;
