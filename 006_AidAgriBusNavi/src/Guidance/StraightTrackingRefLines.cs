@@ -46,7 +46,7 @@ namespace Aid.AgriBusNavi.Guidance
 
         public const float DefaultPenSize = 0.15f;
 
-        public int RefLinePenWidth { get; set; } = 3;
+        public int RefLinePenWidth { get; set; } = DefaulRefLinetPenWidth;
 
         /// <summary>
         /// Set only while drawing, to the solid colour of the line that was last thickened. It

@@ -275,9 +275,9 @@ namespace Aid.AgriBusNavi.Views
             GL.EnableClientState(All.ColorArray);
             //配列の場所と個数を指定する
             //XYZの３個の要素で一つの頂点であること、座標はfloat配列であること指示している
-            GL.VertexPointer<float>(3, All.Float, 0, _VehicleVertexBuffer);
+            GL.VertexPointer<float>(SizeOfVertex, All.Float, 0, _VehicleVertexBuffer);
             //RGBAの４個の要素で一つの色、値はfloat配列であることを指示している
-            GL.ColorPointer<float>(4, All.Float, 0, _VehicleVertexColorBuffer);
+            GL.ColorPointer<float>(SizeOfVertexColor, All.Float, 0, _VehicleVertexColorBuffer);
 
             //描画
             GL.DrawArrays(All.Triangles, 0, NumOfVehicleVertexes);
