@@ -257,14 +257,11 @@ namespace Aid.AgriBusNavi {
 			sb.Append(taskRecord.EndDatetime.ToShortTimeString());
 			vh.Time.Text = sb.ToString();
 
-			double workedArea = taskRecord.WorkedArea;
-			vh.Area.Text = NaviService.NaviSettings.GetAreaTextFrom(workedArea);
+			vh.Area.Text = NaviService.NaviSettings.GetAreaTextFrom(taskRecord.WorkedArea);
 
-			double overlappedArea = taskRecord.OverlappedArea;
-			vh.OverlappedArea.Text = NaviService.NaviSettings.GetAreaTextFrom(overlappedArea);
+			vh.OverlappedArea.Text = NaviService.NaviSettings.GetAreaTextFrom(taskRecord.OverlappedArea);
 
-			double distance = taskRecord.Distance;
-			vh.Distance.Text = NaviService.NaviSettings.GetDistanceTextFrom(distance);
+			vh.Distance.Text = NaviService.NaviSettings.GetDistanceTextFrom(taskRecord.Distance);
 
 			vh.NameEdit.Visibility = ViewStates.Gone;
 			vh.CaptionEdit.Visibility = ViewStates.Gone;
@@ -317,7 +314,7 @@ namespace Aid.AgriBusNavi {
 			// A missing UTM point gives an empty zone string.
 			var maxUtmZone = new Aid.GeoInfo.UtmZone(props.ShapeMaxUtmPoint?.UtmZone ?? string.Empty);
 
-			// JGD2000 shows the stored direction as is; WGS84 recomputes it from the trimmed
+			// UTM shows the stored direction as is; WGS84 recomputes it from the trimmed
 			// direction and the shape's minimum UTM point, with missing coordinates taken as 0.
 			switch (NaviService.NaviSettings.BasicSettings.GeodeticSystem) {
 				case AgriBusNaviFirestoreSettings.GeodeticSystemEnum.utm:
