@@ -470,7 +470,7 @@ namespace AgriBusNavi.Tests
                 Assert.Equal(navi.GetString(Resource.String.vsaw_outward_trip), Message());
                 drive.Moving = true;
                 var stopping = navi.GetString(Resource.String.vsaw_stop_outward_trip);
-                WaitUntil(() => assistant.CurrentStatus == VehicleSettingsStatusEnum.StopOutwardTrip && pager.FindViewById<TextView>(Resource.Id.VSAWPageMessage).Text == stopping);
+                WaitUntil(() => assistant.CurrentStatus == VehicleSettingsStatusEnum.StopOutwardTrip && pager.FindViewById<TextView>(Resource.Id.VSAWPageMessage)?.Text == stopping);
                 Assert.Equal(stopping, Message());
 
                 Press(Resource.Id.VSAWPageCancelButton);
