@@ -7,16 +7,16 @@ namespace Aid.Rtcm
     public static class Crc24
     {
         /// <summary>
-        /// Covers bytes 0 to len-1 only, so callers pass header plus payload and leave out the
-        /// trailing three checksum bytes. With len 0 the result is 0. Throws if len exceeds the
-        /// array length.
+        /// Covers len bytes from startIndex only, so callers pass header plus payload and leave out
+        /// the trailing three checksum bytes. With len 0 the result is 0. Throws if the bytes run
+        /// past the array's end.
         /// </summary>
-        public static uint CalcFrom(byte[] byteArray, int len)
+        public static uint CalcFrom(byte[] byteArray, int len, int startIndex = 0)
         {
             var crc = 0u;
 
             for (var i = 0; i < len; i++)
-                crc = ((crc << 8) & 0xFFFFFF) ^ Crc24Table[(crc >> 16) ^ byteArray[i]];
+                crc = ((crc << 8) & 0xFFFFFF) ^ Crc24Table[(crc >> 16) ^ byteArray[startIndex + i]];
             return crc;
         }
 

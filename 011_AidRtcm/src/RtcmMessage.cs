@@ -183,10 +183,7 @@ namespace Aid.Rtcm
             // equality check below ties the two together.
             var expectedCrc = (uint)(rawData[startIndex + rawDataLength - 3] << 16 | rawData[startIndex + rawDataLength - 2] << 8 |
                                      rawData[startIndex + rawDataLength - 1]);
-            var crcLength = Math.Min(MessageHeaderSize + messageLength, rawDataLength);
-            var crcData = new byte[crcLength];
-            Array.Copy(rawData, startIndex, crcData, 0, crcLength);
-            var actualCrc = Crc24.CalcFrom(crcData, crcLength);
+            var actualCrc = Crc24.CalcFrom(rawData, Math.Min(MessageHeaderSize + messageLength, rawDataLength), startIndex);
 
             if (rawDataLength == (MessageHeaderSize + messageLength + CrcSize) && expectedCrc == actualCrc)
             {
