@@ -550,7 +550,6 @@ namespace Aid.AgriBusNavi
 				{
 					Task task = Task.Run(() =>
 					{
-						bool settingsSyncFailed = false;
 						try
 						{
 							SaveAllSettings();
@@ -589,23 +588,17 @@ namespace Aid.AgriBusNavi
 							OnVersionChanged(versionCode);
 
 							SaveAllSettings();
+
+							// The completion event is raised only when no exception occurred; the
+							// catch raises the error event instead.
+							SyncCompletedForSettings?.Invoke(this, new MessagingEventArgs(SyncConnectCompletedMessage));
 						}
 						catch (Exception ex)
 						{
-							settingsSyncFailed = true;
 							Crashes.TrackError(ex);
 							Log.Info("", ex.Message);
 							SyncErrorForSettings?.Invoke(this, new MessagingEventArgs(string.Format(SyncConnectErrorMessageFormatBase, ex.Message)));
 						}
-                        finally
-                        {
-                            // The completion event is raised only when no exception occurred; the
-                            // catch raises the error event instead.
-                            if (!settingsSyncFailed)
-                            {
-                                SyncCompletedForSettings?.Invoke(this, new MessagingEventArgs(SyncConnectCompletedMessage));
-                            }
-                        }
                     });
 				}
 			}
