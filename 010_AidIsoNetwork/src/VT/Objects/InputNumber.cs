@@ -113,6 +113,9 @@ namespace Aid.IsoNetwork.VT.Objects
         /// 小数値
         /// </summary>
         private byte numOfDecimals = DefaultNumOfDecimals;
+
+        private InputNumberFormat format;
+
         /// <summary>
         /// The default is 0xFFFE because 0xFFFF is rejected by the FontAttributes setter.
         /// </summary>
@@ -250,9 +253,13 @@ namespace Aid.IsoNetwork.VT.Objects
         /// </summary>
         public InputNumberFormat Format
         {
-            get;
-            set;
-        } = default(InputNumberFormat);
+            get { return format; }
+            set
+            {
+                format = value;
+                UpdateFormat();
+            }
+        }
 
         /// <summary>
         /// フォーマットが0の場合の小数点表示（この属性の値が0でフォーマットが1の場合、小数点は表示されません）
@@ -266,8 +273,8 @@ namespace Aid.IsoNetwork.VT.Objects
                 // replaced them with the default.
                 if (MaxNumOfDecimals < value) { throw new System.InvalidOperationException(); }
                 numOfDecimals = value;
-                // The format string depends on both Format and NumOfDecimals; it is rebuilt here
-                // and, when reading from binary, again once Format is read.
+                // The format string depends on both Format and NumOfDecimals; the Format setter
+                // rebuilds it as well.
                 UpdateFormat();
             }
         }
@@ -422,7 +429,6 @@ namespace Aid.IsoNetwork.VT.Objects
                 obj.Scale = VTObjectPool.GetFloatFrom(binaryData, startIndex + 29, 4);
                 obj.NumOfDecimals = VTObjectPool.GetByteFrom(binaryData, startIndex + 33, MinNumOfDecimals, MaxNumOfDecimals, DefaultNumOfDecimals, obj, "InputNumber.NumOfDecimals", validationResultList);
                 obj.Format = (InputNumberFormat)VTObjectPool.GetByteFrom(binaryData, startIndex + 34, MinFormat, MaxFormat, DefaultFormat, obj, "InputNumber.Format", validationResultList);
-                obj.UpdateFormat();
                 obj.Justification.Value = VTObjectPool.GetByteFrom(binaryData, startIndex + 35, MinJustification, MaxJustification, DefaultJustification, obj, "InputNumber.Justification", validationResultList);
                 obj.Options2 = (InputNumberOptions2)VTObjectPool.GetByteFrom(binaryData, startIndex + 36, MinOptions2, MaxOptions2, DefaultOptions2, obj, "InputNumber.Options2", validationResultList);
                 int numberOfMacros = binaryData[startIndex + DataPositionOfNumberOfMacrosToFollow];
