@@ -290,11 +290,9 @@ namespace Aid.AgriBusNavi.Views
             int fillColor = ArgbToRgba(FillColor.ToArgb());
             for (int y = 0; y < TextureSize; y++)
             {
-                for (int x = 0; x < TextureSize; x++)
-                {
-                    if (x >= width || y >= height)
-                        BitmapPixelBuffer[y * TextureSize + x] = fillColor;
-                }
+                int fillFrom = y < height ? System.Math.Max(width, 0) : 0;
+                if (fillFrom < TextureSize)
+                    System.Array.Fill(BitmapPixelBuffer, fillColor, y * TextureSize + fillFrom, TextureSize - fillFrom);
             }
 
             // Created once and reused on every call, so each transfer enqueues the same object
