@@ -279,6 +279,17 @@ namespace AgriBusNavi.Tests
             Assert.Equal(0.0, ((ArcPointZ)ring[0]).M);
             Assert.Equal("北の圃場", ((string)polygon.Attribute.Records[0].Fields[0]).Trim());
             Assert.Equal(123.4m, polygon.Attribute.Records[0].Fields[1]);
+            // Saved with a second record of a shorter name, the table reads back record by record.
+            var added = new dBaseRecord(2);
+            added.Fields[0] = "南";
+            added.Fields[1] = 5m;
+            polygon.Attribute.Records.Add(added);
+            var saved = new MemoryStream();
+            polygon.Attribute.SaveTo(saved);
+            var reread = new dBase();
+            reread.LoadFrom(new MemoryStream(saved.ToArray()));
+            Assert.Equal(new object[] { "北の圃場", 123.4m, "南", 5m },
+                new object[] { ((string)reread.Records[0].Fields[0]).Trim(), reread.Records[0].Fields[1], ((string)reread.Records[1].Fields[0]).Trim(), reread.Records[1].Fields[1] });
             var utm = (ProjectedCoordinateSystem)polygon.CoordinateSystem;
             var corner = CoordinateSystemConverter.ProjcsToGeogcs(new ArcPointZ(500000, 3950000, 0, 0), utm, utm.GeographicCoordinateSystem);
             Near(141.0, corner.X, 1e-7);

@@ -197,13 +197,15 @@ namespace Aid.GeoInfo.ArcShape
         {
           fd.Write(writer, encoder);
         }
-        // The two characters written here match the two bytes the reader skips before the first
-        // record.
+        // The terminator here and the first record's deletion flag are the two bytes the reader
+        // skips before the first record.
         writer.Write('\r');
-        writer.Write('\0');
 
         foreach (dBaseRecord record in this.m_Records)
         {
+          // Each record starts with its deletion flag, a space for a record in use, which
+          // Record_Bytes counts.
+          writer.Write(' ');
           record.Write(writer, m_FieldDescriptor, encoder);
         }
       }

@@ -121,26 +121,27 @@ namespace Aid.GeoInfo.ArcShape
     }
 
     /// <summary>
-    /// Returns the encoded byte count, cast to byte, which the caller stores as the field's length.
+    /// Writes the value in the file's encoding at the field's fixed length: cut to whole characters
+    /// that fit, and padded with spaces.
     /// </summary>
-    private byte WriteString(System.IO.StreamWriter writer, System.Text.Encoder encoder, string val)
+    private void WriteString(System.IO.StreamWriter writer, System.Text.Encoder encoder, string val, byte length)
     {
       char[] chars = val.ToCharArray();
       int count = chars.Length;
-      while (encoder.GetByteCount(chars, 0, count, false) > 255)
+      while (encoder.GetByteCount(chars, 0, count, false) > length)
       {
         count--;
       }
-      int length = encoder.GetByteCount(chars, 0, count, false);
-      byte[] bytes = new byte[length];
+      byte[] bytes = Enumerable.Repeat((byte)' ', length).ToArray();
       encoder.GetBytes(chars, 0, count, bytes, 0, true);
-      writer.Write(chars, 0, count);
-      return (byte)length;
+      writer.Flush();
+      writer.BaseStream.Write(bytes, 0, length);
     }
 
-    private byte WriteDecimal(System.IO.StreamWriter writer, System.Text.Encoder encoder, decimal val)
+    private void WriteDecimal(System.IO.StreamWriter writer, System.Text.Encoder encoder, decimal val, byte length)
     {
-      return WriteString(writer, encoder, val.ToString(System.Globalization.CultureInfo.InvariantCulture));
+      // Numbers are right-aligned in their field.
+      WriteString(writer, encoder, val.ToString(System.Globalization.CultureInfo.InvariantCulture).PadLeft(length), length);
     }
 
     internal void Write(System.IO.StreamWriter writer, dBaseFieldDescriptor[] fieldDescriptor, System.Text.Encoder encoder)
@@ -151,25 +152,24 @@ namespace Aid.GeoInfo.ArcShape
         switch (fieldDescriptor[i].Type)
         {
           case dBaseFieldType.Character:
-            // Writing a record overwrites the field length in the shared descriptor, so the last
-            // record written decides the descriptor's length.
-            fieldDescriptor[i].Length = WriteString(writer, encoder, (string)val);
+            // Every record writes the field at the descriptor's length, as the header states it.
+            WriteString(writer, encoder, (string)val, fieldDescriptor[i].Length);
             break;
 
           case dBaseFieldType.Date:
-            fieldDescriptor[i].Length = WriteString(writer, encoder, (string)val);
+            WriteString(writer, encoder, (string)val, fieldDescriptor[i].Length);
             break;
 
           case dBaseFieldType.BinaryCodedDecimalNumeric:
-            fieldDescriptor[i].Length = WriteDecimal(writer, encoder, (decimal)val);
+            WriteDecimal(writer, encoder, (decimal)val, fieldDescriptor[i].Length);
             break;
 
           case dBaseFieldType.FloatingPointBinaryNumeric:
-            fieldDescriptor[i].Length = WriteDecimal(writer, encoder, (decimal)val);
+            WriteDecimal(writer, encoder, (decimal)val, fieldDescriptor[i].Length);
             break;
 
           case dBaseFieldType.Logical:
-            fieldDescriptor[i].Length = WriteString(writer, encoder, (string)val);
+            WriteString(writer, encoder, (string)val, fieldDescriptor[i].Length);
             break;
 
           case dBaseFieldType.Memo:
