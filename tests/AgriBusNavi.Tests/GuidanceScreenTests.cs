@@ -37,6 +37,24 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// VT font size codes 0-14 (6x8 up to 128x192) give the font's height as the text size.
+        /// </summary>
+        [Theory]
+        [InlineData(0, 8)]
+        [InlineData(2, 12)]
+        [InlineData(3, 16)]
+        [InlineData(5, 24)]
+        [InlineData(6, 32)]
+        [InlineData(9, 64)]
+        [InlineData(14, 192)]
+        public void VtFontSizeCodesGiveTheFontHeights(int code, float height)
+        {
+            var getFontSize = typeof(VTObjectViewRenderer).GetMethod("GetFontSize", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var font = new Aid.IsoNetwork.VT.Objects.FontAttributes { FontSize = (byte)code };
+            Assert.Equal(height, (float)getFontSize.Invoke(null, new object[] { font, 1f }));
+        }
+
+        /// <summary>
         /// A task record's points are saved with their section states and read back with them, so
         /// the guidance map can draw the sections of a record it fetches.
         /// </summary>

@@ -548,9 +548,9 @@ namespace Aid.IsoNetwork.VT.View
                 fsz = (float) fontAttributes.FontSize;
                 int fsz3 = (int) fsz / 3;
                 int fsz1 = (int) fsz % 3;
-                // In C# the ^ operator is XOR, not a power. For example, size code 7 gives 7/3 =
-                // 2, then 2^2 = 0, so the result is 0.
-                fsz3 = 2 ^ fsz3;
+                // Two to the power of one more than the group, so that halved below it gives the
+                // font height: for example, size code 7 gives 7/3 = 2, then 2 << 2 = 8.
+                fsz3 = 2 << fsz3;
                 int fsz2;
                 switch ( fsz1 ) {
                     case 0:
@@ -566,8 +566,8 @@ namespace Aid.IsoNetwork.VT.View
                         fsz2 = 0;
                         break;
                 }
-                // For example, code 5 gives 5/3 = 1, then 2^1 = 3, remainder 2, so 3*12 = 36, and
-                // with zoom 1 the size is 18.
+                // For example, code 5 gives 5/3 = 1, then 2 << 1 = 4, remainder 2, so 4*12 = 48, and
+                // with zoom 1 the size is 24.
                 fsz = (float) ( fsz2 * zoom / 2.0 );
             }
             return fsz;
