@@ -55,6 +55,24 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// An ellipse or polygon whose line attributes are not in the pool is drawn with its fill
+        /// and no outline, as a rectangle is.
+        /// </summary>
+        [Fact]
+        public void VtShapesWithoutLineAttributesAreDrawn()
+        {
+            var pool = new Aid.IsoNetwork.VT.VTObjectPool();
+            pool.Add(new Aid.IsoNetwork.VT.Objects.FillAttributes { ObjectID = 20, FillColour = 12 });
+            var ellipse = new Aid.IsoNetwork.VT.Objects.OutputEllipse { ObjectID = 1, Width = 40, Height = 20, FillAttributes = 20 };
+            var polygon = new Aid.IsoNetwork.VT.Objects.OutputPolygon { ObjectID = 2, Width = 40, Height = 20, FillAttributes = 20 };
+            polygon.PointList.Contents.AddRange(new[] { new Aid.IsoNetwork.VT.Point(0, 0), new Aid.IsoNetwork.VT.Point(40, 0), new Aid.IsoNetwork.VT.Point(20, 20) });
+            var renderer = new VTObjectViewRenderer(pool);
+            using var canvas = new Android.Graphics.Canvas(Android.Graphics.Bitmap.CreateBitmap(100, 100, Android.Graphics.Bitmap.Config.Argb8888));
+            renderer.RenderObject(ellipse, new Aid.IsoNetwork.VT.Point(), 1f, canvas);
+            renderer.RenderObject(polygon, new Aid.IsoNetwork.VT.Point(), 1f, canvas);
+        }
+
+        /// <summary>
         /// A task record's points are saved with their section states and read back with them, so
         /// the guidance map can draw the sections of a record it fetches.
         /// </summary>

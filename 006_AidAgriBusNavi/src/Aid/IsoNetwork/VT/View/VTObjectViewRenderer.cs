@@ -279,9 +279,10 @@ namespace Aid.IsoNetwork.VT.View
                                     offset.Y * zoom,
                                     ( offset.X + oeo.Width ) * zoom,
                                     ( offset.Y + oeo.Height ) * zoom );
-            // This runs before the null check on the fill, so the line attributes must resolve for
-            // every ellipse. Only CompleteEllipse is drawn; other ellipse types render nothing.
-            GetPenFrom( la, zoom, paint );
+            // Without line attributes in the pool only the fill is drawn, as for the rectangle.
+            // Only CompleteEllipse is drawn; other ellipse types render nothing.
+            if ( la != null )
+                GetPenFrom( la, zoom, paint );
             switch ( oeo.EllipseType ) {
                 case OutputEllipseType.ClosedEllipse:
                     if ( fa != null ) {
@@ -289,9 +290,11 @@ namespace Aid.IsoNetwork.VT.View
                         canvas.DrawOval( rect, paint );
                         // The pen is set again after the fill because the fill switched the paint
                         // style to Fill.
-                        GetPenFrom( la, zoom, paint );
+                        if ( la != null )
+                            GetPenFrom( la, zoom, paint );
                     }
-                    canvas.DrawOval( rect, paint );
+                    if ( la != null )
+                        canvas.DrawOval( rect, paint );
                     break;
             }
         }
@@ -311,8 +314,9 @@ namespace Aid.IsoNetwork.VT.View
                 return;
             LineAttributes la = VTObjectPool.GetLineAttributesFrom( opo.LineAttributes );
             FillAttributes fa = VTObjectPool.GetFillAttributesFrom( opo.FillAttributes );
-            // As with the ellipse, the line attributes are used without a null check.
-            GetPenFrom( la, zoom, paint );
+            // As with the ellipse, without line attributes only the fill is drawn.
+            if ( la != null )
+                GetPenFrom( la, zoom, paint );
             int max = opo.PointList.Contents.Count;
             using ( Path p = new Android.Graphics.Path() ) {
                 p.MoveTo( ( opo.PointList.Contents[0].X + offset.X ) * zoom, ( opo.PointList.Contents[0].Y + offset.Y ) * zoom );
@@ -326,8 +330,10 @@ namespace Aid.IsoNetwork.VT.View
                             GetBrushFrom( fa, paint );
                             canvas.DrawPath( p, paint );
                         }
-                        GetPenFrom( la, zoom, paint );
-                        canvas.DrawPath( p, paint );
+                        if ( la != null ) {
+                            GetPenFrom( la, zoom, paint );
+                            canvas.DrawPath( p, paint );
+                        }
                         break;
                     case OutputPolygonType.NonConvex:
                         p.Close();
@@ -335,8 +341,10 @@ namespace Aid.IsoNetwork.VT.View
                             GetBrushFrom( fa, paint );
                             canvas.DrawPath( p, paint );
                         }
-                        GetPenFrom( la, zoom, paint );
-                        canvas.DrawPath( p, paint );
+                        if ( la != null ) {
+                            GetPenFrom( la, zoom, paint );
+                            canvas.DrawPath( p, paint );
+                        }
                         break;
                     case OutputPolygonType.Complex:
                         p.Close();
@@ -344,13 +352,16 @@ namespace Aid.IsoNetwork.VT.View
                             GetBrushFrom( fa, paint );
                             canvas.DrawPath( p, paint );
                         }
-                        GetPenFrom( la, zoom, paint );
-                        canvas.DrawPath( p, paint );
+                        if ( la != null ) {
+                            GetPenFrom( la, zoom, paint );
+                            canvas.DrawPath( p, paint );
+                        }
                         break;
                     // The Open case also closes the path and strokes it with the pen set earlier.
                     case OutputPolygonType.Open:
                         p.Close();
-                        canvas.DrawPath( p, paint );
+                        if ( la != null )
+                            canvas.DrawPath( p, paint );
                         break;
                 }
             }
