@@ -204,23 +204,23 @@ namespace Aid.AgriBusNavi.Views
       }
     }
 
-    bool WaitingGeoPointsFromServer { get; set; } = false;
+    System.Collections.Concurrent.ConcurrentDictionary<FirestoreService.TaskRecordItemDocuments, bool> WaitingGeoPointsFromServer { get; } = new System.Collections.Concurrent.ConcurrentDictionary<FirestoreService.TaskRecordItemDocuments, bool>();
 
     private async void DrawTaskRecordDocument(FirestoreService.TaskRecordItemDocuments taskRecordItemDocuments, ModuleMapViewBufferEventArgs e, float alphaRatio)
     {
-      // Only one server fetch runs at a time. Later calls return at once without drawing, so past
-      // tracks can be missing for a frame.
-      if (WaitingGeoPointsFromServer)
+      // Only one server fetch runs at a time for each document. A later call for a document still
+      // being fetched returns at once without drawing, so its track can be missing for a frame;
+      // the other documents are drawn.
+      if (!WaitingGeoPointsFromServer.TryAdd(taskRecordItemDocuments, true))
       {
         return;
       }
 
       var gis = new System.Collections.Generic.List<TrackPointsPainter.GeoPointWithInfo>();
-      WaitingGeoPointsFromServer = true;
       var doc1s = await taskRecordItemDocuments.GeoPoints();
       // async void: the awaited drawing happens after this event handler has already returned, and
       // any exception is not seen by the caller.
-      WaitingGeoPointsFromServer = false;
+      WaitingGeoPointsFromServer.TryRemove(taskRecordItemDocuments, out _);
 
       foreach (var geopoints in doc1s)
       {
