@@ -37,6 +37,42 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// VT font size codes 0-14 (6x8 up to 128x192) give the font's height as the text size.
+        /// </summary>
+        [Theory]
+        [InlineData(0, 8)]
+        [InlineData(2, 12)]
+        [InlineData(3, 16)]
+        [InlineData(5, 24)]
+        [InlineData(6, 32)]
+        [InlineData(9, 64)]
+        [InlineData(14, 192)]
+        public void VtFontSizeCodesGiveTheFontHeights(int code, float height)
+        {
+            var getFontSize = typeof(VTObjectViewRenderer).GetMethod("GetFontSize", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var font = new Aid.IsoNetwork.VT.Objects.FontAttributes { FontSize = (byte)code };
+            Assert.Equal(height, (float)getFontSize.Invoke(null, new object[] { font, 1f }));
+        }
+
+        /// <summary>
+        /// An ellipse or polygon whose line attributes are not in the pool is drawn with its fill
+        /// and no outline, as a rectangle is.
+        /// </summary>
+        [Fact]
+        public void VtShapesWithoutLineAttributesAreDrawn()
+        {
+            var pool = new Aid.IsoNetwork.VT.VTObjectPool();
+            pool.Add(new Aid.IsoNetwork.VT.Objects.FillAttributes { ObjectID = 20, FillColour = 12 });
+            var ellipse = new Aid.IsoNetwork.VT.Objects.OutputEllipse { ObjectID = 1, Width = 40, Height = 20, FillAttributes = 20 };
+            var polygon = new Aid.IsoNetwork.VT.Objects.OutputPolygon { ObjectID = 2, Width = 40, Height = 20, FillAttributes = 20 };
+            polygon.PointList.Contents.AddRange(new[] { new Aid.IsoNetwork.VT.Point(0, 0), new Aid.IsoNetwork.VT.Point(40, 0), new Aid.IsoNetwork.VT.Point(20, 20) });
+            var renderer = new VTObjectViewRenderer(pool);
+            using var canvas = new Android.Graphics.Canvas(Android.Graphics.Bitmap.CreateBitmap(100, 100, Android.Graphics.Bitmap.Config.Argb8888));
+            renderer.RenderObject(ellipse, new Aid.IsoNetwork.VT.Point(), 1f, canvas);
+            renderer.RenderObject(polygon, new Aid.IsoNetwork.VT.Point(), 1f, canvas);
+        }
+
+        /// <summary>
         /// A task record's points are saved with their section states and read back with them, so
         /// the guidance map can draw the sections of a record it fetches.
         /// </summary>

@@ -279,9 +279,10 @@ namespace Aid.IsoNetwork.VT.View
                                     offset.Y * zoom,
                                     ( offset.X + oeo.Width ) * zoom,
                                     ( offset.Y + oeo.Height ) * zoom );
-            // This runs before the null check on the fill, so the line attributes must resolve for
-            // every ellipse. Only CompleteEllipse is drawn; other ellipse types render nothing.
-            GetPenFrom( la, zoom, paint );
+            // Without line attributes in the pool only the fill is drawn, as for the rectangle.
+            // Only CompleteEllipse is drawn; other ellipse types render nothing.
+            if ( la != null )
+                GetPenFrom( la, zoom, paint );
             switch ( oeo.EllipseType ) {
                 case OutputEllipseType.ClosedEllipse:
                     if ( fa != null ) {
@@ -289,9 +290,11 @@ namespace Aid.IsoNetwork.VT.View
                         canvas.DrawOval( rect, paint );
                         // The pen is set again after the fill because the fill switched the paint
                         // style to Fill.
-                        GetPenFrom( la, zoom, paint );
+                        if ( la != null )
+                            GetPenFrom( la, zoom, paint );
                     }
-                    canvas.DrawOval( rect, paint );
+                    if ( la != null )
+                        canvas.DrawOval( rect, paint );
                     break;
             }
         }
@@ -311,8 +314,9 @@ namespace Aid.IsoNetwork.VT.View
                 return;
             LineAttributes la = VTObjectPool.GetLineAttributesFrom( opo.LineAttributes );
             FillAttributes fa = VTObjectPool.GetFillAttributesFrom( opo.FillAttributes );
-            // As with the ellipse, the line attributes are used without a null check.
-            GetPenFrom( la, zoom, paint );
+            // As with the ellipse, without line attributes only the fill is drawn.
+            if ( la != null )
+                GetPenFrom( la, zoom, paint );
             int max = opo.PointList.Contents.Count;
             using ( Path p = new Android.Graphics.Path() ) {
                 p.MoveTo( ( opo.PointList.Contents[0].X + offset.X ) * zoom, ( opo.PointList.Contents[0].Y + offset.Y ) * zoom );
@@ -326,8 +330,10 @@ namespace Aid.IsoNetwork.VT.View
                             GetBrushFrom( fa, paint );
                             canvas.DrawPath( p, paint );
                         }
-                        GetPenFrom( la, zoom, paint );
-                        canvas.DrawPath( p, paint );
+                        if ( la != null ) {
+                            GetPenFrom( la, zoom, paint );
+                            canvas.DrawPath( p, paint );
+                        }
                         break;
                     case OutputPolygonType.NonConvex:
                         p.Close();
@@ -335,8 +341,10 @@ namespace Aid.IsoNetwork.VT.View
                             GetBrushFrom( fa, paint );
                             canvas.DrawPath( p, paint );
                         }
-                        GetPenFrom( la, zoom, paint );
-                        canvas.DrawPath( p, paint );
+                        if ( la != null ) {
+                            GetPenFrom( la, zoom, paint );
+                            canvas.DrawPath( p, paint );
+                        }
                         break;
                     case OutputPolygonType.Complex:
                         p.Close();
@@ -344,13 +352,16 @@ namespace Aid.IsoNetwork.VT.View
                             GetBrushFrom( fa, paint );
                             canvas.DrawPath( p, paint );
                         }
-                        GetPenFrom( la, zoom, paint );
-                        canvas.DrawPath( p, paint );
+                        if ( la != null ) {
+                            GetPenFrom( la, zoom, paint );
+                            canvas.DrawPath( p, paint );
+                        }
                         break;
                     // The Open case also closes the path and strokes it with the pen set earlier.
                     case OutputPolygonType.Open:
                         p.Close();
-                        canvas.DrawPath( p, paint );
+                        if ( la != null )
+                            canvas.DrawPath( p, paint );
                         break;
                 }
             }
@@ -548,9 +559,9 @@ namespace Aid.IsoNetwork.VT.View
                 fsz = (float) fontAttributes.FontSize;
                 int fsz3 = (int) fsz / 3;
                 int fsz1 = (int) fsz % 3;
-                // In C# the ^ operator is XOR, not a power. For example, size code 7 gives 7/3 =
-                // 2, then 2^2 = 0, so the result is 0.
-                fsz3 = 2 ^ fsz3;
+                // Two to the power of one more than the group, so that halved below it gives the
+                // font height: for example, size code 7 gives 7/3 = 2, then 2 << 2 = 8.
+                fsz3 = 2 << fsz3;
                 int fsz2;
                 switch ( fsz1 ) {
                     case 0:
@@ -566,8 +577,8 @@ namespace Aid.IsoNetwork.VT.View
                         fsz2 = 0;
                         break;
                 }
-                // For example, code 5 gives 5/3 = 1, then 2^1 = 3, remainder 2, so 3*12 = 36, and
-                // with zoom 1 the size is 18.
+                // For example, code 5 gives 5/3 = 1, then 2 << 1 = 4, remainder 2, so 4*12 = 48, and
+                // with zoom 1 the size is 24.
                 fsz = (float) ( fsz2 * zoom / 2.0 );
             }
             return fsz;
