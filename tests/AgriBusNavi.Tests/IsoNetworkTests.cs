@@ -82,6 +82,15 @@ namespace AgriBusNavi.Tests
             number.Add(new InputNumber { ObjectID = 1, Width = 80, Height = 20, MaxValue = 100000, Value = 20000, NumOfDecimals = 1, Format = InputNumberFormat.UseExponentialFormat });
             read.DeserializeFrom(number.Serialize(), false);
             Assert.Equal("2E+04", ((InputNumber)read.GetObjectFrom(1)).ScaledValueString);
+
+            // A picture's macro count is written before its pixels, where it is read.
+            var picture = new PictureGraphic { ObjectID = 2, Width = 1, ActualWidth = 8, ActualHeight = 2, RawData = new byte[] { 0xF0, 0x0F } };
+            picture.MacroList.Contents.Add(new MacroReference(1, 50));
+            var pictures = new VTObjectPool();
+            pictures.Add(picture);
+            read.DeserializeFrom(pictures.Serialize(), false);
+            Assert.Equal(new byte[] { 0xF0, 0x0F }, ((PictureGraphic)read.GetObjectFrom(2)).RawData);
+            Assert.Equal(50, ((PictureGraphic)read.GetObjectFrom(2)).MacroList.Contents.Single().MacroID);
         }
 
         /// <summary>

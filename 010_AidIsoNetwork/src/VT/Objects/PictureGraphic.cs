@@ -133,6 +133,7 @@ namespace Aid.IsoNetwork.VT.Objects
 			VTObjectPool.AppendBinaryData(binaryData, (byte)Options, 1);
 			VTObjectPool.AppendBinaryData(binaryData, TransparencyColour, 1);
 			VTObjectPool.AppendBinaryData(binaryData, NumberOfBytesInRawData, 4);
+			VTObjectPool.AppendBinaryData(binaryData, NumberOfMacrosToFollow, 1);
 
 			// With RawData null, the length field written above is 0 and no pixel bytes follow.
 			if (null != RawData)
@@ -140,7 +141,6 @@ namespace Aid.IsoNetwork.VT.Objects
 				VTObjectPool.AppendBinaryData(binaryData, RawData, 0, RawData.Length);
 			}
 
-			VTObjectPool.AppendBinaryData(binaryData, NumberOfMacrosToFollow, 1);
 			MacroList.AppendBinaryData(binaryData);
 		}
 
