@@ -91,6 +91,14 @@ namespace AgriBusNavi.Tests
             read.DeserializeFrom(pictures.Serialize(), false);
             Assert.Equal(new byte[] { 0xF0, 0x0F }, ((PictureGraphic)read.GetObjectFrom(2)).RawData);
             Assert.Equal(50, ((PictureGraphic)read.GetObjectFrom(2)).MacroList.Contents.Single().MacroID);
+
+            // A string variable ending the data is read; one whose text runs past the end becomes an error object.
+            var strings = new VTObjectPool();
+            strings.Add(new StringVariable { ObjectID = 3, Value = "Hello" });
+            read.DeserializeFrom(strings.Serialize(), false);
+            Assert.Equal("Hello", ((StringVariable)read.GetObjectFrom(3)).Value);
+            read.DeserializeFrom(strings.Serialize()[..^1], false);
+            Assert.Equal(VTErrorObjectErrorType.ObjectSizeError, ((VTErrorObject)read.ObjectPoolArray.Single()).Error);
         }
 
         /// <summary>

@@ -77,12 +77,8 @@ namespace Aid.IsoNetwork.VT.Objects
 			// startIndex + 5 - 2 is offset 3, the 2-byte length field just after the common
 			// header.
 			ushort length = VTObjectPool.GetUshortFrom(binaryData, startIndex + 5 - 2, 2);
-			// This requires at least one byte past the object, so a string variable that ends
-			// exactly at the end of the array is treated as out of range.
-			if (binaryData.Length <= startIndex + BinarySizeOfFixedArea + length)
-			{
-				throw new ArgumentOutOfRangeException();
-			}
+			// Whether the text fits in the remaining data is left to the caller, which compares
+			// the result against the remaining length.
 			return BinarySizeOfFixedArea + length;
 		}
 
