@@ -99,6 +99,12 @@ namespace AgriBusNavi.Tests
             Assert.Equal("Hello", ((StringVariable)read.GetObjectFrom(3)).Value);
             read.DeserializeFrom(strings.Serialize()[..^1], false);
             Assert.Equal(VTErrorObjectErrorType.ObjectSizeError, ((VTErrorObject)read.ObjectPoolArray.Single()).Error);
+
+            // So is a working set without language codes.
+            var workingSets = new VTObjectPool();
+            workingSets.Add(new WorkingSet { ObjectID = 4, ActiveMask = 2000 });
+            read.DeserializeFrom(workingSets.Serialize(), false);
+            Assert.Equal(2000, ((WorkingSet)read.GetObjectFrom(4)).ActiveMask);
         }
 
         /// <summary>

@@ -188,7 +188,12 @@ namespace Aid.IsoNetwork.VT.Objects
 				// startIndex is moved here, so any later use of it means the language code list
 				// and not the object.
 				startIndex += BinarySizeOfFixedArea + obj.ObjectList.BinarySize + obj.MacroList.BinarySize;
-                LanguageCodeList.OverwriteWith(binaryData, startIndex, numberOfLanguageCodesToFollow, obj.LanguageCodeList, validationResultList);
+                // As with the object and macro lists, an empty list reads nothing, so a working set
+                // without language codes may end the data.
+                if (0 < numberOfLanguageCodesToFollow)
+                {
+                    LanguageCodeList.OverwriteWith(binaryData, startIndex, numberOfLanguageCodesToFollow, obj.LanguageCodeList, validationResultList);
+                }
                 return obj;
             }
 
