@@ -11,15 +11,15 @@ namespace Aid.IsoNetwork {
 
 
 		/// <summary>
-		/// Returns the reply message, or null when nothing handles it. Frame messages always end
-		/// with no handler here, because the target is reset to null after the lookup.
+		/// Returns the reply message, or null when nothing handles it. Frame messages go to the
+		/// working set registered under their source address, and to none when no such one is.
 		/// </summary>
 		public IsoMessage HandleMessage( IsoMessage msg ) {
 			WSProxy targetWS = null;
 			if( msg is ImplementMessage ) {
 				ImplementMessage impMsg = ( ImplementMessage )msg;
-				WSDictionaryByAddress.TryGetValue( impMsg.SourceAddress, out targetWS );
-				targetWS = null;
+				if( !WSDictionaryByAddress.TryGetValue( impMsg.SourceAddress, out targetWS ) )
+					targetWS = null;
 			}
 			else if( msg is WSMessage ) {
 				targetWS = VTWSProxy;

@@ -193,6 +193,17 @@ namespace AgriBusNavi.Tests
             var stored = new IsoNetworkProxy();
             stored.VTServer.LoadObjectPoolFrom(new MemoryStream(BuildPool().Serialize()));
             Assert.Equal(BuildPool().Serialize(), stored.VTServer.VTWSProxy.ObjectPool.Serialize());
+
+            // A frame goes to the working set registered under its source address.
+            var registered = new VTWSProxy();
+            var byAddress = (Dictionary<int, WSProxy>)typeof(VTServerProxy).GetProperty("WSDictionaryByAddress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stored.VTServer);
+            byAddress.Add(0x80, registered);
+            var variable = new VTObjectPool();
+            variable.Add(new NumberVariable { ObjectID = 5, Value = 42 });
+            var frame = new ImplementMessage { CanId = 0x18E72680, DataSize = 8 };
+            new byte[] { 0x11 }.Concat(variable.Serialize()).ToArray().CopyTo(frame.BinaryData, 0);
+            stored.VTServer.HandleMessage(frame);
+            Assert.Equal(variable.Serialize(), registered.ObjectPool.Serialize());
         }
 
         const string Dvc =
