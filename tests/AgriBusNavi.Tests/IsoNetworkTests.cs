@@ -82,6 +82,29 @@ namespace AgriBusNavi.Tests
             number.Add(new InputNumber { ObjectID = 1, Width = 80, Height = 20, MaxValue = 100000, Value = 20000, NumOfDecimals = 1, Format = InputNumberFormat.UseExponentialFormat });
             read.DeserializeFrom(number.Serialize(), false);
             Assert.Equal("2E+04", ((InputNumber)read.GetObjectFrom(1)).ScaledValueString);
+
+            // A picture's macro count is written before its pixels, where it is read.
+            var picture = new PictureGraphic { ObjectID = 2, Width = 1, ActualWidth = 8, ActualHeight = 2, RawData = new byte[] { 0xF0, 0x0F } };
+            picture.MacroList.Contents.Add(new MacroReference(1, 50));
+            var pictures = new VTObjectPool();
+            pictures.Add(picture);
+            read.DeserializeFrom(pictures.Serialize(), false);
+            Assert.Equal(new byte[] { 0xF0, 0x0F }, ((PictureGraphic)read.GetObjectFrom(2)).RawData);
+            Assert.Equal(50, ((PictureGraphic)read.GetObjectFrom(2)).MacroList.Contents.Single().MacroID);
+
+            // A string variable ending the data is read; one whose text runs past the end becomes an error object.
+            var strings = new VTObjectPool();
+            strings.Add(new StringVariable { ObjectID = 3, Value = "Hello" });
+            read.DeserializeFrom(strings.Serialize(), false);
+            Assert.Equal("Hello", ((StringVariable)read.GetObjectFrom(3)).Value);
+            read.DeserializeFrom(strings.Serialize()[..^1], false);
+            Assert.Equal(VTErrorObjectErrorType.ObjectSizeError, ((VTErrorObject)read.ObjectPoolArray.Single()).Error);
+
+            // So is a working set without language codes.
+            var workingSets = new VTObjectPool();
+            workingSets.Add(new WorkingSet { ObjectID = 4, ActiveMask = 2000 });
+            read.DeserializeFrom(workingSets.Serialize(), false);
+            Assert.Equal(2000, ((WorkingSet)read.GetObjectFrom(4)).ActiveMask);
         }
 
         /// <summary>
@@ -170,6 +193,17 @@ namespace AgriBusNavi.Tests
             var stored = new IsoNetworkProxy();
             stored.VTServer.LoadObjectPoolFrom(new MemoryStream(BuildPool().Serialize()));
             Assert.Equal(BuildPool().Serialize(), stored.VTServer.VTWSProxy.ObjectPool.Serialize());
+
+            // A frame goes to the working set registered under its source address.
+            var registered = new VTWSProxy();
+            var byAddress = (Dictionary<int, WSProxy>)typeof(VTServerProxy).GetProperty("WSDictionaryByAddress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stored.VTServer);
+            byAddress.Add(0x80, registered);
+            var variable = new VTObjectPool();
+            variable.Add(new NumberVariable { ObjectID = 5, Value = 42 });
+            var frame = new ImplementMessage { CanId = 0x18E72680, DataSize = 8 };
+            new byte[] { 0x11 }.Concat(variable.Serialize()).ToArray().CopyTo(frame.BinaryData, 0);
+            stored.VTServer.HandleMessage(frame);
+            Assert.Equal(variable.Serialize(), registered.ObjectPool.Serialize());
         }
 
         const string Dvc =
