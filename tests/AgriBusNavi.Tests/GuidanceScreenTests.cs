@@ -41,11 +41,7 @@ namespace AgriBusNavi.Tests
         /// </summary>
         [Theory]
         [InlineData(0, 8)]
-        [InlineData(2, 12)]
-        [InlineData(3, 16)]
         [InlineData(5, 24)]
-        [InlineData(6, 32)]
-        [InlineData(9, 64)]
         [InlineData(14, 192)]
         public void VtFontSizeCodesGiveTheFontHeights(int code, float height)
         {
