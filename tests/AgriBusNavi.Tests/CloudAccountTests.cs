@@ -254,6 +254,16 @@ namespace AgriBusNavi.Tests
 
             Assert.Contains(localSetting.Key, Server.ItemsOf(user, "settings-" + nameof(VehicleSettingsItem)).Keys);
             Assert.Equal(4.2, storage.VehicleSettingsItemHandler.List.ItemListArray.Single(i => i.Key == remoteSetting.Key).WheelBase);
+
+            // A newer copy of a local setting on the server replaces the local one
+            var newerSetting = Newtonsoft.Json.JsonConvert.DeserializeObject<VehicleSettingsItem>(Newtonsoft.Json.JsonConvert.SerializeObject(localSetting));
+            newerSetting.WheelBase = 3.1;
+            newerSetting.LastModifiedDateTime = localSetting.LastModifiedDateTime.AddMinutes(1);
+            Server.PutSetting(user, nameof(VehicleSettingsItem), localSetting.Key, Newtonsoft.Json.JsonConvert.SerializeObject(newerSetting));
+            settingsDone.Reset();
+            storage.SyncConnectForSettings(StorageManager.SyncTarget.VehicleSettings, PlanEnum.Standard, Session, 1, localSetting.Key);
+            Assert.True(settingsDone.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(3.1, Assert.Single(storage.VehicleSettingsItemHandler.List.ItemListArray, i => i.Key == localSetting.Key).WheelBase);
         }
     }
 }

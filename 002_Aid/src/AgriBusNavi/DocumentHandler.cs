@@ -379,9 +379,18 @@ namespace Aid.AgriBusNavi
             // 有効な情報項目を取得できた場合
             if (docItem != null)
             {
-                // Handler.Add both appends to List and inserts into the repository. A failed
-                // download (null) leaves both untouched.
-                this.Handler.Add((T)docItem);
+                // Handler.Add both appends to List and inserts into the repository; a local copy
+                // of the same key is overwritten in place instead. A failed download (null) leaves
+                // both untouched.
+                var localItem = List.GetItem(DocumentKey);
+                if (localItem != null)
+                {
+                    this.Handler.Replace(localItem, (T)docItem);
+                }
+                else
+                {
+                    this.Handler.Add((T)docItem);
+                }
             }
         }
 
