@@ -173,5 +173,24 @@ namespace AgriBusNavi.Tests
             Assert.Equal(2.6, loaded.WheelBase);
             Assert.Equal(300, loaded.VersionCode);
         }
+
+        [Fact]
+        public void SettingsAddedOnOneThreadWhileOthersAreRemovedOnAnotherStayListedByTheirKeys()
+        {
+            var list = Restart().VehicleSettingsItemHandler.List;
+            var removed = Enumerable.Range(0, 10000).Select(i => new VehicleSettingsItem(false)).ToArray();
+            var added = Enumerable.Range(0, 10000).Select(i => new VehicleSettingsItem(false)).ToArray();
+            foreach (var item in removed)
+                list.Add(item);
+
+            var start = new System.Threading.Barrier(2);
+            System.Threading.Tasks.Task.WaitAll(
+                System.Threading.Tasks.Task.Factory.StartNew(() => { start.SignalAndWait(); foreach (var item in added) list.Add(item); }, System.Threading.Tasks.TaskCreationOptions.LongRunning),
+                System.Threading.Tasks.Task.Factory.StartNew(() => { start.SignalAndWait(); foreach (var item in removed) list.Remove(item, true); }, System.Threading.Tasks.TaskCreationOptions.LongRunning));
+
+            Assert.Equal(added.Length, list.ItemCount);
+            Assert.Equal(added.Select(i => i.Key).OrderBy(k => k), list.KeyList.OrderBy(k => k));
+            Assert.Equal(added.OrderBy(i => i.Key).ToArray(), list.ItemListArray.OrderBy(i => i.Key).ToArray());
+        }
     }
 }

@@ -13,8 +13,8 @@ namespace Aid.AgriBusNavi
     {
         #region SyncRootsスレッドのlock用
         /// <summary>
-        /// Adding and removing use two different locks, so an add and a remove can still run at the
-        /// same time.
+        /// Adding and removing both take ItemListHandleSyncRoot, so an add and a remove never change
+        /// the list and its dictionary at the same time.
         /// </summary>
         public object ItemListRemoveSyncRoot { get; } = new object();
         public object ItemListHandleSyncRoot { get; } = new object();
@@ -153,7 +153,7 @@ namespace Aid.AgriBusNavi
         private void RemoveItem(string key)
         {
             //ハンドラスレッドとの重複を防ぐためロックする
-            lock (ItemListRemoveSyncRoot)
+            lock (ItemListHandleSyncRoot)
             {
                 var item = GetItem(key);
                 if (item != null)
@@ -172,7 +172,7 @@ namespace Aid.AgriBusNavi
             if (item == null) throw new ArgumentNullException();
 
             //ハンドラスレッドとの重複を防ぐためロックする
-            lock (ItemListRemoveSyncRoot)
+            lock (ItemListHandleSyncRoot)
             {
                 ItemList.Remove(item);
                 ItemDictionary.Remove(item.Key);
