@@ -460,6 +460,7 @@ namespace Android.App
 	{
 		private readonly Android.Widget.FrameLayout _Content;
 		private bool _Created;
+		private bool _Hidden;
 
 		public Dialog(Context context) : this(context, 0) { }
 		public Dialog(Context context, int themeResId)
@@ -501,14 +502,16 @@ namespace Android.App
 			if (IsShowing) return;
 			IsShowing = true;
 			lock (_Showing) _Showing.Add(this);
+			if (_Hidden) { _Hidden = false; return; }
 			OnStart();
 			ShowEvent?.Invoke(this, EventArgs.Empty);
 		}
 
 		public virtual void Dismiss()
 		{
-			if (!IsShowing) return;
+			if (!IsShowing && !_Hidden) return;
 			IsShowing = false;
+			_Hidden = false;
 			lock (_Showing) _Showing.Remove(this);
 			OnStop();
 			DismissEvent?.Invoke(this, EventArgs.Empty);
@@ -522,7 +525,14 @@ namespace Android.App
 			Dismiss();
 		}
 
-		public void Hide() { }
+		/// <summary>Takes the dialog off the screen without dismissing it; Show puts it back as it was.</summary>
+		public void Hide()
+		{
+			if (!IsShowing) return;
+			IsShowing = false;
+			_Hidden = true;
+			lock (_Showing) _Showing.Remove(this);
+		}
 		public void SetCancelable(bool flag) => Cancelable = flag;
 		public void SetCanceledOnTouchOutside(bool cancel) { }
 		public void SetTitle(string title) => Title = title;

@@ -87,6 +87,25 @@ namespace AgriBusNavi.Tests
             Submit(removeDialog, quit, Resource.Id.RemoveAccountButton);
             Assert.True(account.RemovalRequested);
         }
+
+        [Fact]
+        public void SignUpDialogComesBackWithItsEntriesWhenTheTermsAreClosed()
+        {
+            var host = StartHost();
+            SignUpDialogController signUp = null;
+            OnMain(() =>
+            {
+                signUp = new SignUpDialogController(host, Session);
+                signUp.Show();
+                signUp.Dialog.FindViewById<EditText>(Resource.Id.EmailEditText).Text = "farmer@field.example";
+                signUp.Dialog.FindViewById<TextView>(Resource.Id.TermsAndConditionsTextView).PerformClick();
+            });
+            Assert.False(signUp.Dialog.IsShowing);
+
+            OnMain(() => Dialog.Showing.Last().FindViewById<Button>(Resource.Id.ReturnButton).PerformClick());
+            Assert.True(signUp.Dialog.IsShowing);
+            Assert.Equal("farmer@field.example", signUp.Dialog.FindViewById<EditText>(Resource.Id.EmailEditText).Text);
+        }
     }
 
     /// <summary>The account, settings and deep-link screens of the app started as the launcher starts it, against the loopback account server.</summary>

@@ -99,10 +99,15 @@ namespace Aid.AgriBusConnect.DialogController
 			TermsAndConditionsTextView = Layout.FindViewById<TextView>(Resource.Id.TermsAndConditionsTextView);
 			TermsAndConditionsTextView.Click += (sender, e) =>
 			{
-				// Hide keeps this dialog and its entered values while the terms are shown.
+				// Hide keeps this dialog and its entered values while the terms are shown; closing
+				// the terms shows it again.
 				Dialog.Hide();
 
 				TermsDialogController termsDialog = new TermsDialogController(Activity, this.ConnectSession);
+				termsDialog.Dialog.DismissEvent += delegate
+				{
+					Dialog.Show();
+				};
 				termsDialog.Show();
 			};
 			AgreeCheckBox = Layout.FindViewById<CheckBox>(Resource.Id.AgreeCheckBox);
