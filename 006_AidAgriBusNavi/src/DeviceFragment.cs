@@ -113,8 +113,8 @@ namespace Aid.AgriBusNavi
             // app while this screen is open has no effect until the view is recreated.
             if (IsInstalledGTools)
             {
-                nextStepDefaultView.Visibility = ViewStates.Visible;
-                nextStepIsInstalledGuide.Visibility = ViewStates.Gone;
+                nextStepDefaultView.Visibility = ViewStates.Gone;
+                nextStepIsInstalledGuide.Visibility = ViewStates.Visible;
                 view.FindViewById(Resource.Id.navi18_next_step_open_app_button).Click += (sender, e) =>
                 {
                     // The plan is read on every click, so it reflects the account state at that
@@ -125,8 +125,8 @@ namespace Aid.AgriBusNavi
             }
             else
             {
-                nextStepDefaultView.Visibility = ViewStates.Gone;
-                nextStepIsInstalledGuide.Visibility = ViewStates.Visible;
+                nextStepDefaultView.Visibility = ViewStates.Visible;
+                nextStepIsInstalledGuide.Visibility = ViewStates.Gone;
                 view.FindViewById(Resource.Id.navi18_next_step_open_playstore).Click += (sender, e) =>
                 {
                     HomeActivity?.OpenGtoolsPlayStore();

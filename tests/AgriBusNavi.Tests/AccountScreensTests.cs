@@ -391,5 +391,25 @@ namespace AgriBusNavi.Tests
             OnMain(() => Assert.Equal(App.GetString(Resource.String.settings_unit_imperial), settings.FindViewById<TextView>(Resource.Id.settings_unit_value).Text));
             OnMain(() => settings.Finish());
         }
+
+        [Fact]
+        public void DeviceScreenFromTheDrawerGuidesToTheStoreWhileTheToolsAppIsAbsent()
+        {
+            // No tools app is installed here: the default guide, with its store button, shows; the guide for an installed app does not.
+            OnMain(() => Home.StartFragment(new HomeFragment()));
+            var toolbar = WaitFor(() => Home.HomeFragment?.View?.FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.Toolbar));
+            OnMain(() =>
+            {
+                toolbar.ClickNavigation();
+                Home.FindViewById<Google.Android.Material.Navigation.NavigationView>(Resource.Id.navigationView).Pick(Resource.Id.drawermenu_device);
+            });
+            var device = WaitFor(() => Home.DeviceFragment?.View);
+            OnMain(() =>
+            {
+                Assert.Equal(ViewStates.Visible, device.FindViewById(Resource.Id.navi18_next_step_default_guide).Visibility);
+                Assert.Equal(ViewStates.Gone, device.FindViewById(Resource.Id.navi18_next_step_guide_is_installed).Visibility);
+            });
+            OnMain(() => Home.StartFragment(new HomeFragment()));
+        }
     }
 }
