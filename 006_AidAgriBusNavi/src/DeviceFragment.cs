@@ -146,7 +146,7 @@ namespace Aid.AgriBusNavi
                 var pm = Activity.PackageManager;
                 try
                 {
-                    var _ = pm.GetPackageInfo("com.agri_info_design.AgriBusGTools", PackageInfoFlags.Activities);
+                    var _ = pm.GetPackageInfo("com.galridor.AgriBusGTools", PackageInfoFlags.Activities);
                     return true;
                 }
                 catch (PackageManager.NameNotFoundException)
