@@ -35,7 +35,8 @@ namespace Aid.AgriBusNavi
             var callingAppPackageName = CallingActivity?.PackageName ?? string.Empty;
 
             // AgriBus-GToolsからの呼出しの場合トークンを取得してAgriBus-GToolsを呼び出し
-            if (callingAppPackageName == "com.galridor.AgriBusGTools")
+            if (callingAppPackageName == "com.galridor.AgriBusGTools"
+                && PackageManager.CheckSignatures(PackageName, callingAppPackageName) == 0)
             {
                 // アカウントマネージャからトークンを取得
                 GetUserInfoFromAndroidAccountManager();
