@@ -1186,7 +1186,9 @@ namespace Aid.AgriBusNavi
 					var hangUpException = this.ForegroundProcessHangUp();
 					if (hangUpException != null)
 					{
-						this.Kill(hangUpException);
+						// Killは全タスクの終了を待つため、このタスクの外で実行し、このタスクは終了する
+						_ = Task.Run(() => this.Kill(hangUpException));
+						break;
 					}
 
 					try
