@@ -61,6 +61,11 @@ namespace Bluetooth.Classic.SPP
         private BluetoothServerSocket BluetoothServerSocket { get; set; }
         private BluetoothSocket BluetoothSocketConnect { get; set; }
         private BluetoothSocket BluetoothSocketConnected { get; set; }
+        /// <summary>
+        /// The socket of the latest link, set before an earlier reader is closed, so that reader
+        /// can tell it was replaced.
+        /// </summary>
+        private BluetoothSocket BluetoothSocketLinked { get; set; }
 
         private Stream InStream { get; set; }
         private Stream OutStream { get; set; }
@@ -152,6 +157,7 @@ namespace Bluetooth.Classic.SPP
         /// </summary>
         private void Connected(BluetoothSocket socket, BluetoothDevice device)
         {
+            BluetoothSocketLinked = socket;
             ConnectionState = ConnectionStateEnum.Connected;
 
             Message message = Handler.ObtainMessage(MESSAGE_CONNECTED);
@@ -268,7 +274,8 @@ namespace Bluetooth.Classic.SPP
                 OutStream = socket.OutputStream;
 
                 // The loop leaves only through an exception, such as when the peer drops or the
-                // socket is closed, and that is reported as a lost connection.
+                // socket is closed, and that is reported as a lost connection unless a newer link
+                // has replaced this one.
                 while (true)
                 {
                     // The same buffer is reused for every Read, so both consumers must copy any
@@ -291,8 +298,12 @@ namespace Bluetooth.Classic.SPP
             }
             catch (Exception exception)
             {
-                CancelConnectedThreadTask();
-                ConnectionLost(device);
+                // A reader closed by a newer link leaves that link's socket and state alone.
+                if (BluetoothSocketLinked == socket)
+                {
+                    CancelConnectedThreadTask();
+                    ConnectionLost(device);
+                }
 
                 Log.Debug(nameof(ConnectedThreadRun), exception.Message);
             }
