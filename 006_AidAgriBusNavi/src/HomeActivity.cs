@@ -994,11 +994,12 @@ namespace Aid.AgriBusNavi
 		{
 			// トークンを取得
 			var token = string.Empty;
-			// Passes the first stored account's token on to the companion tool; with no account an
-			// empty token is sent.
+			// Passes the first stored account's token on to the companion tool when it is signed with
+			// this app's signature; with no account, or another app under its name, an empty token is
+			// sent.
 			Android.Accounts.AccountManager accountManager = Android.Accounts.AccountManager.Get(this);
 			var accounts = accountManager.GetAccountsByType("AgriBus-Web");
-			if (accounts.Length > 0)
+			if (accounts.Length > 0 && PackageManager.CheckSignatures(PackageName, "com.galridor.AgriBusGTools") == 0)
 			{
 				token = accountManager.PeekAuthToken(accounts[0], "Aid.AgriBusConnect.UserAndTokenInfo");
 			}
