@@ -353,8 +353,11 @@ namespace Android.Content
 					}
 				}
 				Directory.CreateDirectory(Path.GetDirectoryName(_Path));
-				new XDocument(root).Save(_Path + ".tmp");
-				File.Move(_Path + ".tmp", _Path, true);
+				// Two objects opened for a file not yet written may save at once: each writes its own
+				// temporary file.
+				var temporary = _Path + "." + Guid.NewGuid().ToString("N") + ".tmp";
+				new XDocument(root).Save(temporary);
+				File.Move(temporary, _Path, true);
 			}
 		}
 
