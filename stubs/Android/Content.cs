@@ -294,12 +294,15 @@ namespace Android.Content
 		private static readonly Dictionary<string, SharedPreferences> _Open = new Dictionary<string, SharedPreferences>();
 		private readonly string _Path;
 		private readonly Dictionary<string, object> _Values = new Dictionary<string, object>();
+		private bool _HadFile;
 
 		public static SharedPreferences Open(string path)
 		{
 			lock (_Open)
 			{
-				if (!_Open.TryGetValue(path, out var preferences) || !File.Exists(path)) _Open[path] = preferences = new SharedPreferences(path);
+				// One object a file, as on Android, also while the file is not yet written; only a file
+				// removed after it was read or written is opened afresh.
+				if (!_Open.TryGetValue(path, out var preferences) || preferences._HadFile && !File.Exists(path)) _Open[path] = preferences = new SharedPreferences(path);
 				return preferences;
 			}
 		}
@@ -308,6 +311,7 @@ namespace Android.Content
 		{
 			_Path = path;
 			if (!File.Exists(path)) return;
+			_HadFile = true;
 			foreach (var element in XDocument.Load(path).Root.Elements())
 			{
 				string key = (string)element.Attribute("name");
@@ -353,11 +357,9 @@ namespace Android.Content
 					}
 				}
 				Directory.CreateDirectory(Path.GetDirectoryName(_Path));
-				// Two objects opened for a file not yet written may save at once: each writes its own
-				// temporary file.
-				var temporary = _Path + "." + Guid.NewGuid().ToString("N") + ".tmp";
-				new XDocument(root).Save(temporary);
-				File.Move(temporary, _Path, true);
+				new XDocument(root).Save(_Path + ".tmp");
+				File.Move(_Path + ".tmp", _Path, true);
+				_HadFile = true;
 			}
 		}
 
