@@ -141,10 +141,10 @@ namespace Aid.GeoInfo
 
 		public void UpdateRefUtmPoint(UtmPoint utmPoint)
 		{
-			// Each stored vector is shifted by the difference between the references. With the old
-			// reference at (100, 200), the new one at (110, 195) and a point at (15, 5), the
-			// offset is (10, -5) and the point becomes (5, 10).
-			Vector3 offset = utmPoint - RefUtmPoint;
+			// Each stored vector is shifted by the transformed difference between the references.
+			// With the identity matrix, the old reference at (100, 200), the new one at (110, 195)
+			// and a point at (15, 5), the offset is (10, -5) and the point becomes (5, 10).
+			Vector3 offset = TransformingMatrix * (utmPoint - RefUtmPoint);
 			lock (PointRemovingSyncRoot)
 			{
 				for (int i = 0, count = Count; i < count; i++)

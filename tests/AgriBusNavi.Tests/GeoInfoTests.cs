@@ -109,6 +109,9 @@ namespace AgriBusNavi.Tests
             Assert.True(points.IsIncludedIn(polygon));
             var rotated = new VectorizedPolyline(inside, At(50, 50), rotation, true);
             Assert.Equal(new[] { 0, 1 }, rotated.GetContainingPointIndexes(new VectorizedPolygon(square, At(0, 0), rotation)));
+            // A new reference point keeps each vector on the map point it stands for.
+            rotated.UpdateRefUtmPoint(At(0, 0));
+            Near(0, (rotated.GetOriginalPointOf(rotated[0]).Value - At(40, 40)).L, 1e-6);
             Assert.False(new VectorizedPolyline(Build(new Points(), (150, 40)), At(50, 50), Matrix3.Identity).IsIncludedIn(polygon));
         }
 

@@ -107,6 +107,11 @@ namespace AgriBusNavi.Tests
             Assert.True(g.AutoDrive.SetPointB());
             Assert.True(g.AutoDrive.RefLine.RefLineExists);
             Assert.Equal(0, g.AutoDrive.RefLine.TrimmedRefDirection, 3);
+            // A map painter given only the B marker draws the line and that marker at its end.
+            var view = new Aid.GeoInfo.View.ViewParameter { RefUtmPoint = Origin, RefScreenPoint = new System.Drawing.PointF(200, 200), PixelPerMeter = 10, ScreenSize = new System.Drawing.Size(400, 400) };
+            view.UpdateRenderingArea();
+            new Aid.AgriBusNavi.Views.RefLinePainter { RefPointBOnMap = Android.Graphics.Bitmap.CreateBitmap(8, 8, Android.Graphics.Bitmap.Config.Argb8888) }
+                .DrawRefLines(new Android.Graphics.Canvas(Android.Graphics.Bitmap.CreateBitmap(400, 400, Android.Graphics.Bitmap.Config.Argb8888)), view, g.AutoDrive.RefLine, null, default);
 
             // 0.3 m right of the A-B line, heading along it: steer left.
             g.DriveTo(0.3, 25, 0);

@@ -217,10 +217,17 @@ namespace Aid.AgriBusNavi.Views
       }
 
       var gis = new System.Collections.Generic.List<TrackPointsPainter.GeoPointWithInfo>();
-      var doc1s = await taskRecordItemDocuments.GeoPoints();
-      // async void: the awaited drawing happens after this event handler has already returned, and
-      // any exception is not seen by the caller.
+      var geoPointsTask = taskRecordItemDocuments.GeoPoints();
+      // Points already loaded are drawn before this event handler returns. Points fetched from the
+      // server arrive after the back buffer has been flipped, so they are drawn from the next paint.
+      var isLoaded = geoPointsTask.IsCompleted;
+      var doc1s = await geoPointsTask;
+      // async void: any exception is not seen by the caller.
       WaitingGeoPointsFromServer.TryRemove(taskRecordItemDocuments, out _);
+      if (!isLoaded)
+      {
+        return;
+      }
 
       foreach (var geopoints in doc1s)
       {

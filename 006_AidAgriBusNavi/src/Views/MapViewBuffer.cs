@@ -684,7 +684,7 @@ namespace Aid.AgriBusNavi.Views
                     _RefPointDrawRect.Top = (float)(sp.Y - refPointSize / 2f);
                     _RefPointDrawRect.Right = (float)(sp.X + refPointSize / 2f);
                     _RefPointDrawRect.Bottom = (float)(sp.Y + refPointSize / 2f);
-                    canvas.DrawBitmap(this.RefPointBOnMap, _RefPointSourceRect, _RefPointDrawRect, null);
+                    canvas.DrawBitmap(this.RefPointAOnMap, _RefPointSourceRect, _RefPointDrawRect, null);
 
                 }
             }
@@ -695,14 +695,14 @@ namespace Aid.AgriBusNavi.Views
                     var sp = viewParam.ToScreenPoint(refLine.RefLineEnd.Value);
                     _RefPointSourceRect.Left = 0;
                     _RefPointSourceRect.Top = 0;
-                    _RefPointSourceRect.Right = RefPointAOnMap.Width;
-                    _RefPointSourceRect.Bottom = RefPointAOnMap.Height;
+                    _RefPointSourceRect.Right = RefPointBOnMap.Width;
+                    _RefPointSourceRect.Bottom = RefPointBOnMap.Height;
 
                     _RefPointDrawRect.Left = (float)(sp.X - refPointSize / 2f);
                     _RefPointDrawRect.Top = (float)(sp.Y - refPointSize / 2f);
                     _RefPointDrawRect.Right = (float)(sp.X + refPointSize / 2f);
                     _RefPointDrawRect.Bottom = (float)(sp.Y + refPointSize / 2f);
-                    canvas.DrawBitmap(this.RefPointAOnMap, _RefPointSourceRect, _RefPointDrawRect, null);
+                    canvas.DrawBitmap(this.RefPointBOnMap, _RefPointSourceRect, _RefPointDrawRect, null);
                 }
             }
         }

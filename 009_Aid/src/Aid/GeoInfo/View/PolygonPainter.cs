@@ -28,13 +28,13 @@ namespace Aid.GeoInfo.View {
             // incremental update starts from the beginning.
             if (shape.Count == 0) return new LastShapePainterState(shape.Count);
             PointF[] points;
-            int numOfPoints = RenderPointsToPointF(shape, viewParameter, out points);
+            int numOfPoints = RenderPointsToPointF(shape, viewParameter, out points, offsetV);
             // Pen width is given in metres; it is scaled to pixels, so 0.5 m at 20 px/m gives a 10
             // px stroke.
             float pwidth = (float)(penWidth * viewParameter.PixelPerMeter);
             // The closing flag passed inside joins the last point back to the first, which turns
             // the outline into a polygon.
-            DrawShapeRaw(canvas, color, points, numOfPoints, pwidth);
+            DrawShapeRaw(canvas, Color.FromArgb((byte)(color.A * alphaRatio), color), points, numOfPoints, pwidth);
             return new LastShapePainterState(shape.Count);
         }
 
@@ -70,7 +70,7 @@ namespace Aid.GeoInfo.View {
             int count = vShape.Count;
             // The start and end indices are passed along, but the private overload renders every
             // point regardless.
-            DrawShape(vShape, canvas, viewParameter, color, penWidth, 0, count - 1);
+            DrawShape(vShape, canvas, viewParameter, Color.FromArgb((byte)(color.A * alphaRatio), color), penWidth, 0, count - 1);
             return new LastShapePainterState(count);
         }
 

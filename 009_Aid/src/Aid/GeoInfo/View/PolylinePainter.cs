@@ -23,7 +23,7 @@ namespace Aid.GeoInfo.View {
             if (shape == null) throw new ArgumentNullException();
             int count = shape.Count;
             // A full draw covers every point from index 0 to Count - 1.
-            DrawShape(shape, canvas, viewParameter, color, penWidth, 0, count - 1);
+            DrawShape(shape, canvas, viewParameter, Color.FromArgb((byte)(color.A * alphaRatio), color), penWidth, 0, count - 1, offsetV);
             return new LastShapePainterState(count);
         }
 
@@ -44,7 +44,7 @@ namespace Aid.GeoInfo.View {
             int startIndex = Math.Max(lastIndex - 1, 0);
             // The start index is passed through, but the private overload still renders the whole
             // shape, not only the new tail.
-            DrawShape(shape, canvas, viewParameter, color, penWidth, startIndex, count - 1);
+            DrawShape(shape, canvas, viewParameter, color, penWidth, startIndex, count - 1, offsetV);
             return new LastShapePainterState(count);
         }
 
@@ -53,9 +53,9 @@ namespace Aid.GeoInfo.View {
             return new LastShapePainterState(shape.Count);
         }
 
-        private void DrawShape(Shape shape, Android.Graphics.Canvas canvas, ViewParameter viewParameter, Color color, double penWidth, int startIndex, int endIndex) {
+        private void DrawShape(Shape shape, Android.Graphics.Canvas canvas, ViewParameter viewParameter, Color color, double penWidth, int startIndex, int endIndex, Vector3 offsetV) {
             PointF[] points;
-            int numOfPoints = RenderPointsToPointF(shape, viewParameter, out points);
+            int numOfPoints = RenderPointsToPointF(shape, viewParameter, out points, offsetV);
             float pwidth = (float)(penWidth * viewParameter.PixelPerMeter);
             // Pen width in metres is converted with PixelPerMeter, so 0.2 m at 50 px/m gives a 10
             // px line.
@@ -65,7 +65,7 @@ namespace Aid.GeoInfo.View {
         public ILastShapePainterState DrawShape(VectorizedShape vShape, Android.Graphics.Canvas canvas, ViewParameter viewParameter, Color color, double penWidth, float alphaRatio) {
             if (vShape == null) throw new ArgumentNullException();
             int count = vShape.Count;
-            DrawShape(vShape, canvas, viewParameter, color, penWidth, 0, count - 1);
+            DrawShape(vShape, canvas, viewParameter, Color.FromArgb((byte)(color.A * alphaRatio), color), penWidth, 0, count - 1);
             return new LastShapePainterState(count);
         }
 
