@@ -51,6 +51,21 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// Text in the middle or at the bottom of its box has its baseline half or all of the room
+        /// left below the text further down than at the top.
+        /// </summary>
+        [Theory]
+        [InlineData(Aid.IsoNetwork.VT.Justification.VerticalValue.PositionMiddle, 25f)]
+        [InlineData(Aid.IsoNetwork.VT.Justification.VerticalValue.PositionBottom, 40f)]
+        public void VtTextIsPlacedInItsBoxByItsVerticalJustification(Aid.IsoNetwork.VT.Justification.VerticalValue vertical, float offsetY)
+        {
+            var getStringOffset = typeof(VTObjectViewRenderer).GetMethod("GetStringOffset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var args = new object[] { new Android.Graphics.RectF(0, 0, 100, 40), new Android.Graphics.Paint(), 10f, new Aid.IsoNetwork.VT.Justification { Vertical = vertical }, 0f, 0f };
+            getStringOffset.Invoke(null, args);
+            Assert.Equal(offsetY, (float)args[5]);
+        }
+
+        /// <summary>
         /// An ellipse or polygon whose line attributes are not in the pool is drawn with its fill
         /// and no outline, as a rectangle is.
         /// </summary>

@@ -105,6 +105,12 @@ namespace AgriBusNavi.Tests
             workingSets.Add(new WorkingSet { ObjectID = 4, ActiveMask = 2000 });
             read.DeserializeFrom(workingSets.Serialize(), false);
             Assert.Equal(2000, ((WorkingSet)read.GetObjectFrom(4)).ActiveMask);
+
+            // An input boolean's value is written and read back.
+            var booleans = new VTObjectPool();
+            booleans.Add(new InputBoolean { ObjectID = 5, Width = 20, Value = 1 });
+            read.DeserializeFrom(booleans.Serialize(), false);
+            Assert.Equal(1, ((InputBoolean)read.GetObjectFrom(5)).Value);
         }
 
         /// <summary>

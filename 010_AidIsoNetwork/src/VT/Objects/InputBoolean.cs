@@ -75,7 +75,7 @@ namespace Aid.IsoNetwork.VT.Objects {
         /// <summary>
         /// The value. The value 0xFF or 255 indicates an invalid state.
         /// </summary>
-        private byte Value { get; set; }
+        public byte Value { get; set; }
 
         /// <summary>
         /// Whether the input field is enabled for user input at runtime.
@@ -111,8 +111,6 @@ namespace Aid.IsoNetwork.VT.Objects {
             VTObjectPool.AppendBinaryData(binaryData, Width, 2);
             VTObjectPool.AppendBinaryData(binaryData, ForegroundColour, 2);
             VTObjectPool.AppendBinaryData(binaryData, VariableReference, 2);
-            // Value is private and is set only by the import, so exported objects carry 0 unless
-            // they were read from data.
             VTObjectPool.AppendBinaryData(binaryData, Value, 1);
             VTObjectPool.AppendBinaryData(binaryData, Enabled);
             VTObjectPool.AppendBinaryData(binaryData, NumberOfMacrosToFollow, 1);

@@ -82,9 +82,8 @@ namespace Aid.IsoNetwork.VT.View
                 offset.Y * zoom,
                 ( offset.X + ino.Width ) * zoom,
                 ( offset.Y + ino.Height ) * zoom );
-            // Only the exact Transparent value skips the background; any other option value still
-            // paints it.
-            if ( ino.Options != InputNumberOptions.Transparent ) {
+            // The Transparent bit skips the background, whatever other option bits are set.
+            if ( ( ino.Options & InputNumberOptions.Transparent ) == 0 ) {
                 GetBrushFrom( ino.BackgroundColour, paint );
                 canvas.DrawRect( dest, paint );
             }
@@ -121,7 +120,7 @@ namespace Aid.IsoNetwork.VT.View
                 offset.Y * zoom,
                 ( offset.X + oso.Width ) * zoom,
                 ( offset.Y + oso.Height ) * zoom );
-            if ( oso.Options != OutputStringOptions.Transparent ) {
+            if ( ( oso.Options & OutputStringOptions.Transparent ) == 0 ) {
                 GetBrushFrom( oso.BackgroundColour, paint );
                 canvas.DrawRect( dest, paint );
             }
@@ -154,14 +153,14 @@ namespace Aid.IsoNetwork.VT.View
                 offset.Y * zoom,
                 ( offset.X + ono.Width ) * zoom,
                 ( offset.Y + ono.Height ) * zoom );
-            if ( ono.Options != OutputNumberOptions.Transparent ) {
+            if ( ( ono.Options & OutputNumberOptions.Transparent ) == 0 ) {
                 GetBrushFrom( ono.BackgroundColour, paint );
                 canvas.DrawRect( dest, paint );
             }
             float drawOffsetX, drawOffsetY;
             GetStringOffset( dest, paint, fontheight, ono.Justification, out drawOffsetX, out drawOffsetY );
             GetBrushFrom( fa, paint );
-            canvas.DrawText( ono.Value.ToString(), dest.Left + drawOffsetX, dest.Top + drawOffsetY, paint );
+            canvas.DrawText( ono.ScaledValueString, dest.Left + drawOffsetX, dest.Top + drawOffsetY, paint );
         }
 
         /// <summary>
@@ -357,9 +356,8 @@ namespace Aid.IsoNetwork.VT.View
                             canvas.DrawPath( p, paint );
                         }
                         break;
-                    // The Open case also closes the path and strokes it with the pen set earlier.
+                    // The Open case leaves the path open and strokes it with the pen set earlier.
                     case OutputPolygonType.Open:
-                        p.Close();
                         if ( la != null )
                             canvas.DrawPath( p, paint );
                         break;
@@ -514,12 +512,11 @@ namespace Aid.IsoNetwork.VT.View
                     offsetY = fontHeight;
                     break;
                 case Justification.VerticalValue.PositionMiddle:
-                    // Top minus Bottom is negative, so Middle and Bottom produce values at or
-                    // above the Top value.
-                    offsetY = fontHeight + ( rect.Top - rect.Bottom ) / 2;
+                    // Middle and Bottom move the text down by half or all of the room left below it.
+                    offsetY = fontHeight + ( rect.Bottom - rect.Top - fontHeight ) / 2;
                     break;
                 case Justification.VerticalValue.PositionBottom:
-                    offsetY = fontHeight + ( rect.Top - rect.Bottom );
+                    offsetY = fontHeight + ( rect.Bottom - rect.Top - fontHeight );
                     break;
                 default:
                     break;
