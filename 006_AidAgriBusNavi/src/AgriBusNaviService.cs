@@ -977,8 +977,8 @@ namespace Aid.AgriBusNavi
 						documents.Props.RefPointTrimX = refLineItem.RefPointTrimX;
 						documents.Props.RefPointTrimY = refLineItem.RefPointTrimY;
 						documents.Props.RefPointTrimZ = refLineItem.RefPointTrimZ;
-						documents.Props.RefLineStartIndex = (int)refLineItem.RefLineStartIndex;
-						documents.Props.RefLineEndIndex = (int)refLineItem.RefLineEndIndex;
+						documents.Props.RefLineStartIndex = refLineItem.RefLineStartIndex ?? 0;
+						documents.Props.RefLineEndIndex = refLineItem.RefLineEndIndex ?? 0;
 						documents.Geo.GeoPointsBytes = geometries;
 						documents.Props.UpdatedAt = now;
 					}
@@ -3666,7 +3666,10 @@ namespace Aid.AgriBusNavi
 			}
 
 			if (ipAddress == null)
+			{
+				this.TcpServerRunning = false;
 				return;
+			}
 
 			TcpListener listener = null;
 			try
@@ -3775,7 +3778,15 @@ namespace Aid.AgriBusNavi
 
 				if (networkStream != null)
 				{
-					var length = await networkStream.ReadAsync(resBytes, default(CancellationToken));
+					var length = 0;
+					try
+					{
+						length = await networkStream.ReadAsync(resBytes, default(CancellationToken));
+					}
+					catch (IOException e)
+					{
+						Crashes.TrackError(e);
+					}
 					if (length == 0)
 						break;
 

@@ -61,6 +61,12 @@ namespace AgriBusNavi.Tests
             Assert.Equal("Incorrect username or password.", error.Message);
             Assert.False(Session.IsSignedIn);
 
+            // A Google sign-in that never comes back from the browser fails the same way.
+            error = null;
+            Assert.Null(Session.OAuthLoginAsync(false).Result);
+            Assert.NotNull(error);
+            Assert.False(Session.IsSignedIn);
+
             var info = Session.SignIn("farmer@field.example", "right-pass", false);
             Assert.Equal("farmer@field.example", info.Email);
             Assert.True(Session.IsSignedIn);

@@ -275,6 +275,10 @@ namespace AgriBusNavi.Tests
                 }
                 Assert.Equal(new[] { line.Module.Shape[0].LatLonPoint.Lat, line.Module.Shape[1].LatLonPoint.Lat }, (await lines.Single(d => d.Props.Id == line.ModuleKey).GeoPoints()).Select(p => p.Lat));
                 Assert.Equal(33.3, lines.Single(d => d.Props.Id == line.ModuleKey).Props.RefDirection, 3);
+                // The line changed while it has its A point alone: the cached props take the change too.
+                service.OnRefLineUpdated(new RefLineItem(line.Module, user, BehaviorOnSyncEnum.Update) { RefDirection = 40.5f, RefLineStartIndex = 0 });
+                var updated = firestore.CachedRefLineItemDocuments.Single(d => d.Props.Id == line.ModuleKey).Props;
+                Assert.Equal((40.5, 0, 0), (updated.RefDirection, updated.RefLineStartIndex, updated.RefLineEndIndex));
                 Assert.Equal(Outline.Select(p => p.Lat), (await tasks.Single(d => d.PropsDocumentId == task.PropsDocumentId).GeoPoints()).Single().Select(p => p.Lat));
                 Assert.Equal(250, tasks.Single(d => d.PropsDocumentId == task.PropsDocumentId).Distance);
             }

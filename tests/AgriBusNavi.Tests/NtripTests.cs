@@ -1,10 +1,14 @@
 using Aid.AgriBusConnect;
 using Aid.AgriBusNavi;
+using Aid.Ntrip;
 using Aid.Rtcm;
 using Android.Bluetooth;
 using Android.Widget;
 using GnssCorrection.Client;
 using Stubs.Servers;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using Xunit;
 using static AgriBusNavi.Tests.AppFixture;
 
@@ -98,6 +102,30 @@ namespace AgriBusNavi.Tests
             await DeviceTests.WaitUntil(() => device.ReceivedBytes.Length == File.ReadAllBytes(_rtcmFile).Length);
             Assert.Equal(File.ReadAllBytes(_rtcmFile), device.ReceivedBytes);
             await DeviceTests.WaitUntil(() => caster.ReceivedLines.Contains(Gga));
+        }
+
+        [Fact]
+        public async Task SourceTableThatArrivesInPartsKeepsItsMountPoints()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            const string table = "SOURCETABLE 200 OK\r\n\r\nSTR;MP01;Loopback;RTCM 3.2;;2;GPS;Stub;JPN;36.00;140.00;1;0;StandIn;none;B;N;9600;\r\nENDSOURCETABLE\r\n";
+            var caster = Task.Run(async () =>
+            {
+                using var client = await listener.AcceptTcpClientAsync();
+                // The table in two writes, the first ending inside the mount point's line.
+                int split = table.IndexOf("MP01") + 2;
+                await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes(table.Substring(0, split)));
+                await Task.Delay(500);
+                await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes(table.Substring(split)));
+                await Task.Delay(1000);
+            });
+            var ntrip = new GnssCorrectionDataStreamClient(null) { Host = "127.0.0.1", Port = ((IPEndPoint)listener.LocalEndpoint).Port };
+
+            Assert.True(ntrip.GetMountPointListRaw());
+            Assert.Equal(new[] { "MP01" }, ntrip.SourceTable.Select(element => element.MountPoint));
+            await caster;
+            listener.Stop();
         }
 
         [Fact]

@@ -378,6 +378,42 @@ namespace AgriBusNavi.Tests
             });
         }
 
+        [Fact]
+        public void TcpServerOnAHostThatIsNoAddressStopsAndStartsOnceTheHostIsSet()
+        {
+            _app.App.NaviService.StopTcpServer();
+            (_gnss.GnssSource, _gnss.TcpHost) = (GnssSourceEnum.TcpServer, "tablet");
+            _app.App.NaviService.StartTcpServer();
+            AppFixture.WaitUntil(() => !_app.App.NaviService.TcpServerRunning);
+
+            using var device = new GnssDeviceServer();
+            _app.UseTcpDevice(device);
+        }
+
+        [Fact]
+        public void TcpClientWhoseDeviceDropsTheConnectionConnectsAgain()
+        {
+            // The guidance screen's service keeps the chosen source's link.
+            _app.GuidanceScreen();
+            var device = new TcpListener(IPAddress.Loopback, 0);
+            device.Start();
+            try
+            {
+                (_gnss.TcpHost, _gnss.TcpPortNum, _gnss.GnssSource) = ("localhost", ((IPEndPoint)device.LocalEndpoint).Port, GnssSourceEnum.Connect);
+                var first = device.AcceptTcpClientAsync();
+                Assert.True(first.Wait(TimeSpan.FromSeconds(30)));
+                // The device resets the connection: the app's read fails and it connects again.
+                first.Result.Client.Close(0);
+                var second = device.AcceptTcpClientAsync();
+                Assert.True(second.Wait(TimeSpan.FromSeconds(30)));
+                second.Result.Close();
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
         /// <summary>
         /// NTRIP and a shared mount point chosen on home bring the unpaid user no corrections, and the
         /// service's opt-out of paid functions switches section control off. Signed in with a paid

@@ -297,18 +297,18 @@ namespace Aid.AgriBusConnect
                 auth_uri = "https://login.service.example/oauth2/authorize?identity_provider=Google&response_type=token&client_id=YOUR_GTOOLS_OAUTH_CLIENT_ID&redirect_uri=gtoolsOAuth://";
                 callback_uri = "gtoolsoauth://";
             }
-            //Google認証を呼び出してメールアドレスを取得する
-            var authResult = await WebAuthenticator.AuthenticateAsync(new Uri(auth_uri), new Uri(callback_uri));
-            var accesstoken = authResult?.AccessToken;
-
-            var oauthUri = "https://login.service.example/oauth2/userInfo";
-            var httpClient = new HttpClient();
-
-            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accesstoken);
-            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-
             try
             {
+                //Google認証を呼び出してメールアドレスを取得する
+                var authResult = await WebAuthenticator.AuthenticateAsync(new Uri(auth_uri), new Uri(callback_uri));
+                var accesstoken = authResult?.AccessToken;
+
+                var oauthUri = "https://login.service.example/oauth2/userInfo";
+                var httpClient = new HttpClient();
+
+                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accesstoken);
+                httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+
                 var response = await httpClient.GetAsync(oauthUri);
                 var jsonContent = response.Content.ReadAsStringAsync().Result;
                 Dictionary<string, string> responseStr = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonContent);

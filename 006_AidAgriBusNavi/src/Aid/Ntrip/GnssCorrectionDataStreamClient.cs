@@ -208,13 +208,12 @@ namespace Aid.Ntrip {
                     bool successful = false;
                     int state = 0;
                     var start = DateTime.Now;
+                    // The converter is cleared once per request, so a line split across two
+                    // passes of the outer loop builds up as it does across reads within one.
+                    this.BytesToLineStringConverter.Clear();
                     // If the server keeps the socket open without sending ENDSOURCETABLE, this
                     // polls every 100 ms until the timeout and then returns false.
                     while((DateTime.Now - start).TotalSeconds < this.ConnectionTimeoutSecond) {
-                        // The converter is cleared on every pass of the outer loop, so a line
-                        // split across two passes is lost. Within one pass, lines build up across
-                        // reads.
-                        this.BytesToLineStringConverter.Clear();
                         // Bytes are fed to the line converter one at a time so that every complete
                         // line is taken as soon as it ends. Appending the whole buffer and then
                         // reading one line would leave later lines in the same read unread.
