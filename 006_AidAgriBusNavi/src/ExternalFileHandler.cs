@@ -272,10 +272,12 @@ namespace Aid.AgriBusNavi
 						ArcShapeFileHandler.ImportResult result = ArcShapeFileHandler.ImportResult.LoadError;
 						try
 						{
-							// The sibling URIs are built by text replacement, so every ".shp" in
-							// the URI string is replaced, not just the extension.
-							var prjUri = Android.Net.Uri.Parse(uri.ToString().Replace(".shp", ".prj"));
-							var dbfUri = Android.Net.Uri.Parse(uri.ToString().Replace(".shp", ".dbf"));
+							// The sibling URIs are built by text replacement, so every ".shp" (as
+							// the file's extension is written) in the URI string is replaced, not
+							// just the extension. An upper-case ".SHP" gets ".PRJ" and ".DBF".
+							var shpExtension = System.IO.Path.GetExtension(fileName);
+							var prjUri = Android.Net.Uri.Parse(uri.ToString().Replace(shpExtension, shpExtension == ".SHP" ? ".PRJ" : ".prj"));
+							var dbfUri = Android.Net.Uri.Parse(uri.ToString().Replace(shpExtension, shpExtension == ".SHP" ? ".DBF" : ".dbf"));
 
 							// shp読込
 							ArcShape.ArcShape arcShape = null;

@@ -562,6 +562,7 @@ namespace Aid.AgriBusNavi
                         // The expanded row only changes when someone is subscribed to Click.
                         if (Click != null)
                         {
+                            Click(this, new SettingDocumentEventArgs(GetSettingFromPosition(vh.LayoutPosition), vh.LayoutPosition));
                             ClickedPosition = vh.LayoutPosition;
                             NotifyDataSetChanged();
                         }

@@ -718,6 +718,11 @@ namespace Aid.AgriBusNavi
         {
             //Bluetoothのスキャンを開始する
 
+            // Bluetoothアダプタの無い端末ではスキャンしない
+            if (BluetoothAdapter == null)
+            {
+                return;
+            }
             if (BluetoothAdapter.IsDiscovering)
             {
                 BluetoothAdapter.CancelDiscovery();

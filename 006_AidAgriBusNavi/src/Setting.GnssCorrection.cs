@@ -284,8 +284,9 @@ namespace Aid.AgriBusNavi
                 ntripPass = AidCryptoUtility.Decrypt(NaviService.NaviSettings.CurrentGnssCorrectionSetting.NtripPassword);
             }
             GnssCorrectionNtripPasswordEditText.Text = ntripPass;
-            // Unlike the NTRIP field, this field is not cleared when no password is stored, so
-            // text left from an earlier load stays in it.
+            // Like the NTRIP field, this field is cleared when no password is stored, so text left
+            // from an earlier load is not saved as the password.
+            GnssCorrectionHokurenPasswordEditText.Text = string.Empty;
             if (!string.IsNullOrEmpty(NaviService.NaviSettings.CurrentGnssCorrectionSetting.HokurenPassword))
             {
                 GnssCorrectionHokurenPasswordEditText.Text = AidCryptoUtility.Decrypt(NaviService.NaviSettings.CurrentGnssCorrectionSetting.HokurenPassword);

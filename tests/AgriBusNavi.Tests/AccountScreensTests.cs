@@ -224,11 +224,19 @@ namespace AgriBusNavi.Tests
             OnMain(() => home.StartFragment(new HomeFragment()));
         }
 
-        // Fields on the map: a shapefile set picked on the import screen becomes fields named from the chosen attribute.
-        [Fact]
-        public void ShapefilePickedOnTheImportScreenBecomesNamedFields()
+        // Fields on the map: a shapefile set picked on the import screen becomes fields named from the chosen attribute,
+        // also when the set's extensions are written in upper case.
+        [Theory]
+        [InlineData(".shp", 1000.0)]
+        [InlineData(".SHP", 3000.0)]
+        public void ShapefilePickedOnTheImportScreenBecomesNamedFields(string extension, double x)
         {
-            string shp = FieldsOnMapTests.WriteShapefileSet(FieldsOnMapTests.JgdZone9Prj, ("南", new[] { new[] { (1000.0, 2000.0), (1000.0, 2100.0), (1100.0, 2100.0), (1100.0, 2000.0) } }));
+            string shp = FieldsOnMapTests.WriteShapefileSet(FieldsOnMapTests.JgdZone9Prj, ("南", new[] { new[] { (x, 2000.0), (x, 2100.0), (x + 100, 2100.0), (x + 100, 2000.0) } }));
+            if (extension == ".SHP")
+            {
+                foreach (string file in Directory.GetFiles(System.IO.Path.GetDirectoryName(shp))) File.Move(file, System.IO.Path.ChangeExtension(file, System.IO.Path.GetExtension(file).ToUpperInvariant()));
+                shp = System.IO.Path.ChangeExtension(shp, extension);
+            }
             var added = new List<Aid.AgriBusNavi.GeoInfoItem>();
             App.NaviService.StorageManager.FieldItemHandler.List.Added += (s, e) => added.Add(e.Item);
             OnMain(() => Home.StartActivity(new Intent(Home, typeof(Aid.AgriBusNavi.Home.ImportFileActivity))));
@@ -249,7 +257,7 @@ namespace AgriBusNavi.Tests
             var field = Assert.Single(added);
             Assert.Equal("南", field.Module.Name);
             Assert.Equal(36.0 + 2000 / 110_950.0, field.Module.Shape[0].LatLonPoint.Lat, 3);
-            Assert.Equal(139.8333333 + 1000 / 90_160.0, field.Module.Shape[0].LatLonPoint.Lon, 3);
+            Assert.Equal(139.8333333 + x / 90_160.0, field.Module.Shape[0].LatLonPoint.Lon, 3);
             OnMain(() => { foreach (var shown in Dialog.Showing) shown.Dismiss(); import.Finish(); });
         }
 

@@ -6,6 +6,7 @@ using Aid.Navigation;
 using Aid.Geometry;
 using Android.App;
 using Android.Bluetooth;
+using Android.Gms.Extensions;
 using Android.Content;
 using Android.Widget;
 using AndroidX.ViewPager2.Widget;
@@ -48,7 +49,7 @@ namespace AgriBusNavi.Tests
         {
             var settings = _service.NaviSettings;
             var (antenna, width, mounting, wheelBase) = (settings.CurrentVehicleSetting.GnssAntennaPosition, settings.CurrentImplementSetting.WorkWidth, settings.CurrentImuSetting.MountingAttitude, settings.CurrentAutoSteerSetting.WheelBase);
-            var (host, port) = (settings.CurrentGnssCorrectionSetting.Host, settings.CurrentGnssCorrectionSetting.Port);
+            var (host, port, hokurenPassword) = (settings.CurrentGnssCorrectionSetting.Host, settings.CurrentGnssCorrectionSetting.Port, settings.CurrentGnssCorrectionSetting.HokurenPassword);
             using var server = new GnssDeviceServer();
             var device = _app.UseTcpDevice(server);
             OnMain(() => _home.StartNaviFormActivity());
@@ -82,6 +83,13 @@ namespace AgriBusNavi.Tests
                 Open(Resource.Id.gnss_correction_icon);
                 Type(Resource.Id.gnss_correction_port, "2101");
                 WaitUntil(() => settings.CurrentGnssCorrectionSetting.Port == 2101);
+                // A page opened again with no regional password stored shows none, not the one shown before.
+                settings.CurrentGnssCorrectionSetting.HokurenPassword = AidCryptoUtility.Encrypt("old-pass");
+                Open(Resource.Id.gnss_correction_icon);
+                Assert.Equal("old-pass", Shown(Resource.Id.gnss_correction_hokuren_password));
+                settings.CurrentGnssCorrectionSetting.HokurenPassword = string.Empty;
+                Open(Resource.Id.gnss_correction_icon);
+                Assert.Equal(string.Empty, Shown(Resource.Id.gnss_correction_hokuren_password));
 
                 Open(Resource.Id.gps_icon);
                 Assert.True(OnMain(() => navi.FindViewById<RadioButton>(Resource.Id.SettingGnssSourceTcpPort).Checked));
@@ -103,6 +111,42 @@ namespace AgriBusNavi.Tests
                 settings.CurrentAutoSteerSetting.WheelBase = wheelBase;
                 settings.CurrentGnssCorrectionSetting.Host = host;
                 settings.CurrentGnssCorrectionSetting.Port = port;
+                settings.CurrentGnssCorrectionSetting.HokurenPassword = hokurenPassword;
+            }
+        }
+
+        /// <summary>
+        /// A tap on another implement profile in the implement dialog makes it the current one and
+        /// shows its name.
+        /// </summary>
+        [Fact]
+        public async Task TappedImplementProfileBecomesTheCurrentOne()
+        {
+            var navi = _app.GuidanceScreen();
+            var settings = _service.NaviSettings;
+            var firestore = _service.FirestoreService;
+            var (current, before) = (settings.CurrentImplementSetting, await Xamarin.Essentials.SecureStorage.GetAsync("CurrentImplementSettingDocumentId"));
+            string id = FirestoreUtility.CreateAgriBusNaviFirestoreId();
+            var document = new NaviImplementSettingsDocument(firestore.CurrentSessionId) { Name = "ハロー", Caption = "", SectionWidthList = new List<double> { 2.0 } };
+            await settings.GetSettingDocumentReference(firestore.CurrentSessionId, "navi_settings_implement", id).Set(document.ConvertToHashMap());
+            await settings.LoadImplementSettings(firestore.SessionIds, false);
+            var fragment = new ImplementSettingDialogFragment();
+            try
+            {
+                OnMain(() => fragment.Show(navi.SupportFragmentManager, "ImplementSettingDialog"));
+                var recycler = WaitFor(() => fragment.Dialog?.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.dialog_implement_setting_dialog_fragment_recycler_view));
+                int row = settings.ImplementSettings.FindIndex(setting => setting.Id == id);
+                OnMain(() => recycler.GetChildAt(row).PerformClick());
+                WaitUntil(() => settings.CurrentImplementSetting.Id == id);
+                WaitUntil(() => OnMain(() => fragment.Dialog.FindViewById<TextView>(Resource.Id.implement_setting_dialog_layout_implement_name).Text) == "ハロー");
+            }
+            finally
+            {
+                OnMain(() => fragment.Dismiss());
+                if (before == null) Xamarin.Essentials.SecureStorage.Remove("CurrentImplementSettingDocumentId"); else await Xamarin.Essentials.SecureStorage.SetAsync("CurrentImplementSettingDocumentId", before);
+                await settings.GetSettingDocumentReference(firestore.CurrentSessionId, "navi_settings_implement", id).Delete();
+                await settings.LoadImplementSettings(firestore.SessionIds, false);
+                settings.CurrentImplementSetting = current;
             }
         }
 
