@@ -84,6 +84,24 @@ namespace AgriBusNavi.Tests
         }
 
         /// <summary>
+        /// A picture graphic's leftmost pixel is the most significant bit of a monochrome byte and
+        /// the high nibble of a four-bit colour byte.
+        /// </summary>
+        [Theory]
+        [InlineData(Aid.IsoNetwork.VT.GraphicsObjectFormat.Monochrome, 0xC2, new byte[] { 1, 1, 0, 0, 0, 0, 1, 0 })]
+        [InlineData(Aid.IsoNetwork.VT.GraphicsObjectFormat.FourBitColour, 0x1C, new byte[] { 1, 12 })]
+        public void VtPictureGraphicPixelsRunFromTheHighBits(Aid.IsoNetwork.VT.GraphicsObjectFormat format, byte raw, byte[] codes)
+        {
+            var picture = new Aid.IsoNetwork.VT.Objects.PictureGraphic { ObjectID = 1, Width = (ushort)codes.Length, ActualWidth = (ushort)codes.Length, ActualHeight = 1, Format = format, RawData = new[] { raw } };
+            var renderer = new VTObjectViewRenderer(new Aid.IsoNetwork.VT.VTObjectPool());
+            using var canvas = new Android.Graphics.Canvas(Android.Graphics.Bitmap.CreateBitmap(100, 100, Android.Graphics.Bitmap.Config.Argb8888));
+            renderer.RenderObject(picture, new Aid.IsoNetwork.VT.Point(), 1f, canvas);
+            var pixels = new int[codes.Length];
+            ((Android.Graphics.Bitmap)picture.CachedBitmap).GetPixels(pixels, 0, codes.Length, 0, 0, codes.Length, 1);
+            Assert.Equal(codes.Select(code => (int)VTObjectViewRenderer.GetColorFrom(code)), pixels);
+        }
+
+        /// <summary>
         /// A task record's points are saved with their section states and read back with them, so
         /// the guidance map can draw the sections of a record it fetches.
         /// </summary>

@@ -430,16 +430,16 @@ namespace Aid.IsoNetwork.VT.View
                         switch ( pgo.Format ) {
                             case GraphicsObjectFormat.Monochrome:
                                 arrayIndex = y * ( ( pgo.ActualWidth + 7 ) / 8 ) + ( x / 8 );
-                                bitIndex = x % 8;
-                                // The bit index counts from the least significant bit, so pixel
-                                // x=0 comes from bit 0 of its byte.
+                                bitIndex = 7 - x % 8;
+                                // The bit index counts from the most significant bit, so pixel
+                                // x=0 comes from bit 7 of its byte.
                                 colourCode = (byte) ( ( pgo.RawData[arrayIndex] >> bitIndex ) & 0x01 );
                                 break;
                             case GraphicsObjectFormat.FourBitColour:
                                 arrayIndex = y * ( ( pgo.ActualWidth + 1 ) / 2 ) + ( x / 2 );
-                                // The even pixel takes the low nibble and the odd pixel takes the
-                                // high nibble.
-                                bitIndex = ( x % 2 ) * 4;
+                                // The even pixel takes the high nibble and the odd pixel takes the
+                                // low nibble.
+                                bitIndex = ( 1 - x % 2 ) * 4;
                                 colourCode = (byte) ( ( pgo.RawData[arrayIndex] >> bitIndex ) & 0x0F );
                                 break;
                             case GraphicsObjectFormat.EightBitColour:
