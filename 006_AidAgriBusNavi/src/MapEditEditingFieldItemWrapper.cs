@@ -496,7 +496,8 @@ namespace Aid.AgriBusNavi
             this.EditingPoint.Longitude = point.Longitude;
             this.EditingMarker.Position = this.EditingPoint;
             this.CurrentModification.UpdateCurrentPoint(point);
-            this.AddModification(this.CurrentModification);
+            // The move is shown and its area counted at once; it is recorded once, when it ends.
+            this.RefrectModification(this.CurrentModification);
             this.UpdateMapView();
         }
 
@@ -506,7 +507,6 @@ namespace Aid.AgriBusNavi
             this.EditingPoint.Longitude = point.Longitude;
             this.EditingMarker.Position = this.EditingPoint;
             this.CurrentModification.UpdateCurrentPoint(point);
-            this.AddModification(this.CurrentModification);
             this.UpdateMapView();
         }
 

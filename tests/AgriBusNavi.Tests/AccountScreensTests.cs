@@ -167,6 +167,17 @@ namespace AgriBusNavi.Tests
             int pins = 0;
             OnMain(() => pins = map.Markers.Count(m => m.Visible && m.Title == null));
             Assert.Equal(4, pins - 1);
+            // A pin appended, dragged and dropped is one corner more, and one undo takes it away again.
+            var wrapper = (MapEditEditingFieldItemWrapper)typeof(MapEditFragment).GetProperty("EditingItemWrapper", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fragment);
+            OnMain(() =>
+            {
+                wrapper.StartPointAppend(new LatLng(43.0005, 141.0015), true);
+                wrapper.MoveEditingPointTo(new LatLng(43.0005, 141.002));
+                wrapper.EndPointAppend(new LatLng(43.0005, 141.002));
+            });
+            Assert.Equal(5, wrapper.MapPoints.Count);
+            OnMain(() => wrapper.UndoModification());
+            Assert.Equal(4, wrapper.MapPoints.Count);
             OnMain(() =>
             {
                 view.FindViewById<EditText>(Resource.Id.mapedit_group_bar_edit_panel_fieldname).Text = "北の畑";
@@ -200,11 +211,20 @@ namespace AgriBusNavi.Tests
             Assert.Equal(MapEditFragment.EditingModeEnum.MovePoint, fragment.EditingMode);
             OnMain(() =>
             {
+                map.MoveCamera(CameraUpdateFactory.NewLatLng(new LatLng(43.0015, 141.0015)));
+                home.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Move, centreX, centreY, 0));
                 map.MoveCamera(CameraUpdateFactory.NewLatLng(new LatLng(43.002, 141.002)));
                 home.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, centreX, centreY, 0));
                 view.FindViewById(Resource.Id.mapedit_group_bar_edit_movemode_button_add).PerformClick();
-                view.FindViewById(Resource.Id.mapedit_group_bar_edit_editfinish_button_add).PerformClick();
             });
+            // The move is one step of the history: one undo puts the corner back, one redo moves it again.
+            wrapper = (MapEditEditingFieldItemWrapper)typeof(MapEditFragment).GetProperty("EditingItemWrapper", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fragment);
+            OnMain(() => wrapper.UndoModification());
+            Assert.Contains(wrapper.MapPoints, p => p.Latitude == 43.001 && p.Longitude == 141.001);
+            Assert.False(wrapper.MayUndo);
+            OnMain(() => wrapper.RedoModification());
+            Assert.Contains(wrapper.MapPoints, p => p.Latitude == 43.002 && p.Longitude == 141.002);
+            OnMain(() => view.FindViewById(Resource.Id.mapedit_group_bar_edit_editfinish_button_add).PerformClick());
             PressDialogButton(-1);
             var geoPath = documents.Props.GeoReference;
             var until = DateTime.Now.AddSeconds(30);
