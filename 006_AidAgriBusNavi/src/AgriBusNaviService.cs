@@ -2199,8 +2199,16 @@ namespace Aid.AgriBusNavi
 						}
 					}
 				}
-				catch (System.Exception)
+				catch (System.Exception e)
 				{
+					// このタスクをキャンセル
+					if (cancellationToken.IsCancellationRequested)
+						break;
+
+					Crashes.TrackError(e);
+
+					// 待機
+					await Task.Delay(100);
 				}
 			}
 		}
@@ -2504,7 +2512,7 @@ namespace Aid.AgriBusNavi
 
 					case 1:     // 前進ギア
 						dir = AutoDriveDirectionEnum.Forward;
-						switch (this.GuidanceController.AutoDriveModule.ImplementSwitch.TargetValue.Value)
+						switch (this.GuidanceController.AutoDriveModule.ImplementSwitch.TargetValue)
 						{
 							case 0: // 作業OFF中
 								spd = (float)this.NaviSettings.CurrentAutoSteerSetting.VehicleSpeedOnMoving;

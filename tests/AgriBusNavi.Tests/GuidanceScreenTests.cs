@@ -232,7 +232,8 @@ namespace AgriBusNavi.Tests
         /// the implement four sections; driving back half a width beside the worked strip, the
         /// sections over it switch off and the others stay on. The device reports a steering
         /// controller: the safe-use notice comes first, the auto-steer button engages only once it
-        /// is dismissed, and the device then receives steer commands that say so.
+        /// is dismissed, and the device then receives steer commands that say so. Given a forward
+        /// gear target and no implement switch target, the device is told neutral.
         /// </summary>
         [Fact]
         public void SectionsOverWorkedGroundSwitchOffAndEngagedAutoSteerSendsSteerCommands()
@@ -291,9 +292,13 @@ namespace AgriBusNavi.Tests
                 OnMain(() => navi.FindViewById(Resource.Id.GuidanceFormButton7).PerformClick());
                 Assert.Equal(AutoDriveControlCommandEnum.On, service.AutoDriveSteerControl);
                 WaitUntil(() => SteerCommandsReceived(server).Any(command => command.Control == AutoDriveControlCommandEnum.On));
+                // A forward gear target with no implement switch target: the device is told neutral.
+                service.GuidanceController.AutoDriveModule.GearPosition.TargetValue = 1;
+                WaitUntil(() => FramesReceived(server, MessageTypeEnum.AutoDriveSpeedAndDirectionCommand).Any(command => command.BinaryData[AgriBusMessage.PayloadStartIndex] == (byte)AutoDriveDirectionEnum.Neutral));
             }
             finally
             {
+                service.GuidanceController.AutoDriveModule.GearPosition.TargetValue = null;
                 (gnss.GnssSource, gnss.BluetoothDeviceAddress, service.IsBluetoothAvailable) = (source, device, bluetooth);
                 (implement.UseSectionControl, implement.NumOfSections, implement.SectionWidthList) = (useSections, sections, widths);
                 implement.SetSectionWidthListToPrefs();
